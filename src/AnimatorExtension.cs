@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public static class AnimatorExtension
+{
+    // Get a reliable AnimatorStateInfo without time lag.
+    public static AnimatorStateInfo GetEffectiveAnimatorStateInfo(this Animator animator, int layerIndex)
+    {
+        // Forcing a zero-length update applies pending parameter changes before reading state.
+        // During a transition the upcoming state is returned instead of the current one.
+        animator.Update(0f);
+        AnimatorStateInfo result = animator.GetCurrentAnimatorStateInfo(layerIndex);
+        if (animator.IsInTransition(layerIndex))
+        {
+            result = animator.GetNextAnimatorStateInfo(layerIndex);
+        }
+
+        return result;
+    }
+}

@@ -1,0 +1,8 @@
+using QuabeRex.Utils;
+using SysConstant;
+
+/// <summary>
+/// Uses the base promotion state unchanged.
+/// </summary>
+public class CombinationClockSaleActivityUserModel : PromotionActivityUserModelBase
+{}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Single awards column for set A.
+/// </summary>
+public enum KeyBalloonActivityBaseAwardsAEnum
+{
+    awards,   
+}

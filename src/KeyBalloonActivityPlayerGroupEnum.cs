@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Column keys for the player group sheet.
+/// </summary>
+public enum KeyBalloonActivityPlayerGroupEnum
+{
+    DailyPassCount,   
+    NPCGroups,   
+}

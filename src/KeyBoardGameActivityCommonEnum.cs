@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Single val column.
+/// </summary>
+public enum KeyBoardGameActivityCommonEnum
+{
+    val,   
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Column key for the BombGen table.
+/// </summary>
+public enum KeyBombGenEnum
+{
+    value
+}

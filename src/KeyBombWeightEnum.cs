@@ -1,0 +1,8 @@
+/// <summary>
+/// Column keys for the BombWeight table.
+/// </summary>
+public enum KeyBombWeightEnum
+{
+    value,
+    id
+}

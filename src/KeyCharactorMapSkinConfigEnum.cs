@@ -1,0 +1,8 @@
+/// <summary>
+/// Skin index by map type.
+/// </summary>
+public enum KeyCharactorMapSkinConfigEnum
+{
+    MapType,   
+    SkinIndex,   
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Column key for the ElimConf table.
+/// </summary>
+public enum KeyElimConfEnum
+{
+    value,
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Single task id column.
+/// </summary>
+public enum KeyGooglePlayEnum
+{
+    taskId,   
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Single awards column.
+/// </summary>
+public enum KeyHalloweenActivityAwardsEnum
+{
+    awards,   
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Single levels column.
+/// </summary>
+public enum KeyHalloweenActivityLevelsEnum
+{
+    levels,   
+}

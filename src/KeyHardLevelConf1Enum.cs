@@ -1,0 +1,8 @@
+/// <summary>
+/// Same layout as the base hard level keys.
+/// </summary>
+public enum KeyHardLevelConf1Enum
+{
+    level = 0,   
+    hardLevelType = 1,
+}

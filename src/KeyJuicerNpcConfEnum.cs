@@ -1,0 +1,15 @@
+/// <summary>
+/// Column keys for juicer NPCs.
+/// </summary>
+public enum KeyJuicerNpcConfEnum
+{
+    npcID,   
+    npcName,   
+    npcPortrait,   
+    juice,   
+    rewards,   
+    weightJuiceCount,   
+    weightNpc,   
+    specialReward,   
+    specialTime,   
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Rewards by juice count.
+/// </summary>
+public enum KeyJuicerRewardConfEnum
+{
+    juiceCount,   
+    rewards,   
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Column keys for level supplies.
+/// </summary>
+public enum KeyLevelSupplyEnum
+{
+    LevelId,   
+    ProgressIconId,   
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Single cutscene column.
+/// </summary>
+public enum KeyLevelWinFeedbackConfigEnum
+{
+    cutscene,   
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Rewards by streak count.
+/// </summary>
+public enum KeyLuckyStreakRewardsConfEnum
+{
+    streakCount,   
+    rewards,   
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Column keys for the new neighbour sale.
+/// </summary>
+public enum KeyNewNeighbourSaleConfEnum
+{
+    openNeedLevel,   
+    duration,   
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Column keys for NPC unlocks.
+/// </summary>
+public enum KeyNpcUnlockEnum
+{
+    UnlockLevel,   
+    UnlockNPC,   
+    NPCPoint,   
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Single active column.
+/// </summary>
+public enum KeyObjectNameConfigEnum
+{
+    active,   
+}

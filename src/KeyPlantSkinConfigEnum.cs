@@ -1,0 +1,7 @@
+/// <summary>
+/// Single column.
+/// </summary>
+public enum KeyPlantSkinConfigEnum
+{
+    OldSkinKey,   
+}

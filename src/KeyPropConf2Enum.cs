@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Same layout as the base prop keys.
+/// </summary>
+public enum KeyPropConf2Enum
+{
+    key,
+    id,
+    type,
+    num,
+    price,
+    unlockLv,
+    initNum,
+}

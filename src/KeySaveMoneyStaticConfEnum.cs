@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Two target counts.
+/// </summary>
+public enum KeySaveMoneyStaticConfEnum
+{
+    firstTargetCount,   
+    secondTargetCount,   
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Column keys for snow ball levels.
+/// </summary>
+public enum KeySnowBallLevelConfEnum
+{
+    level,   
+    snowCount,   
+    snowScore,   
+    completeScore,   
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Column keys for rank awards.
+/// </summary>
+public enum KeySnowBallRankAwardConfEnum
+{
+    rank,   
+    awards,   
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Mask objects by map type.
+/// </summary>
+public enum KeySpringTreeMaskObjConfEnum
+{
+    MapType,   
+    MaskObjs,   
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Column keys for the common sheet.
+/// </summary>
+public enum KeyTLDActivityCommonConfEnum
+{
+    inspirationDropProbability,   
+    initialInspirationElemCount,   
+}

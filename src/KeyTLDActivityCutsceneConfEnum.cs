@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Complete and Incomplete cutscenes for each house.
+/// </summary>
+public enum KeyTLDActivityCutsceneConfEnum
+{
+    HouseId,   
+    Complete,   
+    Incomplete,   
+}

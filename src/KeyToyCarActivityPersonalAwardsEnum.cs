@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Awards by score.
+/// </summary>
+public enum KeyToyCarActivityPersonalAwardsEnum
+{
+    score,   
+    awards,   
+}

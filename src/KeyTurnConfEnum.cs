@@ -1,0 +1,7 @@
+/// <summary>
+/// Column key for the TurnConf table.
+/// </summary>
+public enum KeyTurnConfEnum
+{
+    order,
+}

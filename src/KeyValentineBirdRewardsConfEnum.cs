@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Rewards by day count.
+/// </summary>
+public enum KeyValentineBirdRewardsConfEnum
+{
+    dayCount,   
+    rewards,   
+}

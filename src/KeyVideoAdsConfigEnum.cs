@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Single value column.
+/// </summary>
+public enum KeyVideoAdsConfigEnum
+{
+    Value,   
+}

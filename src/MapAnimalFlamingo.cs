@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the 2D base unchanged.
+/// </summary>
+public class MapAnimalFlamingo : MapAnimal2D
+{
+}

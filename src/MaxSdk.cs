@@ -1,0 +1,7 @@
+/// <summary>
+/// A wrapper for AppLovin MAX SDK.
+/// </summary>
+public class MaxSdk : MaxSdkAndroid
+{
+    
+}

@@ -1,0 +1,7 @@
+using QuabeRex;
+
+/// <summary>
+/// Persisted user state for the New Year sale; all behaviour is inherited.
+/// </summary>
+public class NewYearActivityUserModel : PromotionActivityUserModelBase {
+}

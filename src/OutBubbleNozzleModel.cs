@@ -1,0 +1,40 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class OutBubbleNozzleConfig
+{
+    public int row;
+    public int col;
+    public Vector2 direction;
+}
+
+public class OutBubbleNozzleModel : ItemModel
+{
+    public Vector2 direction;
+
+    public OutBubbleNozzleModel(OutBubbleNozzleConfig conf)
+    {
+        _row = conf.row;
+        _col = conf.col;
+        direction = conf.direction;
+        _name = "OutBubbleNozzle:" + _row + "_" + _col;
+    }
+
+    /// <summary>
+    /// direction.x shifts the column and direction.y shifts the row; the components are truncated
+    /// to int.
+    /// </summary>
+    public GridPosition targetPos
+    {
+        get
+        {
+            return new GridPosition(_row + (int)direction.y, _col + (int)direction.x);
+        }
+    }
+
+    public override string ToString()
+    {
+        return _name;
+    }
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// 活动 ThanksGiving sale 玩家数据
+/// </summary>
+public class ThanksGivingSaleActivityUserModel : PromotionActivityUserModelBase {
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+
+/// <summary>
+/// 限时房间完成宝箱数
+/// </summary>
+public class UserModelConditionTimeLimitedRoomFinshedTaskCount : UserModelCondition
+{
+    public bool completed;
+    public int count;
+
+    public override bool IsSatisfy(UserModel user)
+    {
+        if (!base.IsSatisfy(user)) return false;
+
+        // Reads the global game user rather than the user passed in, so the argument only feeds
+        // the base check.
+        var user1 = QuabeRex.Singleton<GameManager>.Instance.User;
+
+        var dataModel = user1.GetDataModel<TimeLimitedDecorHouseUserDataModel>();
+        if (dataModel == null) return false;
+
+        // Looks up the house keyed by the current map's string form; no data or no house always
+        // fails.
+        var houseInfo = dataModel.GetHouseInfo(user1.CurrentMap.ToString());
+        if (houseInfo == null) return false;
+
+        var val = houseInfo.unlockedObjIds.Count;
+        // completed chooses between at least count and fewer than count unlocked objects.
+        if (completed) return val >= count;
+        return val < count;
+    }
+}

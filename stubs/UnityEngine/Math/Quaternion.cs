@@ -62,7 +62,7 @@ namespace UnityEngine
 
         static float MakePositive(float degrees)
         {
-            degrees = degrees % 360f;
+            degrees = degrees % 360f + 0f;
             if (degrees < 0f) degrees += 360f;
             if (degrees >= 360f - 1E-04f && degrees < 360f + 1E-04f) degrees = 0f;
             return degrees;

@@ -1,0 +1,191 @@
+// Stand-in for UnityEngine.Animation (legacy), AnimationState, AnimationClip and PlayMode: the clips added and
+// which of them play. A clip plays from Play until its length has passed on Time.time, unless it loops or clamps.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class AnimationClip : Object
+    {
+        public float length { get; set; }
+        public float frameRate { get; set; }
+        public WrapMode wrapMode { get; set; }
+        public bool legacy { get; set; }
+
+        public AnimationClip() { frameRate = 60f; }
+    }
+
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+    public class AnimationState
+    {
+        internal bool m_Playing;
+        internal float m_StartTime;
+        float m_Time;
+        WrapMode m_WrapMode;
+
+        internal AnimationState(AnimationClip clip, string name)
+        {
+            this.clip = clip;
+            this.name = name;
+            speed = 1f;
+            weight = 1f;
+        }
+
+        public AnimationClip clip { get; private set; }
+        public string name { get; set; }
+        public bool enabled { get; set; }
+        public float speed { get; set; }
+        public float weight { get; set; }
+        public float length { get { return clip != null ? clip.length : 0f; } }
+        public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
+
+        // Set by the code (sampling) or run on from the last Play.
+        public float time
+        {
+            get { return m_Playing ? m_Time + (Time.time - m_StartTime) * speed : m_Time; }
+            set
+            {
+                m_Time = value;
+                m_StartTime = Time.time;
+            }
+        }
+
+        public float normalizedTime
+        {
+            get { return length > 0f ? time / length : 0f; }
+            set { time = value * length; }
+        }
+
+        internal void Start()
+        {
+            m_Playing = true;
+            enabled = true;
+            m_Time = 0f;
+            m_StartTime = Time.time;
+        }
+
+        internal void Stop()
+        {
+            m_Playing = false;
+            enabled = false;
+            m_Time = 0f;
+        }
+
+        internal bool IsRunning
+        {
+            get
+            {
+                if (!m_Playing) return false;
+                WrapMode mode = m_WrapMode;
+                if (mode == WrapMode.Loop || mode == WrapMode.PingPong || mode == WrapMode.ClampForever) return true;
+                return time < length;
+            }
+        }
+    }
+
+    public class Animation : Behaviour, IEnumerable
+    {
+        readonly List<AnimationState> m_States = new List<AnimationState>();
+        WrapMode m_WrapMode;
+
+        public AnimationClip clip { get; set; }
+        public bool playAutomatically { get; set; }
+
+        public WrapMode wrapMode
+        {
+            get { return m_WrapMode; }
+            set
+            {
+                m_WrapMode = value;
+                foreach (AnimationState s in m_States) s.wrapMode = value;
+            }
+        }
+
+        public bool isPlaying
+        {
+            get
+            {
+                foreach (AnimationState s in m_States) if (s.IsRunning) return true;
+                return false;
+            }
+        }
+
+        public AnimationState this[string name] { get { return Find(name); } }
+
+        AnimationState Find(string name)
+        {
+            foreach (AnimationState s in m_States) if (s.name == name) return s;
+            return null;
+        }
+
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            AnimationState old = Find(newName);
+            if (old != null) m_States.Remove(old);
+            AnimationState state = new AnimationState(clip, newName);
+            state.wrapMode = clip != null && clip.wrapMode != WrapMode.Default ? clip.wrapMode : m_WrapMode;
+            m_States.Add(state);
+        }
+
+        public void RemoveClip(string clipName)
+        {
+            AnimationState old = Find(clipName);
+            if (old != null) m_States.Remove(old);
+        }
+
+        public AnimationClip GetClip(string name)
+        {
+            AnimationState s = Find(name);
+            return s != null ? s.clip : null;
+        }
+
+        public int GetClipCount() { return m_States.Count; }
+
+        public bool Play()
+        {
+            if (clip == null) return false;
+            if (Find(clip.name) == null) AddClip(clip, clip.name);
+            return Play(clip.name);
+        }
+        public bool Play(PlayMode mode) { return Play(); }
+        public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
+        public bool Play(string animation, PlayMode mode)
+        {
+            AnimationState state = Find(animation);
+            if (state == null) return false;
+            foreach (AnimationState s in m_States) if (s != state) s.Stop();
+            state.Start();
+            return true;
+        }
+
+        public void CrossFade(string animation) { Play(animation); }
+        public void CrossFade(string animation, float fadeLength) { Play(animation); }
+        public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
+
+        public bool IsPlaying(string name)
+        {
+            AnimationState s = Find(name);
+            return s != null && s.IsRunning;
+        }
+
+        public void Stop() { foreach (AnimationState s in m_States) s.Stop(); }
+        public void Stop(string name)
+        {
+            AnimationState s = Find(name);
+            if (s != null) s.Stop();
+        }
+
+        public void Rewind() { foreach (AnimationState s in m_States) s.time = 0f; }
+        public void Rewind(string name)
+        {
+            AnimationState s = Find(name);
+            if (s != null) s.time = 0f;
+        }
+
+        // Poses are not computed.
+        public void Sample() { }
+
+        public IEnumerator GetEnumerator() { return m_States.GetEnumerator(); }
+    }
+}

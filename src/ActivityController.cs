@@ -4,7 +4,6 @@ using System.Text;
 using UnityEngine;
 
 using CinemaDirector;
-using FenvoVan;
 using QuabeRex;
 using BestHTTP;
 using QuabeRex.Utils;

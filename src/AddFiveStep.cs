@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Framework.Activity.Inner;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;

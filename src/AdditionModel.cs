@@ -1,4 +1,3 @@
-using Message;
 
 /// <summary>
 /// 附加物

@@ -1,5 +1,4 @@
 using QuabeRex;
-using MTUtils;
 using UnityEngine;
 using UnityEngine.UI;
 

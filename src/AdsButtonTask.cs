@@ -1,4 +1,3 @@
-using GameData;
 using System;
 using QuabeRex.Actions;
 using QuabeRex.Curves;
@@ -205,7 +204,7 @@ public class AdsButtonTask : AdsButton
     {
         // Award string is "<diamond system id>.<coin amount>" for tracking, even though the reward
         // is paid as cash.
-        return GameData.UserModel.GetSystemId(SysteItemType.Diamond) + "." + VideoAdsConfModel.Current.taskCoinsReward;
+        return UserModel.GetSystemId(SysteItemType.Diamond) + "." + VideoAdsConfModel.Current.taskCoinsReward;
     }
 
     protected override bool AllTaskComplete()

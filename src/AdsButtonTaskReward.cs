@@ -1,4 +1,3 @@
-using GameData;
 using QuabeRex;
 using QuabeRex.Actions;
 using UnityEngine;

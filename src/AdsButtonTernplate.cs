@@ -1,5 +1,4 @@
 using QuabeRex;
-using GameData;
 using UnityEngine;
 
 /// <summary>

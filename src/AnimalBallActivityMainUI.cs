@@ -5,7 +5,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using Spine;
 using Spine.Unity;
-using ConsoleCommands;
 using QuabeRex;
 using Sirenix.OdinInspector;
 using System.Linq;

@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using Spine;
 using Spine.Unity;
-using ConsoleCommands;
 using QuabeRex;
 using Sirenix.OdinInspector;
 using DG.Tweening;

@@ -1,7 +1,5 @@
 using System;
 using QuabeRex;
-using MTGame;
-using MTUtil;
 using DG.Tweening;
 using CinemaDirector;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Spine.Unity;
-using FenvoVan.Config.UI;
 using QuabeRex.Utils;
 using QuabeRex.Utils.Animation;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using QuabeRex.Purchase;
 using QuabeRex.Utils;
 using QuabeRex;
-using SysConstant;
 using Spine.Unity;
 using UnityEngine.UI;
 using UnityEngine;

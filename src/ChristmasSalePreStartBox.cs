@@ -1,4 +1,3 @@
-using SysConstant;
 using UnityEngine;
 using UnityEngine.UI;
 

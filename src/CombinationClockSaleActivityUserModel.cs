@@ -1,5 +1,4 @@
 using QuabeRex.Utils;
-using SysConstant;
 
 /// <summary>
 /// Uses the base promotion state unchanged.

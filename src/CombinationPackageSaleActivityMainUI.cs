@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using QuabeRex;
 using QuabeRex.Purchase;
-using SysConstant;
 using UnityEngine;
 using UnityEngine.UI;
 /// <summary>

@@ -1,5 +1,3 @@
-using Basics;
-using ModelBinder;
 using QuabeRex.Utils;
 using System;
 using System.Collections;

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using RSG;
 using QuabeRex.Pool;
-using ModelX.Packages;
 using JetBrains.Annotations;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using PopupPanelSystem;
 using QuabeRex.Utils;
 
 /// <summary>

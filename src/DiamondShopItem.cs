@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using QuabeRex.Utils;
 using QuabeRex.Purchase;
-using MTFB;
 
 /// <summary>
 /// A single shop row for one in-app product; it listens for its own purchase callbacks and forwards

@@ -2,7 +2,6 @@ using QuabeRex.Utils;
 using QuabeRex.Purchase;
 using UnityEngine;
 using UnityEngine.UI;
-using MTFB;
 
 /// <summary>
 /// A discounted sale row; unlike the base row it shows no per-award info, only the discount text.

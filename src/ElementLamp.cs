@@ -1,6 +1,5 @@
 using Spine.Unity;
 using UnityEngine;
-using MTAnimKit;
 /// <summary>
 /// A lamp whose hp dropping to 1 while closed plays the strike and turns it on; DelayToDie later
 /// eliminates its cell.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using QuabeRex.Actions;
-using AnimationOrTween;
 using QuabeRex.Utils;
 
 public enum ElimSource {

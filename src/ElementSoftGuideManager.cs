@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using MTEngine;
 using QuabeRex;
 
 public class ElementSoftGuideManager

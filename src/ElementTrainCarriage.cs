@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using QuabeRex;
 using System.Collections.Generic;
-using LP.Egg;
 
 public class ElementTrainCarriage : Element, IComparable<ElementTrainCarriage>
 {

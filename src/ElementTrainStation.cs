@@ -1,5 +1,4 @@
 using UnityEngine;
-using LP.Egg;
 
 public class ElementTrainStation : Element {
 	

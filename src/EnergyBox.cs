@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using QuabeRex.Utils;
 using QuabeRex;
-using MTFB;
 
 /// <summary>
 /// Records which screen opened the energy box, which decides where closing it returns to.

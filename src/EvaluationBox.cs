@@ -1,6 +1,5 @@
 using UnityEngine;
 using QuabeRex;
-using Server;
 
 public class EvaluationBox : PopupPanel
 {

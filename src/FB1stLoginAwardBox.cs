@@ -1,4 +1,3 @@
-using Basics;
 using QuabeRex.Utils;
 using RSG;
 using UnityEngine;

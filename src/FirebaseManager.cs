@@ -3,7 +3,6 @@ using Firebase.Analytics;
 using Firebase.InstanceId;
 using JsonFx.Json;
 
-using MTTools;
 
 using QuabeRex;
 using QuabeRex.Utils;

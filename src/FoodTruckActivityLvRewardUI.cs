@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Spine;
 using Spine.Unity;
-using DragonU3DSDK.Storage;
 using QuabeRex.Actions;
 
 /// <summary>

@@ -1,6 +1,4 @@
-using Basics;
 using DG.Tweening;
-using ModelBinder;
 using QuabeRex.Actions;
 using QuabeRex.Utils;
 using RSG;

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using BigInt = System.UInt64;
 using MiniJSON;
 using I2.Loc;
-using FBHOPPack;
-using GameSdkPack;
 using QuabeRex;
 using QuabeRex.Utils;
 using QuabeRex.Workflows;
@@ -26,7 +24,6 @@ using QuabeRex.Pool;
 using QuabeRex.Util;
 using QuabeRex.Purchase;
 
-using MiniGame;
 using QuabeRex.Config;
 using QuabeRex.Config.Bonus;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FloodFillTest;
 using QuabeRex.Utils;
 using UnityEngine;
 

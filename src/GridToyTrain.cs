@@ -1,5 +1,4 @@
 using DG.Tweening;
-using QuabeRex_Spine_CSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;

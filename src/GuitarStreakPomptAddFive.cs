@@ -1,5 +1,3 @@
-using Assets.Scripts.Modules.Activities.DailyEvents.GuitarStreak.ModelFeature;
-using Assets.Scripts.Modules.Activities.DailyEvents.GuitarStreak.ViewFeature;
 using RSG;
 using Spine.Unity;
 using UnityEngine;

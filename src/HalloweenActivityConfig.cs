@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using QuabeRex.Utils;
 using QuabeRex;
-using DisplayText;
 
 /// <summary>
 /// Holds the seasonal event tables that Init reads: energy settings, level lists, award lists and

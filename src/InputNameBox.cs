@@ -1,4 +1,3 @@
-using Basics;
 using DG.Tweening;
 using QuabeRex.Actions;
 using QuabeRex.Utils;

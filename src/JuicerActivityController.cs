@@ -2,7 +2,6 @@ using UnityEngine;
 using QuabeRex;
 using System.Collections.Generic;
 using QuabeRex.Utils;
-using ActTimecheck_New;
 using System.Text;
 
 public class JuicerActivityController : ActivityController

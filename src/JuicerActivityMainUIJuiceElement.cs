@@ -1,5 +1,3 @@
-using ObviLia;
-using ObviLia.Network.API.ILProtocol;
 using QuabeRex;
 using QuabeRex.Actions;
 using Spine;

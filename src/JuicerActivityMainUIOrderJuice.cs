@@ -2,7 +2,6 @@ using UnityEngine;
 using Spine;
 using QuabeRex;
 using Spine.Unity;
-using ObviLia;
 
 /// <summary>
 /// One juice slot on an order card: its colour skin and the tick that marks it as made.

@@ -1,14 +1,7 @@
 using QuabeRex;
-using ObviLia.Network.API.ILProtocol;
-using Ixnonor.App;
-using Ixnonor.Localization;
 using Spine;
 using Spine.Unity;
-using ObviLia;
-using ObviLia.Network.API.Protocol;
 using DG.Tweening;
-using Hop;
-using Hop.Ads;
 using QuabeRex.Actions;
 using QuabeRex.Utils;
 using UnityEngine;

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.Modules.Activities.DailyEvents.Juicer.ModelFeature;
-using Assets.Scripts.Modules.Activities.DailyEvents.Juicer.ViewFeature;
 using JetBrains.Annotations;
 using UnityEngine.UI;
 

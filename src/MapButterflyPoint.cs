@@ -1,4 +1,3 @@
-using Utils;
 using QuabeRex.Actions;
 using System;
 using UnityEngine;

@@ -9,7 +9,6 @@ using CinemaDirector;
 
 using QuabeRex;
 
-using LifeCycle;
 
 public class MapManager : MonoBehaviour
 {

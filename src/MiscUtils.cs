@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using QuabeRex.Actions;
 using System.Collections;
 using System.Text.RegularExpressions;
-using CrossShare;
 using System.Globalization;
 
 public static class MiscUtils

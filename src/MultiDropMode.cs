@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Thrift.Services;
 using LitJson;
 using QuabeRex;
 using UnityEngine;

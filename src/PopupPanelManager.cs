@@ -1,15 +1,12 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CocosLib;
-using FacebookAccess;
 using Google2u;
 using LevelEditor;
 using QuabeRex;
 using QuabeRex.Log;
 using QuabeRex.Purchase;
 using QuabeRex.UI;
-using ResourceUpdate;
 using UnityEngine;
 
 

@@ -1,4 +1,3 @@
-using DataResource;
 using UnityEngine;
 using UnityEngine.UI;
 

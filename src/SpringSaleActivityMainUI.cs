@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using DataResource;
 using LocalPush;
 using QuabeRex;
 using QuabeRex.Purchase;
-using Role;
 using Tracking;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Tracking;
-using XUtliPoolLib;
 public class SpringTreeEntry : MapButtonEntry
 {
     protected override void Update()

@@ -1,7 +1,5 @@
 using QuabeRex;
 using UnityEngine;
-using DataResource;
-using Role;
 using UnityEngine.UI;
 
 /// <summary>

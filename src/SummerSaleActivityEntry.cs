@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Tracking;
-using XUtliPoolLib;
 
 /// <summary>
 /// Map entry for the summer sale; the base class drives the countdown from the summer promotion

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LogicModule;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using LogicModule;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

@@ -1,4 +1,3 @@
-using LogicModule;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

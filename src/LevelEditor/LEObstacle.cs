@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QuabeRex.Utils;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -198,6 +198,7 @@ namespace DG.Tweening
         // Puts the tween at time t (0..Duration) of one loop.
         internal abstract void Goto(float t);
 
+        // Penner's easing equations, on a 0..1 time.
         internal static float Eased(Ease ease, float t)
         {
             switch (ease)

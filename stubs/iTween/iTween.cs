@@ -139,17 +139,17 @@ public class iTween : MonoBehaviour
         }
     }
 
-    // Penner's easing equations, on a 0..1 time.
+    // The quadratic eases are the DOTween stand-in's.
     internal static float Ease(EaseType ease, float t)
     {
         switch (ease)
         {
             case EaseType.easeInQuad:
-                return t * t;
+                return DG.Tweening.Tween.Eased(DG.Tweening.Ease.InQuad, t);
             case EaseType.easeOutQuad:
-                return -t * (t - 2f);
+                return DG.Tweening.Tween.Eased(DG.Tweening.Ease.OutQuad, t);
             case EaseType.easeInOutQuad:
-                return t < 0.5f ? 2f * t * t : -1f + (4f - 2f * t) * t;
+                return DG.Tweening.Tween.Eased(DG.Tweening.Ease.InOutQuad, t);
             case EaseType.easeOutExpo:
                 return t >= 1f ? 1f : 1f - Mathf.Pow(2f, -10f * t);
             default:

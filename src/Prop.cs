@@ -59,15 +59,13 @@ public class Prop : MonoBehaviour {
     void Awake()
     {
         totor.onBegin += OnTutorialBegin;
-        // Both handlers go on onBegin, so in the shown code the tutorial flag is set and cleared
-        // in the same event.
-        totor.onBegin += OnTutorialEnd;
+        totor.onEnd += OnTutorialEnd;
     }
 
     void OnDestroy()
     {
         totor.onBegin -= OnTutorialBegin;
-        totor.onBegin -= OnTutorialEnd;
+        totor.onEnd -= OnTutorialEnd;
     }
 
 	private void GrayImage(Image image)

@@ -1,0 +1,8 @@
+/// <summary>
+/// Where an interstitial ad is shown.
+/// </summary>
+public enum AdsPosition
+{
+    LevelFailed,
+    LevelWin,
+}

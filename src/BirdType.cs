@@ -1,0 +1,9 @@
+/// <summary>
+/// The kinds of birds on the map.
+/// </summary>
+public enum BirdType
+{
+    GraySparrow,
+    BlueSparrow,
+    YellowSparrow,
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// What stars were spent on (tracking).
+/// </summary>
+public enum UseStarSourceType
+{
+    Cheat,
+    Task,
+}

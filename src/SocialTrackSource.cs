@@ -1,0 +1,7 @@
+/// <summary>
+/// Where a gift to a friend was sent from (tracking).
+/// </summary>
+public enum SocialTrackSource
+{
+    SocialPanel,
+}

@@ -4,6 +4,8 @@ using System.Linq;
 using UnityEngine;
 using Facebook.Unity;
 using MTDictionary = QuabeRex.Utils.MTJSONObject;
+using QuabeRex;
+using QuabeRex.Utils;
 
 public class ActivityManager : QuabeRex.Singleton<ActivityManager>, IOrderAction
 {

@@ -1,6 +1,7 @@
 using QuabeRex;
 using UnityEngine;
 using UnityEngine.UI;
+using QuabeRex.Utils;
 
 /// <summary>
 /// Rewarded button that stays on screen during a cooldown, showing a timer in place of its label

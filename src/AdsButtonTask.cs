@@ -1,6 +1,5 @@
 using System;
 using QuabeRex.Actions;
-using QuabeRex.Curves;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using QuabeRex.Enums;
 
 public enum ChristmasConfigEnumsFileEnum
 {

@@ -1,6 +1,5 @@
 using Spine.Unity;
 using QuabeRex.Utils;
-using QuabeRex.Utils.Animation;
 using UnityEngine.UI;
 using UnityEngine;
 

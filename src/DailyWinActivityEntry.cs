@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using QuabeRex.Utils;
-using QuabeRex.Core;
 using UnityEngine.Events;
 using Spine.Unity;
 

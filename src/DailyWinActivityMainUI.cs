@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Spine.Unity;
 using QuabeRex.Utils;
-using QuabeRex.Core;
 
 /// <summary>
 /// Exchange popup: shows the token count, the countdown and four reward tiers. _isAnimBlocking

@@ -1,5 +1,4 @@
 using UnityEngine;
-using QuabeRex.Core;
 using QuabeRex.Utils;
 
 /// <summary>

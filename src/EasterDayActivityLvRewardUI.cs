@@ -4,7 +4,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using QuabeRex.Actions;
-using QuabeRex.AI;
 
 /// <summary>
 /// This is the Easter panel inside the level reward screen. It shows the egg slots and a fill bar,

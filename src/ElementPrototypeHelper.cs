@@ -130,13 +130,13 @@ public class ElementPrototypeHelper
             // kept.
             if (spawnableTypes.Count == 0)
             {
-                QuabeRex.MTDebug.LogError("None valid ep found");
+                MTDebug.LogError("None valid ep found");
             }
             for (int j = 0; j < spawnableTypes.Count; ++j)
             {
                 if (spawnableTypes[j].CountedEp != null)
                 {
-                    QuabeRex.MTDebug.LogError("seriously? countedEp");
+                    MTDebug.LogError("seriously? countedEp");
                 }
                 // Each variant is counted under the generic prototype; if a variant was already
                 // linked, it is logged and overwritten.

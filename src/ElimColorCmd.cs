@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using QuabeRex.Actions;
-using QuabeRex.Effects;
 using QuabeRex.Utils;
 
 public class ElimColorCmd : BaseCommand

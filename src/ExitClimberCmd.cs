@@ -1,5 +1,4 @@
 using QuabeRex.Actions;
-using QuabeRex.Level;
 using QuabeRex.Utils;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using QuabeRex.Foundation;
 using QuabeRex.Purchase;
 
 /// <summary>

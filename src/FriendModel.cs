@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using QuabeRex.Actions;
 using QuabeRex.Utils;
+using QuabeRex;
 
 /// <summary>
 /// One friend's profile, per-level scores and gift flags. Sorting puts the best friend first, then

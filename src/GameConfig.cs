@@ -1,12 +1,10 @@
 using QuabeRex;
-using QuabeRex.Starling;
 using QuabeRex.Utils;
 using System;
 using UnityEngine;
 using System.Collections;
 using System.IO;
 using System.Collections.Generic;
-using QuabeRex.Utils.MD5;
 
 public class GameConfig : Singleton<GameConfig>
 {

@@ -8,26 +8,16 @@ using MiniJSON;
 using I2.Loc;
 using QuabeRex;
 using QuabeRex.Utils;
-using QuabeRex.Workflows;
-using QuabeRex.UI.View;
-using QuabeRex.UI.Element;
-using QuabeRex.Manager;
 using QuabeRex.Audio;
 using QuabeRex.Loader;
 using QuabeRex.IAP;
 using QuabeRex.Tracking;
-using QuabeRex.Config.Vars;
 using QuabeRex.Actions;
-using QuabeRex.Cheat;
 using QuabeRex.Social.Client;
 using QuabeRex.Pool;
-using QuabeRex.Util;
 using QuabeRex.Purchase;
 
-using QuabeRex.Config;
-using QuabeRex.Config.Bonus;
 
-using QuabeRex.BGame;
 
 using LevelEditor;
 

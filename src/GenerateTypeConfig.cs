@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QuabeRex.Utils;
-using Util = QuabeRex.Utils.Util;
 
 /// <summary>
 /// Drop limit for one element type, read from the level's "dropController" list.

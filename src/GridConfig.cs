@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QuabeRex.Utils;
-using Util = QuabeRex.Utils.Util;
 
 /// <summary>
 /// One board section. cells is rowSpan rows of colSpan entries, and a null entry means no cell

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using PDFFileEnum = GuitarStreakActivityConfigEnumsFileEnum;
 using QuabeRex;
 using QuabeRex.Utils;
-using Util = QuabeRex.Utils.Util;
 
 [System.Serializable]
 public struct GuitarStreakStaticItem

@@ -1,5 +1,4 @@
 using QuabeRex;
-using QuabeRex.MV;
 using QuabeRex.Utils;
 using Spine.Unity;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using QuabeRex.Utils;
-using QuabeRex.Module;
 
 public class ImportantMessageData : MailData
 {

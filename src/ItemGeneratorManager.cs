@@ -117,7 +117,7 @@ public class ItemGeneratorManager
 		}
 		else
 		{
-			QuabeRex.MTDebug.LogError("Cant find Generator with ID:" + generatorId);
+			MTDebug.LogError("Cant find Generator with ID:" + generatorId);
 		}
 		// Null is returned both for an unknown ID and when the generator gives no prototype.
 		return null;

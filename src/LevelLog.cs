@@ -1,6 +1,5 @@
 using System.Text;
 using QuabeRex;
-using QuabeRex.Misc;
 using QuabeRex.Utils;
 using UnityEngine;
 using System.Collections.Generic;

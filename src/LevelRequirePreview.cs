@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using QuabeRex;
 using UnityEngine;
-using QuabeRex.Utils.JellyCurves;
 
 public class LevelRequirePreview : PopupPanel
 {

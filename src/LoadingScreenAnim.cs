@@ -1,6 +1,5 @@
 using System;
 using QuabeRex;
-using QuabeRex.MV;
 using QuabeRex.Utils;
 using Spine.Unity;
 using UnityEngine;

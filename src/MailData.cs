@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using QuabeRex.Utils;
-using QuabeRex.Module;
 
 /// <summary>
 /// Mail record shared by server mail, local config mail, life gifts and friend requests; it is

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using QuabeRex.Actions;
 using QuabeRex.Utils;
 using System;
-using QuabeRex.Unity2D;
 using CinemaDirector;
 
 using QuabeRex;

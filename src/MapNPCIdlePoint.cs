@@ -3,6 +3,7 @@ using Holoville.HOTween;
 using UnityEngine;
 using UnityEngine.UI;
 using MTRandom = QuabeRex.Actions.MTRandom;
+using QuabeRex.Actions;
 
 /// <summary>
 /// A spot where NPCs stand, sit, chat in a pair, or play a special idle.

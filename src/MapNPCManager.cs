@@ -7,6 +7,7 @@ using Holoville.HOTween;
 using UnityEngine;
 using UnityEngine.UI;
 using MTRandom = QuabeRex.Actions.MTRandom;
+using QuabeRex.Actions;
 
 /// <summary>
 /// Spawns the town's pedestrians from a pool keyed by prefab name. _activeNPCs lists names in use,

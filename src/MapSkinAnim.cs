@@ -2,7 +2,6 @@ using QuabeRex;
 using QuabeRex.Actions;
 using QuabeRex.Utils;
 using UnityEngine;
-using QuabeRex.Toolkit;
 
 /// <summary>
 /// Code-driven squash and bounce animations; the rest pose is taken from the transform in Awake.

@@ -1,4 +1,3 @@
-using QuabeRex.Enums;
 
 /// <summary>
 /// Tracking values; reordering changes the ordinal of existing members if they are reported as

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Google2u;
 using LevelEditor;
 using QuabeRex;
-using QuabeRex.Log;
 using QuabeRex.Purchase;
 using QuabeRex.UI;
 using UnityEngine;

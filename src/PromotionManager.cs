@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using QuabeRex;
-using QuabeRex.GameEnterCondition;
 using QuabeRex.Utils;
 
 /// <summary>

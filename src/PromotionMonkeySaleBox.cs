@@ -1,8 +1,8 @@
 using QuabeRex;
-using QuabeRex.GameEnterCondition;
 using QuabeRex.Purchase;
 using System.Collections.Generic;
 using UnityEngine;
+using QuabeRex.Utils;
 
 /// <summary>
 /// Mystery-box sale. Each purchase adds one unopened box, and opening a box gives the configured

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using QuabeRex;
 using QuabeRex.Utils;
-using QuabeRex.LoginPoint;
 
 /// <summary>
 /// Piggy-bank sale with one purchase item; it pops its main screen on its own once a savings target

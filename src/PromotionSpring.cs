@@ -4,7 +4,6 @@ using System;
 using QuabeRex;
 using QuabeRex.Utils;
 using QuabeRex.Purchase;
-using QuabeRex.LoginPoint;
 
 /// <summary>
 /// Spring sale with three purchase items; CanShow is always false and the open, preopen and

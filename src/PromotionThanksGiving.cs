@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using QuabeRex;
 using QuabeRex.Purchase;
-using QuabeRex.LoginPoint;
 using QuabeRex.Utils;
 
 /// <summary>

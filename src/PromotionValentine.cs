@@ -4,7 +4,6 @@ using System;
 using QuabeRex;
 using QuabeRex.Utils;
 using QuabeRex.Purchase;
-using QuabeRex.LoginPoint;
 
 /// <summary>
 /// Valentine sale with a single purchase item; buying it restarts the login-reward run.

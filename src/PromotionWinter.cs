@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using QuabeRex.Purchase;
-using QuabeRex.LoginPoint;
 
 /// <summary>
 /// Winter sale with a single purchase item, a map button, and both preopen and main screens.

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using QuabeRex.Utils;
 using System;
+using QuabeRex;
 
 [Serializable]
 public class PropItem

@@ -5,8 +5,6 @@ using UnityEngine.UI;
 using System.Collections;
 using QuabeRex;
 using QuabeRex.Actions;
-using QuabeRex.Logic;
-using QuabeRex.Resource;
 using QuabeRex.Utils;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 using QuabeRex.Actions;
-using QuabeRex.Struct;
 using QuabeRex.Utils;
 using Random = UnityEngine.Random;
 

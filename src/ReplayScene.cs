@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using QuabeRex;
-using QuabeRex.GameUtil;
 using QuabeRex.Utils;
-using QuabeRex.FileSystem;
 
 
 using UnityEngine;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using QuabeRex.Utils;
 
 public class SaveMoneyActivityController : PromotionActivityControllerBase
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using Spine.Unity;
 using Spine;
 using UnityEngine.UI;
+using QuabeRex;
 
 public class SaveMoneyActivityInfoUI : PopupPanel 
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using QuabeRex.Utils;
+using QuabeRex;
 
 // 存钱罐活动静态配置
 [System.Serializable]

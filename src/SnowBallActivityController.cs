@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using QuabeRex.Tween;
 using QuabeRex.Utils;
 using QuabeRex;
 using System;

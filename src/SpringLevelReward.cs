@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using QuabeRex;
 using QuabeRex.Actions;
-using QuabeRex.Utility;
 using Spine.Unity;
 
 /// <summary>

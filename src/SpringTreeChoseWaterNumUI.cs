@@ -166,7 +166,7 @@ public class SpringTreeChoseWaterNumUI : PopupPanel
         }
         if (_currentTreeInfo == null)
         {
-            QuabeRex.MTDebug.LogError("_currentTreeInfo is null!");
+            MTDebug.LogError("_currentTreeInfo is null!");
             CloseView(PopupPanelCloseType.OK);
             return;
         }
@@ -181,7 +181,7 @@ public class SpringTreeChoseWaterNumUI : PopupPanel
         // panel opened.
         if (_currentNum > _maxNum || _currentNum > totalNum)
         {
-            QuabeRex.MTDebug.LogError(string.Format("当前选则数量太大，选择{0}滴，最大可浇水{1},总共有{2}滴水",_currentNum,_maxNum,totalNum));
+            MTDebug.LogError(string.Format("当前选则数量太大，选择{0}滴，最大可浇水{1},总共有{2}滴水",_currentNum,_maxNum,totalNum));
             CloseView(PopupPanelCloseType.OK);
             return;
         }

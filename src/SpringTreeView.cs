@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using CinemaDirector;
 using I2.Loc;
 using QuabeRex;
-using QuabeRex.Logger;
 using QuabeRex.Actions;
 using Spine.Unity;
 using UnityEngine;

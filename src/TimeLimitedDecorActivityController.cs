@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using QuabeRex.Utils;
 using QuabeRex;
 using DG.Tweening;
-using QuabeRex.PropertyView;
 using Spine.Unity;
 
 public class TimeLimitedDecorActivityController : ActivityController

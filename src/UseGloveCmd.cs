@@ -1,8 +1,6 @@
 using UnityEngine;
-using QuabeRex.Serializers;
 using System.Collections.Generic;
 using QuabeRex;
-using QuabeRex.Scheduler;
 using System.Timers;
 using Timer = System.Timers.Timer;
 using QuabeRex.Actions;

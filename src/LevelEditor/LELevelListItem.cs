@@ -3,7 +3,6 @@ using System;
 using System.Text;
 using UnityEngine.UI;
 using QuabeRex.Utils;
-using QuabeRex.Tasks;
 using QuabeRex.Actions;
 using LevelEditor;
 using System.Linq;

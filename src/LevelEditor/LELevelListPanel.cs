@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using QuabeRex.Utils;
-using QuabeRex.Tasks;
 using QuabeRex.Actions;
 using LevelEditor;
 using System.Linq;

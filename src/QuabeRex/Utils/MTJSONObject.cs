@@ -82,7 +82,7 @@ namespace QuabeRex.Utils
             }
         }
 
-        private long l { get { return o == null ? 0L : Convert.ToInt64(Number(o), CultureInfo.InvariantCulture); } }
+        public long l { get { return o == null ? 0L : Convert.ToInt64(Number(o), CultureInfo.InvariantCulture); } }
 
         private double d { get { return o == null ? 0d : Convert.ToDouble(Number(o), CultureInfo.InvariantCulture); } }
 
@@ -183,9 +183,13 @@ namespace QuabeRex.Utils
             list.Add(Wrap(value));
         }
 
-        public void Set(string key, object value)
+        /// <summary>Puts value under key; with overwrite false an existing entry is kept.</summary>
+        public void Set(string key, object value, bool overwrite = true)
         {
-            Add(key, value);
+            if (overwrite || !dict.ContainsKey(key))
+            {
+                Add(key, value);
+            }
         }
 
         /// <summary>Puts value under key as it is, without turning its items into MTJSONObjects.</summary>

@@ -189,8 +189,9 @@ namespace UnityEngine
                 try { build(); }
                 catch (Exception e) { Debug.LogException(e); }
                 // fill the scene objects' serialized fields as the scene file would have
-                for (int i = start; i < s_Deferred.Count; i++)
-                    FieldFiller.FillComponent(s_Deferred[i], true, 0);
+                // (placeholders made on the way fill themselves, a few levels deep)
+                Component[] built = s_Deferred.GetRange(start, s_Deferred.Count - start).ToArray();
+                foreach (Component c in built) FieldFiller.FillComponent(c, true, 0);
             }
             finally { EndDefer(); }
         }

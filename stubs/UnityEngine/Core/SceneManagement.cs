@@ -1,6 +1,6 @@
 // Stands in for UnityEngine.SceneManagement: scenes are made by builders that the host registers by name
 // (EngineHost.Scenes); loading a scene (Single) destroys the root objects of the loaded scenes but those
-// kept by DontDestroyOnLoad, then runs the builder.
+// kept by DontDestroyOnLoad, then runs the builder; the scripts then get OnLevelWasLoaded and sceneLoaded is raised.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -170,6 +170,7 @@ namespace UnityEngine.SceneManagement
                 s_ActiveHandle = saved == d.Handle || mode == LoadSceneMode.Single ? d.Handle : saved;
             }
             Time.s_LevelLoadTime = Time.s_Time;
+            PlayerLoop.SendToAll("OnLevelWasLoaded", d.BuildIndex);
             if (sceneLoaded != null) sceneLoaded(scene, mode);
         }
 

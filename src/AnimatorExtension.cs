@@ -16,4 +16,21 @@ public static class AnimatorExtension
 
         return result;
     }
+
+    // Length of the controller's clip of that name; 0 when the controller has no such clip.
+    public static float GetClipDuration(this Animator animator, string clipName)
+    {
+        if (animator.runtimeAnimatorController == null)
+        {
+            return 0f;
+        }
+        foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)
+        {
+            if (clip != null && clip.name == clipName)
+            {
+                return clip.length;
+            }
+        }
+        return 0f;
+    }
 }

@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using EngineHost;
+using LevelEditor;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The host's click, drag and type reaching the first commit's UI code through the UI stand-in.</summary>
+[Collection("Engine")]
+public class UiTests
+{
+    public UiTests()
+    {
+        Player.Reset();
+    }
+
+    private static GameObject UiObject(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    private static GameObject Canvas()
+    {
+        GameObject canvas = UiObject("Canvas", null);
+        canvas.AddComponent<Canvas>();
+        canvas.AddComponent<GraphicRaycaster>();
+        return canvas;
+    }
+
+    [Fact]
+    public void ClickCallsTheHandlerThatPropertyButtonViewWiredToItsButton()
+    {
+        GameObject go = UiObject("Save", Canvas().transform);
+        go.AddComponent<Image>();
+        Button button = go.AddComponent<Button>();
+        UiObject("Label", go.transform).AddComponent<Text>();
+        PropertyButtonView view = go.AddComponent<PropertyButtonView>();
+        int clicks = 0;
+        view.SetView("Save", () => clicks++);
+
+        Assert.True(InputFeed.Click("Canvas/Save"));
+        Assert.Equal(1, clicks);
+
+        button.interactable = false;
+        InputFeed.Click("Save");
+        Assert.Equal(1, clicks);
+    }
+
+    [Fact]
+    public void ClickFlipsTheToggleOfPropertyToggleView()
+    {
+        GameObject go = UiObject("Sound", Canvas().transform);
+        go.AddComponent<Toggle>();
+        UiObject("Text", go.transform).AddComponent<Text>();
+        PropertyToggleView view = go.AddComponent<PropertyToggleView>();
+        List<bool> changes = new List<bool>();
+        Toggle.ToggleEvent onChange = new Toggle.ToggleEvent();
+        onChange.AddListener(changes.Add);
+        view.SetView("Sound", false, onChange);
+
+        Assert.True(InputFeed.Click("Sound"));
+        Assert.True(view.toggle.isOn);
+        Assert.Equal(new[] { true }, changes);
+    }
+
+    [Fact]
+    public void TypedEmojiAreDroppedByInputEmojiFilter()
+    {
+        GameObject go = UiObject("Name", Canvas().transform);
+        InputField field = go.AddComponent<InputField>();
+        go.AddComponent<InputEmojiFilter>();
+        Frames.Run(1);
+        string ended = null;
+        field.onEndEdit.AddListener(s => ended = s);
+
+        Assert.True(InputFeed.Type("Name", "Ann\U0001F600a"));
+        Assert.Equal("Anna", field.text);
+        Assert.Equal("Anna", ended);
+    }
+
+    [Fact]
+    public void DragOnScrollRectCentralizeMovesOnAndSettlesWithTheNextItemCentred()
+    {
+        GameObject view = UiObject("List", Canvas().transform);
+        ((RectTransform)view.transform).sizeDelta = new Vector2(400, 200);
+        view.AddComponent<UIRaycast>();
+        RectTransform content = (RectTransform)UiObject("Content", view.transform).transform;
+        content.sizeDelta = new Vector2(1200, 200);
+        content.pivot = new Vector2(0f, 0.5f);
+        content.anchoredPosition = new Vector2(-200, 0);
+        for (int i = 0; i < 3; i++)
+        {
+            RectTransform item = (RectTransform)UiObject("Item" + i, content).transform;
+            item.anchorMin = item.anchorMax = new Vector2(0f, 0.5f);
+            item.sizeDelta = new Vector2(400, 200);
+            item.anchoredPosition = new Vector2(200 + 400 * i, 0);
+        }
+        ScrollRectCentralize scroll = view.AddComponent<ScrollRectCentralize>();
+        scroll.content = content;
+        scroll.vertical = false;
+        Frames.Run(1);
+
+        // The list is centred on the 1080 x 1920 screen; a 250 pixel swipe to the left is less than
+        // half an item, and the swipe's direction picks the next item all the same.
+        Assert.True(InputFeed.Drag(600, 960, 350, 960));
+        Assert.Equal(-450f, content.anchoredPosition.x, 0);
+        Frames.Run(120);
+        Assert.Equal(-600f, content.anchoredPosition.x, 0);
+    }
+}

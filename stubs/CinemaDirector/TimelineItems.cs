@@ -74,6 +74,14 @@ namespace CinemaDirector
             Stop();
         }
 
+        internal void EachActor(Action<GameObject> act)
+        {
+            foreach (Transform actor in GetActors())
+            {
+                act(actor.gameObject);
+            }
+        }
+
         // The actors of the track group that holds this item.
         public List<Transform> GetActors()
         {
@@ -273,18 +281,12 @@ namespace CinemaDirector
 
         internal override void Fire()
         {
-            foreach (Transform actor in GetActors())
-            {
-                Trigger(actor.gameObject);
-            }
+            EachActor(Trigger);
         }
 
         internal override void Halt()
         {
-            foreach (Transform actor in GetActors())
-            {
-                Stop(actor.gameObject);
-            }
+            EachActor(Stop);
         }
     }
 
@@ -328,49 +330,27 @@ namespace CinemaDirector
 
         internal override void Fire()
         {
-            foreach (Transform actor in GetActors())
-            {
-                Trigger(actor.gameObject);
-            }
+            EachActor(Trigger);
         }
 
         internal override void Tick(float time, float deltaTime)
         {
-            foreach (Transform actor in GetActors())
-            {
-                UpdateTime(actor.gameObject, time, deltaTime);
-            }
+            EachActor(actor => UpdateTime(actor, time, deltaTime));
         }
 
         internal override void Finish()
         {
-            foreach (Transform actor in GetActors())
-            {
-                End(actor.gameObject);
-            }
+            EachActor(End);
         }
 
         internal override void Hold(bool paused)
         {
-            foreach (Transform actor in GetActors())
-            {
-                if (paused)
-                {
-                    Pause(actor.gameObject);
-                }
-                else
-                {
-                    Resume(actor.gameObject);
-                }
-            }
+            EachActor(paused ? (Action<GameObject>)Pause : Resume);
         }
 
         internal override void Halt()
         {
-            foreach (Transform actor in GetActors())
-            {
-                Stop(actor.gameObject);
-            }
+            EachActor(Stop);
         }
     }
 }

@@ -1,0 +1,108 @@
+using CinemaDirector;
+using CinemaDirector.Helpers;
+using EngineHost;
+using Spine.Unity;
+using UnityEngine;
+using Xunit;
+
+// The outside libraries' stand-ins (Spine, Cinema Director, tweens, data), through the first commit's code.
+[Collection("Engine")]
+public class LibsTests
+{
+    public LibsTests()
+    {
+        Player.Reset();
+    }
+
+    [Fact]
+    public void FishPlaysAnotherAnimationWhenOneCompletes()
+    {
+        GameObject fish = new GameObject("fish");
+        SkeletonAnimation anim = fish.AddComponent<SkeletonAnimation>();
+        fish.AddComponent<MapFish>();
+        Frames.Run(1);
+        string first = anim.AnimationName;
+        Assert.Contains(first, new MapFish().AnimName);
+
+        Frames.Run(20);
+        Assert.Equal(first, anim.AnimationName);
+
+        Frames.Run(20);
+        Assert.NotEqual(first, anim.AnimationName);
+    }
+
+    // A cutscene with one actor track group holding an actor item at fireTime.
+    static Cutscene MakeCutscene(GameObject actor, float fireTime, out DisableGameObject item)
+    {
+        GameObject cutscene = new GameObject("cutscene");
+        GameObject group = new GameObject("group");
+        group.transform.SetParent(cutscene.transform);
+        group.AddComponent<ActorTrackGroup>().Actor = actor.transform;
+        GameObject track = new GameObject("track");
+        track.transform.SetParent(group.transform);
+        track.AddComponent<TimelineTrack>();
+        GameObject itemObject = new GameObject("disable");
+        itemObject.transform.SetParent(track.transform);
+        item = itemObject.AddComponent<DisableGameObject>();
+        item.Firetime = fireTime;
+        return cutscene.AddComponent<Cutscene>();
+    }
+
+    [Fact]
+    public void CutsceneFiresItsItemAtItsTimeThenFinishes()
+    {
+        GameObject actor = new GameObject("actor");
+        DisableGameObject item;
+        Cutscene cutscene = MakeCutscene(actor, 1f, out item);
+        int finished = 0;
+        cutscene.CutsceneFinished += (sender, e) => finished++;
+
+        cutscene.Play();
+        Frames.Run(20);
+        Assert.True(actor.activeSelf);
+        Assert.Equal(Cutscene.CutsceneState.Playing, cutscene.State);
+
+        Frames.Run(15);
+        Assert.False(actor.activeSelf);
+        Assert.Equal(1, finished);
+        Assert.Equal(Cutscene.CutsceneState.Inactive, cutscene.State);
+    }
+
+    [Fact]
+    public void StoppingPutsBackWhatARevertItemChanged()
+    {
+        GameObject actor = new GameObject("actor");
+        DisableGameObject item;
+        Cutscene cutscene = MakeCutscene(actor, 0f, out item);
+        cutscene.Duration = 5f;
+        item.RuntimeRevertMode = RevertMode.Revert;
+
+        cutscene.Play();
+        Frames.Run(3);
+        Assert.False(actor.activeSelf);
+
+        cutscene.Stop();
+        Assert.True(actor.activeSelf);
+    }
+
+    [Fact]
+    public void PauseCutsceneHoldsTheOtherCutsceneUntilResumed()
+    {
+        GameObject actor = new GameObject("actor");
+        DisableGameObject item;
+        Cutscene target = MakeCutscene(actor, 1f, out item);
+        GameObject pauser = new GameObject("pauser");
+        pauser.AddComponent<PauseCutscene>().cutscene = target;
+        Cutscene outer = pauser.AddComponent<Cutscene>();
+
+        target.Play();
+        outer.Play();
+        Frames.Run(40);
+        Assert.Equal(Cutscene.CutsceneState.Paused, target.State);
+        Assert.True(actor.activeSelf);
+
+        target.Resume();
+        Frames.Run(40);
+        Assert.False(actor.activeSelf);
+    }
+}

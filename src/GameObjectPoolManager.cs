@@ -8,7 +8,7 @@ using UnityEngine;
 /// a place (map, level) are filled when that scene loads; a path asked for without a config gets
 /// a pool on first use. Pools of a place that is left are emptied, Global ones are kept.
 /// </summary>
-public class GameObjectPoolManager : MonoBehaviour
+public partial class GameObjectPoolManager : MonoBehaviour
 {
     [Serializable]
     public class PoolObjConfig
@@ -91,19 +91,18 @@ public class GameObjectPoolManager : MonoBehaviour
     protected virtual void DynamicConfigPool()
     {
         _dynamicConfigs.Clear();
-        if (_curPlace == PoolPlace.Map && MapObjectConfig.Current != null)
+        if (_curPlace == PoolPlace.Map)
         {
-            foreach (PoolObjConfig conf in MapObjectConfig.Current.GetObjectPoolObjConfigs())
-            {
-                conf.place = PoolPlace.Map;
-                _dynamicConfigs.Add(conf);
-            }
+            AddMapObjectConfigs(_dynamicConfigs);
         }
         foreach (PoolObjConfig conf in GetConfig(_curPlace))
         {
             conf.countReal = conf.countConfig;
         }
     }
+
+    /// <summary>Adds one pool config a map object (GameObjectPoolManager.Map.cs).</summary>
+    partial void AddMapObjectConfigs(List<PoolObjConfig> configs);
 
     /// <summary>The configs of exactly that place (Global configs are not included).</summary>
     protected PoolObjConfig[] GetConfig(PoolPlace place)

@@ -69,7 +69,7 @@ public class PurchaseBillingHelper : MonoBehaviour
         int code = -1;
         if (string.IsNullOrEmpty(www.error))
         {
-            MTJSONObject answer = StringUtil.DeserializeFromStringToMTJson(www.text);
+            MTJSONObject answer = MTJSON.Deserialize(www.text, true);
             if (answer != null)
             {
                 code = answer.GetInt("code", -1);

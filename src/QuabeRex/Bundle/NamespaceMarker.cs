@@ -1,0 +1,10 @@
+namespace QuabeRex.Bundle
+{
+    /// <summary>
+    /// Makes the namespace QuabeRex.Bundle exist for the files that import it; they take nothing from it, so
+    /// the marker is internal and adds no name.
+    /// </summary>
+    internal static class NamespaceMarker
+    {
+    }
+}

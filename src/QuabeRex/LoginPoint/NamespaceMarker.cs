@@ -1,0 +1,10 @@
+namespace QuabeRex.LoginPoint
+{
+    /// <summary>
+    /// Makes the namespace QuabeRex.LoginPoint exist for the files that import it; they take nothing from it, so
+    /// the marker is internal and adds no name.
+    /// </summary>
+    internal static class NamespaceMarker
+    {
+    }
+}

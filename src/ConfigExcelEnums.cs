@@ -594,7 +594,9 @@ public enum PopupPanelCloseType
 {
   Close,
   OK,
-  Goto
+  Goto,
+  DirectlyClose,
+  ClickCancelBtn
 }
 public enum PopupPanelWayType{
 	Normal = 0,

@@ -21,10 +21,10 @@ public class PurchasePromptBoxInfo
     /// <summary>
     /// Looks up the item by id; the result depends on what GetIAPItemById gives for an unknown id.
     /// </summary>
-    public PurchasePromptBoxInfo(SolreTraResult type_, string iapId, OnExitEvent eEvent, object parameter_ = null):this(type_,  GameIAPConfig.Instance.GetIAPItemById(iapId), eEvent, parameter_){
+    public PurchasePromptBoxInfo(SolreTraResult type_, string iapId, OnExitEvent eEvent = null, object parameter_ = null):this(type_,  GameIAPConfig.Instance.GetIAPItemById(iapId), eEvent, parameter_){
     }
 
-	public PurchasePromptBoxInfo(SolreTraResult type_, IGameIapItem item, OnExitEvent eEvent, object parameter_ = null){
+	public PurchasePromptBoxInfo(SolreTraResult type_, IGameIapItem item, OnExitEvent eEvent = null, object parameter_ = null){
 		type = type_;
 		Item = item;
 		parameter = parameter_;

@@ -1096,6 +1096,21 @@ public class UserModel
         }
     }
 
+    /// <summary>
+    /// The game server's copy of this player's data replaces this one (the player chose it,
+    /// UserSyncChooseBox).
+    /// </summary>
+    public void OverrideWithServerData(MTJSONObject serverData)
+    {
+        DeserializeFromJson(serverData, UserDataDeserializeType.ServerOverride);
+        SyncIsDirty = false;
+        if (_currUser)
+        {
+            EventManager.ExecuteEvent(ServerOverriderEvent);
+            EventManager.ExecuteEvent<bool>(PurchaseRecord.PurchaseRecordUpdateEvent, true);
+        }
+    }
+
     private void MarkDirty()
     {
         SyncIsDirty = true;

@@ -1,0 +1,6 @@
+/// <summary>
+/// A notice mark ("!") over its target.
+/// </summary>
+public class NoticeBubble : UIBubbleBase
+{
+}

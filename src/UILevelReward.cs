@@ -1,0 +1,131 @@
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The panel after a won level: first the reward screens of the running activities (one after the
+/// other, ActivityLvRewardUIManager), then the stars and coins the level gave. A tap once
+/// "continue" shows moves on; when it closes, the stars and coins held back on the top bar are
+/// counted in and the level's end goes on to the ads (RewardPanelController).
+/// </summary>
+public class UILevelReward : MonoBehaviour
+{
+    private const string PREFAB_PATH = "UIRewardAnimation/UILevelReward";
+
+    private static UILevelReward _current;
+
+    public SkeletonGraphic bgEffect;
+    public Text continueWord;
+    [SerializeField]
+    private GameObject _levelReward;
+
+    private PropertyViewDelayInfo<int> _starDelayInfo;
+    private PropertyViewDelayInfo<int> _goldDelayInfo;
+    private ActivityLvRewardUIManager _activityRewards;
+    private bool _showingActivities;
+
+    private void Awake()
+    {
+        _current = this;
+    }
+
+    private void OnDestroy()
+    {
+        if (_current == this)
+        {
+            _current = null;
+        }
+    }
+
+    public static void Show(PropertyViewDelayInfo<int> starDelayInfo, PropertyViewDelayInfo<int> goldDelayInfo)
+    {
+        if (_current == null)
+        {
+            GameObject go = AssetUtility.InstantiatePrefab(PREFAB_PATH);
+            if (go != null)
+            {
+                _current = go.GetComponent<UILevelReward>();
+            }
+        }
+        if (_current == null)
+        {
+            MTDebug.LogError("UILevelReward: no panel at " + PREFAB_PATH);
+            RewardPanelController.current.Excute(RewardPanelController.ExcuteStatues.ShowingAds);
+            return;
+        }
+        _current.ShowPanel(starDelayInfo, goldDelayInfo);
+    }
+
+    private void ShowPanel(PropertyViewDelayInfo<int> starDelayInfo, PropertyViewDelayInfo<int> goldDelayInfo)
+    {
+        _starDelayInfo = starDelayInfo;
+        _goldDelayInfo = goldDelayInfo;
+        gameObject.SetActive(true);
+        if (_levelReward != null)
+        {
+            _levelReward.SetActive(false);
+        }
+        ShowContinueText(false);
+        _activityRewards = new ActivityLvRewardUIManager(this);
+        _showingActivities = _activityRewards.TryShow();
+        if (!_showingActivities)
+        {
+            ShowLevelReward();
+        }
+    }
+
+    private void ShowLevelReward()
+    {
+        _showingActivities = false;
+        if (_levelReward != null)
+        {
+            _levelReward.SetActive(true);
+        }
+        ShowContinueText(true);
+    }
+
+    public void ShowContinueText(bool show)
+    {
+        if (continueWord != null)
+        {
+            continueWord.gameObject.SetActive(show);
+        }
+    }
+
+    /// <summary>
+    /// A tap on the panel.
+    /// </summary>
+    public void OnClick()
+    {
+        if (_showingActivities)
+        {
+            _activityRewards.OnClick();
+        }
+        else if (continueWord == null || continueWord.gameObject.activeSelf)
+        {
+            Hide();
+        }
+    }
+
+    public void Hide()
+    {
+        if (_showingActivities)
+        {
+            // The activities' screens are done; the level's own reward comes last.
+            ShowLevelReward();
+            return;
+        }
+        if (_starDelayInfo != null)
+        {
+            UserInfo.Current.starPropertyView.RemoveDelayInfo(_starDelayInfo);
+            _starDelayInfo = null;
+        }
+        if (_goldDelayInfo != null)
+        {
+            UserInfo.Current.goldPropertyView.RemoveDelayInfo(_goldDelayInfo);
+            _goldDelayInfo = null;
+        }
+        gameObject.SetActive(false);
+        RewardPanelController.current.Excute(RewardPanelController.ExcuteStatues.ShowingAds);
+    }
+}

@@ -127,7 +127,7 @@ public class EnergyStatus
 		AddEnergy(energy, TrackGotSource.Recharge, true);
 	}
 	
-	public void RecoverLife(bool login)
+	public void RecoverLife(bool login = false)
 	{
 		// unlimited energy recover
 		if (UnLimitEnergyRemainTime > 0)

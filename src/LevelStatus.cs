@@ -71,7 +71,7 @@ public class LevelStatus
 		}
 	}
 
-	public LevelStatus(UserModel user, int level, LevelGroupType type)
+	public LevelStatus(UserModel user, int level, LevelGroupType type = LevelGroupType.Other)
 	{
 		_user = user;
 		_level = level;

@@ -324,49 +324,56 @@ public class UserModel
 
     public int GetProp(PropsType type, bool includeFree)
     {
-        int num;
-        return _props.TryGetValue(type, out num) ? num : 0;
+        return Count(_props, type);
     }
 
     public void AddProp(PropsType type, int num, TrackGotSource source)
     {
-        _props[type] = GetProp(type, true) + Math.Max(0, num);
-        OnPropsChanged(ModelPropKey.UserProps);
+        ChangeCount(_props, type, Math.Max(0, num), ModelPropKey.UserProps);
     }
 
+    /// <summary>
+    /// Takes props away; false, and nothing taken, when the player has fewer than num.
+    /// </summary>
     public bool ReduceProp(PropsType type, int num, TrackGotSource source)
     {
-        int have = GetProp(type, true);
-        if (num < 0 || num > have)
-        {
-            return false;
-        }
-        _props[type] = have - num;
-        OnPropsChanged(ModelPropKey.UserProps);
-        return true;
+        return num >= 0 && ChangeCount(_props, type, -num, ModelPropKey.UserProps);
     }
 
     public int GetStartProp(StartPropType type, bool includeFree)
     {
-        int num;
-        return _startProps.TryGetValue(type, out num) ? num : 0;
+        return Count(_startProps, type);
     }
 
     public void AddStartProp(StartPropType type, int num, TrackGotSource source)
     {
-        _startProps[type] = GetStartProp(type, true) + Math.Max(0, num);
-        OnPropsChanged(ModelPropKey.UserStartProps);
+        ChangeCount(_startProps, type, Math.Max(0, num), ModelPropKey.UserStartProps);
     }
 
     public bool ReduceStartProp(StartPropType type, int num, TrackGotSource source)
     {
-        int have = GetStartProp(type, true);
-        if (num < 0 || num > have)
+        return num >= 0 && ChangeCount(_startProps, type, -num, ModelPropKey.UserStartProps);
+    }
+
+    private static int Count<T>(Dictionary<T, int> counts, T key)
+    {
+        int num;
+        return counts.TryGetValue(key, out num) ? num : 0;
+    }
+
+    private bool ChangeCount<T>(Dictionary<T, int> counts, T key, int delta, ModelPropKey changed)
+    {
+        int num = Count(counts, key) + delta;
+        if (num < 0)
         {
             return false;
         }
-        _startProps[type] = have - num;
-        OnPropsChanged(ModelPropKey.UserStartProps);
+        counts[key] = num;
+        MarkDirty();
+        if (_currUser)
+        {
+            ModelBinder.OnPropChanged(changed.ToString());
+        }
         return true;
     }
 
@@ -388,15 +395,6 @@ public class UserModel
     {
         activeStartProps.Clear();
         activeUnlimitedStartProps.Clear();
-    }
-
-    private void OnPropsChanged(ModelPropKey key)
-    {
-        MarkDirty();
-        if (_currUser)
-        {
-            ModelBinder.OnPropChanged(key.ToString());
-        }
     }
 
     #endregion

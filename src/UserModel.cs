@@ -1217,17 +1217,12 @@ public class UserModel
             json.Set("friends", friends);
         }
 
-        // Each data model keeps what it keeps for this kind of copy; the local save file keeps what
-        // the models keep locally (Local and LocalStore).
+        // Each data model keeps what it keeps for this kind of copy (none when it gives null).
         MTJSONObject models = MTJSONObject.CreateDict();
         for (int i = 0; i < _dataModelsInOrder.Count; i++)
         {
             IDataModel model = _dataModelsInOrder[i];
             MTJSONObject data = model.SerializeToJson(type);
-            if (data == null && type == UserDataSerializeType.Local)
-            {
-                data = model.SerializeToJson(UserDataSerializeType.LocalStore);
-            }
             if (data != null)
             {
                 models.Set(model.GetMainKey(), data);

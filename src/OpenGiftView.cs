@@ -63,6 +63,14 @@ public class OpenGiftView : PopupPanel
                 _box.transform.SetParent(_boxRoot, false);
             }
         }
+        if (_box != null)
+        {
+            _data.rewardBoxConfig = _box.GetComponent<RewardBoxConfig>();
+        }
+        else if (_data.spawnClickEffectTar != null)
+        {
+            _data.rewardBoxConfig = _data.spawnClickEffectTar.GetComponent<RewardBoxConfig>();
+        }
         _title.text = string.IsNullOrEmpty(_data.titleWindowPrefabPath) ? string.Empty : LangConfig.Current.GetLangByKey(_data.titleWindowPrefabPath);
         _content.text = string.IsNullOrEmpty(_data.contentWindowPrefabPath) ? string.Empty : LangConfig.Current.GetLangByKey(_data.contentWindowPrefabPath);
         _continueView.SetActive(false);
@@ -176,6 +184,8 @@ public class OpenGiftView : PopupPanel
         public readonly string actorPrefabPath;
         public readonly string itemPrefabPath;
         public readonly Action closeCallback;
+        /// <summary>The opened box's own settings (its animation), there once the view shows.</summary>
+        public RewardBoxConfig rewardBoxConfig;
         public Action showCallback;
         public Action finishCallBack;
 

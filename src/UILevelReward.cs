@@ -21,6 +21,7 @@ public class UILevelReward : MonoBehaviour
 
     private PropertyViewDelayInfo<int> _starDelayInfo;
     private PropertyViewDelayInfo<int> _goldDelayInfo;
+    private PropertyViewDelayInfo<int> _adsGoldDelayInfo;
     private ActivityLvRewardUIManager _activityRewards;
     private bool _showingActivities;
 
@@ -84,6 +85,21 @@ public class UILevelReward : MonoBehaviour
         ShowContinueText(true);
     }
 
+    /// <summary>
+    /// A video ad watched for more coins: the level's coins come to the config's multiple of them
+    /// (LevelTopBar.CoinReward times levelWinCoinsTimes), held back on the top bar like the rest.
+    /// </summary>
+    public void DoubleCoins()
+    {
+        int extra = Mathf.RoundToInt(LevelTopBar.Current.CoinReward * (VideoAdsConfModel.Current.levelWinCoinsTimes - 1f));
+        if (extra <= 0)
+        {
+            return;
+        }
+        GameManager.Instance.User.AddCash(extra, TrackGotSource.VideoAds);
+        _adsGoldDelayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, extra);
+    }
+
     public void ShowContinueText(bool show)
     {
         if (continueWord != null)
@@ -124,6 +140,11 @@ public class UILevelReward : MonoBehaviour
         {
             UserInfo.Current.goldPropertyView.RemoveDelayInfo(_goldDelayInfo);
             _goldDelayInfo = null;
+        }
+        if (_adsGoldDelayInfo != null)
+        {
+            UserInfo.Current.goldPropertyView.RemoveDelayInfo(_adsGoldDelayInfo);
+            _adsGoldDelayInfo = null;
         }
         gameObject.SetActive(false);
         RewardPanelController.current.Excute(RewardPanelController.ExcuteStatues.ShowingAds);

@@ -687,6 +687,16 @@ public class UserModel
         return status;
     }
 
+    /// <summary>
+    /// The skins unlocked together for the skin group the object belongs to, or null when it
+    /// belongs to none (SkinConfig).
+    /// </summary>
+    public SkinStatus GetSkinGroupStatus(string objId)
+    {
+        string groupId = SkinConfig.Current.GetGroupIdBySkinId(objId);
+        return string.IsNullOrEmpty(groupId) ? null : GetSkinStatus(groupId, true);
+    }
+
     public Dictionary<string, SkinStatus> GetAllSkinStatuss()
     {
         return _skins;
@@ -697,14 +707,15 @@ public class UserModel
     /// </summary>
     public void GetSkin(string skinKey, TrackGotSource source, bool notice)
     {
-        int cut = skinKey.LastIndexOf('_');
+        string objId;
         int index;
-        if (cut <= 0 || !int.TryParse(skinKey.Substring(cut + 1), out index))
+        SkinInfoItem.GetIdAndIndex(skinKey, out objId, out index);
+        if (string.IsNullOrEmpty(objId))
         {
             MTDebug.LogError("UserModel.GetSkin: not a skin key: " + skinKey);
             return;
         }
-        UnLockSkin(skinKey.Substring(0, cut), index, source, notice);
+        UnLockSkin(objId, index, source, notice);
     }
 
     public void UnLockSkin(string objId, int skinIndex, TrackGotSource source, bool notice)
@@ -749,13 +760,13 @@ public class UserModel
         visit._objectNames.Clear();
         if (!string.IsNullOrEmpty(fakeSkinKey))
         {
-            visit.GetSkin(fakeSkinKey, TrackGotSource.Visit, false);
-            int cut = fakeSkinKey.LastIndexOf('_');
-            SkinStatus status = cut > 0 ? visit.GetSkinStatus(fakeSkinKey.Substring(0, cut), false) : null;
+            string objId;
             int index;
-            if (status != null && int.TryParse(fakeSkinKey.Substring(cut + 1), out index))
+            SkinInfoItem.GetIdAndIndex(fakeSkinKey, out objId, out index);
+            if (!string.IsNullOrEmpty(objId))
             {
-                status.CurrSkin = index;
+                visit.UnLockSkin(objId, index, TrackGotSource.Visit, false);
+                visit.GetSkinStatus(objId, false).CurrSkin = index;
             }
         }
         visit.UpdateNoticeSkin(owner);

@@ -176,7 +176,7 @@ public class NotificationManager : Singleton<NotificationManager>
         if (content != null && content.Length > 0)
         {
             string jsonStr = Encoding.Default.GetString(content);
-            _logs = jsonStr.DeserializeFromStringToMTJson();
+            _logs = StringUtil.DeserializeFromStringToMTJson(jsonStr);
             if (_logs == null || _logs.list == null)
             {
                 _logs = MTJSONObject.CreateList();

@@ -103,6 +103,7 @@ public class FrameworkTests
     {
         Assert.Null(MTJSON.Deserialize("{\"a\":1,}"));
         Assert.Throws<FormatException>(() => MTJSON.Deserialize("{\"a\":1,}", true));
+        Assert.Null(StringUtil.DeserializeFromStringToMTJson("[1,2"));
     }
 
     [Fact]

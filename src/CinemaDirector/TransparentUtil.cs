@@ -9,7 +9,7 @@ namespace CinemaDirector
     /// Alpha helpers for the fade actions. Spine actors fade through Skeleton.A, other objects
     /// through their material colour.
     /// </summary>
-    public class TransparentUtil
+    public static class TransparentUtil
     {
         public static RevertInfo[] GetReverts(MonoBehaviour behaviour, List<Transform> actors)
         {
@@ -48,7 +48,7 @@ namespace CinemaDirector
             return results.ToArray();
         }
 
-        public static void SetTransparent(GameObject actor, float transparent)
+        public static void SetTransparent(this GameObject actor, float transparent)
         {
             // For a Spine actor only the skeleton alpha is set, and the material is left alone.
             SkeletonAnimation spineAnim = actor.GetComponent<SkeletonAnimation>();

@@ -1,3 +1,4 @@
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -21,6 +22,39 @@ namespace QuabeRex.Utils
                 color.a = alpha;
                 graphic.color = color;
             }
+        }
+
+        /// <summary>
+        /// Dresses the object's spine in skinName and, when animName is given, plays it on track 0;
+        /// nothing when there is no spine.
+        /// </summary>
+        public static void InitSpineAnim(this GameObject gameObject, string skinName, string animName = null, bool loop = false)
+        {
+            SkeletonAnimation spine = gameObject.GetComponentInChildren<SkeletonAnimation>();
+            if (spine == null)
+            {
+                return;
+            }
+            spine.Skeleton.SetSkin(skinName);
+            spine.Skeleton.SetSlotsToSetupPose();
+            if (!string.IsNullOrEmpty(animName))
+            {
+                spine.AnimationState.SetAnimation(0, animName, loop);
+            }
+        }
+
+        /// <summary>
+        /// Plays animName on track 0 of the object's spine (on it or else its first child that has
+        /// one), startTime seconds into the animation; nothing when there is no spine.
+        /// </summary>
+        public static void ShowSpineAnim(this GameObject gameObject, string animName, bool loop = false, float startTime = 0f)
+        {
+            SkeletonAnimation spine = gameObject.GetComponentInChildren<SkeletonAnimation>();
+            if (spine == null)
+            {
+                return;
+            }
+            spine.AnimationState.SetAnimation(0, animName, loop).TrackTime = startTime;
         }
     }
 }

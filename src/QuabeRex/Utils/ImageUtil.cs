@@ -15,7 +15,7 @@ namespace QuabeRex.Utils
         /// 根据sprite的大小,设置image的大小
         /// </summary>
         /// <param name="image"></param>
-        public static void SetSizeAsSpriteNativeSize(Image image)
+        public static void SetSizeAsSpriteNativeSize(this Image image)
         {
             if (image != null)
             {
@@ -46,7 +46,7 @@ namespace QuabeRex.Utils
         /// </summary>
         /// <param name="image"></param>
         /// <param name="sprite"></param>
-        public static void SetImageWithSpriteNativeSize(Image image, Sprite sprite)
+        public static void SetImageWithSpriteNativeSize(this Image image, Sprite sprite)
         {
             if (image == null)
             {

@@ -39,6 +39,11 @@ public static class MTDebug
         Debug.LogError(Format(format, args));
     }
 
+    public static void LogErrorFormat(Color color, string format, params object[] args)
+    {
+        Debug.LogError(Format(format, args));
+    }
+
     public static void LogToFile(string format, params object[] args)
     {
         string line = Format(format, args);

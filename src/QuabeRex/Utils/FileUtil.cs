@@ -9,9 +9,10 @@ using System.Text;
 namespace QuabeRex.Utils
 {
     /// <summary>
-    /// File reads and writes. The plain forms let IO errors through; the Safe forms log them and
-    /// answer null or false. A cryptor, when given, turns the bytes on disk to and from their
-    /// plain form.
+    /// File reads and writes. Reads give null for a missing file; plain writes give false when the
+    /// write failed. The Safe forms also turn read errors into null, and write through a
+    /// temporary file so a failed write leaves the old file whole. A cryptor, when given, turns
+    /// the bytes on disk to and from their plain form.
     /// </summary>
     public static class FileUtil
     {
@@ -19,28 +20,42 @@ namespace QuabeRex.Utils
 
         public static byte[] ReadAllBytes(string path, IFileCryptor cryptor = null)
         {
+            if (!File.Exists(path))
+            {
+                return null;
+            }
             byte[] data = File.ReadAllBytes(path);
             return cryptor == null ? data : cryptor.Decrypt(data);
         }
 
         public static string ReadAllText(string path, IFileCryptor cryptor = null, Encoding encoding = null)
         {
-            return (encoding ?? utf8NoBOM).GetString(ReadAllBytes(path, cryptor));
+            byte[] data = ReadAllBytes(path, cryptor);
+            return data == null ? null : (encoding ?? utf8NoBOM).GetString(data);
         }
 
-        public static void WriteAllBytes(string path, byte[] data, IFileCryptor cryptor = null)
+        public static bool WriteAllBytes(string path, byte[] data, IFileCryptor cryptor = null)
         {
-            string dir = Path.GetDirectoryName(path);
-            if (!string.IsNullOrEmpty(dir))
+            try
             {
-                Directory.CreateDirectory(dir);
+                string dir = Path.GetDirectoryName(path);
+                if (!string.IsNullOrEmpty(dir))
+                {
+                    Directory.CreateDirectory(dir);
+                }
+                File.WriteAllBytes(path, cryptor == null ? data : cryptor.Encrypt(data));
+                return true;
             }
-            File.WriteAllBytes(path, cryptor == null ? data : cryptor.Encrypt(data));
+            catch (Exception e)
+            {
+                MTDebug.LogError("FileUtil: cannot write " + path + ": " + e.Message);
+                return false;
+            }
         }
 
-        public static void WriteAllText(string path, string text, IFileCryptor cryptor = null, Encoding encoding = null)
+        public static bool WriteAllText(string path, string text, IFileCryptor cryptor = null, Encoding encoding = null)
         {
-            WriteAllBytes(path, (encoding ?? utf8NoBOM).GetBytes(text), cryptor);
+            return WriteAllBytes(path, (encoding ?? utf8NoBOM).GetBytes(text), cryptor);
         }
 
         /// <summary>Null when the file is missing or cannot be read.</summary>
@@ -48,7 +63,7 @@ namespace QuabeRex.Utils
         {
             try
             {
-                return File.Exists(path) ? ReadAllBytes(path, cryptor) : null;
+                return ReadAllBytes(path, cryptor);
             }
             catch (Exception e)
             {
@@ -63,16 +78,16 @@ namespace QuabeRex.Utils
             return data == null ? null : (encoding ?? utf8NoBOM).GetString(data);
         }
 
-        /// <summary>
-        /// Writes a temporary file beside the target and then moves it over, so a failed write
-        /// leaves the old file whole. False when the write failed.
-        /// </summary>
+        /// <summary>False when the write failed.</summary>
         public static bool SafeWriteAllBytes(string path, byte[] data, IFileCryptor cryptor = null)
         {
             string temp = path + ".tmp";
             try
             {
-                WriteAllBytes(temp, data, cryptor);
+                if (!WriteAllBytes(temp, data, cryptor))
+                {
+                    return false;
+                }
                 File.Move(temp, path, true);
                 return true;
             }

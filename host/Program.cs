@@ -72,18 +72,18 @@ namespace Host
                     break;
                 case "click":
                     if (rest.Length == 0) { Console.WriteLine("usage: click NAME"); break; }
-                    Report(CallInput("Click", rest), "click " + rest);
+                    Report(InputFeed.Click(rest), "click " + rest);
                     break;
                 case "drag":
                     float[] p = new float[4];
                     bool ok = words.Length == 5;
                     for (int i = 0; ok && i < 4; i++) ok = float.TryParse(words[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out p[i]);
                     if (!ok) { Console.WriteLine("usage: drag X1 Y1 X2 Y2"); break; }
-                    Report(CallInput("Drag", p[0], p[1], p[2], p[3]), "drag " + rest);
+                    Report(InputFeed.Drag(p[0], p[1], p[2], p[3]), "drag " + rest);
                     break;
                 case "type":
                     if (words.Length < 2) { Console.WriteLine("usage: type NAME TEXT"); break; }
-                    Report(CallInput("Type", words[1], rest.Substring(words[1].Length).Trim()), "type " + words[1]);
+                    Report(InputFeed.Type(words[1], rest.Substring(words[1].Length).Trim()), "type " + words[1]);
                     break;
                 case "press":
                     if (words.Length < 2) { Console.WriteLine("usage: press TYPE.METHOD [ARG]"); break; }
@@ -96,21 +96,11 @@ namespace Host
             return true;
         }
 
-        private static void Report(object result, string what)
+        private static void Report(bool taken, string what)
         {
-            if (result == null) return;
-            if (result is bool && !(bool)result) Console.WriteLine(what + ": nothing took it");
+            if (!taken) Console.WriteLine(what + ": nothing took it");
         }
 
-        // TODO: call EngineHost.InputFeed directly once the UI part is on main.
-        private static object CallInput(string method, params object[] args)
-        {
-            Type feed = typeof(Scenes).Assembly.GetType("EngineHost.InputFeed");
-            MethodInfo m = feed == null ? null : feed.GetMethod(method, BindingFlags.Public | BindingFlags.Static);
-            if (m == null) { Console.WriteLine("input not available yet"); return null; }
-            try { return m.Invoke(null, args); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
-        }
 
         // press TYPE.METHOD [ARG]: calls the method on the first active component of that type, as a button's
         // onClick wired in the editor would.

@@ -441,9 +441,14 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
 
-        // Forgets every object, scene, timer and queued operation (between tests).
+        // Forgets every object (stale references then equal null), scene, timer and queued operation (between tests).
         internal static void Reset()
         {
+            foreach (GameObject go in s_All.ToArray())
+            {
+                foreach (Component c in go.m_Components) c.m_Destroyed = true;
+                go.m_Destroyed = true;
+            }
             s_Roots.Clear(); s_AssetRoots.Clear(); s_All.Clear(); s_Behaviours.Clear(); s_Deferred.Clear();
             s_Destroys.Clear(); s_SceneOps.Clear(); s_FinishNext.Clear(); s_OpenedUrls.Clear();
             s_DeferDepth = 0; s_AssetDepth = 0; s_QuitRequested = false;

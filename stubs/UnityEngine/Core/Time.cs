@@ -36,6 +36,7 @@ namespace UnityEngine
             s_Time = s_UnscaledTime = s_DeltaTime = s_UnscaledDeltaTime = s_LevelLoadTime = 0f;
             s_FrameCount = 0;
             s_TimeScale = 1f;
+            s_Step = 1f / 30f;
         }
 
         static Time() { Reset(); }

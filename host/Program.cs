@@ -46,7 +46,10 @@ namespace Host
                 {
                     line = line.Trim();
                     if (line.Length == 0 || line.StartsWith("#")) continue;
-                    if (!Execute(line)) break;
+                    bool goOn;
+                    try { goOn = Execute(line); }
+                    catch (Exception e) { Debug.LogException(e); goOn = true; }   // the player keeps running, as Unity does
+                    if (!goOn) break;
                 }
             }
             Player.Quit();

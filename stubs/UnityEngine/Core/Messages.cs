@@ -10,13 +10,15 @@ namespace UnityEngine
     internal static class Messages
     {
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        private static readonly Dictionary<string, MethodInfo> s_Cache = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> s_Cache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
         internal static MethodInfo Find(Type type, string name, bool withArg)
         {
-            string key = type.AssemblyQualifiedName + "|" + name + "|" + withArg;
+            Dictionary<string, MethodInfo> ofType;
+            if (!s_Cache.TryGetValue(type, out ofType)) s_Cache[type] = ofType = new Dictionary<string, MethodInfo>();
+            string key = withArg ? name + "(arg)" : name;
             MethodInfo found;
-            if (s_Cache.TryGetValue(key, out found)) return found;
+            if (ofType.TryGetValue(key, out found)) return found;
             for (Type t = type; t != null && found == null; t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(Flags))
@@ -27,7 +29,7 @@ namespace UnityEngine
                     else if (n == 1 && withArg) { found = m; break; }
                 }
             }
-            s_Cache[key] = found;
+            ofType[key] = found;
             return found;
         }
 
@@ -52,6 +54,17 @@ namespace UnityEngine
             if (m == null) return false;
             Invoke(m, target, arg);
             return true;
+        }
+
+        // Raises an engine event; a handler that throws is logged and the others still run.
+        internal static void Raise(Delegate handlers, params object[] args)
+        {
+            if (handlers == null) return;
+            foreach (Delegate d in handlers.GetInvocationList())
+            {
+                try { d.DynamicInvoke(args); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+            }
         }
 
         private static object Invoke(MethodInfo m, object target, object arg)

@@ -71,7 +71,15 @@ namespace UnityEngine
         // Makes the component without waking it: Instantiate and the scene builders wake what they made at the end.
         internal static Component AddComponentRaw(GameObject go, Type type)
         {
-            Component c = (Component)Activator.CreateInstance(type, true);
+            Component c;
+            try { c = (Component)Activator.CreateInstance(type, true); }
+            catch (System.Reflection.TargetInvocationException e)
+            {
+                // Unity logs a script's throwing constructor and keeps the component
+                Debug.LogException(e.InnerException ?? e);
+                c = (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+                if (c is Behaviour) ((Behaviour)c).m_Enabled = true;
+            }
             c.m_GameObject = go;
             go.m_Components.Add(c);
             if (c is MonoBehaviour && !go.m_IsAsset) s_Behaviours.Add((MonoBehaviour)c);

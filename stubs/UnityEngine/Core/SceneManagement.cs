@@ -171,7 +171,7 @@ namespace UnityEngine.SceneManagement
             }
             Time.s_LevelLoadTime = Time.s_Time;
             PlayerLoop.SendToAll("OnLevelWasLoaded", d.BuildIndex);
-            if (sceneLoaded != null) sceneLoaded(scene, mode);
+            Messages.Raise(sceneLoaded, scene, mode);
         }
 
         internal static void DoUnload(int handle)
@@ -181,7 +181,7 @@ namespace UnityEngine.SceneManagement
             foreach (GameObject go in new Scene(handle).GetRootGameObjects()) PlayerLoop.DestroyNow(go);
             d.Loaded = false;
             s_Scenes.Remove(d);
-            if (sceneUnloaded != null) sceneUnloaded(new Scene(handle));
+            Messages.Raise(sceneUnloaded, new Scene(handle));
             if (s_ActiveHandle == handle)
             {
                 s_ActiveHandle = 0;

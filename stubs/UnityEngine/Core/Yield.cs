@@ -91,8 +91,7 @@ namespace UnityEngine
             if (m_IsDone) return;
             m_Progress = 1f;
             m_IsDone = true;
-            Action<AsyncOperation> c = completed;
-            if (c != null) c(this);
+            Messages.Raise(completed, this);
         }
     }
 }

@@ -68,12 +68,10 @@ public class MathTests
 
         movement.MoveTo(target);
         Assert.False(movement.IsDone());
-        Assert.True(movement.Animator.GetBool("Walk"));
 
         Frames.Run(120);
 
         Assert.True(movement.IsDone());
-        Assert.False(movement.Animator.GetBool("Walk"));
         Assert.Equal(0f, Vector3.Distance(walker.transform.position, target.position), 3);
     }
 

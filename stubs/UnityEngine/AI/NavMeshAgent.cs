@@ -13,20 +13,14 @@ namespace UnityEngine.AI
         public NavMeshAgent()
         {
             speed = 3.5f;
-            angularSpeed = 120f;
-            acceleration = 8f;
             updateRotation = true;
         }
 
         public float speed { get; set; }
-        public float angularSpeed { get; set; }
-        public float acceleration { get; set; }
         public float stoppingDistance { get; set; }
         public bool updateRotation { get; set; }
-        public bool updatePosition { get; set; }
 
         public bool pathPending { get { return false; } }
-        public bool hasPath { get { Step(); return m_HasPath; } }
         public bool isOnNavMesh { get { return enabled && gameObject != null && gameObject.activeInHierarchy; } }
 
         public Vector3 destination
@@ -76,13 +70,6 @@ namespace UnityEngine.AI
             m_Velocity = Vector3.zero;
         }
 
-        public bool Warp(Vector3 newPosition)
-        {
-            transform.position = newPosition;
-            m_LastTime = Time.time;
-            return true;
-        }
-
         void Step()
         {
             float now = Time.time;
@@ -99,24 +86,15 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
-        public int mask { get; set; }
-        public bool hit { get; set; }
     }
 
     public static class NavMesh
     {
-        public const int AllAreas = -1;
-
         // All space is walkable: the point itself is the nearest point on the mesh.
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
             hit = new NavMeshHit();
             hit.position = sourcePosition;
-            hit.normal = Vector3.up;
-            hit.mask = 1;
-            hit.hit = true;
             return true;
         }
     }

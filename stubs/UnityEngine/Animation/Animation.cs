@@ -7,12 +7,7 @@ namespace UnityEngine
 {
     public class AnimationClip : Object
     {
-        public float length { get; set; }
-        public float frameRate { get; set; }
-        public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; }
-
-        public AnimationClip() { frameRate = 60f; }
+        public float length { get; internal set; }
     }
 
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
@@ -28,33 +23,23 @@ namespace UnityEngine
         {
             this.clip = clip;
             this.name = name;
-            speed = 1f;
-            weight = 1f;
         }
 
-        public AnimationClip clip { get; private set; }
+        AnimationClip clip;
         public string name { get; set; }
         public bool enabled { get; set; }
-        public float speed { get; set; }
-        public float weight { get; set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
         public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
 
         // Set by the code (sampling) or run on from the last Play.
         public float time
         {
-            get { return m_Playing ? m_Time + (Time.time - m_StartTime) * speed : m_Time; }
+            get { return m_Playing ? m_Time + (Time.time - m_StartTime) : m_Time; }
             set
             {
                 m_Time = value;
                 m_StartTime = Time.time;
             }
-        }
-
-        public float normalizedTime
-        {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
         }
 
         internal void Start()
@@ -89,9 +74,6 @@ namespace UnityEngine
         readonly List<AnimationState> m_States = new List<AnimationState>();
         WrapMode m_WrapMode;
 
-        public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; }
-
         public WrapMode wrapMode
         {
             get { return m_WrapMode; }
@@ -124,31 +106,10 @@ namespace UnityEngine
             AnimationState old = Find(newName);
             if (old != null) m_States.Remove(old);
             AnimationState state = new AnimationState(clip, newName);
-            state.wrapMode = clip != null && clip.wrapMode != WrapMode.Default ? clip.wrapMode : m_WrapMode;
+            state.wrapMode = m_WrapMode;
             m_States.Add(state);
         }
 
-        public void RemoveClip(string clipName)
-        {
-            AnimationState old = Find(clipName);
-            if (old != null) m_States.Remove(old);
-        }
-
-        public AnimationClip GetClip(string name)
-        {
-            AnimationState s = Find(name);
-            return s != null ? s.clip : null;
-        }
-
-        public int GetClipCount() { return m_States.Count; }
-
-        public bool Play()
-        {
-            if (clip == null) return false;
-            if (Find(clip.name) == null) AddClip(clip, clip.name);
-            return Play(clip.name);
-        }
-        public bool Play(PlayMode mode) { return Play(); }
         public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
         public bool Play(string animation, PlayMode mode)
         {
@@ -159,8 +120,6 @@ namespace UnityEngine
             return true;
         }
 
-        public void CrossFade(string animation) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength) { Play(animation); }
         public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
 
         public bool IsPlaying(string name)
@@ -176,7 +135,6 @@ namespace UnityEngine
             if (s != null) s.Stop();
         }
 
-        public void Rewind() { foreach (AnimationState s in m_States) s.time = 0f; }
         public void Rewind(string name)
         {
             AnimationState s = Find(name);

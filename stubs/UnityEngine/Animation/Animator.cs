@@ -67,18 +67,12 @@ namespace UnityEngine
         {
             Play(stateName, layer, normalizedTimeOffset);
         }
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset)
-        {
-            Play(stateHashName, layer, normalizedTimeOffset);
-        }
 
         void SetState(int layer, int shortHash, int fullHash, float normalizedTime)
         {
             AnimatorStateInfo info = new AnimatorStateInfo();
             info.m_ShortNameHash = shortHash;
             info.m_FullPathHash = fullHash;
-            info.m_NormalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
-            info.m_Speed = m_Speed;
             m_States[layer < 0 ? 0 : layer] = info;
         }
 
@@ -96,33 +90,9 @@ namespace UnityEngine
         public void Update(float deltaTime) { }
 
         public void SetTrigger(string name) { m_Triggers.Add(StringToHash(name)); }
-        public void SetTrigger(int id) { m_Triggers.Add(id); }
-        public void ResetTrigger(string name) { m_Triggers.Remove(StringToHash(name)); }
-        public void ResetTrigger(int id) { m_Triggers.Remove(id); }
 
         public void SetBool(string name, bool value) { m_Parameters[StringToHash(name)] = value; }
-        public void SetBool(int id, bool value) { m_Parameters[id] = value; }
-        public bool GetBool(string name) { return Get<bool>(StringToHash(name)); }
-        public bool GetBool(int id) { return Get<bool>(id); }
-        public void SetInteger(string name, int value) { m_Parameters[StringToHash(name)] = value; }
-        public void SetInteger(int id, int value) { m_Parameters[id] = value; }
-        public int GetInteger(string name) { return Get<int>(StringToHash(name)); }
-        public int GetInteger(int id) { return Get<int>(id); }
-        public void SetFloat(string name, float value) { m_Parameters[StringToHash(name)] = value; }
-        public void SetFloat(int id, float value) { m_Parameters[id] = value; }
-        public float GetFloat(string name) { return Get<float>(StringToHash(name)); }
-        public float GetFloat(int id) { return Get<float>(id); }
 
-        T Get<T>(int id)
-        {
-            object value;
-            if (m_Parameters.TryGetValue(id, out value) && value is T) return (T)value;
-            return default(T);
-        }
-
-        public void MatchTarget(Vector3 matchPosition, Quaternion matchRotation, AvatarTarget targetBodyPart, MatchTargetWeightMask weightMask, float startNormalizedTime)
-        {
-        }
         public void MatchTarget(Vector3 matchPosition, Quaternion matchRotation, AvatarTarget targetBodyPart, MatchTargetWeightMask weightMask, float startNormalizedTime, float targetNormalizedTime)
         {
         }
@@ -137,8 +107,6 @@ namespace UnityEngine
     {
         internal int m_ShortNameHash;
         internal int m_FullPathHash;
-        internal float m_NormalizedTime;
-        internal float m_Speed;
 
         public bool IsName(string name)
         {
@@ -148,8 +116,6 @@ namespace UnityEngine
 
         public int fullPathHash { get { return m_FullPathHash; } }
         public int shortNameHash { get { return m_ShortNameHash; } }
-        public float normalizedTime { get { return m_NormalizedTime; } }
-        public float speed { get { return m_Speed; } }
     }
 
     public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, LeftHand = 2, RightHand = 3 }
@@ -158,14 +124,8 @@ namespace UnityEngine
 
     public struct MatchTargetWeightMask
     {
-        public MatchTargetWeightMask(Vector3 positionXYZWeight, float rotationWeight)
-        {
-            this.positionXYZWeight = positionXYZWeight;
-            this.rotationWeight = rotationWeight;
-        }
-
-        public Vector3 positionXYZWeight { get; set; }
-        public float rotationWeight { get; set; }
+        // MatchTarget moves nothing here, so the weights are not kept.
+        public MatchTargetWeightMask(Vector3 positionXYZWeight, float rotationWeight) { }
     }
 
     // Behaviour on an animator state; the stand-in runs no state machine, so its callbacks are not called.

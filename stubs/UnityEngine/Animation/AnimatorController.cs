@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.RuntimeAnimatorController and AnimatorOverrideController: the clips a controller
-// holds and the clip put in place of each.
+// Stand-in for UnityEngine.RuntimeAnimatorController and AnimatorOverrideController: the clips of a controller
+// and the clip put in place of each. No controller asset is loaded here, so a controller starts with no clips.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,50 +14,24 @@ namespace UnityEngine
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
         readonly Dictionary<AnimationClip, AnimationClip> m_Overrides = new Dictionary<AnimationClip, AnimationClip>();
-        RuntimeAnimatorController m_Controller;
 
-        public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
-
-        public RuntimeAnimatorController runtimeAnimatorController
-        {
-            get { return m_Controller; }
-            set
-            {
-                m_Controller = value;
-                m_Clips.Clear();
-                m_Overrides.Clear();
-                if (value != null) m_Clips.AddRange(value.m_Clips);
-            }
-        }
-
-        // The override of the original clip of that name; the original when none is set.
+        // The clip in place of the original clip of that name: its override, else the original; null when the
+        // controller has no clip of that name, and then setting it does nothing.
         public AnimationClip this[string name]
         {
             get
             {
                 AnimationClip original = Original(name);
-                return original == null ? null : this[original];
+                AnimationClip over;
+                if (original != null && m_Overrides.TryGetValue(original, out over) && over != null) return over;
+                return original;
             }
             set
             {
                 AnimationClip original = Original(name);
-                if (original != null) this[original] = value;
+                if (original != null) m_Overrides[original] = value;
             }
         }
-
-        public AnimationClip this[AnimationClip clip]
-        {
-            get
-            {
-                AnimationClip over;
-                if (clip != null && m_Overrides.TryGetValue(clip, out over) && over != null) return over;
-                return clip;
-            }
-            set { if (clip != null) m_Overrides[clip] = value; }
-        }
-
-        public int overridesCount { get { return m_Clips.Count; } }
 
         public void GetOverrides(List<KeyValuePair<AnimationClip, AnimationClip>> overrides)
         {

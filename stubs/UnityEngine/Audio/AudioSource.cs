@@ -1,21 +1,10 @@
-// Stand-in for UnityEngine.AudioSource, AudioClip and AudioListener: they keep the clip, volume and flags set,
+// Stand-in for UnityEngine.AudioSource and AudioClip: they keep the clip, volume and flags set,
 // make no sound; a clip plays from Play until its length has passed on Time.time, unless it loops.
 namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        public float length { get; set; }
-        public int samples { get; set; }
-        public int channels { get; set; }
-        public int frequency { get; set; }
-    }
-
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; }
-        public static bool pause { get; set; }
-
-        static AudioListener() { volume = 1f; }
+        public float length { get; internal set; }
     }
 
     public class AudioSource : Behaviour
@@ -64,29 +53,20 @@ namespace UnityEngine
             }
         }
 
-        // Starts over when already playing; from the time set while stopped otherwise.
+        // Starts over when playing; goes on when paused; from the time set while stopped otherwise.
         public void Play()
         {
-            if (m_Playing) m_Offset = 0f;
+            if (m_Playing && !m_Paused) m_Offset = 0f;
             m_Playing = clip != null;
             m_Paused = false;
             m_StartTime = Time.time;
         }
-
-        public void Play(ulong delay) { Play(); }
 
         public void Pause()
         {
             if (!m_Playing || m_Paused) return;
             m_Offset = Elapsed;
             m_Paused = true;
-        }
-
-        public void UnPause()
-        {
-            if (!m_Paused) return;
-            m_Paused = false;
-            m_StartTime = Time.time;
         }
 
         public void Stop()

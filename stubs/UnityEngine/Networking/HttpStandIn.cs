@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Net.Http;
 
 namespace UnityEngine
@@ -14,9 +13,7 @@ namespace UnityEngine
     {
         internal byte[] data = new byte[0];
         internal string error;
-        internal long responseCode;
         internal bool networkError;
-        internal Dictionary<string, string> headers = new Dictionary<string, string>();
     }
 
     internal static class HttpStandIn
@@ -34,7 +31,6 @@ namespace UnityEngine
                 return Fail(result, "Cannot connect to destination host");
             if (!File.Exists(path)) return Fail(result, "Couldn't open file " + path);
             result.data = File.ReadAllBytes(path);
-            result.responseCode = 0;
             return result;
         }
 
@@ -60,10 +56,7 @@ namespace UnityEngine
                         }
                 using (HttpResponseMessage response = s_Client.Send(request))
                 {
-                    result.responseCode = (long)response.StatusCode;
                     result.data = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
-                    foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers)
-                        result.headers[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
                     if (!response.IsSuccessStatusCode)
                         result.error = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }

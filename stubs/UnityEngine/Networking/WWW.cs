@@ -13,20 +13,15 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, null, null) { }
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             m_Result = HttpStandIn.Send(url, postData != null ? "POST" : "GET", postData, headers);
         }
 
-        public string url { get; private set; }
         public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
         public string error { get { return m_Result.error; } }
         public byte[] bytes { get { return m_Result.data; } }
         public string text { get { return Encoding.UTF8.GetString(m_Result.data); } }
-        public Dictionary<string, string> responseHeaders { get { return m_Result.headers; } }
 
         // The image in the data; data that is no PNG gives a blank 8x8 texture, as Unity gives a placeholder.
         public Texture2D texture
@@ -52,7 +47,6 @@ namespace UnityEngine
         readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
         // Sent url-encoded, as Unity sends a form without binary fields.
         public byte[] data

@@ -12,10 +12,6 @@ namespace UnityEngine
         bool m_Enabled = true;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isTrigger { get; set; }
-
-        internal virtual Bounds WorldBounds { get { return new Bounds(transform.position, Vector3.zero); } }
-        public Bounds bounds { get { return WorldBounds; } }
     }
 
     public class BoxCollider : Collider
@@ -25,7 +21,7 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public Vector3 size { get; set; }
 
-        internal override Bounds WorldBounds
+        internal Bounds WorldBounds
         {
             get
             {
@@ -38,7 +34,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
     }
 
@@ -51,60 +46,27 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        bool m_Sleeping;
-
-        public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
-        public float mass { get; set; }
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; }
-
-        public Rigidbody()
-        {
-            mass = 1f;
-            useGravity = true;
-        }
-
         // The pushes are taken and no body moves.
-        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-        public void AddForce(Vector3 force, ForceMode mode) { m_Sleeping = false; }
-        public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
-        public void AddTorque(Vector3 torque, ForceMode mode) { m_Sleeping = false; }
+        public void AddForce(Vector3 force, ForceMode mode) { }
+        public void AddTorque(Vector3 torque, ForceMode mode) { }
 
-        public void Sleep() { m_Sleeping = true; }
-        public void WakeUp() { m_Sleeping = false; }
-        public bool IsSleeping() { return m_Sleeping; }
+        public void Sleep() { }
+        public void WakeUp() { }
     }
 
     public struct RaycastHit
     {
         internal Collider m_Collider;
         internal Vector3 m_Point;
-        internal Vector3 m_Normal;
         internal float m_Distance;
 
         public Collider collider { get { return m_Collider; } }
-        public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-        public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-        public float distance { get { return m_Distance; } set { m_Distance = value; } }
+        public Vector3 point { get { return m_Point; } }
     }
 
     public struct LayerMask
     {
         static readonly string[] s_BuiltinLayers = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
-
-        int m_Mask;
-
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-        public static implicit operator LayerMask(int intVal)
-        {
-            LayerMask mask;
-            mask.m_Mask = intVal;
-            return mask;
-        }
 
         // Only Unity's built-in layers exist here; any other name is -1, as an undefined layer in Unity.
         public static int NameToLayer(string layerName)
@@ -113,28 +75,11 @@ namespace UnityEngine
                 if (s_BuiltinLayers[i] != null && s_BuiltinLayers[i] == layerName) return i;
             return -1;
         }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < s_BuiltinLayers.Length && s_BuiltinLayers[layer] != null ? s_BuiltinLayers[layer] : "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1) mask |= 1 << layer;
-            }
-            return mask;
-        }
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
+        const int DefaultRaycastLayers = ~(1 << 2);
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
@@ -150,12 +95,7 @@ namespace UnityEngine
             hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
             return hits.Length > 0;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-        }
 
-        public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers); }
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return RaycastAll(ray, maxDistance, DefaultRaycastLayers); }
 
         // Hits nearest first.
@@ -167,28 +107,23 @@ namespace UnityEngine
                 if (!box.enabled || !box.gameObject.activeInHierarchy) continue;
                 if ((layerMask & (1 << box.gameObject.layer)) == 0) continue;
                 float distance;
-                Vector3 normal;
-                if (!Intersect(ray, box.WorldBounds, out distance, out normal) || distance > maxDistance) continue;
+                if (!Intersect(ray, box.WorldBounds, out distance) || distance > maxDistance) continue;
                 RaycastHit hit = new RaycastHit();
                 hit.m_Collider = box;
                 hit.m_Distance = distance;
                 hit.m_Point = ray.GetPoint(distance);
-                hit.m_Normal = normal;
                 hits.Add(hit);
             }
-            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+            hits.Sort((a, b) => a.m_Distance.CompareTo(b.m_Distance));
             return hits.ToArray();
         }
 
         // Slab test of a ray against an axis-aligned box; a ray starting inside hits at distance 0.
-        static bool Intersect(Ray ray, Bounds box, out float distance, out Vector3 normal)
+        static bool Intersect(Ray ray, Bounds box, out float distance)
         {
             Vector3 min = box.min, max = box.max, o = ray.origin, d = ray.direction;
             float near = 0f, far = float.PositiveInfinity;
-            int nearAxis = -1;
-            float nearSign = 0f;
             distance = 0f;
-            normal = Vector3.zero;
             for (int axis = 0; axis < 3; axis++)
             {
                 if (Mathf.Abs(d[axis]) < 1E-8f)
@@ -198,23 +133,15 @@ namespace UnityEngine
                 }
                 float t1 = (min[axis] - o[axis]) / d[axis];
                 float t2 = (max[axis] - o[axis]) / d[axis];
-                float sign = -1f;
                 if (t1 > t2)
                 {
                     float tmp = t1; t1 = t2; t2 = tmp;
-                    sign = 1f;
                 }
-                if (t1 > near)
-                {
-                    near = t1;
-                    nearAxis = axis;
-                    nearSign = sign;
-                }
+                if (t1 > near) near = t1;
                 if (t2 < far) far = t2;
                 if (near > far) return false;
             }
             distance = near;
-            if (nearAxis >= 0) normal[nearAxis] = nearSign;
             return true;
         }
     }

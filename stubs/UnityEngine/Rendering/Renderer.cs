@@ -72,7 +72,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; }
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class MeshRenderer : Renderer { }

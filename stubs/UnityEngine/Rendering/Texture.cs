@@ -5,23 +5,17 @@ using System;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, BGRA32 = 14 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7 }
-
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
+    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
 
     public class Texture : Object
     {
         internal int m_Width;
         internal int m_Height;
 
-        public virtual int width { get { return m_Width; } set { m_Width = value; } }
-        public virtual int height { get { return m_Height; } set { m_Height = value; } }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
+        public int width { get { return m_Width; } }
+        public int height { get { return m_Height; } }
         public int anisoLevel { get; set; }
     }
 
@@ -36,14 +30,8 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
-            format = textureFormat;
             Resize(width, height);
         }
-
-        public TextureFormat format { get; private set; }
-
-        public override int width { get { return m_Width; } set { } }
-        public override int height { get { return m_Height; } set { } }
 
         void Resize(int w, int h)
         {
@@ -60,13 +48,12 @@ namespace UnityEngine
             return m_Pixels[y * m_Width + x];
         }
 
-        public void SetPixel(int x, int y, Color color)
+        void SetPixel(int x, int y, Color color)
         {
             if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
             m_Pixels[y * m_Width + x] = color;
         }
 
-        public Color[] GetPixels() { return GetPixels(0, 0, m_Width, m_Height); }
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             if (x < 0 || y < 0 || blockWidth < 0 || blockHeight < 0 || x + blockWidth > m_Width || y + blockHeight > m_Height)
@@ -78,7 +65,6 @@ namespace UnityEngine
             return result;
         }
 
-        public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
         public Color32[] GetPixels32(int miplevel) { return (Color32[])m_Pixels.Clone(); }
 
         public void SetPixels(Color[] colors)
@@ -102,14 +88,12 @@ namespace UnityEngine
         }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         public byte[] EncodeToPNG() { return PngCodec.Encode(m_Width, m_Height, m_Pixels); }
 
         // No JPEG encoder here: the picture is written as PNG, which every image reader also takes.
         public byte[] EncodeToJPG() { return EncodeToPNG(); }
-        public byte[] EncodeToJPG(int quality) { return EncodeToPNG(); }
 
         // Takes a PNG; any other data leaves the texture as it was and returns false.
         public bool LoadImage(byte[] data)
@@ -132,18 +116,15 @@ namespace UnityEngine
         {
             m_Width = width;
             m_Height = height;
-            this.depth = depth;
             this.format = format;
         }
 
         public static RenderTexture active { get; set; }
 
-        public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
         public bool autoGenerateMips { get; set; }
         public bool useMipMap { get; set; }
 
-        public bool Create() { return true; }
         public void Release() { }
     }
 
@@ -157,7 +138,6 @@ namespace UnityEngine
 
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
@@ -165,14 +145,12 @@ namespace UnityEngine
             return Create(texture, rect, pivot, 100f);
         }
 
-        // pivot is given relative to the rect (0..1), kept in pixels, as Unity's.
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
             if (texture == null) return null;
             Sprite sprite = new Sprite();
             sprite.texture = texture;
             sprite.rect = rect;
-            sprite.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
             sprite.pixelsPerUnit = pixelsPerUnit;
             return sprite;
         }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Video.VideoPlayer and VideoSource. No video can be decoded here: preparing or playing
 // a url that names no local file reports an error through errorReceived, as Unity does for a url it cannot open;
-// a local file counts as playing, showing nothing.
+// a local file counts as opened, and shows nothing.
 using System.IO;
 
 namespace UnityEngine.Video
@@ -9,40 +9,21 @@ namespace UnityEngine.Video
 
     public class VideoPlayer : Behaviour
     {
+        bool m_Prepared;
+
         public delegate void ErrorEventHandler(VideoPlayer source, string message);
-        public delegate void EventHandler(VideoPlayer source);
 
         public event ErrorEventHandler errorReceived;
-        public event EventHandler prepareCompleted;
 
         public VideoSource source { get; set; }
         public string url { get; set; }
-        public bool isPrepared { get; private set; }
-        public bool isPlaying { get; private set; }
-        public bool isLooping { get; set; }
 
         public void Prepare()
         {
-            if (isPrepared) return;
-            if (!Open()) return;
-            isPrepared = true;
-            EventHandler handler = prepareCompleted;
-            if (handler != null) handler(this);
+            if (!m_Prepared) m_Prepared = Open();
         }
 
-        public void Play()
-        {
-            Prepare();
-            isPlaying = isPrepared;
-        }
-
-        public void Pause() { isPlaying = false; }
-
-        public void Stop()
-        {
-            isPlaying = false;
-            isPrepared = false;
-        }
+        public void Play() { Prepare(); }
 
         bool Open()
         {

@@ -99,7 +99,7 @@ namespace UnityEngine
     public class Mesh : Object
     {
         // No geometry is kept: there is nothing to clear.
-        public void Clear() { }
+        public void Clear(bool keepVertexLayout) { }
     }
 }
 

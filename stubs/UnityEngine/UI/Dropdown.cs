@@ -41,9 +41,14 @@ namespace UnityEngine.UI
 
         protected Dropdown() { }
 
+        /// <summary>A blank Text child named Label if none was set, as the missing prefab would have had one.</summary>
         public Text captionText
         {
-            get { return m_CaptionText; }
+            get
+            {
+                if (m_CaptionText == null) m_CaptionText = BlankPart.Make<Text>(this, "Label");
+                return m_CaptionText;
+            }
             set { m_CaptionText = value; RefreshShownValue(); }
         }
 

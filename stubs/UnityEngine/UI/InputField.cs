@@ -44,9 +44,14 @@ namespace UnityEngine.UI
             }
         }
 
+        /// <summary>A blank Text child named Placeholder if none was set, as the missing prefab would have had one.</summary>
         public Graphic placeholder
         {
-            get { return m_Placeholder; }
+            get
+            {
+                if (m_Placeholder == null) m_Placeholder = BlankPart.Make<Text>(this, "Placeholder");
+                return m_Placeholder;
+            }
             set { m_Placeholder = value; }
         }
 

@@ -40,7 +40,16 @@ namespace UnityEngine.UI
 
         protected ScrollRect() { }
 
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+        /// <summary>A blank child named Content if none was set, as the missing prefab would have had one.</summary>
+        public RectTransform content
+        {
+            get
+            {
+                if (m_Content == null) m_Content = BlankPart.Make<RectTransform>(this, "Content");
+                return m_Content;
+            }
+            set { m_Content = value; }
+        }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
         public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
@@ -104,7 +113,7 @@ namespace UnityEngine.UI
             UpdateBounds();
             m_PointerStartLocalCursor = Vector2.zero;
             RectTransformUtility.ScreenPointToLocalPointInRectangle(viewRect, eventData.position, eventData.pressEventCamera, out m_PointerStartLocalCursor);
-            m_ContentStartPosition = m_Content.anchoredPosition;
+            m_ContentStartPosition = content.anchoredPosition;
             m_Dragging = true;
         }
 

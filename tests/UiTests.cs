@@ -109,4 +109,24 @@ public class UiTests
         Frames.Run(120);
         Assert.Equal(-600f, content.anchoredPosition.x, 0);
     }
+
+    [Fact]
+    public void TurningTheScreenSwapsTheReferenceAxesOfCanvasScalarAdapter()
+    {
+        GameObject canvas = Canvas();
+        CanvasScaler scaler = canvas.AddComponent<CanvasScaler>();
+        scaler.referenceResolution = new Vector2(1080, 1920);
+        canvas.AddComponent<CanvasScalarAdapter>();
+        Frames.Run(1);
+        try
+        {
+            Screen.SetResolution(1920, 1080, true);
+            Frames.Run(1);
+            Assert.Equal(new Vector2(1920, 1080), scaler.referenceResolution);
+        }
+        finally
+        {
+            Screen.SetResolution(1080, 1920, true);
+        }
+    }
 }

@@ -2,7 +2,8 @@
 // animations set or queued by name, moved on by Update. An entry's Complete is raised each time its
 // time passes the end of its animation (every loop when looping), End when it leaves its track, and
 // Start when it begins. Animations have no keyed events (there is no skeleton data), so Event is
-// never raised. Mixing only records the mix times, as nothing is drawn.
+// never raised. Mix times only bring a queued entry in earlier (its delay counts from the end of the
+// entry before, less their mix), as nothing is drawn.
 using System.Collections.Generic;
 
 namespace Spine
@@ -80,13 +81,6 @@ namespace Spine
 
         public float AnimationEnd { get; set; }
 
-        public float MixDuration { get; set; }
-
-        public TrackEntry Next
-        {
-            get { return next; }
-        }
-
         // Where in its animation the entry is: looping entries wrap, others stop at the end.
         public float AnimationTime
         {
@@ -103,11 +97,6 @@ namespace Spine
                 }
                 return System.Math.Min(AnimationStart + TrackTime, AnimationEnd);
             }
-        }
-
-        public bool IsComplete
-        {
-            get { return TrackTime >= AnimationEnd - AnimationStart; }
         }
 
         // Moves the entry's time on and says how many ends of its animation it passed.
@@ -186,19 +175,6 @@ namespace Spine
 
         public float TimeScale { get; set; }
 
-        public ExposedList<TrackEntry> Tracks
-        {
-            get
-            {
-                var list = new ExposedList<TrackEntry>();
-                foreach (TrackEntry entry in _tracks)
-                {
-                    list.Add(entry);
-                }
-                return list;
-            }
-        }
-
         // Drops every handler of Complete, so that a component can subscribe afresh.
         public void ResetComplete()
         {
@@ -218,7 +194,7 @@ namespace Spine
         public TrackEntry SetAnimation(int trackIndex, Animation animation, bool loop)
         {
             TrackEntry current = GetCurrent(trackIndex);
-            var entry = NewEntry(trackIndex, animation, loop, current);
+            var entry = new TrackEntry(trackIndex, animation, loop);
             if (current != null)
             {
                 current.next = null;
@@ -248,7 +224,7 @@ namespace Spine
             {
                 last = last.next;
             }
-            var entry = NewEntry(trackIndex, animation, loop, last);
+            var entry = new TrackEntry(trackIndex, animation, loop);
             if (delay <= 0f)
             {
                 delay += last.AnimationEnd - last.AnimationStart - Data.GetMix(last.animation, animation);
@@ -322,13 +298,6 @@ namespace Spine
                 throw new System.ArgumentException("Animation not found: " + animationName, "animationName");
             }
             return animation;
-        }
-
-        TrackEntry NewEntry(int trackIndex, Animation animation, bool loop, TrackEntry last)
-        {
-            var entry = new TrackEntry(trackIndex, animation, loop);
-            entry.MixDuration = last == null ? 0f : Data.GetMix(last.animation, animation);
-            return entry;
         }
 
         void SetCurrent(int trackIndex, TrackEntry entry)

@@ -29,25 +29,11 @@ namespace Spine
 
         public string Name { get; private set; }
 
-        public float X { get; set; }
-
-        public float Y { get; set; }
-
         public float ScaleX { get; set; }
 
         public float ScaleY { get; set; }
 
         public float Rotation { get; set; }
-
-        public float WorldX
-        {
-            get { return worldX; }
-        }
-
-        public float WorldY
-        {
-            get { return worldY; }
-        }
 
         public float WorldRotationX
         {
@@ -93,8 +79,6 @@ namespace Spine
 
         public bool FlipX { get; set; }
 
-        public bool FlipY { get; set; }
-
         public void SetSkin(string skinName)
         {
             SetSkin(Data.FindSkin(skinName));
@@ -111,17 +95,17 @@ namespace Spine
             SetSlotsToSetupPose();
         }
 
-        public void SetBonesToSetupPose()
+        void SetBonesToSetupPose()
         {
             foreach (Bone bone in _bones.Values)
             {
-                bone.X = bone.Y = bone.Rotation = 0f;
+                bone.Rotation = 0f;
                 bone.ScaleX = bone.ScaleY = 1f;
                 bone.worldX = bone.worldY = 0f;
             }
         }
 
-        public void SetSlotsToSetupPose()
+        void SetSlotsToSetupPose()
         {
             foreach (Slot slot in _slots.Values)
             {

@@ -16,17 +16,7 @@ namespace Spine
             get { return _items.Count; }
         }
 
-        public T[] Items
-        {
-            get { return _items.ToArray(); }
-        }
-
-        public T this[int index]
-        {
-            get { return _items[index]; }
-        }
-
-        public void Add(T item)
+        internal void Add(T item)
         {
             _items.Add(item);
         }
@@ -90,21 +80,12 @@ namespace Spine
 
     public class Event
     {
-        public Event(float time, EventData data)
+        public Event(EventData data)
         {
-            Time = time;
             Data = data;
         }
 
         public EventData Data { get; private set; }
-
-        public float Time { get; private set; }
-
-        public int Int { get; set; }
-
-        public float Float { get; set; }
-
-        public string String { get; set; }
     }
 
     public class SkeletonData

@@ -16,6 +16,11 @@ namespace Spine
             get { return _items.Count; }
         }
 
+        public T[] Items
+        {
+            get { return _items.ToArray(); }
+        }
+
         internal void Add(T item)
         {
             _items.Add(item);

@@ -324,49 +324,56 @@ public class UserModel
 
     public int GetProp(PropsType type, bool includeFree)
     {
-        int num;
-        return _props.TryGetValue(type, out num) ? num : 0;
+        return Count(_props, type);
     }
 
     public void AddProp(PropsType type, int num, TrackGotSource source)
     {
-        _props[type] = GetProp(type, true) + Math.Max(0, num);
-        OnPropsChanged(ModelPropKey.UserProps);
+        ChangeCount(_props, type, Math.Max(0, num), ModelPropKey.UserProps);
     }
 
+    /// <summary>
+    /// Takes props away; false, and nothing taken, when the player has fewer than num.
+    /// </summary>
     public bool ReduceProp(PropsType type, int num, TrackGotSource source)
     {
-        int have = GetProp(type, true);
-        if (num < 0 || num > have)
-        {
-            return false;
-        }
-        _props[type] = have - num;
-        OnPropsChanged(ModelPropKey.UserProps);
-        return true;
+        return num >= 0 && ChangeCount(_props, type, -num, ModelPropKey.UserProps);
     }
 
     public int GetStartProp(StartPropType type, bool includeFree)
     {
-        int num;
-        return _startProps.TryGetValue(type, out num) ? num : 0;
+        return Count(_startProps, type);
     }
 
     public void AddStartProp(StartPropType type, int num, TrackGotSource source)
     {
-        _startProps[type] = GetStartProp(type, true) + Math.Max(0, num);
-        OnPropsChanged(ModelPropKey.UserStartProps);
+        ChangeCount(_startProps, type, Math.Max(0, num), ModelPropKey.UserStartProps);
     }
 
     public bool ReduceStartProp(StartPropType type, int num, TrackGotSource source)
     {
-        int have = GetStartProp(type, true);
-        if (num < 0 || num > have)
+        return num >= 0 && ChangeCount(_startProps, type, -num, ModelPropKey.UserStartProps);
+    }
+
+    private static int Count<T>(Dictionary<T, int> counts, T key)
+    {
+        int num;
+        return counts.TryGetValue(key, out num) ? num : 0;
+    }
+
+    private bool ChangeCount<T>(Dictionary<T, int> counts, T key, int delta, ModelPropKey changed)
+    {
+        int num = Count(counts, key) + delta;
+        if (num < 0)
         {
             return false;
         }
-        _startProps[type] = have - num;
-        OnPropsChanged(ModelPropKey.UserStartProps);
+        counts[key] = num;
+        MarkDirty();
+        if (_currUser)
+        {
+            ModelBinder.OnPropChanged(changed.ToString());
+        }
         return true;
     }
 
@@ -388,15 +395,6 @@ public class UserModel
     {
         activeStartProps.Clear();
         activeUnlimitedStartProps.Clear();
-    }
-
-    private void OnPropsChanged(ModelPropKey key)
-    {
-        MarkDirty();
-        if (_currUser)
-        {
-            ModelBinder.OnPropChanged(key.ToString());
-        }
     }
 
     #endregion
@@ -689,6 +687,16 @@ public class UserModel
         return status;
     }
 
+    /// <summary>
+    /// The skins unlocked together for the skin group the object belongs to, or null when it
+    /// belongs to none (SkinConfig).
+    /// </summary>
+    public SkinStatus GetSkinGroupStatus(string objId)
+    {
+        string groupId = SkinConfig.Current.GetGroupIdBySkinId(objId);
+        return string.IsNullOrEmpty(groupId) ? null : GetSkinStatus(groupId, true);
+    }
+
     public Dictionary<string, SkinStatus> GetAllSkinStatuss()
     {
         return _skins;
@@ -699,14 +707,15 @@ public class UserModel
     /// </summary>
     public void GetSkin(string skinKey, TrackGotSource source, bool notice)
     {
-        int cut = skinKey.LastIndexOf('_');
+        string objId;
         int index;
-        if (cut <= 0 || !int.TryParse(skinKey.Substring(cut + 1), out index))
+        SkinInfoItem.GetIdAndIndex(skinKey, out objId, out index);
+        if (string.IsNullOrEmpty(objId))
         {
             MTDebug.LogError("UserModel.GetSkin: not a skin key: " + skinKey);
             return;
         }
-        UnLockSkin(skinKey.Substring(0, cut), index, source, notice);
+        UnLockSkin(objId, index, source, notice);
     }
 
     public void UnLockSkin(string objId, int skinIndex, TrackGotSource source, bool notice)
@@ -751,13 +760,13 @@ public class UserModel
         visit._objectNames.Clear();
         if (!string.IsNullOrEmpty(fakeSkinKey))
         {
-            visit.GetSkin(fakeSkinKey, TrackGotSource.Visit, false);
-            int cut = fakeSkinKey.LastIndexOf('_');
-            SkinStatus status = cut > 0 ? visit.GetSkinStatus(fakeSkinKey.Substring(0, cut), false) : null;
+            string objId;
             int index;
-            if (status != null && int.TryParse(fakeSkinKey.Substring(cut + 1), out index))
+            SkinInfoItem.GetIdAndIndex(fakeSkinKey, out objId, out index);
+            if (!string.IsNullOrEmpty(objId))
             {
-                status.CurrSkin = index;
+                visit.UnLockSkin(objId, index, TrackGotSource.Visit, false);
+                visit.GetSkinStatus(objId, false).CurrSkin = index;
             }
         }
         visit.UpdateNoticeSkin(owner);
@@ -1096,6 +1105,21 @@ public class UserModel
         }
     }
 
+    /// <summary>
+    /// The game server's copy of this player's data replaces this one (the player chose it,
+    /// UserSyncChooseBox).
+    /// </summary>
+    public void OverrideWithServerData(MTJSONObject serverData)
+    {
+        DeserializeFromJson(serverData, UserDataDeserializeType.ServerOverride);
+        SyncIsDirty = false;
+        if (_currUser)
+        {
+            EventManager.ExecuteEvent(ServerOverriderEvent);
+            EventManager.ExecuteEvent<bool>(PurchaseRecord.PurchaseRecordUpdateEvent, true);
+        }
+    }
+
     private void MarkDirty()
     {
         SyncIsDirty = true;
@@ -1204,17 +1228,12 @@ public class UserModel
             json.Set("friends", friends);
         }
 
-        // Each data model keeps what it keeps for this kind of copy; the local save file keeps what
-        // the models keep locally (Local and LocalStore).
+        // Each data model keeps what it keeps for this kind of copy (none when it gives null).
         MTJSONObject models = MTJSONObject.CreateDict();
         for (int i = 0; i < _dataModelsInOrder.Count; i++)
         {
             IDataModel model = _dataModelsInOrder[i];
             MTJSONObject data = model.SerializeToJson(type);
-            if (data == null && type == UserDataSerializeType.Local)
-            {
-                data = model.SerializeToJson(UserDataSerializeType.LocalStore);
-            }
             if (data != null)
             {
                 models.Set(model.GetMainKey(), data);

@@ -36,7 +36,7 @@ namespace QuabeRex.Utils
                 return;
             }
             spine.Skeleton.SetSkin(skinName);
-            spine.Skeleton.SetSlotsToSetupPose();
+            spine.Skeleton.SetToSetupPose();
             if (!string.IsNullOrEmpty(animName))
             {
                 spine.AnimationState.SetAnimation(0, animName, loop);

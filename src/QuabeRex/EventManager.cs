@@ -113,9 +113,10 @@ namespace QuabeRex
             }
             for (int i = 0; i < args.Length; i++)
             {
-                if (args[i] != null && !ps[i].ParameterType.IsInstanceOfType(args[i]))
+                Type type = ps[i].ParameterType;
+                if (args[i] != null && !type.IsInstanceOfType(args[i]))
                 {
-                    args[i] = Convert.ChangeType(args[i], ps[i].ParameterType);
+                    args[i] = type.IsEnum ? Enum.ToObject(type, args[i]) : Convert.ChangeType(args[i], type);
                 }
             }
             try

@@ -1,6 +1,6 @@
-// Stand-in for four UnityEngine namespaces that files of src/ import and take nothing from:
-// UnityEngine.Assertions, UnityEngine.SocialPlatforms, UnityEngine.Purchasing and UnityEngine.Stores.
-// No code calls assertions, a social platform or Unity's store, so each namespace only has to exist; a
+// Stand-in for three UnityEngine namespaces that files of src/ import and take nothing from:
+// UnityEngine.Assertions, UnityEngine.SocialPlatforms and UnityEngine.Stores.
+// No code calls assertions, a social platform or a store service, so each namespace only has to exist; a
 // namespace exists in C# through a type in it, here an internal one, which adds no public name.
 namespace UnityEngine.Assertions
 {
@@ -8,11 +8,6 @@ namespace UnityEngine.Assertions
 }
 
 namespace UnityEngine.SocialPlatforms
-{
-    internal static class NamespaceMarker { }
-}
-
-namespace UnityEngine.Purchasing
 {
     internal static class NamespaceMarker { }
 }

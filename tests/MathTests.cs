@@ -1,11 +1,20 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using EngineHost;
+using QuabeRex;
 using QuabeRex.Utils;
 using UnityEngine;
+using UnityEngine.UI;
 using UnMatch;
 using Xunit;
 
-// The engine's math, random, animation, physics and navigation stand-ins, through the first commit's code.
+// The engine's math, random, curve, texture, animation, physics, navigation and network stand-ins, through the
+// first commit's code.
 [Collection("Engine")]
 public class MathTests
 {
@@ -87,5 +96,105 @@ public class MathTests
         AnimatorStateInfo info = animator.GetEffectiveAnimatorStateInfo(0);
         Assert.True(info.IsName("Idle"));
         Assert.False(info.IsName("Swim"));
+    }
+
+    [Fact]
+    public void CountingFollowsItsEaseCurveToTheTarget()
+    {
+        GameObject go = new GameObject("count");
+        Text text = go.AddComponent<Text>();
+        CountingNumber counter = go.AddComponent<CountingNumber>();
+        bool ended = false;
+
+        counter.ChangeTo(0, 100, 36 * Frames.Step, () => ended = true);
+        Frames.Run(9);
+
+        // A quarter of the way along the default curve (0,0)-(1,1) with flat tangents: 3t^2 - 2t^3 = 0.156.
+        Assert.Equal("15", text.text);
+        Frames.Run(30);
+        Assert.Equal("100", text.text);
+        Assert.True(ended);
+    }
+
+    [Fact]
+    public void TrimCutsTheTransparentBorder()
+    {
+        Texture2D source = new Texture2D(8, 6);
+        Color[] pixels = new Color[8 * 6];
+        for (int y = 1; y <= 4; y++)
+            for (int x = 2; x <= 5; x++)
+                pixels[y * 8 + x] = x == 2 && y == 1 ? Color.red : Color.white;
+        source.SetPixels(pixels);
+
+        Texture2D trimmed = ImageUtil.TrimTexture2D(source, false);
+
+        Assert.Equal(4, trimmed.width);
+        Assert.Equal(4, trimmed.height);
+        Assert.Equal(Color.red, trimmed.GetPixel(0, 0));
+        Assert.Equal(Color.white, trimmed.GetPixel(3, 3));
+    }
+
+    [Fact]
+    public void CountryCheckWithoutAServerBansNobody()
+    {
+        string saveDir = Path.Combine(Path.GetTempPath(), "math-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(saveDir);
+        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
+        try
+        {
+            BanChecker checker = new GameObject("ban").AddComponent<BanChecker>();
+            checker.Init("ban_" + Guid.NewGuid().ToString("N"), "KP");
+            Frames.Run(2);
+
+            Assert.False(checker.IsBan());
+            Assert.Null(checker.CurrCountryCode);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
+            Directory.Delete(saveDir, true);
+        }
+    }
+
+    [Fact]
+    public void CountryCheckBansTheCountryALocalServerNames()
+    {
+        string saveDir = Path.Combine(Path.GetTempPath(), "math-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(saveDir);
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        HttpListener server = new HttpListener();
+        server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        server.Start();
+        string askedPath = null;
+        Task.Run(() =>
+        {
+            HttpListenerContext context = server.GetContext();
+            askedPath = context.Request.Url.AbsolutePath;
+            byte[] body = Encoding.UTF8.GetBytes("KP");
+            context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
+        });
+        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
+        Environment.SetEnvironmentVariable("GAME_HTTP_BASE", "http://127.0.0.1:" + port);
+        try
+        {
+            BanChecker checker = new GameObject("ban").AddComponent<BanChecker>();
+            checker.Init("ban_" + Guid.NewGuid().ToString("N"), "KP");
+            Frames.Run(2);
+
+            Assert.True(checker.IsBan());
+            Assert.Equal("KP", checker.CurrCountryCode);
+            Assert.Equal("/country.do", askedPath);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
+            Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
+            server.Stop();
+            Directory.Delete(saveDir, true);
+        }
     }
 }

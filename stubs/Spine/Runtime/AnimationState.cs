@@ -1,9 +1,10 @@
 // Stands in for the Spine runtime's AnimationState, AnimationStateData and TrackEntry: tracks of
 // animations set or queued by name, moved on by Update. An entry's Complete is raised each time its
 // time passes the end of its animation (every loop when looping), End when it leaves its track, and
-// Start when it begins. Animations have no keyed events (there is no skeleton data), so Event is
-// never raised. Mix times only bring a queued entry in earlier (its delay counts from the end of the
-// entry before, less their mix), as nothing is drawn.
+// Start when it begins; the Delay of the entry playing holds its time back by that long. Animations
+// have no keyed events (there is no skeleton data), so Event is never raised. Mix times only bring
+// a queued entry in earlier (its delay counts from the end of the entry before, less their mix), as
+// nothing is drawn.
 using System.Collections.Generic;
 
 namespace Spine
@@ -268,6 +269,12 @@ namespace Spine
                     continue;
                 }
                 float entryDelta = delta * current.TimeScale;
+                if (current.Delay > 0f)
+                {
+                    float wait = System.Math.Min(current.Delay, entryDelta);
+                    current.Delay -= wait;
+                    entryDelta -= wait;
+                }
                 TrackEntry next = current.next;
                 if (next != null && current.TrackTime + entryDelta >= next.Delay)
                 {
@@ -278,6 +285,7 @@ namespace Spine
                         continue;
                     }
                     EndEntry(current);
+                    next.Delay = 0f;
                     SetCurrent(i, next);
                     StartEntry(next);
                     if (_tracks[i] == next)

@@ -2,6 +2,7 @@ using CinemaDirector;
 using CinemaDirector.Helpers;
 using EngineHost;
 using Spine.Unity;
+using TALBELOR;
 using UnityEngine;
 using Xunit;
 
@@ -104,5 +105,23 @@ public class LibsTests
         target.Resume();
         Frames.Run(40);
         Assert.False(actor.activeSelf);
+    }
+
+    [Fact]
+    public void PathPercentsFollowTheLengthAlongThePath()
+    {
+        GameObject path = new GameObject("path");
+        foreach (float x in new[] { 0f, 1f, 3f })
+        {
+            GameObject point = new GameObject("point");
+            point.transform.SetParent(path.transform);
+            point.transform.position = new Vector3(x, 0f, 0f);
+        }
+
+        float[] percents = path.AddComponent<WPath>().GetPointPercents();
+
+        Assert.Equal(0f, percents[0], 4);
+        Assert.Equal(1f / 3f, percents[1], 3);
+        Assert.Equal(1f, percents[2], 4);
     }
 }

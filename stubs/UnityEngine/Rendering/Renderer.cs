@@ -72,7 +72,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; }
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class MeshRenderer : Renderer { }
@@ -100,7 +99,7 @@ namespace UnityEngine
     public class Mesh : Object
     {
         // No geometry is kept: there is nothing to clear.
-        public void Clear() { }
+        public void Clear(bool keepVertexLayout) { }
     }
 }
 

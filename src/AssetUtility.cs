@@ -1,4 +1,6 @@
 using System.Collections;
+using CinemaDirector;
+using Spine.Unity;
 using UnityEngine;
 
 /// <summary>
@@ -95,6 +97,32 @@ public static partial class AssetUtility
     {
         GameObject go = InstantiatePrefab(path);
         return go != null ? go.GetComponent<T>() : null;
+    }
+
+    public static CurveTemplate CreateCurveTemplate(string name)
+    {
+        return InstantiateComponent<CurveTemplate>("CurveTemplate/" + name);
+    }
+
+    /// <summary>The spine of a prop used on the board, e.g. item3 playing strike.</summary>
+    public static GameObject CreateUsePropAnim(string propName, string animName)
+    {
+        GameObject go = InstantiatePrefab("Level/Props/" + propName);
+        if (go != null)
+        {
+            SpineUtil.PlayAnim(go.GetComponent<SkeletonAnimation>(), animName, false);
+        }
+        return go;
+    }
+
+    public static Cutscene GetCutscene(string name)
+    {
+        return InstantiateComponent<Cutscene>("Cutscene/" + name);
+    }
+
+    public static SkeletonGraphic CreateCharacterSkeletonGraphic(string characterId)
+    {
+        return InstantiateComponent<SkeletonGraphic>("CharacterSpine/" + characterId);
     }
 
     public static GameObject CreateSelectAnim()

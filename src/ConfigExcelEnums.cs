@@ -609,6 +609,7 @@ public enum PopupPanelWayType{
 	SLIDE_DOWN,
 	SLIDE_LEFT,
 	SLIDE_RIGHT,
+	JELLY,
 }
 [Serializable] 
 public enum ProgressType{

@@ -11,7 +11,7 @@ public class DiamondShopBoxInfo
     public System.Type backType;
     public List<IGameShopIapItem> shopItemList;
 
-    public DiamondShopBoxInfo(PaySourceVia paySourceVia_, object data_, System.Type backType_)
+    public DiamondShopBoxInfo(PaySourceVia paySourceVia_, object data_ = null, System.Type backType_ = null)
     {
         paySourceVia = paySourceVia_;
         data = data_;

@@ -572,7 +572,7 @@ public class GameConfig : Singleton<GameConfig>
 		}	
 	}
 
-	public static string FormateString(string value, UserModel user) {
+	public static string FormateString(string value, UserModel user = null) {
 		if (!Application.isPlaying) {
 			return value;
 		}

@@ -1115,7 +1115,7 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
     /// The alert prefab is chosen from the name of the AlertType value. For example,
     /// AlertType.Close loads "Popup/Alert_Close", so every enum value needs a matching prefab.
     /// </summary>
-    public void ShowAlert(PopupPanelType type, AlertInfo data, AlertType alertType)
+    public void ShowAlert(PopupPanelType type, AlertInfo data, AlertType alertType = AlertType.OK)
     {
         PopupPanelAnimInfo info = new PopupPanelAnimInfo();
         info.popupPanelType = typeof(Alert);
@@ -3617,7 +3617,7 @@ public class SendMessageInfo
     /// <summary>
     /// The parameter order matches the field order; eEvent may be null, and nothing here checks it.
     /// </summary>
-    public SendMessageInfo(System.Type backType_, object data_, FriendActionType actionType_, string type_, OnExitEvent eEvent)
+    public SendMessageInfo(System.Type backType_, object data_, FriendActionType actionType_, string type_, OnExitEvent eEvent = null)
     {
         backType = backType_;
         data = data_;

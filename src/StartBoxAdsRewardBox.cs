@@ -74,18 +74,18 @@ public class StartBoxAdsRewardBox : PopupPanel
         {
             if (rewardItem.item.type == SysteItemType.AddStep)
             {
-                if (rewardItem.item.subType == 1)
+                if (Equals(rewardItem.item.subType, 1))
                 {
                     _textDes.langKeyTail = "3";
                 }
-                else if (rewardItem.item.subType == 2)
+                else if (Equals(rewardItem.item.subType, 2))
                 {
                     _textDes.langKeyTail = "4";
                 }
             }
             else if (rewardItem.item.type == SysteItemType.AutoStartProp)
             {
-                if (rewardItem.item.subType == (int)AutoStartPropType.SmallPair)
+                if (Equals(rewardItem.item.subType, AutoStartPropType.SmallPair))
                 {
                     _textDes.langKeyTail = "1";
                 }

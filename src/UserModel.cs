@@ -139,9 +139,10 @@ public class UserModel
     }
 
     /// <summary>
-    /// A user read from json (SerializeToJson's output), or a new player when json is null.
+    /// A user read from json (SerializeToJson's output), or a new player when json is null; with no
+    /// arguments a new player who is not this device's (a blank map's owner, MapManager).
     /// </summary>
-    public static UserModel Create(bool currUser, MTJSONObject json, UserDataDeserializeType type)
+    public static UserModel Create(bool currUser = false, MTJSONObject json = null, UserDataDeserializeType type = UserDataDeserializeType.Local)
     {
         UserModel user = new UserModel(currUser);
         if (json == null)
@@ -335,7 +336,7 @@ public class UserModel
     /// <summary>
     /// Takes props away; false, and nothing taken, when the player has fewer than num.
     /// </summary>
-    public bool ReduceProp(PropsType type, int num, TrackGotSource source)
+    public bool ReduceProp(PropsType type, int num, TrackGotSource source = TrackGotSource.none)
     {
         return num >= 0 && ChangeCount(_props, type, -num, ModelPropKey.UserProps);
     }
@@ -514,6 +515,17 @@ public class UserModel
                     GetSkin(item.subType.ToString(), source, true);
                 }
                 break;
+        }
+    }
+
+    /// <summary>
+    /// Grants each award, with its own tracking source.
+    /// </summary>
+    public void GetAward(List<SystemAwardItem> items)
+    {
+        for (int i = 0; i < items.Count; i++)
+        {
+            GetAward(items[i], items[i] == null ? TrackGotSource.none : items[i].trackSource);
         }
     }
 
@@ -1129,7 +1141,7 @@ public class UserModel
 
     #region serialization
 
-    public MTJSONObject SerializeToJson(UserDataSerializeType type)
+    public MTJSONObject SerializeToJson(UserDataSerializeType type = UserDataSerializeType.Local)
     {
         MTJSONObject json = MTJSONObject.CreateDict();
         json.Set("devId", _devId);

@@ -158,7 +158,11 @@ public class UserModel
 
     private void InitNewUser()
     {
-        _devId = Guid.NewGuid().ToString("N");
+        _devId = NativeUtil.GetDeviceIdentifier();
+        if (string.IsNullOrEmpty(_devId))
+        {
+            _devId = Guid.NewGuid().ToString("N");
+        }
         InstallTime = (int)TimeUtil.GetUTCTimestamp();
         _cash = CommonConfig.initCash;
         EnergyStatus.Energy = EnergyStatus.MaxEnergy;

@@ -1,6 +1,6 @@
 // Stands in for UnityEngine.SceneManagement: scenes are made by builders that the host registers by name
 // (EngineHost.Scenes); loading a scene (Single) destroys the root objects of the loaded scenes but those
-// kept by DontDestroyOnLoad, then runs the builder.
+// kept by DontDestroyOnLoad, then runs the builder; the scripts then get OnLevelWasLoaded and sceneLoaded is raised.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -170,7 +170,8 @@ namespace UnityEngine.SceneManagement
                 s_ActiveHandle = saved == d.Handle || mode == LoadSceneMode.Single ? d.Handle : saved;
             }
             Time.s_LevelLoadTime = Time.s_Time;
-            if (sceneLoaded != null) sceneLoaded(scene, mode);
+            PlayerLoop.SendToAll("OnLevelWasLoaded", d.BuildIndex);
+            Messages.Raise(sceneLoaded, scene, mode);
         }
 
         internal static void DoUnload(int handle)
@@ -180,7 +181,7 @@ namespace UnityEngine.SceneManagement
             foreach (GameObject go in new Scene(handle).GetRootGameObjects()) PlayerLoop.DestroyNow(go);
             d.Loaded = false;
             s_Scenes.Remove(d);
-            if (sceneUnloaded != null) sceneUnloaded(new Scene(handle));
+            Messages.Raise(sceneUnloaded, new Scene(handle));
             if (s_ActiveHandle == handle)
             {
                 s_ActiveHandle = 0;

@@ -52,6 +52,23 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
     /// Resolves through the UIManager cache on every access rather than keeping a static field. The
     /// result is null until Awake has registered an instance.
     /// </summary>
+    private PopupPanelAutoShowHelper _autoShowHelper;
+
+    /// <summary>
+    /// The popups waiting to show by themselves, one at a time (OrderActionAutoShowPopupPanel).
+    /// </summary>
+    public PopupPanelAutoShowHelper AutoShowHelper
+    {
+        get
+        {
+            if (_autoShowHelper == null)
+            {
+                _autoShowHelper = new PopupPanelAutoShowHelper();
+            }
+            return _autoShowHelper;
+        }
+    }
+
     public static PopupPanelManager Current
     {
         get
@@ -1430,7 +1447,7 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
 	/// <summary>
 	/// PropClaimBox
 	/// </summary>
-	public void ShowPropClaimBox(PropClaimInfo data, PopupPanelWayType wayType)
+	public void ShowPropClaimBox(PropClaimInfo data, PopupPanelWayType wayType = PopupPanelWayType.Normal)
 	{
 		PopupPanelAnimInfo info = CreateDefaultPopupPanelAnimInfo<PropClaimBox>();
 		info.data = data;
@@ -1532,7 +1549,7 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
         ShowBox(info1);
     }
 
-    public void HideStartBox(LevelStartBase popup, PopupPanelWayType wayType, PopupPanelCloseType closeType, string trackV4 = "")
+    public void HideStartBox(LevelStartBase popup, PopupPanelWayType wayType = PopupPanelWayType.Normal, PopupPanelCloseType closeType = PopupPanelCloseType.Close, string trackV4 = "")
     {
         // Uses the popup's own start box type, so hiding tracks the same class it was opened as.
         PopupPanelAnimInfo info = CreateDefaultPopupPanelAnimInfo(popup.GetStartBoxType());
@@ -1747,7 +1764,7 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
     /// <summary>
     /// HideQuitGameConfirmBox
     /// </summary>
-    public void HideQuitGameConfirmBox(PopupPanel popup, PopupPanelCloseType closeType)
+    public void HideQuitGameConfirmBox(PopupPanel popup, PopupPanelCloseType closeType = PopupPanelCloseType.Close)
     {
         PopupPanelAnimInfo info = CreateDefaultPopupPanelAnimInfo<GameQuitComfirmBox>();
         info.trackV3 = (int)closeType;
@@ -1922,7 +1939,7 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
     /// <summary>
     /// HideChooseAvatarBox
     /// </summary>
-    public void HideChooseAvatarBox(PopupPanel popup, PopupPanelCloseType closeType)
+    public void HideChooseAvatarBox(PopupPanel popup, PopupPanelCloseType closeType = PopupPanelCloseType.Close)
     {
         PopupPanelAnimInfo info = CreateDefaultPopupPanelAnimInfo<ChooseAvatarBox>();
         info.trackV3 = (int)closeType;
@@ -3468,7 +3485,7 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
     /// Generic sale entry point. The main UI type decides the prefab through the mapping, and the
     /// checked items are passed to the popup as data.
     /// </summary>
-    public bool ShowPromotionUI(IGameIapItem[] payItems, Type mainUIType, string source, bool auto, bool checkIAPAvailable)
+    public bool ShowPromotionUI(IGameIapItem[] payItems, Type mainUIType, string source, bool auto = true, bool checkIAPAvailable = true)
     {
         if (payItems == null || payItems.Length == 0)
         {

@@ -38,7 +38,6 @@ public class UserModel
         Facebook,
     }
 
-    private const string PLAYER_NAME_KEY = "P0";
     private static readonly MapType[] NormalMaps = { MapType.House, MapType.Island, MapType.Downtown };
 
     private readonly bool _currUser;
@@ -47,7 +46,6 @@ public class UserModel
     private string _fbId = string.Empty;
     private string _fbName = string.Empty;
     private int _cash;
-    private int _cashBase;
     private MapType _currentMap = MapType.House;
     private MapType _lastMap = MapType.House;
     private MapType _topMap = MapType.House;
@@ -217,7 +215,7 @@ public class UserModel
 
     public string PlayerName
     {
-        get { return GetObjectName(PLAYER_NAME_KEY); }
+        get { return GetObjectName(GameConfig.PLAY_NAME_KEY); }
     }
 
     public bool SoundEnabled
@@ -247,7 +245,7 @@ public class UserModel
     }
 
     /// <summary>
-    /// The name the player gave an object of the map (the player's own under "P0"), or "" when none.
+    /// The name the player gave an object of the map (the player's own under GameConfig.PLAY_NAME_KEY), or "" when none.
     /// </summary>
     public string GetObjectName(string key)
     {
@@ -282,8 +280,8 @@ public class UserModel
     /// <summary>Coins the player owns.</summary>
     public int Cash { get { return _cash; } }
 
-    /// <summary>Coins the player has got from play (not bought), which sales compare with.</summary>
-    public int CashBase { get { return _cashBase; } }
+    /// <summary>The coins as stored, which the sales compare with their thresholds.</summary>
+    public int CashBase { get { return _cash; } }
 
     public void AddCash(int num, TrackGotSource source)
     {
@@ -292,10 +290,6 @@ public class UserModel
             return;
         }
         _cash += num;
-        if (source != TrackGotSource.IAP)
-        {
-            _cashBase += num;
-        }
         OnCashChanged();
     }
 
@@ -309,7 +303,6 @@ public class UserModel
             return false;
         }
         _cash -= num;
-        _cashBase = Math.Max(0, Math.Min(_cashBase, _cash));
         OnCashChanged();
         return true;
     }
@@ -1156,7 +1149,6 @@ public class UserModel
         json.Set("syncNum", SyncNum);
         json.Set("installTime", InstallTime);
         json.Set("cash", _cash);
-        json.Set("cashBase", _cashBase);
         json.Set("star", StarInfo.Star);
         json.Set("starInfo", StarInfo.SerializeToJson());
         json.Set("energy", EnergyStatus.SerializeToJson());
@@ -1270,7 +1262,6 @@ public class UserModel
         SyncNum = json.GetInt("syncNum", SyncNum);
         InstallTime = json.GetInt("installTime", InstallTime);
         _cash = json.GetInt("cash", _cash);
-        _cashBase = json.GetInt("cashBase", _cashBase);
 
         MTJSONObject part = json.Get("starInfo");
         if (part != null)

@@ -38,7 +38,6 @@ public class UserModel
         Facebook,
     }
 
-    private const string PLAYER_NAME_KEY = "P0";
     private static readonly MapType[] NormalMaps = { MapType.House, MapType.Island, MapType.Downtown };
 
     private readonly bool _currUser;
@@ -47,7 +46,6 @@ public class UserModel
     private string _fbId = string.Empty;
     private string _fbName = string.Empty;
     private int _cash;
-    private int _cashBase;
     private MapType _currentMap = MapType.House;
     private MapType _lastMap = MapType.House;
     private MapType _topMap = MapType.House;
@@ -139,9 +137,10 @@ public class UserModel
     }
 
     /// <summary>
-    /// A user read from json (SerializeToJson's output), or a new player when json is null.
+    /// A user read from json (SerializeToJson's output), or a new player when json is null; with no
+    /// arguments a new player who is not this device's (a blank map's owner, MapManager).
     /// </summary>
-    public static UserModel Create(bool currUser, MTJSONObject json, UserDataDeserializeType type)
+    public static UserModel Create(bool currUser = false, MTJSONObject json = null, UserDataDeserializeType type = UserDataDeserializeType.Local)
     {
         UserModel user = new UserModel(currUser);
         if (json == null)
@@ -157,7 +156,11 @@ public class UserModel
 
     private void InitNewUser()
     {
-        _devId = Guid.NewGuid().ToString("N");
+        _devId = NativeUtil.GetDeviceIdentifier();
+        if (string.IsNullOrEmpty(_devId))
+        {
+            _devId = Guid.NewGuid().ToString("N");
+        }
         InstallTime = (int)TimeUtil.GetUTCTimestamp();
         _cash = CommonConfig.initCash;
         EnergyStatus.Energy = EnergyStatus.MaxEnergy;
@@ -212,7 +215,7 @@ public class UserModel
 
     public string PlayerName
     {
-        get { return GetObjectName(PLAYER_NAME_KEY); }
+        get { return GetObjectName(GameConfig.PLAY_NAME_KEY); }
     }
 
     public bool SoundEnabled
@@ -242,7 +245,7 @@ public class UserModel
     }
 
     /// <summary>
-    /// The name the player gave an object of the map (the player's own under "P0"), or "" when none.
+    /// The name the player gave an object of the map (the player's own under GameConfig.PLAY_NAME_KEY), or "" when none.
     /// </summary>
     public string GetObjectName(string key)
     {
@@ -277,8 +280,8 @@ public class UserModel
     /// <summary>Coins the player owns.</summary>
     public int Cash { get { return _cash; } }
 
-    /// <summary>Coins the player has got from play (not bought), which sales compare with.</summary>
-    public int CashBase { get { return _cashBase; } }
+    /// <summary>The coins as stored, which the sales compare with their thresholds.</summary>
+    public int CashBase { get { return _cash; } }
 
     public void AddCash(int num, TrackGotSource source)
     {
@@ -287,10 +290,6 @@ public class UserModel
             return;
         }
         _cash += num;
-        if (source != TrackGotSource.IAP)
-        {
-            _cashBase += num;
-        }
         OnCashChanged();
     }
 
@@ -304,7 +303,6 @@ public class UserModel
             return false;
         }
         _cash -= num;
-        _cashBase = Math.Max(0, Math.Min(_cashBase, _cash));
         OnCashChanged();
         return true;
     }
@@ -335,7 +333,7 @@ public class UserModel
     /// <summary>
     /// Takes props away; false, and nothing taken, when the player has fewer than num.
     /// </summary>
-    public bool ReduceProp(PropsType type, int num, TrackGotSource source)
+    public bool ReduceProp(PropsType type, int num, TrackGotSource source = TrackGotSource.none)
     {
         return num >= 0 && ChangeCount(_props, type, -num, ModelPropKey.UserProps);
     }
@@ -514,6 +512,17 @@ public class UserModel
                     GetSkin(item.subType.ToString(), source, true);
                 }
                 break;
+        }
+    }
+
+    /// <summary>
+    /// Grants each award, with its own tracking source.
+    /// </summary>
+    public void GetAward(List<SystemAwardItem> items)
+    {
+        for (int i = 0; i < items.Count; i++)
+        {
+            GetAward(items[i], items[i] == null ? TrackGotSource.none : items[i].trackSource);
         }
     }
 
@@ -1129,7 +1138,7 @@ public class UserModel
 
     #region serialization
 
-    public MTJSONObject SerializeToJson(UserDataSerializeType type)
+    public MTJSONObject SerializeToJson(UserDataSerializeType type = UserDataSerializeType.Local)
     {
         MTJSONObject json = MTJSONObject.CreateDict();
         json.Set("devId", _devId);
@@ -1140,7 +1149,6 @@ public class UserModel
         json.Set("syncNum", SyncNum);
         json.Set("installTime", InstallTime);
         json.Set("cash", _cash);
-        json.Set("cashBase", _cashBase);
         json.Set("star", StarInfo.Star);
         json.Set("starInfo", StarInfo.SerializeToJson());
         json.Set("energy", EnergyStatus.SerializeToJson());
@@ -1254,7 +1262,6 @@ public class UserModel
         SyncNum = json.GetInt("syncNum", SyncNum);
         InstallTime = json.GetInt("installTime", InstallTime);
         _cash = json.GetInt("cash", _cash);
-        _cashBase = json.GetInt("cashBase", _cashBase);
 
         MTJSONObject part = json.Get("starInfo");
         if (part != null)

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using QuabeRex.Actions;
 
-using TaskStatus = TaskConfig.TaskStatus;
 using System;
 using UnityEngine.UI;
 

@@ -68,12 +68,12 @@ public class MapObjectItem
 
     public string SkinPath(int skin)
     {
-        return string.Format(SKIN_PATH, areaId, id, skin < 0 ? 0 : skin);
+        return string.Format(SKIN_PATH, areaId, id, skin);
     }
 
     public string CharactorSkinPath(int skin)
     {
-        return string.Format(CHARACTOR_SKIN_PATH, id, skin < 0 ? 0 : skin);
+        return string.Format(CHARACTOR_SKIN_PATH, id, skin);
     }
 
     public override string ToString()

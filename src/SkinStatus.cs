@@ -64,6 +64,23 @@ public class SkinStatus
         _user.SyncIsDirty = true;
     }
 
+    /// <summary>The skins owned, in order (of a skin group: those unlocked together).</summary>
+    public List<int> UnlockSkins
+    {
+        get { return _ownSkins; }
+    }
+
+    /// <summary>Owns the skin without marking it new.</summary>
+    public void UnlockSkin(int index, TrackGotSource source)
+    {
+        if (!_ownSkins.Contains(index))
+        {
+            _ownSkins.Add(index);
+            _ownSkins.Sort();
+            _user.SyncIsDirty = true;
+        }
+    }
+
     public bool IsNewUnlockSkin(int index)
     {
         return _newUnlockSkins.Contains(index);

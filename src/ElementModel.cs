@@ -5,10 +5,20 @@ using QuabeRex.Actions;
 using QuabeRex.Utils;
 
 public enum ElimSource {
+	None = 0,
 	RECEIVE = 1 << 0,
 	MATCH = 1 << 1,
+	Match = MATCH,
+	Side = 1 << 2,
+	Bomb = 1 << 3,
+	ColorBomb = 1 << 4,
+	FireWork = 1 << 5,
+	Lawnmower = 1 << 6,
+	Piano = 1 << 7,
 
-	ALL = 255
+	ALL = 255,
+	Broom = 1 << 8,
+	Undefined = 1 << 9,
 }
 
 public static class ElimSourceExtension {
@@ -953,7 +963,7 @@ public class ElementModel : ItemModel {
 	public string GetResPath() {
 		string str = type.ToString();
 		// A non-default level skin is appended before any direction or part suffix.
-		if(levelSkinType != levelSkinType.Default){
+		if(levelSkinType != LevelSkinType.Normal){
 			str += levelSkinType.ToString();
 		}
 		if(type == ElementType.TrainCarriage){

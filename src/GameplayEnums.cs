@@ -99,6 +99,13 @@ public enum ElementColor
 	AlternaterColor = 9,
 	MushroomColor = 10,
 	Popcorn = 11,
+	// Bounds: the plain colours are the ones below these.
+	Grey = MagicMirror,
+	Rainbow = MagicMirror,
+	Random = MagicMirror,
+	ANY = 12,
+	Waiting = 13,
+	Color = 14,
 }
 
 public enum ElementCombo

@@ -158,7 +158,7 @@ public class LevelRequirePreview : PopupPanel
         for (int i = 0; i < reqs.Count; i++)
         {
             TargetModel tm = reqs[i];
-            if (tm.type != TargetType.none)
+            if (tm.type != ItemType.None)
             {
                 validReqs.Add(tm);   
             }

@@ -437,7 +437,7 @@ public class LevelRobot : MonoBehaviour {
                 bool found = false;
                 // Only checks types below Bomb3Single; for bomb pairs the first entry is used as
                 // is.
-                if (valids[0].type < SwapableType.Bomb3Single)
+                if (valids[0].type < SwapType.Bomb3Single)
                 {
                     for (int i = 0; i < valids.Count; i++)
                     {
@@ -476,7 +476,7 @@ public class LevelRobot : MonoBehaviour {
                 {
                     int index = 0;
 
-                    if (valids[0].type < SwapableType.Bomb3Single)
+                    if (valids[0].type < SwapType.Bomb3Single)
                     {
                         index = Random.Range(0, valids.Count);
                     }

@@ -75,7 +75,7 @@ public class PopupPanelAutoShowHelper
             MailManager mm = MailManager.current;
             // data1 must hold the mail key; a null data1 throws here.
             MailData mail = mm.GetMailData(request.data1.ToString());
-            MailManager.current.ShowMailLetterPaper(mail);
+            MailManager.current.ShowMailLetterPaper(mail, true);
         }
         else if (request.panelType == PopupPanelType.CoinSaleGiftBox)
         {

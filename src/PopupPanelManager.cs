@@ -3523,6 +3523,39 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
 
     #endregion
 
+    #region Sale gift boxes
+
+    /// <summary>
+    /// The coin-sale gift box of a daily or good-neighbour sale, for the store item of the gift.
+    /// </summary>
+    public bool ShowSaleGiftBoxUI(DiamondPayItem gift, string source, bool auto = false)
+    {
+        return ShowPromotionUI(new IGameIapItem[] { GameIAPConfig.Instance.GetIAPItemById(gift.iapId) }, typeof(CoinSaleGiftBoxPop), source, auto);
+    }
+
+    /// <summary>
+    /// The coin-sale gift box of a feature sale, for the store item of the gift.
+    /// </summary>
+    public bool ShowSaleFeatureGiftBoxUI(DiamondPayItem gift, string source, bool auto = false)
+    {
+        return ShowPromotionUI(new IGameIapItem[] { GameIAPConfig.Instance.GetIAPItemById(gift.iapId) }, typeof(CoinSaleFeatureGiftBoxPop), source, auto);
+    }
+
+    #endregion
+
+    #region ChristmasEventBox
+
+    public void ShowChristmasEventBox(TrackChristmasPanelShowSource source)
+    {
+        PopupPanelAnimInfo info = CreateDefaultPopupPanelAnimInfo<ChristmasShop>();
+        info.trackV1 = PopupPanelType.ChristmasEventBox;
+        info.url = "Popup/ChristmasEventBox";
+        info.trackV4 = source.ToString();
+        ShowBox(info);
+    }
+
+    #endregion
+
     #region Monkey Box Sale
 
     public void ShowMonkeyBoxSaleGiftView(MonkeyBoxSaleGiftView.MonkeyBoxSaleGiftViewParams data)

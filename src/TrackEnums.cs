@@ -137,6 +137,9 @@ public enum HopEnvStatus
     HalloweenMap = 9,
     TimeLimitedDecorHousesList = 10,
     TimeLimitedDecorMap = 11,
+    Preview = 12,
+    TimeLimitedDecorUIMap = 13,
+    TimeLimitedDecorUIMapDebugTestMap = 14,
 }
 
 public enum DailyBonusEnumsFileEnum

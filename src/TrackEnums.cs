@@ -17,6 +17,8 @@ public enum GameResult
     Pass = 0,
     Fail = 1,
     Quit = 2,
+    /// <summary>The same value as Pass, under the name that the map's feedback and the replay read.</summary>
+    Win = Pass,
 }
 
 
@@ -351,6 +353,8 @@ public enum GetFunctionStatusType
 	/// Length (3) follows the last real member and stands for no function itself.
 	/// </summary>
 	Length = 3,
+	/// <summary>The same bound as Length, under the name GameServerHelper reads.</summary>
+	FunctionOverflowRecordMax = Length,
 }
 
 public enum DataModelPriority
@@ -422,5 +426,6 @@ public enum IOrderActionType
 	ValentineDailyAward = 20,
 	ValentineDailyColdDownAward = 21,
 	SpringTreeController = 22,
-	End = 23,
+	AutoShowPopupPanel = 23,
+	End = 24,
 }

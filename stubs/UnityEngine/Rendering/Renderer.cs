@@ -92,7 +92,6 @@ namespace UnityEngine
     {
         public float startWidth { get; set; }
         public float endWidth { get; set; }
-        public float time { get; set; }
         public void Clear() { }
     }
 

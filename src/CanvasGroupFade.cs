@@ -22,7 +22,7 @@ public class CanvasGroupFade : MonoBehaviour
     private float _endTime = 0;
     private Action _actionCallBack;
 
-    public void FadeInAnim(Action actionCallBack)
+    public void FadeInAnim(Action actionCallBack = null)
     {
         if (canvasGroup != null)
         {
@@ -37,7 +37,7 @@ public class CanvasGroupFade : MonoBehaviour
         }
     }
 
-    public void FadeOutAnim(Action actionCallBack)
+    public void FadeOutAnim(Action actionCallBack = null)
     {
         if (canvasGroup != null)
         {

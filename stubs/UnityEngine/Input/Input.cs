@@ -18,7 +18,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
@@ -77,7 +76,7 @@ namespace UnityEngine
             s_Up[0] = phase == TouchPhase.Ended;
             s_Held[0] = phase != TouchPhase.Ended;
             s_Touches.Clear();
-            s_Touches.Add(new Touch { fingerId = 0, position = position, deltaPosition = delta, phase = phase });
+            s_Touches.Add(new Touch { position = position, deltaPosition = delta, phase = phase });
         }
 
         /// <summary>No finger down: what a frame after the pointer was lifted sees.</summary>

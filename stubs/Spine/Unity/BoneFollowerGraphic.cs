@@ -9,6 +9,13 @@ namespace Spine.Unity
         public SkeletonGraphic skeletonGraphic;
         public string boneName;
 
+        // Follows the named bone from now on; false when there is no skeleton to take it from.
+        public bool SetBone(string name)
+        {
+            boneName = name;
+            return skeletonGraphic != null && skeletonGraphic.Skeleton != null;
+        }
+
         public void LateUpdate()
         {
             if (skeletonGraphic != null)

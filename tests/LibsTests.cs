@@ -124,4 +124,19 @@ public class LibsTests
         Assert.Equal(1f / 3f, percents[1], 3);
         Assert.Equal(1f, percents[2], 4);
     }
+
+    [Fact]
+    public void ArabicTextIsJoinedAndLaidRightToLeft()
+    {
+        GameObject label = new GameObject("label");
+        TextMesh mesh = label.AddComponent<TextMesh>();
+        // Seen, lam, alef, meem, then digits: seen joins the lam-alef ligature, alef does not join
+        // the meem after it, and the digits keep their order.
+        mesh.text = "\u0633\u0644\u0627\u0645 12";
+        label.AddComponent<Arabic_TextMesh>();
+
+        Frames.Run(1);
+
+        Assert.Equal("12 \uFEE1\uFEFC\uFEB3", mesh.text);
+    }
 }

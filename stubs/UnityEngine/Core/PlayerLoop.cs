@@ -71,7 +71,15 @@ namespace UnityEngine
         // Makes the component without waking it: Instantiate and the scene builders wake what they made at the end.
         internal static Component AddComponentRaw(GameObject go, Type type)
         {
-            Component c = (Component)Activator.CreateInstance(type, true);
+            Component c;
+            try { c = (Component)Activator.CreateInstance(type, true); }
+            catch (System.Reflection.TargetInvocationException e)
+            {
+                // Unity logs a script's throwing constructor and keeps the component
+                Debug.LogException(e.InnerException ?? e);
+                c = (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+                if (c is Behaviour) ((Behaviour)c).m_Enabled = true;
+            }
             c.m_GameObject = go;
             go.m_Components.Add(c);
             if (c is MonoBehaviour && !go.m_IsAsset) s_Behaviours.Add((MonoBehaviour)c);
@@ -441,9 +449,14 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
 
-        // Forgets every object, scene, timer and queued operation (between tests).
+        // Forgets every object (stale references then equal null), scene, timer and queued operation (between tests).
         internal static void Reset()
         {
+            foreach (GameObject go in s_All.ToArray())
+            {
+                foreach (Component c in go.m_Components) c.m_Destroyed = true;
+                go.m_Destroyed = true;
+            }
             s_Roots.Clear(); s_AssetRoots.Clear(); s_All.Clear(); s_Behaviours.Clear(); s_Deferred.Clear();
             s_Destroys.Clear(); s_SceneOps.Clear(); s_FinishNext.Clear(); s_OpenedUrls.Clear();
             s_DeferDepth = 0; s_AssetDepth = 0; s_QuitRequested = false;

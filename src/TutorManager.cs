@@ -73,10 +73,14 @@ public partial class TutorManager : Singleton<TutorManager>
     /// <summary>Reads the tutorials of the config (called when the configs are loaded).</summary>
     public void InitConfig()
     {
+        ReadConfig(GameConfig.Instance.GetConfig(CONFIG_NAME));
+    }
+
+    private void ReadConfig(MTJSONObject conf)
+    {
         _groups.Clear();
         levelSceneElementTypeDict.Clear();
         levelSceneElementTypeLvDict.Clear();
-        MTJSONObject conf = GameConfig.Instance.GetConfig(CONFIG_NAME);
         MTJSONObject tutors = conf != null ? conf.Get("tutors") : null;
         if (tutors == null || !tutors.isList)
         {

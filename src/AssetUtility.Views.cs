@@ -1,10 +1,13 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The members of AssetUtility that take the game's own view and prop types.
 /// </summary>
 public static partial class AssetUtility
 {
+    public const string REWARD_ITEM_PREFAB = "UI/RewardItem";
+
     public static ComboAnim CreateComboAnim()
     {
         return InstantiateComponent<ComboAnim>("Level/Grid/ComboAnim");
@@ -18,5 +21,33 @@ public static partial class AssetUtility
     public static Sprite CreateStartPropImage(StartPropType type)
     {
         return LoadSprite("Icons/StartProps/" + type);
+    }
+
+    /// <summary>The icon of a system item (coins, props, skins …), by its system id.</summary>
+    public static Sprite CreateSystemItem(SysteItemType type, object subType)
+    {
+        return LoadSprite("Icons/SystemItem/" + UserModel.GetSystemId(type, subType));
+    }
+
+    /// <summary>A reward under parent: the reward item prefab with the item's icon and amount.</summary>
+    public static GameObject CreateRewardItem(SystemAwardItem item, Transform parent)
+    {
+        GameObject go = InstantiatePrefab(REWARD_ITEM_PREFAB, false);
+        if (go == null)
+        {
+            return null;
+        }
+        go.transform.SetParent(parent, false);
+        Image icon = go.GetComponentInChildren<Image>();
+        if (icon != null)
+        {
+            icon.sprite = CreateSystemItem(item.type, item.subType);
+        }
+        Text num = go.GetComponentInChildren<Text>();
+        if (num != null)
+        {
+            num.text = item.numToString();
+        }
+        return go;
     }
 }

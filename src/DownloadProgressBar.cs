@@ -37,7 +37,7 @@ public class DownloadProgressBar : MonoBehaviour
     /// </summary>
     /// <param name="value">进度</param>
     /// <param name="playAnim">动画</param>
-    public void Refresh(float value, bool playAnim)
+    public void Refresh(float value, bool playAnim = false)
     {
         _playAnim = playAnim;
 

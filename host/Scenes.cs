@@ -1,0 +1,200 @@
+// The scene builders: the root objects of each scene, with the components that the game's code finds
+// there (statics set in Awake, FindObjectOfType, Camera.main, the canvases) and that nothing else makes.
+// The game's own types are added by name, so a scene holds what builds now and more as parts land;
+// a type that is not in the build is said once a scene load.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using EngineHost;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+    internal static partial class SceneSetup
+    {
+        static partial void Register()
+        {
+            Scenes.Register("LauncherScene", BuildLauncherScene);
+            Scenes.Register("LoadingScene", BuildLoadingScene);
+            Scenes.Register("MapScene", BuildMapScene);
+            Scenes.Register("LevelScene", BuildLevelScene);
+            Scenes.Register("LevelEditorScene", BuildLevelEditorScene);
+        }
+
+        // The launcher's camera (GameManager.GotoMapScene turns Camera.main off when it leaves), the launch
+        // screen (Launcher with its progress bar and tips), the popups' manager, the loading screen and
+        // the services that live for the whole run (they keep themselves with DontDestroyOnLoad).
+        private static void BuildLauncherScene()
+        {
+            MainCamera("Main Camera");
+            EventSystemObject();
+            GameObject ui = UICanvas("UI");
+            Child(ui, "Launcher", "Launcher");
+            Child(ui, "PopupPanelManager", "PopupPanelManager");
+            Child(ui, "ConnectingServerCanvas", "ConnectingServerCanvas");
+            Child(ui, "TutorialManager", "TutorialManager");
+            Root("LoadingTips", typeof(Canvas).FullName, "LoadingTips");
+            Root("HopVideoAds", "HopVideoAds");
+            Root("HopHelpshift", "HopHelpshift");
+        }
+
+        // The script that loads the scene GameManager goes to behind the loading screen.
+        private static void BuildLoadingScene()
+        {
+            MainCamera("Main Camera");
+            Root("LoadingScene", "LoadingScene");
+        }
+
+        // HopEnvController with its map camera (the main camera of the map) and its two canvases; the
+        // map UI under the UI canvas.
+        private static void BuildMapScene()
+        {
+            GameObject camera = MainCamera("MapCamera");
+            Component mapCamera = Add(camera, "MapCamera");
+            EventSystemObject();
+            GameObject ui = UICanvas("UI");
+            GameObject overlay = UICanvas("UIOverlay");
+            Child(ui, "UserInfo", "UserInfo");
+            Child(ui, "TutorialManager", "TutorialManager");
+            Child(ui, "SettingsBar", "SettingsBar");
+            Child(ui, "FullScreenMaskForCutscene", "FullScreenMaskForCutscene");
+            Child(ui, "MapUIMailButton", "MapUIMailButton");
+            Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
+            GameObject info = Child(ui, "MapUIInfo", "MapUIInfo");
+            GameObject normal = Child(info, "MapUINormal", "MapUINormal");
+            Component infoComponent = Find(info, "MapUIInfo");
+            Component normalComponent = Find(normal, "MapUINormal");
+            if (infoComponent != null && normalComponent != null)
+            {
+                Array uis = Array.CreateInstance(normalComponent.GetType().BaseType, 1);
+                uis.SetValue(normalComponent, 0);
+                Set(infoComponent, "mapUIs", uis);
+            }
+            GameObject env = Root("HopEnvController", "HopEnvController");
+            Component hop = Find(env, "HopEnvController");
+            Set(hop, "mapCamera", mapCamera);
+            Set(hop, "uiRoot", ui.GetComponent<Canvas>());
+            Set(hop, "uiOverlayRoot", overlay.GetComponent<Canvas>());
+        }
+
+        // LevelController (the board) with the level's camera and UI.
+        private static void BuildLevelScene()
+        {
+            MainCamera("Main Camera");
+            EventSystemObject();
+            GameObject ui = UICanvas("UI");
+            Child(ui, "UserInfo", "UserInfo");
+            Child(ui, "TutorialManager", "TutorialManager");
+            Root("LevelController", "LevelController");
+        }
+
+        // LevelEditorController and the editor's panels.
+        private static void BuildLevelEditorScene()
+        {
+            MainCamera("Main Camera");
+            EventSystemObject();
+            GameObject ui = UICanvas("UI");
+            Child(ui, "TutorialManager", "TutorialManager");
+            foreach (string panel in new[] { "PropertyViewManager", "LECellViewManager", "LELevelConfigPanel", "LELevelSeedPanel",
+                "LELevelListPanel", "LELevelSaveForPanel", "LECommonInputPanel", "LEAlertPanel", "LEWaitingPanel",
+                "LETakePhotoForGrid", "LELoginAndVersionSelect" })
+                Child(ui, panel, panel);
+            Root("LevelEditorController", "LevelEditorController");
+        }
+
+        // ---- helpers ----
+
+        private static GameObject MainCamera(string name)
+        {
+            GameObject go = new GameObject(name);
+            go.tag = "MainCamera";
+            go.AddComponent<Camera>();
+            return go;
+        }
+
+        private static void EventSystemObject()
+        {
+            GameObject go = new GameObject("EventSystem");
+            go.AddComponent<EventSystem>();
+            go.AddComponent<StandaloneInputModule>();
+        }
+
+        private static GameObject UICanvas(string name)
+        {
+            GameObject go = new GameObject(name, typeof(RectTransform));
+            go.AddComponent<Canvas>();
+            go.AddComponent<CanvasScaler>();
+            go.AddComponent<GraphicRaycaster>();
+            return go;
+        }
+
+        private static GameObject Root(string name, params string[] types)
+        {
+            GameObject go = new GameObject(name, typeof(RectTransform));
+            foreach (string t in types) Add(go, t);
+            return go;
+        }
+
+        private static GameObject Child(GameObject parent, string name, params string[] types)
+        {
+            GameObject go = Root(name, types);
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        private static Component Add(GameObject go, string typeName)
+        {
+            Type t = TypeNamed(typeName);
+            if (t == null)
+            {
+                Console.WriteLine("scene " + go.name + ": no type " + typeName + " in the build");
+                return null;
+            }
+            return go.AddComponent(t);
+        }
+
+        private static Component Find(GameObject go, string typeName)
+        {
+            Type t = TypeNamed(typeName);
+            return t == null ? null : go.GetComponent(t);
+        }
+
+        // Sets a field as the scene file would (before Awake: the scene's scripts wake after the build).
+        private static void Set(Component c, string field, object value)
+        {
+            if (c == null || value == null) return;
+            for (Type t = c.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f != null && f.FieldType.IsInstanceOfType(value))
+                {
+                    f.SetValue(c, value);
+                    return;
+                }
+            }
+            Console.WriteLine("scene: " + c.GetType().Name + " has no field " + field + " of " + value.GetType().Name);
+        }
+
+        private static Dictionary<string, Type> s_Types;
+
+        // A component type of the game (any namespace) or of the engine stand-in, by its name.
+        private static Type TypeNamed(string name)
+        {
+            if (s_Types == null)
+            {
+                s_Types = new Dictionary<string, Type>();
+                foreach (Assembly a in new[] { typeof(QuabeRex.EventManager).Assembly, typeof(Component).Assembly })
+                    foreach (Type t in a.GetTypes())
+                        if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition)
+                        {
+                            if (!s_Types.ContainsKey(t.Name)) s_Types[t.Name] = t;
+                            s_Types[t.FullName] = t;
+                        }
+            }
+            Type found;
+            return s_Types.TryGetValue(name, out found) ? found : null;
+        }
+    }
+}

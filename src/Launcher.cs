@@ -1,0 +1,69 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The start script of LauncherScene: shows the launch progress and the loading tips while
+/// GameManager launches, then loads MapScene under the launcher and goes into the map.
+/// </summary>
+public class Launcher : MonoBehaviour
+{
+    public static Launcher instance;
+
+    /// <summary>True while the launcher scene is up; GameManager shows notices over it once launched.</summary>
+    public static bool active;
+
+    public DownloadProgressBar downloadProgressBar;
+    public RandomLoadingTips _randomLoadingTips;
+
+    void Awake()
+    {
+        instance = this;
+        active = true;
+    }
+
+    void Start()
+    {
+        // Back from the game (GotoLauncherScene) the launch is done already and LaunchComplete does not fire again.
+        if (GameManager.Instance.isLaunched)
+        {
+            StartCoroutine(EnterMap());
+            return;
+        }
+        GameManager.Instance.LaunchComplete += OnLaunchComplete;
+        GameManager.Instance.Launch();
+    }
+
+    void OnLaunchComplete()
+    {
+        GameManager.Instance.LaunchComplete -= OnLaunchComplete;
+        StartCoroutine(EnterMap());
+    }
+
+    /// <summary>
+    /// MapScene loads beside the launcher; its HopEnvController loads the map and makes MapScene
+    /// the active scene when done. GotoMapScene then shows the map and unloads the launcher.
+    /// </summary>
+    IEnumerator EnterMap()
+    {
+        yield return SceneManager.LoadSceneAsync(SceneType.MapScene.ToString(), LoadSceneMode.Additive);
+        while (SceneManager.GetActiveScene().name != SceneType.MapScene.ToString())
+        {
+            yield return null;
+        }
+        GameManager.Instance.GotoMapScene(TrackChangeMapActionType.FreshScene);
+    }
+
+    void OnDestroy()
+    {
+        if (GameManager.IsInstantiated)
+        {
+            GameManager.Instance.LaunchComplete -= OnLaunchComplete;
+        }
+        if (instance == this)
+        {
+            instance = null;
+            active = false;
+        }
+    }
+}

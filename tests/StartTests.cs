@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using EngineHost;
+using Xunit;
+
+public class StartTests
+{
+    // The host's launch: LauncherScene, GameManager.Launch through GameConfig.Load, InitUser and InitGame, then the map.
+    private static void Launch()
+    {
+        Player.Reset();
+        Host.SceneSetup.RegisterAll();
+        Scenes.Load("LauncherScene");
+        Frames.Run(600);
+    }
+
+    [Fact]
+    public void LaunchOnEmptySaveFolderEntersMapAsNewUserAndNextStartIsSameUser()
+    {
+        string saveDir = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(saveDir);
+        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
+        try
+        {
+            Launch();
+            Assert.Equal("MapScene", Scenes.ActiveName);
+            Assert.True(GameManager.Instance.isMapScene());
+            Assert.True(GameManager.Instance.NewInstallUser);
+            Assert.Equal(1, GameManager.Instance.User.LevelStatus.Level);
+            string devId = GameManager.Instance.User.devId;
+            Player.Quit();
+            Assert.True(File.Exists(Path.Combine(saveDir, "user.db")));
+
+            Launch();
+            Assert.Equal("MapScene", Scenes.ActiveName);
+            Assert.False(GameManager.Instance.NewInstallUser);
+            Assert.Equal(devId, GameManager.Instance.User.devId);
+        }
+        finally
+        {
+            Player.Reset();
+            Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
+            Directory.Delete(saveDir, true);
+        }
+    }
+}

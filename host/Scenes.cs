@@ -36,8 +36,12 @@ namespace Host
             Child(ui, "ConnectingServerCanvas", "ConnectingServerCanvas");
             Child(ui, "TutorialManager", "TutorialManager");
             Root("LoadingTips", typeof(Canvas).FullName, "LoadingTips");
-            Root("HopVideoAds", "HopVideoAds");
-            Root("HopHelpshift", "HopHelpshift");
+            // HopVideoAds and HopHelpshift keep their object for the whole run, and with it the pools,
+            // which LoadingScene fills for each scene (not found there otherwise).
+            GameObject global = Root("Global", "HopVideoAds", "HopHelpshift");
+            GameObject pools = Child(global, "Pools");
+            if (TypeNamed("HopPoolsManager") != null) Add(pools, "HopPoolsManager");
+            else Add(pools, "GameObjectPoolManager");
         }
 
         // The script that loads the scene GameManager goes to behind the loading screen.

@@ -112,24 +112,12 @@ public class AreaConfig
         itemDic.Clear();
         mapEntrance.Clear();
 
-        Dictionary<string, MTJSONObject> data = null;
-        if (loadFormConfFile)
+        MTJSONObject rows = ConfigTableUtil.ReadRows(CONFIG_NAME, loadFormConfFile);
+        if (rows == null)
         {
-            var json = MTJSON.Deserialize(FileUtil.ReadAllText(GameConfig.GetEditorConfigPath(CONFIG_NAME)), true);
-            data = json == null ? null : json.dict;
-        }
-        else
-        {
-            data = GameConfig.GetConfigCompeleteScene(CONFIG_NAME);
-        }
-        if (data == null || data.Count == 0)
-        {
-            MTDebug.LogError("[AreaConfig] Init Config is null");
             return;
         }
-        var root = data.GetEnumerator();
-        root.MoveNext();
-        foreach (var pair in root.Current.Value.dict)
+        foreach (var pair in rows.dict)
         {
             MTJSONObject json = pair.Value;
             AreaItem item = new AreaItem(pair.Key);

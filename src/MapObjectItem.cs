@@ -10,7 +10,6 @@ using System.Collections.Generic;
 public class MapObjectItem
 {
     private const string SKIN_PATH = "Assets/Art/AbResources/Map/{0}/{1}_{2}.prefab";
-    private const string CHARACTOR_SKIN_PATH = "Assets/Art/AbResources/Charactor/{0}_{1}.prefab";
 
     public string id;
     public bool special;
@@ -71,9 +70,10 @@ public class MapObjectItem
         return string.Format(SKIN_PATH, areaId, id, skin);
     }
 
+    /// <summary>The model prefab of a character's skin (CharactorModelPath).</summary>
     public string CharactorSkinPath(int skin)
     {
-        return string.Format(CHARACTOR_SKIN_PATH, id, skin);
+        return CharactorModelPath.Current.GetPath(id, skin);
     }
 
     public override string ToString()

@@ -121,43 +121,27 @@ public class TaskConfig
         _effectItems.Clear();
         _groups.Clear();
 
-        Dictionary<string, MTJSONObject> data = null;
-        if (loadFormConfFile)
+        MTJSONObject rows = ConfigTableUtil.ReadRows(CONFIG_NAME, loadFormConfFile);
+        if (rows == null)
         {
-            var json = MTJSON.Deserialize(FileUtil.ReadAllText(GameConfig.GetEditorConfigPath(CONFIG_NAME)), true);
-            data = json == null ? null : json.dict;
-        }
-        else
-        {
-            data = GameConfig.GetConfigCompeleteScene(CONFIG_NAME);
-        }
-        if (data == null || data.Count == 0)
-        {
-            MTDebug.LogError("[TaskConfig] Init Config is null");
             return;
         }
-        if (data.Count != 1)
-        {
-            MTDebug.LogError("[TaskConfig] Init Config should has only one object.");
-        }
-        var root = data.GetEnumerator();
-        root.MoveNext();
         var groupPres = new Dictionary<string, string>();
-        foreach (var pair in root.Current.Value.dict)
+        foreach (var pair in rows.dict)
         {
             MTJSONObject json = pair.Value;
             TaskItem item = new TaskItem(pair.Key);
-            item.activeTaskArr.AddRange(ReadStrings(json, KeyTaskConfigEnum.active));
+            item.activeTaskArr.AddRange(ConfigTableUtil.ReadStrings(json, KeyTaskConfigEnum.active.ToString(), true));
             item.icon = json.GetString(KeyTaskConfigEnum.icon.ToString(), string.Empty);
             item.starCost = json.GetInt(KeyTaskConfigEnum.star.ToString());
             item.buildTime = json.GetLong(KeyTaskConfigEnum.buildTime.ToString());
             item.buildFree = json.GetBool(KeyTaskConfigEnum.buildFree.ToString());
             item.sBuildCutsceneId = json.GetString(KeyTaskConfigEnum.sBuildCSID.ToString(), string.Empty);
             item.eBuildCutsceneId = json.GetString(KeyTaskConfigEnum.eBuildCSID.ToString(), string.Empty);
-            item.localMailWhenFinish = ReadStrings(json, KeyTaskConfigEnum.localMailWhenFinish).ToArray();
+            item.localMailWhenFinish = ConfigTableUtil.ReadStrings(json, KeyTaskConfigEnum.localMailWhenFinish.ToString(), true).ToArray();
             item.areaId = json.GetString(KeyTaskConfigEnum.areaId.ToString(), string.Empty);
-            item.UnLockCharactors = ReadStrings(json, KeyTaskConfigEnum.unLockCharactor).ToArray();
-            item.UnlockFunFacts = ReadStrings(json, KeyTaskConfigEnum.unLockFunFact).ToArray();
+            item.UnLockCharactors = ConfigTableUtil.ReadStrings(json, KeyTaskConfigEnum.unLockCharactor.ToString(), true).ToArray();
+            item.UnlockFunFacts = ConfigTableUtil.ReadStrings(json, KeyTaskConfigEnum.unLockFunFact.ToString(), true).ToArray();
             string groupPre = json.GetString(KeyTaskConfigEnum.groupPre.ToString(), string.Empty);
             if (!string.IsNullOrEmpty(groupPre))
             {
@@ -213,31 +197,5 @@ public class TaskConfig
             }
             _groups.Add(item.id, group);
         }
-    }
-
-    /// <summary>A column holding one id, a list of ids, or nothing; empty ids are left out.</summary>
-    private static List<string> ReadStrings(MTJSONObject json, KeyTaskConfigEnum key)
-    {
-        var result = new List<string>();
-        MTJSONObject value = json.Get(key.ToString());
-        if (value == null || value.isNull)
-        {
-            return result;
-        }
-        if (value.isList)
-        {
-            foreach (var entry in value.list)
-            {
-                if (entry != null && !string.IsNullOrEmpty(entry.s))
-                {
-                    result.Add(entry.s);
-                }
-            }
-        }
-        else if (!string.IsNullOrEmpty(value.s))
-        {
-            result.Add(value.s);
-        }
-        return result;
     }
 }

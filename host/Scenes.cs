@@ -33,7 +33,7 @@ namespace Host
             GameObject ui = UICanvas("UI");
             Child(ui, "Launcher", "Launcher");
             Child(ui, "PopupPanelManager", "PopupPanelManager");
-            Child(ui, "ConnectingServerCanvas", "ConnectingServerCanvas");
+            Child(ui, "ConnectingServerCanvas", typeof(CanvasGroup).FullName, "CanvasGroupFade", "ConnectingServerCanvas");
             Child(ui, "TutorialManager", "TutorialManager");
             Root("LoadingTips", typeof(Canvas).FullName, "LoadingTips");
             // HopVideoAds and HopHelpshift keep their object for the whole run, and with it the pools,
@@ -83,10 +83,10 @@ namespace Host
             Set(hop, "uiOverlayRoot", overlay.GetComponent<Canvas>());
         }
 
-        // LevelController (the board) with the level's camera and UI.
+        // LevelController (the board) with the level's camera (its CameraAdapter gives the design size) and UI.
         private static void BuildLevelScene()
         {
-            MainCamera("Main Camera");
+            Add(MainCamera("Main Camera"), "CameraAdapter");
             EventSystemObject();
             GameObject ui = UICanvas("UI");
             Child(ui, "UserInfo", "UserInfo");

@@ -1,0 +1,6 @@
+/// <summary>
+/// Main box of the baking event.
+/// </summary>
+public class BakeActivityMainUI : PopupPanel
+{
+}

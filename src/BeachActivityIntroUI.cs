@@ -1,0 +1,6 @@
+/// <summary>
+/// Intro box shown when the beach event opens.
+/// </summary>
+public class BeachActivityIntroUI : PopupPanel
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Purchase box of the Thanksgiving gift set.
+/// </summary>
+public class ThanksGivingSaleActivityMainUI : PopupPanel
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Main box of the toy-car race (ToyCarRacing_Main).
+/// </summary>
+public class ToyCarRacingActivityMainUI : PopupPanel
+{
+}

@@ -1,0 +1,170 @@
+using System;
+using QuabeRex.Utils;
+
+/// <summary>
+/// Controller for the beach branch-level event: levels of its own group played in a row with
+/// three shovels (attempts). A level started spends a shovel, a win gives it back and counts one
+/// more win in a row; spending the last shovel loses the run. The reward stages are reached at
+/// REWARD_LEVELS wins.
+/// </summary>
+public class BeachActivityController : ActivityController
+{
+    public const int MAX_ENERGY_COUNT = 3;
+
+    /// <summary>Wins in a row at which the reward stages are reached.</summary>
+    public static readonly int[] REWARD_LEVELS = new int[] { 3, 7 };
+
+    public const string ENTRY_PATH = "Assets/Art/AbResources/Activity/BeachPartyEvent/BeachPartyEntry.prefab";
+
+    private BeachActivityUserModel _userModel = new BeachActivityUserModel();
+
+    /// <summary>Wins in a row when the level in play started; -1 outside a level.</summary>
+    public int winCountBeforeLevel = -1;
+
+    private int _energyLeftBeforeLevel = -1;
+
+    protected override string[] GetDownloadResNames()
+    {
+        return new string[] { "beachpartyevent.ab" };
+    }
+
+    public override ActivityType GetActivityType()
+    {
+        return ActivityType.BranchLevelEvent;
+    }
+
+    public override string GetActivityName()
+    {
+        return "海滩连关活动";
+    }
+
+    public override ActivityUserModel GetUserModel()
+    {
+        return _userModel;
+    }
+
+    public override Type GetEntryType { get { return null; } }
+
+    public override string GetEntryPrefabPath { get { return ENTRY_PATH; } }
+
+    public override bool ContainsMapEntry()
+    {
+        return false;
+    }
+
+    protected override void OnInited()
+    {
+        winCountBeforeLevel = -1;
+        _energyLeftBeforeLevel = -1;
+    }
+
+    public override bool IsLevelTypeAvailable(LevelStatus levelStatus)
+    {
+        return levelStatus.IsBeachActivityLevel();
+    }
+
+    /// <summary>
+    /// Shovels left; in a level, the count before the level took its shovel.
+    /// </summary>
+    public int GetCurEnergy(bool isPlayingLevel)
+    {
+        if (isPlayingLevel)
+        {
+            return _energyLeftBeforeLevel;
+        }
+        return _userModel.energyLeft;
+    }
+
+    protected override void OnLevelStarted(LevelStatus levelStatus)
+    {
+        if (IsCanGetAwardsInLevel(levelStatus))
+        {
+            winCountBeforeLevel = _userModel.winCount;
+            _energyLeftBeforeLevel = _userModel.energyLeft;
+            _userModel.energyLeft--;
+            if (_userModel.energyLeft <= 0)
+            {
+                _userModel.energyLeft = 0;
+                _userModel.winCount = 0;
+            }
+        }
+    }
+
+    protected override void OnLevelWined(LevelStatus levelStatus)
+    {
+        if (IsCanGetAwardsInLevel(levelStatus))
+        {
+            _userModel.winCount = winCountBeforeLevel + 1;
+            _userModel.energyLeft = _energyLeftBeforeLevel;
+            if (_userModel.winCount > _userModel.maxWinCount)
+            {
+                _userModel.maxWinCount = _userModel.winCount;
+            }
+            for (int i = _userModel.rewardStatus; i < REWARD_LEVELS.Length; i++)
+            {
+                if (_userModel.winCount >= REWARD_LEVELS[i])
+                {
+                    _userModel.rewardStatus = i + 1;
+                }
+            }
+            if (_userModel.rewardStatus >= REWARD_LEVELS.Length)
+            {
+                _userModel.isCompleted = true;
+            }
+        }
+    }
+
+    public override void OnLevelLeavedWithoutMove(LevelStatus levelStatus)
+    {
+        if (IsCanGetAwardsInLevel(levelStatus))
+        {
+            // Leaving without a move gives the shovel and the run back.
+            _userModel.winCount = winCountBeforeLevel;
+            _userModel.energyLeft = _energyLeftBeforeLevel;
+        }
+    }
+
+    public override void OnLevelCompleted(LevelStatus levelStatus)
+    {
+        if (IsCanGetAwardsInLevel(levelStatus))
+        {
+            winCountBeforeLevel = -1;
+            _energyLeftBeforeLevel = -1;
+        }
+    }
+
+    /// <summary>
+    /// Marks the opening done and shows the intro once, on the main map, when the event starts.
+    /// </summary>
+    public override bool CheckActBeginBlockMapSceneAutoShow(MapType maptype)
+    {
+        if (GameManager.Instance.IsActiveMainMapScene() && GetPeriod() == ActivityPeriod.Started)
+        {
+            if (!_userModel.isOpenCutsceneTriggered || !_userModel.isOpenCutsceneFinished)
+            {
+                _userModel.isOpenCutsceneTriggered = true;
+                _userModel.isOpenCutsceneFinished = true;
+                RefreshResidentElements();
+                if (PopupPanelManager.Current != null)
+                {
+                    PopupPanelManager.Current.ShowBeachActivityIntroUI();
+                    return true;
+                }
+            }
+        }
+        return false;
+    }
+
+    protected override bool GetIsCanClose()
+    {
+        return _userModel.isCompleted || _userModel.timeLeft <= 0;
+    }
+
+    /// <summary>
+    /// Runs after the event has closed (see ClosedActivityMail).
+    /// </summary>
+    public static void DelayOption()
+    {
+        ClosedActivityMail.CopySentFlag(ActivityType.BranchLevelEvent);
+    }
+}

@@ -80,7 +80,12 @@ public class OpenGiftView : PopupPanel
         _allShownTime = 0f;
         for (int i = 0; i < count; i++)
         {
-            SystemAwardItemView item = AssetUtility.CreateSystemAwardItemView(_data.itemPrefabPath);
+            GameObject made = AssetUtility.CreateSystemAwardItemView(_data.itemPrefabPath);
+            SystemAwardItemView item = made == null ? null : made.GetComponent<SystemAwardItemView>();
+            if (item == null)
+            {
+                continue;
+            }
             item.transform.SetParent(_itemsRoot, false);
             item.UpdateView(_data.rewards[i]);
             item.gameObject.SetActive(false);

@@ -10,7 +10,7 @@ public class AdditionModel : ItemModel
         /// Only Tiles, IceLayer and RedCarpet are built here. Every other type, Honey included,
         /// returns null.
         /// </summary>
-        public static AdditionModel Create(AdditionType type, int hp, int rowSpan = 1, int colSpan = 1)
+        public static AdditionModel Create(AdditionType type, int hp = 1, int rowSpan = 1, int colSpan = 1)
         {
             AdditionModel am = null;
             switch (type)

@@ -26,6 +26,8 @@ public class CellModel
     private CellReceiveMode _receiveMode = CellReceiveMode.Allowable;
     private int _dropLockers;
     private int _recieveLockers;
+    private bool _dropHeld;
+    private bool _recieveHeld;
 
     private Vector2 _rawDirection;
     private List<CellModel> _canBeCrossedCells;
@@ -147,6 +149,7 @@ public class CellModel
     public ObstacleModel obstacle
     {
         get { return _obstacle; }
+        set { _obstacle = value; }
     }
 
     public AdditionModel addition
@@ -169,6 +172,7 @@ public class CellModel
     public RoadNodeModel roadNodeModel
     {
         get { return _roadNodeModel; }
+        set { _roadNodeModel = value; }
     }
 
     public CurtainModel Curtain
@@ -461,6 +465,35 @@ public class CellModel
         }
     }
 
+    /// <summary>How soon a bomb in the cell goes off when the board's bombs go off in turn: colour bombs first, square ones last.</summary>
+    public int weight
+    {
+        get
+        {
+            if (_element == null || !_element.isBomb)
+            {
+                return 0;
+            }
+            BombPriority priority;
+            switch ((BombType)_element.subType)
+            {
+                case BombType.Color:
+                    priority = BombPriority.Color;
+                    break;
+                case BombType.Cross:
+                    priority = BombPriority.Cross;
+                    break;
+                case BombType.Square:
+                    priority = BombPriority.Square;
+                    break;
+                default:
+                    priority = BombPriority.Straight;
+                    break;
+            }
+            return 5 - (int)priority;
+        }
+    }
+
     public bool isBlockStripedBomb
     {
         get { return _element != null && _element.isBlockStripedBomb; }
@@ -542,14 +575,17 @@ public class CellModel
         get { return _receiveMode == CellReceiveMode.Waiting; }
     }
 
+    /// <summary>Locked by a locker count or held shut outright (a ship sailing through).</summary>
     public bool isReciveLocked
     {
-        get { return _recieveLockers > 0; }
+        get { return _recieveLockers > 0 || _recieveHeld; }
+        set { _recieveHeld = value; }
     }
 
     public bool isDropLocked
     {
-        get { return _dropLockers > 0; }
+        get { return _dropLockers > 0 || _dropHeld; }
+        set { _dropHeld = value; }
     }
 
     public void AllowToReceive()

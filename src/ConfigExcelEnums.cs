@@ -285,11 +285,6 @@ public enum LevelSkinType {
     Halloween, //万圣节主题关卡
     Beach,  //海滩主题关卡
 }
-public enum LevelStartGotoType
-{
-    Energy,
-    PropBuy
-}
 public enum LevelSupplyEnumsFileEnum{
 LevelSupply,
 }

@@ -800,7 +800,7 @@ public class ElementModel : ItemModel {
 		return ele;
 	}
 
-	public static ElementModel CreateBomb(BombType type, ElementColor color) {
+	public static ElementModel CreateBomb(BombType type, ElementColor color = ElementColor.None) {
 		ElementModel ele = new ElementModel(ElementType.Bomb, subType: (int)type, color: color);
 		return ele;
 	}

@@ -29,7 +29,7 @@ public class ElementPrototypeHelper
         return GetSharedPrototype(conf.type, conf.color, conf.subType, conf.hp);
     }
 
-    public ElementPrototype GetSharedPrototype(ElementType type, ElementColor color, int subType = 0, int hp = 1)
+    public ElementPrototype GetSharedPrototype(ElementType type, ElementColor color = ElementColor.None, int subType = 0, int hp = 1)
     {
         // A generic music note given with its subtype in the colour field is moved to the subtype,
         // with colour None.

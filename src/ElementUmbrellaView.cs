@@ -46,7 +46,7 @@ public class ElementUmbrellaView
 		}
 	}
 
-	public void Reset(bool init)
+	public void Reset(bool init = false)
 	{
 		if (init)
 		{

@@ -751,11 +751,11 @@ public class Engine : Singleton<Engine>
 
     public void EliminateBorder(BorderModel border)
     {
-        if (border == null || border.isSteady || border.hp <= 0)
+        if (border == null || border.IsSteady || border.Hp <= 0)
         {
             return;
         }
-        border.hp = border.hp - 1;
+        border.Hp = border.Hp - 1;
         _commander.AddCommand(new ElimBorderCmd(border));
     }
 
@@ -894,7 +894,7 @@ public class Engine : Singleton<Engine>
     /// Swaps the two cells' elements (and the obstacles that move with them) in the models; with
     /// moveView the views go to their new cells at once.
     /// </summary>
-    public void SwapCell(CellModel cell1, CellModel cell2, bool moveView, bool startRound)
+    public void SwapCell(CellModel cell1, CellModel cell2, bool moveView = false, bool startRound = false)
     {
         ElementModel e1 = cell1.element;
         ElementModel e2 = cell2.element;
@@ -1409,7 +1409,7 @@ public class Engine : Singleton<Engine>
                 SetCellRecvDelayTime(cell, 0.334f);
                 break;
             case PropsType.Broom:
-                _commander.AddCommand(new UseBroomCmd(row));
+                _commander.AddCommand(new UseBroomCmd(row, col));
                 break;
             case PropsType.Glove:
                 if (targetCell == null)

@@ -20,6 +20,9 @@ public enum AdditionType
 	Cloud = 3,
 	Tiles = 4,
 	RedCarpet = 5,
+	// Targets name these additions so: jelly tiles counted by their layers, the carpet that red carpet rolls lay.
+	DoubleJelly = Tiles,
+	RedCarpetRolls = RedCarpet,
 }
 
 public enum BombPriority
@@ -103,6 +106,7 @@ public enum ElementColor
 	Grey = MagicMirror,
 	Rainbow = MagicMirror,
 	Random = MagicMirror,
+	Color8 = MagicMirror,
 	ANY = 12,
 	Waiting = 13,
 	Color = 14,

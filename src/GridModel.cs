@@ -729,7 +729,7 @@ public class GridModel {
         return rets;
     }
 
-    public List<BorderModel> GetRectBorders(List<CellModel> cells, bool hasOutSide) {
+    public List<BorderModel> GetRectBorders(List<CellModel> cells, bool hasOutSide = false) {
         if (cells == null || cells.Count < 2) { return new List<BorderModel>(0); }
         int minRow = cells[0].row;
         int maxRow = cells[0].row;

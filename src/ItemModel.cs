@@ -39,8 +39,13 @@ public class ItemModel
     protected bool _isInvincible;
     protected bool _isSupportMoveToLawnmower;
 
-    /// <summary>Set while an elimination of this item is under way, so it is not hit twice.</summary>
-    public bool isElimLocked;
+    /// <summary>The item (a bomb, a piano) whose elimination holds this one, so it is not hit twice meanwhile.</summary>
+    public ItemModel elimLocker;
+
+    public bool isElimLocked
+    {
+        get { return elimLocker != null; }
+    }
 
     /// <summary>How long the cell under this item refuses to receive after it is eliminated.</summary>
     public float forbiddenRecieveDelayTime;
@@ -54,6 +59,7 @@ public class ItemModel
     public GridPosition position
     {
         get { return new GridPosition(_row, _col); }
+        set { SetPosition(value.row, value.col); }
     }
 
     public GridRange range

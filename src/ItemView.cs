@@ -394,7 +394,7 @@ public abstract class ItemView : MonoBehaviour
 	/// Without horizontal info, diagonals collapse to up or down, so LeftUp gives "_u" instead of
 	/// "_lu". Any other vector gives an empty suffix, which leaves the bare animation name.
 	/// </summary>
-	public string GetDirectionalName (Vector2 direction, bool hasHorizontalInfo)
+	public string GetDirectionalName (Vector2 direction, bool hasHorizontalInfo = false)
 	{
 		if (!hasHorizontalInfo) {
 			

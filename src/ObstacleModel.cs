@@ -8,6 +8,9 @@ public class ObstacleModel : ItemModel
     private int _subType;
     private ElementColor _color;
     public ElementModel hidenElement;
+    // Set when a clear hits a container: its hp before the clear picks the break animation.
+    public bool clearMark;
+    public int hpBeforeClear;
 
 
     public ObstacleModel(ObstacleType type, int hp, int rowSpan = 1, int colSpan = 1, ElementColor color = ElementColor.None, int subType = 0)

@@ -1,14 +1,6 @@
 using UnityEngine;
 using System;
 
-[Serializable]
-public class OutBubbleNozzleConfig
-{
-    public int row;
-    public int col;
-    public Vector2 direction;
-}
-
 public class OutBubbleNozzleModel : ItemModel
 {
     public Vector2 direction;

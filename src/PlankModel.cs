@@ -102,15 +102,3 @@ public class PlankModel : ItemModel
         return true;
     }
 }
-
-[Serializable]
-public class PlankConfig
-{
-    public int Index;
-    public int RowSpan;										    //占多少行
-    public int ColSpan;                                         //占多少列
-    public ElementType TargetType = ElementType.Jelly;
-    public int TargetSubType;
-    public ElementColor TargetColor = ElementColor.Red;	        // 合成的目标颜色
-    public int Capacity;                                        //容量
-}

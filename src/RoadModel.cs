@@ -4,20 +4,6 @@ using QuabeRex;
 using System.Collections.Generic;
 using System;
 
-[Serializable]
-public class RoadNodeConfig
-{
-    public int id;
-    public int row;
-    public int col;
-    public int cameraMoveToId = -1;
-    public RoadNodeModel.NextRoadNodeDirection entrySide;
-    public RoadNodeModel.NextRoadNodeDirection exitSide;
-
-    public int nextIndex;
-    public int preIndex;
-}
-
 public class RoadModel
 {
     public LinkedList<RoadNodeModel> roadNodes = new LinkedList<RoadNodeModel>();
@@ -48,15 +34,33 @@ public class RoadNodeModel : ItemModel
 
     public NextRoadNodeDirection entrySide;
     public NextRoadNodeDirection exitSide;
+    public RoadNodeType roadNodeType;
 
     /// <summary>
-    /// cameraMoveToId, id and the row and column in conf are not stored here, so the name uses
-    /// whatever _row and _col already hold.
+    /// cameraMoveToId only decides the node's type; id and the row and column in conf are not
+    /// stored here, so the name uses whatever _row and _col already hold.
     /// </summary>
     public RoadNodeModel(RoadNodeConfig conf, int cameraMoveToId)
     {
         exitSide = conf.exitSide;
         entrySide = conf.entrySide;
+        // The ends of the road are its head and destination; a node that moves the camera is a checkpoint.
+        if (exitSide == NextRoadNodeDirection.None)
+        {
+            roadNodeType = RoadNodeType.Destination;
+        }
+        else if (entrySide == NextRoadNodeDirection.None)
+        {
+            roadNodeType = RoadNodeType.Head;
+        }
+        else if (cameraMoveToId > 0)
+        {
+            roadNodeType = RoadNodeType.CheckPointHead;
+        }
+        else
+        {
+            roadNodeType = RoadNodeType.Normal;
+        }
         _name = "RoadNode:" + _row + "_" + _col;
     }
 

@@ -8,6 +8,12 @@ public class RoadNodeConfig
 {
 	public readonly RoadNodeModel.NextRoadNodeDirection entrySide;
 	public readonly RoadNodeModel.NextRoadNodeDirection exitSide;
+	public int id;
+	public int row;
+	public int col;
+	public int cameraMoveToId = -1;
+	public int nextIndex;
+	public int preIndex;
 
 	public RoadNodeConfig()
 	{

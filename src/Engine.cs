@@ -156,6 +156,7 @@ public class Engine : Singleton<Engine>
         _cheatRoundEnd = false;
         _matchCount = 0;
         _elimChecker = new ElimChecker();
+        _elimedThisStep.Clear();
         round.Start();
         _state = EngineState.RoundRunning;
         RaiseStateChange();
@@ -187,6 +188,7 @@ public class Engine : Singleton<Engine>
         _commander.Update(deltaTime);
         if (_cheatRoundEnd)
         {
+            _moveDoneElements.Clear();
             return;
         }
         if (_commander.StartSecondBombCmds())

@@ -641,7 +641,8 @@ public class Engine : Singleton<Engine>
                     }
                     if (!canFormComplex)
                     {
-                        _commander.AddCommand(new ElimElementCmd(elem, index));
+                        // a fish that goes off flies to the targets; any other piece just goes
+                        _commander.AddCommand(elem.isFish ? (BaseCommand)new ElimFishCmd(elem, _targetFinders) : new ElimElementCmd(elem, index));
                     }
                 }
                 else
@@ -1428,9 +1429,36 @@ public class Engine : Singleton<Engine>
         return true;
     }
 
+    /// <summary>
+    /// The finders that rank the cells a fish flies to: the seed's forced items first, then the
+    /// level's targets by kind, the board's special pieces, and any other piece last.
+    /// </summary>
     public void InitAllTargetFinders()
     {
         _targetFinders.Clear();
+        FishTargetFinderModel fishModel = _level.fishTargetModel;
+        bool dynamicPriority = fishModel != null && fishModel.priorityBasedOnRemainNum;
+        if (fishModel != null && (fishModel.forcedElement != ElementType.None || fishModel.forcedObstacle != ObstacleType.None))
+        {
+            _targetFinders.Add(new CertainItemsFinder(fishModel.forcedElement, fishModel.forcedObstacle));
+        }
+        _targetFinders.Add(new CollectElementFinder(_level, dynamicPriority));
+        _targetFinders.Add(new CollectObstacleFinder(_level, dynamicPriority));
+        _targetFinders.Add(new CollectAdditionFinder(_level, dynamicPriority));
+        _targetFinders.Add(new ContainerFinder(_level));
+        _targetFinders.Add(new CuckooClockFinder(_level));
+        _targetFinders.Add(new LawnmowerJellyFinder(_level));
+        _targetFinders.Add(new PlankElementFinder(_level));
+        _targetFinders.Add(new BearFinder());
+        _targetFinders.Add(new DoorKeyFinder());
+        _targetFinders.Add(new EnvelopeFinder());
+        _targetFinders.Add(new ExitMusicNoteFinder());
+        _targetFinders.Add(new PianoFinder());
+        _targetFinders.Add(new PillowBagFinder());
+        _targetFinders.Add(new PopcornBucketFinder());
+        _targetFinders.Add(new TrainTicketFinder());
+        _targetFinders.Add(new RedCarpetRollsFinder());
+        _targetFinders.Add(new DefaultTargetFinder());
     }
 
     public void OnCameraMoveBegan()

@@ -2094,7 +2094,7 @@ public class LevelController : MonoBehaviour
 
     private bool CheckCellClickableInTutor(CellModel targetCell)
     {
-        List<CellModel> cells = Engine.Instance.GetAdjacentCells(targetCell.row, targetCell.col, 1, 0, (CellModel cell) =>cell.isSwappable);
+        List<CellModel> cells = Engine.Instance.GetAdjacentCells(targetCell.row, targetCell.col, 1, 0, (CellModel cell) =>cell.swapable);
         return Singleton<TutorManager>.Instance.CheckCellClickable(cells);
     }
 

@@ -446,7 +446,7 @@ public class LevelRobot : MonoBehaviour {
                         if (vp.activeMatchInfo != null)
                         {
                             var matchCells = vp.activeMatchInfo.matchCells;
-                            if (QuabeRex.Singleton<AI>.Instance.EstimateEliminateResult(matchCells, level) != SimulationResult.Fail)
+                            if (QuabeRex.Singleton<AI>.Instance.EstimateEliminateResult(matchCells, level) != EliminateResult.None)
                             {
                                 found = true;
                             }
@@ -455,7 +455,7 @@ public class LevelRobot : MonoBehaviour {
                         if (vp.passiveMatchInfo != null)
                         {
                             var matchCells = vp.passiveMatchInfo.matchCells;
-                            if (QuabeRex.Singleton<AI>.Instance.EstimateEliminateResult(matchCells, level) != SimulationResult.Fail)
+                            if (QuabeRex.Singleton<AI>.Instance.EstimateEliminateResult(matchCells, level) != EliminateResult.None)
                             {
                                 found = true;
                             }

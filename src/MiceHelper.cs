@@ -30,7 +30,7 @@ public class MiceHelper
     public void MouseTouched(MouseModel model, bool collect = false)
     {
         // 生成中的不能操作
-        if (model.fromCell.MouseState != Scripts.Model.MouseState.Active) return;
+        if (model.fromCell.MouseState != MouseState.Empty) return;
         if (collect)
         {
             CollectMouse(model);
@@ -130,7 +130,7 @@ public class MiceHelper
     private void CollectMouse(MouseModel mouse)
     {
         RemoveWildMouse(mouse);
-        LevelController.Current.level.TryAddElimItemToTargets(ItemType.Collection, MissionTargetColor.Mouse);
+        LevelController.Current.level.TryAddElimItemToTargets(ItemType.Collection, (int)CollectionType.Mice);
         LevelController.Current.PlayCollectionAnim(mouse.collectionModel);
         LevelController.Current.level.currentGrid.collections.Remove(mouse.collectionModel);
         mouse.fromCell.collectionModel = null;

@@ -55,6 +55,8 @@ public class BoardTests
             Frames.Run(10);
             LevelController level = LevelController.Current;
             for (int i = 0; i < 600 && level.PlayStep != LevelPlayStep.Playing; i++) Frames.Run(1);
+            // the settle round that the start runs ends before the player's swap
+            for (int i = 0; i < 300 && !(Engine.Instance.isStable && Engine.Instance.isRoundEnded); i++) Frames.Run(1);
             GridModel grid = level.level.currentGrid;
 
             List<ElementModel> reds = new List<ElementModel> { grid.GetCellAt(0, 0).element, grid.GetCellAt(0, 1).element, grid.GetCellAt(0, 3).element };

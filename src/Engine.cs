@@ -591,15 +591,12 @@ public class Engine : Singleton<Engine>
         {
             obstacle.hp = obstacle.hp - 1;
             score += MATCH_SCORE;
-            int index = _level.TryAddElimItemToTargets(ItemType.Obstacle, (int)obstacle.type, obstacle.color);
+            int index = obstacle.isDead ? _level.TryAddElimItemToTargets(ItemType.Obstacle, (int)obstacle.type, obstacle.color) : -1;
+            // the view shows the hit (and at the end flies to its target and goes)
+            _commander.AddCommand(new BreakObstacleCmd(obstacle, index));
             if (obstacle.isDead)
             {
                 cell.RemoveObstacle();
-                _commander.AddCommand(new ObstacleDisappearCmd(obstacle));
-                if (index >= 0)
-                {
-                    _commander.AddCommand(new BreakObstacleCmd(obstacle, index));
-                }
                 if (obstacle.hidenElement != null && cell.element == null)
                 {
                     cell.AddElement(obstacle.hidenElement);
@@ -639,6 +636,14 @@ public class Engine : Singleton<Engine>
                             }
                         }
                     }
+                    if (index >= 0)
+                    {
+                        Element view = LevelController.Current.currGridView.GetElement(elem);
+                        if (view != null)
+                        {
+                            view.ShowCollectAnim(index);
+                        }
+                    }
                     if (!canFormComplex)
                     {
                         // a fish that goes off flies to the targets; any other piece just goes
@@ -657,7 +662,9 @@ public class Engine : Singleton<Engine>
         {
             addition.hp = addition.hp - 1;
             score += MATCH_SCORE;
-            int index = _level.TryAddElimItemToTargets(ItemType.Addition, (int)addition.type, ElementColor.None);
+            // tiles count by their layers, every hit; other additions when they go
+            bool counts = addition.isDead || addition.type == AdditionType.Tiles;
+            int index = counts ? _level.TryAddElimItemToTargets(ItemType.Addition, (int)addition.type, ElementColor.None) : -1;
             if (addition.isDead)
             {
                 cell.addition = null;

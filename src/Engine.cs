@@ -191,6 +191,13 @@ public class Engine : Singleton<Engine>
             _moveDoneElements.Clear();
             return;
         }
+        if (_isStable)
+        {
+            // made stable from outside (the level's end cleared the commands): the round stops here
+            round.End();
+            _state = EngineState.RoundEnded;
+            return;
+        }
         if (_commander.StartSecondBombCmds())
         {
             return;
@@ -198,7 +205,7 @@ public class Engine : Singleton<Engine>
         DropAndRefill();
         SettleMovedElements();
 
-        if (!_commander.isEmpty || _commander.HasWholeTimeCmdRunning() || HasMovingElement())
+        if (!_commander.isEmpty || HasMovingElement())
         {
             return;
         }

@@ -104,7 +104,7 @@ public class ElimFishCmd : BaseCommand
                 Engine.Instance.AddCommond(new ElimStripedCmd(cell.row, cell.col, _fishBombType, _element.color));
                 break;
             case BombType.Square:
-                List<CellModel> area = Engine.Instance.GetAdjacentCells(cell.row, cell.col, 1, 0, null, true, true, 1);
+                List<CellModel> area = Engine.Instance.GetAdjacentCells(cell.row, cell.col, 1, 0, null, true, false);
                 for (int i = 0; i < area.Count; i++)
                 {
                     Engine.Instance.EliminateCell(area[i], ElimSource.Bomb);

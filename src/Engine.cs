@@ -1239,12 +1239,14 @@ public class Engine : Singleton<Engine>
 
     public void ReplaceElementWithEffect(ElementModel rawElement, ElementModel newElement, float duration, float delay)
     {
-        _commander.AddCommand(new JammingTimeCmd(rawElement, newElement, duration), delay);
+        // at the level's end (jamming time) the leftover moves become bombs this way
+        JammingTimeCmd.Source source = LevelController.Current.PlayStep == LevelPlayStep.JammingTime ? JammingTimeCmd.Source.JammingTime : JammingTimeCmd.Source.Undefined;
+        _commander.AddCommand(new JammingTimeCmd(rawElement, newElement, duration, true, source), delay);
     }
 
     public void ReplaceElementCakeEvent(ElementModel rawElement, ElementModel newElement, float duration, float delay)
     {
-        _commander.AddCommand(new JammingTimeCmd(rawElement, newElement, duration, false), delay);
+        _commander.AddCommand(new JammingTimeCmd(rawElement, newElement, duration, false, JammingTimeCmd.Source.BakeEventCake), delay);
     }
 
     #endregion
@@ -1317,10 +1319,11 @@ public class Engine : Singleton<Engine>
     }
 
     /// <summary>
-    /// The active cells within power steps of (row, col), the centre left out unless includeSelf;
-    /// with square the whole square, else a diamond widened by cornerSize at the corners.
+    /// The active cells within power steps of (row, col) in a square, the centre left out unless
+    /// includeSelf; with cutCorners the square's corners lose cornerSize cells (power 1 gives the
+    /// four neighbours, power 2 the 5x5 square without its four corner cells).
     /// </summary>
-    public List<CellModel> GetAdjacentCells(int row, int col, int power, int minPower = 0, CellFilter filter = null, bool includeSelf = false, bool square = true, int cornerSize = 1)
+    public List<CellModel> GetAdjacentCells(int row, int col, int power, int minPower = 0, CellFilter filter = null, bool includeSelf = false, bool cutCorners = true, int cornerSize = 1)
     {
         List<CellModel> cells = new List<CellModel>();
         for (int r = row - power; r <= row + power; r++)
@@ -1328,12 +1331,11 @@ public class Engine : Singleton<Engine>
             for (int c = col - power; c <= col + power; c++)
             {
                 int dr = Mathf.Abs(r - row), dc = Mathf.Abs(c - col);
-                int dist = Mathf.Max(dr, dc);
-                if (dist < minPower || (dr == 0 && dc == 0 && !includeSelf))
+                if (Mathf.Max(dr, dc) < minPower || (dr == 0 && dc == 0 && !includeSelf))
                 {
                     continue;
                 }
-                if (!square && dr + dc > power + cornerSize - 1)
+                if (cutCorners && dr + dc > 2 * power - cornerSize)
                 {
                     continue;
                 }

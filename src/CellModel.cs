@@ -54,7 +54,6 @@ public class CellModel
     public int posWeight;
 
     public CollectionModel collectionModel;
-    public ElementModel hidenElement;
     public MouseState MouseState = MouseState.Empty;
 
     public CellModel(int row, int col, CellConfig conf)
@@ -84,6 +83,12 @@ public class CellModel
         {
             _obstacle = new ObstacleModel(conf.obstacle);
             _obstacle.SetPosition(row, col);
+            // a container holds the cell's element hidden until it breaks
+            if (_obstacle.type == ObstacleType.Container)
+            {
+                _obstacle.hidenElement = _element;
+                _element = null;
+            }
         }
         if (conf.addition != null && conf.addition.type != AdditionType.None)
         {
@@ -228,9 +233,10 @@ public class CellModel
         return _obstacle != null && _obstacle.type == ObstacleType.Container;
     }
 
+    /// <summary>A container that the level gave an element to hide (one of those the targets are spread over).</summary>
     public bool HasRandomContainer()
     {
-        return HasContainer() && hidenElement == null && _obstacle.hidenElement == null;
+        return HasContainer() && _obstacle.hidenElement != null;
     }
 
     public bool HasConveyor()
@@ -327,10 +333,14 @@ public class CellModel
         isCellInPlankLeftCornor = false;
     }
 
-    /// <summary>The element a container obstacle shows when it breaks.</summary>
+    /// <summary>The element the cell's container shows when it breaks.</summary>
+    public ElementModel hidenElement
+    {
+        get { return _obstacle != null ? _obstacle.hidenElement : null; }
+    }
+
     public void SetContainerHiddedElement(ElementModel elem)
     {
-        hidenElement = elem;
         if (_obstacle != null)
         {
             _obstacle.hidenElement = elem;

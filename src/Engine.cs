@@ -599,16 +599,12 @@ public class Engine : Singleton<Engine>
             obstacle.hp = obstacle.hp - 1;
             score += MATCH_SCORE;
             int index = obstacle.isDead ? _level.TryAddElimItemToTargets(ItemType.Obstacle, (int)obstacle.type, obstacle.color) : -1;
-            // the view shows the hit (and at the end flies to its target and goes)
-            _commander.AddCommand(new BreakObstacleCmd(obstacle, index));
+            // the view shows the hit (and at the end flies to its target and goes); a container's
+            // view also brings out the element it hid, into the cell
+            _commander.AddCommand(obstacle.type == ObstacleType.Container ? (BaseCommand)new BreakContainerCmd(obstacle) : new BreakObstacleCmd(obstacle, index));
             if (obstacle.isDead)
             {
                 cell.RemoveObstacle();
-                if (obstacle.hidenElement != null && cell.element == null)
-                {
-                    cell.AddElement(obstacle.hidenElement);
-                    cell.hidenElement = null;
-                }
             }
             if (!obstacle.isPassElim)
             {

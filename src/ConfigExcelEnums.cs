@@ -518,6 +518,7 @@ FathersDaySaleActivityMainUI,//父亲节大促销
 SummerSaleActivityMainUI,//夏季大促销
 }
 public enum PianoFrameState{
+    None = -1,
     Still, //静止状态
     Click, //点击状态
     Affected, //被影响状态
@@ -531,12 +532,14 @@ public enum PianoFrameState{
 /// Still_Dark and Still_Bright both describe a note at rest; only the shade differs.
 /// </summary>
 public enum PianoNoteState{
+    None = -1,
     Still_Dark,  //静止节点(暗灰色)
     Still_Bright,//静止节点(亮白色)
     Strike,//敲击
     Elim, //消除
 }
 public enum PianoStaveState{
+    None = -1,
     Still, //静止
     Click, //点击
     Strike_1_7,//1-7号白键点击动画

@@ -1194,7 +1194,7 @@ public class Engine : Singleton<Engine>
     /// newElement takes rawElement's place in its cells; the old view goes (with destroyOld) and
     /// the new one is made.
     /// </summary>
-    public void ReplaceElement(ElementModel rawElement, ElementModel newElement, bool destroyOld, bool createView = true)
+    public void ReplaceElement(ElementModel rawElement, ElementModel newElement, bool destroyOld = true, bool createView = true)
     {
         CellModel cell = grid.GetCellAt(rawElement.row, rawElement.col);
         Grid view = LevelController.Current.currGridView;
@@ -1499,20 +1499,10 @@ public class Engine : Singleton<Engine>
         }
     }
 
-    public void StartGuitarCmd(List<CellModel> cells, List<AutoStartPropType> awards)
+    /// <summary>The guitar streak's boosters fly onto these cells and become bombs there.</summary>
+    public void StartGuitarCmd(CellModel[] cells, List<AutoStartPropType> awards)
     {
-        int count = Mathf.Min(cells.Count, awards.Count);
-        for (int i = 0; i < count; i++)
-        {
-            BombType type = GameConfig.GetBombType(awards[i]);
-            if (type == BombType.None || cells[i].element == null)
-            {
-                continue;
-            }
-            ReplaceElementWithEffect(cells[i].element, ElementModel.CreateBomb(type, cells[i].element.color), 0.5f, 0.1f * i);
-        }
-        awards.Clear();
-        _isStable = false;
+        AddCommond(new UseGuitarStartPropCmd(cells, awards));
     }
 
     public void PlaySnowBallCountDown()

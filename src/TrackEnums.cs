@@ -224,6 +224,8 @@ public enum CollectionType
 	/// Bear jumps to 101, leaving 5 to 100 unused, so the largest member is not a count of members.
 	/// </summary>
 	Bear = 101, // 熊
+	// the envelope levels hide their envelopes as toy unicorns under ice
+	Envelope = ToyUnicorn,
 }
 
 public enum AddFriendSource

@@ -106,9 +106,14 @@ public class Engine : Singleton<Engine>
         _state = EngineState.Initialized;
     }
 
-    /// <summary>Round data that outlives the engine's own (static caches of the round) is dropped when a level is left.</summary>
+    /// <summary>
+    /// When a level is left: the commands' static round data (the colour bombs' claimed colours,
+    /// the sailing ship) and the engine's own round data and listeners go.
+    /// </summary>
     public static void ClearRoundBasedDataStatic()
     {
+        ElimColorCmd.Reset();
+        SailingCmd.ClearInstance();
         if (IsInstantiated)
         {
             Instance._commander.ForceClear();
@@ -116,6 +121,7 @@ public class Engine : Singleton<Engine>
             Instance._delayBornElements.Clear();
             Instance._sideElimCells.Clear();
             Instance._sideShakes.Clear();
+            Instance.StateChangeEvent = null;
             Instance.grid = null;
             Instance._level = null;
             Instance._state = EngineState.Created;

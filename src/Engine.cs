@@ -655,13 +655,12 @@ public class Engine : Singleton<Engine>
                     }
                     if (!canFormComplex)
                     {
-                        // a fish that goes off flies to the targets; any other piece just goes
-                        _commander.AddCommand(elem.isFish ? (BaseCommand)new ElimFishCmd(elem, _targetFinders) : new ElimElementCmd(elem, index));
+                        _commander.AddCommand(ElimCommandFor(elem, index));
                     }
                 }
                 else
                 {
-                    _commander.AddCommand(new ElimElementCmd(elem, -1));
+                    _commander.AddCommand(ElimCommandFor(elem, -1));
                 }
             }
         }
@@ -698,6 +697,38 @@ public class Engine : Singleton<Engine>
             _level.score += score;
         }
         return score;
+    }
+
+    /// <summary>
+    /// The command that shows a hit on the element: the pieces with a play of their own (a fish
+    /// flies to the targets, a firework launches, a key opens its door …) get theirs, any other
+    /// the plain one.
+    /// </summary>
+    BaseCommand ElimCommandFor(ElementModel elem, int targetIndex)
+    {
+        switch (elem.type)
+        {
+            case ElementType.Fish:
+                return elem.isDead ? new ElimFishCmd(elem, _targetFinders) : (BaseCommand)new ElimElementCmd(elem, targetIndex);
+            case ElementType.FireWork:
+                return new ElimFireWorkCmd(elem, targetIndex, _targetFinders);
+            case ElementType.AddStep:
+                return new ElimAddStepElemCmd(elem);
+            case ElementType.Alternater:
+                return new ElimAlternatorCmd(elem, targetIndex);
+            case ElementType.Key:
+                return new ElimKeyCmd(elem);
+            case ElementType.Lawnmower:
+                return new ElimLawnmowerCmd(elem);
+            case ElementType.Lock:
+                return new ElimLockCmd(elem, targetIndex);
+            case ElementType.RedCarpetRolls:
+                return new ElimRedCarpetRollsCmd(elem);
+            case ElementType.TrainTicket:
+                return new ElimTicketCmd(elem);
+            default:
+                return new ElimElementCmd(elem, targetIndex);
+        }
     }
 
     /// <summary>Hits the cells beside this step's matches whose element or obstacle is cleared from the side.</summary>

@@ -168,7 +168,7 @@ public class MapCamera : MonoBehaviour
         Vector3 from = camera.ScreenToWorldPoint(_lastMouse);
         Vector3 to = camera.ScreenToWorldPoint(Input.mousePosition);
         _lastMouse = Input.mousePosition;
-        Vector3 delta = transform.InverseTransformVector(to - from);
+        Vector3 delta = transform.InverseTransformPoint(to) - transform.InverseTransformPoint(from);
         camera.transform.localPosition -= new Vector3(delta.x, delta.y, 0);
     }
 

@@ -617,7 +617,7 @@ public class MapCharactorObject : MapObject
         _onMoveFinish = onMoveFinish;
     }
 
-    public void MoveTo(Transform pos, OnActionFinish onMoveFinish)
+    public void MoveTo(Transform pos, OnActionFinish onMoveFinish = null)
     {
         MoveFinish(true);
         // A null Transform only cancels the current move.

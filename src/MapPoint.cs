@@ -145,7 +145,7 @@ public class MapPoint : MonoBehaviour
     /// Mutex points block this one while any of them is in action; each listed mutex id must be a
     /// key of MapPoints or the lookup throws.
     /// </summary>
-    public bool CanAction(bool checkMapPoint)
+    public bool CanAction(bool checkMapPoint = true)
     {
         if(IsActive())
         {

@@ -660,6 +660,27 @@ public class UserModel
         return active && !AnyFinished(unactiveTasks);
     }
 
+    /// <summary>
+    /// Groups paired by place (a map point's): shown when no groups are given, or when for some
+    /// place every task of activeTasks[i] is finished and none of unactiveTasks[i] is.
+    /// </summary>
+    public bool IsActive(List<List<string>> activeTasks, List<List<string>> unactiveTasks)
+    {
+        if (activeTasks == null || activeTasks.Count == 0)
+        {
+            return true;
+        }
+        for (int i = 0; i < activeTasks.Count; i++)
+        {
+            List<string> unactive = unactiveTasks != null && i < unactiveTasks.Count ? unactiveTasks[i] : null;
+            if (IsAllActive(activeTasks[i], unactive))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
     private bool AnyFinished(List<string> tasks)
     {
         return tasks != null && tasks.Exists(t => !string.IsNullOrEmpty(t) && IsActive(t));

@@ -42,7 +42,7 @@ public class CutsceneManager : MonoBehaviour {
     /// <param name="cutsceneName">Cutscene name.</param>
     /// <param name="startType">打开镜头是否锁住屏幕</param>
     /// <param name="ignoreCamTrack">是否忽略自身镜头移动方式</param>
-    public CinemaDirector.Cutscene Play(string cutsceneName, CutsceneStartType startType, bool trackable, bool ignoreCamTrack = false) {
+    public CinemaDirector.Cutscene Play(string cutsceneName, CutsceneStartType startType, bool trackable = false, bool ignoreCamTrack = false) {
 		if (string.IsNullOrEmpty(cutsceneName)) {
 			return null;
 		}

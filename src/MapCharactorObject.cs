@@ -362,7 +362,7 @@ public class MapCharactorObject : MapObject
         return _rotateTimeLength > 0 && _onRotateFinishAction == new OnActionFinish(OnMoveRotateFinished);
     }
 
-    public bool IsFreeStatus(bool checkMapPoint, bool checkWalk)
+    public bool IsFreeStatus(bool checkMapPoint, bool checkWalk = true)
     {
         if (!IsActive() || _currCutscene != null)
         {

@@ -51,6 +51,11 @@ public class MapObject : MonoBehaviour
         return true;
     }
 
+    public bool IsPuase()
+    {
+        return _pause;
+    }
+
     public virtual bool CanClick()
     {
         return !_pause && gameObject.activeInHierarchy && _skinIndex >= 0;

@@ -206,7 +206,7 @@ public class MapPoint : MonoBehaviour
 	/// <summary>
 	/// Ignored while already in action, so repeated triggers never restart the sequence.
 	/// </summary>
-	public void TriggerAction(bool manual)
+	public void TriggerAction(bool manual = false)
 	{
         if(IsAction())
         {

@@ -150,7 +150,7 @@ public class MapTerrestrialAnimal : MapSortingOrderItem
 
 		_hideTimeLeft = -1f;
 		gameObject.SetActive(true);
-		_skeletonAnimation.Skeleton.SetSkin(skins.GetRandomValue());
+		_skeletonAnimation.Skeleton.SetSkin(StringUtil.GetRandomValue(skins));
 
 		_outMove = true;
 		_quicklyMove = false;
@@ -289,7 +289,7 @@ public class MapTerrestrialAnimal : MapSortingOrderItem
 			}else{
 				_skeletonAnimation.transform.localScale = Vector3.one;
 			}
-			PlayAnim(idelAnims.GetRandomValue());
+			PlayAnim(StringUtil.GetRandomValue(idelAnims));
 		}else{
 			MoveAction();
 		}

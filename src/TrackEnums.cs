@@ -137,6 +137,7 @@ public enum HopEnvStatus
     HalloweenMap = 9,
     TimeLimitedDecorHousesList = 10,
     TimeLimitedDecorMap = 11,
+    Preview = 12,
 }
 
 public enum DailyBonusEnumsFileEnum

@@ -4,10 +4,9 @@ using QuabeRex.Utils;
 
 /// <summary>
 /// One player's state of a map task (UserModel.GetTaskInfo). A task opens (Active) when every task
-/// of its TaskConfig "active" list is finished: one with no such list is open from the start,
-/// others open when the last of them finishes. Starting a timed task puts it in Build from
-/// SBuildTime on; finishing it opens the tasks that waited for it. The events go out for the
-/// player of this device only.
+/// of its TaskConfig "active" list is finished (OpenIfReady): one with no such list as soon as the
+/// player's tasks are listed, others when the last of them finishes. Starting a timed task puts it
+/// in Build from SBuildTime on. The events go out for the player of this device only.
 /// </summary>
 public class TaskInfo
 {
@@ -27,8 +26,7 @@ public class TaskInfo
     {
         _user = user;
         _id = id;
-        TaskItem item = TaskConfig.Current.GetItem(id);
-        _status = item != null && item.activeTaskArr.Count == 0 ? TaskStatus.Active : TaskStatus.Lock;
+        _status = TaskStatus.Lock;
     }
 
     public string Id
@@ -65,16 +63,7 @@ public class TaskInfo
             {
                 for (int i = 0; i < effects.Count; i++)
                 {
-                    TaskInfo next = _user.GetTaskInfo(effects[i]);
-                    TaskItem nextItem = TaskConfig.Current.GetItem(effects[i]);
-                    if (next._status == TaskStatus.Lock && _user.IsAllActive(nextItem.activeTaskArr, null))
-                    {
-                        next._status = TaskStatus.Active;
-                        if (send)
-                        {
-                            EventManager.ExecuteEvent<string>(NewTaskEvent, next._id);
-                        }
-                    }
+                    _user.GetTaskInfo(effects[i]).OpenIfReady(notify);
                 }
             }
         }
@@ -82,6 +71,26 @@ public class TaskInfo
         {
             ModelBinder.OnPropChanged(ModelPropKey.UserTask.ToString(), _id);
         }
+    }
+
+    /// <summary>
+    /// Opens the task when it is locked and every task it waits for is finished; true when it
+    /// opened.
+    /// </summary>
+    public bool OpenIfReady(bool notify)
+    {
+        TaskItem item = TaskConfig.Current.GetItem(_id);
+        if (_status != TaskStatus.Lock || item == null || !_user.IsAllActive(item.activeTaskArr, null))
+        {
+            return false;
+        }
+        _status = TaskStatus.Active;
+        _user.SyncIsDirty = true;
+        if (notify && _user.CurrUser)
+        {
+            EventManager.ExecuteEvent<string>(NewTaskEvent, _id);
+        }
+        return true;
     }
 
     public MTJSONObject SerializeToJson()

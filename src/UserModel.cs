@@ -623,6 +623,12 @@ public class UserModel
     /// <summary>The ids of the tasks in any of the given states.</summary>
     public List<string> GetTasks(params TaskStatus[] states)
     {
+        // Every task of the table has a state, and those whose needed tasks are all finished are
+        // open (a new player's first tasks, tasks an update added).
+        foreach (string id in TaskConfig.Current.items.Keys)
+        {
+            GetTaskInfo(id).OpenIfReady(false);
+        }
         var result = new List<string>();
         foreach (var pair in _tasks)
         {

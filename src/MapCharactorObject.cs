@@ -362,7 +362,7 @@ public class MapCharactorObject : MapObject
         return _rotateTimeLength > 0 && _onRotateFinishAction == new OnActionFinish(OnMoveRotateFinished);
     }
 
-    public bool IsFreeStatus(bool checkMapPoint, bool checkWalk)
+    public bool IsFreeStatus(bool checkMapPoint, bool checkWalk = true)
     {
         if (!IsActive() || _currCutscene != null)
         {
@@ -617,7 +617,7 @@ public class MapCharactorObject : MapObject
         _onMoveFinish = onMoveFinish;
     }
 
-    public void MoveTo(Transform pos, OnActionFinish onMoveFinish)
+    public void MoveTo(Transform pos, OnActionFinish onMoveFinish = null)
     {
         MoveFinish(true);
         // A null Transform only cancels the current move.

@@ -623,6 +623,12 @@ public class UserModel
     /// <summary>The ids of the tasks in any of the given states.</summary>
     public List<string> GetTasks(params TaskStatus[] states)
     {
+        // Every task of the table has a state, and those whose needed tasks are all finished are
+        // open (a new player's first tasks, tasks an update added).
+        foreach (string id in TaskConfig.Current.items.Keys)
+        {
+            GetTaskInfo(id).OpenIfReady(false);
+        }
         var result = new List<string>();
         foreach (var pair in _tasks)
         {
@@ -658,6 +664,27 @@ public class UserModel
     {
         bool active = activeTasks == null || activeTasks.TrueForAll(t => IsActive(t));
         return active && !AnyFinished(unactiveTasks);
+    }
+
+    /// <summary>
+    /// Groups paired by place (a map point's): shown when no groups are given, or when for some
+    /// place every task of activeTasks[i] is finished and none of unactiveTasks[i] is.
+    /// </summary>
+    public bool IsActive(List<List<string>> activeTasks, List<List<string>> unactiveTasks)
+    {
+        if (activeTasks == null || activeTasks.Count == 0)
+        {
+            return true;
+        }
+        for (int i = 0; i < activeTasks.Count; i++)
+        {
+            List<string> unactive = unactiveTasks != null && i < unactiveTasks.Count ? unactiveTasks[i] : null;
+            if (IsAllActive(activeTasks[i], unactive))
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     private bool AnyFinished(List<string> tasks)

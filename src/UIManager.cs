@@ -147,11 +147,11 @@ public class UIManager : Singleton<UIManager>
         return _caches.TryGetValue(typeof(T).Name, out cached) ? cached as T : null;
     }
 
-    /// <summary>The cached box of a popup type (its class is named after the type), or null.</summary>
-    public Component GetCacheGameObject(PopupPanelType type)
+    /// <summary>The cached box of a popup's class (PopupPanelAnimInfo.popupPanelType), or null.</summary>
+    public Component GetCacheGameObject(System.Type type)
     {
         Component cached;
-        return _caches.TryGetValue(type.ToString(), out cached) && cached != null ? cached : null;
+        return _caches.TryGetValue(type.Name, out cached) && cached != null ? cached : null;
     }
 
     /// <summary>Covers the screen so that nothing can be tapped while the game loads.</summary>

@@ -9,5 +9,7 @@ namespace QuabeRex.Purchase
         Failed,
         Invalid,
         ServerError,
+        /// <summary>The same result as Succ, under the name the purchase prompts read.</summary>
+        Success = Succ,
     }
 }

@@ -104,6 +104,15 @@ public class Engine : Singleton<Engine>
         _cheatRoundEnd = false;
         _isStable = true;
         _state = EngineState.Initialized;
+
+        // the level's pieces without a colour are dyed so that the board starts with no match
+        // and at least one swap
+        bool colorless = false;
+        ForEachCell(grid.range, (cell) => { colorless |= cell.element != null && cell.element.isJelly && cell.element.color == ElementColor.None; return false; });
+        if (colorless)
+        {
+            new UnMatch.UnMatchHandler().UnmatchAll(grid, true);
+        }
     }
 
     /// <summary>

@@ -9,15 +9,18 @@ using UnityEngine;
 /// </summary>
 public class MapIndicatorObject : MonoBehaviour
 {
-    public string id;
     public MapCameraViewPoint _cameraViewPoint;
 
     [SerializeField]
     private GameObject _contentObj;
 
+    public string id
+    {
+        get { return name; }
+    }
+
     private void Awake()
     {
-        id = name;
         if (_cameraViewPoint == null)
         {
             _cameraViewPoint = GetComponent<MapCameraViewPoint>();

@@ -8,10 +8,14 @@ using UnityEngine;
 /// </summary>
 public class MapObject : MonoBehaviour
 {
-    public string id;
-
     protected bool _pause;
     private int _skinIndex = -1;
+
+    /// <summary>The object's name.</summary>
+    public string id
+    {
+        get { return name; }
+    }
 
     public MapObjectItem MapObjectItem
     {
@@ -20,7 +24,6 @@ public class MapObject : MonoBehaviour
 
     protected virtual void Awake()
     {
-        id = name;
         EventTriggerListener.Get(gameObject).onClick += OnClickGameObject;
     }
 

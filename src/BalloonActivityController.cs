@@ -6,7 +6,7 @@ using QuabeRex.Utils;
 /// Controller for the balloon event: the balloons (bombs) a won level made are kept, and counted
 /// into the player's score and rank when the map is shown next.
 /// </summary>
-public class BalloonActivityController : ActivityController
+public class BalloonActivityController : OpeningPopupActivityController
 {
     public const string ENTRY_PATH = "Assets/Art/AbResources/Activity/DailyEventBalloon/BalloonEntry.prefab";
 
@@ -32,14 +32,7 @@ public class BalloonActivityController : ActivityController
         return _userModel;
     }
 
-    public override Type GetEntryType { get { return null; } }
-
     public override string GetEntryPrefabPath { get { return ENTRY_PATH; } }
-
-    public override bool ContainsMapEntry()
-    {
-        return false;
-    }
 
     protected override bool GetIsMapItemsReady()
     {
@@ -83,26 +76,9 @@ public class BalloonActivityController : ActivityController
         RefreshResidentElements();
     }
 
-    /// <summary>
-    /// Marks the opening done and shows the main box once, on the main map, when the event starts.
-    /// </summary>
-    public override bool CheckActBeginBlockMapSceneAutoShow(MapType maptype)
+    protected override void ShowOpeningPopup()
     {
-        if (GameManager.Instance.IsActiveMainMapScene() && GetPeriod() == ActivityPeriod.Started)
-        {
-            if (!_userModel.isOpenCutsceneTriggered || !_userModel.isOpenCutsceneFinished)
-            {
-                _userModel.isOpenCutsceneTriggered = true;
-                _userModel.isOpenCutsceneFinished = true;
-                RefreshResidentElements();
-                if (PopupPanelManager.Current != null)
-                {
-                    PopupPanelManager.Current.ShowBalloonActivityMainUI(true);
-                    return true;
-                }
-            }
-        }
-        return false;
+        PopupPanelManager.Current.ShowBalloonActivityMainUI(true);
     }
 
     protected override bool GetIsCanClose()

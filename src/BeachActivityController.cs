@@ -1,4 +1,3 @@
-using System;
 using QuabeRex.Utils;
 
 /// <summary>
@@ -7,7 +6,7 @@ using QuabeRex.Utils;
 /// more win in a row; spending the last shovel loses the run. The reward stages are reached at
 /// REWARD_LEVELS wins.
 /// </summary>
-public class BeachActivityController : ActivityController
+public class BeachActivityController : OpeningPopupActivityController
 {
     public const int MAX_ENERGY_COUNT = 3;
 
@@ -43,14 +42,7 @@ public class BeachActivityController : ActivityController
         return _userModel;
     }
 
-    public override Type GetEntryType { get { return null; } }
-
     public override string GetEntryPrefabPath { get { return ENTRY_PATH; } }
-
-    public override bool ContainsMapEntry()
-    {
-        return false;
-    }
 
     protected override void OnInited()
     {
@@ -133,26 +125,9 @@ public class BeachActivityController : ActivityController
         }
     }
 
-    /// <summary>
-    /// Marks the opening done and shows the intro once, on the main map, when the event starts.
-    /// </summary>
-    public override bool CheckActBeginBlockMapSceneAutoShow(MapType maptype)
+    protected override void ShowOpeningPopup()
     {
-        if (GameManager.Instance.IsActiveMainMapScene() && GetPeriod() == ActivityPeriod.Started)
-        {
-            if (!_userModel.isOpenCutsceneTriggered || !_userModel.isOpenCutsceneFinished)
-            {
-                _userModel.isOpenCutsceneTriggered = true;
-                _userModel.isOpenCutsceneFinished = true;
-                RefreshResidentElements();
-                if (PopupPanelManager.Current != null)
-                {
-                    PopupPanelManager.Current.ShowBeachActivityIntroUI();
-                    return true;
-                }
-            }
-        }
-        return false;
+        PopupPanelManager.Current.ShowBeachActivityIntroUI();
     }
 
     protected override bool GetIsCanClose()

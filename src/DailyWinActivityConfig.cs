@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using QuabeRex;
 using QuabeRex.Utils;
 
 /// <summary>
@@ -53,36 +52,22 @@ public class DailyWinActivityConfig
         {
             RewardsItem item = new RewardsItem();
             item.needCount = value[KeyDailyWinRewardConfEnum.needCount.ToString()].i;
-            item.rewards = new List<SystemAwardItem>();
-            foreach (MTJSONObject award in value[KeyDailyWinRewardConfEnum.awards.ToString()].list)
-            {
-                item.rewards.Add(new SystemAwardItem(award));
-            }
+            item.rewards = SystemAwardList.Read(value[KeyDailyWinRewardConfEnum.awards.ToString()]);
             rewardsItems.Add(item);
         }
     }
 
-    /// <summary>The rows of a one-sheet table; none when it is missing or empty.</summary>
+    /// <summary>The rows of a table, in table order; none when it is missing or empty.</summary>
     private static List<Dictionary<string, MTJSONObject>> GetRows(string configName)
     {
         List<Dictionary<string, MTJSONObject>> rows = new List<Dictionary<string, MTJSONObject>>();
-        MTJSONObject config = Singleton<GameConfig>.Instance.GetConfig(configName);
-        if (config == null || config.dict == null || config.dict.Count == 0)
+        MTJSONObject table = ConfigTableUtil.ReadRows(configName, false);
+        if (table != null)
         {
-            MTDebug.LogError(configName + "::Init: Config is null");
-            return rows;
-        }
-        Dictionary<string, MTJSONObject>.Enumerator enumerator = config.dict.GetEnumerator();
-        enumerator.MoveNext();
-        Dictionary<string, MTJSONObject> sheet = enumerator.Current.Value.dict;
-        if (sheet == null || sheet.Count == 0)
-        {
-            MTDebug.LogError(configName + "::Init: Config has no items.");
-            return rows;
-        }
-        foreach (KeyValuePair<string, MTJSONObject> row in sheet)
-        {
-            rows.Add(row.Value.dict);
+            foreach (KeyValuePair<string, MTJSONObject> row in table.dict)
+            {
+                rows.Add(row.Value.dict);
+            }
         }
         return rows;
     }

@@ -435,7 +435,7 @@ public class AnimalBallActivityMainUI : PopupPanel
 			timeLabel.gameObject.SetActive(false);
 		}
 		// The rank list has to be refreshed before it is copied into _dataList below.
-		_userModel.RefreshRankList();
+		_userModel.RefreshRankList(false, true);
 
 		if(_showType == 0)
 		{

@@ -256,7 +256,7 @@ public class BoardGameActivityController : ActivityController
             }
 
             // The main panel reopens by itself while a move is in progress or unused rolls remain.
-            if (_userModel.Step != BoardGameActivityStep.Idel || _userModel.HasRoll)
+            if (_userModel.Step != BoardGameActivtyStep.None || _userModel.HasRoll)
             {
                 PopupPanelManager.Current.ShowBoardGameActivityMainUI(true);
                 return true;
@@ -304,7 +304,7 @@ public class BoardGameActivityController : ActivityController
     {
         // Closing waits until time is up, the board is idle, no rolls are left and any open main
         // panel is idle.
-        return _userModel.timeLeft <= 0 && _userModel.Step == BoardGameActivityStep.Idel && !_userModel.HasRoll
+        return _userModel.timeLeft <= 0 && _userModel.Step == BoardGameActivtyStep.None && !_userModel.HasRoll
                && (BoardGameActivityMainUI.Current == null || BoardGameActivityMainUI.Current.IsIdel);
     }
 

@@ -339,7 +339,7 @@ public class FoodTruckActivityController : ActivityController
         // Period 0 is taken as the Before period here. The mid cutscene plays once, because the
         // period is moved to Mid in the same call.
         if (_userModel.period == 0 && _userModel.foodCount >= MID_FOOD_COUNT && GameManager.Instance.IsActiveMainMapScene() && IcecreamCar.instance != null && GetPeriod() == ActivityPeriod.Started && GetStatus() == ActivityStatus.Normal) {
-            PlayCutscene(GetMidCutsceneName(), GameCutscene.CutsceneStartType.Event);
+            PlayCutscene(GetMidCutsceneName(), CutsceneStartType.Event);
             _userModel.period = (int)IcecreamPeriod.Mid;
             return true;
         }
@@ -352,7 +352,7 @@ public class FoodTruckActivityController : ActivityController
         if (CheckMidCutscenePlay()) { return true; }
         if (mapType == MapType.House) {
             if (_shouldMoveCamera) {
-                this.PlayCutscene(IcecreamConfig.Instance.staticItem.cameraMoveCutscene, GameCutscene.CutsceneStartType.OtherNoBlock);
+                this.PlayCutscene(IcecreamConfig.Instance.staticItem.cameraMoveCutscene, CutsceneStartType.OtherNoBlock);
                 _shouldMoveCamera = false;
                 return true;
             }

@@ -52,9 +52,9 @@ public class LevelActivityManager
             var controller = GetLevelActivityController(activity.GetActivityType());
             if (controller == null)
                 continue;
-            // Only controllers whose statue is Invalid are asked; the first one in ActivityManager
+            // Only controllers whose statue is Normal are asked; the first one in ActivityManager
             // order that accepts wins and the rest are skipped.
-            if (controller.statue != LevelActivityStatue.Invalid)
+            if (controller.statue != LevelActivityController.Statue.Normal)
                 continue;
             if (controller.CanShowQuitConfirmBox(source))
             {
@@ -79,7 +79,7 @@ public class LevelActivityManager
             var controller = GetLevelActivityController(activity.GetActivityType());
             if (controller == null)
                 continue;
-            if (controller.statue != LevelActivityStatue.Invalid)
+            if (controller.statue != LevelActivityController.Statue.Normal)
                 continue;
             if (controller.CanShowLevelRewardUIBeforeStarAward())
             {
@@ -104,7 +104,7 @@ public class LevelActivityManager
             var controller = GetLevelActivityController(activity.GetActivityType());
             if (controller == null)
                 continue;
-            if (controller.statue != LevelActivityStatue.Invalid)
+            if (controller.statue != LevelActivityController.Statue.Normal)
                 continue;
             if (controller.CanShowLevelRewardUIBeforeStarAward())
             {

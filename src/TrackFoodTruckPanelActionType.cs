@@ -1,0 +1,9 @@
+/// <summary>
+/// What happened to the ice-cream truck panel (tracking).
+/// </summary>
+public enum TrackFoodTruckPanelActionType
+{
+    Show,
+    Hide,
+    Play,
+}

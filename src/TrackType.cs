@@ -1,0 +1,9 @@
+/// <summary>
+/// What the player did with a time-limited decoration panel (tracking, as an int).
+/// </summary>
+public enum TrackType
+{
+    Show,
+    Hide,
+    Click,
+}

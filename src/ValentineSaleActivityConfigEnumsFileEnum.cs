@@ -1,0 +1,8 @@
+/// <summary>
+/// Config tables of the Valentine sale.
+/// </summary>
+public enum ValentineSaleActivityConfigEnumsFileEnum
+{
+    ValentineSaleStaticConf,
+    ValentineBirdRewardsConf,
+}

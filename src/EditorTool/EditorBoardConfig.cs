@@ -414,7 +414,7 @@ namespace EditorTool
 						grid.Add("cameraMoveSequenceLevelBegin", model.cameraMoveSequenceLevelBegin);
 					}
 
-					if (model.cameraTrackType != CameraTrackType.Smooth)
+					if (model.cameraTrackType != CameraTrackType.None)
 					{
 						grid.Add("cameraTrackType",(int)model.cameraTrackType);
 					}

@@ -539,7 +539,7 @@ namespace EditorTool
             }
 
 
-            if (cellModel.dyeRugColor != EditorDyeRugColor.None)
+            if (cellModel.dyeRugColor != ElementColor.None)
             {
                 removeChildObject(DyeRug);
                 if (DyeRug.childCount < 1)

@@ -43,6 +43,24 @@ namespace LevelEditor
 
         public const int OK_CANCEL_OPTION = 12;
 
+        // The names the editor's controller and level list pass for the options above.
+        public const int NORMAL = NONE_OPTION;
+        public const int OK = OK_OPTION;
+        public const int YES = YES_OPTION;
+        public const int NO = NO_OPTION;
+        public const int YESNO = YES_NO_OPTION;
+        public const int YESNOCANCEL = YES_NO_CANCEL_OPTION;
+
+        public static class OPTION_TYPE
+        {
+            public const int CONFIRM_CANCEL = OK_CANCEL_OPTION;
+        }
+
+        public static class OPTION_RESULT
+        {
+            public const int CONFIRM = OK_OPTION;
+        }
+
         private static LEAlertPanel _current;
 
         public GameObject contentPanel;

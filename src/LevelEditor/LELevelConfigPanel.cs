@@ -883,7 +883,7 @@ namespace LevelEditor
 					string colKey = textName.text;
 					// Only the first active row decides the target type, so a level with several
 					// collection kinds still reports one type.
-					type = colKey.ParseEnum<CollectionType>();
+					type = DataUtil.ParseEnum<CollectionType>(colKey);
                     break;
                 }
             }

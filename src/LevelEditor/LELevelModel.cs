@@ -2130,8 +2130,8 @@ namespace LevelEditor
 		// 设置相机类型
 		public void SetCameraTrackType(CameraTrackType value)
 		{
-			// DELAY_TRACK is stored by removing the key. Any other type is written.
-			if (value != CameraTrackType.DELAY_TRACK)
+			// None is stored by removing the key. Any other type is written.
+			if (value != CameraTrackType.None)
 			{
 				gridData.Set("cameraTrackType", (int)value, true);
 			}

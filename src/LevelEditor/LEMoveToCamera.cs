@@ -44,7 +44,7 @@ namespace LevelEditor
                 };
 
                 idView.SetView("ID", _id.ToString(), true, idInput);
-                list.Add(idView.transform);
+                list.Add(idView.transform as RectTransform);
             }
             return list;
         }

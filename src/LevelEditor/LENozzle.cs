@@ -51,7 +51,7 @@ namespace LevelEditor
             // Dropdown options come from GetFourDirectionNames, so its order must match
             // fourDirections for index and label to agree.
             positionView.SetView("Position", GetFourDirectionNames(), _positionIndex, positionChangeEvent);
-            list.Add(positionView.transform);
+            list.Add(positionView.transform as RectTransform);
 
 
             return list;

@@ -69,7 +69,7 @@ namespace LevelEditor
                     ParseTargetType(index);
                 });
                 typeView.SetView("Collection", TARGET_TYPE_STRING, GetTargetIndex(), typeChangeEvent);
-                list.Add(typeView.transform);
+                list.Add(typeView.transform as RectTransform);
 
                 var capacityView = PropertyViewManager.Current.CreateInputView();
                 System.Action<string> capacityInput = (value) =>
@@ -78,7 +78,7 @@ namespace LevelEditor
                 };
 
                 capacityView.SetView("Capacity", _capacity.ToString(), true, capacityInput);
-                list.Add(capacityView.transform);
+                list.Add(capacityView.transform as RectTransform);
 
                 var indexView = PropertyViewManager.Current.CreateInputView();
                 System.Action<string> indexInput = (value) =>
@@ -87,7 +87,7 @@ namespace LevelEditor
                 };
 
                 indexView.SetView("Index", _index.ToString(), true, indexInput);
-                list.Add(indexView.transform);
+                list.Add(indexView.transform as RectTransform);
 
 
 
@@ -98,7 +98,7 @@ namespace LevelEditor
                 };
 
                 rowSpanView.SetView("Row Span", _rowSpan.ToString(), true, rowSpanInput);
-                list.Add(rowSpanView.transform);
+                list.Add(rowSpanView.transform as RectTransform);
 
 
 
@@ -108,7 +108,7 @@ namespace LevelEditor
                     _colSpan = colSpanView.numberValue;
                 };
                 colSpanView.SetView("Col Span", _colSpan.ToString(), true, colSpanInput);
-                list.Add(colSpanView.transform);
+                list.Add(colSpanView.transform as RectTransform);
 
 
             }

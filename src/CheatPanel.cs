@@ -1153,7 +1153,7 @@ public class CheatPanel : PopupPanel
                 break;
             case SHOW_MULTIDROP_INFO:
                 string t3;
-                Level level = LevelController.Current.level;
+                LevelModel level = LevelController.Current.level;
                 ItemGeneratorManager itemMgr = level.ItemGeneratorManager;
                 if (itemMgr != null)
                 {

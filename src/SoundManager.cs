@@ -180,6 +180,11 @@ public partial class SoundManager : MonoBehaviour
         Play(GetCatchedAudioClip(name), delay, volume, loop);
     }
 
+    public void PlaySound(AudioClip clip, float delay = 0f, float volume = 1f, bool loop = false)
+    {
+        Play(clip, delay, volume, loop);
+    }
+
     public void PlaySoundBundle(string path, float delay = 0f, float volume = 1f, bool loop = false)
     {
         Play(GetBundleClip(path), delay, volume, loop);

@@ -293,8 +293,8 @@ namespace UnityEngine
             }
             if (depth < 10 && Serialized.IsSerializableClass(vt))
             {
+                if (!Serialized.IsGameType(vt)) return CopyStubObject(v, map);
                 object copy = Serialized.New(vt);
-                if (!Serialized.IsGameType(vt)) return copy;
                 foreach (FieldInfo f in Serialized.GameFields(vt))
                 {
                     object e = CopyValue(f.GetValue(v), f.FieldType, map, depth + 1);
@@ -332,8 +332,23 @@ namespace UnityEngine
                 return copy;
             }
             if (vt.IsDefined(typeof(SerializableAttribute), false) && !vt.IsAbstract && vt.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-                return Serialized.New(vt);
+                return CopyStubObject(v, map);
             return Skip;
+        }
+
+        // A [Serializable] instance of a stand-in's class (AnimationCurve ...): a new one with the template's
+        // state; one that holds runtime listeners (UnityEvent ...) starts fresh.
+        private static object CopyStubObject(object v, Dictionary<object, object> map)
+        {
+            object copy = Serialized.New(v.GetType());
+            if (v is Events.UnityEventBase) return copy;
+            for (Type t = v.GetType(); t != null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    object e = CopyStubValue(f.GetValue(v), map);
+                    if (!ReferenceEquals(e, Skip)) f.SetValue(copy, e);
+                }
+            return copy;
         }
 
         private sealed class ReferenceComparer : IEqualityComparer<object>

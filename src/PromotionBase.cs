@@ -604,7 +604,7 @@ public abstract class PromotionBase<T> : IPromotion where T : IPromotion, new()
     {
         if (userModel is PromotionLocalUserModelBase && !string.IsNullOrEmpty(userModel.GetMainKey()))
         {
-            EvroRel data = Singleton<PromotionManager>.Instance.localDataModelManager.Data.Get(userModel.GetMainKey());
+            MTJSONObject data = Singleton<PromotionManager>.Instance.localDataModelManager.Data.Get(userModel.GetMainKey());
             if (data != null)
             {
                 userModel.DeserializeFromJson(data);

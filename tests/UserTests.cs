@@ -5,6 +5,7 @@ using QuabeRex.Utils;
 using UnityEngine;
 using Xunit;
 
+[Collection("Engine")]
 public class UserTests
 {
     // GameManager keeps its save key private; the test reads the very key GameManager uses.

@@ -3,7 +3,6 @@ using QuabeRex;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static ElementCollection;
 
 /// <summary>
 /// Draggable debug button that opens the test panel. It snaps back on screen every 3 seconds.

@@ -104,11 +104,25 @@ public class Engine : Singleton<Engine>
         _cheatRoundEnd = false;
         _isStable = true;
         _state = EngineState.Initialized;
+
+        // the level's pieces without a colour are dyed so that the board starts with no match
+        // and at least one swap
+        bool colorless = false;
+        ForEachCell(grid.range, (cell) => { colorless |= cell.element != null && cell.element.isJelly && cell.element.color == ElementColor.None; return false; });
+        if (colorless)
+        {
+            new UnMatch.UnMatchHandler().UnmatchAll(grid, true);
+        }
     }
 
-    /// <summary>Round data that outlives the engine's own (static caches of the round) is dropped when a level is left.</summary>
+    /// <summary>
+    /// When a level is left: the commands' static round data (the colour bombs' claimed colours,
+    /// the sailing ship) and the engine's own round data and listeners go.
+    /// </summary>
     public static void ClearRoundBasedDataStatic()
     {
+        ElimColorCmd.Reset();
+        SailingCmd.ClearInstance();
         if (IsInstantiated)
         {
             Instance._commander.ForceClear();
@@ -116,6 +130,7 @@ public class Engine : Singleton<Engine>
             Instance._delayBornElements.Clear();
             Instance._sideElimCells.Clear();
             Instance._sideShakes.Clear();
+            Instance.StateChangeEvent = null;
             Instance.grid = null;
             Instance._level = null;
             Instance._state = EngineState.Created;
@@ -156,6 +171,7 @@ public class Engine : Singleton<Engine>
         _cheatRoundEnd = false;
         _matchCount = 0;
         _elimChecker = new ElimChecker();
+        _elimedThisStep.Clear();
         round.Start();
         _state = EngineState.RoundRunning;
         RaiseStateChange();
@@ -187,6 +203,14 @@ public class Engine : Singleton<Engine>
         _commander.Update(deltaTime);
         if (_cheatRoundEnd)
         {
+            _moveDoneElements.Clear();
+            return;
+        }
+        if (_isStable)
+        {
+            // made stable from outside (the level's end cleared the commands): the round stops here
+            round.End();
+            _state = EngineState.RoundEnded;
             return;
         }
         if (_commander.StartSecondBombCmds())
@@ -196,7 +220,7 @@ public class Engine : Singleton<Engine>
         DropAndRefill();
         SettleMovedElements();
 
-        if (!_commander.isEmpty || _commander.HasWholeTimeCmdRunning() || HasMovingElement())
+        if (!_commander.isEmpty || HasMovingElement())
         {
             return;
         }
@@ -589,20 +613,13 @@ public class Engine : Singleton<Engine>
         {
             obstacle.hp = obstacle.hp - 1;
             score += MATCH_SCORE;
-            int index = _level.TryAddElimItemToTargets(ItemType.Obstacle, (int)obstacle.type, obstacle.color);
+            int index = obstacle.isDead ? _level.TryAddElimItemToTargets(ItemType.Obstacle, (int)obstacle.type, obstacle.color) : -1;
+            // the view shows the hit (and at the end flies to its target and goes); a container's
+            // view also brings out the element it hid, into the cell
+            _commander.AddCommand(obstacle.type == ObstacleType.Container ? (BaseCommand)new BreakContainerCmd(obstacle) : new BreakObstacleCmd(obstacle, index));
             if (obstacle.isDead)
             {
                 cell.RemoveObstacle();
-                _commander.AddCommand(new ObstacleDisappearCmd(obstacle));
-                if (index >= 0)
-                {
-                    _commander.AddCommand(new BreakObstacleCmd(obstacle, index));
-                }
-                if (obstacle.hidenElement != null && cell.element == null)
-                {
-                    cell.AddElement(obstacle.hidenElement);
-                    cell.hidenElement = null;
-                }
             }
             if (!obstacle.isPassElim)
             {
@@ -637,14 +654,22 @@ public class Engine : Singleton<Engine>
                             }
                         }
                     }
+                    if (index >= 0)
+                    {
+                        Element view = LevelController.Current.currGridView.GetElement(elem);
+                        if (view != null)
+                        {
+                            view.ShowCollectAnim(index);
+                        }
+                    }
                     if (!canFormComplex)
                     {
-                        _commander.AddCommand(new ElimElementCmd(elem, index));
+                        _commander.AddCommand(ElimCommandFor(elem, index));
                     }
                 }
                 else
                 {
-                    _commander.AddCommand(new ElimElementCmd(elem, -1));
+                    _commander.AddCommand(ElimCommandFor(elem, -1));
                 }
             }
         }
@@ -654,7 +679,9 @@ public class Engine : Singleton<Engine>
         {
             addition.hp = addition.hp - 1;
             score += MATCH_SCORE;
-            int index = _level.TryAddElimItemToTargets(ItemType.Addition, (int)addition.type, ElementColor.None);
+            // tiles count by their layers, every hit; other additions when they go
+            bool counts = addition.isDead || addition.type == AdditionType.Tiles;
+            int index = counts ? _level.TryAddElimItemToTargets(ItemType.Addition, (int)addition.type, ElementColor.None) : -1;
             if (addition.isDead)
             {
                 cell.addition = null;
@@ -679,6 +706,38 @@ public class Engine : Singleton<Engine>
             _level.score += score;
         }
         return score;
+    }
+
+    /// <summary>
+    /// The command that shows a hit on the element: the pieces with a play of their own (a fish
+    /// flies to the targets, a firework launches, a key opens its door …) get theirs, any other
+    /// the plain one.
+    /// </summary>
+    BaseCommand ElimCommandFor(ElementModel elem, int targetIndex)
+    {
+        switch (elem.type)
+        {
+            case ElementType.Fish:
+                return elem.isDead ? new ElimFishCmd(elem, _targetFinders) : (BaseCommand)new ElimElementCmd(elem, targetIndex);
+            case ElementType.FireWork:
+                return new ElimFireWorkCmd(elem, targetIndex, _targetFinders);
+            case ElementType.AddStep:
+                return new ElimAddStepElemCmd(elem);
+            case ElementType.Alternater:
+                return new ElimAlternatorCmd(elem, targetIndex);
+            case ElementType.Key:
+                return new ElimKeyCmd(elem);
+            case ElementType.Lawnmower:
+                return new ElimLawnmowerCmd(elem);
+            case ElementType.Lock:
+                return new ElimLockCmd(elem, targetIndex);
+            case ElementType.RedCarpetRolls:
+                return new ElimRedCarpetRollsCmd(elem);
+            case ElementType.TrainTicket:
+                return new ElimTicketCmd(elem);
+            default:
+                return new ElimElementCmd(elem, targetIndex);
+        }
     }
 
     /// <summary>Hits the cells beside this step's matches whose element or obstacle is cleared from the side.</summary>
@@ -751,11 +810,11 @@ public class Engine : Singleton<Engine>
 
     public void EliminateBorder(BorderModel border)
     {
-        if (border == null || border.isSteady || border.hp <= 0)
+        if (border == null || border.IsSteady || border.Hp <= 0)
         {
             return;
         }
-        border.hp = border.hp - 1;
+        border.Hp = border.Hp - 1;
         _commander.AddCommand(new ElimBorderCmd(border));
     }
 
@@ -894,7 +953,7 @@ public class Engine : Singleton<Engine>
     /// Swaps the two cells' elements (and the obstacles that move with them) in the models; with
     /// moveView the views go to their new cells at once.
     /// </summary>
-    public void SwapCell(CellModel cell1, CellModel cell2, bool moveView, bool startRound)
+    public void SwapCell(CellModel cell1, CellModel cell2, bool moveView = false, bool startRound = false)
     {
         ElementModel e1 = cell1.element;
         ElementModel e2 = cell2.element;
@@ -1181,7 +1240,7 @@ public class Engine : Singleton<Engine>
     /// newElement takes rawElement's place in its cells; the old view goes (with destroyOld) and
     /// the new one is made.
     /// </summary>
-    public void ReplaceElement(ElementModel rawElement, ElementModel newElement, bool destroyOld, bool createView = true)
+    public void ReplaceElement(ElementModel rawElement, ElementModel newElement, bool destroyOld = true, bool createView = true)
     {
         CellModel cell = grid.GetCellAt(rawElement.row, rawElement.col);
         Grid view = LevelController.Current.currGridView;
@@ -1222,12 +1281,14 @@ public class Engine : Singleton<Engine>
 
     public void ReplaceElementWithEffect(ElementModel rawElement, ElementModel newElement, float duration, float delay)
     {
-        _commander.AddCommand(new JammingTimeCmd(rawElement, newElement, duration), delay);
+        // at the level's end (jamming time) the leftover moves become bombs this way
+        JammingTimeCmd.Source source = LevelController.Current.PlayStep == LevelPlayStep.JammingTime ? JammingTimeCmd.Source.JammingTime : JammingTimeCmd.Source.Undefined;
+        _commander.AddCommand(new JammingTimeCmd(rawElement, newElement, duration, true, source), delay);
     }
 
     public void ReplaceElementCakeEvent(ElementModel rawElement, ElementModel newElement, float duration, float delay)
     {
-        _commander.AddCommand(new JammingTimeCmd(rawElement, newElement, duration, false), delay);
+        _commander.AddCommand(new JammingTimeCmd(rawElement, newElement, duration, false, JammingTimeCmd.Source.BakeEventCake), delay);
     }
 
     #endregion
@@ -1300,10 +1361,11 @@ public class Engine : Singleton<Engine>
     }
 
     /// <summary>
-    /// The active cells within power steps of (row, col), the centre left out unless includeSelf;
-    /// with square the whole square, else a diamond widened by cornerSize at the corners.
+    /// The active cells within power steps of (row, col) in a square, the centre left out unless
+    /// includeSelf; with cutCorners the square's corners lose cornerSize cells (power 1 gives the
+    /// four neighbours, power 2 the 5x5 square without its four corner cells).
     /// </summary>
-    public List<CellModel> GetAdjacentCells(int row, int col, int power, int minPower = 0, CellFilter filter = null, bool includeSelf = false, bool square = true, int cornerSize = 1)
+    public List<CellModel> GetAdjacentCells(int row, int col, int power, int minPower = 0, CellFilter filter = null, bool includeSelf = false, bool cutCorners = true, int cornerSize = 1)
     {
         List<CellModel> cells = new List<CellModel>();
         for (int r = row - power; r <= row + power; r++)
@@ -1311,12 +1373,11 @@ public class Engine : Singleton<Engine>
             for (int c = col - power; c <= col + power; c++)
             {
                 int dr = Mathf.Abs(r - row), dc = Mathf.Abs(c - col);
-                int dist = Mathf.Max(dr, dc);
-                if (dist < minPower || (dr == 0 && dc == 0 && !includeSelf))
+                if (Mathf.Max(dr, dc) < minPower || (dr == 0 && dc == 0 && !includeSelf))
                 {
                     continue;
                 }
-                if (!square && dr + dc > power + cornerSize - 1)
+                if (cutCorners && dr + dc > 2 * power - cornerSize)
                 {
                     continue;
                 }
@@ -1409,7 +1470,7 @@ public class Engine : Singleton<Engine>
                 SetCellRecvDelayTime(cell, 0.334f);
                 break;
             case PropsType.Broom:
-                _commander.AddCommand(new UseBroomCmd(row));
+                _commander.AddCommand(new UseBroomCmd(row, col));
                 break;
             case PropsType.Glove:
                 if (targetCell == null)
@@ -1426,9 +1487,36 @@ public class Engine : Singleton<Engine>
         return true;
     }
 
+    /// <summary>
+    /// The finders that rank the cells a fish flies to: the seed's forced items first, then the
+    /// level's targets by kind, the board's special pieces, and any other piece last.
+    /// </summary>
     public void InitAllTargetFinders()
     {
         _targetFinders.Clear();
+        FishTargetFinderModel fishModel = _level.fishTargetModel;
+        bool dynamicPriority = fishModel != null && fishModel.priorityBasedOnRemainNum;
+        if (fishModel != null && (fishModel.forcedElement != ElementType.None || fishModel.forcedObstacle != ObstacleType.None))
+        {
+            _targetFinders.Add(new CertainItemsFinder(fishModel.forcedElement, fishModel.forcedObstacle));
+        }
+        _targetFinders.Add(new CollectElementFinder(_level, dynamicPriority));
+        _targetFinders.Add(new CollectObstacleFinder(_level, dynamicPriority));
+        _targetFinders.Add(new CollectAdditionFinder(_level, dynamicPriority));
+        _targetFinders.Add(new ContainerFinder(_level));
+        _targetFinders.Add(new CuckooClockFinder(_level));
+        _targetFinders.Add(new LawnmowerJellyFinder(_level));
+        _targetFinders.Add(new PlankElementFinder(_level));
+        _targetFinders.Add(new BearFinder());
+        _targetFinders.Add(new DoorKeyFinder());
+        _targetFinders.Add(new EnvelopeFinder());
+        _targetFinders.Add(new ExitMusicNoteFinder());
+        _targetFinders.Add(new PianoFinder());
+        _targetFinders.Add(new PillowBagFinder());
+        _targetFinders.Add(new PopcornBucketFinder());
+        _targetFinders.Add(new TrainTicketFinder());
+        _targetFinders.Add(new RedCarpetRollsFinder());
+        _targetFinders.Add(new DefaultTargetFinder());
     }
 
     public void OnCameraMoveBegan()
@@ -1457,20 +1545,10 @@ public class Engine : Singleton<Engine>
         }
     }
 
-    public void StartGuitarCmd(List<CellModel> cells, List<AutoStartPropType> awards)
+    /// <summary>The guitar streak's boosters fly onto these cells and become bombs there.</summary>
+    public void StartGuitarCmd(CellModel[] cells, List<AutoStartPropType> awards)
     {
-        int count = Mathf.Min(cells.Count, awards.Count);
-        for (int i = 0; i < count; i++)
-        {
-            BombType type = GameConfig.GetBombType(awards[i]);
-            if (type == BombType.None || cells[i].element == null)
-            {
-                continue;
-            }
-            ReplaceElementWithEffect(cells[i].element, ElementModel.CreateBomb(type, cells[i].element.color), 0.5f, 0.1f * i);
-        }
-        awards.Clear();
-        _isStable = false;
+        AddCommond(new UseGuitarStartPropCmd(cells, awards));
     }
 
     public void PlaySnowBallCountDown()

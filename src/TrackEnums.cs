@@ -17,6 +17,8 @@ public enum GameResult
     Pass = 0,
     Fail = 1,
     Quit = 2,
+    /// <summary>The same value as Pass, under the name that the map's feedback and the replay read.</summary>
+    Win = Pass,
 }
 
 
@@ -137,6 +139,9 @@ public enum HopEnvStatus
     HalloweenMap = 9,
     TimeLimitedDecorHousesList = 10,
     TimeLimitedDecorMap = 11,
+    Preview = 12,
+    TimeLimitedDecorUIMap = 13,
+    TimeLimitedDecorUIMapDebugTestMap = 14,
 }
 
 public enum DailyBonusEnumsFileEnum
@@ -224,6 +229,8 @@ public enum CollectionType
 	/// Bear jumps to 101, leaving 5 to 100 unused, so the largest member is not a count of members.
 	/// </summary>
 	Bear = 101, // 熊
+	// the envelope levels hide their envelopes as toy unicorns under ice
+	Envelope = ToyUnicorn,
 }
 
 public enum AddFriendSource
@@ -348,6 +355,8 @@ public enum GetFunctionStatusType
 	/// Length (3) follows the last real member and stands for no function itself.
 	/// </summary>
 	Length = 3,
+	/// <summary>The same bound as Length, under the name GameServerHelper reads.</summary>
+	FunctionOverflowRecordMax = Length,
 }
 
 public enum DataModelPriority
@@ -419,5 +428,6 @@ public enum IOrderActionType
 	ValentineDailyAward = 20,
 	ValentineDailyColdDownAward = 21,
 	SpringTreeController = 22,
-	End = 23,
+	AutoShowPopupPanel = 23,
+	End = 24,
 }

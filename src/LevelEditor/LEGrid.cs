@@ -30,8 +30,8 @@ namespace LevelEditor
         /// <summary>How many cells hold each property type.</summary>
         private Dictionary<Type, int> _propertyCounts = new Dictionary<Type, int>();
 
-        /// <summary>Scale of one cell when the largest grid fills the grid rect.</summary>
-        private float _minScale = 1f;
+        /// <summary>Size of one cell: the largest grid the editor allows fills the grid rect.</summary>
+        private float _cellScale = 1f;
 
         public LEGridModel model
         {
@@ -116,14 +116,14 @@ namespace LevelEditor
             _propertyCounts.Clear();
         }
 
-        /// <summary>The cell scale at which the largest grid the editor allows fits the grid rect.</summary>
+        /// <summary>The cell size at which the largest grid the editor allows fits the grid rect.</summary>
         public void InitScaleRange()
         {
             Rect rect = LevelEditorController.current.gridCameraRect;
-            _minScale = Mathf.Min(rect.width / LEGridModel.MAX_COLS, rect.height / LEGridModel.MAX_ROWS);
+            _cellScale = Mathf.Min(rect.width / LEGridModel.MAX_COLS, rect.height / LEGridModel.MAX_ROWS);
         }
 
-        /// <summary>Scales the grid to fill the grid rect (never below the largest grid's scale) and centres the model's range in it.</summary>
+        /// <summary>Cells keep one size whatever the grid's size; the model's range is centred in the grid rect.</summary>
         public void InitSizeAndPosition()
         {
             if (_model == null || _model.rowSpan == 0 || _model.colSpan == 0)
@@ -131,7 +131,7 @@ namespace LevelEditor
                 return;
             }
             Rect rect = LevelEditorController.current.gridCameraRect;
-            float scale = Mathf.Max(_minScale, Mathf.Min(rect.width / _model.colSpan, rect.height / _model.rowSpan));
+            float scale = _cellScale;
             transform.localScale = new Vector3(scale, scale, 1f);
             Vector3 center = new Vector3(_model.colMin + (_model.colSpan - 1) * 0.5f, _model.rowMin + (_model.rowSpan - 1) * 0.5f, 0f);
             Vector3 pos = transform.position;

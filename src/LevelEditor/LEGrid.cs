@@ -27,6 +27,12 @@ namespace LevelEditor
 
         private Dictionary<string, GameObject> _collectionStartFlags = new Dictionary<string, GameObject>();
 
+        private bool _isBrushing;
+
+        private int _brushRow;
+
+        private int _brushCol;
+
         /// <summary>How many cells hold each property type.</summary>
         private Dictionary<Type, int> _propertyCounts = new Dictionary<Type, int>();
 
@@ -41,6 +47,47 @@ namespace LevelEditor
         void Start()
         {
             LevelEditorController.levelModel.GridInitEnd += Init;
+        }
+
+        /// <summary>
+        /// The brush: a press inside the grid's screen rect starts a stroke on the cell under it,
+        /// each move onto another cell leaves the last one (its out direction) and enters the new
+        /// one (its in direction) in the direction moved, and the release ends the stroke.
+        /// </summary>
+        void Update()
+        {
+            if (_model == null || OperationManager.Current == null || Camera.main == null)
+            {
+                return;
+            }
+            if (Input.GetMouseButtonDown(0) && LevelEditorController.current.gridScreenRect.Contains(Input.mousePosition))
+            {
+                Vector2 pos = PointerGridPosition();
+                _brushRow = Mathf.FloorToInt(pos.y);
+                _brushCol = Mathf.FloorToInt(pos.x);
+                _isBrushing = true;
+                OperationManager.Current.OnBrushStart(_brushRow, _brushCol);
+                OperationManager.Current.OnBrushing(pos.y, pos.x, _brushRow, _brushCol, Direction.None, false);
+            }
+            else if (_isBrushing && Input.GetMouseButton(0))
+            {
+                Vector2 pos = PointerGridPosition();
+                int row = Mathf.FloorToInt(pos.y);
+                int col = Mathf.FloorToInt(pos.x);
+                if (row != _brushRow || col != _brushCol)
+                {
+                    Direction dir = StepDirection(row - _brushRow, col - _brushCol);
+                    OperationManager.Current.OnBrushing(pos.y, pos.x, _brushRow, _brushCol, dir, true);
+                    _brushRow = row;
+                    _brushCol = col;
+                    OperationManager.Current.OnBrushing(pos.y, pos.x, row, col, dir, false);
+                }
+            }
+            if (_isBrushing && Input.GetMouseButtonUp(0))
+            {
+                _isBrushing = false;
+                OperationManager.Current.OnBrushEnd(_brushRow, _brushCol);
+            }
         }
 
         void OnDestroy()
@@ -366,6 +413,24 @@ namespace LevelEditor
                 }
                 return _cellsRoot;
             }
+        }
+
+        /// <summary>The pointer on the grid with grid lines at whole numbers: cell (row, col) spans [col, col+1) x [row, row+1).</summary>
+        private Vector2 PointerGridPosition()
+        {
+            Vector3 world = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            Vector3 local = cellsRoot.InverseTransformPoint(world);
+            return new Vector2(local.x + 0.5f, local.y + 0.5f);
+        }
+
+        /// <summary>The main direction of a step between cells; rows grow upward.</summary>
+        private static Direction StepDirection(int rowStep, int colStep)
+        {
+            if (Mathf.Abs(rowStep) >= Mathf.Abs(colStep))
+            {
+                return rowStep > 0 ? Direction.Up : Direction.Down;
+            }
+            return colStep > 0 ? Direction.Right : Direction.Left;
         }
 
         private void OnCellAdded(LECellModel cellModel)

@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using EngineHost;
+using QuabeRex.Utils;
+using Xunit;
+
+public class ActivitiesTests
+{
+    // The host's launch into the map, as in StartTests.
+    private static void Launch()
+    {
+        Player.Reset();
+        Host.SceneSetup.RegisterAll();
+        Scenes.Load("LauncherScene");
+        Frames.Run(600);
+    }
+
+    [Fact]
+    public void IceTruckOpensInItsDateWindowCountsWonLevelsAndPaysTheSecondScoop()
+    {
+        string saveDir = Path.Combine(Path.GetTempPath(), "activities-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(saveDir);
+        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
+        try
+        {
+            Launch();
+            Assert.Equal("MapScene", Scenes.ActiveName);
+
+            // The rows that the event's tables would hold: its open item, and two spoons at the
+            // second scoop.
+            ActivityCommonConfig.Instance.actOpenItems.Add(new ActivityOpenItem(ActivityType.DailyEvent_FoodTruck_B, 1, new List<ActivityType>()));
+            IcecreamConfig.Instance.icecreamRewardItems.Add(new IcecreamRewardItem(2, new List<SystemAwardItem>
+            {
+                new SystemAwardItem(SysteItemType.Prop, PropsType.Spoon, 2),
+            }));
+
+            // The server's activity list: the event runs from a minute ago for a day.
+            long now = TimeUtil.GetUTCTimestamp(true);
+            MTJSONObject config = MTJSONObject.CreateDict();
+            config.Add("activityID", 101);
+            config.Add("type", ActivityType.DailyEvent_FoodTruck_B.ToString());
+            config.Add("startAt", now - 60);
+            config.Add("endAt", now + 24 * 3600);
+            config.Add("duration", 24 * 60);
+            ActivityManager.Instance.OnResponseActivitiesInfo(new List<MTJSONObject> { config }, now);
+            Frames.Run(120);
+
+            var controller = ActivityManager.Instance.GetController<FoodTruckActivityController>(ActivityType.DailyEvent_FoodTruck_B);
+            Assert.NotNull(controller);
+            Assert.Equal(ActivityPeriod.Started, controller.GetPeriod());
+
+            // The opening cutscene has no art here; it is taken as played.
+            var model = controller.GetUserModel<FoodTruckActivityUserModel>();
+            model.isOpenCutsceneTriggered = true;
+            model.isOpenCutsceneFinished = true;
+            Assert.Equal(ActivityStatus.Normal, controller.GetStatus());
+
+            UserModel user = GameManager.Instance.User;
+            int spoons = user.GetProp(PropsType.Spoon, true);
+            LevelStatus level = user.LevelStatus;
+            for (int i = 0; i < 2; i++)
+            {
+                ActivityManager.Instance.OnLevelStart(level);
+                ActivityManager.Instance.OnLevelWin(level);
+                ActivityManager.Instance.OnLevelComplete(level);
+            }
+
+            Assert.Equal(2, model.foodCount);
+            Assert.Equal(spoons + 2, user.GetProp(PropsType.Spoon, true));
+        }
+        finally
+        {
+            Player.Reset();
+            Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
+            Directory.Delete(saveDir, true);
+        }
+    }
+}

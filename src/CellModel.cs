@@ -26,6 +26,8 @@ public class CellModel
     private CellReceiveMode _receiveMode = CellReceiveMode.Allowable;
     private int _dropLockers;
     private int _recieveLockers;
+    private bool _dropHeld;
+    private bool _recieveHeld;
 
     private Vector2 _rawDirection;
     private List<CellModel> _canBeCrossedCells;
@@ -52,7 +54,6 @@ public class CellModel
     public int posWeight;
 
     public CollectionModel collectionModel;
-    public ElementModel hidenElement;
     public MouseState MouseState = MouseState.Empty;
 
     public CellModel(int row, int col, CellConfig conf)
@@ -82,6 +83,12 @@ public class CellModel
         {
             _obstacle = new ObstacleModel(conf.obstacle);
             _obstacle.SetPosition(row, col);
+            // a container holds the cell's element hidden until it breaks
+            if (_obstacle.type == ObstacleType.Container)
+            {
+                _obstacle.hidenElement = _element;
+                _element = null;
+            }
         }
         if (conf.addition != null && conf.addition.type != AdditionType.None)
         {
@@ -147,6 +154,7 @@ public class CellModel
     public ObstacleModel obstacle
     {
         get { return _obstacle; }
+        set { _obstacle = value; }
     }
 
     public AdditionModel addition
@@ -169,6 +177,7 @@ public class CellModel
     public RoadNodeModel roadNodeModel
     {
         get { return _roadNodeModel; }
+        set { _roadNodeModel = value; }
     }
 
     public CurtainModel Curtain
@@ -224,9 +233,10 @@ public class CellModel
         return _obstacle != null && _obstacle.type == ObstacleType.Container;
     }
 
+    /// <summary>A container that the level gave an element to hide (one of those the targets are spread over).</summary>
     public bool HasRandomContainer()
     {
-        return HasContainer() && hidenElement == null && _obstacle.hidenElement == null;
+        return HasContainer() && _obstacle.hidenElement != null;
     }
 
     public bool HasConveyor()
@@ -323,10 +333,14 @@ public class CellModel
         isCellInPlankLeftCornor = false;
     }
 
-    /// <summary>The element a container obstacle shows when it breaks.</summary>
+    /// <summary>The element the cell's container shows when it breaks.</summary>
+    public ElementModel hidenElement
+    {
+        get { return _obstacle != null ? _obstacle.hidenElement : null; }
+    }
+
     public void SetContainerHiddedElement(ElementModel elem)
     {
-        hidenElement = elem;
         if (_obstacle != null)
         {
             _obstacle.hidenElement = elem;
@@ -461,6 +475,35 @@ public class CellModel
         }
     }
 
+    /// <summary>How soon a bomb in the cell goes off when the board's bombs go off in turn: colour bombs first, square ones last.</summary>
+    public int weight
+    {
+        get
+        {
+            if (_element == null || !_element.isBomb)
+            {
+                return 0;
+            }
+            BombPriority priority;
+            switch ((BombType)_element.subType)
+            {
+                case BombType.Color:
+                    priority = BombPriority.Color;
+                    break;
+                case BombType.Cross:
+                    priority = BombPriority.Cross;
+                    break;
+                case BombType.Square:
+                    priority = BombPriority.Square;
+                    break;
+                default:
+                    priority = BombPriority.Straight;
+                    break;
+            }
+            return 5 - (int)priority;
+        }
+    }
+
     public bool isBlockStripedBomb
     {
         get { return _element != null && _element.isBlockStripedBomb; }
@@ -542,14 +585,17 @@ public class CellModel
         get { return _receiveMode == CellReceiveMode.Waiting; }
     }
 
+    /// <summary>Locked by a locker count or held shut outright (a ship sailing through).</summary>
     public bool isReciveLocked
     {
-        get { return _recieveLockers > 0; }
+        get { return _recieveLockers > 0 || _recieveHeld; }
+        set { _recieveHeld = value; }
     }
 
     public bool isDropLocked
     {
-        get { return _dropLockers > 0; }
+        get { return _dropLockers > 0 || _dropHeld; }
+        set { _dropHeld = value; }
     }
 
     public void AllowToReceive()

@@ -89,7 +89,7 @@ public class ChristmasGoldPropertyView : PropertyView<int>
 		text.text = StringUtil.FormatNum(cashValue, 6);
 	}
 	
-	public override void Update()
+	protected override void Update()
 	{
 		base.Update();
 

@@ -248,13 +248,6 @@ public enum LevelProgressIconType
         Sofa2 = 9,
         Vase2 = 10
     }
-public enum LevelQuitSource
-    {
-        QuitWithMove,                           //扣除一滴体力，弹出确认框
-        QuitWithoutMove,                        //不扣体力，弹出确认框
-        GameFailedQuit,                         //血战失败后点击退出
-        QuitWithMoveNotShowNormalQuitConfirm,   //不弹出确认框，带扣体力
-    }
 public enum LevelResult
 {
     None,

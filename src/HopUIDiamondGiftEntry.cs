@@ -1,9 +1,7 @@
 using UnityEngine.UI;
 
 /// <summary>
-/// Map icon of the coin gift boxes, shared by the daily gift (PromotionDaily) and the good
-/// neighbour gift (PromotionGoodNeighbour): it stands for whichever of them can show, the daily
-/// one first.
+/// Map icon of the coin gift box of the good neighbour promotion (its MapButtonType).
 /// </summary>
 public class HopUIDiamondGiftEntry : PromotionEntry
 {
@@ -18,11 +16,7 @@ public class HopUIDiamondGiftEntry : PromotionEntry
     {
         get
         {
-            if (!PromotionDaily.Instance.CanShow && PromotionGoodNeighbour.Instance.CanShow)
-            {
-                return PromotionGoodNeighbour.Instance;
-            }
-            return PromotionDaily.Instance;
+            return PromotionGoodNeighbour.Instance;
         }
     }
 }

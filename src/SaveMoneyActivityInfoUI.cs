@@ -63,9 +63,9 @@ public class SaveMoneyActivityInfoUI : PopupPanel
         spine.AnimationState.Complete += SpineComplete;
     }
 
-    protected override PopupPanelManager.PopupEffectType GetEffectTypeByWayType(PopupPanelManager.PopupPanelWayType showType)
+    protected override PopupEffectType GetEffectTypeByWayType(PopupPanelWayType showType)
     {
-        return PopupPanelManager.PopupEffectType.NONE;
+        return PopupEffectType.NONE;
     }
 
     protected override void OnHideEffectStart()

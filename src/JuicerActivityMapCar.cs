@@ -2,6 +2,7 @@ using QuabeRex;
 using Spine;
 using Spine.Unity;
 using DG.Tweening;
+using Hop;
 using QuabeRex.Actions;
 using QuabeRex.Utils;
 using UnityEngine;

@@ -61,6 +61,16 @@ namespace Spine
             get { return duration; }
             set { duration = value; }
         }
+
+        // Poses the skeleton as the animation stands at time; with no timelines (no skeleton data)
+        // there is nothing to pose.
+        public void Apply(Skeleton skeleton, float lastTime, float time, bool loop, ExposedList<Event> events, float alpha, bool setupPose, bool mixingOut)
+        {
+            if (skeleton == null)
+            {
+                throw new System.ArgumentNullException("skeleton");
+            }
+        }
     }
 
     public class Skin

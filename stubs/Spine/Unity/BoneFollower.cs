@@ -10,11 +10,27 @@ namespace Spine.Unity
         public SkeletonRenderer skeletonRenderer;
         public string boneName;
 
+        // The bone followed, of the renderer set or else the one above this object.
+        public Bone bone
+        {
+            get
+            {
+                SkeletonRenderer renderer = Renderer;
+                return renderer == null || string.IsNullOrEmpty(boneName) ? null : renderer.Skeleton.FindBone(boneName);
+            }
+        }
+
+        SkeletonRenderer Renderer
+        {
+            get { return skeletonRenderer != null ? skeletonRenderer : GetComponentInParent<SkeletonRenderer>(); }
+        }
+
         public void LateUpdate()
         {
-            if (skeletonRenderer != null)
+            SkeletonRenderer renderer = Renderer;
+            if (renderer != null)
             {
-                Follow(transform, skeletonRenderer.transform, skeletonRenderer.Skeleton, boneName);
+                Follow(transform, renderer.transform, renderer.Skeleton, boneName);
             }
         }
 

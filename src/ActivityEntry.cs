@@ -116,7 +116,7 @@ public abstract class ActivityEntry : MapButtonEntry
     protected override void Update()
     {
         base.Update();
-        if (this.state != State.Hide && this.state != State.Enable && GetTimeLabel() != null && GetUserModel() != null)
+        if (this.state != State.Hide && this.state != State.None && GetTimeLabel() != null && GetUserModel() != null)
         {
             double timeLeftForDisplay = GetUserModel().timeLeftForDisplay;
             // The label is rewritten only when the remaining time changes. The initial -1 forces

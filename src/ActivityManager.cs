@@ -291,7 +291,7 @@ public class ActivityManager : QuabeRex.Singleton<ActivityManager>, IOrderAction
         if (_confDataModel != null)
             _confDataModel.Serialize();
         if (_userDataModel != null)
-            _userDataModel.SerializeToJson();
+            _userDataModel.SerializeToJson(UserDataSerializeType.SerializeToServer);
     }
     #endregion
 

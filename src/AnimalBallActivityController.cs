@@ -196,7 +196,7 @@ public class AnimalBallActivityController : ActivityController
     }
 
     /// <summary>
-    /// On the main map: the rank award and the result box (mode 4) once time is up; while
+    /// On the main map: the result box (mode 4) once time is up and the rank award is unpaid; while
     /// running, the box for a new score grade (1), a rank up (0) or both (2).
     /// </summary>
     public override bool CheckActUIBlockMapSceneAutoShow(MapType mapType)
@@ -205,7 +205,6 @@ public class AnimalBallActivityController : ActivityController
         {
             if (_userModel.timeLeft <= 0 && !_userModel.hasGotOverAwards)
             {
-                SendOverAwards();
                 PopupPanelManager.Current.ShowAnimalBallActivityMainUI(4);
                 return true;
             }
@@ -242,9 +241,9 @@ public class AnimalBallActivityController : ActivityController
     }
 
     /// <summary>
-    /// Grants the award of the final rank once, after time is up.
+    /// Grants the award of the final rank once, after time is up (from the result box).
     /// </summary>
-    private void SendOverAwards()
+    public void SendAwardsAndOpenGiftView()
     {
         if (_userModel.hasGotOverAwards)
         {

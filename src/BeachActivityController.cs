@@ -130,6 +130,20 @@ public class BeachActivityController : OpeningPopupActivityController
         PopupPanelManager.Current.ShowBeachActivityIntroUI();
     }
 
+    /// <summary>Goes back from the beach map to the map the player came from.</summary>
+    public void LeaveBeachMap()
+    {
+        if (GameManager.Instance.User.CurrentMap == MapType.BeachParty)
+        {
+            LoadingTips.Instance.Show(true, GotoLastMap, LoadingAnimBase.LoadingAnimType.MapSwitchAnim);
+        }
+    }
+
+    private void GotoLastMap()
+    {
+        HopEnvController.Current.ChangeMap(GameManager.Instance.User.LastMap.ToString(), null, HopEnvStatus.Normal, HopEnvStatus.None);
+    }
+
     protected override bool GetIsCanClose()
     {
         return _userModel.isCompleted || _userModel.timeLeft <= 0;

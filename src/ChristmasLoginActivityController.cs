@@ -85,7 +85,7 @@ public class ChristmasLoginActivityController : ActivityController
     {
         string willPlayCutsceneName;
         string result;
-        if (GameManager.Instance.User.CurrentMap == MapType.MainMap)
+        if (GameManager.Instance.User.CurrentMap == MapType.House)
         {
             willPlayCutsceneName = GetXmasLoginConfigItemByDay(dayValue).houseCutscene;
         }
@@ -174,7 +174,7 @@ public class ChristmasLoginActivityController : ActivityController
     // 参数表示当前所在的是哪个地图
     protected override string GetStartCutscenePath(MapType mapType)
     {
-        if (mapType == MapType.MainMap)
+        if (mapType == MapType.House)
         {
             return ChristmasLoginCommonConfig.Current.cutsceneBeginHouse;
         }
@@ -199,7 +199,7 @@ public class ChristmasLoginActivityController : ActivityController
     // 参数表示当前所在的是哪个地图
     protected override string GetCloseCutscenePath(MapType mapType)
     {
-        if (mapType == MapType.MainMap)
+        if (mapType == MapType.House)
         {
             // 最后一天的登录奖励
             if (_userModel != null && _userModel.alreadyGetCount == MAX_GET_COUNT)

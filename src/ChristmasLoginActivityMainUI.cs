@@ -280,7 +280,7 @@ public class ChristmasLoginActivityMainUI : PopupPanel
     {
         List<string> skinList = null;
 
-        if (GameManager.Instance.User.CurrentMap == MapType.MainMap)
+        if (GameManager.Instance.User.CurrentMap == MapType.House)
         {
             skinList = _controller.GetXmasLoginConfigItemByDay(dayValue).skinMansion;
         }

@@ -78,7 +78,7 @@ public class FathersDaySaleActivityMainUI : PopupPanel, SolreTraManagerPurchaseL
         purchaseBtn.gameObject.SetActive(true);
 
         textGoldCount.text = SystemAwardItem.GetNumString(SysteItemType.Diamond,
-            _iapItem.GetAwardItemCount(SysteItemType.Diamond));
+            _iapItem.GetAwardItemCount(SysteItemType.Diamond, null));
         textStripeBombCount.text = SystemAwardItem.GetNumString(SysteItemType.StartProp,
             _iapItem.GetAwardItemCount(SysteItemType.StartProp, StartPropType.Stripe));
         textSquareBombCount.text = SystemAwardItem.GetNumString(SysteItemType.StartProp,
@@ -86,7 +86,7 @@ public class FathersDaySaleActivityMainUI : PopupPanel, SolreTraManagerPurchaseL
         textColorBombCount.text = SystemAwardItem.GetNumString(SysteItemType.StartProp,
             _iapItem.GetAwardItemCount(SysteItemType.StartProp, StartPropType.ColorBomb));
         textUnlimitedEnergyCount.text = SystemAwardItem.GetNumString(SysteItemType.UnlimitEnergy,
-            _iapItem.GetAwardItemCount(SysteItemType.UnlimitEnergy));
+            _iapItem.GetAwardItemCount(SysteItemType.UnlimitEnergy, null));
     }
 
     public void Purchase()

@@ -11,7 +11,7 @@ public class GuitarStreakLevelEntry : LevelActivityEntry<GuitarStreakActivityCon
 
         if (controller != null)
         {
-            _streakCount = controller.GetStreakCount();
+            _streakCount = controller.GetStreakCount(false);
             _streakCount = Mathf.Min(_streakCount, 3);
             // The value from GetStreakCount(true) chooses the win animation. At 3 or more the
             // badge stays on its still pose.

@@ -230,7 +230,7 @@ public class HalloweenActivityController : ActivityController
     
     protected override string GetCloseCutscenePath(MapType mapType)
     {
-        if (mapType == MapType.Home)
+        if (mapType == MapType.House)
             return _CUTSCENE_CLOSE_HOUSE;
         if (mapType == MapType.Island)
             return _CUTSCENE_CLOSE_ISLAND;

@@ -254,17 +254,17 @@ public class JuicerActivityController : ActivityController
                     // Delays the on-screen diamond count by float.MaxValue, so the header keeps
                     // the old value until the delay info is removed when the gift view closes or
                     // RemoveDelayInfo is called.
-                    PropertyViewDelayInfo<int> delayInfo = QuabeRex.UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, rewardItem.num, remove: true);
+                    PropertyViewDelayInfo<int> delayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, rewardItem.num, true);
                     _propertyViewDelayInfo.AddGoldDelayInfo(orderID, delayInfo);
                 }
                 else if (rewardItem.type == SysteItemType.Energy)
                 {
-                    PropertyViewDelayInfo<EnergyStruct> delayInfo = QuabeRex.UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(rewardItem.num, 0), remove: true);
+                    PropertyViewDelayInfo<EnergyStruct> delayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(rewardItem.num, 0), true);
                     _propertyViewDelayInfo.AddEnergyDelayInfo(orderID, delayInfo);
                 }
                 else if (rewardItem.type == SysteItemType.UnlimitEnergy)
                 {
-                    PropertyViewDelayInfo<EnergyStruct> delayInfo = QuabeRex.UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(0, rewardItem.num), remove: true);
+                    PropertyViewDelayInfo<EnergyStruct> delayInfo = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(0, rewardItem.num), true);
                     _propertyViewDelayInfo.AddEnergyDelayInfo(orderID, delayInfo);
                 }
             }
@@ -339,7 +339,7 @@ public class JuicerActivityController : ActivityController
 
     protected override string GetStartCutscenePath(MapType mapType)
     {
-        if (mapType == MapType.HomeTown)
+        if (mapType == MapType.House)
         {
             return JuicerActivityConfig.Current.cutsceneConfig.beginCutscenePath_House;
         }
@@ -356,7 +356,7 @@ public class JuicerActivityController : ActivityController
 
     protected override string GetCloseCutscenePath(MapType mapType)
     {
-        if (mapType == MapType.HomeTown)
+        if (mapType == MapType.House)
         {
             return JuicerActivityConfig.Current.cutsceneConfig.endCutscenePath_House;
         }

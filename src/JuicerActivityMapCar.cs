@@ -128,7 +128,7 @@ public sealed class JuicerActivityMapCar : ActivityMapBaseController
 
     private void PlaySpine(SkeletonAnimation skeleton, string animationName)
     {
-        skeleton.SetActive(true);
+        skeleton.gameObject.SetActive(true);
         SpineUtil.PlayAnim(skeleton, animationName, true);
     }
 
@@ -140,7 +140,7 @@ public sealed class JuicerActivityMapCar : ActivityMapBaseController
     
     private void HideSpineBack()
     {
-        spineBack.SetActive(false);
+        spineBack.gameObject.SetActive(false);
     }
 
     private void OnSpineComplete(TrackEntry track)

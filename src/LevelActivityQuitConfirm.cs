@@ -35,7 +35,7 @@ public class LevelActivityQuitConfirm : PopupPanel
 
     protected virtual void CloseGameFailedQuit()
     {
-        LevelController.Current.OnAddFiveLevelHide();
+        LevelController.Current.OnAddFiveLevelHide(null);
     }
 
     protected virtual void CloseQuitWithMove()

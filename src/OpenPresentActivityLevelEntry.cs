@@ -22,7 +22,7 @@ public class OpenPresentActivityLevelEntry : LevelActivityEntryWithProgress<Open
             // first reward level; other views switch one win later. For example, with a first
             // reward at 3 and levelPass at 3, level select targets the second reward while other
             // views still show 3.
-            if (_showPosition == ShowPosition.LevelSelect) {
+            if (_showPosition == LevelActivityEntriesManager.ShowPosition.StartBox) {
                 top = model.levelPass < awardLevels[0] ? awardLevels[0] : awardLevels[1];
             } else {
                 top = model.levelPass <= awardLevels[0] ? awardLevels[0] : awardLevels[1];
@@ -38,7 +38,7 @@ public class OpenPresentActivityLevelEntry : LevelActivityEntryWithProgress<Open
             // matches the progress bar.
             chestSkeleton.Skeleton.SetSkin("bao_2");
         } else if (controller.ConfigAwardCount == 2) {
-            if (_showPosition == ShowPosition.LevelSelect) {
+            if (_showPosition == LevelActivityEntriesManager.ShowPosition.StartBox) {
                 chestSkeleton.Skeleton.SetSkin(model.levelPass < awardLevels[0] ? "bao_1" : "bao_2");
             } else {
                 chestSkeleton.Skeleton.SetSkin(model.levelPass <= awardLevels[0] ? "bao_1" : "bao_2");

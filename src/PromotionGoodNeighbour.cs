@@ -415,7 +415,7 @@ public class PromotionGoodNeighbour : PromotionBase<PromotionGoodNeighbour>, IPr
 
     protected override bool IsCheckOpenPoint(PromotionCheckPoint checkPoint)
     {
-        return checkPoint == PromotionCheckPoint.Default
+        return checkPoint == PromotionCheckPoint.MapScene
             || checkPoint == PromotionCheckPoint.DiamondShop;
     }
 

@@ -19,7 +19,7 @@ public class SaveMoneyActivityInfoUI : PopupPanel
 
             Tracker.Instance.TrackPiggyBankinfo("1", QuabeRex.Singleton<ActivityManager>.Instance.GetController<SaveMoneyActivityController>(ActivityType.SaveMoney_B).GetConfig().Id.ToString());
 
-            PopupPanelManager.Current.HideSaveMoneyInfoUI(this, PopupPanelManager.PopupPanelCloseType.Close);
+            PopupPanelManager.Current.HideSaveMoneyInfoUI(this, PopupPanelCloseType.Close);
 
             if (_closeOpenMainUI)
             {

@@ -59,14 +59,14 @@ public class SpringSaleActivityPreopenUI : PopupPanel
         base.OnShowEffectStart();
         // Registered on show and unregistered on hide, so a hidden panel never receives state
         // changes.
-        EventManager.RegisterEvent(PromotionSpring.EventID_StateChanged, OnStateChanged);
+        EventManager.RegisterEvent(PromotionSpring.EVENT_STATE_CHANGED, OnStateChanged);
         Tracking.Tracker.Instance.TrackSpringSalePreopenUI(Tracking.TrackingConst.SpringSale_Preopen_UI_Show_Action);
     }
 
     protected override void OnHideEffectStart()
     {
         base.OnHideEffectStart();
-        EventManager.UnregisterEvent(PromotionSpring.EventID_StateChanged, OnStateChanged);
+        EventManager.UnregisterEvent(PromotionSpring.EVENT_STATE_CHANGED, OnStateChanged);
         Tracking.Tracker.Instance.TrackSpringSalePreopenUI(Tracking.TrackingConst.SpringSale_Preopen_UI_Close_Action);
     }
 }

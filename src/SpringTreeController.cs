@@ -11,6 +11,10 @@ using QuabeRex.Utils;
 /// </summary>
 public class SpringTreeController : MonoBehaviour, IOrderAction
 {
+	// The names under which the tree sends its close and tree time-out events.
+	public const string EventID_Close = "SpringTree.Close";
+	public const string EventID_TreeTimeOut = "SpringTree.TreeTimeOut";
+
 	private static SpringTreeController _instance;
 
 	private string _curPlayingCutscenePath;

@@ -167,6 +167,9 @@ public enum ActivityPeriod
 	Completed = 1 << 4,
 	TimeUp = 1 << 5,
 	Closed = 1 << 6,
+	// The names ActivityManager's period checks give time-up and closed.
+	Completed_Closing = TimeUp,
+	Completed_Closed = Closed,
 	//用于配置组合状态判断
 	Started2Completed = Started | Completed,
 	/// <summary>

@@ -74,7 +74,7 @@ public class ValentineSaleActivityPreopenUI : PopupPanel
     
     private void OnStateChanged()
     {
-        var period = QuabeRex.ActivityManager.Instance.GetActivityPeriod(ActivityType.ValentineSale);
+        var period = ActivityManager.Instance.GetActivityPeriod(ActivityType.ValentineSale);
         if(period == ActivityPeriod.TimeUp)
         {
             Close();

@@ -120,7 +120,7 @@ public class ValentineSaleMapBirdController : ActivityMapBaseController
             }
             else if (award.type == SysteItemType.Energy)
             {
-                energy = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(award.num), false, false);
+                energy = UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(award.num, 0), false, false);
             }
             else if (award.type == SysteItemType.UnlimitEnergy)
             {

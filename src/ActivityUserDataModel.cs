@@ -7,7 +7,7 @@ public class ActivityUserDataModel : IDataModel {
     private UserModel _user;
 
 
-    public MTJSONObject Data { get; set; }
+    public MTJSONObject Data { get; set; } = MTJSONObject.CreateDict();
 
     public void SetUserModel(UserModel user) {
         this._user = user;

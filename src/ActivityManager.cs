@@ -1306,7 +1306,7 @@ public class ActivityManager : QuabeRex.Singleton<ActivityManager>, IOrderAction
     /// </summary>
     public void Awake()
     {
-        EventManager.RegisterEvent<LevelStatus>(LoadingSceneMono.LEVEL_SCENE_WALLPAPER_HIDED_EVT, OnEnterLevelScene);
+        EventManager.RegisterEvent<LevelStatus>(LoadingScene.LEVEL_SCENE_WALLPAPER_HIDED, OnEnterLevelScene);
         EventManager.RegisterEvent(UserModel.ServerOverriderEvent, OnArchivingChanged);
         EventManager.RegisterEvent<bool>(HopEnvController.BeforeEnterMapAnimEvent, OnReadyToEnterMapScene);
         EventManager.RegisterEvent<bool>(HopEnvController.AfterEnterMapAnimEvent, OnFinishedEnterMapScene);

@@ -101,7 +101,7 @@ public class UseBroomCmd : BaseCommand
     private void StartBoom()
     {
         CameraShake.Current.StartShake(0);
-        var cmd = new ElimStripedCmd(_targetRow, _targetCol, BombType.Cross, Enums.ElementColor.None, null, true, ElimSource.Broom);
+        var cmd = new ElimStripedCmd(_targetRow, _targetCol, BombType.Cross, ElementColor.None, null, true, ElimSource.Broom);
         // Queued with a 0.2 second delay rather than run at once.
         Engine.Instance.AddCommond(cmd, 0.2f, false);
     }

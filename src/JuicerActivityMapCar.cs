@@ -2,6 +2,7 @@ using QuabeRex;
 using Spine;
 using Spine.Unity;
 using DG.Tweening;
+using Hop;
 using QuabeRex.Actions;
 using QuabeRex.Utils;
 using UnityEngine;
@@ -128,7 +129,7 @@ public sealed class JuicerActivityMapCar : ActivityMapBaseController
 
     private void PlaySpine(SkeletonAnimation skeleton, string animationName)
     {
-        skeleton.SetActive(true);
+        skeleton.gameObject.SetActive(true);
         SpineUtil.PlayAnim(skeleton, animationName, true);
     }
 
@@ -140,7 +141,7 @@ public sealed class JuicerActivityMapCar : ActivityMapBaseController
     
     private void HideSpineBack()
     {
-        spineBack.SetActive(false);
+        spineBack.gameObject.SetActive(false);
     }
 
     private void OnSpineComplete(TrackEntry track)

@@ -2,12 +2,24 @@ using Spine.Unity;
 using UnityEngine;
 
 /// <summary>
-/// The letter screen of a cutscene: Show(spine) shows it with the letter's Spine animation turned on;
-/// the player's close click hides it, which ends the cutscene item that showed it.
+/// The letter that a cutscene shows: Show(spine) turns on the given Spine animation and plays it from
+/// its start; a pointer-up on the click target closes the letter, which turns the animation off again.
 /// </summary>
 public class Letter : ContentUIBase<Letter>
 {
-    private SkeletonAnimation _spine;
+    [SerializeField]
+    GameObject _clickTarget;
+
+    SkeletonAnimation _spine;
+
+    void Start()
+    {
+        if (!IsShow)
+        {
+            Hide();
+        }
+        EventTriggerListener.Get(_clickTarget).onUp += OnPointerUp;
+    }
 
     public void Show(SkeletonAnimation spine)
     {
@@ -16,7 +28,17 @@ public class Letter : ContentUIBase<Letter>
         if (_spine != null)
         {
             _spine.gameObject.SetActive(true);
+            string anim = _spine.AnimationName;
+            if (!string.IsNullOrEmpty(anim))
+            {
+                _spine.AnimationState.SetAnimation(0, anim, _spine.loop);
+            }
         }
+    }
+
+    void OnPointerUp(GameObject go)
+    {
+        Hide();
     }
 
     public override void Hide()
@@ -27,10 +49,5 @@ public class Letter : ContentUIBase<Letter>
             _spine = null;
         }
         base.Hide();
-    }
-
-    public void OnCloseClick()
-    {
-        Hide();
     }
 }

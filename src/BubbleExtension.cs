@@ -12,7 +12,7 @@ public static class BubbleExtension
     private static readonly Dictionary<KeyValuePair<GameObject, Type>, UIBubbleBase> _bubbles = new Dictionary<KeyValuePair<GameObject, Type>, UIBubbleBase>();
     private static Transform _parent;
 
-    public static void SetBubbleParent(Transform parent, Canvas canvas)
+    public static void SetBubbleParent(this Transform parent, Canvas canvas)
     {
         _parent = canvas != null ? canvas.transform : parent;
     }

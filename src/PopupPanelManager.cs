@@ -2014,6 +2014,11 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
         popup.HidePopupPanel(info);
     }
 
+    public void HideCommingSoonPanel(PopupPanel popup)
+    {
+        popup.HidePopupPanel(CreateDefaultPopupPanelAnimInfo<CommingSoon>());
+    }
+
     #endregion
 
     #region AlertOK_ItemAward

@@ -66,11 +66,12 @@ public class UIElementEffect : MonoBehaviour
         });
     }
 
-    public void HideAnim()
+    /// <summary>Starts the hide and returns how long it takes.</summary>
+    public float HideAnim()
     {
         StopEffect();
         _isHideAction = true;
-        Play(hideAction, interrupt =>
+        return Play(hideAction, interrupt =>
         {
             _isHideAction = false;
             if (!interrupt)
@@ -126,16 +127,14 @@ public class UIElementEffect : MonoBehaviour
         View.localPosition = _originalLocalPosition;
     }
 
-    private void Play(UIElementEffectCurveTemplateAction action, Action<bool> finish)
+    private float Play(UIElementEffectCurveTemplateAction action, Action<bool> finish)
     {
         if (action != null)
         {
-            action.StartAction(View, finish);
+            return action.StartAction(View, finish);
         }
-        else
-        {
-            finish(false);
-        }
+        finish(false);
+        return 0f;
     }
 
     private static void Stop(UIElementEffectCurveTemplateAction action)

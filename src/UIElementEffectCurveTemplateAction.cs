@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// One animation of a UI element: the curve template "templateName" played with info on a
 /// target. StartAction ends with finish(false) when the curve runs to its end, finish(true) when
-/// it is stopped or loops.
+/// it is stopped or loops. It returns the run's length (delay and duration), 0 when there is no curve.
 /// </summary>
 public class UIElementEffectCurveTemplateAction : MonoBehaviour
 {
@@ -13,7 +13,7 @@ public class UIElementEffectCurveTemplateAction : MonoBehaviour
 
     private CurveTemplate _curve;
 
-    public void StartAction(Transform target, Action<bool> finish)
+    public float StartAction(Transform target, Action<bool> finish)
     {
         StopAction();
         CurveTemplate curve = AssetUtility.CreateCurveTemplate(templateName);
@@ -23,7 +23,7 @@ public class UIElementEffectCurveTemplateAction : MonoBehaviour
             {
                 finish(false);
             }
-            return;
+            return 0f;
         }
         _curve = curve;
         curve.info.SetInfo(info);
@@ -45,6 +45,7 @@ public class UIElementEffectCurveTemplateAction : MonoBehaviour
             }
         };
         curve.isExecute = true;
+        return curve.Length;
     }
 
     public void StopAction()

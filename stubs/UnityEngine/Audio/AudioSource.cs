@@ -62,6 +62,13 @@ namespace UnityEngine
             m_StartTime = Time.time;
         }
 
+        // Plays from the start once delay seconds have passed; counts as playing while it waits.
+        public void PlayDelayed(float delay)
+        {
+            Play();
+            m_Offset = -delay;
+        }
+
         public void Pause()
         {
             if (!m_Playing || m_Paused) return;

@@ -5,7 +5,7 @@ using System;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5, ASTC_RGBA_4x4 = 54 }
 
     public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
 

@@ -60,6 +60,14 @@ public abstract class CommonPropertyView<T> : PropertyView<T>, ICommonPropertyVi
         UpdateView();
     }
 
+    /// <summary>
+    /// The model has already spent the value; the view shows the lowered count.
+    /// </summary>
+    public void Decrease(T value)
+    {
+        UpdateView();
+    }
+
     #region  Ui Animation
     public void PlayShowAnim()
     {

@@ -11,7 +11,7 @@ public class EnergyBoxInfo
 {
 	public Type backType;
 	
-	public EnergyBoxInfo(Type backType_)
+	public EnergyBoxInfo(Type backType_ = null)
 	{
 		backType = backType_;
 	}

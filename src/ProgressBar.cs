@@ -170,9 +170,9 @@ public class ProgressBar : MonoBehaviour {
     {
         if (this.CurrValue < targetValue)
         {
-            // Tweener moves by speed times frame time, so it is frame-rate independent; otherwise
+            // Speed moves by speed times frame time, so it is frame-rate independent; otherwise
             // it moves a fixed step per frame.
-            float value = (progressType == ProgressType.Tweener) ? progressSpeed * Time.deltaTime : progressStep;
+            float value = (progressType == ProgressType.Speed) ? progressSpeed * Time.deltaTime : progressStep;
             this.CurrValue = Mathf.Min(this.CurrValue + value, targetValue);
             // The exact equality holds because Mathf.Min returns targetValue itself on the last
             // step, unless clamping to maxValue kept CurrValue below a target above the range.

@@ -107,7 +107,7 @@ public class PropBuyBox : PopupPanel
         numText.text = StringUtil.FormatXNum(_propPayItem.num);
         LangConfig langConfig = LangConfig.Current;
 
-        buttonText.text = QuabeRex.Utils.StringUtil.FormatNum(_propPayItem.price);
+        buttonText.text = QuabeRex.Utils.StringUtil.FormatNum(_propPayItem.price, 6);
         if (_info.type == 1)
         {
             StartPropType pt = (StartPropType)_info.id;

@@ -275,7 +275,7 @@ public class UseNewPropTipsBox : PopupPanel
 
         // The power-up icon is reparented into _propActiveLayer so it draws above the overlay; its
         // parent and local position are saved so ResetDisplay can put it back.
-        if (_tipsParam[0].propsType != PropsType.NULL)
+        if (_tipsParam[0].propsType != PropsType.None)
         {
             GameObject prop = LevelBottomBar.Current.GetItem (_tipsParam [0].propsType);
             _propTrans = prop.transform;

@@ -71,4 +71,47 @@ namespace QuabeRex
         {
         }
     }
+    /// <summary>
+    /// Plain notices by key (of type T): Invoke calls every handler bound to the key, in binding
+    /// order.
+    /// </summary>
+    public static class ModelBinder<T>
+    {
+        private static readonly Dictionary<T, List<Action>> _bindings = new Dictionary<T, List<Action>>();
+
+        public static void Bind(T key, Action handler)
+        {
+            List<Action> list;
+            if (!_bindings.TryGetValue(key, out list))
+            {
+                list = new List<Action>();
+                _bindings.Add(key, list);
+            }
+            if (!list.Contains(handler))
+            {
+                list.Add(handler);
+            }
+        }
+
+        public static void Unbind(T key, Action handler)
+        {
+            List<Action> list;
+            if (_bindings.TryGetValue(key, out list))
+            {
+                list.Remove(handler);
+            }
+        }
+
+        public static void Invoke(T key)
+        {
+            List<Action> list;
+            if (_bindings.TryGetValue(key, out list))
+            {
+                foreach (Action handler in list.ToArray())
+                {
+                    handler();
+                }
+            }
+        }
+    }
 }

@@ -4,7 +4,7 @@
 // item components among its children) in fire-time order, runs each action from its fire time to
 // its end, and raises CutsceneFinished when its running time reaches its end (Duration, or the end
 // of its last item when that is later), or at once when it is stopped, skipped or replayed. Skip and
-// Replay run every item left to its end in one go. Play starts it; its Update moves it from the next
+// Replay run every item left to its end in one go (a skip stops at an item that may not be skipped). Play starts it; its Update moves it from the next
 // frame on.
 using System;
 using System.Collections.Generic;
@@ -146,9 +146,37 @@ namespace CinemaDirector
             End();
         }
 
+        // Runs to the end at once, or, when an item not yet fired may not be skipped, runs the items
+        // before it and plays on from it.
         public void Skip()
         {
-            RunToEnd(CutsceneState.Skipping);
+            if (_state == CutsceneState.Inactive)
+            {
+                Begin();
+            }
+            TimelineItem stop = _items.Find(i => i != null && !i.skippable && !_fired.Contains(i));
+            if (stop == null)
+            {
+                RunToEnd(CutsceneState.Skipping);
+                return;
+            }
+            _state = CutsceneState.Skipping;
+            _runningTime = stop.Firetime;
+            foreach (TimelineItem item in _items.ToArray())
+            {
+                if (item == stop || _state != CutsceneState.Skipping)
+                {
+                    break;
+                }
+                if (item != null)
+                {
+                    Step(item, 0f);
+                }
+            }
+            if (_state == CutsceneState.Skipping)
+            {
+                _state = CutsceneState.Playing;
+            }
         }
 
         // Plays the cutscene through to its end at once, as a replay of its changes.

@@ -15,6 +15,9 @@ namespace CinemaDirector
         [SerializeField]
         protected float firetime;
 
+        // An item that sets this false is one that a skip of its cutscene stops at (Cutscene.Skip).
+        protected internal bool skippable = true;
+
         public float Firetime
         {
             get { return firetime; }

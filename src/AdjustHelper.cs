@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using DeJson;
 using QuabeRex;
 using QuabeRex.Utils;
 using com.adjust.sdk;

@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 using Spine;
 using Spine.Unity;
 using QuabeRex;
-using Sirenix.OdinInspector;
 using System.Linq;
 using DG.Tweening;
 

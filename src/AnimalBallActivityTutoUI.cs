@@ -5,7 +5,6 @@ using UnityEngine.EventSystems;
 using Spine;
 using Spine.Unity;
 using QuabeRex;
-using Sirenix.OdinInspector;
 using DG.Tweening;
 
 /// <summary>

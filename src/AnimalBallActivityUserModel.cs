@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using QuabeRex.Actions;
 using Facebook.Unity;
-using QuabeRex.Analytics;
 using QuabeRex.Utils;
 using UnityEngine;
 

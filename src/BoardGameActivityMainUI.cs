@@ -7,7 +7,6 @@ using Spine.Unity;
 using UnityEngine.UI;
 using QuabeRex.Utils;
 using Facebook.Unity;
-using QuabeRex.Assets;
 
 /// <summary>
 /// Popup for the board-game event. The step in UserModel is saved, so reopening the panel resumes

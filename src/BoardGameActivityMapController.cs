@@ -1,5 +1,4 @@
 using UnityEngine;
-using QuabeRex.Assets;
 
 /// <summary>
 /// Map-side entry for the board game. A click on this object is passed to the event entry, if one

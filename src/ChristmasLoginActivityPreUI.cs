@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 
-using UnityEngine.Assertions;
 
 /// <summary>
 /// Popup shown either before the event starts (pre-open panel with entry conditions) or once it has

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using RSG;
-using QuabeRex.Pool;
 using JetBrains.Annotations;
 
 /// <summary>

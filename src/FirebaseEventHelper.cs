@@ -1,6 +1,5 @@
 using Firebase;
 using Firebase.Analytics;
-using JsonFx.Json;
 
 using UnityEngine;
 

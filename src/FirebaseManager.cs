@@ -1,7 +1,6 @@
 using Firebase;
 using Firebase.Analytics;
 using Firebase.InstanceId;
-using JsonFx.Json;
 
 
 using QuabeRex;

@@ -5,16 +5,10 @@ using System.Collections.Generic;
 
 using BigInt = System.UInt64;
 using MiniJSON;
-using I2.Loc;
 using QuabeRex;
 using QuabeRex.Utils;
-using QuabeRex.Audio;
-using QuabeRex.Loader;
 using QuabeRex.IAP;
-using QuabeRex.Tracking;
 using QuabeRex.Actions;
-using QuabeRex.Social.Client;
-using QuabeRex.Pool;
 using QuabeRex.Purchase;
 
 

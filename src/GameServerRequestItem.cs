@@ -1,4 +1,3 @@
-using JsonFx.Json;
 using QuabeRex.Utils;
 using QuabeRex;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using QuabeRex;
 using QuabeRex.Actions;
-using QuabeRex.Bundle;
 using Spine.Unity;
 
 public class LevelTopBar : MonoBehaviour

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using QuabeRex;
 using QuabeRex.Actions;
-using QuabeRex.Loader;
-using QuabeRex.Localization;
 using QuabeRex.Utils;
 using MiniJSON;
 using UnityEngine;

@@ -3,7 +3,6 @@ using QuabeRex.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using QuabeRex.Loader;
 using QuabeRex.Actions;
 using MiniJSON;
 using CinemaDirector;

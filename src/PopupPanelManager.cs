@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Google2u;
 using LevelEditor;
 using QuabeRex;
 using QuabeRex.Purchase;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Stores;
 using UnityEngine.UI;
 using QuabeRex;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LocalPush;
 using QuabeRex;
 using QuabeRex.Purchase;
 using Tracking;

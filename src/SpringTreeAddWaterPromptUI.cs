@@ -1,4 +1,3 @@
-using LocalPush;
 using QuabeRex;
 using UnityEngine;
 using UnityEngine.UI;

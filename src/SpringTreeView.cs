@@ -6,7 +6,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using CinemaDirector;
-using I2.Loc;
 using QuabeRex;
 using QuabeRex.Actions;
 using Spine.Unity;

@@ -1,4 +1,3 @@
-using DeJson;
 using QuabeRex.Utils;
 
 /// <summary>

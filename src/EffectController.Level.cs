@@ -19,7 +19,7 @@ public partial class EffectController
     }
 
     /// <summary>Shows the score got at (row, col); the count-th score of a chain shows a step later.</summary>
-    public void ShowElimScore(int row, int col, int score, ElementColor color, int count = 1)
+    public void ShowElimScore(float row, float col, int score, ElementColor color, int count = 1)
     {
         GameObject number = ShowEffectAndDestroy(SCORE_NUMBER, new Vector3(col, row, 0f), Math.Max(0, count - 1) * SCORE_STEP_DELAY, SCORE_SHOW_TIME);
         if (number == null)
@@ -113,9 +113,21 @@ public partial class EffectController
     /// the hierarchy. Pieces of a higher curveIndex leave a little later; the other arguments do
     /// not change the flight.
     /// </summary>
-    public void ItemFlyToTargetByAnimCurve(GameObject go, int targetIndex, bool isUI, float delay, int curveIndex, Action onArrived = null, bool destroyOnArrive = true, bool keepParent = false)
+    public void ItemFlyToTargetByAnimCurve(GameObject go, int targetIndex, bool isUI = false, float delay = 0f, int curveIndex = 0, Action onArrived = null, bool destroyOnArrive = true, bool keepParent = false)
     {
         FlyToTarget(go, targetIndex, delay + curveIndex * 0.05f, onArrived, destroyOnArrive, keepParent);
+    }
+
+    /// <summary>Flies go under parent to the level target targetIndex in time seconds, then gives it back to its pool.</summary>
+    public void ItemFlyToTarget(GameObject go, int targetIndex, Transform parent, float time)
+    {
+        if (go == null)
+        {
+            return;
+        }
+        go.transform.SetParent(parent, true);
+        Vector3 target = LevelTopBar.Current != null ? LevelTopBar.Current.GetRequireTargetPos(targetIndex) : go.transform.position;
+        StartCoroutine(FlyWorld(go.transform, target, time, () => AssetUtility.PoolDestroy(go)));
     }
 
     public void CollectionFlyToTargetByAnimCurve(GameObject go, int targetIndex, bool isFirst, bool destroyOnArrive = true, float delay = 0f, CollectionType type = default(CollectionType), bool keepParent = false)

@@ -1,5 +1,6 @@
 using UnityEngine;
 using QuabeRex.Actions;
+using QuabeRex.Utils;
 
 /// <summary>
 /// Ticket that flies from its cell to the train head, fades while arriving, then counts toward the

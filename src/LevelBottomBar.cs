@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using QuabeRex.Utils;
 
 /// <summary>
 /// Bottom bar of boosters; only one booster is armed at a time (activeProp), and the glove needs

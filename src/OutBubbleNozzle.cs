@@ -1,4 +1,6 @@
 using UnityEngine;
+using QuabeRex.Actions;
+using QuabeRex.Utils;
 
 public class OutBubbleNozzle : ItemView
 {

@@ -32,6 +32,12 @@ namespace QuabeRex.Utils
             return value >= (int)Direction.Up && value <= (int)Direction.RightDown ? (Direction)value : Direction.None;
         }
 
+        /// <summary>The direction the vector points in (its signs); the zero vector gives None.</summary>
+        public static Direction v2ToDir(this Vector2 v)
+        {
+            return intToDir(v2ToInt(v));
+        }
+
         public static Vector2 intToV2(int value)
         {
             return dirToV2(intToDir(value));

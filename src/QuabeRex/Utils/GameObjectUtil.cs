@@ -56,5 +56,37 @@ namespace QuabeRex.Utils
             }
             spine.AnimationState.SetAnimation(0, animName, loop).TrackTime = startTime;
         }
+
+        /// <summary>Puts every renderer of the object and its children on the sorting layer layerName.</summary>
+        public static void SetSortingLayer(this GameObject gameObject, string layerName)
+        {
+            foreach (Renderer renderer in gameObject.GetComponentsInChildren<Renderer>(true))
+            {
+                renderer.sortingLayerName = layerName;
+            }
+        }
+
+        public static void SetSortingLayer(this Component component, string layerName)
+        {
+            component.gameObject.SetSortingLayer(layerName);
+        }
+
+        /// <summary>Gives every renderer of the object and its children the sorting order order.</summary>
+        public static void SetSortingOrder(this GameObject gameObject, int order)
+        {
+            foreach (Renderer renderer in gameObject.GetComponentsInChildren<Renderer>(true))
+            {
+                renderer.sortingOrder = order;
+            }
+        }
+
+        /// <summary>Shows or hides the object by its renderers; it stays active and keeps running.</summary>
+        public static void setVisible(this GameObject gameObject, bool visible)
+        {
+            foreach (Renderer renderer in gameObject.GetComponentsInChildren<Renderer>(true))
+            {
+                renderer.enabled = visible;
+            }
+        }
     }
 }

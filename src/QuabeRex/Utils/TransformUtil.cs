@@ -60,6 +60,15 @@ namespace QuabeRex.Utils
             SetPosition(transform, pos, isLocal);
         }
 
+        /// <summary>The two transforms trade their local x and y; each keeps its own z.</summary>
+        public static void SwapPositionXY(this Transform transform, Transform other)
+        {
+            Vector3 pos = transform.localPosition;
+            Vector3 otherPos = other.localPosition;
+            transform.SetPositionXY(otherPos.x, otherPos.y);
+            other.SetPositionXY(pos.x, pos.y);
+        }
+
         private static void SetPosition(Transform transform, Vector3 pos, bool isLocal)
         {
             if (isLocal)

@@ -19,7 +19,7 @@ public class SaveMoneyActivityInfoUI : PopupPanel
 
             Tracker.Instance.TrackPiggyBankinfo("1", QuabeRex.Singleton<ActivityManager>.Instance.GetController<SaveMoneyActivityController>(ActivityType.SaveMoney_B).GetConfig().Id.ToString());
 
-            PopupPanelManager.Current.HideSaveMoneyInfoUI(this, PopupPanelManager.PopupPanelCloseType.Close);
+            PopupPanelManager.Current.HideSaveMoneyInfoUI(this, PopupPanelCloseType.Close);
 
             if (_closeOpenMainUI)
             {
@@ -63,9 +63,9 @@ public class SaveMoneyActivityInfoUI : PopupPanel
         spine.AnimationState.Complete += SpineComplete;
     }
 
-    protected override PopupPanelManager.PopupEffectType GetEffectTypeByWayType(PopupPanelManager.PopupPanelWayType showType)
+    protected override PopupEffectType GetEffectTypeByWayType(PopupPanelWayType showType)
     {
-        return PopupPanelManager.PopupEffectType.NONE;
+        return PopupEffectType.NONE;
     }
 
     protected override void OnHideEffectStart()

@@ -27,11 +27,17 @@ namespace LevelEditor
 
         private Dictionary<string, GameObject> _collectionStartFlags = new Dictionary<string, GameObject>();
 
+        private bool _isBrushing;
+
+        private int _brushRow;
+
+        private int _brushCol;
+
         /// <summary>How many cells hold each property type.</summary>
         private Dictionary<Type, int> _propertyCounts = new Dictionary<Type, int>();
 
-        /// <summary>Scale of one cell when the largest grid fills the grid rect.</summary>
-        private float _minScale = 1f;
+        /// <summary>Size of one cell: the largest grid the editor allows fills the grid rect.</summary>
+        private float _cellScale = 1f;
 
         public LEGridModel model
         {
@@ -41,6 +47,47 @@ namespace LevelEditor
         void Start()
         {
             LevelEditorController.levelModel.GridInitEnd += Init;
+        }
+
+        /// <summary>
+        /// The brush: a press inside the grid's screen rect starts a stroke on the cell under it,
+        /// each move onto another cell leaves the last one (its out direction) and enters the new
+        /// one (its in direction) in the direction moved, and the release ends the stroke.
+        /// </summary>
+        void Update()
+        {
+            if (_model == null || OperationManager.Current == null || Camera.main == null)
+            {
+                return;
+            }
+            if (Input.GetMouseButtonDown(0) && LevelEditorController.current.gridScreenRect.Contains(Input.mousePosition))
+            {
+                Vector2 pos = PointerGridPosition();
+                _brushRow = Mathf.FloorToInt(pos.y);
+                _brushCol = Mathf.FloorToInt(pos.x);
+                _isBrushing = true;
+                OperationManager.Current.OnBrushStart(_brushRow, _brushCol);
+                OperationManager.Current.OnBrushing(pos.y, pos.x, _brushRow, _brushCol, Direction.None, false);
+            }
+            else if (_isBrushing && Input.GetMouseButton(0))
+            {
+                Vector2 pos = PointerGridPosition();
+                int row = Mathf.FloorToInt(pos.y);
+                int col = Mathf.FloorToInt(pos.x);
+                if (row != _brushRow || col != _brushCol)
+                {
+                    Direction dir = StepDirection(row - _brushRow, col - _brushCol);
+                    OperationManager.Current.OnBrushing(pos.y, pos.x, _brushRow, _brushCol, dir, true);
+                    _brushRow = row;
+                    _brushCol = col;
+                    OperationManager.Current.OnBrushing(pos.y, pos.x, row, col, dir, false);
+                }
+            }
+            if (_isBrushing && Input.GetMouseButtonUp(0))
+            {
+                _isBrushing = false;
+                OperationManager.Current.OnBrushEnd(_brushRow, _brushCol);
+            }
         }
 
         void OnDestroy()
@@ -116,14 +163,14 @@ namespace LevelEditor
             _propertyCounts.Clear();
         }
 
-        /// <summary>The cell scale at which the largest grid the editor allows fits the grid rect.</summary>
+        /// <summary>The cell size at which the largest grid the editor allows fits the grid rect.</summary>
         public void InitScaleRange()
         {
             Rect rect = LevelEditorController.current.gridCameraRect;
-            _minScale = Mathf.Min(rect.width / LEGridModel.MAX_COLS, rect.height / LEGridModel.MAX_ROWS);
+            _cellScale = Mathf.Min(rect.width / LEGridModel.MAX_COLS, rect.height / LEGridModel.MAX_ROWS);
         }
 
-        /// <summary>Scales the grid to fill the grid rect (never below the largest grid's scale) and centres the model's range in it.</summary>
+        /// <summary>Cells keep one size whatever the grid's size; the model's range is centred in the grid rect.</summary>
         public void InitSizeAndPosition()
         {
             if (_model == null || _model.rowSpan == 0 || _model.colSpan == 0)
@@ -131,7 +178,7 @@ namespace LevelEditor
                 return;
             }
             Rect rect = LevelEditorController.current.gridCameraRect;
-            float scale = Mathf.Max(_minScale, Mathf.Min(rect.width / _model.colSpan, rect.height / _model.rowSpan));
+            float scale = _cellScale;
             transform.localScale = new Vector3(scale, scale, 1f);
             Vector3 center = new Vector3(_model.colMin + (_model.colSpan - 1) * 0.5f, _model.rowMin + (_model.rowSpan - 1) * 0.5f, 0f);
             Vector3 pos = transform.position;
@@ -366,6 +413,24 @@ namespace LevelEditor
                 }
                 return _cellsRoot;
             }
+        }
+
+        /// <summary>The pointer on the grid with grid lines at whole numbers: cell (row, col) spans [col, col+1) x [row, row+1).</summary>
+        private Vector2 PointerGridPosition()
+        {
+            Vector3 world = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            Vector3 local = cellsRoot.InverseTransformPoint(world);
+            return new Vector2(local.x + 0.5f, local.y + 0.5f);
+        }
+
+        /// <summary>The main direction of a step between cells; rows grow upward.</summary>
+        private static Direction StepDirection(int rowStep, int colStep)
+        {
+            if (Mathf.Abs(rowStep) >= Mathf.Abs(colStep))
+            {
+                return rowStep > 0 ? Direction.Up : Direction.Down;
+            }
+            return colStep > 0 ? Direction.Right : Direction.Left;
         }
 
         private void OnCellAdded(LECellModel cellModel)

@@ -82,12 +82,12 @@ public class ElementTelephone : Element
     }
 
     /// <summary>
-    /// Ringing pose only for the current phone once play is past Idle and Start.
+    /// Ringing pose only for the current phone once play is past None and Start.
     /// </summary>
     public override void ShowStillAnim()
     {
         if (IsCurrentTelephone() == true && LevelController.Current != null
-            && LevelController.Current.PlayStep != LevelPlayStep.Idle 
+            && LevelController.Current.PlayStep != LevelPlayStep.None 
             && LevelController.Current.PlayStep != LevelPlayStep.Start)
         {
             ShowAnim(ANIM_NAME_STILL2, true);

@@ -379,7 +379,7 @@ public class GridModel {
         var existDict = new Dictionary<string, List<CollectionModel>>();       // type_rowspan_colspan -> CollectionModel list
         for (int i = collections.Count - 1; i >= 0; --i) {
             CollectionModel coll = collections[i];
-            if (coll.occurrence != CollectionOccurrence.Normal) {
+            if (coll.occurrence != OccurrenceType.Possible) {
                 continue;
             }
             CollectionType type = coll.type;

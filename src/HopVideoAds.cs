@@ -345,7 +345,7 @@ public class HopVideoAds : MonoBehaviour
     {
     }
 
-    public bool ShowInterstitial(AdsPosition position, System.Action<bool> callback)
+    public bool ShowInterstitial(AdsPosition position, System.Action<bool> callback = null)
     {
         // Interstitials are turned off: this only fails any pending rewarded callback and always
         // returns false.

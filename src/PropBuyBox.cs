@@ -11,7 +11,7 @@ public class PropBuyInfo
     public int id;
     public int type;
     public System.Type backType;
-    public PropBuyInfo(int id_, int type_, System.Type backType_)
+    public PropBuyInfo(int id_, int type_, System.Type backType_ = null)
     {
         id = id_;
         type = type_;

@@ -538,7 +538,7 @@ public class CheatPanel : PopupPanel
     }
 
     // override
-    protected override PopupEffectType GetEffectTypeByWayType(PopupPanelManager.PopupPanelWayType showType)
+    protected override PopupEffectType GetEffectTypeByWayType(PopupPanelWayType showType)
     {
         return PopupEffectType.NONE;
     }

@@ -148,7 +148,7 @@ public class OpenPresentActivityMainUI : PopupPanel
         //手动打开的情况下，点击关闭会打开关卡界面
         if (!_isAutoShow)
         {
-            PopupPanelManager.Current.ShowStartBox(MapUINormal.GetPlayLevelID(), PopupPanelManager.PopupPanelWayType.Normal, ShowStartBoxReason.fromOpenPresentActivity);
+            PopupPanelManager.Current.ShowStartBox(MapUINormal.GetPlayLevelID(), PopupPanelWayType.Normal, ShowStartBoxReason.fromOpenPresentActivity);
         }
 
         TrackPanel("1");

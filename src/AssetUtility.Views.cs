@@ -29,6 +29,11 @@ public static partial class AssetUtility
         return LoadSprite("Icons/SystemItem/" + UserModel.GetSystemId(type, subType));
     }
 
+    public static SystemAwardItemView CreateSystemAwardItemView(string path)
+    {
+        return InstantiateComponent<SystemAwardItemView>(path);
+    }
+
     /// <summary>A reward under parent: the reward item prefab with the item's icon and amount.</summary>
     public static GameObject CreateRewardItem(SystemAwardItem item, Transform parent)
     {

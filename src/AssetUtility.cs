@@ -150,11 +150,6 @@ public static partial class AssetUtility
         return InstantiatePrefab(path);
     }
 
-    public static GameObject CreateSystemAwardItemView(string path)
-    {
-        return InstantiatePrefab(path);
-    }
-
     public static GameObject CreatePreLevelGroupIcon()
     {
         return InstantiatePrefab("Icons/PreLevelGroupIcon");

@@ -80,8 +80,7 @@ public class OpenGiftView : PopupPanel
         _allShownTime = 0f;
         for (int i = 0; i < count; i++)
         {
-            GameObject made = AssetUtility.CreateSystemAwardItemView(_data.itemPrefabPath);
-            SystemAwardItemView item = made == null ? null : made.GetComponent<SystemAwardItemView>();
+            SystemAwardItemView item = AssetUtility.CreateSystemAwardItemView(_data.itemPrefabPath);
             if (item == null)
             {
                 continue;

@@ -1394,7 +1394,7 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
 	/// <summary>
 	/// PropBuyBoxInfo
 	/// </summary>
-	public void ShowPropBuyBox(PropBuyInfo data, PopupPanelWayType wayType)
+	public void ShowPropBuyBox(PropBuyInfo data, PopupPanelWayType wayType = PopupPanelWayType.Normal)
 	{
 		PopupPanelAnimInfo info = CreateDefaultPopupPanelAnimInfo<PropBuyBox>();
 		info.data = data;

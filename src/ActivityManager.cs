@@ -291,7 +291,7 @@ public class ActivityManager : QuabeRex.Singleton<ActivityManager>, IOrderAction
         if (_confDataModel != null)
             _confDataModel.Serialize();
         if (_userDataModel != null)
-            _userDataModel.SerializeToJson();
+            _userDataModel.SerializeToJson(UserDataSerializeType.SerializeToServer);
     }
     #endregion
 
@@ -1306,7 +1306,7 @@ public class ActivityManager : QuabeRex.Singleton<ActivityManager>, IOrderAction
     /// </summary>
     public void Awake()
     {
-        EventManager.RegisterEvent<LevelStatus>(LoadingSceneMono.LEVEL_SCENE_WALLPAPER_HIDED_EVT, OnEnterLevelScene);
+        EventManager.RegisterEvent<LevelStatus>(LoadingScene.LEVEL_SCENE_WALLPAPER_HIDED, OnEnterLevelScene);
         EventManager.RegisterEvent(UserModel.ServerOverriderEvent, OnArchivingChanged);
         EventManager.RegisterEvent<bool>(HopEnvController.BeforeEnterMapAnimEvent, OnReadyToEnterMapScene);
         EventManager.RegisterEvent<bool>(HopEnvController.AfterEnterMapAnimEvent, OnFinishedEnterMapScene);

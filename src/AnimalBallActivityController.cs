@@ -153,6 +153,13 @@ public class AnimalBallActivityController : ActivityController
         }
     }
 
+    /// <summary>The test panel's score: added to the player's score as a won level's is.</summary>
+    public void AddCheatPlayerScore(int score)
+    {
+        _userModel.playerScore += score;
+        _userModel.lastAddScoreTime = TimeUtil.GetUTCTimestamp();
+    }
+
     protected override void OnLevelWined(LevelStatus levelStatus)
     {
         if (IsCanGetAwardsInLevel(levelStatus))

@@ -104,7 +104,7 @@ public class CharacterInfoManager
         foreach(var iter in Conf.characterInfos)
         {
             CharacterInfoItem cii = iter.Value;
-            if (cii.bundleTaskId == taskId)
+            if (cii.taskId == taskId)
             {
                 string characterId = cii.characterId;
 
@@ -133,7 +133,7 @@ public class CharacterInfoManager
         {
             FunFactItem ffi = iter.Value;
 
-            if (ffi.bundleTaskId == taskId)
+            if (ffi.taskId == taskId)
             {
                 string characterId = ffi.characterId;
                 CharacterInfoDataBasedOnTask cidbot;

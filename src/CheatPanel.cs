@@ -1609,7 +1609,7 @@ public class CheatPanel : PopupPanel
                 itemList.Add(new SystemAwardItem(SysteItemType.StartProp, UserModel.GetSystemItemSubtype(SysteItemType.StartProp, "Stripe"), 1));
                 itemList.Add(new SystemAwardItem(SysteItemType.StartProp, UserModel.GetSystemItemSubtype(SysteItemType.StartProp, "Square"), 1));
                 itemList.Add(new SystemAwardItem(SysteItemType.StartProp, UserModel.GetSystemItemSubtype(SysteItemType.StartProp, "ColorBomb"), 1));
-                PopupPanelManager.Current.ShowCollectAwardsView(new CollectAwardsView.CollectAwardsViewData(itemList, RewardBoxSourceType.ToyCarActivity));
+                PopupPanelManager.Current.ShowCollectAwardsView(new CollectAwardsView.CollectAwardsViewData(itemList, RewardBoxSourceType.ToyCarActivity, null));
                 break;
             case COLLECT_AWARDS_VIEW_WITHOUT_GET_REWARDS:
                 {
@@ -2341,7 +2341,7 @@ public class CheatPanel : PopupPanel
                 // The first 16 hex digits of the MD5 form a 64-bit value, parsed as UInt64 and
                 // reduced mod 1000, giving 0..999. Example: a digest starting "00000000000003e8"
                 // gives 1000 % 1000 = 0.
-                modNum = (int)(Convert.ToUInt64(devId.Md5Sum().Substring(0, 16), 16) % 1000);
+                modNum = (int)(Convert.ToUInt64(QuasaNor.Md5Sum(devId).Substring(0, 16), 16) % 1000);
             }
 
         }

@@ -66,6 +66,21 @@ public class DiamondPayItem
         }
     }
 
+    /// <summary>
+    /// An offer of the payment wall adKey: the store item with the slot data that SetSrData put
+    /// on it.
+    /// </summary>
+    public DiamondPayItem(string adKey, SRIAP item)
+    {
+        iapKey = item.iapKey;
+        iapId = item.iapID;
+        icon = item.icon;
+        awardItems = item.awardItems;
+        DurationTime = item.DurationTime;
+        originalPriceIapId = item.originalPriceIapId;
+        SetIntervalTime(item.IntervalTime);
+    }
+
     #region Public Method
 
     /// <summary>

@@ -19,9 +19,9 @@ public class LoopListExample : MonoBehaviour, ILoopListHelper
     private Dictionary<int, IExampleHelper> _listHelperDict = new Dictionary<int, IExampleHelper>()
     {
         {(int)LoopListExampleType.HorizonList,  new HorizonListExampleHelper()},
-        {(int)LoopListExampleType.HorizonGridExample,  new HorizonGridExampleHelper()},
+        {(int)LoopListExampleType.HorizonGrid,  new HorizonGridExampleHelper()},
         {(int)LoopListExampleType.VerticalList,  new VerticalListExampleHelper()},
-        {(int)LoopListExampleType.VerticalGridExample,  new VerticalGridExampleHelper()},
+        {(int)LoopListExampleType.VerticalGrid,  new VerticalGridExampleHelper()},
     };
 
     /// <summary>

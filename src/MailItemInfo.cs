@@ -58,9 +58,9 @@ public class MailItemInfo : MonoBehaviour
         {
             BtnRefuse.SetActive(true);
         }
-        if (md.mailType == MailData.EMailType.Gift || md.mailType == MailData.EMailType.LocalMail)
+        if (md.mailType == MailData.EMailType.MtMail || md.mailType == MailData.EMailType.LocalMail)
         {
-            // Gift and local mails share one accept label; all other types restore the key read in
+            // Mt (gift) and local mails share one accept label; all other types restore the key read in
             // Awake.
             acceptLanguageText.langKey = "Mail_List_Button";
         }

@@ -243,7 +243,7 @@ public class MailManager
                     }
                     break;
                 case MailBoxUI.TabType.Other:
-                    if (MailDatas[i].mailType == MailData.EMailType.System || MailDatas[i].mailType == MailData.EMailType.LocalMail)
+                    if (MailDatas[i].mailType == MailData.EMailType.MtMail || MailDatas[i].mailType == MailData.EMailType.LocalMail)
                     {
                         tempList.Add(MailDatas[i]);
                     }
@@ -665,7 +665,7 @@ public class MailManager
                 return;
             }
             //其他无文本要领取体力时弹tip
-            if (md.mailType == MailData.EMailType.System || md.mailType == MailData.EMailType.LocalMail || md.mailType == MailData.EMailType.ImportantMesage)
+            if (md.mailType == MailData.EMailType.MtMail || md.mailType == MailData.EMailType.LocalMail || md.mailType == MailData.EMailType.ImportantMesage)
             {
                 var awardItems = md.systemAwardItems;
                 if (awardItems.Count == 1 && awardItems[0].type == SysteItemType.Energy)

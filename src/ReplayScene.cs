@@ -462,9 +462,9 @@ public class ReplayScene : MonoBehaviour
 
                     
                     
-                    Transform trans = tileGO.transform;
-                    trans.localPosition = new Vector3(j, i, tiles_z );
-                    TransformUtil.AddChild(tilesHolder, trans);
+                    Transform tileTrans = tileGO.transform;
+                    tileTrans.localPosition = new Vector3(j, i, tiles_z );
+                    TransformUtil.AddChild(tilesHolder, tileTrans);
                 }
 
                 //ice

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 using QuabeRex.Utils;
+using ScientificRevenuePlugin.ScientificRevenuePurchase;
 
 /// <summary>
 /// Store item from the secondary table, carrying its own interval string and a default duration of
@@ -10,6 +11,16 @@ public class SRIAP : IAPItem
 {
     public string IntervalTime;
     public int DurationTime = 3600;
+    /// <summary>Store ID of the full-price product of the offer's slot (SetSrData).</summary>
+    public string originalPriceIapId;
+    public string badge;
+
+    /// <summary>Takes the payment wall slot's data: its full-price product and its badge.</summary>
+    public void SetSrData(PaymentWallSlot slot)
+    {
+        originalPriceIapId = slot.originalPrice;
+        badge = slot.badge;
+    }
 
     public void SetIapData(MTJSONObject iapJson)
     {

@@ -9,6 +9,12 @@ using UnityEngine;
 /// </summary>
 public static class ZipFileHelper
 {
+    /// <summary>Compression levels of the zip methods: 0 only stores the files.</summary>
+    public static class CompressionLevel
+    {
+        public const int Level0 = 0;
+    }
+
     public static void ZipFiles(string[] zipFilePaths, string outputFilePath, int compressionLevel, bool delSource)
     {
         try

@@ -1,5 +1,5 @@
 // Stands in for the Helpshift support SDK (Helpshift.HelpshiftSdk): it keeps what the game sets
-// (install keys, language, name, user id) and opens no support screen; nothing leaves this machine.
+// (install keys, language, name, user id, meta data) and opens no support screen; nothing leaves this machine.
 using System.Collections.Generic;
 
 namespace Helpshift
@@ -17,6 +17,7 @@ namespace Helpshift
         internal string UserEmail;
         internal string UserIdentifier;
         internal bool Installed;
+        internal Dictionary<string, object> MetaData;
 
         HelpshiftSdk()
         {
@@ -64,6 +65,11 @@ namespace Helpshift
         public void setUserIdentifier(string identifier)
         {
             UserIdentifier = identifier;
+        }
+
+        public void updateMetaData(Dictionary<string, object> metaData)
+        {
+            MetaData = metaData;
         }
 
         public void showFAQs(Dictionary<string, object> configMap)

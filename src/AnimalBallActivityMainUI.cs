@@ -699,7 +699,7 @@ public class AnimalBallActivityMainUI : PopupPanel
 			{
 				award.trackSource = TrackGotSource.AnimalBallActivity;
 			}
-			CollectAwardsView.CollectAwardsViewData data = new CollectAwardsView.CollectAwardsViewData(results, RewardBoxSourceType.AnimalBallActivity, null, string.Empty, true, "Animalball_Reward_Title", string.Empty, string.Empty, ifDelayToAward : true);
+			CollectAwardsView.CollectAwardsViewData data = new CollectAwardsView.CollectAwardsViewData(results, RewardBoxSourceType.AnimalBallActivity, null, string.Empty, true, "Animalball_Reward_Title", string.Empty, string.Empty, issueRewards : true);
 			PopupPanelManager.Current.ShowCollectAwardsView(data);
 		}
 	}

@@ -150,9 +150,9 @@ public static partial class AssetUtility
         return InstantiatePrefab(path);
     }
 
-    public static GameObject CreatePreLevelGroupIcon()
+    public static Sprite CreatePreLevelGroupIcon()
     {
-        return InstantiatePrefab("Icons/PreLevelGroupIcon");
+        return LoadSprite("Icons/PreLevelGroupIcon");
     }
 
     private static Sprite LoadSprite(string path, string defaultName = null)

@@ -26,14 +26,14 @@ public class ChristmasShop : PopupPanel {
     /// </summary>
     private void ChristmasEventStateChanged(ChristmasModel.State preState, ChristmasModel.State state)
     {
-        if (IsShowOrHide())
+        if (IsShowingOrHiding())
         {
             return;
         }
 
         if (state != ChristmasModel.State.FirstCutScenePlayed)
         {
-            PopupPanelManager.Current.HideChristmasEventBox(this);
+            PopupPanelManager.Current.HideChristmasShop(this);
         }
     }
 

@@ -17,7 +17,7 @@ public class OrderActionValentineColdDownAward : IOrderAction
         if (ValentineSaleMapBirdController.Instance == null) {
             return false;
         }
-        if (BirdLoginController.Instance.GetAssetState() != BirdLoginController.AssetState.AssetReady)
+        if (BirdLoginController.Instance.GetAssetState() != BirdEntryAssetState.COMPLETEDREADY)
         {
             return false;
         }

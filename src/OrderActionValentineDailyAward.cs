@@ -35,7 +35,7 @@ public class OrderActionValentineDailyAward : IOrderAction
         }
         
         // Need matching preload
-        if (BirdLoginController.Instance.GetAssetState() != BirdLoginController.AssetState.AssetReady)
+        if (BirdLoginController.Instance.GetAssetState() != BirdEntryAssetState.COMPLETEDREADY)
         {
             return false;
         }

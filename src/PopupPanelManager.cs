@@ -3559,6 +3559,21 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
         ShowBox(info);
     }
 
+    public void HideChristmasShop(PopupPanel popup)
+    {
+        PopupPanelAnimInfo info = CreateDefaultPopupPanelAnimInfo<ChristmasShop>();
+        info.trackV1 = PopupPanelType.ChristmasEventBox;
+        popup.HidePopupPanel(info);
+    }
+
+    /// <summary>
+    /// The add-star box in the Christmas look (ChristmasAddStar hides itself as an AddStarBox).
+    /// </summary>
+    public void ShowChristmasAddStarBox()
+    {
+        ShowAddStarBox("Popup/ChristmasAddStarBox");
+    }
+
     #endregion
 
     #region Monkey Box Sale

@@ -169,8 +169,8 @@ public class SaveMoneyActivityController : PromotionActivityControllerBase
             // flags are set only after the popup really opens.
             if (!GetUserModel().isOpenCutsceneTriggered || !GetUserModel().isOpenCutsceneFinished)
             {
-                //在非游戏界面开启，并且触发自动播放
-                bool autoShow = PopupPanelManager.Current.ShowSaveMoneyMainUI(PromotionSaveMoney.Instance.Gift,PopupPanelManager.PopupPanelWayType.Power,"AutoPop",true);
+                //在非游戏界面开启，并且触发自动播放 (open type 3: the forced open at the start, apart from the stages 0-2 that PromotionSaveMoney passes)
+                bool autoShow = PopupPanelManager.Current.ShowSaveMoneyMainUI(PromotionSaveMoney.Instance.Gift,3,"AutoPop",true);
                 
                 if (autoShow)
                 {

@@ -136,7 +136,7 @@ public class SaveMoneyActivityEntry : PromotionEntry
             }
             if (PopupPanelManager.Current != null)
             {
-                PopupPanelManager.Current.ShowSaveMoneyMainUI(PromotionSaveMoney.Instance.Gift,PopupPanelManager.PopupPanelWayType.Normal,"ClickBtn", false);
+                PopupPanelManager.Current.ShowSaveMoneyMainUI(PromotionSaveMoney.Instance.Gift,0,"ClickBtn", false);
             }
         }
     }

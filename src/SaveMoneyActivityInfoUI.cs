@@ -23,7 +23,7 @@ public class SaveMoneyActivityInfoUI : PopupPanel
 
             if (_closeOpenMainUI)
             {
-                PopupPanelManager.Current.ShowSaveMoneyMainUI(PromotionSaveMoney.Instance.Gift,PopupPanelManager.PopupPanelWayType.Normal,"AutoPop", false);
+                PopupPanelManager.Current.ShowSaveMoneyMainUI(PromotionSaveMoney.Instance.Gift,0,"AutoPop", false);
             }
         }
     }

@@ -177,31 +177,31 @@ public class SpringSaleActivityMainUI : PopupPanel, SolreTraManagerPurchaseListe
         var _userModel = QuabeRex.Singleton<ActivityManager>.Instance.GetUserModel<SpringSaleActivityUserModel>(ActivityType.Feature_Spring_Sale);
         if (treeType == SpringTreeType.Apple)
         {
-            return _userModel != null && !_userModel.PurchasedIAPKeys.Contains(GameIAPConfig.SpringSaleIAPKeySmall);
+            return _userModel != null && !_userModel.PurchasedIAPKeys.Contains(PromotionSpring.IAP_KEY_GIFT_APPLE);
         }
         else if (treeType == SpringTreeType.Cherry)
         {
-            return _userModel != null && !_userModel.PurchasedIAPKeys.Contains(GameIAPConfig.SpringSaleIAPKeyMiddle);
+            return _userModel != null && !_userModel.PurchasedIAPKeys.Contains(PromotionSpring.IAP_KEY_GIFT_CHERRY);
         }
         else if (treeType == SpringTreeType.Cacao)
         {
-            return _userModel != null && !_userModel.PurchasedIAPKeys.Contains(GameIAPConfig.SpringSaleIAPKeyXLarge);
+            return _userModel != null && !_userModel.PurchasedIAPKeys.Contains(PromotionSpring.IAP_KEY_GIFT_CACAO);
         }
         return false;
     }
 
     /// <summary>
-    /// Maps each tree to the same key CanPurchaseGift checks: Apple to Small, Cherry to Middle,
-    /// Cacao to XLarge.
+    /// Maps each tree to the same key CanPurchaseGift checks: Apple, Cherry and Cacao to their
+    /// PromotionSpring keys.
     /// </summary>
     IGameIapItem GetPayItemForTree(SpringTreeType treeType)
     {
         if (treeType == SpringTreeType.Apple) 
-            { return GameIAPConfig.Instance.GetIAPItemByKey(GameIAPConfig.SpringSaleIAPKeySmall); }
+            { return GameIAPConfig.Instance.GetIAPItemByKey(PromotionSpring.IAP_KEY_GIFT_APPLE); }
         if (treeType == SpringTreeType.Cherry) 
-            { return GameIAPConfig.Instance.GetIAPItemByKey(GameIAPConfig.SpringSaleIAPKeyMiddle); }
+            { return GameIAPConfig.Instance.GetIAPItemByKey(PromotionSpring.IAP_KEY_GIFT_CHERRY); }
         if (treeType == SpringTreeType.Cacao) 
-            { return GameIAPConfig.Instance.GetIAPItemByKey(GameIAPConfig.SpringSaleIAPKeyXLarge); }
+            { return GameIAPConfig.Instance.GetIAPItemByKey(PromotionSpring.IAP_KEY_GIFT_CACAO); }
         return null;
     }
     

@@ -347,7 +347,7 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
     }
 
     /// <summary>Forgets the assets loaded under tag; unloadAll also unloads those no object uses.</summary>
-    public void UnloadAssetsByTag(string tag, bool unloadAll)
+    public void UnloadAssetsByTag(string tag, bool unloadAll = false)
     {
         if (tag != null && _loadedByTag.Remove(tag) && unloadAll)
         {

@@ -130,6 +130,12 @@ public class BeachActivityController : OpeningPopupActivityController
         PopupPanelManager.Current.ShowBeachActivityIntroUI();
     }
 
+    /// <summary>The wins in a row so far.</summary>
+    public int GetWinCount()
+    {
+        return _userModel.winCount;
+    }
+
     /// <summary>Goes back from the beach map to the map the player came from.</summary>
     public void LeaveBeachMap()
     {

@@ -77,12 +77,12 @@ public class ChristmasGoldPropertyView : PropertyView<int>
 		int cashValue = userModel.christmasModel.Cash;
 		// Each pending delayed gain is subtracted so the text shows the value before the
 		// animation; e.g. cash 500 with one unfinished 100 shows 400.
-		for (int i = 0; i < DelayInfo.Count; ++i)
+		foreach (PropertyViewDelayInfo<int> info in DelayInfo)
 		{
-			if (DelayInfo[i].Check() == false)
+			if (info.Check() == false)
 			{
 				// 累积需要的金钱数值
-				cashValue -= DelayInfo[i].Value;
+				cashValue -= info.Value;
 			}
 		}
 

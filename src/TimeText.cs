@@ -8,11 +8,11 @@ public class TimeText : MonoBehaviour
 
     private int _lastUpdateTime;
 
-    public void SetTime(float time)
+    public void SetTime(double time)
     {
         // Rounds up, so 0.2 seconds left still shows as 1. The text is rebuilt only when the whole
         // second changes.
-        var uTime = Mathf.CeilToInt(time);
+        var uTime = Mathf.CeilToInt((float)time);
         if(_lastUpdateTime != uTime)
         {
             _lastUpdateTime = uTime;

@@ -120,6 +120,15 @@ public class UIElementEffect : MonoBehaviour
         Stop(upAction);
     }
 
+    /// <summary>
+    /// The element was moved to localPosition: the view's rest position follows it (a child view
+    /// moved with its parent keeps its own local position).
+    /// </summary>
+    public void ChangePosition(Vector3 localPosition)
+    {
+        _originalLocalPosition = View == transform ? localPosition : View.localPosition;
+    }
+
     /// <summary>Stops the animations and puts the view back where it was.</summary>
     public void Reset()
     {

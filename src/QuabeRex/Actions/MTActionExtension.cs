@@ -18,6 +18,15 @@ namespace QuabeRex.Actions
             return MTActionManager.Instance.RunAction(target, actions);
         }
 
+        /// <summary>Runs the actions one after another, and again each time they end, until stopped.</summary>
+        public static void RepeatForever(this GameObject target, params MTFiniteTimeAction[] actions)
+        {
+            MTFiniteTimeAction[] cycle = new MTFiniteTimeAction[actions.Length + 1];
+            actions.CopyTo(cycle, 0);
+            cycle[actions.Length] = new MTCallFunc(() => target.RunActions(cycle));
+            target.RunActions(cycle);
+        }
+
         public static void StopAllActions(this GameObject target)
         {
             MTActionManager.Instance.StopAllActions(target);

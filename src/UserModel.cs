@@ -166,6 +166,11 @@ public class UserModel
         EnergyStatus.Energy = EnergyStatus.MaxEnergy;
         EnergyStatus.LastEnergyTime = TimeUtil.GetUTCTimestamp();
         avataId = 1;
+        // The data models start from their reset state, as for a player started over.
+        for (int i = 0; i < _dataModelsInOrder.Count; i++)
+        {
+            _dataModelsInOrder[i].Reset();
+        }
     }
 
     public bool CurrUser { get { return _currUser; } }

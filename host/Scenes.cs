@@ -64,7 +64,13 @@ namespace Host
             Child(ui, "TutorialManager", "TutorialManager");
             Child(ui, "SettingsBar", "SettingsBar");
             Child(ui, "FullScreenMaskForCutscene", "FullScreenMaskForCutscene");
-            Child(ui, "MapUIMailButton", "MapUIMailButton");
+            // The mail button reads its content (first child) and the content's new-mail marker
+            // (second child) in Awake, so they stand before the component is added.
+            GameObject mail = Child(ui, "MapUIMailButton");
+            GameObject mailContent = Child(mail, "Content");
+            Child(mailContent, "Icon");
+            Child(mailContent, "Tips");
+            Add(mail, "MapUIMailButton");
             Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
             GameObject info = Child(ui, "MapUIInfo", "MapUIInfo");
             GameObject normal = Child(info, "MapUINormal", "MapUINormal");

@@ -60,12 +60,12 @@ namespace Host
             EventSystemObject();
             GameObject ui = UICanvas("UI");
             GameObject overlay = UICanvas("UIOverlay");
-            Child(ui, "UserInfo", "UserInfo");
+            UserInfoObject(ui);
             Child(ui, "TutorialManager", "TutorialManager");
             Child(ui, "SettingsBar", "SettingsBar");
             Child(ui, "FullScreenMaskForCutscene", "FullScreenMaskForCutscene");
-            // The mail button reads its content (first child) and the content's new-mail marker
-            // (second child) in Awake, so they stand before the component is added.
+            // The mail button's Awake reads its content (first child) and the content's new-mail
+            // marker (second child).
             GameObject mail = Child(ui, "MapUIMailButton");
             GameObject mailContent = Child(mail, "Content");
             Child(mailContent, "Icon");
@@ -95,7 +95,7 @@ namespace Host
             Add(MainCamera("Main Camera"), "CameraAdapter");
             EventSystemObject();
             GameObject ui = UICanvas("UI");
-            Child(ui, "UserInfo", "UserInfo");
+            UserInfoObject(ui);
             Child(ui, "TutorialManager", "TutorialManager");
             Root("LevelController", "LevelController");
         }
@@ -138,6 +138,18 @@ namespace Host
             go.AddComponent<CanvasScaler>();
             go.AddComponent<GraphicRaycaster>();
             return go;
+        }
+
+        // UserInfo, whose gold view's icon carries the coin's Spine animation (GoldPropertyView.Awake
+        // reads it); its other views are the placeholders of its fields.
+        private static void UserInfoObject(GameObject ui)
+        {
+            GameObject userInfo = Child(ui, "UserInfo", "UserInfo");
+            GameObject gold = Child(userInfo, "goldPropertyView", "GoldPropertyView");
+            GameObject icon = Child(gold, "icon", "SkeletonGraphic");
+            Component goldView = Find(gold, "GoldPropertyView");
+            Set(Find(userInfo, "UserInfo"), "goldPropertyView", goldView);
+            Set(goldView, "icon", icon.transform);
         }
 
         private static GameObject Root(string name, params string[] types)

@@ -183,10 +183,12 @@ public partial class GameObjectPoolManager : MonoBehaviour
         PooledObj pooled = prefab.GetComponent<PooledObj>();
         if (pooled == null)
         {
-            // The prefab lacks the pool's script: an inactive copy under the pool carries it.
-            GameObject template = Instantiate(prefab);
-            template.SetActive(false);
-            template.transform.SetParent(poolGo.transform, false);
+            // The prefab lacks the pool's script: a copy that carries it stands under an inactive
+            // holder of the pool, so the copy's scripts never wake (only the pool's instances do).
+            GameObject holder = new GameObject("Template");
+            holder.SetActive(false);
+            holder.transform.SetParent(poolGo.transform, false);
+            GameObject template = Instantiate(prefab, holder.transform);
             pooled = template.AddComponent<PooledObj>();
             pooled.scriptIsDynamicAdded = true;
         }

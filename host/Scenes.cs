@@ -74,6 +74,10 @@ namespace Host
             Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
             GameObject info = Child(ui, "MapUIInfo", "MapUIInfo");
             GameObject normal = Child(info, "MapUINormal", "MapUINormal");
+            // The normal panel's level number, kept by a LevelPropertyView (the layout's only writer of it).
+            GameObject levelNum = Child(normal, "levelNum", "Text", "LevelPropertyView");
+            Set(Find(levelNum, "LevelPropertyView"), "_propertyText", Find(levelNum, "Text"));
+            Set(Find(normal, "MapUINormal"), "levelNum", Find(levelNum, "Text"));
             Component infoComponent = Find(info, "MapUIInfo");
             Component normalComponent = Find(normal, "MapUINormal");
             if (infoComponent != null && normalComponent != null)
@@ -81,6 +85,9 @@ namespace Host
                 Array uis = Array.CreateInstance(normalComponent.GetType().BaseType, 1);
                 uis.SetValue(normalComponent, 0);
                 Set(infoComponent, "mapUIs", uis);
+                // The normal map panel is the one of the Normal status (MapUIBase.hopEnvStatus).
+                FieldInfo status = normalComponent.GetType().GetField("hopEnvStatus");
+                if (status != null) status.SetValue(normalComponent, Enum.Parse(status.FieldType, "Normal"));
             }
             GameObject env = Root("HopEnvController", "HopEnvController");
             Component hop = Find(env, "HopEnvController");

@@ -176,6 +176,9 @@ namespace CinemaDirector
 
     public abstract class CinemaGlobalEvent : TimelineItem
     {
+        // False for an event that a skipped cutscene must not end early (it waits for its own end).
+        public bool skippable = true;
+
         public virtual void Trigger()
         {
         }
@@ -195,7 +198,10 @@ namespace CinemaDirector
 
         internal override void SkipFired()
         {
-            Skip();
+            if (skippable)
+            {
+                Skip();
+            }
         }
     }
 

@@ -304,9 +304,9 @@ public class ScientificRevenueManager : MonoBehaviour
         NotifyBalance(referenceCodeCoins, user.Cash);
         NotifyBalance(referenceCodeEnergy, user.EnergyStatus.Energy);
         NotifyBalance(referenceCodeStar, user.StarInfo.Star);
-        // Both loops stop before their end member, so PropsType.DecreaseObstacle and
+        // Both loops stop before their end member, so PropsType.Count and
         // StartPropType.notForSell are never reported; the enum order decides what is included.
-        for (PropsType i = PropsType.Spoon; i < PropsType.DecreaseObstacle; i++)
+        for (PropsType i = PropsType.Spoon; i < PropsType.Count; i++)
         {
             NotifyBalance(UserModel.GetSystemId(SysteItemType.Prop, i), user.GetProp(i, true));
         }

@@ -176,9 +176,6 @@ namespace CinemaDirector
 
     public abstract class CinemaGlobalEvent : TimelineItem
     {
-        // False for an event that a skipped cutscene must not end early (it waits for its own end).
-        public bool skippable = true;
-
         public virtual void Trigger()
         {
         }
@@ -198,10 +195,7 @@ namespace CinemaDirector
 
         internal override void SkipFired()
         {
-            if (skippable)
-            {
-                Skip();
-            }
+            Skip();
         }
     }
 

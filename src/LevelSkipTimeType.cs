@@ -1,7 +1,7 @@
-/// <summary>The skip bar of a won level's remaining-moves phase: shown, or skipped with moves left or none, as tracked.</summary>
+/// <summary>The steps of the level's skip bar during jamming time, as Tracker.TrackLevelSkipJammingTime reports them.</summary>
 public enum LevelSkipTimeType
 {
-    ShowSkip = 1,
-    SkipAutoClear = 2,
-    SkipFullClear = 3,
+    ShowSkip,
+    SkipAutoClear,
+    SkipFullClear,
 }

@@ -1393,7 +1393,7 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
 	/// <summary>
 	/// PropBuyBoxInfo
 	/// </summary>
-	public void ShowPropBuyBox(PropBuyInfo data, PopupPanelWayType wayType)
+	public void ShowPropBuyBox(PropBuyInfo data, PopupPanelWayType wayType = PopupPanelWayType.Normal)
 	{
 		PopupPanelAnimInfo info = CreateDefaultPopupPanelAnimInfo<PropBuyBox>();
 		info.data = data;
@@ -2011,6 +2011,11 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
         PopupPanelAnimInfo info = CreateDefaultPopupPanelAnimInfo<GameBonusBox>();
         info.trackV3 = (int)closeType;
         popup.HidePopupPanel(info);
+    }
+
+    public void HideCommingSoonPanel(PopupPanel popup)
+    {
+        popup.HidePopupPanel(CreateDefaultPopupPanelAnimInfo<CommingSoon>());
     }
 
     #endregion
@@ -3551,6 +3556,21 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
         info.url = "Popup/ChristmasEventBox";
         info.trackV4 = source.ToString();
         ShowBox(info);
+    }
+
+    public void HideChristmasShop(PopupPanel popup)
+    {
+        PopupPanelAnimInfo info = CreateDefaultPopupPanelAnimInfo<ChristmasShop>();
+        info.trackV1 = PopupPanelType.ChristmasEventBox;
+        popup.HidePopupPanel(info);
+    }
+
+    /// <summary>
+    /// The add-star box in the Christmas look (ChristmasAddStar hides itself as an AddStarBox).
+    /// </summary>
+    public void ShowChristmasAddStarBox()
+    {
+        ShowAddStarBox("Popup/ChristmasAddStarBox");
     }
 
     #endregion

@@ -11,7 +11,7 @@ public class PropBuyInfo
     public int id;
     public int type;
     public System.Type backType;
-    public PropBuyInfo(int id_, int type_, System.Type backType_)
+    public PropBuyInfo(int id_, int type_, System.Type backType_ = null)
     {
         id = id_;
         type = type_;
@@ -107,7 +107,7 @@ public class PropBuyBox : PopupPanel
         numText.text = StringUtil.FormatXNum(_propPayItem.num);
         LangConfig langConfig = LangConfig.Current;
 
-        buttonText.text = QuabeRex.Utils.StringUtil.FormatNum(_propPayItem.price);
+        buttonText.text = QuabeRex.Utils.StringUtil.FormatNum(_propPayItem.price, 6);
         if (_info.type == 1)
         {
             StartPropType pt = (StartPropType)_info.id;

@@ -1,7 +1,7 @@
-/// <summary>How a level's moves changed, as the add-moves detail tracking reports it.</summary>
+/// <summary>What changed the moves left, as Tracker.TrackAddFiveDetail reports it with the moves before and after.</summary>
 public enum TrackAddFiveDetailActionType
 {
-    Buy = 1,
-    UseOneStep = 2,
-    ElimAddStepElement = 3,
+    UseOneStep,
+    Buy,
+    ElimAddStepElement,
 }

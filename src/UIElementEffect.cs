@@ -66,11 +66,12 @@ public class UIElementEffect : MonoBehaviour
         });
     }
 
-    public void HideAnim()
+    /// <summary>Starts the hide and returns how long it takes.</summary>
+    public float HideAnim()
     {
         StopEffect();
         _isHideAction = true;
-        Play(hideAction, interrupt =>
+        return Play(hideAction, interrupt =>
         {
             _isHideAction = false;
             if (!interrupt)
@@ -119,6 +120,15 @@ public class UIElementEffect : MonoBehaviour
         Stop(upAction);
     }
 
+    /// <summary>
+    /// The element was moved to localPosition: the view's rest position follows it (a child view
+    /// moved with its parent keeps its own local position).
+    /// </summary>
+    public void ChangePosition(Vector3 localPosition)
+    {
+        _originalLocalPosition = View == transform ? localPosition : View.localPosition;
+    }
+
     /// <summary>Stops the animations and puts the view back where it was.</summary>
     public void Reset()
     {
@@ -126,16 +136,14 @@ public class UIElementEffect : MonoBehaviour
         View.localPosition = _originalLocalPosition;
     }
 
-    private void Play(UIElementEffectCurveTemplateAction action, Action<bool> finish)
+    private float Play(UIElementEffectCurveTemplateAction action, Action<bool> finish)
     {
         if (action != null)
         {
-            action.StartAction(View, finish);
+            return action.StartAction(View, finish);
         }
-        else
-        {
-            finish(false);
-        }
+        finish(false);
+        return 0f;
     }
 
     private static void Stop(UIElementEffectCurveTemplateAction action)

@@ -18,7 +18,7 @@ public static partial class AssetUtility
     private const string ROAD_NODE_PREFAB = "Level/Road/SpineRoadNode";
     private const string DYE_RUG_PREFAB = "Level/DyeRug/SpineDyeRug";
     private const string JAM_PREFAB = "Level/Jam/SpineJam";
-    private const string CURTAIN_PREFAB = "Level/Curtain/SpineCurtain";
+    private const string CURTAIN_PREFAB = "Level/Curtain/Curtain";
     private const string PLANK_PREFAB = "Level/Plank/Plank";
     private const string FAN_PREFAB = "Level/Fan/SpineFan";
     private const string PORTAL_IN_PREFAB = "Level/Grid/PortalIn";
@@ -130,20 +130,32 @@ public static partial class AssetUtility
 
     public static CurtainView CreateCurtain(CurtainModel curtain)
     {
-        return InitItemView(CreateSpineView<CurtainView>(CURTAIN_PREFAB, typeof(CurtainView)), curtain, false);
+        return InitItemView(CreateWholeView<CurtainView>(CURTAIN_PREFAB), curtain, false);
     }
 
-    /// <summary>The plank prefab carries PlankView and its parts (rollers, nails, slices).</summary>
-    public static PlankView CreatePlank(PlankModel plank)
+    /// <summary>
+    /// A view that its prefab carries with its parts (a plank's rollers, nails and slices, a
+    /// curtain's shadow); not pooled, as Grid.DestroyItem wants of a view's own object.
+    /// </summary>
+    private static T CreateWholeView<T>(string path) where T : ItemView
     {
-        GameObject go = CreatePlain(PLANK_PREFAB);
-        PlankView view = go.GetComponent<PlankView>();
+        GameObject go = InstantiatePrefab(path, false, true, false);
+        if (go == null)
+        {
+            go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+        }
+        T view = go.GetComponent<T>();
         if (view == null)
         {
-            view = go.AddComponent<PlankView>();
+            view = go.AddComponent<T>();
         }
         view.pooledObj = go;
-        return InitItemView(view, plank, false);
+        return view;
+    }
+
+    public static PlankView CreatePlank(PlankModel plank)
+    {
+        return InitItemView(CreateWholeView<PlankView>(PLANK_PREFAB), plank, false);
     }
 
     public static FanView CreateFanView(CellModel cell)

@@ -148,7 +148,7 @@ namespace Host
         }
 
         // UserInfo, whose gold view's icon carries the coin's Spine animation (GoldPropertyView.Awake
-        // reads it); its other views are the placeholders of its fields.
+        // reads it), with the star count's view; its other views are the placeholders of its fields.
         private static void UserInfoObject(GameObject ui)
         {
             GameObject userInfo = Child(ui, "UserInfo", "UserInfo");
@@ -157,6 +157,8 @@ namespace Host
             Component goldView = Find(gold, "GoldPropertyView");
             Set(Find(userInfo, "UserInfo"), "goldPropertyView", goldView);
             Set(goldView, "icon", icon.transform);
+            GameObject star = Child(userInfo, "starPropertyView", "StarPropertyView");
+            Set(Find(userInfo, "UserInfo"), "starPropertyView", Find(star, "StarPropertyView"));
         }
 
         private static GameObject Root(string name, params string[] types)

@@ -31,6 +31,8 @@ public class GameIAPConfig
 
 	public void Init()
 	{
+        // A launch after the first (back to the launcher) reads the table again.
+        allIapItems.Clear();
         string confName = IAPConfEnumsFileEnum.IAPConf.ToString();
 		Dictionary<string, MTJSONObject> wishConfigDict = QuabeRex.Singleton<GameConfig>.Instance.GetConfig(confName).dict;
 		if(wishConfigDict != null)

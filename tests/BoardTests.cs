@@ -21,6 +21,12 @@ public class BoardTests
     public BoardTests()
     {
         Player.Reset();
+        Host.SceneSetup.RegisterAll();
+        string saveDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "board-test-" + System.Guid.NewGuid().ToString("N"));
+        System.IO.Directory.CreateDirectory(saveDir);
+        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
+        Scenes.Load("LauncherScene");
+        Frames.Run(600);
     }
 
     static string LevelJson()
@@ -51,7 +57,8 @@ public class BoardTests
         LevelEditor.LevelEditorController.testLevelSeed = 0;
         try
         {
-            Scenes.Load("LevelScene");
+            GameManager.Instance.GotoLevelScene(1);
+            for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
             Frames.Run(10);
             LevelController level = LevelController.Current;
             for (int i = 0; i < 600 && level.PlayStep != LevelPlayStep.Playing; i++) Frames.Run(1);

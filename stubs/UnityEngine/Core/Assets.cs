@@ -77,6 +77,8 @@ namespace UnityEngine
                 found = a.GetType(name, false);
                 if (found != null) break;
             }
+            // By its short name: the game's and the stand-in's components before any other assembly's types.
+            Array.Sort(assemblies, (x, y) => Rank(x).CompareTo(Rank(y)));
             if (found == null)
                 foreach (Assembly a in assemblies)
                 {
@@ -84,11 +86,17 @@ namespace UnityEngine
                     try { types = a.GetTypes(); }
                     catch (ReflectionTypeLoadException e) { types = e.Types; }
                     foreach (Type t in types)
-                        if (t != null && t.Name == name && !t.IsNested) { found = t; break; }
+                        if (t != null && t.Name == name && !t.IsNested && typeof(Component).IsAssignableFrom(t)) { found = t; break; }
                     if (found != null) break;
                 }
             s_Cache[name] = found;
             return found;
+        }
+
+        private static int Rank(Assembly a)
+        {
+            string n = a.GetName().Name;
+            return n == "Game" ? 0 : n == "Stubs" ? 1 : 2;
         }
     }
 

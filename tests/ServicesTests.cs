@@ -14,7 +14,7 @@ public class ServicesTests
 {
     public ServicesTests()
     {
-        Player.Reset();
+        World.Fresh();
     }
 
     // Each prefab is "path" (a plain object) or "path=Type" (an object carrying that component).

@@ -7,62 +7,38 @@ using Xunit;
 
 public class MapTests
 {
-    // The map's tables as the editor keeps them (ConfCreator/Config/<table>.conf): a chain of three
-    // tasks, the door that the second one builds, and the door's three skins.
-    private static readonly Dictionary<string, string> Tables = new Dictionary<string, string>
-    {
-        { "TaskConfig", @"{""TaskConfig"": {
-            ""T_CleanUp"": {""areaId"": ""Doorway"", ""active"": [], ""star"": 1, ""buildTime"": 0, ""icon"": ""CleanUp""},
-            ""T_FixDoor"": {""areaId"": ""Doorway"", ""active"": [""T_CleanUp""], ""star"": 2, ""buildTime"": 0, ""icon"": ""FixDoor""},
-            ""T_LayRug"": {""areaId"": ""Doorway"", ""active"": [""T_FixDoor""], ""star"": 2, ""buildTime"": 0, ""icon"": ""LayRug""}}}" },
-        { "ObjectConfig", @"{""ObjectConfig"": {
-            ""O_Door"": {""special"": false, ""active"": [""T_FixDoor""], ""show"": [], ""hide"": [], ""areaId"": ""Doorway"", ""skinId"": ""S_Door""}}}" },
-        { "SkinConfig", @"{""SkinConfig"": {""S_Door"": {""objs"": [""O_Door""], ""SkinInfoId"": ""S_Door""}}}" },
-        { "SkinInfoConfig", @"{""SkinInfoConfig"": {
-            ""S_Door_0"": {""id"": ""S_Door"", ""index"": 0, ""initFree"": true, ""cutscene"": []},
-            ""S_Door_1"": {""id"": ""S_Door"", ""index"": 1, ""initFree"": true, ""cutscene"": []},
-            ""S_Door_2"": {""id"": ""S_Door"", ""index"": 2, ""initFree"": true, ""cutscene"": []}}}" },
-        { "SkinGroupConfig", @"{""SkinGroupConfig"": {}}" },
-    };
-
     [Fact]
     public void FinishingATaskSpendsItsStarsOpensTheNextAndBuildsItsObjectInTheChosenSkin()
     {
-        string root = Path.Combine(Path.GetTempPath(), "map-test-" + Guid.NewGuid().ToString("N"));
-        string confDir = Path.Combine(root, "data", "ConfCreator", "Config");
-        Directory.CreateDirectory(confDir);
-        Directory.CreateDirectory(Path.Combine(root, "save"));
-        foreach (var table in Tables)
-        {
-            File.WriteAllText(Path.Combine(confDir, table.Key + ".conf"), table.Value);
-        }
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(root, "data"));
-        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", Path.Combine(root, "save"));
+        string saveDir = Path.Combine(Path.GetTempPath(), "map-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(saveDir);
+        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
         try
         {
-            Player.Reset();
-            TaskConfig.Current.Init(true);
-            MapObjectConfig.Current.Init(true);
-            SkinConfig.Current.Init(true);
-
-            // The map with its player and the door, as an area's art brings it in.
-            UserModel user = UserModel.Create(true, null, UserDataDeserializeType.Local);
-            user.StarInfo.AddStar(4, TrackGotSource.Cheat);
-            MapManager map = new GameObject("MapManager").AddComponent<MapManager>();
-            GameObject area = new GameObject("Doorway");
-            new GameObject("O_Door").AddComponent<MapEnviromentObject>().transform.SetParent(area.transform, false);
+            // The launch as StartTests has it, to the map of a new player: the Doorway area's tasks
+            // (data/config: clean up, fix the door, lay the rug) and its door with three skins.
+            World.Fresh();
+            Host.SceneSetup.RegisterAll();
+            Scenes.Load("LauncherScene");
+            Frames.Run(600);
+            Assert.Equal("MapScene", Scenes.ActiveName);
+            UserModel user = GameManager.Instance.User;
+            MapManager map = MapManager.Current;
+            // The door as the Doorway area's art brings it in (the area's prefab here has no art).
+            GameObject area = GameObject.Find("Doorway");
+            new GameObject("O_DoorwayDoor").AddComponent<MapEnviromentObject>().transform.SetParent(area.transform, false);
             map.LoadDataOfGameObject(area, false);
-            map.User = user;
-            MapEnviromentObject door = map.GetMapEnviromentObject("O_Door");
+            MapEnviromentObject door = map.GetMapEnviromentObject("O_DoorwayDoor");
             Assert.Equal(-1, door.CurrentSkinIndex);
+            user.StarInfo.AddStar(3 - user.StarInfo.Star, TrackGotSource.Cheat);
 
             // Each task is started from the task list as its card does it (see StartTask).
-            Assert.Equal(new List<string> { "T_CleanUp" }, user.GetTasks(TaskStatus.Active, TaskStatus.Build));
-            StartTask(user, "T_CleanUp");
-            Assert.Equal(new List<string> { "T_FixDoor" }, user.GetTasks(TaskStatus.Active, TaskStatus.Build));
-            StartTask(user, "T_FixDoor");
+            Assert.Equal(new List<string> { "T_DoorwayCleanUp" }, user.GetTasks(TaskStatus.Active, TaskStatus.Build));
+            StartTask(user, "T_DoorwayCleanUp");
+            Assert.Equal(new List<string> { "T_DoorwayFixDoor" }, user.GetTasks(TaskStatus.Active, TaskStatus.Build));
+            StartTask(user, "T_DoorwayFixDoor");
             Assert.Equal(1, user.StarInfo.Star);
-            Assert.Equal(new List<string> { "T_LayRug" }, user.GetTasks(TaskStatus.Active, TaskStatus.Build));
+            Assert.Equal(new List<string> { "T_DoorwayLayRug" }, user.GetTasks(TaskStatus.Active, TaskStatus.Build));
 
             // The skin panel on the new door: the third skin is tapped and kept.
             GameObject panelObject = new GameObject("SkinCustomizePanel", typeof(RectTransform));
@@ -70,22 +46,21 @@ public class MapTests
             SkinCustomizePanel panel = panelObject.AddComponent<SkinCustomizePanel>();
             FieldFiller.FillComponent(panel, true, 0);
             panelObject.SetActive(true);
-            SkinCustomizePanel.Current.Show("S_Door", true, SkinCustomizePanelEntry.Editer, 0);
+            SkinCustomizePanel.Current.Show("S_DoorwayDoor", true, SkinCustomizePanelEntry.Editer, 0);
             SkinChoiceItem[] choices = Array.FindAll(panel.GetComponentsInChildren<SkinChoiceItem>(), c => c.gameObject.activeInHierarchy);
             Assert.Equal(3, choices.Length);
             choices[2].OnClick();
             panel.OnConfirmClick();
 
             map.UpdateViews();
-            Assert.Equal(2, user.GetSkinStatus("S_Door", false).CurrSkin);
+            Assert.Equal(2, user.GetSkinStatus("S_DoorwayDoor", false).CurrSkin);
             Assert.Equal(2, door.CurrentSkinIndex);
         }
         finally
         {
             Player.Reset();
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
             Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
-            Directory.Delete(root, true);
+            Directory.Delete(saveDir, true);
         }
     }
 

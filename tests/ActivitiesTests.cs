@@ -7,15 +7,6 @@ using Xunit;
 
 public class ActivitiesTests
 {
-    // The host's launch into the map, as in StartTests.
-    private static void Launch()
-    {
-        Player.Reset();
-        Host.SceneSetup.RegisterAll();
-        Scenes.Load("LauncherScene");
-        Frames.Run(600);
-    }
-
     [Fact]
     public void IceTruckOpensInItsDateWindowCountsWonLevelsAndPaysTheSecondScoop()
     {
@@ -24,16 +15,8 @@ public class ActivitiesTests
         Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
         try
         {
-            Launch();
+            World.Launch();
             Assert.Equal("MapScene", Scenes.ActiveName);
-
-            // The rows that the event's tables would hold: its open item, and two spoons at the
-            // second scoop.
-            ActivityCommonConfig.Instance.actOpenItems.Add(new ActivityOpenItem(ActivityType.DailyEvent_FoodTruck_B, 1, new List<ActivityType>()));
-            IcecreamConfig.Instance.icecreamRewardItems.Add(new IcecreamRewardItem(2, new List<SystemAwardItem>
-            {
-                new SystemAwardItem(SysteItemType.Prop, PropsType.Spoon, 2),
-            }));
 
             // The server's activity list: the event runs from a minute ago for a day.
             long now = TimeUtil.GetUTCTimestamp(true);

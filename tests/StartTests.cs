@@ -5,15 +5,6 @@ using Xunit;
 
 public class StartTests
 {
-    // The host's launch: LauncherScene, GameManager.Launch through GameConfig.Load, InitUser and InitGame, then the map.
-    private static void Launch()
-    {
-        Player.Reset();
-        Host.SceneSetup.RegisterAll();
-        Scenes.Load("LauncherScene");
-        Frames.Run(600);
-    }
-
     [Fact]
     public void LaunchOnEmptySaveFolderEntersMapAsNewUserAndNextStartIsSameUser()
     {
@@ -22,7 +13,7 @@ public class StartTests
         Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
         try
         {
-            Launch();
+            World.Launch();
             Assert.Equal("MapScene", Scenes.ActiveName);
             Assert.True(GameManager.Instance.isMapScene());
             Assert.True(GameManager.Instance.NewInstallUser);
@@ -31,7 +22,7 @@ public class StartTests
             Player.Quit();
             Assert.True(File.Exists(Path.Combine(saveDir, "user.db")));
 
-            Launch();
+            World.Launch();
             Assert.Equal("MapScene", Scenes.ActiveName);
             Assert.False(GameManager.Instance.NewInstallUser);
             Assert.Equal(devId, GameManager.Instance.User.devId);

@@ -11,4 +11,14 @@ internal static class World
         FieldInfo events = typeof(QuabeRex.EventManager).GetField("_events", BindingFlags.NonPublic | BindingFlags.Static);
         ((IDictionary)events.GetValue(null)).Clear();
     }
+
+    /// <summary>The host's launch on a fresh world: LauncherScene, GameManager.Launch through GameConfig.Load,
+    /// InitUser and InitGame, then the map.</summary>
+    internal static void Launch()
+    {
+        Fresh();
+        Host.SceneSetup.RegisterAll();
+        Scenes.Load("LauncherScene");
+        Frames.Run(600);
+    }
 }

@@ -17,10 +17,7 @@ public class MapTests
         {
             // The launch as StartTests has it, to the map of a new player: the Doorway area's tasks
             // (data/config: clean up, fix the door, lay the rug) and its door with three skins.
-            World.Fresh();
-            Host.SceneSetup.RegisterAll();
-            Scenes.Load("LauncherScene");
-            Frames.Run(600);
+            World.Launch();
             Assert.Equal("MapScene", Scenes.ActiveName);
             UserModel user = GameManager.Instance.User;
             MapManager map = MapManager.Current;

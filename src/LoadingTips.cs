@@ -48,6 +48,7 @@ public class LoadingTips : MonoBehaviour
         _anim.transform.localScale = Vector3.one;
         _anim.transform.localRotation = Quaternion.identity;
         _anim.transform.SetAsFirstSibling();
+        _anim.gameObject.SetActive(true);
 
         _anim.SetCallback(
             (TrackEntry o) => { ShowFinish();  },

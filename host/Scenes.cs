@@ -104,7 +104,23 @@ namespace Host
             GameObject ui = UICanvas("UI");
             UserInfoObject(ui);
             Child(ui, "TutorialManager", "TutorialManager");
-            Root("LevelController", "LevelController");
+            Component topBar = LevelTopBarObject(ui);
+            Set(Find(Root("LevelController", "LevelController"), "LevelController"), "topBar", topBar);
+        }
+
+        // The level's top bar with its three target slots (LevelController shows one a target); each
+        // slot's Require sits two levels under the targets' group (LevelTopBar.GetTargetObj). It wakes
+        // before LevelController, whose Awake fills it.
+        private static Component LevelTopBarObject(GameObject ui)
+        {
+            GameObject topBar = Child(ui, "LevelTopBar", "LevelTopBar");
+            GameObject targets = Child(topBar, "targets");
+            GameObject slots = Child(targets, "slots");
+            GameObject[] requires = new GameObject[3];
+            for (int i = 0; i < requires.Length; i++) requires[i] = Child(slots, "require" + i, "Require");
+            Component bar = Find(topBar, "LevelTopBar");
+            Set(bar, "requires", requires);
+            return bar;
         }
 
         // LevelEditorController and the editor's panels.

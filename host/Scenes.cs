@@ -105,7 +105,23 @@ namespace Host
             UserInfoObject(ui);
             Child(ui, "TutorialManager", "TutorialManager");
             Component topBar = LevelTopBarObject(ui);
-            Set(Find(Root("LevelController", "LevelController"), "LevelController"), "topBar", topBar);
+            GameObject levelObject = Root("LevelController", "LevelController");
+            Component level = Find(levelObject, "LevelController");
+            Set(level, "topBar", topBar);
+            // the board's mask and border copy their materials when they wake
+            Set(level, "gridMask", WithMaterials(Find(Child(levelObject, "gridMask", "GridMask"), "GridMask")));
+            Set(level, "gridBorder", WithMaterials(Find(Child(levelObject, "gridBorder", "GridBorder"), "GridBorder")));
+            Set(level, "gridMaskForUseProp", WithMaterials(Find(Child(levelObject, "gridMaskForUseProp", "GridMaskForUseProp"), "GridMaskForUseProp")));
+        }
+
+        // A blank material in each public Material field of c (the art the scene file would give).
+        private static Component WithMaterials(Component c)
+        {
+            if (c == null) return null;
+            foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                if (f.FieldType == typeof(Material) && f.GetValue(c) == null)
+                    f.SetValue(c, new Material((Shader)null) { name = f.Name });
+            return c;
         }
 
         // The level's top bar with its three target slots (LevelController shows one a target); each

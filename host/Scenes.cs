@@ -114,12 +114,12 @@ namespace Host
             Set(level, "gridMaskForUseProp", WithMaterials(Find(Child(levelObject, "gridMaskForUseProp", "GridMaskForUseProp"), "GridMaskForUseProp")));
         }
 
-        // A blank material in each public Material field of c (the art the scene file would give).
+        // A blank material in each serialized Material field of c (the art the scene file would give).
         private static Component WithMaterials(Component c)
         {
             if (c == null) return null;
-            foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-                if (f.FieldType == typeof(Material) && f.GetValue(c) == null)
+            foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                if (f.FieldType == typeof(Material) && f.GetValue(c) == null && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
                     f.SetValue(c, new Material((Shader)null) { name = f.Name });
             return c;
         }

@@ -111,7 +111,10 @@ namespace Host
             // the board's mask and border copy their materials when they wake
             Set(level, "gridMask", WithMaterials(Find(Child(levelObject, "gridMask", "GridMask"), "GridMask")));
             Set(level, "gridBorder", WithMaterials(Find(Child(levelObject, "gridBorder", "GridBorder"), "GridBorder")));
-            Set(level, "gridMaskForUseProp", WithMaterials(Find(Child(levelObject, "gridMaskForUseProp", "GridMaskForUseProp"), "GridMaskForUseProp")));
+            GameObject propMask = Child(levelObject, "gridMaskForUseProp", "GridMaskForUseProp");
+            Set(level, "gridMaskForUseProp", WithMaterials(Find(propMask, "GridMaskForUseProp")));
+            // the grey tile it copies over each cell
+            Set(Find(propMask, "GridMaskForUseProp"), "_tileGameObj", Child(propMask, "_tileGameObj", "SpriteRenderer"));
         }
 
         // A blank material in each serialized Material field of c (the art the scene file would give).

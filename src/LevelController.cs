@@ -316,7 +316,7 @@ public class LevelController : MonoBehaviour
         
         gridMaskForUseProp.Init(currGridView.model);
 
-        level.ItemGeneratorManager.InitUnlimiteJelly(level.currentGrid);
+        if (level.ItemGeneratorManager != null) level.ItemGeneratorManager.InitUnlimiteJelly(level.currentGrid);
 
         if (bottomBar != null) {
             bottomBar.Init();

@@ -105,9 +105,11 @@ namespace Host
             UserInfoObject(ui);
             Child(ui, "TutorialManager", "TutorialManager");
             Component topBar = LevelTopBarObject(ui);
+            Component bottomBar = LevelBottomBarObject(ui);
             GameObject levelObject = Root("LevelController", "LevelController");
             Component level = Find(levelObject, "LevelController");
             Set(level, "topBar", topBar);
+            Set(level, "bottomBar", bottomBar);
             // the board's mask and border copy their materials when they wake
             Set(level, "gridMask", WithMaterials(Find(Child(levelObject, "gridMask", "GridMask"), "GridMask")));
             Set(level, "gridBorder", WithMaterials(Find(Child(levelObject, "gridBorder", "GridBorder"), "GridBorder")));
@@ -115,6 +117,21 @@ namespace Host
             Set(level, "gridMaskForUseProp", WithMaterials(Find(propMask, "GridMaskForUseProp")));
             // the grey tile it copies over each cell
             Set(Find(propMask, "GridMaskForUseProp"), "_tileGameObj", Child(propMask, "_tileGameObj", "SpriteRenderer"));
+        }
+
+        // The level's bottom bar with the three props it shows (LevelBottomBar.Init), each with the
+        // collider that takes its taps; it wakes before LevelController, which inits it.
+        private static Component LevelBottomBarObject(GameObject ui)
+        {
+            GameObject bar = Child(ui, "LevelBottomBar", "LevelBottomBar");
+            Type propsType = typeof(QuabeRex.EventManager).Assembly.GetType("PropsType");
+            foreach (string prop in new[] { "Spoon", "Broom", "Glove" })
+            {
+                GameObject item = Child(bar, prop, "LevelBottomBarItem");
+                Child(item, "collider", typeof(BoxCollider2D).FullName);
+                Set(Find(item, "LevelBottomBarItem"), "type", Enum.Parse(propsType, prop));
+            }
+            return Find(bar, "LevelBottomBar");
         }
 
         // A blank material in each serialized Material field of c (the art the scene file would give).

@@ -110,9 +110,16 @@ namespace Host
             Component level = Find(levelObject, "LevelController");
             Set(level, "topBar", topBar);
             Set(level, "bottomBar", bottomBar);
-            // the board's mask and border copy their materials when they wake
-            Set(level, "gridMask", WithMaterials(Find(Child(levelObject, "gridMask", "GridMask"), "GridMask")));
-            Set(level, "gridBorder", WithMaterials(Find(Child(levelObject, "gridBorder", "GridBorder"), "GridBorder")));
+            // one board camera (the last GridCamera to wake is the current one), which the mask and
+            // the border follow; they copy their materials when they wake
+            Component gridCamera = Find(Child(levelObject, "gridCamera", "GridCamera"), "GridCamera");
+            Set(level, "gridCamera", gridCamera);
+            Component gridMask = WithMaterials(Find(Child(levelObject, "gridMask", "GridMask"), "GridMask"));
+            Set(level, "gridMask", gridMask);
+            Set(gridMask, "gridCamera", gridCamera);
+            Component gridBorder = WithMaterials(Find(Child(levelObject, "gridBorder", "GridBorder"), "GridBorder"));
+            Set(level, "gridBorder", gridBorder);
+            Set(gridBorder, "gridCamera", gridCamera);
             GameObject propMask = Child(levelObject, "gridMaskForUseProp", "GridMaskForUseProp");
             Set(level, "gridMaskForUseProp", WithMaterials(Find(propMask, "GridMaskForUseProp")));
             // the grey tile it copies over each cell

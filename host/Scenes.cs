@@ -106,6 +106,7 @@ namespace Host
             Child(ui, "TutorialManager", "TutorialManager");
             Component topBar = LevelTopBarObject(ui);
             Component bottomBar = LevelBottomBarObject(ui);
+            Root("EffectController", "EffectController");
             GameObject levelObject = Root("LevelController", "LevelController");
             Component level = Find(levelObject, "LevelController");
             Set(level, "topBar", topBar);
@@ -141,13 +142,16 @@ namespace Host
             return Find(bar, "LevelBottomBar");
         }
 
-        // A blank material in each serialized Material field of c (the art the scene file would give).
+        // A blank material or texture in each serialized field of c that wants one (the art the scene file would give).
         private static Component WithMaterials(Component c)
         {
             if (c == null) return null;
             foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                if (f.FieldType == typeof(Material) && f.GetValue(c) == null && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
-                    f.SetValue(c, new Material((Shader)null) { name = f.Name });
+                if (f.GetValue(c) == null && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                {
+                    if (f.FieldType == typeof(Material)) f.SetValue(c, new Material((Shader)null) { name = f.Name });
+                    else if (f.FieldType == typeof(Texture2D)) f.SetValue(c, new Texture2D(4, 4) { name = f.Name });
+                }
             return c;
         }
 

@@ -1,10 +1,11 @@
 // Stands in for Spine-Unity's SkeletonRenderer: the MonoBehaviour that owns a Skeleton made from its
-// SkeletonDataAsset, with its starting skin. It draws nothing.
+// SkeletonDataAsset, with its starting skin, on the mesh renderer it needs. It draws nothing.
 using System;
 using UnityEngine;
 
 namespace Spine.Unity
 {
+    [RequireComponent(typeof(MeshRenderer))]
     public class SkeletonRenderer : MonoBehaviour, ISkeletonComponent
     {
         public SkeletonDataAsset skeletonDataAsset;

@@ -1459,7 +1459,7 @@ public class LevelController : MonoBehaviour
         }
         // Target-color jellies are used only if their color has an unlimited generator, so
         // replacing them cannot block the target.
-        if (!level.ItemGeneratorManager.countUnlimitedJelly.Contains(cell.element.color))
+        if (level.ItemGeneratorManager == null || !level.ItemGeneratorManager.countUnlimitedJelly.Contains(cell.element.color))
         {
             return false;
         }

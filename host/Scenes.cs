@@ -104,7 +104,70 @@ namespace Host
             GameObject ui = UICanvas("UI");
             UserInfoObject(ui);
             Child(ui, "TutorialManager", "TutorialManager");
-            Root("LevelController", "LevelController");
+            Component topBar = LevelTopBarObject(ui);
+            Component bottomBar = LevelBottomBarObject(ui);
+            Root("EffectController", "EffectController");
+            GameObject levelObject = Root("LevelController", "LevelController");
+            Component level = Find(levelObject, "LevelController");
+            Set(level, "topBar", topBar);
+            Set(level, "bottomBar", bottomBar);
+            // one board camera (the last GridCamera to wake is the current one), which the mask and
+            // the border follow; they copy their materials when they wake
+            Component gridCamera = Find(Child(levelObject, "gridCamera", "GridCamera"), "GridCamera");
+            Set(level, "gridCamera", gridCamera);
+            Component gridMask = WithMaterials(Find(Child(levelObject, "gridMask", "GridMask"), "GridMask"));
+            Set(level, "gridMask", gridMask);
+            Set(gridMask, "gridCamera", gridCamera);
+            Component gridBorder = WithMaterials(Find(Child(levelObject, "gridBorder", "GridBorder"), "GridBorder"));
+            Set(level, "gridBorder", gridBorder);
+            Set(gridBorder, "gridCamera", gridCamera);
+            GameObject propMask = Child(levelObject, "gridMaskForUseProp", "GridMaskForUseProp");
+            Set(level, "gridMaskForUseProp", WithMaterials(Find(propMask, "GridMaskForUseProp")));
+            // the grey tile it copies over each cell
+            Set(Find(propMask, "GridMaskForUseProp"), "_tileGameObj", Child(propMask, "_tileGameObj", "SpriteRenderer"));
+        }
+
+        // The level's bottom bar with the three props it shows (LevelBottomBar.Init), each with the
+        // collider that takes its taps; it wakes before LevelController, which inits it.
+        private static Component LevelBottomBarObject(GameObject ui)
+        {
+            GameObject bar = Child(ui, "LevelBottomBar", "LevelBottomBar");
+            Type propsType = typeof(QuabeRex.EventManager).Assembly.GetType("PropsType");
+            foreach (string prop in new[] { "Spoon", "Broom", "Glove" })
+            {
+                GameObject item = Child(bar, prop, "LevelBottomBarItem");
+                Child(item, "collider", typeof(BoxCollider2D).FullName);
+                Set(Find(item, "LevelBottomBarItem"), "type", Enum.Parse(propsType, prop));
+            }
+            return Find(bar, "LevelBottomBar");
+        }
+
+        // A blank material or texture in each serialized field of c that wants one (the art the scene file would give).
+        private static Component WithMaterials(Component c)
+        {
+            if (c == null) return null;
+            foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                if (f.GetValue(c) == null && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                {
+                    if (f.FieldType == typeof(Material)) f.SetValue(c, new Material((Shader)null) { name = f.Name });
+                    else if (f.FieldType == typeof(Texture2D)) f.SetValue(c, new Texture2D(4, 4) { name = f.Name });
+                }
+            return c;
+        }
+
+        // The level's top bar with its three target slots (LevelController shows one a target); each
+        // slot's Require sits two levels under the targets' group (LevelTopBar.GetTargetObj). It wakes
+        // before LevelController, whose Awake fills it.
+        private static Component LevelTopBarObject(GameObject ui)
+        {
+            GameObject topBar = Child(ui, "LevelTopBar", "LevelTopBar");
+            GameObject targets = Child(topBar, "targets");
+            GameObject slots = Child(targets, "slots");
+            GameObject[] requires = new GameObject[3];
+            for (int i = 0; i < requires.Length; i++) requires[i] = Child(slots, "require" + i, "Require");
+            Component bar = Find(topBar, "LevelTopBar");
+            Set(bar, "requires", requires);
+            return bar;
         }
 
         // LevelEditorController and the editor's panels.

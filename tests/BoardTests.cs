@@ -20,13 +20,10 @@ public class BoardTests
 
     public BoardTests()
     {
-        Player.Reset();
-        Host.SceneSetup.RegisterAll();
         string saveDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "board-test-" + System.Guid.NewGuid().ToString("N"));
         System.IO.Directory.CreateDirectory(saveDir);
         System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
-        Scenes.Load("LauncherScene");
-        Frames.Run(600);
+        World.Launch();
     }
 
     static string LevelJson()

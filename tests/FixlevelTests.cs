@@ -9,13 +9,10 @@ public class FixlevelTests
     [Fact]
     public void ThePlayButtonAndTheStartBoxLeadThroughTheLoadingScreenIntoLevelOne()
     {
-        Player.Reset();
-        Host.SceneSetup.RegisterAll();
         string saveDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fixlevel-test-" + System.Guid.NewGuid().ToString("N"));
         System.IO.Directory.CreateDirectory(saveDir);
         System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
-        Scenes.Load("LauncherScene");
-        Frames.Run(600);
+        World.Launch();
         Assert.Equal("MapScene", Scenes.ActiveName);
 
         Object.FindObjectOfType<MapUINormal>().OnPlayClick();

@@ -3,6 +3,7 @@
 //  - data/ is GAME_DATA_DIR, else the first folder named data/ found walking up from the current directory,
 //    then from the program's own folder; the save folder is GAME_SAVE_DIR, else <temp>/game-save.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -100,17 +101,30 @@ namespace UnityEngine
         }
     }
 
+    // A prefab file, one entry a line (blank lines and # comments skipped):
+    //   Type                      a component of the root object
+    //   PATH: [Type ...]          a child object at PATH ('/'-separated under the root, parents made on the
+    //                             way) with those components
+    //   [PATH ]Type.field = V ... a serialized field of the root's (or PATH's) component of that type: each V
+    //                             is a path in the prefab ('.' the root), given as the GameObject, its
+    //                             Transform or its component of the field's type; several make an array or
+    //                             list; a field of number, bool, enum or string type takes the text
+    // Fields left null get the blank placeholders as any other prefab's.
     internal static class Prefabs
     {
         // The prefab as an asset: outside every scene, never woken; its fields filled with placeholders.
         internal static GameObject Load(string path, string file)
         {
             List<Type> types = new List<Type>();
+            List<string[]> children = new List<string[]>(), fields = new List<string[]>();
             bool plainTransform = false;
             foreach (string raw in File.ReadAllLines(file))
             {
                 string line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
+                int eq = line.IndexOf('='), colon = line.IndexOf(':');
+                if (eq > 0) { fields.Add(new[] { line.Substring(0, eq).Trim(), line.Substring(eq + 1).Trim() }); continue; }
+                if (colon > 0) { children.Add(new[] { line.Substring(0, colon).Trim(), line.Substring(colon + 1).Trim() }); continue; }
                 Type t = TypeLookup.Find(line);
                 if (t == null) { Debug.LogError("Prefab " + path + ": no type named " + line); continue; }
                 if (t == typeof(Transform)) plainTransform = true;
@@ -126,10 +140,79 @@ namespace UnityEngine
                     Component c = go.AddComponent(t);
                     if (c != null) made.Add(c);
                 }
+                foreach (string[] child in children)
+                {
+                    GameObject at = Child(go, child[0]);
+                    foreach (string name in child[1].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        Type t = TypeLookup.Find(name);
+                        if (t == null) { Debug.LogError("Prefab " + path + ": no type named " + name); continue; }
+                        Component c = t == typeof(RectTransform) || t == typeof(Transform) ? null : at.AddComponent(t);
+                        if (c != null) made.Add(c);
+                    }
+                }
+                foreach (string[] field in fields) SetField(path, go, field[0], field[1]);
                 foreach (Component c in made) FieldFiller.FillComponent(c, true, 0);
                 return go;
             }
             finally { PlayerLoop.EndAsset(); }
+        }
+
+        private static GameObject Child(GameObject root, string childPath)
+        {
+            Transform at = root.transform;
+            if (childPath == ".") return root;
+            foreach (string name in childPath.Split('/'))
+            {
+                Transform next = at.Find(name);
+                if (next == null)
+                {
+                    next = new GameObject(name, typeof(RectTransform)).transform;
+                    next.SetParent(at, false);
+                }
+                at = next;
+            }
+            return at.gameObject;
+        }
+
+        private static void SetField(string path, GameObject root, string target, string values)
+        {
+            string[] left = target.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            GameObject owner = left.Length > 1 ? Child(root, left[0]) : root;
+            string member = left[left.Length - 1];
+            int dot = member.LastIndexOf('.');
+            Type type = dot > 0 ? TypeLookup.Find(member.Substring(0, dot)) : null;
+            Component c = type != null ? owner.GetComponent(type) : null;
+            FieldInfo f = null;
+            for (Type t = c != null ? c.GetType() : null; t != null && f == null; t = t.BaseType)
+                f = t.GetField(member.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f == null) { Debug.LogError("Prefab " + path + ": no field " + target); return; }
+            string[] words = values.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            Type ft = f.FieldType;
+            Type element = ft.IsArray ? ft.GetElementType() : Serialized.IsList(ft) ? ft.GetGenericArguments()[0] : null;
+            if (element == null)
+            {
+                f.SetValue(c, Value(root, ft, typeof(Object).IsAssignableFrom(ft) ? values : values.Trim()));
+                return;
+            }
+            IList list = ft.IsArray ? (IList)Array.CreateInstance(element, words.Length) : (IList)Activator.CreateInstance(ft);
+            for (int i = 0; i < words.Length; i++)
+            {
+                object v = Value(root, element, words[i]);
+                if (ft.IsArray) list[i] = v; else list.Add(v);
+            }
+            f.SetValue(c, list);
+        }
+
+        private static object Value(GameObject root, Type type, string text)
+        {
+            if (type == typeof(string)) return text;
+            if (type.IsEnum) return Enum.Parse(type, text);
+            if (!typeof(Object).IsAssignableFrom(type)) return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+            GameObject at = Child(root, text);
+            if (type == typeof(GameObject)) return at;
+            if (typeof(Transform).IsAssignableFrom(type)) return at.transform;
+            return at.GetComponent(type);
         }
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using QuabeRex.Purchase;
 using UnityEngine.Purchasing;
 
@@ -8,7 +9,8 @@ namespace QuabeRex.IAP
     /// The purchase platform of SolreTraManager (the component of its platform prefab) over the
     /// store of UnityEngine.Purchasing: it registers the catalogue's products, reads their
     /// prices and buys them. A paid purchase ends with the receipt as extra; a purchase the store
-    /// refuses ends as cancelled (the user backed out) or as an error.
+    /// refuses ends as cancelled (the user backed out) or as an error. A product that the store
+    /// lists with no price shows the catalogue's default price (in the default currency, USD).
     /// </summary>
     public class UnityIAPPurchasePlatform : MTIPurchasePlatform, IStoreListener
     {
@@ -66,12 +68,20 @@ namespace QuabeRex.IAP
         public override string PriceStringOfItem(string key)
         {
             Product product = GetProduct(key);
+            if (product != null && string.IsNullOrEmpty(product.metadata.localizedPriceString) && _info.items.ContainsKey(key))
+            {
+                return "$" + _info.items[key].defautPrice.ToString("0.00", CultureInfo.InvariantCulture);
+            }
             return product != null ? product.metadata.localizedPriceString : base.PriceStringOfItem(key);
         }
 
         public override double PriceDoubleOfItem(string key)
         {
             Product product = GetProduct(key);
+            if (product != null && product.metadata.localizedPrice == 0 && _info.items.ContainsKey(key))
+            {
+                return _info.items[key].defautPrice;
+            }
             return product != null ? (double)product.metadata.localizedPrice : base.PriceDoubleOfItem(key);
         }
 

@@ -99,7 +99,9 @@ namespace Host
         // LevelController (the board) with the level's camera (its CameraAdapter gives the design size) and UI.
         private static void BuildLevelScene()
         {
-            Add(MainCamera("Main Camera"), "CameraAdapter");
+            GameObject camera = MainCamera("Main Camera");
+            camera.GetComponent<Camera>().orthographic = true;
+            Add(camera, "CameraAdapter");
             EventSystemObject();
             GameObject ui = UICanvas("UI");
             UserInfoObject(ui);
@@ -115,6 +117,10 @@ namespace Host
             // the border follow; they copy their materials when they wake
             Component gridCamera = Find(Child(levelObject, "gridCamera", "GridCamera"), "GridCamera");
             Set(level, "gridCamera", gridCamera);
+            // the main camera rides on the board camera's holder, which GridCamera moves over the cells
+            // (LevelUIAdapter.InitCameraPos nudges the camera within it and keeps its z)
+            camera.transform.SetParent(gridCamera.transform.Find("cameraHolder"), false);
+            camera.transform.localPosition = new Vector3(0f, 0f, -10f);
             Component gridMask = WithMaterials(Find(Child(levelObject, "gridMask", "GridMask"), "GridMask"));
             Set(level, "gridMask", gridMask);
             Set(gridMask, "gridCamera", gridCamera);

@@ -1318,7 +1318,8 @@ public class Engine : Singleton<Engine>
         {
             cells.RemoveRange(maxCount, cells.Count - maxCount);
         }
-        return cells.ToArray();
+        // none is null: the callers check for null (LevelController.CheckAndMakeIdleHint indexes what is not)
+        return cells.Count > 0 ? cells.ToArray() : null;
     }
 
     /// <summary>The active cells holding an element of that type (and colour, unless None); with excludeDeadLock, not the locked ones.</summary>
@@ -1539,7 +1540,7 @@ public class Engine : Singleton<Engine>
     public void TryTriggerClockCountUp(int value)
     {
         CellModel[] clocks = GetActiveCells(grid, ElementType.Clock, ElementColor.None, false, int.MaxValue, false);
-        if (clocks.Length > 0)
+        if (clocks != null)
         {
             AddCommond(new CountUpClockCmd(clocks, value));
         }

@@ -24,5 +24,23 @@ public class FixlevelTests
         Assert.Equal("LevelScene", Scenes.ActiveName);
         Assert.Equal(1, LevelController.Current.level.id);
         Assert.False(LoadingTips.Instance.isLoading);
+
+        // the targets' preview slides down and up, then the level plays; a drag between the cells of a
+        // swap that matches (through the board's camera to the screen) spends a move
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && level.PlayStep != LevelPlayStep.Playing; i++) Frames.Run(1);
+        Assert.Equal(LevelPlayStep.Playing, level.PlayStep);
+        for (int i = 0; i < 300 && !level.IsOperatable(); i++) Frames.Run(1);
+        SwapablePair pair = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange)[0];
+        Vector3 from = ScreenPointOf(level, pair.activeCell), to = ScreenPointOf(level, pair.passiveCell);
+        int moves = level.level.moves;
+        InputFeed.Drag(from.x, from.y, to.x, to.y);
+        Frames.Run(150);
+        Assert.Equal(moves - 1, level.level.moves);
+    }
+
+    static Vector3 ScreenPointOf(LevelController level, CellModel cell)
+    {
+        return Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new Vector3(cell.col, cell.row, 0f)));
     }
 }

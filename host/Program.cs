@@ -82,7 +82,7 @@ namespace Host
                     bool ok = words.Length == 5;
                     for (int i = 0; ok && i < 4; i++) ok = float.TryParse(words[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out p[i]);
                     if (!ok) { Console.WriteLine("usage: drag X1 Y1 X2 Y2"); break; }
-                    Report(InputFeed.Drag(p[0], p[1], p[2], p[3]), "drag " + rest);
+                    if (!InputFeed.Drag(p[0], p[1], p[2], p[3])) Console.WriteLine("drag " + rest + ": no UI handler took it (scripts reading Input had the pointer)");
                     break;
                 case "type":
                     if (words.Length < 2) { Console.WriteLine("usage: type NAME TEXT"); break; }

@@ -2,15 +2,31 @@ using System;
 using System.IO;
 using System.Text;
 using EngineHost;
-using QuabeRex;
 using QuabeRex.Utils;
 using UnityEngine;
 using Xunit;
 
 /// <summary>The boosters of the level's bottom bar, used on the board as the player does.</summary>
 [Collection("Engine")]
-public class BoostersTests
+public class BoostersTests : IDisposable
 {
+    private readonly string _saveDir = Path.Combine(Path.GetTempPath(), "boosters-test-" + Guid.NewGuid().ToString("N"));
+
+    public BoostersTests()
+    {
+        Directory.CreateDirectory(_saveDir);
+        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", _saveDir);
+        World.Launch();
+    }
+
+    public void Dispose()
+    {
+        LevelEditor.LevelEditorController.testLevelConf = null;
+        Player.Reset();
+        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
+        Directory.Delete(_saveDir, true);
+    }
+
     // A 5x5 board of five colours with no three in a line; new pieces fall from the top row.
     static string LevelJson()
     {
@@ -32,47 +48,43 @@ public class BoostersTests
             + "\"generators\":[{\"id\":1,\"elements\":[{\"type\":1,\"weight\":1,\"useCustom\":true,\"colorWeight\":[0,1,1,1,1,1]}]}]}]}";
     }
 
+    /// <summary>The test board played as BoardTests does, up to where it takes the player's input.</summary>
+    internal static LevelController PlayTestLevel()
+    {
+        LevelEditor.LevelEditorController.testLevelConf = new LevelConfig(MTJSON.Deserialize(LevelJson()).dict);
+        LevelEditor.LevelEditorController.testLevelSeed = 0;
+        GameManager.Instance.GotoLevelScene(1);
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && !level.IsOperatable(true); i++) Frames.Run(1);
+        return level;
+    }
+
+    internal static LevelBottomBarItem BarItem(PropsType type)
+    {
+        return Array.Find(UnityEngine.Object.FindObjectsOfType<LevelBottomBarItem>(), i => i.type == type);
+    }
+
     [Fact]
     public void SpoonFromTheBottomBarTappedOnACellClearsItsPieceAndIsSpent()
     {
-        string saveDir = Path.Combine(Path.GetTempPath(), "boosters-test-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(saveDir);
-        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
-        try
-        {
-            World.Launch();
-            LevelEditor.LevelEditorController.testLevelConf = new LevelConfig(MTJSON.Deserialize(LevelJson()).dict);
-            LevelEditor.LevelEditorController.testLevelSeed = 0;
-            UserModel user = GameManager.Instance.User;
-            user.LevelStatus.Reset(6);   // level 6 reached: the spoon (data/config PropConf) is unlocked
-            user.AddProp(PropsType.Spoon, 2, TrackGotSource.Cheat);
+        UserModel user = GameManager.Instance.User;
+        user.LevelStatus.Reset(6);   // level 6 reached: the spoon (data/config PropConf) is unlocked
+        user.AddProp(PropsType.Spoon, 2, TrackGotSource.Cheat);
+        LevelController level = PlayTestLevel();
+        GridModel grid = level.level.currentGrid;
+        ElementModel target = grid.GetCellAt(2, 2).element;
 
-            GameManager.Instance.GotoLevelScene(1);
-            for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
-            LevelController level = LevelController.Current;
-            for (int i = 0; i < 900 && !level.IsOperatable(true); i++) Frames.Run(1);
-            GridModel grid = level.level.currentGrid;
-            ElementModel target = grid.GetCellAt(2, 2).element;
+        // The bar's spoon button, then a tap on the board's cell (2,2).
+        BarItem(PropsType.Spoon).OnCliked();
+        Assert.Equal(PropsType.Spoon, LevelBottomBar.Current.ActiveProp);
+        Vector3 screen = Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new Vector3(2, 2, 0)));
+        InputFeed.Drag(screen.x, screen.y, screen.x, screen.y);
+        Frames.Run(150);
 
-            // The bar's spoon button, then a tap on the board's cell (2,2).
-            LevelBottomBarItem spoon = Array.Find(UnityEngine.Object.FindObjectsOfType<LevelBottomBarItem>(), i => i.type == PropsType.Spoon);
-            spoon.OnCliked();
-            Assert.Equal(PropsType.Spoon, LevelBottomBar.Current.ActiveProp);
-            Vector3 screen = Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new Vector3(2, 2, 0)));
-            InputFeed.Drag(screen.x, screen.y, screen.x, screen.y);
-            Frames.Run(150);
-
-            Assert.True(target.isDead);
-            Assert.NotNull(grid.GetCellAt(2, 2).element);
-            Assert.Equal(1, user.GetProp(PropsType.Spoon, true));
-            Assert.Equal(PropsType.None, LevelBottomBar.Current.ActiveProp);
-        }
-        finally
-        {
-            LevelEditor.LevelEditorController.testLevelConf = null;
-            Player.Reset();
-            Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
-            Directory.Delete(saveDir, true);
-        }
+        Assert.True(target.isDead);
+        Assert.NotNull(grid.GetCellAt(2, 2).element);
+        Assert.Equal(1, user.GetProp(PropsType.Spoon, true));
+        Assert.Equal(PropsType.None, LevelBottomBar.Current.ActiveProp);
     }
 }

@@ -105,32 +105,40 @@ namespace Host
         }
 
 
-        // press TYPE.METHOD [ARG]: calls the method on the first active component of that type, as a button's
-        // onClick wired in the editor would.
+        // press TYPE.METHOD [ARG]: calls the method on the first active component of that type, else on one of
+        // an inactive object of the loaded scenes, as a button's onClick wired in the editor would (a persistent
+        // call reaches its target whether or not the target is active).
         private static void Press(string target, string arg)
         {
             int dot = target.LastIndexOf('.');
             if (dot <= 0 || dot == target.Length - 1) { Console.WriteLine("usage: press TYPE.METHOD [ARG]"); return; }
             string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
-            foreach (GameObject go in Objects.Active())
-                foreach (Component c in go.GetComponents<Component>())
+            foreach (Component c in Candidates())
+            {
+                Type t = c.GetType();
+                if (t.Name != typeName && t.FullName != typeName) continue;
+                MethodInfo m = FindMethod(t, methodName, arg.Length > 0);
+                if (m == null) { Console.WriteLine("press: " + typeName + " has no method " + methodName); return; }
+                object[] args = null;
+                if (m.GetParameters().Length == 1)
                 {
-                    Type t = c.GetType();
-                    if (t.Name != typeName && t.FullName != typeName) continue;
-                    MethodInfo m = FindMethod(t, methodName, arg.Length > 0);
-                    if (m == null) { Console.WriteLine("press: " + typeName + " has no method " + methodName); return; }
-                    object[] args = null;
-                    if (m.GetParameters().Length == 1)
-                    {
-                        object value;
-                        if (!Convert(arg, m.GetParameters()[0].ParameterType, out value)) { Console.WriteLine("press: cannot pass '" + arg + "' to " + target); return; }
-                        args = new[] { value };
-                    }
-                    try { m.Invoke(c, args); }
-                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
-                    return;
+                    object value;
+                    if (!Convert(arg, m.GetParameters()[0].ParameterType, out value)) { Console.WriteLine("press: cannot pass '" + arg + "' to " + target); return; }
+                    args = new[] { value };
                 }
-            Console.WriteLine("press: no active " + typeName);
+                try { m.Invoke(c, args); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+                return;
+            }
+            Console.WriteLine("press: no " + typeName);
+        }
+
+        private static System.Collections.Generic.IEnumerable<Component> Candidates()
+        {
+            foreach (GameObject go in Objects.Active())
+                foreach (Component c in go.GetComponents<Component>()) yield return c;
+            foreach (UnityEngine.Object o in PlayerLoop.FindObjects(typeof(Component), true))
+                if (!((Component)o).gameObject.activeInHierarchy) yield return (Component)o;
         }
 
         private static MethodInfo FindMethod(Type t, string name, bool withArg)

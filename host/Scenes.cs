@@ -170,10 +170,11 @@ namespace Host
             return bar;
         }
 
-        // LevelEditorController and the editor's panels.
+        // LevelEditorController with its camera, board background and grid; the editor's UI canvas with the
+        // main UI, the operation bar and the panels; the cell prefab that holds one of each property.
         private static void BuildLevelEditorScene()
         {
-            MainCamera("Main Camera");
+            Component adapter = Add(MainCamera("Main Camera"), "CameraAdapter");
             EventSystemObject();
             GameObject ui = UICanvas("UI");
             Child(ui, "TutorialManager", "TutorialManager");
@@ -181,7 +182,81 @@ namespace Host
                 "LELevelListPanel", "LELevelSaveForPanel", "LECommonInputPanel", "LEAlertPanel", "LEWaitingPanel",
                 "LETakePhotoForGrid", "LELoginAndVersionSelect" })
                 Child(ui, panel, panel);
-            Root("LevelEditorController", "LevelEditorController");
+            GameObject cellPrefab = Resources.Load<GameObject>("LevelEditor/FullPropertyCellView");
+            if (cellPrefab != null) Set(Find(ui.transform.Find("LECellViewManager").gameObject, "LECellViewManager"), "fullPropertyCellViewPrefab", Find(cellPrefab, "LECellView"));
+            // the level list scrolls its rows with an InfiniteScroll
+            GameObject levelScroller = Child(ui.transform.Find("LELevelListPanel").gameObject, "levelScroller", typeof(ScrollRect).FullName, "InfiniteScroll");
+            Set(Find(ui.transform.Find("LELevelListPanel").gameObject, "LELevelListPanel"), "levelScroller", levelScroller.GetComponent<ScrollRect>());
+            Component mainUI = LevelEditorMainUI(ui);
+            LevelEditorOperations(ui);
+
+            GameObject editorObject = Root("LevelEditorController", "LevelEditorController");
+            Component editor = Find(editorObject, "LevelEditorController");
+            Set(editor, "cameraAdapter", adapter);
+            Set(editor, "ui", ui);
+            Set(editor, "mainUI", mainUI);
+            // the board's background fills the camera's view (its sprite's size sets the scale)
+            GameObject boardBg = Child(editorObject, "boardBg", typeof(SpriteRenderer).FullName);
+            boardBg.GetComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1920, 1080) { name = "boardBg" }, new Rect(0, 0, 1920, 1080), new Vector2(0.5f, 0.5f), 100f);
+            Set(editor, "boardBg", boardBg);
+            // the grid, whose cells cut their checkered tiles from a 4x4 sheet of 104 px squares
+            Component grid = Find(Child(editorObject, "grid", "LEGrid"), "LEGrid");
+            Set(grid, "tilesTexture", new Texture2D(416, 416) { name = "tilesTexture" });
+            Set(editor, "grid", grid);
+            Set(Find(ui.transform.Find("LETakePhotoForGrid").gameObject, "LETakePhotoForGrid"), "grid", grid);
+        }
+
+        // LEMainUI: the bottom bar with its three tabs (each tab's label a Text under it), its two panels and
+        // the common draw items (each a Button on a cell holding the properties it draws); the details panel.
+        private static Component LevelEditorMainUI(GameObject ui)
+        {
+            GameObject main = Child(ui, "LEMainUI", "LEMainUI");
+            Component mainUI = Find(main, "LEMainUI");
+            GameObject bottom = Child(main, "panelBottom");
+            Set(mainUI, "panelBottom", bottom.transform);
+            foreach (string tab in new[] { "tabLevel", "tabConfig", "tabEditor" })
+            {
+                GameObject button = Child(bottom, tab, typeof(Image).FullName, typeof(Button).FullName);
+                Child(button, "Text", typeof(Text).FullName).GetComponent<Text>().text = tab.Substring(3).ToUpperInvariant();
+                Set(mainUI, tab, button.GetComponent<Button>());
+            }
+            Set(mainUI, "panelLevel", Child(bottom, "panelLevel"));
+            Set(mainUI, "panelEditor", Child(bottom, "panelEditor"));
+            GameObject drawItems = Child(bottom, "commonDrawItems");
+            Set(mainUI, "commonDrawItems", drawItems.transform);
+            Type elementType = GameType("ElementType"), colorType = GameType("ElementColor");
+            foreach (string color in new[] { "Red", "Blue" })
+            {
+                GameObject item = Child(drawItems, "DrawItemJelly" + color, typeof(Image).FullName, typeof(Button).FullName, "LECellView");
+                Component element = Find(Child(item, "Element", "LEElement"), "LEElement");
+                Set(element, "_type", Enum.Parse(elementType, "Jelly"));
+                Set(element, "_color", Enum.Parse(colorType, color));
+            }
+            GameObject chainItem = Child(drawItems, "DrawItemChain", typeof(Image).FullName, typeof(Button).FullName, "LECellView");
+            Set(Find(Child(chainItem, "Obstacle", "LEObstacle"), "LEObstacle"), "_type", Enum.Parse(GameType("ObstacleType"), "Chain"));
+            // the details panel: its content slides in from the right, its rows under a scroller
+            GameObject content = Child(main, "detailsContent");
+            Set(mainUI, "detailsContent", content.transform);
+            GameObject scroller = Child(content, "detailsScroller", typeof(ScrollRect).FullName);
+            Set(mainUI, "detailsScroller", scroller.GetComponent<ScrollRect>());
+            Set(mainUI, "detailsItems", Child(scroller, "detailsItems").transform);
+            return mainUI;
+        }
+
+        // OperationManager with its operation buttons (the mode in use is lit in its Image) and the brush
+        // cell it draws with.
+        private static void LevelEditorOperations(GameObject ui)
+        {
+            GameObject bar = Child(ui, "OperationManager", "OperationManager");
+            Component operations = Find(bar, "OperationManager");
+            foreach (string name in new[] { "buttonUndo", "buttonRedo", "buttonCopy", "buttonDelete", "buttonSetGrid", "buttonLayers", "buttonDraw" })
+                Set(operations, name, Child(bar, name, typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>());
+            Set(operations, "_currCellView", Find(Child(bar, "currCellView", "LECellView"), "LECellView"));
+        }
+
+        private static Type GameType(string name)
+        {
+            return typeof(QuabeRex.EventManager).Assembly.GetType(name);
         }
 
         // ---- helpers ----

@@ -50,11 +50,16 @@ namespace UnityEngine
         {
             get
             {
-                if (m_IsAsset || m_Destroyed) return false;
-                for (Transform t = m_Transform; t != null; t = t.m_Parent)
-                    if (!t.m_GameObject.m_ActiveSelf) return false;
-                return true;
+                return !m_IsAsset && ActiveWithParents();
             }
+        }
+
+        private bool ActiveWithParents()
+        {
+            if (m_Destroyed) return false;
+            for (Transform t = m_Transform; t != null; t = t.m_Parent)
+                if (!t.m_GameObject.m_ActiveSelf) return false;
+            return true;
         }
 
         [Obsolete("use activeSelf / SetActive")]
@@ -131,7 +136,8 @@ namespace UnityEngine
                     if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
                 yield break;
             }
-            if (!includeInactive && !activeInHierarchy) yield break;
+            // in a prefab asset the objects active by their own flags are found, as in a scene
+            if (!includeInactive && !(m_IsAsset ? ActiveWithParents() : activeInHierarchy)) yield break;
             foreach (Component c in m_Components.ToArray())
                 if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
             foreach (Transform child in m_Transform.m_Children.ToArray())

@@ -174,14 +174,34 @@ namespace Host
         // main UI, the operation bar and the panels; the cell prefab that holds one of each property.
         private static void BuildLevelEditorScene()
         {
-            Component adapter = Add(MainCamera("Main Camera"), "CameraAdapter");
+            // the board's orthographic camera (CameraAdapter fits its size to the screen)
+            GameObject camera = MainCamera("Main Camera");
+            camera.GetComponent<Camera>().orthographic = true;
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            Component adapter = Add(camera, "CameraAdapter");
             EventSystemObject();
             GameObject ui = UICanvas("UI");
+            // UserInfo, which every scene change resets as it leaves (GameManager.LoadLevelBefore)
+            UserInfoObject(ui);
             Child(ui, "TutorialManager", "TutorialManager");
             foreach (string panel in new[] { "PropertyViewManager", "LECellViewManager", "LELevelConfigPanel", "LELevelSeedPanel",
-                "LELevelListPanel", "LELevelSaveForPanel", "LECommonInputPanel", "LEAlertPanel", "LEWaitingPanel",
+                "LELevelListPanel", "LELevelSaveForPanel", "LECommonInputPanel", "LEWaitingPanel",
                 "LETakePhotoForGrid", "LELoginAndVersionSelect" })
                 Child(ui, panel, panel);
+            // the alert: its coloured content panel, the message in a scroller, three buttons with their labels
+            GameObject alert = Child(ui, "LEAlertPanel", "LEAlertPanel");
+            Component alertPanel = Find(alert, "LEAlertPanel");
+            GameObject alertContent = Child(alert, "contentPanel", typeof(Image).FullName);
+            Set(alertPanel, "contentPanel", alertContent);
+            GameObject scrollText = Child(alertContent, "scrollText", typeof(ScrollRect).FullName);
+            Set(alertPanel, "scrollText", scrollText.GetComponent<ScrollRect>());
+            Set(alertPanel, "messageText", Child(scrollText, "messageText", typeof(Text).FullName).GetComponent<Text>());
+            foreach (string button in new[] { "button0", "button1", "button2" })
+            {
+                GameObject alertButton = Child(alertContent, button, typeof(Image).FullName, typeof(Button).FullName);
+                Child(alertButton, "Text", typeof(Text).FullName);
+                Set(alertPanel, button, alertButton);
+            }
             GameObject cellPrefab = Resources.Load<GameObject>("LevelEditor/FullPropertyCellView");
             if (cellPrefab != null) Set(Find(ui.transform.Find("LECellViewManager").gameObject, "LECellViewManager"), "fullPropertyCellViewPrefab", Find(cellPrefab, "LECellView"));
             // the level list scrolls its rows with an InfiniteScroll

@@ -1,19 +1,20 @@
 using System;
 using System.IO;
+using System.Reflection;
 using EngineHost;
 using LevelEditor;
 using QuabeRex.Utils;
 using UnityEngine;
 using Xunit;
 
+[Collection("Engine")]
 public class EditorTests
 {
-    // The cell prefab that holds one of every property the test edits (the editor's prefab asset).
-    private static void AddPropertyPrefab<T>(LECellView prefabCell) where T : LECellProperty
+    // The editor's model, level database and open level live in statics made once a run (they outlive its
+    // scene); a new start has none, so each test's save folder is the one they use.
+    private static void FreshEditor()
     {
-        GameObject go = new GameObject(typeof(T).Name, typeof(RectTransform));
-        go.transform.SetParent(prefabCell.transform, false);
-        go.AddComponent<T>();
+        typeof(LevelEditorController).GetField("_model", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     [Fact]
@@ -24,13 +25,10 @@ public class EditorTests
         Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
         try
         {
-            Player.Reset();
+            World.Fresh();
+            FreshEditor();
             Host.SceneSetup.RegisterAll();
             Scenes.Load("LevelEditorScene");
-            LECellView prefabCell = LECellViewManager.Current.fullPropertyCellViewPrefab;
-            AddPropertyPrefab<LEElement>(prefabCell);
-            AddPropertyPrefab<LEObstacle>(prefabCell);
-            new GameObject("OperationManager", typeof(RectTransform)).AddComponent<OperationManager>();
             Frames.Run(2);
 
             LevelEditorController editor = LevelEditorController.current;
@@ -72,6 +70,39 @@ public class EditorTests
             Assert.Equal(ItemType.Obstacle, loaded.type);
             Assert.Equal((int)ObstacleType.Chain, loaded.subtype);
             Assert.Equal(5, loaded.amount);
+        }
+        finally
+        {
+            Player.Reset();
+            Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
+            Directory.Delete(saveDir, true);
+        }
+    }
+
+    [Fact]
+    public void FromTheLaunchedGameTheEditorsDrawItemButtonLoadsTheBrushThatDrawsOnTheGrid()
+    {
+        string saveDir = Path.Combine(Path.GetTempPath(), "editor-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(saveDir, "LevelEditor"));
+        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
+        // a designer who logged in before on this machine (no level server answers a new login)
+        File.WriteAllText(Path.Combine(saveDir, "LevelEditor/preferences.dat"), "{\"dataVersion\": 2, \"lastUsername\": \"designer\", \"lastVersion\": 1}");
+        try
+        {
+            World.Launch();
+            FreshEditor();
+            GameManager.Instance.GotoLevelEditorScene(0);
+            for (int i = 0; i < 600 && !(LevelEditorController.current != null && LevelEditorController.levelModel.isValid); i++) Frames.Run(1);
+            Frames.Run(2);
+            LECellView cell = LevelEditorController.current.grid.GetCell(4, 6);
+            Assert.Null(cell.GetProperty<LEObstacle>());
+
+            Assert.True(InputFeed.Click("DrawItemChain"));
+            InputFeed.Drag(540, 960, 620, 960);
+
+            MTJSONObject cellData = cell.Serialize();
+            Assert.Equal((int)ObstacleType.Chain, cellData["obstacle"]["type"].i);
+            Assert.Equal((int)ElementType.Jelly, cellData["element"]["type"].i);
         }
         finally
         {

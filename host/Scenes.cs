@@ -252,8 +252,8 @@ namespace Host
                 Set(element, "_type", Enum.Parse(elementType, "Jelly"));
                 Set(element, "_color", Enum.Parse(colorType, color));
             }
-            GameObject chainItem = Child(drawItems, "DrawItemChain", typeof(Image).FullName, typeof(Button).FullName, "LECellView");
-            Set(Find(Child(chainItem, "Obstacle", "LEObstacle"), "LEObstacle"), "_type", Enum.Parse(GameType("ObstacleType"), "Chain"));
+            GameObject pretzelItem = Child(drawItems, "DrawItemPretzel", typeof(Image).FullName, typeof(Button).FullName, "LECellView");
+            Set(Find(Child(pretzelItem, "Obstacle", "LEObstacle"), "LEObstacle"), "_type", Enum.Parse(GameType("ObstacleType"), "Pretzel"));
             // the details panel: its content slides in from the right, its rows under a scroller
             GameObject content = Child(main, "detailsContent");
             Set(mainUI, "detailsContent", content.transform);

@@ -97,11 +97,11 @@ public class EditorTests
             LECellView cell = LevelEditorController.current.grid.GetCell(4, 6);
             Assert.Null(cell.GetProperty<LEObstacle>());
 
-            Assert.True(InputFeed.Click("DrawItemChain"));
+            Assert.True(InputFeed.Click("DrawItemPretzel"));
             InputFeed.Drag(540, 960, 620, 960);
 
             MTJSONObject cellData = cell.Serialize();
-            Assert.Equal((int)ObstacleType.Chain, cellData["obstacle"]["type"].i);
+            Assert.Equal((int)ObstacleType.Pretzel, cellData["obstacle"]["type"].i);
             Assert.Equal((int)ElementType.Jelly, cellData["element"]["type"].i);
         }
         finally

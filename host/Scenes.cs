@@ -102,6 +102,8 @@ namespace Host
             GameObject camera = MainCamera("Main Camera");
             camera.GetComponent<Camera>().orthographic = true;
             Add(camera, "CameraAdapter");
+            // the shake that the broom's blast starts (UseBroomCmd: CameraShake.Current)
+            Add(camera, "CameraShake");
             EventSystemObject();
             GameObject ui = UICanvas("UI");
             UserInfoObject(ui);

@@ -64,36 +64,35 @@ namespace Host
             Child(ui, "TutorialManager", "TutorialManager");
             Child(ui, "SettingsBar", "SettingsBar");
             Child(ui, "FullScreenMaskForCutscene", "FullScreenMaskForCutscene");
-            // The mail button's Awake reads its content (first child) and the content's new-mail
+            Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
+            // MapUIInfo, the tabbed info panel (it turns itself off in the Normal status); the normal map
+            // panel beside it, shown in the Normal status (MapUIBase.hopEnvStatus)
+            Child(ui, "MapUIInfo", "MapUIInfo");
+            GameObject normal = Child(ui, "MapUINormal", "MapUINormal");
+            Component normalComponent = Find(normal, "MapUINormal");
+            if (normalComponent != null)
+            {
+                FieldInfo status = normalComponent.GetType().GetField("hopEnvStatus");
+                status.SetValue(normalComponent, Enum.Parse(status.FieldType, "Normal"));
+            }
+            // The normal panel's level number, kept by a LevelPropertyView (the layout's only writer of it).
+            GameObject levelNum = Child(normal, "levelNum", "Text", "LevelPropertyView");
+            Set(Find(levelNum, "LevelPropertyView"), "_propertyText", Find(levelNum, "Text"));
+            Set(normalComponent, "levelNum", Find(levelNum, "Text"));
+            // The mail button (on the normal panel, which it hides when clicked): its Awake reads its content (first child) and the content's new-mail
             // marker (second child).
-            GameObject mail = Child(ui, "MapUIMailButton");
+            GameObject mail = Child(normal, "MapUIMailButton");
             GameObject mailContent = Child(mail, "Content");
             Child(mailContent, "Icon");
             Child(mailContent, "Tips");
             Add(mail, "MapUIMailButton");
-            Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
-            GameObject info = Child(ui, "MapUIInfo", "MapUIInfo");
-            GameObject normal = Child(info, "MapUINormal", "MapUINormal");
-            // The normal panel's level number, kept by a LevelPropertyView (the layout's only writer of it).
-            GameObject levelNum = Child(normal, "levelNum", "Text", "LevelPropertyView");
-            Set(Find(levelNum, "LevelPropertyView"), "_propertyText", Find(levelNum, "Text"));
-            Set(Find(normal, "MapUINormal"), "levelNum", Find(levelNum, "Text"));
-            Component infoComponent = Find(info, "MapUIInfo");
-            Component normalComponent = Find(normal, "MapUINormal");
-            if (infoComponent != null && normalComponent != null)
-            {
-                Array uis = Array.CreateInstance(normalComponent.GetType().BaseType, 1);
-                uis.SetValue(normalComponent, 0);
-                Set(infoComponent, "mapUIs", uis);
-                // The normal map panel is the one of the Normal status (MapUIBase.hopEnvStatus).
-                FieldInfo status = normalComponent.GetType().GetField("hopEnvStatus");
-                if (status != null) status.SetValue(normalComponent, Enum.Parse(status.FieldType, "Normal"));
-            }
             GameObject env = Root("HopEnvController", "HopEnvController");
             Component hop = Find(env, "HopEnvController");
             Set(hop, "mapCamera", mapCamera);
             Set(hop, "uiRoot", ui.GetComponent<Canvas>());
             Set(hop, "uiOverlayRoot", overlay.GetComponent<Canvas>());
+            // the bar of the map's side buttons (activity entries); its containers read HopEnvController.Current
+            Child(ui, "MapButtonEntryController", "MapButtonEntryController");
         }
 
         // LevelController (the board) with the level's camera (its CameraAdapter gives the design size) and UI.

@@ -11,7 +11,7 @@ public class FrameworkTests
 {
     public FrameworkTests()
     {
-        Player.Reset();
+        World.Fresh();
     }
 
     [Fact]

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Reflection;
 using EngineHost;
 
-/// <summary>A fresh program: the engine's world and the game's event registry as a new start has them.</summary>
+/// <summary>A fresh program: the engine's world, the game's event registry and its listener AssetBundleHelper as a new start has them.</summary>
 internal static class World
 {
     internal static void Fresh()
@@ -10,6 +10,8 @@ internal static class World
         Player.Reset();
         FieldInfo events = typeof(QuabeRex.EventManager).GetField("_events", BindingFlags.NonPublic | BindingFlags.Static);
         ((IDictionary)events.GetValue(null)).Clear();
+        // its listener went with the registry: a new start makes a new one
+        typeof(AssetBundleHelper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     /// <summary>The host's launch on a fresh world: LauncherScene, GameManager.Launch through GameConfig.Load,

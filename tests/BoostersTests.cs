@@ -8,25 +8,8 @@ using Xunit;
 
 /// <summary>The boosters of the level's bottom bar, used on the board as the player does.</summary>
 [Collection("Engine")]
-public class BoostersTests : IDisposable
+public class BoostersTests : LaunchedGame
 {
-    private readonly string _saveDir = Path.Combine(Path.GetTempPath(), "boosters-test-" + Guid.NewGuid().ToString("N"));
-
-    public BoostersTests()
-    {
-        Directory.CreateDirectory(_saveDir);
-        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", _saveDir);
-        World.Launch();
-    }
-
-    public void Dispose()
-    {
-        LevelEditor.LevelEditorController.testLevelConf = null;
-        Player.Reset();
-        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
-        Directory.Delete(_saveDir, true);
-    }
-
     // A 5x5 board of five colours with no three in a line; new pieces fall from the top row.
     static string LevelJson()
     {

@@ -7,25 +7,8 @@ using Xunit;
 
 /// <summary>The coin shop as the player reaches it from the map's coin view, and boosters bought with coins.</summary>
 [Collection("Engine")]
-public class ShopTests : IDisposable
+public class ShopTests : LaunchedGame
 {
-    private readonly string _saveDir = Path.Combine(Path.GetTempPath(), "shop-test-" + Guid.NewGuid().ToString("N"));
-
-    public ShopTests()
-    {
-        Directory.CreateDirectory(_saveDir);
-        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", _saveDir);
-        World.Launch();
-    }
-
-    public void Dispose()
-    {
-        LevelEditor.LevelEditorController.testLevelConf = null;
-        Player.Reset();
-        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
-        Directory.Delete(_saveDir, true);
-    }
-
     [Fact]
     public void ShopOpensFromTheCoinPlusWithItsConfigItemAndAnUnpaidBuyEndsFailedWithNoCoins()
     {

@@ -24,3 +24,24 @@ internal static class World
         Frames.Run(600);
     }
 }
+
+/// <summary>A test class that starts each test on a launched game with its own save folder, and ends it.</summary>
+public abstract class LaunchedGame : System.IDisposable
+{
+    private readonly string _saveDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+
+    protected LaunchedGame()
+    {
+        System.IO.Directory.CreateDirectory(_saveDir);
+        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", _saveDir);
+        World.Launch();
+    }
+
+    public void Dispose()
+    {
+        LevelEditor.LevelEditorController.testLevelConf = null;
+        Player.Reset();
+        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
+        System.IO.Directory.Delete(_saveDir, true);
+    }
+}

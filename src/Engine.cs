@@ -1217,18 +1217,25 @@ public class Engine : Singleton<Engine>
         round.isAnyBombExploded = true;
     }
 
-    /// <summary>A grand finale: every bomb left on the board goes off, one after another.</summary>
+    /// <summary>A grand finale: every bomb left on the board goes off, one after another. With none, one
+    /// empty round still runs, so that the level's end (its round end in jamming time) comes.</summary>
     public IEnumerator ShowGrandFinalBoom()
     {
         List<CellModel> bombs = grid.GetSortedBombs();
+        bool anyTriggered = false;
         for (int i = 0; i < bombs.Count; i++)
         {
             if (bombs[i].element != null && bombs[i].element.isBomb)
             {
                 TriggerBomb(bombs[i], null);
                 _isStable = false;
+                anyTriggered = true;
                 yield return new WaitForSeconds(0.2f);
             }
+        }
+        if (!anyTriggered)
+        {
+            _isStable = false;
         }
     }
 

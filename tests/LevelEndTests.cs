@@ -1,0 +1,97 @@
+using EngineHost;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The end of a level as the player reaches it: level 1 of the data (three moves, three reds)
+/// won or lost through LevelController's end steps, its popups and the way back to the map.</summary>
+[Collection("Engine")]
+public class LevelEndTests
+{
+    [Fact]
+    public void AWonLevelBringsThePlayerBackToTheMapAtTheNextLevelSaved()
+    {
+        NewSaveDir();
+        LevelController level = PlayLevelOne();
+        int stars = GameManager.Instance.User.StarInfo.Star;
+
+        Swap(level, true);
+        for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        Assert.True(GameManager.Instance.User.LevelStatus.IsPass);
+        Assert.Equal(stars + 1, GameManager.Instance.User.StarInfo.Star);
+
+        // the reward panel waits for a tap, then the level's end goes on through the ads to the map
+        Object.FindObjectOfType<UILevelReward>().OnClick();
+        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        Assert.Equal("MapScene", Scenes.ActiveName);
+        Assert.Equal(2, GameManager.Instance.User.LevelStatus.Level);
+
+        // a new start from the same save folder is at level 2
+        World.Launch();
+        Assert.Equal(2, GameManager.Instance.User.LevelStatus.Level);
+    }
+
+    [Fact]
+    public void ALostLevelMovesOutAndGivenUpLeavesTheLevelNotPassed()
+    {
+        NewSaveDir();
+        int energy = GameManager.Instance.User.EnergyStatus.Energy;
+        LevelController level = PlayLevelOne();
+        Assert.Equal(energy - 1, GameManager.Instance.User.EnergyStatus.Energy);
+
+        for (int move = 0; move < 3; move++) Swap(level, false);
+        for (int i = 0; i < 300 && Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        Assert.Equal(LevelPlayStep.Ended, level.PlayStep);
+
+        // no five more moves: the level is failed and its start box comes again; closed, the map
+        Object.FindObjectOfType<AddFiveStep>().OnClose();
+        for (int i = 0; i < 300 && Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        Assert.True(LevelStartBase.IsRetry);
+        Object.FindObjectOfType<LevelStart>().OnClose();
+        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        Assert.Equal("MapScene", Scenes.ActiveName);
+        Assert.False(GameManager.Instance.User.LevelStatus.IsPass);
+        Assert.Equal(1, GameManager.Instance.User.LevelStatus.Level);
+        Assert.Equal(energy - 1, GameManager.Instance.User.EnergyStatus.Energy);
+    }
+
+    static void NewSaveDir()
+    {
+        string saveDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "levelend-test-" + System.Guid.NewGuid().ToString("N"));
+        System.IO.Directory.CreateDirectory(saveDir);
+        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
+        World.Launch();
+    }
+
+    // The map's play button, the start box's play, then the level until it takes a swap.
+    static LevelController PlayLevelOne()
+    {
+        Object.FindObjectOfType<MapUINormal>().OnPlayClick();
+        Frames.Run(120);
+        Object.FindObjectOfType<LevelStart>().OnPlay();
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        Assert.Equal(1, level.level.id);
+        return level;
+    }
+
+    // A drag between the cells of a swap that matches reds (the target) or one that matches none.
+    static void Swap(LevelController level, bool red)
+    {
+        for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
+        SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Find(pair => red == (IsRed(pair.activeMatchInfo) || IsRed(pair.passiveMatchInfo)));
+        Vector3 from = ScreenPointOf(level, pick.activeCell), to = ScreenPointOf(level, pick.passiveCell);
+        InputFeed.Drag(from.x, from.y, to.x, to.y);
+        Frames.Run(150);
+    }
+
+    static bool IsRed(MatchInfo match)
+    {
+        return match != null && match.color == ElementColor.Red;
+    }
+
+    static Vector3 ScreenPointOf(LevelController level, CellModel cell)
+    {
+        return Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new Vector3(cell.col, cell.row, 0f)));
+    }
+}

@@ -230,6 +230,10 @@ public class Engine : Singleton<Engine>
             EliminateMatches(matches);
             return;
         }
+        if (TriggerJammingBomb())
+        {
+            return;
+        }
         EndRound();
     }
 
@@ -1217,26 +1221,46 @@ public class Engine : Singleton<Engine>
         round.isAnyBombExploded = true;
     }
 
-    /// <summary>A grand finale: every bomb left on the board goes off, one after another. With none, one
-    /// empty round still runs, so that the level's end (its round end in jamming time) comes.</summary>
+    /// <summary>
+    /// The grand finale of a won level (jamming time): the top bar's targets give way to its coins,
+    /// from the level's pass reward; each move left becomes a bomb on a free piece, in the configured
+    /// order (then squares); one round runs in which every bomb on the board goes off in turn
+    /// (Step), each sending its coins to the top bar. That round's end pays the win out.
+    /// </summary>
     public IEnumerator ShowGrandFinalBoom()
     {
+        LevelTopBar.Current.ShowCashReward(LevelSetConfig.Current.PassLevelReward);
+        LevelSkipBar.Instance.OnJammingTimeStart();
+        List<BombType> order = LevelSetConfig.Current.GetJammingBombOrder();
+        List<CellModel> cells = LevelController.Current.GetAvailableJammingTimeCells();
+        int count = Mathf.Min(_level.moves, cells.Count);
+        for (int i = 0; i < count; i++)
+        {
+            BombType type = i < order.Count ? order[i] : BombType.Square;
+            ReplaceElementWithEffect(cells[i].element, ElementModel.CreateBomb(type), 0.5f, 0.2f * i);
+            _level.moves--;
+        }
+        _isStable = false;
+        yield break;
+    }
+
+    /// <summary>In jamming time the board's next bomb goes off (its coins fly to the top bar); false when none is left.</summary>
+    bool TriggerJammingBomb()
+    {
+        if (LevelController.Current == null || LevelController.Current.PlayStep != LevelPlayStep.JammingTime)
+        {
+            return false;
+        }
         List<CellModel> bombs = grid.GetSortedBombs();
-        bool anyTriggered = false;
-        for (int i = 0; i < bombs.Count; i++)
+        if (bombs.Count == 0)
         {
-            if (bombs[i].element != null && bombs[i].element.isBomb)
-            {
-                TriggerBomb(bombs[i], null);
-                _isStable = false;
-                anyTriggered = true;
-                yield return new WaitForSeconds(0.2f);
-            }
+            return false;
         }
-        if (!anyTriggered)
-        {
-            _isStable = false;
-        }
+        CellModel cell = bombs[0];
+        Vector3 worldPos = LevelController.Current.currGridView.transform.TransformPoint(new Vector3(cell.col, cell.row, 0f));
+        _commander.AddCommand(new FlyingCashCmd(LevelSetConfig.Current.GetBombReward(cell.element.subType), worldPos));
+        TriggerBomb(cell, null);
+        return true;
     }
 
     #endregion

@@ -12,12 +12,16 @@ public class LevelEndTests
     {
         NewSaveDir();
         LevelController level = PlayLevelOne();
-        int stars = GameManager.Instance.User.StarInfo.Star;
+        int stars = GameManager.Instance.User.StarInfo.Star, cash = GameManager.Instance.User.Cash;
 
         Swap(level, true);
         for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
         Assert.True(GameManager.Instance.User.LevelStatus.IsPass);
         Assert.Equal(stars + 1, GameManager.Instance.User.StarInfo.Star);
+        // the coins: the pass reward and those of the bombs that the two moves left became
+        Assert.Equal(0, level.level.moves);
+        Assert.True(LevelTopBar.Current.CoinReward > LevelSetConfig.Current.PassLevelReward);
+        Assert.Equal(cash + LevelTopBar.Current.CoinReward, GameManager.Instance.User.Cash);
 
         // the reward panel waits for a tap, then the level's end goes on through the ads to the map
         Object.FindObjectOfType<UILevelReward>().OnClick();

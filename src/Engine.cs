@@ -1244,19 +1244,19 @@ public class Engine : Singleton<Engine>
         yield break;
     }
 
-    /// <summary>In jamming time the board's next bomb goes off (its coins fly to the top bar); false when none is left.</summary>
+    /// <summary>In jamming time the board's next bomb that can fire (none under an obstacle or a plank, as
+    /// LevelSkipBar counts them) goes off and its coins fly to the top bar; false when none is left.</summary>
     bool TriggerJammingBomb()
     {
         if (LevelController.Current == null || LevelController.Current.PlayStep != LevelPlayStep.JammingTime)
         {
             return false;
         }
-        List<CellModel> bombs = grid.GetSortedBombs();
-        if (bombs.Count == 0)
+        CellModel cell = grid.GetSortedBombs().Find(c => !c.HasObstacle() && !c.HasPlank);
+        if (cell == null)
         {
             return false;
         }
-        CellModel cell = bombs[0];
         Vector3 worldPos = LevelController.Current.currGridView.transform.TransformPoint(new Vector3(cell.col, cell.row, 0f));
         _commander.AddCommand(new FlyingCashCmd(LevelSetConfig.Current.GetBombReward(cell.element.subType), worldPos));
         TriggerBomb(cell, null);

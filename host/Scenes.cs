@@ -109,6 +109,8 @@ namespace Host
             Child(ui, "TutorialManager", "TutorialManager");
             Component topBar = LevelTopBarObject(ui);
             Component bottomBar = LevelBottomBarObject(ui);
+            // the bar of the level's end (jamming time) that a tap skips; the win's end reads it
+            Child(ui, "LevelSkipBar", "LevelSkipBar");
             Root("EffectController", "EffectController");
             GameObject levelObject = Root("LevelController", "LevelController");
             Component level = Find(levelObject, "LevelController");

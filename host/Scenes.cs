@@ -214,8 +214,9 @@ namespace Host
             GameObject cellPrefab = Resources.Load<GameObject>("LevelEditor/FullPropertyCellView");
             if (cellPrefab != null) Set(Find(ui.transform.Find("LECellViewManager").gameObject, "LECellViewManager"), "fullPropertyCellViewPrefab", Find(cellPrefab, "LECellView"));
             // the level list scrolls its rows with an InfiniteScroll
-            GameObject levelScroller = Child(ui.transform.Find("LELevelListPanel").gameObject, "levelScroller", typeof(ScrollRect).FullName, "InfiniteScroll");
-            Set(Find(ui.transform.Find("LELevelListPanel").gameObject, "LELevelListPanel"), "levelScroller", levelScroller.GetComponent<ScrollRect>());
+            GameObject levelList = ui.transform.Find("LELevelListPanel").gameObject;
+            GameObject levelScroller = Child(levelList, "levelScroller", typeof(ScrollRect).FullName, "InfiniteScroll");
+            Set(Find(levelList, "LELevelListPanel"), "levelScroller", levelScroller.GetComponent<ScrollRect>());
             Component mainUI = LevelEditorMainUI(ui);
             LevelEditorOperations(ui);
 

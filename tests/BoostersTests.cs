@@ -1,8 +1,5 @@
 using System;
-using System.IO;
-using System.Text;
 using EngineHost;
-using QuabeRex.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -10,37 +7,19 @@ using Xunit;
 [Collection("Engine")]
 public class BoostersTests : LaunchedGame
 {
-    // A 5x5 board of five colours with no three in a line; new pieces fall from the top row.
-    static string LevelJson()
-    {
-        StringBuilder cells = new StringBuilder();
-        for (int r = 0; r < 5; r++)
-        {
-            for (int c = 0; c < 5; c++)
-            {
-                if (cells.Length > 0) cells.Append(',');
-                cells.Append("{\"element\":{\"type\":1,\"color\":" + ((r * 2 + c) % 5 + 1) + "}");
-                if (r == 4) cells.Append(",\"generatorId\":1");
-                cells.Append('}');
-            }
-        }
-        return "{\"id\":1,\"moves\":20,\"starScores\":[100,200,300],"
-            + "\"targets\":[{\"element\":{\"type\":1,\"color\":1},\"weight\":10}],"
-            + "\"seeds\":[{\"id\":0,\"grids\":[{\"id\":0,\"startRow\":0,\"startCol\":0,\"rowSpan\":5,\"colSpan\":5,"
-            + "\"cameraRowCount\":5,\"cameraColCount\":5,\"cells\":[" + cells + "]}],"
-            + "\"generators\":[{\"id\":1,\"elements\":[{\"type\":1,\"weight\":1,\"useCustom\":true,\"colorWeight\":[0,1,1,1,1,1]}]}]}]}";
-    }
+    // A 5x5 board of five colours with no three in a line.
+    static readonly int[][] Colours = {
+        new[] { 1, 2, 3, 4, 5 },
+        new[] { 3, 4, 5, 1, 2 },
+        new[] { 5, 1, 2, 3, 4 },
+        new[] { 2, 3, 4, 5, 1 },
+        new[] { 4, 5, 1, 2, 3 },
+    };
 
-    /// <summary>The test board played as BoardTests does, up to where it takes the player's input.</summary>
+    /// <summary>The test board played up to where it takes the player's input.</summary>
     internal static LevelController PlayTestLevel()
     {
-        LevelEditor.LevelEditorController.testLevelConf = new LevelConfig(MTJSON.Deserialize(LevelJson()).dict);
-        LevelEditor.LevelEditorController.testLevelSeed = 0;
-        GameManager.Instance.GotoLevelScene(1);
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
-        LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !level.IsOperatable(true); i++) Frames.Run(1);
-        return level;
+        return TestLevel.Play(TestLevel.Json(Colours, "[0,1,1,1,1,1]"));
     }
 
     internal static LevelBottomBarItem BarItem(PropsType type)

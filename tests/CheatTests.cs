@@ -5,14 +5,10 @@ using Xunit;
 
 /// <summary>The cheat panel, opened as its draggable button opens it (PopupPanelManager.ShowCheatBox).</summary>
 [Collection("Engine")]
-public class CheatTests
+public class CheatTests : LaunchedGame
 {
-    private static CheatPanel LaunchAndOpen()
+    private static CheatPanel OpenFromTheMap()
     {
-        string saveDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cheat-test-" + System.Guid.NewGuid().ToString("N"));
-        System.IO.Directory.CreateDirectory(saveDir);
-        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
-        World.Launch();
         Assert.Equal("MapScene", Scenes.ActiveName);
         PopupPanelManager.Current.ShowCheatBox();
         Frames.Run(30);
@@ -22,7 +18,7 @@ public class CheatTests
     [Fact]
     public void FromTheLaunchedMapTheCheatPanelOpensAndItsLevelEditorButtonLeadsToTheEditorsScene()
     {
-        Assert.NotNull(LaunchAndOpen());
+        Assert.NotNull(OpenFromTheMap());
 
         Assert.True(InputFeed.Click("levelEditorBtn"));
         Assert.Equal(SceneType.LevelEditorScene, GameManager.Instance.CurrSceneType);
@@ -35,7 +31,7 @@ public class CheatTests
     [Fact]
     public void WithoutTheTimeServerTheUserTimeSetButtonLeavesTheTypedTime()
     {
-        CheatPanel panel = LaunchAndOpen();
+        CheatPanel panel = OpenFromTheMap();
         Assert.Equal("Time:Cannot connect to destination host", panel.timeText.text);
         Assert.Equal("Cannot connect to destination host", panel.userTimeText.placeholder.GetComponent<Text>().text);
 

@@ -4,15 +4,11 @@ using Xunit;
 
 /// <summary>The way into a level from the map: play button, start box, loading screen, level.</summary>
 [Collection("Engine")]
-public class FixlevelTests
+public class FixlevelTests : LaunchedGame
 {
     [Fact]
     public void ThePlayButtonAndTheStartBoxLeadThroughTheLoadingScreenIntoLevelOne()
     {
-        string saveDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fixlevel-test-" + System.Guid.NewGuid().ToString("N"));
-        System.IO.Directory.CreateDirectory(saveDir);
-        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
-        World.Launch();
         Assert.Equal("MapScene", Scenes.ActiveName);
 
         Object.FindObjectOfType<MapUINormal>().OnPlayClick();

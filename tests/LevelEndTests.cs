@@ -5,12 +5,11 @@ using Xunit;
 /// <summary>The end of a level as the player reaches it: level 1 of the data (three moves, three reds)
 /// won or lost through LevelController's end steps, its popups and the way back to the map.</summary>
 [Collection("Engine")]
-public class LevelEndTests
+public class LevelEndTests : LaunchedGame
 {
     [Fact]
     public void AWonLevelBringsThePlayerBackToTheMapAtTheNextLevelSaved()
     {
-        NewSaveDir();
         LevelController level = PlayLevelOne();
         int stars = GameManager.Instance.User.StarInfo.Star, cash = GameManager.Instance.User.Cash;
 
@@ -37,7 +36,6 @@ public class LevelEndTests
     [Fact]
     public void ALostLevelMovesOutAndGivenUpLeavesTheLevelNotPassed()
     {
-        NewSaveDir();
         int energy = GameManager.Instance.User.EnergyStatus.Energy;
         LevelController level = PlayLevelOne();
         Assert.Equal(energy - 1, GameManager.Instance.User.EnergyStatus.Energy);
@@ -56,14 +54,6 @@ public class LevelEndTests
         Assert.False(GameManager.Instance.User.LevelStatus.IsPass);
         Assert.Equal(1, GameManager.Instance.User.LevelStatus.Level);
         Assert.Equal(energy - 1, GameManager.Instance.User.EnergyStatus.Energy);
-    }
-
-    static void NewSaveDir()
-    {
-        string saveDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "levelend-test-" + System.Guid.NewGuid().ToString("N"));
-        System.IO.Directory.CreateDirectory(saveDir);
-        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
-        World.Launch();
     }
 
     // The map's play button, the start box's play, then the level until it takes a swap.

@@ -25,6 +25,46 @@ internal static class World
     }
 }
 
+/// <summary>The board played through LevelController on a level that the test gives.</summary>
+internal static class TestLevel
+{
+    /// <summary>A 5x5 level of plain pieces, colours[row][col] from the bottom row up, the camera on (2,2);
+    /// new pieces fall from the top row in the generator's colour weights (colorWeight, index 0 unused).</summary>
+    internal static string Json(int[][] colours, string colorWeight)
+    {
+        System.Text.StringBuilder cells = new System.Text.StringBuilder();
+        for (int r = 0; r < 5; r++)
+        {
+            for (int c = 0; c < 5; c++)
+            {
+                if (cells.Length > 0) cells.Append(',');
+                cells.Append("{\"element\":{\"type\":1,\"color\":" + colours[r][c] + "}");
+                if (r == 4) cells.Append(",\"generatorId\":1");
+                if (r == 2 && c == 2) cells.Append(",\"cameraTarget\":1");
+                cells.Append('}');
+            }
+        }
+        return "{\"id\":1,\"moves\":20,\"starScores\":[100,200,300],"
+            + "\"targets\":[{\"element\":{\"type\":1,\"color\":1},\"weight\":10}],"
+            + "\"seeds\":[{\"id\":0,\"grids\":[{\"id\":0,\"startRow\":0,\"startCol\":0,\"rowSpan\":5,\"colSpan\":5,"
+            + "\"cameraRowCount\":5,\"cameraColCount\":5,\"cells\":[" + cells + "]}],"
+            + "\"generators\":[{\"id\":1,\"elements\":[{\"type\":1,\"weight\":1,\"useCustom\":true,\"colorWeight\":" + colorWeight + "}]}]}]}";
+    }
+
+    /// <summary>The level as the editor's test level (LevelEditorController.testLevelConf; LaunchedGame drops it),
+    /// played up to where it takes the player's input.</summary>
+    internal static LevelController Play(string levelJson)
+    {
+        LevelEditor.LevelEditorController.testLevelConf = new LevelConfig(QuabeRex.Utils.MTJSON.Deserialize(levelJson).dict);
+        LevelEditor.LevelEditorController.testLevelSeed = 0;
+        GameManager.Instance.GotoLevelScene(1);
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && !level.IsOperatable(true); i++) Frames.Run(1);
+        return level;
+    }
+}
+
 /// <summary>A test class that starts each test on a launched game with its own save folder, and ends it.</summary>
 public abstract class LaunchedGame : System.IDisposable
 {

@@ -192,7 +192,7 @@ namespace UnityEngine
             Type element = ft.IsArray ? ft.GetElementType() : Serialized.IsList(ft) ? ft.GetGenericArguments()[0] : null;
             if (element == null)
             {
-                f.SetValue(c, Value(root, ft, typeof(Object).IsAssignableFrom(ft) ? values : values.Trim()));
+                f.SetValue(c, Value(root, ft, values));
                 return;
             }
             IList list = ft.IsArray ? (IList)Array.CreateInstance(element, words.Length) : (IList)Activator.CreateInstance(ft);

@@ -955,11 +955,16 @@ public partial class GameManager : QuabeRex.Singleton<GameManager>
             CurrSceneType = SceneType.MapScene;
             SoundManager.Instance.OnSceneSwitched(SceneType.MapScene);
             LoadLevelBefore();
+            // A stop notice saved by an earlier launch shows over the map (now the active scene) before the server is asked again.
+            MaintenanceWatcher.Instance.Init();
             HopEnvController.Current.InitScene(true);
             Camera.main.gameObject.SetActive(false);
             StartCoroutine(OnUnloadSceneAsync(UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync(SceneType.LauncherScene.ToString())));
             HopEnvController.Current.EnterMapTrack(GameManager.Instance.User.CurrentMap.ToString());
             DeepLink.Instance.OnLaunchGameEnd();
+            // The map is shown at once (no loading screen to hide), so both map-entry events go out now.
+            HopEnvController.Current.OnLoadingFinishedBeforeAnim(true);
+            HopEnvController.Current.OnLoadingFinished(true);
         }
         else
         {

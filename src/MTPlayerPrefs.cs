@@ -3,16 +3,17 @@ using QuabeRex.Utils;
 using UnityEngine;
 
 /// <summary>
-/// The game's own preferences: a JSON dict kept in PlayerPrefs.db in the save folder, read on
-/// first use and written by Save.
+/// The game's own preferences: a JSON dict kept in MTPlayerPrefs.db in the save folder (beside the
+/// engine's PlayerPrefs.db), read on first use in that folder and written by Save.
 /// </summary>
 public static class MTPlayerPrefs
 {
     private static MTJSONObject _data;
+    private static string _loadedFrom;
 
     public static string path
     {
-        get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.db"); }
+        get { return Path.Combine(Application.persistentDataPath, "MTPlayerPrefs.db"); }
     }
 
     /// <summary>The file is kept plain here, so it has no cryptor.</summary>
@@ -25,8 +26,9 @@ public static class MTPlayerPrefs
     {
         get
         {
-            if (_data == null)
+            if (_data == null || _loadedFrom != path)
             {
+                _loadedFrom = path;
                 _data = MTJSON.Deserialize(FileUtil.SafeReadAllText(path, GetCryptor()));
                 if (_data == null || !_data.isDict)
                 {

@@ -41,11 +41,17 @@ public class Launcher : MonoBehaviour
     }
 
     /// <summary>
-    /// MapScene loads beside the launcher; its HopEnvController loads the map and makes MapScene
-    /// the active scene when done. GotoMapScene then shows the map and unloads the launcher.
+    /// Once no box shown during the launch is open, MapScene loads beside the launcher; its HopEnvController loads the map and makes MapScene
+    /// the active scene when done. GotoMapScene shows the map and unloads the launcher.
     /// </summary>
     IEnumerator EnterMap()
     {
+        // A box shown during the launch (the unreadable-save alert, a notice) stays until the player closes it:
+        // leaving the launcher drops every open popup (GameManager.ExitScene).
+        while (UIBoxOverlay.HasBox())
+        {
+            yield return null;
+        }
         yield return SceneManager.LoadSceneAsync(SceneType.MapScene.ToString(), LoadSceneMode.Additive);
         while (SceneManager.GetActiveScene().name != SceneType.MapScene.ToString())
         {

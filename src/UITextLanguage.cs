@@ -61,6 +61,19 @@ public class UITextLanguage : MonoBehaviour
         get { return langKey + _langKeyTail; }
     }
 
+    /// <summary>Raised by LoadingTips once the screen is covered after a change of language.</summary>
+    public const string CHANGE_UI_LANG_CONTENT_EVENT = "UITextLanguage_CHANGE_UI_LANG_CONTENT_EVENT";
+
+    protected virtual void OnEnable()
+    {
+        QuabeRex.EventManager.RegisterEvent(CHANGE_UI_LANG_CONTENT_EVENT, Refresh);
+    }
+
+    protected virtual void OnDisable()
+    {
+        QuabeRex.EventManager.UnregisterEvent(CHANGE_UI_LANG_CONTENT_EVENT, Refresh);
+    }
+
     protected virtual void Start()
     {
         if (CheckHasAnyKeyMatch(LangConfig.Current))

@@ -38,10 +38,52 @@ namespace Host
             Root("LoadingTips", typeof(Canvas).FullName, "LoadingTips");
             // HopVideoAds and HopHelpshift keep their object for the whole run, and with it the pools,
             // which LoadingScene fills for each scene (not found there otherwise).
+            ConsentObject(ui);
             GameObject global = Root("Global", "HopVideoAds", "HopHelpshift");
             GameObject pools = Child(global, "Pools");
             if (TypeNamed("HopPoolsManager") != null) Add(pools, "HopPoolsManager");
             else Add(pools, "GameObjectPoolManager");
+        }
+
+        // The consent screens (GDPRManager hides them as it wakes; the launch opens the consent panel while
+        // consent applies and is not given): the consent panel with its agree, privacy and service buttons,
+        // and the privacy and service panels, each a scrolled group of texts.
+        private static void ConsentObject(GameObject ui)
+        {
+            GameObject gdpr = Child(ui, "GDPRManager", "GDPRManager");
+            Component manager = Find(gdpr, "GDPRManager");
+            GameObject consent = ConsentPanel(gdpr, "consentUI", "GDPRConsentUI", "GDPR.consent.title", "GDPR.consent.text");
+            foreach (string button in new[] { "GDPR.agree", "GDPR.privacy", "GDPR.service" })
+                Label(Child(consent.transform.Find("mainContent").gameObject, button, typeof(Button).FullName), button);
+            Set(manager, "consentUI", Find(consent, "GDPRConsentUI"));
+            Set(manager, "privacyUI", Find(ConsentPanel(gdpr, "privacyUI", "GDPRPrivacyUI", "GDPR.privacy", "GDPR.privacy.text"), "GDPRPrivacyUI"));
+            Set(manager, "serviceUI", Find(ConsentPanel(gdpr, "serviceUI", "GDPRServiceUI", "GDPR.service", "GDPR.service.text"), "GDPRServiceUI"));
+        }
+
+        private static GameObject ConsentPanel(GameObject gdpr, string name, string type, string titleKey, string textKey)
+        {
+            GameObject panel = Child(gdpr, name, type);
+            Component ui = Find(panel, type);
+            GameObject content = Child(panel, "mainContent");
+            Set(ui, "mainContent", content.transform);
+            Label(Child(content, "title"), titleKey);
+            GameObject scroll = Child(content, "scrollRect", typeof(ScrollRect).FullName);
+            GameObject group = Child(scroll, "gdprTextGroup", "GDPRLabelGroup");
+            Label(Child(group, "text"), textKey);
+            if (ui.GetType().GetField("scrollRect") != null)
+            {
+                Set(ui, "scrollRect", scroll.GetComponent<ScrollRect>());
+                Set(ui, "gdprTextGroup", Find(group, "GDPRLabelGroup"));
+            }
+            return panel;
+        }
+
+        // A text of the language tables (UITextLanguage shows it as its object first starts).
+        private static void Label(GameObject go, string key)
+        {
+            GameObject text = go.GetComponent<Button>() != null ? Child(go, "label") : go;
+            text.AddComponent<Text>();
+            Set(Add(text, "UITextLanguage"), "langKey", key);
         }
 
         // The script that loads the scene GameManager goes to behind the loading screen.

@@ -12,6 +12,8 @@ internal static class World
         ((IDictionary)events.GetValue(null)).Clear();
         // its listener went with the registry: a new start makes a new one
         typeof(AssetBundleHelper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // the consent state is read from the preferences once a program
+        typeof(GDPRManager).GetField("_inited", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
     }
 
     /// <summary>The host's launch on a fresh world: LauncherScene, GameManager.Launch through GameConfig.Load,

@@ -1,7 +1,7 @@
 // Stands in for AppLovin MAX's Android bridge (MaxSdkAndroid): no ad network is reachable, so a
 // rewarded ad never loads (its load ends in the load-failed event) unless a test's own call marks
 // one loaded (MaxSdkTestAds.LoadRewarded); showing an ad that is not loaded ends in the
-// failed-to-display event.
+// failed-to-display event. Whether the consent dialog applies is the setting GAME_CONSENT_APPLIES.
 using System.Collections.Generic;
 
 public class MaxSdkAndroid : MaxSdkBase
@@ -33,7 +33,11 @@ public class MaxSdkAndroid : MaxSdkBase
     public static void InitializeSdk()
     {
         Initialized = true;
-        MaxSdkCallbacks.SdkInitialized(new SdkConfiguration { ConsentDialogState = ConsentDialogState.Unknown });
+        // Whether the consent dialog applies to this player is the setting GAME_CONSENT_APPLIES (1 or true: it
+        // applies; unset or anything else: it does not).
+        string applies = System.Environment.GetEnvironmentVariable("GAME_CONSENT_APPLIES");
+        bool on = applies == "1" || string.Equals(applies, "true", System.StringComparison.OrdinalIgnoreCase);
+        MaxSdkCallbacks.SdkInitialized(new SdkConfiguration { ConsentDialogState = on ? ConsentDialogState.Applies : ConsentDialogState.DoesNotApply });
     }
 
     public static bool IsRewardedAdReady(string adUnitIdentifier)

@@ -8,7 +8,7 @@ cd "$(dirname "$0")/.."
 dotnet build stubs/GameServer -nologo -v q > /dev/null
 dotnet build host -nologo -v q > /dev/null
 log=$(mktemp)
-dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll ${GAME_SERVER_STATE:+--state "$GAME_SERVER_STATE"} > "$log" &
+dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll ${GAME_SERVER_STATE:+--state "$GAME_SERVER_STATE"} ${GAME_SERVER_DATA:+--data "$GAME_SERVER_DATA"} > "$log" &
 server=$!
 trap 'kill $server $tailer 2>/dev/null; rm -f "$log"' EXIT
 tailer=

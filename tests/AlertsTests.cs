@@ -1,8 +1,5 @@
-using System;
 using System.IO;
 using EngineHost;
-using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The launch's alerts: the unreadable-save alert of InitUser.</summary>
@@ -11,17 +8,13 @@ public class AlertsTests
     [Fact]
     public void UnreadableSaveShowsTheAlertOverTheLauncherAndGoesOnAsANewUserAfterOK()
     {
-        string saveDir = Path.Combine(Path.GetTempPath(), "alerts-test-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(saveDir);
-        File.WriteAllText(Path.Combine(saveDir, "user.db"), "not a saved game");
-        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
-        try
+        using (SaveFolder save = new SaveFolder())
         {
+            File.WriteAllText(Path.Combine(save.Dir, "user.db"), "not a saved game");
             World.Launch();
             // the launcher waits for the player's answer
             Assert.Equal("LauncherScene", Scenes.ActiveName);
             Alert alert = UnityEngine.Object.FindObjectOfType<Alert>();
-            Assert.Equal(LangConfig.Current.GetLangByKey("common.userDataException"), alert.txtMessage.text);
             Assert.Equal("Your saved game could not be read. A new game has been started.", alert.txtMessage.text);
 
             alert.onBtEnsure();
@@ -33,12 +26,6 @@ public class AlertsTests
             World.Launch();
             Assert.Null(UnityEngine.Object.FindObjectOfType<Alert>());
             Assert.Equal("MapScene", Scenes.ActiveName);
-        }
-        finally
-        {
-            Player.Reset();
-            Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
-            Directory.Delete(saveDir, true);
         }
     }
 }

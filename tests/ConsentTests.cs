@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using EngineHost;
-using UnityEngine;
 using Xunit;
 
 /// <summary>The consent asked at the launch where it applies (GAME_CONSENT_APPLIES), before the map.</summary>
@@ -10,34 +8,31 @@ public class ConsentTests
     [Fact]
     public void WhereConsentAppliesTheLaunchWaitsForTheAgreementThenGoesToTheMapAndDoesNotAskAgain()
     {
-        string saveDir = Path.Combine(Path.GetTempPath(), "consent-test-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(saveDir);
-        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
         Environment.SetEnvironmentVariable("GAME_CONSENT_APPLIES", "1");
         try
         {
-            World.Launch();
-            Assert.Equal("LauncherScene", Scenes.ActiveName);
-            Assert.False(GameManager.Instance.isLaunched);
-            GDPRConsentUI consent = UnityEngine.Object.FindObjectOfType<GDPRConsentUI>();
-            Assert.True(consent.gameObject.activeInHierarchy);
-            Assert.False(GDPRManager.Approved);
+            using (new SaveFolder())
+            {
+                World.Launch();
+                Assert.Equal("LauncherScene", Scenes.ActiveName);
+                Assert.False(GameManager.Instance.isLaunched);
+                GDPRConsentUI consent = UnityEngine.Object.FindObjectOfType<GDPRConsentUI>();
+                Assert.True(consent.gameObject.activeInHierarchy);
+                Assert.False(GDPRManager.Approved);
 
-            consent.OnButtonAgreeClcik();
-            Frames.Run(600);
-            Assert.True(GDPRManager.Approved);
-            Assert.Equal("MapScene", Scenes.ActiveName);
-            Player.Quit();
+                consent.OnButtonAgreeClcik();
+                Frames.Run(600);
+                Assert.True(GDPRManager.Approved);
+                Assert.Equal("MapScene", Scenes.ActiveName);
+                Player.Quit();
 
-            World.Launch();
-            Assert.Equal("MapScene", Scenes.ActiveName);
+                World.Launch();
+                Assert.Equal("MapScene", Scenes.ActiveName);
+            }
         }
         finally
         {
-            Player.Reset();
             Environment.SetEnvironmentVariable("GAME_CONSENT_APPLIES", null);
-            Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
-            Directory.Delete(saveDir, true);
         }
     }
 }

@@ -87,3 +87,22 @@ public abstract class LaunchedGame : System.IDisposable
         System.IO.Directory.Delete(_saveDir, true);
     }
 }
+
+/// <summary>A save folder of its own (GAME_SAVE_DIR) for a test that starts the game itself; disposing ends the world and removes it.</summary>
+internal sealed class SaveFolder : System.IDisposable
+{
+    internal readonly string Dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+
+    internal SaveFolder()
+    {
+        System.IO.Directory.CreateDirectory(Dir);
+        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", Dir);
+    }
+
+    public void Dispose()
+    {
+        Player.Reset();
+        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
+        System.IO.Directory.Delete(Dir, true);
+    }
+}

@@ -23,6 +23,7 @@ namespace GameServerStandIn
             TimeAddresses.Add(this);
             ActivityCommands.Add(this);
             UserCommands.Add(this);
+            NoticeCommands.Add(this);
         }
 
         /// <summary>An address (path without query) answered by handler.</summary>

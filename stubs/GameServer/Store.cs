@@ -90,10 +90,16 @@ namespace GameServerStandIn
 
         private string UserPath(string devId)
         {
+            return Path.Combine(StateDir, "users", FileName(devId) + ".json");
+        }
+
+        /// <summary>An id as a file name: ASCII letters, digits, '-' and '_' as they are, other characters as hex.</summary>
+        internal static string FileName(string id)
+        {
             string name = "";
-            foreach (char c in devId ?? "")
+            foreach (char c in id ?? "")
                 name += char.IsLetterOrDigit(c) && c < 128 || c == '-' || c == '_' ? c.ToString() : ((int)c).ToString("x4");
-            return Path.Combine(StateDir, "users", name + ".json");
+            return name;
         }
     }
 }

@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.AndroidJavaObject and AndroidJavaClass off Android: no Java runs. Objects can be made,
 // a call does nothing and returns the type's default, and a static field of object type reads as a blank Java
-// object (so calls on it return defaults in turn): an Android-only branch finds nothing and goes on.
+// object (so calls on it return defaults in turn): an Android-only branch finds nothing and goes on. The one
+// answer of its own: the activity's getDeepLinkURL hands out once a run the link the app was opened with, the
+// setting GAME_DEEP_LINK (unset: none).
 namespace UnityEngine
 {
     public class AndroidJavaObject
@@ -9,7 +11,19 @@ namespace UnityEngine
 
         public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
 
-        public T Call<T>(string methodName, params object[] args) { return Blank<T>(m_ClassName + "." + methodName); }
+        static bool s_DeepLinkGiven;
+
+        internal static void Forget() { s_DeepLinkGiven = false; }
+
+        public T Call<T>(string methodName, params object[] args)
+        {
+            if (methodName == "getDeepLinkURL" && typeof(T) == typeof(string) && !s_DeepLinkGiven)
+            {
+                s_DeepLinkGiven = true;
+                return (T)(object)System.Environment.GetEnvironmentVariable("GAME_DEEP_LINK");
+            }
+            return Blank<T>(m_ClassName + "." + methodName);
+        }
         public void CallStatic(string methodName, params object[] args) { }
         public T GetStatic<T>(string fieldName) { return Blank<T>(m_ClassName + "." + fieldName); }
 

@@ -465,6 +465,7 @@ namespace UnityEngine
             Time.Reset();
             Resources.Forget();
             PlayerPrefs.Forget();
+            AndroidJavaObject.Forget();
             SceneManager.Reset();
             Debug.s_ErrorCount = 0;
         }

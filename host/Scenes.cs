@@ -79,6 +79,10 @@ namespace Host
             GameObject levelNum = Child(normal, "levelNum", "Text", "LevelPropertyView");
             Set(Find(levelNum, "LevelPropertyView"), "_propertyText", Find(levelNum, "Text"));
             Set(normalComponent, "levelNum", Find(levelNum, "Text"));
+            // the play button, which UpdateView shows while no bonus level is on
+            GameObject play = Child(normal, "ButtonPlay", typeof(Image).FullName, typeof(Button).FullName);
+            Set(normalComponent, "ButtonPlay", play);
+            Wire(play.GetComponent<Button>(), "onClick", normalComponent, "OnPlayClick");
             // The mail button (on the normal panel, which it hides when clicked): its Awake reads its content (first child) and the content's new-mail
             // marker (second child).
             GameObject mail = Child(normal, "MapUIMailButton");
@@ -358,6 +362,16 @@ namespace Host
         {
             Type t = TypeNamed(typeName);
             return t == null ? null : go.GetComponent(t);
+        }
+
+        // Wires source's UnityEvent member (onClick, onValueChanged ...) to target's method, as the scene file's
+        // persistent call: with arg when given (an object of the scene, or a string/number/bool), else with the
+        // event's own values or none. Says so when it cannot.
+        private static void Wire(Component source, string member, Component target, string method, params object[] arg)
+        {
+            if (source == null || target == null) return;
+            string error = Wiring.Wire(source, member, target, method, arg.Length > 0, arg.Length > 0 ? arg[0] : null);
+            if (error != null) Console.WriteLine("scene: " + error);
         }
 
         // Sets a field as the scene file would (before Awake: the scene's scripts wake after the build).

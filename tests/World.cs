@@ -2,7 +2,7 @@ using System.Collections;
 using System.Reflection;
 using EngineHost;
 
-/// <summary>A fresh program: the engine's world, the game's event registry and its listener AssetBundleHelper as a new start has them.</summary>
+/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings and its listener AssetBundleHelper as a new start has them.</summary>
 internal static class World
 {
     internal static void Fresh()
@@ -10,6 +10,8 @@ internal static class World
         Player.Reset();
         FieldInfo events = typeof(QuabeRex.EventManager).GetField("_events", BindingFlags.NonPublic | BindingFlags.Static);
         ((IDictionary)events.GetValue(null)).Clear();
+        // and the views' bindings to the models (a start box left open binds the level)
+        ((IDictionary)typeof(QuabeRex.ModelBinder).GetField("_bindings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         // its listener went with the registry: a new start makes a new one
         typeof(AssetBundleHelper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
@@ -80,7 +82,7 @@ public abstract class LaunchedGame : System.IDisposable
     public void Dispose()
     {
         LevelEditor.LevelEditorController.testLevelConf = null;
-        Player.Reset();
+        World.Fresh();
         System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
         System.IO.Directory.Delete(_saveDir, true);
     }

@@ -109,6 +109,15 @@ namespace UnityEngine
     //                             is a path in the prefab ('.' the root), given as the GameObject, its
     //                             Transform or its component of the field's type; several make an array or
     //                             list; a field of number, bool, enum or string type takes the text
+    //   [PATH ]Type.member -> TARGET Type.Method [ARG]
+    //                             the editor's wiring (a persistent call): the UnityEvent field or property
+    //                             member of the root's (or PATH's) component of that type calls Method of
+    //                             TARGET's component of that type (TARGET a path, '.' the root); ARG is the
+    //                             argument the editor stores: @PATH an object of the prefab (the GameObject,
+    //                             or its component of the parameter's type), else a literal string, number,
+    //                             bool or enum name; no ARG: the event's own values (Toggle.onValueChanged's
+    //                             bool) for a method that takes them, else none. Instantiate copies it; a
+    //                             click on the Button (Toggle ...) runs it. Read before the '=' and ':' forms.
     // Fields left null get the blank placeholders as any other prefab's.
     internal static class Prefabs
     {
@@ -116,12 +125,14 @@ namespace UnityEngine
         internal static GameObject Load(string path, string file)
         {
             List<Type> types = new List<Type>();
-            List<string[]> children = new List<string[]>(), fields = new List<string[]>();
+            List<string[]> children = new List<string[]>(), fields = new List<string[]>(), wires = new List<string[]>();
             bool plainTransform = false;
             foreach (string raw in File.ReadAllLines(file))
             {
                 string line = raw.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
+                int arrow = line.IndexOf("->");
+                if (arrow > 0) { wires.Add(new[] { line.Substring(0, arrow).Trim(), line.Substring(arrow + 2).Trim() }); continue; }
                 int eq = line.IndexOf('='), colon = line.IndexOf(':');
                 if (eq > 0) { fields.Add(new[] { line.Substring(0, eq).Trim(), line.Substring(eq + 1).Trim() }); continue; }
                 if (colon > 0) { children.Add(new[] { line.Substring(0, colon).Trim(), line.Substring(colon + 1).Trim() }); continue; }
@@ -153,6 +164,7 @@ namespace UnityEngine
                 }
                 foreach (string[] field in fields) SetField(path, go, field[0], field[1]);
                 foreach (Component c in made) FieldFiller.FillComponent(c, true, 0);
+                foreach (string[] wire in wires) Wire(path, go, wire[0], wire[1]);
                 return go;
             }
             finally { PlayerLoop.EndAsset(); }
@@ -204,6 +216,24 @@ namespace UnityEngine
             f.SetValue(c, list);
         }
 
+        private static void Wire(string path, GameObject root, string source, string call)
+        {
+            char[] blanks = { ' ', '\t' };
+            string[] left = source.Split(blanks, StringSplitOptions.RemoveEmptyEntries);
+            string[] right = call.Split(blanks, 3, StringSplitOptions.RemoveEmptyEntries);
+            string error = left.Length < 1 || left.Length > 2 || right.Length < 2 ? "a wiring line is [PATH ]Type.member -> TARGET Type.Method [ARG]" : null;
+            if (error == null)
+            {
+                Component from = Wiring.ComponentNamed(left.Length > 1 ? Child(root, left[0]) : root, left[left.Length - 1]);
+                Component to = Wiring.ComponentNamed(Child(root, right[0]), right[1]);
+                string arg = right.Length > 2 ? right[2].Trim() : null;
+                object value = arg != null && arg.StartsWith("@") ? Child(root, arg.Substring(1)) : (object)arg;
+                error = from == null || to == null ? "no component " + (from == null ? left[left.Length - 1] : right[1])
+                    : Wiring.Wire(from, Wiring.MemberName(left[left.Length - 1]), to, Wiring.MemberName(right[1]), arg != null, value);
+            }
+            if (error != null) Debug.LogError("Prefab " + path + ": " + error + " (" + source + " -> " + call + ")");
+        }
+
         private static object Value(GameObject root, Type type, string text)
         {
             if (type == typeof(string)) return text;
@@ -213,6 +243,96 @@ namespace UnityEngine
             if (type == typeof(GameObject)) return at;
             if (typeof(Transform).IsAssignableFrom(type)) return at.transform;
             return at.GetComponent(type);
+        }
+    }
+
+    // The editor's wiring of a UnityEvent to a method (a persistent call), for prefab files and scene builders.
+    internal static class Wiring
+    {
+        private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+        // The object's component of the type named before the last '.' of Type.member.
+        internal static Component ComponentNamed(GameObject go, string typeDotMember)
+        {
+            int dot = typeDotMember.LastIndexOf('.');
+            Type type = dot > 0 ? TypeLookup.Find(typeDotMember.Substring(0, dot)) : null;
+            return type == null ? null : go.GetComponent(type);
+        }
+
+        internal static string MemberName(string typeDotMember) { return typeDotMember.Substring(typeDotMember.LastIndexOf('.') + 1); }
+
+        // Adds to source's UnityEvent field or property `member` a persistent call of target's `method`: with
+        // arg (an object given as itself, or a GameObject for its component of the parameter's type; a text
+        // converted to the parameter's type) when hasArg, else with the event's own values or none.
+        // Null when wired, else what is wrong.
+        internal static string Wire(Component source, string member, Object target, string method, bool hasArg, object arg)
+        {
+            Events.UnityEventBase ev = EventOf(source, member);
+            if (ev == null) return source.GetType().Name + " has no UnityEvent " + member;
+            Type[] values = ev.ValueTypes();
+            Events.PersistentCall dynamicCall = null, plainCall = null;
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+                foreach (MethodInfo m in t.GetMethods(Members))
+                {
+                    if (m.Name != method || m.IsGenericMethodDefinition) continue;
+                    ParameterInfo[] ps = m.GetParameters();
+                    object converted;
+                    if (hasArg)
+                    {
+                        if (ps.Length == 1 && Convert(arg, ps[0].ParameterType, out converted) && plainCall == null)
+                            plainCall = new Events.PersistentCall { Target = target, Method = m, HasArgument = true, Argument = converted };
+                    }
+                    else if (ps.Length == 0 && plainCall == null)
+                        plainCall = new Events.PersistentCall { Target = target, Method = m };
+                    else if (ps.Length > 0 && ps.Length == values.Length && dynamicCall == null && Takes(ps, values))
+                        dynamicCall = new Events.PersistentCall { Target = target, Method = m };
+                }
+            Events.PersistentCall call = dynamicCall ?? plainCall;
+            if (call == null) return target.GetType().Name + " has no method " + method + (hasArg ? " taking '" + arg + "'" : " taking no argument or the event's values");
+            ev.AddPersistentCall(call);
+            return null;
+        }
+
+        private static Events.UnityEventBase EventOf(Component source, string member)
+        {
+            for (Type t = source.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(member, Members);
+                if (f != null && typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType))
+                {
+                    if (f.GetValue(source) == null) f.SetValue(source, Serialized.New(f.FieldType));
+                    return (Events.UnityEventBase)f.GetValue(source);
+                }
+                PropertyInfo p = t.GetProperty(member, Members);
+                if (p != null && p.CanRead && typeof(Events.UnityEventBase).IsAssignableFrom(p.PropertyType)) return (Events.UnityEventBase)p.GetValue(source, null);
+            }
+            return null;
+        }
+
+        private static bool Takes(ParameterInfo[] ps, Type[] values)
+        {
+            for (int i = 0; i < ps.Length; i++)
+                if (!ps[i].ParameterType.IsAssignableFrom(values[i])) return false;
+            return true;
+        }
+
+        private static bool Convert(object arg, Type type, out object value)
+        {
+            value = null;
+            if (arg == null) return !type.IsValueType;
+            GameObject go = arg is Component ? ((Component)arg).gameObject : arg as GameObject;
+            if (type.IsInstanceOfType(arg)) value = arg;
+            else if (go != null && type == typeof(GameObject)) value = go;
+            else if (go != null && typeof(Component).IsAssignableFrom(type)) value = go.GetComponent(type);
+            else if (arg is string)
+                try
+                {
+                    string text = (string)arg;
+                    value = type.IsEnum ? Enum.Parse(type, text, true) : type == typeof(bool) ? bool.Parse(text)
+                        : System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+                }
+                catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidCastException || e is OverflowException) { }
+            return value != null;
         }
     }
 

@@ -291,6 +291,7 @@ namespace UnityEngine
                 }
                 return copy;
             }
+            if (v is Events.UnityEventBase) return CopyStubObject(v, map);
             if (depth < 10 && Serialized.IsSerializableClass(vt))
             {
                 if (!Serialized.IsGameType(vt)) return CopyStubObject(v, map);
@@ -337,11 +338,24 @@ namespace UnityEngine
         }
 
         // A [Serializable] instance of a stand-in's class (AnimationCurve ...): a new one with the template's
-        // state; one that holds runtime listeners (UnityEvent ...) starts fresh.
+        // state; a UnityEvent keeps its persistent calls (targets and object arguments into the copy) and
+        // starts with no runtime listeners.
         private static object CopyStubObject(object v, Dictionary<object, object> map)
         {
             object copy = Serialized.New(v.GetType());
-            if (v is Events.UnityEventBase) return copy;
+            Events.UnityEventBase ev = v as Events.UnityEventBase;
+            if (ev != null)
+            {
+                foreach (Events.PersistentCall call in ev.PersistentCalls())
+                    ((Events.UnityEventBase)copy).AddPersistentCall(new Events.PersistentCall
+                    {
+                        Target = (Object)Remap(call.Target, map),
+                        Method = call.Method,
+                        HasArgument = call.HasArgument,
+                        Argument = call.Argument is Object ? Remap((Object)call.Argument, map) : call.Argument
+                    });
+                return copy;
+            }
             for (Type t = v.GetType(); t != null && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {

@@ -62,7 +62,7 @@ namespace Host
             GameObject overlay = UICanvas("UIOverlay");
             UserInfoObject(ui);
             Child(ui, "TutorialManager", "TutorialManager");
-            Child(ui, "SettingsBar", "SettingsBar");
+            SettingsBarObject(ui);
             Child(ui, "FullScreenMaskForCutscene", "FullScreenMaskForCutscene");
             Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
             // MapUIInfo, the tabbed info panel (it turns itself off in the Normal status); the normal map
@@ -97,6 +97,27 @@ namespace Host
             Set(hop, "uiOverlayRoot", overlay.GetComponent<Canvas>());
             // the bar of the map's side buttons (activity entries); its containers read HopEnvController.Current
             Child(ui, "MapButtonEntryController", "MapButtonEntryController");
+        }
+
+        // The settings bar: its button opens the menu (the sound and music switches, the quit button) over an
+        // overlay whose touch closes it.
+        private static void SettingsBarObject(GameObject ui)
+        {
+            GameObject barObject = Child(ui, "SettingsBar", "SettingsBar");
+            Component bar = Find(barObject, "SettingsBar");
+            Wire(Child(barObject, "settingsBarButton", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", bar, "OnSettingClick");
+            GameObject overlay = Child(barObject, "_overlay", typeof(Image).FullName, typeof(Button).FullName);
+            Set(bar, "_overlay", overlay);
+            Wire(overlay.GetComponent<Button>(), "onClick", bar, "OnTouchOverlay");
+            GameObject menu = Child(barObject, "_menu");
+            Set(bar, "_menu", menu);
+            foreach (string toggle in new[] { "_sound", "_music" })
+            {
+                Toggle t = Child(menu, toggle, typeof(Image).FullName, typeof(Toggle).FullName).GetComponent<Toggle>();
+                Set(bar, toggle, t);
+                Wire(t, "onValueChanged", bar, toggle == "_sound" ? "OnSound" : "OnMusic");
+            }
+            Wire(Child(menu, "quitButton", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", bar, "OnQuitClick");
         }
 
         // LevelController (the board) with the level's camera (its CameraAdapter gives the design size) and UI.
@@ -214,6 +235,7 @@ namespace Host
                 GameObject alertButton = Child(alertContent, button, typeof(Image).FullName, typeof(Button).FullName);
                 Child(alertButton, "Text", typeof(Text).FullName);
                 Set(alertPanel, button, alertButton);
+                Wire(alertButton.GetComponent<Button>(), "onClick", alertPanel, "OnButtonClick", alertButton);
             }
             GameObject cellPrefab = Resources.Load<GameObject>("LevelEditor/FullPropertyCellView");
             if (cellPrefab != null) Set(Find(ui.transform.Find("LECellViewManager").gameObject, "LECellViewManager"), "fullPropertyCellViewPrefab", Find(cellPrefab, "LECellView"));
@@ -222,7 +244,7 @@ namespace Host
             GameObject levelScroller = Child(levelList, "levelScroller", typeof(ScrollRect).FullName, "InfiniteScroll");
             Set(Find(levelList, "LELevelListPanel"), "levelScroller", levelScroller.GetComponent<ScrollRect>());
             Component mainUI = LevelEditorMainUI(ui);
-            LevelEditorOperations(ui);
+            LevelEditorOperations(ui, mainUI);
 
             GameObject editorObject = Root("LevelEditorController", "LevelEditorController");
             Component editor = Find(editorObject, "LevelEditorController");
@@ -253,9 +275,25 @@ namespace Host
                 GameObject button = Child(bottom, tab, typeof(Image).FullName, typeof(Button).FullName);
                 Child(button, "Text", typeof(Text).FullName).GetComponent<Text>().text = tab.Substring(3).ToUpperInvariant();
                 Set(mainUI, tab, button.GetComponent<Button>());
+                Wire(button.GetComponent<Button>(), "onClick", mainUI, "OnTabButtonClick", button.GetComponent<Button>());
             }
-            Set(mainUI, "panelLevel", Child(bottom, "panelLevel"));
-            Set(mainUI, "panelEditor", Child(bottom, "panelEditor"));
+            GameObject panelLevel = Child(bottom, "panelLevel"), panelEditor = Child(bottom, "panelEditor");
+            Set(mainUI, "panelLevel", panelLevel);
+            Set(mainUI, "panelEditor", panelEditor);
+            // the buttons of the level tab's panel and the editor tab's, each to its OnButton…Click; the bar's
+            // close button and the editor's own
+            foreach (string name in new[] { "New", "Level", "NextLevel", "Reset", "Save", "Push", "Seed", "CopyToSeed", "SaveAs", "SaveFor" })
+                EditorButton(panelLevel, "button" + name, mainUI, "OnButton" + name + "Click");
+            EditorButton(panelEditor, "buttonTest", mainUI, "OnButtonTestClick");
+            EditorButton(panelEditor, "buttonAllDrawItems", mainUI, "OnButtonAllDrawItemsClick");
+            Set(mainUI, "buttonBottomClose", EditorButton(bottom, "buttonBottomClose", mainUI, "OnBottomButtonCloseClick"));
+            EditorButton(main, "buttonClose", mainUI, "OnButtonCloseClick");
+            // every draw item, in a view of its own with its close button
+            GameObject allView = Child(main, "allDrawItemsView");
+            allView.SetActive(false);
+            Set(mainUI, "allDrawItemsView", allView);
+            Set(mainUI, "allDrawItems", Child(allView, "allDrawItems").transform);
+            EditorButton(allView, "allDrawItemsButtonClose", mainUI, "OnAllDrawItemsButtonCloseClick");
             GameObject drawItems = Child(bottom, "commonDrawItems");
             Set(mainUI, "commonDrawItems", drawItems.transform);
             Type elementType = GameType("ElementType"), colorType = GameType("ElementColor");
@@ -274,17 +312,30 @@ namespace Host
             GameObject scroller = Child(content, "detailsScroller", typeof(ScrollRect).FullName);
             Set(mainUI, "detailsScroller", scroller.GetComponent<ScrollRect>());
             Set(mainUI, "detailsItems", Child(scroller, "detailsItems").transform);
+            EditorButton(content, "detailsButtonHandle", mainUI, "OnDetailsButtonHandleClick");
             return mainUI;
         }
 
-        // OperationManager with its operation buttons (the mode in use is lit in its Image) and the brush
-        // cell it draws with.
-        private static void LevelEditorOperations(GameObject ui)
+        // A button under parent wired to the handler's method.
+        private static Button EditorButton(GameObject parent, string name, Component handler, string method)
+        {
+            Button button = Child(parent, name, typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>();
+            Wire(button, "onClick", handler, method);
+            return button;
+        }
+
+        // OperationManager with its operation buttons (the mode in use is lit in its Image; each goes through
+        // LEMainUI.OnOperationButtonClick with itself) and the brush cell it draws with.
+        private static void LevelEditorOperations(GameObject ui, Component mainUI)
         {
             GameObject bar = Child(ui, "OperationManager", "OperationManager");
             Component operations = Find(bar, "OperationManager");
             foreach (string name in new[] { "buttonUndo", "buttonRedo", "buttonCopy", "buttonDelete", "buttonSetGrid", "buttonLayers", "buttonDraw" })
-                Set(operations, name, Child(bar, name, typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>());
+            {
+                Button button = Child(bar, name, typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>();
+                Set(operations, name, button);
+                Wire(button, "onClick", mainUI, "OnOperationButtonClick", button);
+            }
             Set(operations, "_currCellView", Find(Child(bar, "currCellView", "LECellView"), "LECellView"));
         }
 
@@ -329,6 +380,10 @@ namespace Host
             Component goldView = Find(gold, "GoldPropertyView");
             Set(Find(userInfo, "UserInfo"), "goldPropertyView", goldView);
             Set(goldView, "icon", icon.transform);
+            // the plus beside the coins, which opens the coin shop
+            GameObject plus = Child(gold, "goldPlusView", typeof(Image).FullName, typeof(Button).FullName);
+            Set(goldView, "goldPlusView", plus);
+            Wire(plus.GetComponent<Button>(), "onClick", goldView, "OnGoldPlusClick");
             GameObject star = Child(userInfo, "starPropertyView", "StarPropertyView");
             Set(Find(userInfo, "UserInfo"), "starPropertyView", Find(star, "StarPropertyView"));
         }

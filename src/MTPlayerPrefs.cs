@@ -3,8 +3,8 @@ using QuabeRex.Utils;
 using UnityEngine;
 
 /// <summary>
-/// The game's own preferences: a JSON dict kept in MTPlayerPrefs.db in the save folder (beside the
-/// engine's PlayerPrefs.db), read on first use in that folder and written by Save.
+/// The game's own preferences: a JSON dict kept in PlayerPrefs.db in the save folder (one of the files
+/// LocalDataUploadManager uploads), read on first use in that folder and written by Save.
 /// </summary>
 public static class MTPlayerPrefs
 {
@@ -13,7 +13,7 @@ public static class MTPlayerPrefs
 
     public static string path
     {
-        get { return Path.Combine(Application.persistentDataPath, "MTPlayerPrefs.db"); }
+        get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.db"); }
     }
 
     /// <summary>The file is kept plain here, so it has no cryptor.</summary>

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using EngineHost;
 using QuabeRex;
 using QuabeRex.Utils;
@@ -161,39 +157,24 @@ public class MathTests
     {
         string saveDir = Path.Combine(Path.GetTempPath(), "math-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(saveDir);
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        HttpListener server = new HttpListener();
-        server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-        server.Start();
         string askedPath = null;
-        Task.Run(() =>
-        {
-            HttpListenerContext context = server.GetContext();
-            askedPath = context.Request.Url.AbsolutePath;
-            byte[] body = Encoding.UTF8.GetBytes("KP");
-            context.Response.OutputStream.Write(body, 0, body.Length);
-            context.Response.Close();
-        });
         Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
-        Environment.SetEnvironmentVariable("GAME_HTTP_BASE", "http://127.0.0.1:" + port);
         try
         {
-            BanChecker checker = new GameObject("ban").AddComponent<BanChecker>();
-            checker.Init("ban_" + Guid.NewGuid().ToString("N"), "KP");
-            Frames.Run(2);
+            using (new LocalServer((path, body) => { askedPath = path; return "KP"; }))
+            {
+                BanChecker checker = new GameObject("ban").AddComponent<BanChecker>();
+                checker.Init("ban_" + Guid.NewGuid().ToString("N"), "KP");
+                Frames.Run(2);
 
-            Assert.True(checker.IsBan());
-            Assert.Equal("KP", checker.CurrCountryCode);
-            Assert.Equal("/country.do", askedPath);
+                Assert.True(checker.IsBan());
+                Assert.Equal("KP", checker.CurrCountryCode);
+                Assert.Equal("/country.do", askedPath);
+            }
         }
         finally
         {
-            Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
             Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
-            server.Stop();
             Directory.Delete(saveDir, true);
         }
     }

@@ -87,3 +87,40 @@ public abstract class LaunchedGame : System.IDisposable
         System.IO.Directory.Delete(_saveDir, true);
     }
 }
+
+/// <summary>A loopback HTTP server for one test, where GAME_HTTP_BASE points the game's requests: each request's
+/// path and body get the answer the test gives; disposing stops it and clears the setting.</summary>
+internal sealed class LocalServer : System.IDisposable
+{
+    private readonly System.Net.HttpListener _listener = new System.Net.HttpListener();
+
+    internal LocalServer(System.Func<string, string, string> answer)
+    {
+        System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        _listener.Start();
+        System.Threading.Tasks.Task.Run(() =>
+        {
+            while (_listener.IsListening)
+            {
+                System.Net.HttpListenerContext context;
+                try { context = _listener.GetContext(); }
+                catch (System.Exception) { return; }
+                string body = new System.IO.StreamReader(context.Request.InputStream).ReadToEnd();
+                byte[] reply = System.Text.Encoding.UTF8.GetBytes(answer(context.Request.Url.AbsolutePath, body));
+                context.Response.OutputStream.Write(reply, 0, reply.Length);
+                context.Response.Close();
+            }
+        });
+        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", "http://127.0.0.1:" + port);
+    }
+
+    public void Dispose()
+    {
+        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
+        _listener.Stop();
+    }
+}

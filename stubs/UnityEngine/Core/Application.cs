@@ -30,7 +30,17 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+        // Reachable while GAME_HTTP_BASE points the game's requests at a loopback address (HttpStandIn), else not.
+        public static NetworkReachability internetReachability
+        {
+            get
+            {
+                Uri local;
+                string baseUrl = Environment.GetEnvironmentVariable("GAME_HTTP_BASE");
+                return !string.IsNullOrEmpty(baseUrl) && Uri.TryCreate(baseUrl, UriKind.Absolute, out local) && local.IsLoopback
+                    ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+            }
+        }
         public static string version { get { return "1.0.0"; } }
         public static string identifier { get { return "game.host"; } }
 

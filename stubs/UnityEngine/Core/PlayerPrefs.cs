@@ -1,4 +1,6 @@
-// Stands in for UnityEngine.PlayerPrefs: keys kept in the file PlayerPrefs.db of the save folder (GAME_SAVE_DIR).
+// Stands in for UnityEngine.PlayerPrefs: keys kept in the file UnityPlayerPrefs.txt of the save folder
+// (GAME_SAVE_DIR), apart from the game's own PlayerPrefs.db there (MTPlayerPrefs), as Unity keeps its
+// preferences outside the app's data folder.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,7 +14,7 @@ namespace UnityEngine
         private static Dictionary<string, object> s_Values;
         private static string s_LoadedFrom;
 
-        private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.db"); } }
+        private static string FilePath { get { return Path.Combine(Application.persistentDataPath, "UnityPlayerPrefs.txt"); } }
 
         private static Dictionary<string, object> Values
         {

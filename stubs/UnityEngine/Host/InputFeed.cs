@@ -19,11 +19,12 @@ namespace EngineHost
         /// <summary>
         /// Presses and lifts on the active object of that name or path: pointer enter, down, up, click and exit
         /// go to the object or its nearest parent that handles each (a Button's onClick, a Toggle's flip).
-        /// False if no such active object or nothing handled the press or click.
+        /// Without an active object of that name, the button (toggle ...) whose label shows that text, as a
+        /// player picks it among its copies. False if no such active object or nothing handled the press or click.
         /// </summary>
         public static bool Click(string nameOrPath)
         {
-            GameObject target = GameObject.Find(nameOrPath);
+            GameObject target = GameObject.Find(nameOrPath) ?? Labelled(nameOrPath);
             if (target == null) return false;
             PointerEventData data = NewPointer(ScreenPointOf(target));
             data.pointerPressRaycast = data.pointerCurrentRaycast = new RaycastResult
@@ -118,6 +119,17 @@ namespace EngineHost
             InputField field = target == null ? null : target.GetComponent<InputField>();
             if (field == null || !field.IsActive()) return false;
             return field.TypeText(text);
+        }
+
+        // The first active Text showing the label whose object or a parent takes clicks.
+        private static GameObject Labelled(string label)
+        {
+            foreach (GameObject go in Objects.Active())
+            {
+                Text text = go.GetComponent<Text>();
+                if (text != null && text.text == label && ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) != null) return go;
+            }
+            return null;
         }
 
         private static PointerEventData NewPointer(Vector2 position)

@@ -1,0 +1,33 @@
+using System.IO;
+using EngineHost;
+using QuabeRex.Utils;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The game's own preferences (MTPlayerPrefs, PlayerPrefs.db) and the engine's PlayerPrefs, kept apart in the save folder.</summary>
+[Collection("Engine")]
+public class PlayerPrefsTests : LaunchedGame
+{
+    [Fact]
+    public void AStopMaintenanceWatcherSavedOutlivesTheEnginesPrefsAtQuitAndShowsAtTheNextStart()
+    {
+        // a local server that announces an emergency stop, as the game's server would; every other command fails
+        using (new LocalServer((path, body) => body.Contains("\"getEmergencyStopInfo\"")
+            ? "{\"ret\":0,\"emergencyStopInfo\":[{\"text\":\"Back soon\"}]}" : "{\"ret\":-2}"))
+        {
+            // back from the background, the watcher asks the server again and keeps the stop it announces
+            Player.Pause(true);
+            Player.Pause(false);
+            Frames.Run(5);
+            Assert.NotNull(MaintenanceBox.Current);
+
+            Player.Quit();   // the engine's PlayerPrefs are saved too
+            MTJSONObject saved = MTJSON.Deserialize(File.ReadAllText(MTPlayerPrefs.path));
+            Assert.Equal(1, saved.GetInt("MaintenanceWatcher.State", 0));
+            Assert.Equal(Application.version, saved.GetString("MaintenanceWatcher.StopVersions", null));
+            World.Launch();
+            Assert.NotNull(MaintenanceBox.Current);
+            Assert.Equal(1, PlayerPrefs.GetInt("GDPR.termVersion"));
+        }
+    }
+}

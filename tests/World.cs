@@ -16,6 +16,21 @@ internal static class World
         typeof(AssetBundleHelper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         // the consent state is read from the preferences once a program
         typeof(GDPRManager).GetField("_inited", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        // the data upload's files are named in the save folder of the program's start, and a link's upload starts afresh
+        string[] upload = LocalDataUploadManager.uploadFilePaths;
+        for (int i = 0; i < upload.Length; i++) upload[i] = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, System.IO.Path.GetFileName(upload[i]));
+        typeof(LocalDataUploadManager).GetField("_zipFilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(DeepLinkUploadUserDataManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    }
+
+    /// <summary>Frames, with real time between them for a server's answers, until done (at most some seconds).</summary>
+    internal static void RunUntil(System.Func<bool> done)
+    {
+        for (int i = 0; i < 500 && !done(); i++)
+        {
+            Frames.Run(10);
+            System.Threading.Thread.Sleep(10);
+        }
     }
 
     /// <summary>The host's launch on a fresh world: LauncherScene, GameManager.Launch through GameConfig.Load,
@@ -143,5 +158,41 @@ internal sealed class LocalServer : System.IDisposable
     {
         System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
         _listener.Stop();
+    }
+}
+
+/// <summary>The game server's stand-in (stubs/GameServer, built with the solution) as host/run.sh starts it: its own
+/// process on a loopback port with a copy of its data folder that the test may change (Data) and a state folder;
+/// GAME_HTTP_BASE points at it until disposed.</summary>
+internal sealed class GameServerStandIn : System.IDisposable
+{
+    internal readonly string Data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-data-" + System.Guid.NewGuid().ToString("N"));
+    internal readonly string State = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-state-" + System.Guid.NewGuid().ToString("N"));
+    private readonly System.Diagnostics.Process _process;
+
+    internal GameServerStandIn()
+    {
+        string root = System.IO.Path.GetDirectoryName(System.IO.Path.GetDirectoryName(UnityEngine.Application.streamingAssetsPath));
+        string server = System.IO.Path.Combine(root, "stubs", "GameServer");
+        System.IO.Directory.CreateDirectory(Data);
+        foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(server, "data")))
+            System.IO.File.Copy(file, System.IO.Path.Combine(Data, System.IO.Path.GetFileName(file)));
+        System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("dotnet");
+        start.ArgumentList.Add(System.IO.Path.Combine(server, "bin", "Debug", "net10.0", "GameServer.dll"));
+        foreach (string arg in new[] { "--data", Data, "--state", State }) start.ArgumentList.Add(arg);
+        start.RedirectStandardOutput = true;
+        _process = System.Diagnostics.Process.Start(start);
+        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", _process.StandardOutput.ReadLine());
+        // its log of requests is read away so that it never blocks
+        _process.StandardOutput.BaseStream.CopyToAsync(System.IO.Stream.Null);
+    }
+
+    public void Dispose()
+    {
+        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
+        _process.Kill();
+        _process.WaitForExit();
+        System.IO.Directory.Delete(Data, true);
+        if (System.IO.Directory.Exists(State)) System.IO.Directory.Delete(State, true);
     }
 }

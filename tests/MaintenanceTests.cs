@@ -1,0 +1,36 @@
+using System.IO;
+using EngineHost;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The server's stop notice: kept when the server reports it, shown at the next launch, cleared once the
+/// server has none.</summary>
+public class MaintenanceTests
+{
+    [Fact]
+    public void StopNoticeOfTheServerIsShownAtTheNextLaunchAndClearedWhenTheServerHasNone()
+    {
+        using (new SaveFolder())
+        using (GameServerStandIn server = new GameServerStandIn())
+        {
+            File.WriteAllText(Path.Combine(server.Data, "emergencyStop.json"), "[{\"text\": \"Back at noon.\", \"stopVersions\": \"1.0.0\"}]");
+            World.Launch();
+            Assert.Equal("MapScene", Scenes.ActiveName);
+            Assert.NotNull(MaintenanceBox.Current);
+            Assert.True(MaintenanceBox.Current.otherStateView.activeSelf);
+            Player.Quit();
+
+            World.Launch();
+            Assert.True(MaintenanceBox.Current.IsInInitState());
+            Assert.Equal("Back at noon.", MaintenanceBox.Current.initStateView.transform.Find("Description").GetComponent<Text>().text);
+            Player.Quit();
+
+            File.WriteAllText(Path.Combine(server.Data, "emergencyStop.json"), "[]");
+            World.Launch();
+            Assert.Null(MaintenanceBox.Current);
+            Player.Quit();
+            World.Launch();
+            Assert.Null(MaintenanceBox.Current);
+        }
+    }
+}

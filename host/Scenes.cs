@@ -53,9 +53,15 @@ namespace Host
             GameObject gdpr = Child(ui, "GDPRManager", "GDPRManager");
             Component manager = Find(gdpr, "GDPRManager");
             GameObject consent = ConsentPanel(gdpr, "consentUI", "GDPRConsentUI", "GDPR.consent.title", "GDPR.consent.text");
-            foreach (string button in new[] { "GDPR.agree", "GDPR.privacy", "GDPR.service" })
-                Label(Child(consent.transform.Find("mainContent").gameObject, button, typeof(Button).FullName), button);
-            Set(manager, "consentUI", Find(consent, "GDPRConsentUI"));
+            Component consentUI = Find(consent, "GDPRConsentUI");
+            string[][] buttons = { new[] { "GDPR.agree", "OnButtonAgreeClcik" }, new[] { "GDPR.privacy", "OnButtonPrivacyClcik" }, new[] { "GDPR.service", "OnButtonServiceClick" } };
+            foreach (string[] button in buttons)
+            {
+                GameObject go = Child(consent.transform.Find("mainContent").gameObject, button[0], typeof(Button).FullName);
+                Label(go, button[0]);
+                Wire(go.GetComponent<Button>(), "onClick", consentUI, button[1]);
+            }
+            Set(manager, "consentUI", consentUI);
             Set(manager, "privacyUI", Find(ConsentPanel(gdpr, "privacyUI", "GDPRPrivacyUI", "GDPR.privacy", "GDPR.privacy.text"), "GDPRPrivacyUI"));
             Set(manager, "serviceUI", Find(ConsentPanel(gdpr, "serviceUI", "GDPRServiceUI", "GDPR.service", "GDPR.service.text"), "GDPRServiceUI"));
         }
@@ -70,6 +76,8 @@ namespace Host
             GameObject scroll = Child(content, "scrollRect", typeof(ScrollRect).FullName);
             GameObject group = Child(scroll, "gdprTextGroup", "GDPRLabelGroup");
             Label(Child(group, "text"), textKey);
+            if (type != "GDPRConsentUI")
+                Wire(Child(content, "closeButton", typeof(Button).FullName).GetComponent<Button>(), "onClick", ui, "CloseView");
             if (ui.GetType().GetField("scrollRect") != null)
             {
                 Set(ui, "scrollRect", scroll.GetComponent<ScrollRect>());

@@ -7,6 +7,9 @@
 //   data/feedbacks.json's list. For an open id the answer is status 1 with an upload address of this server; once
 //   its upload is finished, status 2; an unknown id, status 3. The uploaded file is kept in the state folder as
 //   uploads/ID.zip, and uploads/ID.done marks it finished.
+// - The award of a deep link (exchangeDeepLink of src/GameServerHelper.cs, its "hash" the link's key), from
+//   data/deepLinkAwards.json: key to the list of rewards ("Diamond.100" …). A listed key gives status 0 and its
+//   rewards once a user; again, status 6 (already taken); an unknown key, status 1.
 using System.IO;
 using System.Text.Json.Nodes;
 
@@ -21,6 +24,21 @@ namespace GameServerStandIn
             {
                 JsonArray stops = store.Data("emergencyStop.json") as JsonArray;
                 return new JsonObject { ["emergencyStopInfo"] = stops == null ? new JsonArray() : stops.DeepClone() };
+            });
+            dispatch.AddCommand("exchangeDeepLink", call =>
+            {
+                string key = Call.Text(call.Json, "hash");
+                JsonObject awards = store.Data("deepLinkAwards.json") as JsonObject;
+                JsonNode reward;
+                if (key == null || awards == null || !awards.TryGetPropertyValue(key, out reward)) return new JsonObject { ["status"] = 1 };
+                JsonObject user = store.User(call.DevId);
+                JsonArray taken = user["deepLinkAwards"] as JsonArray ?? new JsonArray();
+                foreach (JsonNode node in taken)
+                    if (node != null && node.ToString() == key) return new JsonObject { ["status"] = 6 };
+                taken.Add(key);
+                user["deepLinkAwards"] = taken.DeepClone();
+                store.Save(user);
+                return new JsonObject { ["status"] = 0, ["reward"] = reward.DeepClone() };
             });
             dispatch.AddCommand("getUploadUrlByDeeplink", call =>
             {

@@ -1,6 +1,7 @@
 // The Unity player's part: loads LauncherScene, then reads commands from standard input or --script F, one a line:
 //   frames N | click NAME | drag X1 Y1 X2 Y2 | type NAME TEXT | press TYPE.METHOD [ARG] | scene | quit
-// --save DIR sets the save folder (Application.persistentDataPath, GAME_SAVE_DIR).
+// --save DIR sets the save folder (Application.persistentDataPath, GAME_SAVE_DIR); --deeplink URL the link the program
+// was opened with (the Android activity's getDeepLinkURL, GAME_DEEPLINK).
 using System;
 using System.Globalization;
 using System.IO;
@@ -31,9 +32,11 @@ namespace Host
                     Environment.SetEnvironmentVariable("GAME_SAVE_DIR", Path.GetFullPath(args[++i]));
                 else if (args[i] == "--script" && i + 1 < args.Length)
                     script = args[++i];
+                else if (args[i] == "--deeplink" && i + 1 < args.Length)
+                    Environment.SetEnvironmentVariable("GAME_DEEPLINK", args[++i]);
                 else
                 {
-                    Console.Error.WriteLine("usage: Host [--save DIR] [--script FILE]");
+                    Console.Error.WriteLine("usage: Host [--save DIR] [--script FILE] [--deeplink URL]");
                     return 2;
                 }
             }

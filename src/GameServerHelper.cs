@@ -291,7 +291,7 @@ public class GameServerHelper : MonoBehaviour
     public void GetRealTime(Action<WWW> callBack = null)
     {
         string url = urlGeneral + "/time";
-        this.StartCoroutine(this.ConnectServerForCheatTime(url, callBack));
+        this.StartCoroutine(this.ConnectServerForCheatTime(url, callBack, false));
     }
 
     public void GetUserTime(Action<WWW> callBack = null)
@@ -315,11 +315,18 @@ public class GameServerHelper : MonoBehaviour
         this.StartCoroutine(this.ConnectServerForCheatTime(url, callBack));
     }
 
-    private IEnumerator ConnectServerForCheatTime(string url, Action<WWW> callBack = null)
+    /// <summary>userTime: the answer is the user's time on the server (the server time the game goes by), not the real time.</summary>
+    private IEnumerator ConnectServerForCheatTime(string url, Action<WWW> callBack = null, bool userTime = true)
     {
         WWW www = new WWW(url);
 
         yield return www;
+
+        long seconds;
+        if (userTime && string.IsNullOrEmpty(www.error) && long.TryParse(www.text, out seconds))
+        {
+            TimeManager.Instance.SetServerTime(seconds);
+        }
 
         if (callBack != null)
         {
@@ -1339,6 +1346,7 @@ public class GameServerHelper : MonoBehaviour
                 res = MTJSON.Deserialize(www.text);
                 if (res != null)
                 {
+                    TimeManager.Instance.SetServerTime(res.GetLong("serverTime", 0));
                     ret = res.GetInt("ret", ret);
                     res.Remove("cmd");
                     res.Remove("ret");

@@ -18,10 +18,22 @@ public class TimeManager : Singleton<TimeManager>
     private long _lastCheckTime;
     private bool _inited;
 
-    /// <summary>No game server answers here, so server time is the device's UTC time.</summary>
+    private long _serverTimeOffset;
+
+    /// <summary>The game server's time: the device's UTC time moved by how far the server's last given time
+    /// (SetServerTime) was from it; the device's UTC time until the server has answered.</summary>
     public long ServerTime
     {
-        get { return TimeUtil.GetUTCTimestamp(); }
+        get { return TimeUtil.GetUTCTimestamp() + _serverTimeOffset; }
+    }
+
+    /// <summary>Takes the time (UTC epoch seconds) that a server answer carried; 0 (none given) is ignored.</summary>
+    public void SetServerTime(long serverTime)
+    {
+        if (serverTime > 0)
+        {
+            _serverTimeOffset = serverTime - TimeUtil.GetUTCTimestamp();
+        }
     }
 
     public bool IsConnectActive

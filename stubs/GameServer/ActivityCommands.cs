@@ -3,9 +3,7 @@
 // fields src/ActivityConfig.cs reads (type, activityID, startAt, endAt, duration and the optional ones); times are
 // epoch seconds or UTC dates ("2026-12-01T00:00:00Z"). Only entries whose window (previewStartAt, else startAt, to
 // endAt) holds the user's time are listed.
-using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Text.Json.Nodes;
 
 namespace GameServerStandIn
@@ -53,22 +51,12 @@ namespace GameServerStandIn
                 JsonObject entry = node.DeepClone() as JsonObject;
                 if (entry == null) continue;
                 foreach (string field in TimeFields)
-                    if (entry.ContainsKey(field)) entry[field] = Seconds(entry[field]);
+                    if (entry.ContainsKey(field)) entry[field] = MailCommands.Seconds(Call.Text(entry, field));
                 long from = Call.Number(entry, "previewStartAt", 0);
                 if (from <= 0) from = Call.Number(entry, "startAt", 0);
                 if (from <= now && now < Call.Number(entry, "endAt", 0)) running.Add(entry);
             }
             return running;
-        }
-
-        private static long Seconds(JsonNode value)
-        {
-            string text = value == null ? "" : (value is JsonValue && ((JsonValue)value).TryGetValue(out string s) ? s : value.ToJsonString());
-            long n;
-            if (long.TryParse(text, out n)) return n;
-            DateTimeOffset date;
-            if (DateTimeOffset.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out date)) return date.ToUnixTimeSeconds();
-            return 0;
         }
     }
 }

@@ -23,9 +23,14 @@ namespace GameServerStandIn
             TimeAddresses.Add(this);
             ActivityCommands.Add(this);
             UserCommands.Add(this);
+            MailCommands.Add(this);
+            SettingsCommands.Add(this);
+            SocialCommands.Add(this);
+            UploadCommands.Add(this);
         }
 
-        /// <summary>An address (path without query) answered by handler.</summary>
+        /// <summary>An address (path without query) answered by handler; a path ending in '/' answers every address
+        /// under it.</summary>
         internal void AddPath(string path, Func<Call, Reply> handler)
         {
             _paths[path] = handler;
@@ -45,10 +50,10 @@ namespace GameServerStandIn
             lock (Store)
             {
                 if (call.Path.StartsWith("/gateway", StringComparison.OrdinalIgnoreCase)) reply = Gateway(call);
-                else if (_paths.TryGetValue(call.Path, out handler)) reply = handler(call);
+                else if (_paths.TryGetValue(call.Path, out handler) || _paths.TryGetValue(Folder(call.Path), out handler)) reply = handler(call);
                 else reply = Reply.NotFound();
             }
-            Log(call.Method + " " + call.Path + call.QueryString + (call.Json != null ? " " + Shorten(call.Json.ToJsonString()) : "")
+            Log(call.Method + " " + call.Path + call.QueryString + (call.Json != null ? " " + Shorten(call.Json.ToJsonString(Reply.Plain)) : "")
                 + " -> " + reply.Status + " " + Shorten(Encoding.UTF8.GetString(reply.Body)));
             return reply;
         }
@@ -72,6 +77,12 @@ namespace GameServerStandIn
             }
             reply["serverTime"] = Store.Now(call.DevId);
             return Reply.Json(reply);
+        }
+
+        private static string Folder(string path)
+        {
+            int slash = path.IndexOf('/', 1);
+            return slash < 0 ? path : path.Substring(0, slash + 1);
         }
 
         private void Log(string line)

@@ -1,0 +1,173 @@
+// Part of the stand-in of the game's own server: friends, gifts and visits (src/GameServerHelper.cs), from the
+// users it has seen and what they sent. A user's friends are the users with a Facebook id whose id one of the two
+// named in syncFbFriends; a user with no Facebook id has none. Gifts sent and asked for go to the receiver's inbox
+// (getInboxMessages) until accepted; visits are counted on the user visited, whose kept data is the visit's answer.
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIn
+{
+    internal static class SocialCommands
+    {
+        internal static void Add(Dispatch dispatch)
+        {
+            Store store = dispatch.Store;
+            dispatch.AddCommand("syncFbFriends", call => Keep(store, call.DevId, "fbFriends", call.Json["fbFriends"]));
+            dispatch.AddCommand("getFriendList", call =>
+            {
+                JsonArray list = new JsonArray();
+                foreach (JsonObject friend in Friends(store, call.DevId)) list.Add(FriendOf(friend));
+                return new JsonObject { ["friendList"] = list, ["lastUpdateTime"] = store.Now(call.DevId).ToString() };
+            });
+            dispatch.AddCommand("requestFriend", call => Append(store, call.DevId, "requested", call.Json["stranger"]));
+            dispatch.AddCommand("deleteFriends", call => Append(store, call.DevId, "deleted", call.Json["friends"]));
+            dispatch.AddCommand("setFavoriteFriend", call => Keep(store, call.DevId, "favoriteUid", call.Json["favoriteUid"]));
+            dispatch.AddCommand("getFavoriteFriend", call =>
+                new JsonObject { ["favoriteUid"] = Call.Text(store.User(call.DevId), "favoriteUid") ?? "" });
+            dispatch.AddCommand("sendGift", call => Gift(store, call, "receivers", "sentGifts", "gift"));
+            dispatch.AddCommand("askGift", call => Gift(store, call, "friends", "askedGifts", "ask"));
+            dispatch.AddCommand("getUserGiftRecord", call =>
+            {
+                JsonObject user = store.User(call.DevId);
+                return new JsonObject { ["sentList"] = Copy(user["sentGifts"]), ["askedList"] = Copy(user["askedGifts"]) };
+            });
+            dispatch.AddCommand("getInboxMessages", call =>
+                new JsonObject { ["sendGiftList"] = Copy(store.User(Call.Text(call.Json, "fbid2"))["inbox"]) });
+            dispatch.AddCommand("acceptGift", call =>
+            {
+                JsonObject user = store.User(Call.Text(call.Json, "fbid2"));
+                JsonArray inbox = user["inbox"] as JsonArray ?? new JsonArray();
+                JsonArray accepted = call.Json["acceptList"] as JsonArray ?? new JsonArray();
+                JsonArray left = new JsonArray();
+                foreach (JsonNode gift in inbox)
+                {
+                    bool taken = false;
+                    foreach (JsonNode a in accepted)
+                        taken |= a != null && Call.Text(a.AsObject(), "fbid1") == Call.Text(gift.AsObject(), "fbid1")
+                            && Call.Number(a.AsObject(), "time", 0) == Call.Number(gift.AsObject(), "time", 0);
+                    if (!taken) left.Add(gift.DeepClone());
+                }
+                user["inbox"] = left;
+                store.Save(user);
+                return new JsonObject();
+            });
+            dispatch.AddCommand("visit", call =>
+            {
+                string vid = Call.Text(call.Json, "vid");
+                JsonObject visited = string.IsNullOrEmpty(vid) ? null : store.Find(vid);
+                if (visited == null) return new JsonObject();
+                visited["visits"] = Call.Number(visited, "visits", 0) + 1;
+                store.Save(visited);
+                JsonObject data = visited["data"] as JsonObject;
+                return data == null ? new JsonObject() : (JsonObject)data.DeepClone();
+            });
+            dispatch.AddCommand("tapTree", call => Append(store, call.DevId, "treeTaps", call.Json["vid"]));
+            dispatch.AddCommand("getVisits", call =>
+            {
+                long visits = Call.Number(store.User(call.DevId), "visits", 0);
+                return new JsonObject { ["visits"] = visits, ["trueVisits"] = visits };
+            });
+            dispatch.AddCommand("getVisitsInfo", call =>
+                new JsonObject { ["visits"] = Call.Number(store.User(call.DevId), "visits", 0) });
+            dispatch.AddCommand("levelScores", call => new JsonObject());
+            dispatch.AddCommand("setUserFirstFacebookReward", call => Keep(store, call.DevId, "firstFbReward", JsonValue.Create(true)));
+            dispatch.AddCommand("getUserFirstFacebookReward", call =>
+                new JsonObject { ["Rewarded"] = Call.Text(store.User(call.DevId), "firstFbReward") == "true" });
+            dispatch.AddCommand("getFrequentlyUpdateData", call =>
+                new JsonObject { ["got1stFbConnGift"] = Call.Text(store.User(call.DevId), "firstFbReward") == "true" });
+            dispatch.AddCommand("getEventCRobotsInfo", call =>
+            {
+                // The rivals of the ranked events: other users it has seen, as many as asked for.
+                JsonArray users = new JsonArray();
+                long wanted = Call.Number(call.Json, "num", 0);
+                foreach (JsonObject other in store.Users())
+                    if (users.Count < wanted && Call.Text(other, "devId") != call.DevId)
+                    {
+                        JsonObject rival = FriendOf(other);
+                        rival["score"] = 0;
+                        users.Add(rival);
+                    }
+                return new JsonObject { ["users"] = users };
+            });
+            dispatch.AddCommand("fbSync", call => Keep(store, call.DevId, "facebook", call.Json.DeepClone()));
+            dispatch.AddCommand("uploadFeedback", call => Append(store, call.DevId, "feedback", call.Json.DeepClone()));
+        }
+
+        private static List<JsonObject> Friends(Store store, string devId)
+        {
+            List<JsonObject> friends = new List<JsonObject>();
+            JsonObject me = store.User(devId);
+            string myFb = Call.Text(me, "fbId") ?? "";
+            if (myFb.Length == 0) return friends;
+            foreach (JsonObject other in store.Users())
+            {
+                string fb = Call.Text(other, "fbId") ?? "";
+                if (fb.Length == 0 || Call.Text(other, "devId") == devId) continue;
+                if (Names(me["fbFriends"], fb) || Names(other["fbFriends"], myFb)) friends.Add(other);
+            }
+            return friends;
+        }
+
+        private static bool Names(JsonNode list, string id)
+        {
+            JsonArray ids = list as JsonArray;
+            if (ids != null)
+                foreach (JsonNode n in ids)
+                    if (n != null && n.ToString() == id) return true;
+            return false;
+        }
+
+        /// <summary>A user as src/FriendModel.cs reads a friend, from the data the user sent last.</summary>
+        private static JsonObject FriendOf(JsonObject user)
+        {
+            JsonObject data = user["data"] as JsonObject ?? new JsonObject();
+            JsonObject level = data["levelStatus"] as JsonObject;
+            return new JsonObject
+            {
+                ["id"] = Call.Text(user, "devId"),
+                ["fbId"] = Call.Text(user, "fbId") ?? "",
+                ["fbName"] = Call.Text(data, "fbName") ?? "",
+                ["maxLevel"] = level == null ? 0 : Call.Number(level, "level", 1) - 1,
+                ["isFbFriend"] = (Call.Text(user, "fbId") ?? "").Length > 0,
+            };
+        }
+
+        private static JsonObject Gift(Store store, Call call, string listKey, string recordKey, string type)
+        {
+            JsonArray to = call.Json[listKey] as JsonArray ?? new JsonArray();
+            long now = store.Now(call.DevId);
+            foreach (JsonNode id in to)
+            {
+                if (id == null) continue;
+                Append(store, call.DevId, recordKey, new JsonObject { ["id"] = id.ToString(), ["time"] = now });
+                Append(store, id.ToString(), "inbox", new JsonObject { ["fbid1"] = call.DevId, ["type"] = type, ["time"] = now });
+            }
+            return new JsonObject();
+        }
+
+        private static JsonObject Keep(Store store, string devId, string key, JsonNode value)
+        {
+            if (string.IsNullOrEmpty(devId)) return null;
+            JsonObject user = store.User(devId);
+            user[key] = value == null ? null : value.DeepClone();
+            store.Save(user);
+            return new JsonObject();
+        }
+
+        private static JsonObject Append(Store store, string devId, string key, JsonNode value)
+        {
+            if (string.IsNullOrEmpty(devId)) return null;
+            JsonObject user = store.User(devId);
+            JsonArray list = user[key] as JsonArray ?? new JsonArray();
+            list.Add(value == null ? null : value.DeepClone());
+            user[key] = list;
+            store.Save(user);
+            return new JsonObject();
+        }
+
+        private static JsonArray Copy(JsonNode list)
+        {
+            return list is JsonArray ? (JsonArray)list.DeepClone() : new JsonArray();
+        }
+    }
+}

@@ -52,10 +52,6 @@ public class Launcher : MonoBehaviour
             yield return null;
         }
         GameManager.Instance.GotoMapScene(TrackChangeMapActionType.FreshScene);
-        // The map is shown: its entry events go out as after a loading screen (LoadingScene.ProgressFinished and
-        // LoadingTipsHideFinished), with changeScene true; the activities ask the server for their list on them.
-        HopEnvController.Current.OnLoadingFinishedBeforeAnim(true);
-        HopEnvController.Current.OnLoadingFinished(true);
     }
 
     void OnDestroy()

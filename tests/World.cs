@@ -77,11 +77,44 @@ public abstract class LaunchedGame : System.IDisposable
         World.Launch();
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         LevelEditor.LevelEditorController.testLevelConf = null;
         Player.Reset();
         System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
         System.IO.Directory.Delete(_saveDir, true);
+    }
+}
+
+/// <summary>The game server's stand-in (stubs/GameServer) in this process on a free loopback port, with a state folder
+/// of its own and GAME_HTTP_BASE pointed at it, as host/run.sh starts it beside the host; its log is kept in Log.</summary>
+internal sealed class ServerStandIn : System.IDisposable
+{
+    internal readonly string StateDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-test-" + System.Guid.NewGuid().ToString("N"));
+    internal readonly System.IO.StringWriter Log = new System.IO.StringWriter();
+    private readonly GameServerStandIn.Server _server;
+    private readonly string _dataDir;
+
+    /// <summary>schedule: the server's activity schedule (data/activities.json) in place of the one it ships.</summary>
+    internal ServerStandIn(string schedule = null)
+    {
+        if (schedule != null)
+        {
+            _dataDir = StateDir + "-data";
+            System.IO.Directory.CreateDirectory(_dataDir);
+            foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameServerData")))
+                System.IO.File.Copy(file, System.IO.Path.Combine(_dataDir, System.IO.Path.GetFileName(file)));
+            System.IO.File.WriteAllText(System.IO.Path.Combine(_dataDir, "activities.json"), schedule);
+        }
+        _server = GameServerStandIn.Server.Start(0, StateDir, _dataDir, Log);
+        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", _server.Address);
+    }
+
+    public void Dispose()
+    {
+        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
+        _server.Dispose();
+        System.IO.Directory.Delete(StateDir, true);
+        if (_dataDir != null) System.IO.Directory.Delete(_dataDir, true);
     }
 }

@@ -3,8 +3,8 @@
 // address on itself, /upload/DEVID/NAME, that keeps the file PUT there (state folder, uploads/) and gives it back on
 // GET. A deep link's upload (feedbackId) goes 1 (upload to the address given) → 2 (done) once its file is kept
 // and finished. A local file upload is wanted from the devices listed in data/uploadWanted.json (none ships).
-// exchangeDeepLink: a deep link's award from data/deepLinkAwards.json ({"HASH": ["Diamond.50", …]}; none ships,
-// so an unknown hash, status 1).
+// exchangeDeepLink: a deep link's award (matchington://award?key=KEY) from data/deepLinkAwards.json
+// ({"KEY": ["Diamond.50", …]}); an unknown key is status 1.
 using System.IO;
 using System.Text.Json.Nodes;
 

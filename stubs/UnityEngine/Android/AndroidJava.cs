@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine.AndroidJavaObject and AndroidJavaClass off Android: no Java runs. Objects can be made,
 // a call does nothing and returns the type's default, and a static field of object type reads as a blank Java
 // object (so calls on it return defaults in turn): an Android-only branch finds nothing and goes on.
-// One call answers: the player's activity's getDeepLinkURL (the link the app was opened with) gives the setting
-// GAME_DEEPLINK (the host's --deeplink URL) once, as the intent's link is taken once; then null.
+// One call answers: the player's activity's getDeepLinkURL (the link the app was opened with, as its intent keeps
+// it) gives the setting GAME_DEEPLINK (the host's --deeplink URL); null without it.
 namespace UnityEngine
 {
     public class AndroidJavaObject
@@ -11,15 +11,10 @@ namespace UnityEngine
 
         public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
 
-        static bool s_DeepLinkTaken;
-
         public T Call<T>(string methodName, params object[] args)
         {
-            if (m_ClassName == "com.unity3d.player.UnityPlayer.currentActivity" && methodName == "getDeepLinkURL" && typeof(T) == typeof(string) && !s_DeepLinkTaken)
-            {
-                s_DeepLinkTaken = true;
+            if (m_ClassName == "com.unity3d.player.UnityPlayer.currentActivity" && methodName == "getDeepLinkURL" && typeof(T) == typeof(string))
                 return (T)(object)System.Environment.GetEnvironmentVariable("GAME_DEEPLINK");
-            }
             return Blank<T>(m_ClassName + "." + methodName);
         }
         public void CallStatic(string methodName, params object[] args) { }

@@ -1,0 +1,33 @@
+using System;
+using EngineHost;
+using Xunit;
+
+/// <summary>The award link that the game was opened with (the host's --deeplink, handed over by the Android
+/// activity), exchanged at the game server (the stand-in's deepLinkAwards.json) once the map is up.</summary>
+[Collection("Engine")]
+public class DeepLinkAwardTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = OpenedWith("matchington://award?key=WELCOME50");
+
+    private static ServerStandIn OpenedWith(string link)
+    {
+        Environment.SetEnvironmentVariable("GAME_DEEPLINK", link);
+        return new ServerStandIn();
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+        Environment.SetEnvironmentVariable("GAME_DEEPLINK", null);
+    }
+
+    [Fact]
+    public void TheLinksKeyIsExchangedAtTheServerForItsCoins()
+    {
+        UserModel user = GameManager.Instance.User;
+        for (int i = 0; i < 600 && user.Cash == CommonConfig.initCash; i++) Frames.Run(1);
+        Assert.Contains("\"hash\":\"WELCOME50\"", _server.Log.ToString());
+        Assert.Equal(CommonConfig.initCash + 50, user.Cash);
+    }
+}

@@ -222,6 +222,21 @@ namespace Host
                 "LELevelListPanel", "LELevelSaveForPanel", "LECommonInputPanel", "LEWaitingPanel",
                 "LETakePhotoForGrid", "LELoginAndVersionSelect" })
                 Child(ui, panel, panel);
+            // the panels' buttons, each button<Name> to its OnButton<Name>Click (the config panel's come with its layout)
+            PanelButtons(ui, "LELevelListPanel", "LevelGo", "LevelAll", "Close", "LevelNew", "PullAll", "PushAll", "Help", "Reset", "Push", "Edit", "SaveAs", "SaveFor");
+            PanelButtons(ui, "LELevelSeedPanel", "OK");
+            PanelButtons(ui, "LELevelSaveForPanel", "Refresh", "Close", "OK");
+            PanelButtons(ui, "LECommonInputPanel", "Close", "OK");
+            // the designer's login (its close leaves the editor) and the version choice, each a panel of its own
+            GameObject login = ui.transform.Find("LELoginAndVersionSelect").gameObject;
+            Component loginSelect = Find(login, "LELoginAndVersionSelect");
+            GameObject loginPanel = Child(login, "loginPanel"), versionPanel = Child(login, "versionSelectPanel");
+            Set(loginSelect, "loginPanel", loginPanel);
+            Set(loginSelect, "versionSelectPanel", versionPanel);
+            EditorButton(loginPanel, "buttonLogin", loginSelect, "OnButtonLoginClick");
+            EditorButton(loginPanel, "buttonClose", loginSelect, "OnButtonCloseClick");
+            EditorButton(versionPanel, "buttonRefresh", loginSelect, "OnButtonRefreshClick");
+            EditorButton(versionPanel, "buttonSelect", loginSelect, "OnButtonSelectClick");
             // the alert: its coloured content panel, the message in a scroller, three buttons with their labels
             GameObject alert = Child(ui, "LEAlertPanel", "LEAlertPanel");
             Component alertPanel = Find(alert, "LEAlertPanel");
@@ -314,6 +329,13 @@ namespace Host
             Set(mainUI, "detailsItems", Child(scroller, "detailsItems").transform);
             EditorButton(content, "detailsButtonHandle", mainUI, "OnDetailsButtonHandleClick");
             return mainUI;
+        }
+
+        // The panel's buttons (under it), each button<Name> wired to the panel's OnButton<Name>Click.
+        private static void PanelButtons(GameObject ui, string panel, params string[] names)
+        {
+            GameObject panelObject = ui.transform.Find(panel).gameObject;
+            foreach (string name in names) EditorButton(panelObject, "button" + name, Find(panelObject, panel), "OnButton" + name + "Click");
         }
 
         // A button under parent wired to the handler's method.

@@ -72,7 +72,7 @@ namespace EngineHost
             catch (TargetInvocationException) { return null; }
         }
 
-        /// <summary>The active objects as an indented tree, with their components and shown texts, one object a line.</summary>
+        /// <summary>The active objects as an indented tree, with their components (a Toggle's state) and shown texts, one object a line.</summary>
         public static string Describe()
         {
             StringBuilder sb = new StringBuilder();
@@ -95,6 +95,8 @@ namespace EngineHost
                 sb.Append(c.GetType().Name);
                 Behaviour b = c as Behaviour;
                 if (b != null && !b.enabled) sb.Append("(disabled)");
+                UnityEngine.UI.Toggle toggle = c as UnityEngine.UI.Toggle;
+                if (toggle != null) sb.Append(toggle.isOn ? "(on)" : "(off)");
                 string text = TextOf(c);
                 if (!string.IsNullOrEmpty(text)) texts.Add(c.GetType().Name + ".text=\"" + text.Replace("\n", "\\n") + "\"");
             }

@@ -139,17 +139,16 @@ public class iTween : MonoBehaviour
         }
     }
 
-    // The quadratic eases are the DOTween stand-in's.
     internal static float Ease(EaseType ease, float t)
     {
         switch (ease)
         {
             case EaseType.easeInQuad:
-                return DG.Tweening.Tween.Eased(DG.Tweening.Ease.InQuad, t);
+                return t * t;
             case EaseType.easeOutQuad:
-                return DG.Tweening.Tween.Eased(DG.Tweening.Ease.OutQuad, t);
+                return -t * (t - 2f);
             case EaseType.easeInOutQuad:
-                return DG.Tweening.Tween.Eased(DG.Tweening.Ease.InOutQuad, t);
+                return t < 0.5f ? 2f * t * t : -1f + (4f - 2f * t) * t;
             case EaseType.easeOutExpo:
                 return t >= 1f ? 1f : 1f - Mathf.Pow(2f, -10f * t);
             default:

@@ -97,7 +97,6 @@ public class ItemModel
     }
 
     public int lastHp { get { return _lastHp; } }
-    public int maxHp { get { return _maxHp; } }
 
     public bool isDead
     {
@@ -113,16 +112,11 @@ public class ItemModel
     public LevelSkinType levelSkinType { get { return _levelSkinType; } }
 
     public bool isSteady { get { return _isSteady; } }
-    public bool isExitable { get { return _isExitable; } }
     public bool isMatchElement { get { return _isMatchElement; } }
-    public bool isSideElimByPoint { get { return _isSideElimByPoint; } }
     public bool isElimOnUpDead { get { return _isElimOnUpDead; } }
-    public bool isElimBySideElimUp { get { return _isElimBySideElimUp; } }
     public bool isElimByMatchElimDown { get { return _isElimByMatchElimDown; } }
-    public bool isElimBySideElimDown { get { return _isElimBySideElimDown; } }
     public bool isCoverColor { get { return _isCoverColor; } }
     public bool isBlockStripedBomb { get { return _isBlockStripedBomb; } }
-    public bool isBlockConveyor { get { return _isBlockConveyor; } }
     public bool isPassElim { get { return _isPassElim; } }
     public bool isReverse { get { return _isReverse; } }
     public bool isSupportMoveToLawnmower { get { return _isSupportMoveToLawnmower; } }

@@ -274,11 +274,6 @@ public class Tracker : MTTracker
         Track("DuckPanel", values);
     }
 
-    public void TrackEasterPanel(params object[] values)
-    {
-        Track("EasterPanel", values);
-    }
-
     public void TrackEasterSalPreOpen(params object[] values)
     {
         Track("EasterSalPreOpen", values);
@@ -362,16 +357,6 @@ public class Tracker : MTTracker
     public void TrackGetDuckRewards(params object[] values)
     {
         Track("GetDuckRewards", values);
-    }
-
-    public void TrackGetEasterEgg(params object[] values)
-    {
-        Track("GetEasterEgg", values);
-    }
-
-    public void TrackGetEasterRewards(params object[] values)
-    {
-        Track("GetEasterRewards", values);
     }
 
     public void TrackGetEnergy(params object[] values)
@@ -689,11 +674,6 @@ public class Tracker : MTTracker
         Track("NotifySetting", values);
     }
 
-    public void TrackOpenEaster(params object[] values)
-    {
-        Track("OpenEaster", values);
-    }
-
     public void TrackOpenHalloween(params object[] values)
     {
         Track("OpenHalloween", values);
@@ -777,11 +757,6 @@ public class Tracker : MTTracker
     public void TrackPayFailed(params object[] values)
     {
         Track("PayFailed", values);
-    }
-
-    public void TrackPiggyBankPanel(params object[] values)
-    {
-        Track("PiggyBankPanel", values);
     }
 
     public void TrackPiggyBankPanel2(params object[] values)

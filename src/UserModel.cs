@@ -785,11 +785,6 @@ public class UserModel
         }
     }
 
-    public bool IsNoticeSkin(string objId)
-    {
-        return _noticeSkins.Contains(objId);
-    }
-
     /// <summary>
     /// A made-up player to visit: a copy of owner's map with the skin of fakeSkinKey shown.
     /// </summary>

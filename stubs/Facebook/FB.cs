@@ -1,7 +1,6 @@
 // Stands in for the Facebook SDK for Unity (Facebook.Unity): FB.Init, IsInitialized, IsLoggedIn,
 // LogInWithReadPermissions, LogOut and API. Nothing leaves this machine: a login from the game ends
-// cancelled and not logged in, a Graph API call ends with a network error. Only a test's own call
-// (FacebookTestLogin.LogIn) logs a user in.
+// cancelled and not logged in, a Graph API call ends with a network error.
 using System;
 using System.Collections.Generic;
 
@@ -60,34 +59,15 @@ namespace Facebook.Unity
         }
     }
 
-    // What only a test may do: log a user in, as a finished Facebook login would.
-    internal static class FacebookTestLogin
-    {
-        internal static void LogIn(string userId, IEnumerable<string> permissions)
-        {
-            AccessToken.CurrentAccessToken = new AccessToken("token-" + userId, userId, DateTime.UtcNow.AddDays(60), permissions);
-        }
-    }
-
     public class AccessToken
     {
-        internal AccessToken(string tokenString, string userId, DateTime expirationTime, IEnumerable<string> permissions)
+        AccessToken()
         {
-            TokenString = tokenString;
-            UserId = userId;
-            ExpirationTime = expirationTime;
-            Permissions = permissions ?? new string[0];
         }
 
         public static AccessToken CurrentAccessToken { get; internal set; }
 
-        public string TokenString { get; private set; }
-
         public string UserId { get; private set; }
-
-        public DateTime ExpirationTime { get; private set; }
-
-        public IEnumerable<string> Permissions { get; private set; }
     }
 
     public interface IResult

@@ -1,15 +1,11 @@
 // Stands in for AppLovin MAX's Android bridge (MaxSdkAndroid): no ad network is reachable, so a
-// rewarded ad never loads (its load ends in the load-failed event) unless a test's own call marks
-// one loaded (MaxSdkTestAds.LoadRewarded); showing an ad that is not loaded ends in the
+// rewarded ad never loads (its load ends in the load-failed event); showing one ends in the
 // failed-to-display event.
-using System.Collections.Generic;
-
 public class MaxSdkAndroid : MaxSdkBase
 {
     // The network's "no fill" error code.
     const int NoFill = 204;
 
-    internal static readonly HashSet<string> ReadyRewarded = new HashSet<string>();
     internal static bool HasUserConsent;
     internal static string UserId;
     internal static string SdkKey;
@@ -38,39 +34,16 @@ public class MaxSdkAndroid : MaxSdkBase
 
     public static bool IsRewardedAdReady(string adUnitIdentifier)
     {
-        return ReadyRewarded.Contains(adUnitIdentifier);
+        return false;
     }
 
     public static void LoadRewardedAd(string adUnitIdentifier)
     {
-        if (ReadyRewarded.Contains(adUnitIdentifier))
-        {
-            MaxSdkCallbacks.RewardedAdLoaded(adUnitIdentifier);
-        }
-        else
-        {
-            MaxSdkCallbacks.RewardedAdLoadFailed(adUnitIdentifier, NoFill);
-        }
+        MaxSdkCallbacks.RewardedAdLoadFailed(adUnitIdentifier, NoFill);
     }
 
     public static void ShowRewardedAd(string adUnitIdentifier)
     {
-        if (ReadyRewarded.Remove(adUnitIdentifier))
-        {
-            MaxSdkCallbacks.RewardedAdShown(adUnitIdentifier, new Reward { Label = "reward", Amount = 1 });
-        }
-        else
-        {
-            MaxSdkCallbacks.RewardedAdFailedToDisplay(adUnitIdentifier, NoFill);
-        }
-    }
-}
-
-// What only a test may do: have an ad network fill a rewarded ad unit.
-internal static class MaxSdkTestAds
-{
-    internal static void LoadRewarded(string adUnitIdentifier)
-    {
-        MaxSdkAndroid.ReadyRewarded.Add(adUnitIdentifier);
+        MaxSdkCallbacks.RewardedAdFailedToDisplay(adUnitIdentifier, NoFill);
     }
 }

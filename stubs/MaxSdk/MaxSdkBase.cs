@@ -16,7 +16,5 @@ public class MaxSdkBase
 
     public class Reward
     {
-        public string Label;
-        public int Amount;
     }
 }

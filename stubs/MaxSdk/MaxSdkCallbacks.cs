@@ -29,35 +29,11 @@ public static class MaxSdkCallbacks
         }
     }
 
-    internal static void RewardedAdLoaded(string adUnitId)
-    {
-        if (OnRewardedAdLoadedEvent != null)
-        {
-            OnRewardedAdLoadedEvent(adUnitId);
-        }
-    }
-
     internal static void RewardedAdLoadFailed(string adUnitId, int errorCode)
     {
         if (OnRewardedAdLoadFailedEvent != null)
         {
             OnRewardedAdLoadFailedEvent(adUnitId, errorCode);
-        }
-    }
-
-    internal static void RewardedAdShown(string adUnitId, MaxSdkBase.Reward reward)
-    {
-        if (OnRewardedAdDisplayedEvent != null)
-        {
-            OnRewardedAdDisplayedEvent(adUnitId);
-        }
-        if (OnRewardedAdReceivedRewardEvent != null)
-        {
-            OnRewardedAdReceivedRewardEvent(adUnitId, reward);
-        }
-        if (OnRewardedAdHiddenEvent != null)
-        {
-            OnRewardedAdHiddenEvent(adUnitId);
         }
     }
 

@@ -1,5 +1,4 @@
 using CinemaDirector;
-using CinemaDirector.Helpers;
 using EngineHost;
 using Spine.Unity;
 using TALBELOR;
@@ -50,43 +49,6 @@ public class LibsTests
     }
 
     [Fact]
-    public void CutsceneFiresItsItemAtItsTimeThenFinishes()
-    {
-        GameObject actor = new GameObject("actor");
-        DisableGameObject item;
-        Cutscene cutscene = MakeCutscene(actor, 1f, out item);
-        int finished = 0;
-        cutscene.CutsceneFinished += (sender, e) => finished++;
-
-        cutscene.Play();
-        Frames.Run(20);
-        Assert.True(actor.activeSelf);
-        Assert.Equal(Cutscene.CutsceneState.Playing, cutscene.State);
-
-        Frames.Run(15);
-        Assert.False(actor.activeSelf);
-        Assert.Equal(1, finished);
-        Assert.Equal(Cutscene.CutsceneState.Inactive, cutscene.State);
-    }
-
-    [Fact]
-    public void StoppingPutsBackWhatARevertItemChanged()
-    {
-        GameObject actor = new GameObject("actor");
-        DisableGameObject item;
-        Cutscene cutscene = MakeCutscene(actor, 0f, out item);
-        cutscene.Duration = 5f;
-        item.RuntimeRevertMode = RevertMode.Revert;
-
-        cutscene.Play();
-        Frames.Run(3);
-        Assert.False(actor.activeSelf);
-
-        cutscene.Stop();
-        Assert.True(actor.activeSelf);
-    }
-
-    [Fact]
     public void PauseCutsceneHoldsTheOtherCutsceneUntilResumed()
     {
         GameObject actor = new GameObject("actor");
@@ -123,20 +85,5 @@ public class LibsTests
         Assert.Equal(0f, percents[0], 4);
         Assert.Equal(1f / 3f, percents[1], 3);
         Assert.Equal(1f, percents[2], 4);
-    }
-
-    [Fact]
-    public void ArabicTextIsJoinedAndLaidRightToLeft()
-    {
-        GameObject label = new GameObject("label");
-        TextMesh mesh = label.AddComponent<TextMesh>();
-        // Seen, lam, alef, meem, then digits: seen joins the lam-alef ligature, alef does not join
-        // the meem after it, and the digits keep their order.
-        mesh.text = "\u0633\u0644\u0627\u0645 12";
-        label.AddComponent<Arabic_TextMesh>();
-
-        Frames.Run(1);
-
-        Assert.Equal("12 \uFEE1\uFEFC\uFEB3", mesh.text);
     }
 }

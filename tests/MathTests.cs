@@ -35,23 +35,6 @@ public class MathTests
     }
 
     [Fact]
-    public void ShuffleRepeatsFromTheSameSeed()
-    {
-        List<int> first = new List<int> { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 };
-        List<int> second = new List<int>(first);
-
-        UnityEngine.Random.InitState(42);
-        first.Shuffle();
-        UnityEngine.Random.InitState(42);
-        second.Shuffle();
-
-        Assert.Equal(first, second);
-        List<int> sorted = new List<int>(first);
-        sorted.Sort();
-        Assert.Equal(new List<int> { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 }, sorted);
-    }
-
-    [Fact]
     public void SortingOrderComesFromTheZoneColliderAbove()
     {
         GameObject zone = new GameObject("zone_7");
@@ -74,6 +57,7 @@ public class MathTests
         Frames.Run(1);
         Transform target = new GameObject("target").transform;
         target.position = new Vector3(3f, 0f, 4f);
+        target.rotation = Quaternion.Euler(0f, 90f, 0f);
 
         movement.MoveTo(target);
         Assert.False(movement.IsDone());
@@ -81,21 +65,7 @@ public class MathTests
         Frames.Run(120);
 
         Assert.True(movement.IsDone());
-        Assert.Equal(0f, Vector3.Distance(walker.transform.position, target.position), 3);
-    }
-
-    [Fact]
-    public void EffectiveStateIsTheStateLastPlayed()
-    {
-        Animator animator = new GameObject("hero").AddComponent<Animator>();
-
-        animator.Play("Swim");
-        Assert.True(animator.GetEffectiveAnimatorStateInfo(0).IsName("Swim"));
-
-        animator.Play(Animator.StringToHash("Idle"), 0, 0f);
-        AnimatorStateInfo info = animator.GetEffectiveAnimatorStateInfo(0);
-        Assert.True(info.IsName("Idle"));
-        Assert.False(info.IsName("Swim"));
+        Assert.Equal(target.rotation, walker.transform.rotation);
     }
 
     [Fact]

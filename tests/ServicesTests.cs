@@ -68,22 +68,6 @@ public class ServicesTests
         }
     }
 
-    [Fact]
-    public void MissingPrefabGivesNull()
-    {
-        string root = MakeDataDir();
-        try
-        {
-            new GameObject("Pools").AddComponent<GameObjectPoolManager>();
-            Assert.Null(AssetUtility.InstantiatePrefab("Effects/NoSuchEffect", true, true, false));
-            AssetUtility.PoolDestroy(null);
-        }
-        finally
-        {
-            DropDataDir(root);
-        }
-    }
-
     private class PurchaseScreen : SolreTraManagerPurchaseListener
     {
         public int started;

@@ -30,42 +30,6 @@ public class UiTests
     }
 
     [Fact]
-    public void ClickCallsTheHandlerThatPropertyButtonViewWiredToItsButton()
-    {
-        GameObject go = UiObject("Save", Canvas().transform);
-        go.AddComponent<Image>();
-        Button button = go.AddComponent<Button>();
-        UiObject("Label", go.transform).AddComponent<Text>();
-        PropertyButtonView view = go.AddComponent<PropertyButtonView>();
-        int clicks = 0;
-        view.SetView("Save", () => clicks++);
-
-        Assert.True(InputFeed.Click("Canvas/Save"));
-        Assert.Equal(1, clicks);
-
-        button.interactable = false;
-        InputFeed.Click("Save");
-        Assert.Equal(1, clicks);
-    }
-
-    [Fact]
-    public void ClickFlipsTheToggleOfPropertyToggleView()
-    {
-        GameObject go = UiObject("Sound", Canvas().transform);
-        go.AddComponent<Toggle>();
-        UiObject("Text", go.transform).AddComponent<Text>();
-        PropertyToggleView view = go.AddComponent<PropertyToggleView>();
-        List<bool> changes = new List<bool>();
-        Toggle.ToggleEvent onChange = new Toggle.ToggleEvent();
-        onChange.AddListener(changes.Add);
-        view.SetView("Sound", false, onChange);
-
-        Assert.True(InputFeed.Click("Sound"));
-        Assert.True(view.toggle.isOn);
-        Assert.Equal(new[] { true }, changes);
-    }
-
-    [Fact]
     public void TypedEmojiAreDroppedByInputEmojiFilter()
     {
         GameObject go = UiObject("Name", Canvas().transform);

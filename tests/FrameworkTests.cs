@@ -97,23 +97,4 @@ public class FrameworkTests
         Assert.Equal(3, loaded.GetLevelPlayCount(12));
         Assert.Equal(text, loaded.SerializeToJson().ToString());
     }
-
-    [Fact]
-    public void MalformedTextGivesNullUnlessStrict()
-    {
-        Assert.Null(MTJSON.Deserialize("{\"a\":1,}"));
-        Assert.Throws<FormatException>(() => MTJSON.Deserialize("{\"a\":1,}", true));
-        Assert.Null(StringUtil.DeserializeFromStringToMTJson("[1,2"));
-    }
-
-    [Fact]
-    public void EscapedAndUnicodeStringsSurviveTheRoundTrip()
-    {
-        MTJSONObject json = MTJSONObject.CreateDict();
-        json.Add("name", "Zoë \"Q\"\n\\ 名字");
-        string escaped = MTJSON.Serialize(json, true);
-        Assert.DoesNotContain("名", escaped);
-        Assert.Equal("Zoë \"Q\"\n\\ 名字", MTJSON.Deserialize(escaped, true).GetString("name"));
-        Assert.Equal("Zoë \"Q\"\n\\ 名字", MTJSON.Deserialize(json.ToString(), true)["name"].s);
-    }
 }

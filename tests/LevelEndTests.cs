@@ -2,8 +2,9 @@ using EngineHost;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The end of a level as the player reaches it: level 1 of the data (three moves, three reds)
-/// won or lost through LevelController's end steps, its popups and the way back to the map.</summary>
+/// <summary>Level 1 of the data (three moves, three reds) as the player reaches it: from the map's play
+/// button through the start box and the loading screen, won or lost through LevelController's end steps,
+/// its popups and the way back to the map.</summary>
 [Collection("Engine")]
 public class LevelEndTests : LaunchedGame
 {
@@ -40,7 +41,13 @@ public class LevelEndTests : LaunchedGame
         LevelController level = PlayLevelOne();
         Assert.Equal(energy - 1, GameManager.Instance.User.EnergyStatus.Energy);
 
-        for (int move = 0; move < 3; move++) Swap(level, false);
+        // each swap that matches spends a move
+        int moves = level.level.moves;
+        for (int move = 0; move < 3; move++)
+        {
+            Swap(level, false);
+            Assert.Equal(moves - move - 1, level.level.moves);
+        }
         for (int i = 0; i < 300 && Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
         Assert.Equal(LevelPlayStep.Ended, level.PlayStep);
 
@@ -56,13 +63,16 @@ public class LevelEndTests : LaunchedGame
         Assert.Equal(energy - 1, GameManager.Instance.User.EnergyStatus.Energy);
     }
 
-    // The map's play button, the start box's play, then the level until it takes a swap.
+    // The map's play button, the start box's play, the loading screen, then the level until it takes a swap.
     static LevelController PlayLevelOne()
     {
         Object.FindObjectOfType<MapUINormal>().OnPlayClick();
         Frames.Run(120);
         Object.FindObjectOfType<LevelStart>().OnPlay();
+        Assert.True(LoadingTips.Instance.isLoading);
         for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        Assert.Equal("LevelScene", Scenes.ActiveName);
+        Assert.False(LoadingTips.Instance.isLoading);
         LevelController level = LevelController.Current;
         for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
         Assert.Equal(1, level.level.id);

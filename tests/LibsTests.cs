@@ -5,7 +5,7 @@ using TALBELOR;
 using UnityEngine;
 using Xunit;
 
-// The outside libraries' stand-ins (Spine, Cinema Director, tweens, data), through the first commit's code.
+// The map's animations, cutscenes and paths (Spine, Cinema Director), through the first commit's code.
 [Collection("Engine")]
 public class LibsTests
 {

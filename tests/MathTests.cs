@@ -13,7 +13,7 @@ using UnityEngine.UI;
 using UnMatch;
 using Xunit;
 
-// The engine's math, random, curve, texture, animation, physics, navigation and network stand-ins, through the
+// The engine's math, curve, texture, physics, navigation and network stand-ins, through the
 // first commit's code.
 [Collection("Engine")]
 public class MathTests

@@ -42,12 +42,16 @@ public class ServicesTests
     }
 
     [Fact]
-    public void PooledObjectIsReusedAfterPoolDestroy()
+    public void PooledObjectIsReusedAfterPoolDestroyAndAPooledMapIsTheCurrentOne()
     {
-        string root = MakeDataDir("Effects/Particle/Gold/Gold_arrived");
+        string root = MakeDataDir("Effects/Particle/Gold/Gold_arrived", "Map/HopEnv=MapManager");
         try
         {
             new GameObject("Pools").AddComponent<GameObjectPoolManager>();
+            // The pool's template copy must not take MapManager.Current from the map in use.
+            GameObject map = AssetUtility.InstantiatePrefab("Map/HopEnv", true, true, true);
+            Assert.Same(map.GetComponent<MapManager>(), MapManager.Current);
+
             GameObject first = AssetUtility.InstantiatePrefab("Effects/Particle/Gold/Gold_arrived", true, true, true);
             Assert.NotNull(first);
 

@@ -19,6 +19,7 @@ public class StartTests
             Assert.True(GameManager.Instance.NewInstallUser);
             Assert.Equal(1, GameManager.Instance.User.LevelStatus.Level);
             string devId = GameManager.Instance.User.devId;
+            int cash = GameManager.Instance.User.Cash;
             Player.Quit();
             Assert.True(File.Exists(Path.Combine(saveDir, "user.db")));
 
@@ -26,6 +27,8 @@ public class StartTests
             Assert.Equal("MapScene", Scenes.ActiveName);
             Assert.False(GameManager.Instance.NewInstallUser);
             Assert.Equal(devId, GameManager.Instance.User.devId);
+            Assert.Equal(cash, GameManager.Instance.User.Cash);
+            Assert.Equal(1, GameManager.Instance.User.LevelStatus.Level);
         }
         finally
         {

@@ -8,7 +8,7 @@ using UnityEngine;
 /// a place (map, level) are filled when that scene loads; a path asked for without a config gets
 /// a pool on first use. Pools of a place that is left are emptied, Global ones are kept.
 /// </summary>
-public partial class GameObjectPoolManager : MonoBehaviour
+public class GameObjectPoolManager : MonoBehaviour
 {
     [Serializable]
     public class PoolObjConfig
@@ -101,8 +101,19 @@ public partial class GameObjectPoolManager : MonoBehaviour
         }
     }
 
-    /// <summary>Adds one pool config a map object (GameObjectPoolManager.Map.cs).</summary>
-    partial void AddMapObjectConfigs(List<PoolObjConfig> configs);
+    /// <summary>Adds one pool config a map object, from MapObjectConfig.</summary>
+    void AddMapObjectConfigs(List<PoolObjConfig> configs)
+    {
+        if (MapObjectConfig.Current == null)
+        {
+            return;
+        }
+        foreach (PoolObjConfig conf in MapObjectConfig.Current.GetObjectPoolObjConfigs())
+        {
+            conf.place = PoolPlace.Map;
+            configs.Add(conf);
+        }
+    }
 
     /// <summary>The configs of exactly that place (Global configs are not included).</summary>
     protected PoolObjConfig[] GetConfig(PoolPlace place)

@@ -8,7 +8,7 @@ using UnityEngine;
 /// the clip TYPE_VALUE (e.g. Piano_Click). Music plays on one looping source and follows the
 /// user's music switch; sounds play only while the user's sound switch is on.
 /// </summary>
-public partial class SoundManager : MonoBehaviour
+public class SoundManager : MonoBehaviour
 {
     public const string SOUND_FOLDER = "Sounds/";
     public const string MAP_BGM_PREFIX = "MapBGM_";
@@ -793,5 +793,10 @@ public partial class SoundManager : MonoBehaviour
     public void YouDidIt()
     {
         PlaySound("YouDidIt");
+    }
+
+    public void PlayTapOnElementSound(ElementType type)
+    {
+        PlaySound("TapOn_" + type);
     }
 }

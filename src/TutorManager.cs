@@ -15,7 +15,7 @@ using UnityEngine.UI;
 /// object "obj" of the screens registered with Register: a TutorialedObj there is told when
 /// the step begins and ends.
 /// </summary>
-public partial class TutorManager : Singleton<TutorManager>
+public class TutorManager : Singleton<TutorManager>
 {
     public const string CONFIG_NAME = "tutoConf";
     public const string TUTOR_STEP_PREFAB = "Tutor/TutorStep";
@@ -302,5 +302,34 @@ public partial class TutorManager : Singleton<TutorManager>
         }
         message = missing.Count == 0 ? "tutor images OK" : "missing tutor images: " + string.Join(", ", missing.ToArray());
         return missing.Count == 0;
+    }
+
+    // The board checks: while a step lists cells, only those may be used.
+    public bool IsAllowMove(CellModel cell)
+    {
+        return _current == null || (cell != null && IsStepCell(cell.row, cell.col));
+    }
+
+    public bool CheckCellClickable(List<CellModel> cells)
+    {
+        if (_current == null)
+        {
+            return true;
+        }
+        foreach (CellModel cell in cells)
+        {
+            if (IsStepCell(cell.row, cell.col))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>Whether the shown step highlights cell.</summary>
+    public bool CheckCellHighlight(CellModel cell)
+    {
+        Step step = CurrentStep();
+        return step != null && cell != null && step.cells.Count > 0 && IsStepCell(cell.row, cell.col);
     }
 }

@@ -51,6 +51,14 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
     /// Resolves through the UIManager cache on every access rather than keeping a static field. The
     /// result is null until Awake has registered an instance.
     /// </summary>
+    public static PopupPanelManager Current
+    {
+        get
+        {
+            return QuabeRex.Singleton<UIManager>.Instance.GetCacheGameObject<PopupPanelManager>();
+        }
+    }
+
     private PopupPanelAutoShowHelper _autoShowHelper;
 
     /// <summary>
@@ -65,14 +73,6 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
                 _autoShowHelper = new PopupPanelAutoShowHelper();
             }
             return _autoShowHelper;
-        }
-    }
-
-    public static PopupPanelManager Current
-    {
-        get
-        {
-            return QuabeRex.Singleton<UIManager>.Instance.GetCacheGameObject<PopupPanelManager>();
         }
     }
 

@@ -40,8 +40,7 @@ namespace Host
             // which LoadingScene fills for each scene (not found there otherwise).
             GameObject global = Root("Global", "HopVideoAds", "HopHelpshift");
             GameObject pools = Child(global, "Pools");
-            if (TypeNamed("HopPoolsManager") != null) Add(pools, "HopPoolsManager");
-            else Add(pools, "GameObjectPoolManager");
+            Add(pools, "HopPoolsManager");
         }
 
         // The script that loads the scene GameManager goes to behind the loading screen.

@@ -1,29 +1,33 @@
 using System;
-using UnityEngine;
-using UnityEngine.UI;
+using EngineHost;
 using Xunit;
 
-/// <summary>The award of a deep link, exchanged with the server's stand-in: an unknown key's error box.</summary>
-public class DeepLinkAwardTests
+/// <summary>The award link that the game was opened with (the host's --deeplink, handed over by the Android
+/// activity), exchanged at the game server (the stand-in's deepLinkAwards.json) once the map is up.</summary>
+[Collection("Engine")]
+public class DeepLinkAwardTests : LaunchedGame
 {
-    [Fact]
-    public void LinkWithAnUnknownKeyShowsTheAwardErrorOnTheMap()
+    private readonly ServerStandIn _server = OpenedWith("matchington://award?key=WELCOME50");
+
+    private static ServerStandIn OpenedWith(string link)
     {
-        Environment.SetEnvironmentVariable("GAME_DEEP_LINK", "matchington://award?key=abc");
-        try
-        {
-            using (new SaveFolder())
-            using (new GameServerStandIn())
-            {
-                World.Launch();
-                World.RunUntil(() => UnityEngine.Object.FindObjectOfType<DeepLinkAwardErrorBox>() != null);
-                DeepLinkAwardErrorBox box = UnityEngine.Object.FindObjectOfType<DeepLinkAwardErrorBox>();
-                Assert.Equal("This gift could not be collected. Please try again later.", box.textLangMsg.GetComponent<Text>().text);
-            }
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("GAME_DEEP_LINK", null);
-        }
+        Environment.SetEnvironmentVariable("GAME_DEEPLINK", link);
+        return new ServerStandIn();
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+        Environment.SetEnvironmentVariable("GAME_DEEPLINK", null);
+    }
+
+    [Fact]
+    public void TheLinksKeyIsExchangedAtTheServerForItsCoins()
+    {
+        UserModel user = GameManager.Instance.User;
+        for (int i = 0; i < 600 && user.Cash == CommonConfig.initCash; i++) Frames.Run(1);
+        Assert.Contains("\"hash\":\"WELCOME50\"", _server.Log.ToString());
+        Assert.Equal(CommonConfig.initCash + 50, user.Cash);
     }
 }

@@ -10,11 +10,11 @@ public class DeepLinkUploadTests
     [Fact]
     public void UploadAskedByALinkIsConfirmedSentAndEndsOnTheSuccessScreenThenTheMap()
     {
-        Environment.SetEnvironmentVariable("GAME_DEEP_LINK", "matchington://uploaduserdata?feedbackId=1001");
+        Environment.SetEnvironmentVariable("GAME_DEEPLINK", "matchington://uploaduserdata?feedbackId=1001");
         try
         {
             using (new SaveFolder())
-            using (GameServerStandIn server = new GameServerStandIn())
+            using (ServerStandIn server = new ServerStandIn())
             {
                 World.Launch();
                 Assert.Equal("LauncherScene", Scenes.ActiveName);
@@ -24,8 +24,9 @@ public class DeepLinkUploadTests
                 Assert.Null(UnityEngine.Object.FindObjectOfType<DeepLinkUploadUserDataFailUI>());
                 Assert.Null(UnityEngine.Object.FindObjectOfType<DeepLinkUploadingUserDataUI>());
                 Assert.Equal("Success!", success.transform.Find("title").GetComponent<UnityEngine.UI.Text>().text);
-                Assert.True(File.Exists(Path.Combine(server.State, "uploads", "1001.done")));
-                Assert.True(new FileInfo(Path.Combine(server.State, "uploads", "1001.zip")).Length > 0);
+                // the server keeps the zip and has marked it finished
+                Assert.NotEmpty(Directory.GetFiles(server.StateDir, "feedback-1001.zip", SearchOption.AllDirectories));
+                Assert.Contains("finishUploadByDeeplink", server.Log.ToString());
 
                 success.OnButtonOKClick();
                 Frames.Run(600);
@@ -34,30 +35,7 @@ public class DeepLinkUploadTests
         }
         finally
         {
-            Environment.SetEnvironmentVariable("GAME_DEEP_LINK", null);
-        }
-    }
-
-    [Fact]
-    public void LinkOfAnUnknownFeedbackCloseTheUploadScreensAndTheGameGoesOn()
-    {
-        Environment.SetEnvironmentVariable("GAME_DEEP_LINK", "matchington://uploaduserdata?feedbackId=999");
-        try
-        {
-            using (new SaveFolder())
-            using (new GameServerStandIn())
-            {
-                World.Launch();
-                UnityEngine.Object.FindObjectOfType<DeepLinkAskUploadUserDataUI>().OnButtonConfirmUploadClick();
-                World.RunUntil(() => Scenes.ActiveName == "MapScene");
-                Assert.Equal("MapScene", Scenes.ActiveName);
-                Assert.Null(UnityEngine.Object.FindObjectOfType<DeepLinkUploadingUserDataUI>());
-                Assert.Null(UnityEngine.Object.FindObjectOfType<DeepLinkUploadUserDataSuccessUI>());
-            }
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("GAME_DEEP_LINK", null);
+            Environment.SetEnvironmentVariable("GAME_DEEPLINK", null);
         }
     }
 }

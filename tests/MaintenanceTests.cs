@@ -11,9 +11,9 @@ public class MaintenanceTests
     public void StopNoticeOfTheServerIsShownAtTheNextLaunchAndClearedWhenTheServerHasNone()
     {
         using (new SaveFolder())
-        using (GameServerStandIn server = new GameServerStandIn())
+        using (ServerStandIn server = new ServerStandIn())
         {
-            File.WriteAllText(Path.Combine(server.Data, "emergencyStop.json"), "[{\"text\": \"Back at noon.\", \"stopVersions\": \"1.0.0\"}]");
+            File.WriteAllText(Path.Combine(server.DataDir, "emergencyStop.json"), "{\"emergencyStopInfo\": [{\"text\": \"Back at noon.\", \"stopVersions\": \"1.0.0\"}]}");
             World.Launch();
             Assert.Equal("MapScene", Scenes.ActiveName);
             Assert.NotNull(MaintenanceBox.Current);
@@ -25,7 +25,7 @@ public class MaintenanceTests
             Assert.Equal("Back at noon.", MaintenanceBox.Current.initStateView.transform.Find("Description").GetComponent<Text>().text);
             Player.Quit();
 
-            File.WriteAllText(Path.Combine(server.Data, "emergencyStop.json"), "[]");
+            File.WriteAllText(Path.Combine(server.DataDir, "emergencyStop.json"), "{\"emergencyStopInfo\": []}");
             World.Launch();
             Assert.Null(MaintenanceBox.Current);
             Player.Quit();

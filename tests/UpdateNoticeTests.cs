@@ -10,9 +10,9 @@ public class UpdateNoticeTests
     public void NewerDataVersionOnTheServerShowsTheUpdateNoticeWhoseCloseOpensTheStore()
     {
         using (new SaveFolder())
-        using (GameServerStandIn server = new GameServerStandIn())
+        using (ServerStandIn server = new ServerStandIn())
         {
-            File.WriteAllText(Path.Combine(server.Data, "versions.json"), "{\"configVersion\": 0, \"dataVersion\": 99}");
+            File.WriteAllText(Path.Combine(server.DataDir, "versions.json"), "{\"configVersion\": 0, \"dataVersion\": 99}");
             World.Launch();
             Player.Pause(true);
             Player.Pause(false);

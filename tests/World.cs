@@ -96,7 +96,7 @@ public abstract class LaunchedGame : System.IDisposable
         World.Launch();
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         LevelEditor.LevelEditorController.testLevelConf = null;
         World.Fresh();
@@ -161,38 +161,34 @@ internal sealed class LocalServer : System.IDisposable
     }
 }
 
-/// <summary>The game server's stand-in (stubs/GameServer, built with the solution) as host/run.sh starts it: its own
-/// process on a loopback port with a copy of its data folder that the test may change (Data) and a state folder;
-/// GAME_HTTP_BASE points at it until disposed.</summary>
-internal sealed class GameServerStandIn : System.IDisposable
+/// <summary>The game server's stand-in (stubs/GameServer) in this process on a free loopback port, with a state folder
+/// of its own and GAME_HTTP_BASE pointed at it, as host/run.sh starts it beside the host; its log is kept in Log.</summary>
+internal sealed class ServerStandIn : System.IDisposable
 {
-    internal readonly string Data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-data-" + System.Guid.NewGuid().ToString("N"));
-    internal readonly string State = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-state-" + System.Guid.NewGuid().ToString("N"));
-    private readonly System.Diagnostics.Process _process;
+    internal readonly string StateDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-test-" + System.Guid.NewGuid().ToString("N"));
+    internal readonly System.IO.StringWriter Log = new System.IO.StringWriter();
+    private readonly GameServerStandIn.Server _server;
 
-    internal GameServerStandIn()
+    /// <summary>Its data folder: a copy of the one it ships, which a test may change between requests.</summary>
+    internal readonly string DataDir;
+
+    /// <summary>schedule: the server's activity schedule (data/activities.json) in place of the one it ships.</summary>
+    internal ServerStandIn(string schedule = null)
     {
-        string root = System.IO.Path.GetDirectoryName(System.IO.Path.GetDirectoryName(UnityEngine.Application.streamingAssetsPath));
-        string server = System.IO.Path.Combine(root, "stubs", "GameServer");
-        System.IO.Directory.CreateDirectory(Data);
-        foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(server, "data")))
-            System.IO.File.Copy(file, System.IO.Path.Combine(Data, System.IO.Path.GetFileName(file)));
-        System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("dotnet");
-        start.ArgumentList.Add(System.IO.Path.Combine(server, "bin", "Debug", "net10.0", "GameServer.dll"));
-        foreach (string arg in new[] { "--data", Data, "--state", State }) start.ArgumentList.Add(arg);
-        start.RedirectStandardOutput = true;
-        _process = System.Diagnostics.Process.Start(start);
-        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", _process.StandardOutput.ReadLine());
-        // its log of requests is read away so that it never blocks
-        _process.StandardOutput.BaseStream.CopyToAsync(System.IO.Stream.Null);
+        DataDir = StateDir + "-data";
+        System.IO.Directory.CreateDirectory(DataDir);
+        foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameServerData")))
+            System.IO.File.Copy(file, System.IO.Path.Combine(DataDir, System.IO.Path.GetFileName(file)));
+        if (schedule != null) System.IO.File.WriteAllText(System.IO.Path.Combine(DataDir, "activities.json"), schedule);
+        _server = GameServerStandIn.Server.Start(0, StateDir, DataDir, Log);
+        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", _server.Address);
     }
 
     public void Dispose()
     {
         System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
-        _process.Kill();
-        _process.WaitForExit();
-        System.IO.Directory.Delete(Data, true);
-        if (System.IO.Directory.Exists(State)) System.IO.Directory.Delete(State, true);
+        _server.Dispose();
+        System.IO.Directory.Delete(StateDir, true);
+        System.IO.Directory.Delete(DataDir, true);
     }
 }

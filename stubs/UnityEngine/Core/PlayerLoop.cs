@@ -465,6 +465,7 @@ namespace UnityEngine
             Time.Reset();
             Resources.Forget();
             PlayerPrefs.Forget();
+            AndroidJavaObject.Forget();
             SceneManager.Reset();
             Random.InitState(0);   // a new program starts from the fixed seed
             Debug.s_ErrorCount = 0;

@@ -327,6 +327,21 @@ namespace Host
             Set(goldView, "icon", icon.transform);
             GameObject star = Child(userInfo, "starPropertyView", "StarPropertyView");
             Set(Find(userInfo, "UserInfo"), "starPropertyView", Find(star, "StarPropertyView"));
+            // the lives: the heart (its icon under the heart group that the unlimited icon takes the
+            // place of) with the count and the refill time, the plus that opens the energy box
+            GameObject energy = Root("energyPropertyView");
+            energy.SetActive(false);
+            energy.transform.SetParent(userInfo.transform, false);
+            Component energyView = Add(energy, "EnergyPropertyView");
+            GameObject heart = Child(energy, "heart");
+            Set(energyView, "icon", Child(heart, "icon", "Image").transform);
+            Set(energyView, "heartNum", Child(heart, "heartNum", "Text").GetComponent<Text>());
+            Set(energyView, "heartCoolDown", Child(energy, "heartCoolDown", "Text").GetComponent<Text>());
+            Set(energyView, "unlimitedEnergyIcon", Child(energy, "unlimitedEnergyIcon", "Image").transform);
+            Set(energyView, "plusView", Child(energy, "plusView", "Image"));
+            Set(energyView, "effectView", Add(energy, "UIElementEffect"));
+            Set(Find(userInfo, "UserInfo"), "_energyPropertyView", energyView);
+            energy.SetActive(true);
         }
 
         private static GameObject Root(string name, params string[] types)

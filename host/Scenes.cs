@@ -67,7 +67,9 @@ namespace Host
             Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
             // MapUIInfo, the tabbed info panel (it turns itself off in the Normal status); the normal map
             // panel beside it, shown in the Normal status (MapUIBase.hopEnvStatus)
-            Child(ui, "MapUIInfo", "MapUIInfo");
+            // (its tabs and panels: data/Resources/Scenes/MapUIInfo.prefab)
+            GameObject info = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/MapUIInfo"), ui.transform, false);
+            info.name = "MapUIInfo";
             GameObject normal = Child(ui, "MapUINormal", "MapUINormal");
             Component normalComponent = Find(normal, "MapUINormal");
             if (normalComponent != null)

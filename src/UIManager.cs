@@ -34,7 +34,12 @@ public class UIManager : Singleton<UIManager>
     {
         if (_root != canvas.transform)
         {
-            ResetUIHierarchy();
+            // GameManager resets the hierarchy before each scene change; the new scene's cached
+            // objects (MapUIInfo) register in their Awake, before this, and stay
+            if (_root != null)
+            {
+                ResetUIHierarchy();
+            }
             _root = canvas.transform;
         }
         CreateUIHierarchy();

@@ -95,6 +95,10 @@ namespace Host
             Set(hop, "uiOverlayRoot", overlay.GetComponent<Canvas>());
             // the bar of the map's side buttons (activity entries); its containers read HopEnvController.Current
             Child(ui, "MapButtonEntryController", "MapButtonEntryController");
+            // the cutscenes' player (it sets the map camera's size) and the black bars of a blocking cutscene
+            Set(Find(Root("CutsceneManager", "CutsceneManager"), "CutsceneManager"), "_camera", mapCamera);
+            // (with the skip button that a popup over the cutscene turns off)
+            Child(Child(ui, "BlackBar", "BlackBar"), "SkipButton", "SkipButton");
         }
 
         // LevelController (the board) with the level's camera (its CameraAdapter gives the design size) and UI.

@@ -115,9 +115,15 @@ public static partial class AssetUtility
         return go;
     }
 
-    public static Cutscene GetCutscene(string name)
+    /// <summary>The cutscene of a prefab path ("Assets/Art/AbResources/Cutscence/{area}/{id}.prefab"), which it keeps as its path.</summary>
+    public static Cutscene GetCutscene(string path)
     {
-        return InstantiateComponent<Cutscene>("Cutscene/" + name);
+        Cutscene cutscene = InstantiateComponent<Cutscene>(path);
+        if (cutscene != null)
+        {
+            cutscene.path = path;
+        }
+        return cutscene;
     }
 
     public static SkeletonGraphic CreateCharacterSkeletonGraphic(string characterId)

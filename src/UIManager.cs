@@ -81,7 +81,7 @@ public class UIManager : Singleton<UIManager>
         }
     }
 
-    /// <summary>Before a scene change: keeps the global cached objects here, drops the others and the layers.</summary>
+    /// <summary>Before a scene change: keeps the global cached objects here, drops the destroyed ones and the layers.</summary>
     public void ResetUIHierarchy()
     {
         List<string> dropped = new List<string>();
@@ -92,8 +92,10 @@ public class UIManager : Singleton<UIManager>
             {
                 info.CacheGameObject().transform.SetParent(transform, false);
             }
-            else
+            else if (kv.Value == null)
             {
+                // a scene's own cached objects go with their scene (a destroyed one reads as none);
+                // those of a scene loaded beside the old one (the map beside the launcher) stay
                 dropped.Add(kv.Key);
             }
         }

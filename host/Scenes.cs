@@ -70,6 +70,7 @@ namespace Host
             // (its tabs and panels: data/Resources/Scenes/MapUIInfo.prefab)
             GameObject info = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/MapUIInfo"), ui.transform, false);
             info.name = "MapUIInfo";
+            info.transform.Find("SkinCustomizePanel/_content").gameObject.SetActive(false);
             GameObject normal = Child(ui, "MapUINormal", "MapUINormal");
             Component normalComponent = Find(normal, "MapUINormal");
             if (normalComponent != null)

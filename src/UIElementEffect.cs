@@ -59,10 +59,11 @@ public class UIElementEffect : MonoBehaviour
         StopEffect();
         View.gameObject.SetActive(true);
         _isShowAction = true;
+        // the listeners of the finish read IsShowAction / IsHideAction to tell which animation ended
         Play(showAction, interrupt =>
         {
-            _isShowAction = false;
             Finish(interrupt);
+            _isShowAction = false;
         });
     }
 
@@ -73,12 +74,12 @@ public class UIElementEffect : MonoBehaviour
         _isHideAction = true;
         return Play(hideAction, interrupt =>
         {
-            _isHideAction = false;
             if (!interrupt)
             {
                 View.gameObject.SetActive(false);
             }
             Finish(interrupt);
+            _isHideAction = false;
         });
     }
 

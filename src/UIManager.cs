@@ -34,12 +34,7 @@ public class UIManager : Singleton<UIManager>
     {
         if (_root != canvas.transform)
         {
-            // GameManager resets the hierarchy before each scene change; the new scene's cached
-            // objects (MapUIInfo) register in their Awake, before this, and stay
-            if (_root != null)
-            {
-                ResetUIHierarchy();
-            }
+            ResetUIHierarchy();
             _root = canvas.transform;
         }
         CreateUIHierarchy();

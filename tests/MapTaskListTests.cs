@@ -1,0 +1,35 @@
+using EngineHost;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The task list that the map's home button opens (MapUIInfo's task panel), the add-star box of a
+/// task the player has too few stars for, and the back button to the map.</summary>
+public class MapTaskListTests : LaunchedGame
+{
+    [Fact]
+    public void TheHomeButtonListsTheOpenTaskAndBackReturnsToTheMap()
+    {
+        MapUITaskItem card = MapPlayer.OpenTaskList();
+        Assert.True(MapUIInfo.Current.gameObject.activeSelf);
+        Assert.Equal("Clean up the doorway", card.titleText.textStr);
+
+        MapUIInfo.Current.OnBackClick();
+        Frames.Run(120);
+        Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
+        Assert.False(MapUIInfo.Current.gameObject.activeSelf);
+        Assert.True(Object.FindObjectOfType<MapUINormal>() != null);
+    }
+
+    [Fact]
+    public void ATaskOfMoreStarsThanThePlayerHasOpensTheAddStarBox()
+    {
+        MapPlayer.DoFirstTask();
+        MapUITaskItem card = MapPlayer.OpenTaskList();
+        Assert.Equal("T_DoorwayFixDoor", card.taskKey);
+
+        card.OnButtonClick();
+        Frames.Run(60);
+        Assert.NotNull(Object.FindObjectOfType<AddStarBox>());
+        Assert.Equal(TaskStatus.Active, GameManager.Instance.User.GetTaskInfo("T_DoorwayFixDoor").Status);
+    }
+}

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The map as the player goes through it: the task list from the home button, a task card's tap
-/// (its cutscene played to the end), and level 1 won by one drag for a star.</summary>
+/// (its cutscene played to the end), and level 1 won for a star.</summary>
 internal static class MapPlayer
 {
     internal static MapUITaskItem OpenTaskList()
@@ -23,32 +23,14 @@ internal static class MapPlayer
         Frames.Run(30);
     }
 
+    /// <summary>Level 1 from the map's play button, won by one swap of reds (LevelEndTests' steps), and back to the map.</summary>
     internal static void WinLevelOne()
     {
-        Object.FindObjectOfType<MapUINormal>().OnPlayClick();
-        Frames.Run(120);
-        Object.FindObjectOfType<LevelStart>().OnPlay();
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
-        LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
-        // a swap that matches reds, the level's target (LevelEndTests' swap)
-        SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Find(pair => IsRed(pair.activeMatchInfo) || IsRed(pair.passiveMatchInfo));
-        Vector3 from = ScreenPointOf(level, pick.activeCell), to = ScreenPointOf(level, pick.passiveCell);
-        InputFeed.Drag(from.x, from.y, to.x, to.y);
+        LevelEndTests.Swap(LevelEndTests.PlayLevelOne(), true);
         for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
         Object.FindObjectOfType<UILevelReward>().OnClick();
         for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene() && MapManager.Current != null); i++) Frames.Run(1);
         Frames.Run(300);
         Assert.Equal(1, GameManager.Instance.User.StarInfo.Star);
-    }
-
-    static bool IsRed(MatchInfo match)
-    {
-        return match != null && match.color == ElementColor.Red;
-    }
-
-    static Vector3 ScreenPointOf(LevelController level, CellModel cell)
-    {
-        return Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new Vector3(cell.col, cell.row, 0f)));
     }
 }

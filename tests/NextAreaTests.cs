@@ -1,6 +1,7 @@
 using Xunit;
 
-/// <summary>The next area: finishing the Doorway's chain opens the Entrance and its first task.</summary>
+/// <summary>The next area: finishing the Doorway's chain opens the Entrance and its first task, a task that
+/// builds for an hour (its free speed-up ends it with its end-of-building cutscene).</summary>
 public class NextAreaTests : LaunchedGame
 {
     [Fact]
@@ -14,5 +15,29 @@ public class NextAreaTests : LaunchedGame
         MapPlayer.DoFirstTask();
         Assert.True(MapManager.Current.mapArea["Entrance"].IsUnlock);
         Assert.Equal("T_EntranceFixGate", MapPlayer.OpenTaskList().taskKey);
+    }
+
+    [Fact]
+    public void TheEntrancesGateBuildsAndItsFreeSpeedUpEndsItWithItsCutscene()
+    {
+        UserModel user = GameManager.Instance.User;
+        MapPlayer.DoFirstTask();
+        MapPlayer.WinLevelOne();
+        MapPlayer.DoFirstTask();
+        MapPlayer.DoFirstTask();
+
+        MapPlayer.DoFirstTask();
+        Assert.Equal(TaskStatus.Build, user.GetTaskInfo("T_EntranceFixGate").Status);
+        MapEnviromentObject gate = MapManager.Current.GetMapEnviromentObject("O_EntranceGate");
+        Assert.Equal(-1, gate.CurrentSkinIndex);
+
+        MapPlayer.OpenTaskList().OnButtonClick();
+        string cutscene = "Assets/Art/AbResources/Cutscence/Entrance/CS_EntranceFixGate.prefab";
+        for (int i = 0; i < 300 && !CutsceneManager.Current.Has(cutscene, true); i++) EngineHost.Frames.Run(1);
+        Assert.True(CutsceneManager.Current.Has(cutscene, true));
+        Assert.Equal(TaskStatus.Finish, user.GetTaskInfo("T_EntranceFixGate").Status);
+        for (int i = 0; i < 300 && HopEnvController.Current.Status != HopEnvStatus.Normal; i++) EngineHost.Frames.Run(1);
+        Assert.Equal(0, gate.CurrentSkinIndex);
+        Assert.Equal("T_EntrancePlantFlowers", MapPlayer.OpenTaskList().taskKey);
     }
 }

@@ -71,6 +71,14 @@ namespace Host
             GameObject info = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/MapUIInfo"), ui.transform, false);
             info.name = "MapUIInfo";
             info.transform.Find("SkinCustomizePanel/_content").gameObject.SetActive(false);
+            // the star bar's highlights of its bar and its gift (materials: blank art)
+            Component gift = info.transform.Find("MapUITask/mapUIGift").GetComponent(TypeNamed("MapUIGift"));
+            Set(gift, "highlightMat", Resources.Load<Material>("Materials/MapUIGiftHighlight"));
+            Set(gift, "highlightMatGift", Resources.Load<Material>("Materials/MapUIGiftHighlightGift"));
+            // its show lasts half a second: the gift is looked at when the bar has come in
+            Component show = Find(info.transform.Find("MapUITask/mapUIGift/showAction").gameObject, "UIElementEffectCurveTemplateAction");
+            object curveInfo = show.GetType().GetField("info").GetValue(show);
+            curveInfo.GetType().GetField("duration").SetValue(curveInfo, 0.5f);
             GameObject normal = Child(ui, "MapUINormal", "MapUINormal");
             Component normalComponent = Find(normal, "MapUINormal");
             if (normalComponent != null)

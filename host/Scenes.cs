@@ -40,8 +40,7 @@ namespace Host
             // which LoadingScene fills for each scene (not found there otherwise).
             GameObject global = Root("Global", "HopVideoAds", "HopHelpshift");
             GameObject pools = Child(global, "Pools");
-            if (TypeNamed("HopPoolsManager") != null) Add(pools, "HopPoolsManager");
-            else Add(pools, "GameObjectPoolManager");
+            Add(pools, "HopPoolsManager");
         }
 
         // The script that loads the scene GameManager goes to behind the loading screen.
@@ -62,7 +61,7 @@ namespace Host
             GameObject overlay = UICanvas("UIOverlay");
             UserInfoObject(ui);
             Child(ui, "TutorialManager", "TutorialManager");
-            Child(ui, "SettingsBar", "SettingsBar");
+            SettingsBarObject(ui);
             Child(ui, "FullScreenMaskForCutscene", "FullScreenMaskForCutscene");
             Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
             // MapUIInfo, the tabbed info panel (it turns itself off in the Normal status); the normal map
@@ -90,6 +89,10 @@ namespace Host
             GameObject levelNum = Child(normal, "levelNum", "Text", "LevelPropertyView");
             Set(Find(levelNum, "LevelPropertyView"), "_propertyText", Find(levelNum, "Text"));
             Set(normalComponent, "levelNum", Find(levelNum, "Text"));
+            // the play button, which UpdateView shows while no bonus level is on
+            GameObject play = Child(normal, "ButtonPlay", typeof(Image).FullName, typeof(Button).FullName);
+            Set(normalComponent, "ButtonPlay", play);
+            Wire(play.GetComponent<Button>(), "onClick", normalComponent, "OnPlayClick");
             // The mail button (on the normal panel, which it hides when clicked): its Awake reads its content (first child) and the content's new-mail
             // marker (second child).
             GameObject mail = Child(normal, "MapUIMailButton");
@@ -108,6 +111,27 @@ namespace Host
             Set(Find(Root("CutsceneManager", "CutsceneManager"), "CutsceneManager"), "_camera", mapCamera);
             // (with the skip button that a popup over the cutscene turns off)
             Child(Child(ui, "BlackBar", "BlackBar"), "SkipButton", "SkipButton");
+        }
+
+        // The settings bar: its button opens the menu (the sound and music switches, the quit button) over an
+        // overlay whose touch closes it.
+        private static void SettingsBarObject(GameObject ui)
+        {
+            GameObject barObject = Child(ui, "SettingsBar", "SettingsBar");
+            Component bar = Find(barObject, "SettingsBar");
+            Wire(Child(barObject, "settingsBarButton", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", bar, "OnSettingClick");
+            GameObject overlay = Child(barObject, "_overlay", typeof(Image).FullName, typeof(Button).FullName);
+            Set(bar, "_overlay", overlay);
+            Wire(overlay.GetComponent<Button>(), "onClick", bar, "OnTouchOverlay");
+            GameObject menu = Child(barObject, "_menu");
+            Set(bar, "_menu", menu);
+            foreach (string toggle in new[] { "_sound", "_music" })
+            {
+                Toggle t = Child(menu, toggle, typeof(Image).FullName, typeof(Toggle).FullName).GetComponent<Toggle>();
+                Set(bar, toggle, t);
+                Wire(t, "onValueChanged", bar, toggle == "_sound" ? "OnSound" : "OnMusic");
+            }
+            Wire(Child(menu, "quitButton", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", bar, "OnQuitClick");
         }
 
         // LevelController (the board) with the level's camera (its CameraAdapter gives the design size) and UI.
@@ -212,6 +236,21 @@ namespace Host
                 "LELevelListPanel", "LELevelSaveForPanel", "LECommonInputPanel", "LEWaitingPanel",
                 "LETakePhotoForGrid", "LELoginAndVersionSelect" })
                 Child(ui, panel, panel);
+            // the panels' buttons, each button<Name> to its OnButton<Name>Click (the config panel's come with its layout)
+            PanelButtons(ui, "LELevelListPanel", "LevelGo", "LevelAll", "Close", "LevelNew", "PullAll", "PushAll", "Help", "Reset", "Push", "Edit", "SaveAs", "SaveFor");
+            PanelButtons(ui, "LELevelSeedPanel", "OK");
+            PanelButtons(ui, "LELevelSaveForPanel", "Refresh", "Close", "OK");
+            PanelButtons(ui, "LECommonInputPanel", "Close", "OK");
+            // the designer's login (its close leaves the editor) and the version choice, each a panel of its own
+            GameObject login = ui.transform.Find("LELoginAndVersionSelect").gameObject;
+            Component loginSelect = Find(login, "LELoginAndVersionSelect");
+            GameObject loginPanel = Child(login, "loginPanel"), versionPanel = Child(login, "versionSelectPanel");
+            Set(loginSelect, "loginPanel", loginPanel);
+            Set(loginSelect, "versionSelectPanel", versionPanel);
+            EditorButton(loginPanel, "buttonLogin", loginSelect, "OnButtonLoginClick");
+            EditorButton(loginPanel, "buttonClose", loginSelect, "OnButtonCloseClick");
+            EditorButton(versionPanel, "buttonRefresh", loginSelect, "OnButtonRefreshClick");
+            EditorButton(versionPanel, "buttonSelect", loginSelect, "OnButtonSelectClick");
             // the alert: its coloured content panel, the message in a scroller, three buttons with their labels
             GameObject alert = Child(ui, "LEAlertPanel", "LEAlertPanel");
             Component alertPanel = Find(alert, "LEAlertPanel");
@@ -225,6 +264,7 @@ namespace Host
                 GameObject alertButton = Child(alertContent, button, typeof(Image).FullName, typeof(Button).FullName);
                 Child(alertButton, "Text", typeof(Text).FullName);
                 Set(alertPanel, button, alertButton);
+                Wire(alertButton.GetComponent<Button>(), "onClick", alertPanel, "OnButtonClick", alertButton);
             }
             GameObject cellPrefab = Resources.Load<GameObject>("LevelEditor/FullPropertyCellView");
             if (cellPrefab != null) Set(Find(ui.transform.Find("LECellViewManager").gameObject, "LECellViewManager"), "fullPropertyCellViewPrefab", Find(cellPrefab, "LECellView"));
@@ -233,7 +273,7 @@ namespace Host
             GameObject levelScroller = Child(levelList, "levelScroller", typeof(ScrollRect).FullName, "InfiniteScroll");
             Set(Find(levelList, "LELevelListPanel"), "levelScroller", levelScroller.GetComponent<ScrollRect>());
             Component mainUI = LevelEditorMainUI(ui);
-            LevelEditorOperations(ui);
+            LevelEditorOperations(ui, mainUI);
 
             GameObject editorObject = Root("LevelEditorController", "LevelEditorController");
             Component editor = Find(editorObject, "LevelEditorController");
@@ -264,9 +304,25 @@ namespace Host
                 GameObject button = Child(bottom, tab, typeof(Image).FullName, typeof(Button).FullName);
                 Child(button, "Text", typeof(Text).FullName).GetComponent<Text>().text = tab.Substring(3).ToUpperInvariant();
                 Set(mainUI, tab, button.GetComponent<Button>());
+                Wire(button.GetComponent<Button>(), "onClick", mainUI, "OnTabButtonClick", button.GetComponent<Button>());
             }
-            Set(mainUI, "panelLevel", Child(bottom, "panelLevel"));
-            Set(mainUI, "panelEditor", Child(bottom, "panelEditor"));
+            GameObject panelLevel = Child(bottom, "panelLevel"), panelEditor = Child(bottom, "panelEditor");
+            Set(mainUI, "panelLevel", panelLevel);
+            Set(mainUI, "panelEditor", panelEditor);
+            // the buttons of the level tab's panel and the editor tab's, each to its OnButton…Click; the bar's
+            // close button and the editor's own
+            foreach (string name in new[] { "New", "Level", "NextLevel", "Reset", "Save", "Push", "Seed", "CopyToSeed", "SaveAs", "SaveFor" })
+                EditorButton(panelLevel, "button" + name, mainUI, "OnButton" + name + "Click");
+            EditorButton(panelEditor, "buttonTest", mainUI, "OnButtonTestClick");
+            EditorButton(panelEditor, "buttonAllDrawItems", mainUI, "OnButtonAllDrawItemsClick");
+            Set(mainUI, "buttonBottomClose", EditorButton(bottom, "buttonBottomClose", mainUI, "OnBottomButtonCloseClick"));
+            EditorButton(main, "buttonClose", mainUI, "OnButtonCloseClick");
+            // every draw item, in a view of its own with its close button
+            GameObject allView = Child(main, "allDrawItemsView");
+            allView.SetActive(false);
+            Set(mainUI, "allDrawItemsView", allView);
+            Set(mainUI, "allDrawItems", Child(allView, "allDrawItems").transform);
+            EditorButton(allView, "allDrawItemsButtonClose", mainUI, "OnAllDrawItemsButtonCloseClick");
             GameObject drawItems = Child(bottom, "commonDrawItems");
             Set(mainUI, "commonDrawItems", drawItems.transform);
             Type elementType = GameType("ElementType"), colorType = GameType("ElementColor");
@@ -285,17 +341,37 @@ namespace Host
             GameObject scroller = Child(content, "detailsScroller", typeof(ScrollRect).FullName);
             Set(mainUI, "detailsScroller", scroller.GetComponent<ScrollRect>());
             Set(mainUI, "detailsItems", Child(scroller, "detailsItems").transform);
+            EditorButton(content, "detailsButtonHandle", mainUI, "OnDetailsButtonHandleClick");
             return mainUI;
         }
 
-        // OperationManager with its operation buttons (the mode in use is lit in its Image) and the brush
-        // cell it draws with.
-        private static void LevelEditorOperations(GameObject ui)
+        // The panel's buttons (under it), each button<Name> wired to the panel's OnButton<Name>Click.
+        private static void PanelButtons(GameObject ui, string panel, params string[] names)
+        {
+            GameObject panelObject = ui.transform.Find(panel).gameObject;
+            foreach (string name in names) EditorButton(panelObject, "button" + name, Find(panelObject, panel), "OnButton" + name + "Click");
+        }
+
+        // A button under parent wired to the handler's method.
+        private static Button EditorButton(GameObject parent, string name, Component handler, string method)
+        {
+            Button button = Child(parent, name, typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>();
+            Wire(button, "onClick", handler, method);
+            return button;
+        }
+
+        // OperationManager with its operation buttons (the mode in use is lit in its Image; each goes through
+        // LEMainUI.OnOperationButtonClick with itself) and the brush cell it draws with.
+        private static void LevelEditorOperations(GameObject ui, Component mainUI)
         {
             GameObject bar = Child(ui, "OperationManager", "OperationManager");
             Component operations = Find(bar, "OperationManager");
             foreach (string name in new[] { "buttonUndo", "buttonRedo", "buttonCopy", "buttonDelete", "buttonSetGrid", "buttonLayers", "buttonDraw" })
-                Set(operations, name, Child(bar, name, typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>());
+            {
+                Button button = Child(bar, name, typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>();
+                Set(operations, name, button);
+                Wire(button, "onClick", mainUI, "OnOperationButtonClick", button);
+            }
             Set(operations, "_currCellView", Find(Child(bar, "currCellView", "LECellView"), "LECellView"));
         }
 
@@ -340,6 +416,10 @@ namespace Host
             Component goldView = Find(gold, "GoldPropertyView");
             Set(Find(userInfo, "UserInfo"), "goldPropertyView", goldView);
             Set(goldView, "icon", icon.transform);
+            // the plus beside the coins, which opens the coin shop
+            GameObject plus = Child(gold, "goldPlusView", typeof(Image).FullName, typeof(Button).FullName);
+            Set(goldView, "goldPlusView", plus);
+            Wire(plus.GetComponent<Button>(), "onClick", goldView, "OnGoldPlusClick");
             GameObject star = Child(userInfo, "starPropertyView", "StarPropertyView");
             Set(Find(userInfo, "UserInfo"), "starPropertyView", Find(star, "StarPropertyView"));
             // the lives: the heart (its icon under the heart group that the unlimited icon takes the
@@ -388,6 +468,16 @@ namespace Host
         {
             Type t = TypeNamed(typeName);
             return t == null ? null : go.GetComponent(t);
+        }
+
+        // Wires source's UnityEvent member (onClick, onValueChanged ...) to target's method, as the scene file's
+        // persistent call: with arg when given (an object of the scene, or a string/number/bool), else with the
+        // event's own values or none. Says so when it cannot.
+        private static void Wire(Component source, string member, Component target, string method, params object[] arg)
+        {
+            if (source == null || target == null) return;
+            string error = Wiring.Wire(source, member, target, method, arg.Length > 0, arg.Length > 0 ? arg[0] : null);
+            if (error != null) Console.WriteLine("scene: " + error);
         }
 
         // Sets a field as the scene file would (before Awake: the scene's scripts wake after the build).

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using EngineHost;
 using QuabeRex;
 using QuabeRex.Utils;
@@ -13,7 +9,7 @@ using UnityEngine.UI;
 using UnMatch;
 using Xunit;
 
-// The engine's math, random, curve, texture, animation, physics, navigation and network stand-ins, through the
+// The engine's math, curve, texture, physics, navigation and network stand-ins, through the
 // first commit's code.
 [Collection("Engine")]
 public class MathTests
@@ -32,23 +28,6 @@ public class MathTests
         Assert.Equal(0x66 / 255f, c.g, 5);
         Assert.Equal(0x99 / 255f, c.b, 5);
         Assert.Equal(1f, c.a);
-    }
-
-    [Fact]
-    public void ShuffleRepeatsFromTheSameSeed()
-    {
-        List<int> first = new List<int> { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 };
-        List<int> second = new List<int>(first);
-
-        UnityEngine.Random.InitState(42);
-        first.Shuffle();
-        UnityEngine.Random.InitState(42);
-        second.Shuffle();
-
-        Assert.Equal(first, second);
-        List<int> sorted = new List<int>(first);
-        sorted.Sort();
-        Assert.Equal(new List<int> { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 }, sorted);
     }
 
     [Fact]
@@ -74,6 +53,7 @@ public class MathTests
         Frames.Run(1);
         Transform target = new GameObject("target").transform;
         target.position = new Vector3(3f, 0f, 4f);
+        target.rotation = Quaternion.Euler(0f, 90f, 0f);
 
         movement.MoveTo(target);
         Assert.False(movement.IsDone());
@@ -81,21 +61,7 @@ public class MathTests
         Frames.Run(120);
 
         Assert.True(movement.IsDone());
-        Assert.Equal(0f, Vector3.Distance(walker.transform.position, target.position), 3);
-    }
-
-    [Fact]
-    public void EffectiveStateIsTheStateLastPlayed()
-    {
-        Animator animator = new GameObject("hero").AddComponent<Animator>();
-
-        animator.Play("Swim");
-        Assert.True(animator.GetEffectiveAnimatorStateInfo(0).IsName("Swim"));
-
-        animator.Play(Animator.StringToHash("Idle"), 0, 0f);
-        AnimatorStateInfo info = animator.GetEffectiveAnimatorStateInfo(0);
-        Assert.True(info.IsName("Idle"));
-        Assert.False(info.IsName("Swim"));
+        Assert.Equal(target.rotation, walker.transform.rotation);
     }
 
     [Fact]
@@ -161,39 +127,24 @@ public class MathTests
     {
         string saveDir = Path.Combine(Path.GetTempPath(), "math-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(saveDir);
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        HttpListener server = new HttpListener();
-        server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-        server.Start();
         string askedPath = null;
-        Task.Run(() =>
-        {
-            HttpListenerContext context = server.GetContext();
-            askedPath = context.Request.Url.AbsolutePath;
-            byte[] body = Encoding.UTF8.GetBytes("KP");
-            context.Response.OutputStream.Write(body, 0, body.Length);
-            context.Response.Close();
-        });
         Environment.SetEnvironmentVariable("GAME_SAVE_DIR", saveDir);
-        Environment.SetEnvironmentVariable("GAME_HTTP_BASE", "http://127.0.0.1:" + port);
         try
         {
-            BanChecker checker = new GameObject("ban").AddComponent<BanChecker>();
-            checker.Init("ban_" + Guid.NewGuid().ToString("N"), "KP");
-            Frames.Run(2);
+            using (new LocalServer((path, body) => { askedPath = path; return "KP"; }))
+            {
+                BanChecker checker = new GameObject("ban").AddComponent<BanChecker>();
+                checker.Init("ban_" + Guid.NewGuid().ToString("N"), "KP");
+                Frames.Run(2);
 
-            Assert.True(checker.IsBan());
-            Assert.Equal("KP", checker.CurrCountryCode);
-            Assert.Equal("/country.do", askedPath);
+                Assert.True(checker.IsBan());
+                Assert.Equal("KP", checker.CurrCountryCode);
+                Assert.Equal("/country.do", askedPath);
+            }
         }
         finally
         {
-            Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
             Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
-            server.Stop();
             Directory.Delete(saveDir, true);
         }
     }

@@ -466,6 +466,7 @@ namespace UnityEngine
             Resources.Forget();
             PlayerPrefs.Forget();
             SceneManager.Reset();
+            Random.InitState(0);   // a new program starts from the fixed seed
             Debug.s_ErrorCount = 0;
         }
     }

@@ -93,6 +93,9 @@ namespace Host
             GameObject play = Child(normal, "ButtonPlay", typeof(Image).FullName, typeof(Button).FullName);
             Set(normalComponent, "ButtonPlay", play);
             Wire(play.GetComponent<Button>(), "onClick", normalComponent, "OnPlayClick");
+            // the home button (the task list) and the decorating button (the edit mode)
+            Wire(Child(normal, "ButtonHome", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnHomeClick");
+            Wire(Child(normal, "ButtonEditor", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnEditorClick");
             // The mail button (on the normal panel, which it hides when clicked): its Awake reads its content (first child) and the content's new-mail
             // marker (second child).
             GameObject mail = Child(normal, "MapUIMailButton");
@@ -424,19 +427,18 @@ namespace Host
             Set(Find(userInfo, "UserInfo"), "starPropertyView", Find(star, "StarPropertyView"));
             // the lives: the heart (its icon under the heart group that the unlimited icon takes the
             // place of) with the count and the refill time, the plus that opens the energy box
-            GameObject energy = Root("energyPropertyView");
-            energy.SetActive(false);
-            energy.transform.SetParent(userInfo.transform, false);
-            Component energyView = Add(energy, "EnergyPropertyView");
+            GameObject energy = Child(userInfo, "energyPropertyView", "EnergyPropertyView");
+            Component energyView = Find(energy, "EnergyPropertyView");
             GameObject heart = Child(energy, "heart");
             Set(energyView, "icon", Child(heart, "icon", "Image").transform);
             Set(energyView, "heartNum", Child(heart, "heartNum", "Text").GetComponent<Text>());
             Set(energyView, "heartCoolDown", Child(energy, "heartCoolDown", "Text").GetComponent<Text>());
             Set(energyView, "unlimitedEnergyIcon", Child(energy, "unlimitedEnergyIcon", "Image").transform);
-            Set(energyView, "plusView", Child(energy, "plusView", "Image"));
+            GameObject energyPlus = Child(energy, "plusView", typeof(Image).FullName, typeof(Button).FullName);
+            Set(energyView, "plusView", energyPlus);
+            Wire(energyPlus.GetComponent<Button>(), "onClick", energyView, "OnClick");
             Set(energyView, "effectView", Add(energy, "UIElementEffect"));
             Set(Find(userInfo, "UserInfo"), "_energyPropertyView", energyView);
-            energy.SetActive(true);
         }
 
         private static GameObject Root(string name, params string[] types)

@@ -3,15 +3,23 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The task list that the map's home button opens (MapUIInfo's task panel), the add-star box of a
-/// task the player has too few stars for, and the back button to the map.</summary>
+/// task the player has too few stars for, its tabs and the back button to the map.</summary>
 public class MapTaskListTests : LaunchedGame
 {
     [Fact]
-    public void TheHomeButtonListsTheOpenTaskAndBackReturnsToTheMap()
+    public void TheHomeButtonListsTheOpenTaskItsTabsSwitchAndBackReturnsToTheMap()
     {
         MapUITaskItem card = MapPlayer.OpenTaskList();
         Assert.True(MapUIInfo.Current.gameObject.activeSelf);
         Assert.Equal("Clean up the doorway", card.titleText.textStr);
+
+        // its tabs: the characters' panel, and back to the tasks
+        Assert.True(InputFeed.Click("toggles/characterInfo"));
+        Frames.Run(120);
+        Assert.Equal(HopEnvStatus.CharacterInfo, HopEnvController.Current.Status);
+        Assert.True(InputFeed.Click("toggles/task"));
+        Frames.Run(120);
+        Assert.Equal(HopEnvStatus.Task, HopEnvController.Current.Status);
 
         MapUIInfo.Current.OnBackClick();
         Frames.Run(120);

@@ -1,5 +1,6 @@
 // Stands in for UnityEngine.UI.Toggle: a pointer click flips isOn while active and interactable; a change
-// of isOn calls onValueChanged and shows or hides the checkmark graphic.
+// of isOn calls onValueChanged and shows or hides the checkmark graphic; in a group (ToggleGroup) the others
+// are turned off first.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -12,6 +13,7 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
 
         public Graphic graphic;
+        public ToggleGroup group;
         [SerializeField] private bool m_IsOn;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
@@ -23,7 +25,9 @@ namespace UnityEngine.UI
             set
             {
                 if (m_IsOn == value) return;
+                if (!value && group != null && !group.allowSwitchOff && !group.AnyOtherOn(this)) return;
                 m_IsOn = value;
+                if (value && group != null) group.NotifyToggleOn(this);
                 if (graphic != null) graphic.enabled = m_IsOn;
                 onValueChanged.Invoke(m_IsOn);
             }

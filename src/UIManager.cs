@@ -136,7 +136,9 @@ public class UIManager : Singleton<UIManager>
             return false;
         }
         _caches[key] = obj;
-        if (_holders.Count > 0)
+        // Into the layers of a scene's canvas only: layers made under this object before any canvas (a box of the
+        // launch) go at the next scene change, and a scene loaded beside the launcher keeps its objects.
+        if (_holders.Count > 0 && _root != null)
         {
             AddToHolder(obj.HolderType(), obj.transform, false);
         }

@@ -21,6 +21,8 @@ public class AlertsTests
             Frames.Run(600);
             Assert.Equal("MapScene", Scenes.ActiveName);
             Assert.Equal(1, GameManager.Instance.User.LevelStatus.Level);
+            // the box shown during the launch took none of the map's own panels with it
+            Assert.True(UIManager.Instance.GetCacheGameObject<MapUIInfo>() != null);
             Player.Quit();
             // the new user's save took the unreadable one's place
             World.Launch();

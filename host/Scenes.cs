@@ -64,6 +64,10 @@ namespace Host
             Child(ui, "TutorialManager", "TutorialManager");
             Child(ui, "SettingsBar", "SettingsBar");
             Child(ui, "FullScreenMaskForCutscene", "FullScreenMaskForCutscene");
+            // the black bars that a blocking cutscene shows and hides (CutsceneManager.Play, OnCutsceneFinished)
+            Child(ui, "BlackBar", "BlackBar");
+            // the map's cutscene player, which sets the map camera back to its default size around a blocking cutscene
+            Set(Find(Root("CutsceneManager", "CutsceneManager"), "CutsceneManager"), "_camera", mapCamera);
             Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
             // MapUIInfo, the tabbed info panel (it turns itself off in the Normal status); the normal map
             // panel beside it, shown in the Normal status (MapUIBase.hopEnvStatus)

@@ -64,8 +64,13 @@ namespace Host
             Child(ui, "TutorialManager", "TutorialManager");
             Child(ui, "SettingsBar", "SettingsBar");
             Child(ui, "FullScreenMaskForCutscene", "FullScreenMaskForCutscene");
-            // the black bars that a blocking cutscene shows and hides (CutsceneManager.Play, OnCutsceneFinished)
-            Child(ui, "BlackBar", "BlackBar");
+            // the black bars that a blocking cutscene shows and hides (CutsceneManager.Play, OnCutsceneFinished),
+            // their skip button with them (PopupPanelManager.ShowBox turns it off under a popup)
+            GameObject blackBar = Child(ui, "BlackBar", "BlackBar");
+            GameObject bars = Child(blackBar, "content");
+            Child(bars, "SkipButton", "SkipButton");
+            Set(Find(blackBar, "BlackBar"), "_content", bars);
+            bars.SetActive(false);
             // the map's cutscene player, which sets the map camera back to its default size around a blocking cutscene
             Set(Find(Root("CutsceneManager", "CutsceneManager"), "CutsceneManager"), "_camera", mapCamera);
             Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");

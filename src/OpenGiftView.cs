@@ -57,7 +57,7 @@ public class OpenGiftView : PopupPanel
         _data = _popupPanelAnimInfo.data as Data;
         if (!string.IsNullOrEmpty(_data.boxPrefabPath))
         {
-            _box = AssetUtility.InstantiatePrefab(_data.boxPrefabPath);
+            _box = _data.box;
             if (_box != null)
             {
                 _box.transform.SetParent(_boxRoot, false);
@@ -188,7 +188,9 @@ public class OpenGiftView : PopupPanel
         public readonly string actorPrefabPath;
         public readonly string itemPrefabPath;
         public readonly Action closeCallback;
-        /// <summary>The opened box's own settings (its animation), there once the view shows.</summary>
+        /// <summary>The box made from boxPrefabPath, which the view shows.</summary>
+        public readonly GameObject box;
+        /// <summary>The opened box's own settings (its animation): the made box's, or the given target's once the view shows.</summary>
         public RewardBoxConfig rewardBoxConfig;
         public Action showCallback;
         public Action finishCallBack;
@@ -207,6 +209,12 @@ public class OpenGiftView : PopupPanel
                    contentWindowPrefabPath, otherGiftCanvasValue, titleWindowPrefabPath, actorPrefabPath, itemPrefabPath, closeCallback)
         {
             this.boxPrefabPath = boxPrefabPath ?? string.Empty;
+            // The box is made with the data, so its settings (a skin) can be chosen before the view shows it.
+            box = string.IsNullOrEmpty(this.boxPrefabPath) ? null : AssetUtility.InstantiatePrefab(this.boxPrefabPath);
+            if (box != null)
+            {
+                rewardBoxConfig = box.GetComponent<RewardBoxConfig>();
+            }
         }
 
         public Data(List<SystemAwardItem> rewards, Transform spawnClickEffectTar,

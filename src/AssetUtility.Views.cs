@@ -7,6 +7,7 @@ using UnityEngine.UI;
 public static partial class AssetUtility
 {
     public const string REWARD_ITEM_PREFAB = "UI/RewardItem";
+    public const string SYSTEM_AWARD_ITEM_VIEW_PREFAB = "UI/SystemAwardItemView";
 
     public static ComboAnim CreateComboAnim()
     {
@@ -29,9 +30,10 @@ public static partial class AssetUtility
         return LoadSprite("Icons/SystemItem/" + UserModel.GetSystemId(type, subType));
     }
 
+    /// <summary>The award view of a path, or the plain one (SYSTEM_AWARD_ITEM_VIEW_PREFAB) when the caller names none.</summary>
     public static SystemAwardItemView CreateSystemAwardItemView(string path)
     {
-        return InstantiateComponent<SystemAwardItemView>(path);
+        return InstantiateComponent<SystemAwardItemView>(string.IsNullOrEmpty(path) ? SYSTEM_AWARD_ITEM_VIEW_PREFAB : path);
     }
 
     /// <summary>A reward under parent: the reward item prefab with the item's icon and amount.</summary>

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using EngineHost;
 using QuabeRex.Utils;
 using UnityEngine;
 using Xunit;
@@ -38,5 +39,161 @@ public class ActivitiesTests : LaunchedGame
         Assert.Single(saved.list);
         Assert.Equal(101, saved.list[0].GetInt("activityID"));
         Assert.Equal("DailyEvent_FoodTruck_B", saved.list[0].GetString("type"));
+    }
+}
+
+/// <summary>A schedule of the server's stand-in with one activity, from a minute ago for the minutes given (in a window
+/// of a day); extra: more fields of its row.</summary>
+internal static class DailySchedule
+{
+    internal static string Of(string type, int minutes, string extra = "")
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        return "{\"activities\": [{\"activityID\": 201, \"type\": \"" + type + "\", \"startAt\": " + (now - 60) + ", \"endAt\": "
+            + (now + 86400) + ", \"duration\": " + minutes + extra + "}]}";
+    }
+}
+
+/// <summary>The food truck as the server schedules it for a day: its opening cutscene, truck, entry and screen, a
+/// scoop a won level and two spoons at the second, kept in the save.</summary>
+[Collection("Engine")]
+public class FoodTruckTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("DailyEvent_FoodTruck_B", 1440));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void TheTruckOpensWithItsCutsceneCountsWonLevelsAndPaysTwoSpoonsAtTheSecondScoop()
+    {
+        var controller = ActivityManager.Instance.GetController<FoodTruckActivityController>(ActivityType.DailyEvent_FoodTruck_B);
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<FoodTruckActivityMainUI>() == null; i++) Frames.Run(1);
+        FoodTruckActivityMainUI box = UnityEngine.Object.FindObjectOfType<FoodTruckActivityMainUI>();
+        // the opening cutscene has played (ReadyToStart no more), the truck and the entry are on the map
+        Assert.Equal(ActivityStatus.Normal, controller.GetStatus());
+        Assert.True(IcecreamCar.instance != null && IcecreamCar.instance.gameObject.activeInHierarchy);
+        Assert.True(FoodTruckActivityEntry.Instance != null && FoodTruckActivityEntry.Instance.gameObject.activeInHierarchy);
+        Assert.Equal("LV.2", box.giftBoxLevel.text);
+        box.ClosePanel();
+        Frames.Run(60);
+
+        var model = controller.GetUserModel<FoodTruckActivityUserModel>();
+        int spoons = GameManager.Instance.User.GetProp(PropsType.Spoon, true);
+        MapLevel.Win();
+        Assert.Equal(1, model.foodCount);
+        MapLevel.Win();
+        Assert.Equal(2, model.foodCount);
+        Assert.Equal(spoons + 2, GameManager.Instance.User.GetProp(PropsType.Spoon, true));
+        Player.Quit();
+        World.Launch();
+        Assert.Equal(spoons + 2, GameManager.Instance.User.GetProp(PropsType.Spoon, true));
+    }
+}
+
+/// <summary>A food truck scheduled for one minute: when its time is up on the map, its end cutscene plays and the
+/// truck and its entry go.</summary>
+[Collection("Engine")]
+public class FoodTruckEndTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("DailyEvent_FoodTruck_B", 1));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void AtTheEndOfItsTimeTheTruckLeavesWithItsEndCutscene()
+    {
+        var controller = ActivityManager.Instance.GetController<FoodTruckActivityController>(ActivityType.DailyEvent_FoodTruck_B);
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<FoodTruckActivityMainUI>() == null; i++) Frames.Run(1);
+        UnityEngine.Object.FindObjectOfType<FoodTruckActivityMainUI>().ClosePanel();
+        Assert.NotNull(IcecreamCar.instance);
+
+        Frames.Run(4000);
+        Assert.Equal(ActivityPeriod.Closed, controller.GetPeriod());
+        Assert.True(controller.GetUserModel().isCloseCutsceneFinished);
+        Assert.Null(IcecreamCar.instance);
+        Assert.True(FoodTruckActivityEntry.Instance == null || !FoodTruckActivityEntry.Instance.gameObject.activeInHierarchy);
+    }
+}
+
+/// <summary>The open present with one chest after one won level: its box, the chest opened over the level's reward
+/// panel and its coins kept in the save.</summary>
+[Collection("Engine")]
+public class OpenPresentTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("OpenPresent", 1440, ", \"awardCount\": 1"));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void AWonLevelOpensThePresentAndPaysItsCoins()
+    {
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<OpenPresentActivityMainUI>() == null; i++) Frames.Run(1);
+        OpenPresentActivityMainUI box = UnityEngine.Object.FindObjectOfType<OpenPresentActivityMainUI>();
+        Assert.NotNull(box);
+        box.OnClosed();
+        Frames.Run(60);
+
+        int cash = GameManager.Instance.User.Cash;
+        LevelEndTests.Swap(MapLevel.Play(), true);
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<OpenGiftView>() == null; i++) Frames.Run(1);
+        Assert.Equal("Present opened!", UnityEngine.Object.FindObjectOfType<OpenGiftView>().GetComponentInChildren<UnityEngine.UI.Text>().text);
+        int paid = cash + LevelTopBar.Current.CoinReward + 50;
+        Assert.Equal(paid, GameManager.Instance.User.Cash);
+        Player.Quit();
+        World.Launch();
+        Assert.Equal(paid, GameManager.Instance.User.Cash);
+    }
+}
+
+/// <summary>The daily win: its box, a sticker for a won level, a reward it cannot pay refused and one it can traded
+/// for coins kept in the save.</summary>
+[Collection("Engine")]
+public class DailyWinTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("DailyWinEvent", 1440));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void AWonLevelsStickerIsTradedForTheRewardItPays()
+    {
+        for (int i = 0; i < 600 && DailyWinActivityMainUI.Instance == null; i++) Frames.Run(1);
+        DailyWinActivityMainUI.Instance.ClosePanel();
+        Frames.Run(120);
+
+        MapLevel.Win();
+        for (int i = 0; i < 600 && DailyWinActivityMainUI.Instance == null; i++) Frames.Run(1);
+        var model = ActivityManager.Instance.GetController<DailyWinActivityController>(ActivityType.DailyWinEvent).GetUserModel<DailyWinActivityUserModel>();
+        Assert.Equal(1, model.paperCount);
+        Frames.Run(120);
+
+        // the second reward costs three stickers: its button is off
+        int cash = GameManager.Instance.User.Cash;
+        Assert.False(InputFeed.Click("rewards/second/get"));
+        Assert.Equal(1, model.paperCount);
+        Assert.True(InputFeed.Click("rewards/first/get"));
+        Frames.Run(300);
+        Assert.Equal(0, model.paperCount);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<CollectAwardsView>());
+        Assert.Equal(cash + 20, GameManager.Instance.User.Cash);
+        Player.Quit();
+        World.Launch();
+        Assert.Equal(cash + 20, GameManager.Instance.User.Cash);
     }
 }

@@ -84,7 +84,7 @@ public class LevelEndTests : LaunchedGame
     {
         for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
         SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Find(pair => red == (IsRed(pair.activeMatchInfo) || IsRed(pair.passiveMatchInfo)));
-        Vector3 from = ScreenPointOf(level, pick.activeCell), to = ScreenPointOf(level, pick.passiveCell);
+        Vector3 from = MapLevel.ScreenPointOf(level, pick.activeCell), to = MapLevel.ScreenPointOf(level, pick.passiveCell);
         InputFeed.Drag(from.x, from.y, to.x, to.y);
         Frames.Run(150);
     }
@@ -92,10 +92,5 @@ public class LevelEndTests : LaunchedGame
     static bool IsRed(MatchInfo match)
     {
         return match != null && match.color == ElementColor.Red;
-    }
-
-    static Vector3 ScreenPointOf(LevelController level, CellModel cell)
-    {
-        return Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new Vector3(cell.col, cell.row, 0f)));
     }
 }

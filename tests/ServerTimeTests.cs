@@ -10,7 +10,7 @@ using Xunit;
 [Collection("Engine")]
 public class ServerTimeTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn();
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.NoActivities);
 
     public override void Dispose()
     {

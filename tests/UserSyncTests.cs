@@ -8,7 +8,7 @@ using Xunit;
 [Collection("Engine")]
 public class UserSyncTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn();
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.NoActivities);
     private readonly string _secondSave = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
 
     public override void Dispose()

@@ -67,6 +67,62 @@ internal static class TestLevel
     }
 }
 
+/// <summary>The level the map's play button opens, played as the player plays it: the start box's play, then drags
+/// between the cells of swaps (those that match a target's colour first) until the level's reward panel comes, whose
+/// tap (after the gift an activity opens over it) brings the player back to the map.</summary>
+internal static class MapLevel
+{
+    internal static LevelController Play()
+    {
+        UnityEngine.Object.FindObjectOfType<MapUINormal>().OnPlayClick();
+        Frames.Run(120);
+        UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        return level;
+    }
+
+    internal static void Win()
+    {
+        LevelController level = Play();
+        for (int move = 0; move < 40 && !Ended(level); move++)
+        {
+            System.Collections.Generic.List<SwapablePair> pairs = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange);
+            SwapablePair pick = pairs.Find(pair => level.level.targets.Exists(t => !t.isComplete && (Colour(pair.activeMatchInfo) == t.color || Colour(pair.passiveMatchInfo) == t.color))) ?? pairs[0];
+            UnityEngine.Vector3 from = ScreenPointOf(level, pick.activeCell), to = ScreenPointOf(level, pick.passiveCell);
+            InputFeed.Drag(from.x, from.y, to.x, to.y);
+            for (int i = 0; i < 600 && !level.IsOperatable() && !Ended(level); i++) Frames.Run(1);
+        }
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        Frames.Run(300);
+        OpenGiftView gift = UnityEngine.Object.FindObjectOfType<OpenGiftView>();
+        if (gift != null)
+        {
+            gift.OnClick();
+            Frames.Run(120);
+        }
+        UnityEngine.Object.FindObjectOfType<UILevelReward>().OnClick();
+        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        Frames.Run(120);
+    }
+
+    internal static UnityEngine.Vector3 ScreenPointOf(LevelController level, CellModel cell)
+    {
+        return UnityEngine.Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new UnityEngine.Vector3(cell.col, cell.row, 0f)));
+    }
+
+    static bool Ended(LevelController level)
+    {
+        return level.PlayStep != LevelPlayStep.Playing || UnityEngine.Object.FindObjectOfType<UILevelReward>() != null;
+    }
+
+    static ElementColor Colour(MatchInfo match)
+    {
+        return match == null ? ElementColor.None : match.color;
+    }
+}
+
 /// <summary>A test class that starts each test on a launched game with its own save folder, and ends it.</summary>
 public abstract class LaunchedGame : System.IDisposable
 {
@@ -133,6 +189,10 @@ internal sealed class ServerStandIn : System.IDisposable
     internal readonly System.IO.StringWriter Log = new System.IO.StringWriter();
     private readonly GameServerStandIn.Server _server;
     private readonly string _dataDir;
+
+    /// <summary>A schedule of no activity, for a test of something else: the activities that the shipped schedule runs
+    /// each open their box on the map at start.</summary>
+    internal const string NoActivities = "{\"activities\": []}";
 
     /// <summary>schedule: the server's activity schedule (data/activities.json) in place of the one it ships.</summary>
     internal ServerStandIn(string schedule = null)

@@ -197,3 +197,44 @@ public class DailyWinTests : LaunchedGame
         Assert.Equal(cash + 20, GameManager.Instance.User.Cash);
     }
 }
+
+/// <summary>The lucky streak: its box at start, a won level's streak on its badge's box, and a level lost (its moves
+/// spent) that ends the streak.</summary>
+[Collection("Engine")]
+public class LuckyStreakTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("DailyEvent_LuckyStreak", 1440));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void AWonLevelMakesTheStreakAndALostOneEndsIt()
+    {
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>() == null; i++) Frames.Run(1);
+        UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>().ClosePanel();
+        Frames.Run(60);
+        var model = ActivityManager.Instance.GetController<LuckyStreakActivityController>(ActivityType.DailyEvent_LuckyStreak).GetUserModel<LuckyStreakActivityUserModel>();
+
+        MapLevel.Win();
+        Assert.Equal(1, model.streakCount);
+        PopupPanelManager.Current.ShowLuckyStreakActivityMainUI("2");
+        for (int i = 0; i < 120 && UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>() == null; i++) Frames.Run(1);
+        Frames.Run(60);
+        Assert.Equal("1 win in a row! Keep going!", UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>().chatBubbleLabel.GetComponent<UnityEngine.UI.Text>().text);
+        UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>().ClosePanel();
+        Frames.Run(60);
+
+        // a level played with the streak and lost (its moves spent): the streak, put aside at its start, is gone
+        LevelController level = MapLevel.Play();
+        Assert.Equal(0, model.streakCount);
+        MapLevel.PlayOut(level, false);
+        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        Assert.Equal(LevelPlayStep.Ended, level.PlayStep);
+        Assert.False(GameManager.Instance.User.LevelStatus.IsPass);
+        Assert.Equal(0, model.streakCount);
+    }
+}

@@ -68,8 +68,8 @@ internal static class TestLevel
 }
 
 /// <summary>The level the map's play button opens, played as the player plays it: the start box's play, then drags
-/// between the cells of swaps (those that match a target's colour first) until the level's reward panel comes, whose
-/// tap (after the gift an activity opens over it) brings the player back to the map.</summary>
+/// between the cells of swaps until the level ends; won, the reward panel's tap (after the gift an activity opens over
+/// it) brings the player back to the map.</summary>
 internal static class MapLevel
 {
     internal static LevelController Play()
@@ -86,14 +86,7 @@ internal static class MapLevel
     internal static void Win()
     {
         LevelController level = Play();
-        for (int move = 0; move < 40 && !Ended(level); move++)
-        {
-            System.Collections.Generic.List<SwapablePair> pairs = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange);
-            SwapablePair pick = pairs.Find(pair => level.level.targets.Exists(t => !t.isComplete && (Colour(pair.activeMatchInfo) == t.color || Colour(pair.passiveMatchInfo) == t.color))) ?? pairs[0];
-            UnityEngine.Vector3 from = ScreenPointOf(level, pick.activeCell), to = ScreenPointOf(level, pick.passiveCell);
-            InputFeed.Drag(from.x, from.y, to.x, to.y);
-            for (int i = 0; i < 600 && !level.IsOperatable() && !Ended(level); i++) Frames.Run(1);
-        }
+        PlayOut(level, true);
         for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
         Frames.Run(300);
         OpenGiftView gift = UnityEngine.Object.FindObjectOfType<OpenGiftView>();
@@ -105,6 +98,24 @@ internal static class MapLevel
         UnityEngine.Object.FindObjectOfType<UILevelReward>().OnClick();
         for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
         Frames.Run(120);
+    }
+
+    /// <summary>Swaps until the level ends: those that match a target's colour (forTargets) or those that do not, first.</summary>
+    internal static void PlayOut(LevelController level, bool forTargets)
+    {
+        for (int move = 0; move < 60 && !Ended(level); move++)
+        {
+            System.Collections.Generic.List<SwapablePair> pairs = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange);
+            if (pairs.Count == 0)
+            {
+                Frames.Run(60);
+                continue;
+            }
+            SwapablePair pick = pairs.Find(pair => forTargets == level.level.targets.Exists(t => !t.isComplete && (Colour(pair.activeMatchInfo) == t.color || Colour(pair.passiveMatchInfo) == t.color))) ?? pairs[0];
+            UnityEngine.Vector3 from = ScreenPointOf(level, pick.activeCell), to = ScreenPointOf(level, pick.passiveCell);
+            InputFeed.Drag(from.x, from.y, to.x, to.y);
+            for (int i = 0; i < 600 && !level.IsOperatable() && !Ended(level); i++) Frames.Run(1);
+        }
     }
 
     internal static UnityEngine.Vector3 ScreenPointOf(LevelController level, CellModel cell)

@@ -1,0 +1,36 @@
+using EngineHost;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The map as the player goes through it: the task list from the home button, a task card's tap
+/// (its cutscene played to the end), and level 1 won for a star.</summary>
+internal static class MapPlayer
+{
+    internal static MapUITaskItem OpenTaskList()
+    {
+        Object.FindObjectOfType<MapUINormal>().OnHomeClick();
+        for (int i = 0; i < 300 && HopEnvController.Current.Status != HopEnvStatus.Task; i++) Frames.Run(1);
+        Frames.Run(60);
+        return Object.FindObjectOfType<MapUITaskItem>();
+    }
+
+    /// <summary>Taps the list's first card and runs on until the map is back to its normal status.</summary>
+    internal static void DoFirstTask()
+    {
+        OpenTaskList().OnButtonClick();
+        for (int i = 0; i < 900 && !(HopEnvController.Current.Status == HopEnvStatus.Normal && MapManager.Current.User.taskLastAndNewState.LastCompleteTask != null
+            && !CutsceneManager.Current.Has(CutsceneStartType.Block)); i++) Frames.Run(1);
+        Frames.Run(30);
+    }
+
+    /// <summary>Level 1 from the map's play button, won by one swap of reds (LevelEndTests' steps), and back to the map.</summary>
+    internal static void WinLevelOne()
+    {
+        LevelEndTests.Swap(LevelEndTests.PlayLevelOne(), true);
+        for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        Object.FindObjectOfType<UILevelReward>().OnClick();
+        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene() && MapManager.Current != null); i++) Frames.Run(1);
+        Frames.Run(300);
+        Assert.Equal(1, GameManager.Instance.User.StarInfo.Star);
+    }
+}

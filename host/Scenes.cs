@@ -63,15 +63,6 @@ namespace Host
             Child(ui, "TutorialManager", "TutorialManager");
             SettingsBarObject(ui);
             Child(ui, "FullScreenMaskForCutscene", "FullScreenMaskForCutscene");
-            // the black bars that a blocking cutscene shows and hides (CutsceneManager.Play, OnCutsceneFinished),
-            // their skip button with them (PopupPanelManager.ShowBox turns it off under a popup)
-            GameObject blackBar = Child(ui, "BlackBar", "BlackBar");
-            GameObject bars = Child(blackBar, "content");
-            Child(bars, "SkipButton", "SkipButton");
-            Set(Find(blackBar, "BlackBar"), "_content", bars);
-            bars.SetActive(false);
-            // the map's cutscene player, which sets the map camera back to its default size around a blocking cutscene
-            Set(Find(Root("CutsceneManager", "CutsceneManager"), "CutsceneManager"), "_camera", mapCamera);
             Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
             // MapUIInfo, the tabbed info panel (it turns itself off in the Normal status); the normal map
             // panel beside it, shown in the Normal status (MapUIBase.hopEnvStatus)

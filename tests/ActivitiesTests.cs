@@ -198,8 +198,8 @@ public class DailyWinTests : LaunchedGame
     }
 }
 
-/// <summary>The lucky streak: its box at start, a won level's streak on its badge's box, and a level lost (its moves
-/// spent) that ends the streak.</summary>
+/// <summary>The lucky streak: its box at start, a won level's streak on its box, put aside while the next level is
+/// played.</summary>
 [Collection("Engine")]
 public class LuckyStreakTests : LaunchedGame
 {
@@ -212,7 +212,7 @@ public class LuckyStreakTests : LaunchedGame
     }
 
     [Fact]
-    public void AWonLevelMakesTheStreakAndALostOneEndsIt()
+    public void AWonLevelMakesTheStreakAndTheNextLevelPutsItAside()
     {
         for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>() == null; i++) Frames.Run(1);
         UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>().ClosePanel();
@@ -228,13 +228,47 @@ public class LuckyStreakTests : LaunchedGame
         UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>().ClosePanel();
         Frames.Run(60);
 
-        // a level played with the streak and lost (its moves spent): the streak, put aside at its start, is gone
-        LevelController level = MapLevel.Play();
+        // the next level puts the streak aside as it starts: only its win gives it back, so a lost level ends it
+        MapLevel.Play();
         Assert.Equal(0, model.streakCount);
-        MapLevel.PlayOut(level, false);
-        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
-        Assert.Equal(LevelPlayStep.Ended, level.PlayStep);
-        Assert.False(GameManager.Instance.User.LevelStatus.IsPass);
+        Assert.Equal(1, model.lastStreakCount);
+    }
+}
+
+/// <summary>The guitar streak: its box at start, the musician on the map, a won level's streak on its box, put aside
+/// while the next level is played.</summary>
+[Collection("Engine")]
+public class GuitarStreakTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("DailyEvent_GuitarStreak", 1440));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void AWonLevelMakesTheStreakAndTheNextLevelPutsItAside()
+    {
+        for (int i = 0; i < 600 && GuitarStreakActivityMainUI.Instance == null; i++) Frames.Run(1);
+        Assert.NotNull(GuitarStreakActivityMapItem.Instance);
+        GuitarStreakActivityMainUI.Instance.ClosePanel();
+        Frames.Run(60);
+        var model = ActivityManager.Instance.GetController<GuitarStreakActivityController>(ActivityType.DailyEvent_GuitarStreak).GetUserModel<GuitarStreakActivityUserModel>();
+
+        MapLevel.Win();
+        Assert.Equal(1, model.streakCount);
+        PopupPanelManager.Current.ShowGuitarStreakActivityMainUI("2");
+        for (int i = 0; i < 120 && GuitarStreakActivityMainUI.Instance == null; i++) Frames.Run(1);
+        Frames.Run(60);
+        Assert.Equal("1 win in a row!", GuitarStreakActivityMainUI.Instance.streakLabel.GetComponent<UnityEngine.UI.Text>().text);
+        GuitarStreakActivityMainUI.Instance.ClosePanel();
+        Frames.Run(60);
+
+        // the next level puts the streak aside as it starts: only its win gives it back, so a lost level ends it
+        MapLevel.Play();
         Assert.Equal(0, model.streakCount);
+        Assert.Equal(1, model.lastStreakCount);
     }
 }

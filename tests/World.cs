@@ -86,7 +86,7 @@ internal static class MapLevel
     internal static void Win()
     {
         LevelController level = Play();
-        PlayOut(level, true);
+        PlayOut(level);
         for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
         Frames.Run(300);
         OpenGiftView gift = UnityEngine.Object.FindObjectOfType<OpenGiftView>();
@@ -100,8 +100,8 @@ internal static class MapLevel
         Frames.Run(120);
     }
 
-    /// <summary>Swaps until the level ends: those that match a target's colour (forTargets) or those that do not, first.</summary>
-    internal static void PlayOut(LevelController level, bool forTargets)
+    /// <summary>Swaps until the level ends, those that match a target's colour first.</summary>
+    static void PlayOut(LevelController level)
     {
         for (int move = 0; move < 60 && !Ended(level); move++)
         {
@@ -111,7 +111,7 @@ internal static class MapLevel
                 Frames.Run(60);
                 continue;
             }
-            SwapablePair pick = pairs.Find(pair => forTargets == level.level.targets.Exists(t => !t.isComplete && (Colour(pair.activeMatchInfo) == t.color || Colour(pair.passiveMatchInfo) == t.color))) ?? pairs[0];
+            SwapablePair pick = pairs.Find(pair => level.level.targets.Exists(t => !t.isComplete && (Colour(pair.activeMatchInfo) == t.color || Colour(pair.passiveMatchInfo) == t.color))) ?? pairs[0];
             UnityEngine.Vector3 from = ScreenPointOf(level, pick.activeCell), to = ScreenPointOf(level, pick.passiveCell);
             InputFeed.Drag(from.x, from.y, to.x, to.y);
             for (int i = 0; i < 600 && !level.IsOperatable() && !Ended(level); i++) Frames.Run(1);

@@ -218,10 +218,13 @@ namespace Host
             // UserInfo, which every scene change resets as it leaves (GameManager.LoadLevelBefore)
             UserInfoObject(ui);
             Child(ui, "TutorialManager", "TutorialManager");
-            foreach (string panel in new[] { "PropertyViewManager", "LECellViewManager", "LELevelConfigPanel", "LELevelSeedPanel",
+            foreach (string panel in new[] { "PropertyViewManager", "LECellViewManager", "LELevelSeedPanel",
                 "LELevelListPanel", "LELevelSaveForPanel", "LECommonInputPanel", "LEWaitingPanel",
                 "LETakePhotoForGrid", "LELoginAndVersionSelect" })
                 Child(ui, panel, panel);
+            // the config panel, laid out in its prefab
+            GameObject configPanel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("LevelEditor/LELevelConfigPanel"), ui.transform, false);
+            configPanel.name = "LELevelConfigPanel";
             // the panels' buttons, each button<Name> to its OnButton<Name>Click (the config panel's come with its layout)
             PanelButtons(ui, "LELevelListPanel", "LevelGo", "LevelAll", "Close", "LevelNew", "PullAll", "PushAll", "Help", "Reset", "Push", "Edit", "SaveAs", "SaveFor");
             PanelButtons(ui, "LELevelSeedPanel", "OK");
@@ -258,6 +261,7 @@ namespace Host
             GameObject levelList = ui.transform.Find("LELevelListPanel").gameObject;
             GameObject levelScroller = Child(levelList, "levelScroller", typeof(ScrollRect).FullName, "InfiniteScroll");
             Set(Find(levelList, "LELevelListPanel"), "levelScroller", levelScroller.GetComponent<ScrollRect>());
+            LevelListLayout(levelList, levelScroller);
             Component mainUI = LevelEditorMainUI(ui);
             LevelEditorOperations(ui, mainUI);
 
@@ -329,6 +333,39 @@ namespace Host
             Set(mainUI, "detailsItems", Child(scroller, "detailsItems").transform);
             EditorButton(content, "detailsButtonHandle", mainUI, "OnDetailsButtonHandleClick");
             return mainUI;
+        }
+
+        // The level list's rows (LELevelListItem: level, author, time and tags texts, a selector; a click picks
+        // it), which its InfiniteScroll fills; the tags of the level shown: child 0 the new tag's input, then
+        // a tag item (its delete button, 30 wide, and its text).
+        private static void LevelListLayout(GameObject levelList, GameObject levelScroller)
+        {
+            Component panel = Find(levelList, "LELevelListPanel");
+            GameObject levelItems = Child(levelScroller, "levelItems");
+            Set(Find(levelScroller, "InfiniteScroll"), "content", levelItems.transform);
+            Set(panel, "levelItems", levelItems.transform);
+            for (int i = 0; i < 6; i++)
+            {
+                GameObject row = Child(levelItems, "LevelItem" + i, typeof(Image).FullName, typeof(Button).FullName);
+                foreach (string text in new[] { "textLevel", "textAuthor", "textTime", "textTags" }) Child(row, text, typeof(Text).FullName);
+                Child(row, "Selector", typeof(Image).FullName);
+                Wire(row.GetComponent<Button>(), "onClick", Add(row, "LELevelListItem"), "OnClick");
+            }
+            GameObject tagScroller = Child(levelList, "tagScroller", typeof(ScrollRect).FullName);
+            Set(panel, "tagScroller", tagScroller.GetComponent<ScrollRect>());
+            GameObject tagItems = Child(tagScroller, "tagItems");
+            ((RectTransform)tagItems.transform).sizeDelta = new Vector2(600f, 200f);
+            Set(panel, "tagItems", tagItems.transform);
+            GameObject input = Child(tagItems, "InputNewTag", typeof(Image).FullName, typeof(InputField).FullName);
+            ((RectTransform)input.transform).sizeDelta = new Vector2(160f, 30f);
+            Wire(input.GetComponent<InputField>(), "onEndEdit", panel, "OnInputNewTagEndEdit", input);
+            GameObject tag = Child(tagItems, "TagItem", typeof(Image).FullName);
+            ((RectTransform)tag.transform).sizeDelta = new Vector2(100f, 30f);
+            GameObject delete = Child(tag, "buttonDelTag", typeof(Image).FullName, typeof(Button).FullName);
+            ((RectTransform)delete.transform).sizeDelta = new Vector2(30f, 30f);
+            Wire(delete.GetComponent<Button>(), "onClick", panel, "OnButtonDelTagClick", tag);
+            Child(tag, "textTag", typeof(Text).FullName);
+            tag.SetActive(false);
         }
 
         // The panel's buttons (under it), each button<Name> wired to the panel's OnButton<Name>Click.

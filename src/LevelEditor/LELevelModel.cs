@@ -16,6 +16,7 @@ namespace LevelEditor
 		@"{
 		    ""id"": 0,
 		    ""moves"": 20,
+		    ""starScores"": [1000, 2000, 3000],
 		    ""targets"": [
 		        {""type"": 3, ""subType"": 1, ""color"": 1, ""num"": 20}
 		    ],

@@ -311,20 +311,14 @@ namespace Host
             GameObject allView = Child(main, "allDrawItemsView");
             allView.SetActive(false);
             Set(mainUI, "allDrawItemsView", allView);
-            Set(mainUI, "allDrawItems", Child(allView, "allDrawItems").transform);
+            GameObject allItems = Child(allView, "allDrawItems");
+            Set(mainUI, "allDrawItems", allItems.transform);
             EditorButton(allView, "allDrawItemsButtonClose", mainUI, "OnAllDrawItemsButtonCloseClick");
             GameObject drawItems = Child(bottom, "commonDrawItems");
             Set(mainUI, "commonDrawItems", drawItems.transform);
-            Type elementType = GameType("ElementType"), colorType = GameType("ElementColor");
-            foreach (string color in new[] { "Red", "Blue" })
-            {
-                GameObject item = Child(drawItems, "DrawItemJelly" + color, typeof(Image).FullName, typeof(Button).FullName, "LECellView");
-                Component element = Find(Child(item, "Element", "LEElement"), "LEElement");
-                Set(element, "_type", Enum.Parse(elementType, "Jelly"));
-                Set(element, "_color", Enum.Parse(colorType, color));
-            }
-            GameObject pretzelItem = Child(drawItems, "DrawItemPretzel", typeof(Image).FullName, typeof(Button).FullName, "LECellView");
-            Set(Find(Child(pretzelItem, "Obstacle", "LEObstacle"), "LEObstacle"), "_type", Enum.Parse(GameType("ObstacleType"), "Pretzel"));
+            foreach (string color in new[] { "Red", "Blue" }) DrawItem(drawItems, "Jelly" + color, "LEElement", "_type", "Jelly", "_color", color);
+            DrawItem(drawItems, "Pretzel", "LEObstacle", "_type", "Pretzel");
+            AllDrawItems(allItems);
             // the details panel: its content slides in from the right, its rows under a scroller
             GameObject content = Child(main, "detailsContent");
             Set(mainUI, "detailsContent", content.transform);
@@ -366,6 +360,55 @@ namespace Host
             Wire(delete.GetComponent<Button>(), "onClick", panel, "OnButtonDelTagClick", tag);
             Child(tag, "textTag", typeof(Text).FullName);
             tag.SetActive(false);
+        }
+
+        // Every draw item that the editor's properties draw: the jelly in each colour it offers, the bombs, each
+        // other element kind, each obstacle and collection, the dye rug in each colour, one of each other property.
+        private static void AllDrawItems(GameObject items)
+        {
+            foreach (string color in new[] { "Red", "Blue", "Green", "Yellow", "Purple", "Brown", "Pink", "MagicMirror" })
+                DrawItem(items, "Jelly" + color, "LEElement", "_type", "Jelly", "_color", color);
+            foreach (string bomb in new[] { "Horizontal", "Vertical", "Square", "Cross" })
+                DrawItem(items, "Bomb" + bomb, "LEElement", "_type", "Bomb", "_subType", (int)Enum.Parse(GameType("BombType"), bomb), "_color", "Red");
+            DrawItem(items, "BombColor", "LEElement", "_type", "Bomb", "_subType", (int)Enum.Parse(GameType("BombType"), "Color"));
+            foreach (string kind in Kinds("ElementType", "None", "Jelly", "Bomb", "Empty"))
+                DrawItem(items, kind, "LEElement", "_type", kind);
+            foreach (string kind in Kinds("ObstacleType", "None")) DrawItem(items, kind, "LEObstacle", "_type", kind);
+            foreach (string kind in Kinds("CollectionType", "None")) DrawItem(items, "Collection" + kind, "LECollection", "_type", kind);
+            foreach (string color in new[] { "Red", "Blue", "Green", "Yellow", "Purple", "Brown" })
+                DrawItem(items, "DyeRug" + color, "LEDyeRug", "_color", color);
+            foreach (string property in new[] { "LEDisable", "LEShaft", "LEConveyor", "LERoad", "LEJam", "LEPlank", "LECurtain",
+                "LEGenerator", "LEExit", "LETeleporter", "LENozzle", "LEDirection", "LEMoveToCamera" })
+                DrawItem(items, property.Substring(2), property);
+        }
+
+        // The names of an enum of the game's, each value once, but the ones left out.
+        private static List<string> Kinds(string enumName, params string[] leftOut)
+        {
+            Type type = GameType(enumName);
+            List<string> kinds = new List<string>();
+            List<object> values = new List<object>();
+            foreach (string name in Enum.GetNames(type))
+            {
+                object value = Enum.Parse(type, name);
+                if (Array.IndexOf(leftOut, name) >= 0 || Array.IndexOf(leftOut, value.ToString()) >= 0 || values.Contains(value)) continue;
+                values.Add(value);
+                kinds.Add(name);
+            }
+            return kinds;
+        }
+
+        // A draw item: a button on a cell that holds the property it draws, its fields (name, value: an enum's
+        // value by name) set.
+        private static void DrawItem(GameObject parent, string name, string property, params object[] fields)
+        {
+            GameObject item = Child(parent, "DrawItem" + name, typeof(Image).FullName, typeof(Button).FullName, "LECellView");
+            Component c = Find(Child(item, property.Substring(2), property), property);
+            for (int i = 0; c != null && i + 1 < fields.Length; i += 2)
+            {
+                FieldInfo f = c.GetType().GetField((string)fields[i], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, (string)fields[i + 1]) : fields[i + 1]);
+            }
         }
 
         // The panel's buttons (under it), each button<Name> wired to the panel's OnButton<Name>Click.

@@ -27,6 +27,7 @@ namespace GameServerStandIn
             SettingsCommands.Add(this);
             SocialCommands.Add(this);
             UploadCommands.Add(this);
+            LevelServerCommands.Add(this);
         }
 
         /// <summary>An address (path without query) answered by handler; a path ending in '/' answers every address

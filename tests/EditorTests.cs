@@ -5,6 +5,7 @@ using EngineHost;
 using LevelEditor;
 using QuabeRex.Utils;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [Collection("Engine")]
@@ -110,5 +111,161 @@ public class EditorTests
             Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
             Directory.Delete(saveDir, true);
         }
+    }
+}
+
+/// <summary>The level editor entered from the launched game (the cheat panel's editor button), up to where its
+/// designer works on the level it opens.</summary>
+internal static class EditorRun
+{
+    /// <summary>With the designer remembered in the save folder (the editor logs them in again without a password).</summary>
+    internal static void OpenAsRememberedDesigner()
+    {
+        string folder = Path.Combine(Environment.GetEnvironmentVariable("GAME_SAVE_DIR"), "LevelEditor");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "preferences.dat"), "{\"dataVersion\": 2, \"lastUsername\": \"designer\", \"lastVersion\": 1}");
+        Open();
+        WaitForLevel();
+    }
+
+    /// <summary>The editor's scene, at its login when no designer is remembered.</summary>
+    internal static void Open()
+    {
+        typeof(LevelEditorController).GetField("_model", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        Assert.True(InputFeed.Click("levelEditorBtn"));
+        for (int i = 0; i < 600 && LevelEditorController.current == null; i++) Frames.Run(1);
+        Frames.Run(10);
+    }
+
+    internal static void WaitForLevel()
+    {
+        for (int i = 0; i < 600 && !LevelEditorController.levelModel.isValid; i++) Frames.Run(1);
+        Frames.Run(2);
+    }
+
+    internal static string Shown(string path)
+    {
+        return GameObject.Find(path).GetComponent<Text>().text;
+    }
+
+    /// <summary>The draw item picked (from every draw item when the bar has none of its name) and drawn from one
+    /// screen point to another.</summary>
+    internal static void Draw(string item, float x1, float y1, float x2, float y2)
+    {
+        if (GameObject.Find("commonDrawItems/" + item) == null) Assert.True(InputFeed.Click("buttonAllDrawItems"));
+        Assert.True(InputFeed.Click(item));
+        Frames.Run(2);
+        InputFeed.Drag(x1, y1, x2, y2);
+    }
+
+    internal static Vector3 ScreenPointOf(LevelController level, CellModel cell)
+    {
+        return Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new Vector3(cell.col, cell.row, 0f)));
+    }
+
+    /// <summary>The level tab's save (its alert closed).</summary>
+    internal static void Save()
+    {
+        Assert.True(InputFeed.Click("tabLevel"));
+        Assert.True(InputFeed.Click("panelLevel/buttonSave"));
+        Frames.Run(2);
+        Assert.Equal(string.Format("Save level({0}) successfully!", LevelEditorController.levelModel.id), Shown("messageText"));
+        Assert.True(InputFeed.Click("LEAlertPanel"));
+    }
+}
+
+/// <summary>The editor's level list: each level's row with its tags, the level's own tags added and removed.</summary>
+[Collection("Engine")]
+public class EditorLevelListTests : LaunchedGame
+{
+    [Fact]
+    public void TheListShowsTheSavedLevelWithItsTagsAndATagIsAddedAndRemoved()
+    {
+        EditorRun.OpenAsRememberedDesigner();
+        EditorRun.Draw("DrawItemPretzel", 540, 960, 620, 960);
+        EditorRun.Save();
+        Assert.True(InputFeed.Click("panelLevel/buttonLevel"));
+        Frames.Run(10);
+        Assert.Equal("1", EditorRun.Shown("LevelItem0/textLevel"));
+        Assert.Equal("designer", EditorRun.Shown("LevelItem0/textAuthor"));
+        Assert.Contains("[pretzel]", EditorRun.Shown("LevelItem0/textTags"));
+
+        Assert.True(InputFeed.Type("InputNewTag", "easy,blue"));
+        Assert.Equal("easy,blue", LevelEditorController.db.ReadLevelMetaData(1)["currUserTags"].s);
+        Assert.Equal("blue", EditorRun.Shown("Tag_1/textTag"));
+        Assert.True(InputFeed.Click("Tag_0/buttonDelTag"));
+        Assert.Equal("blue", LevelEditorController.db.ReadLevelMetaData(1)["currUserTags"].s);
+        Assert.Equal("blue", EditorRun.Shown("Tag_0/textTag"));
+        Assert.Null(GameObject.Find("Tag_1"));
+    }
+}
+
+/// <summary>The editor's config panel: the moves, a target and the star scores set there and saved with the level.</summary>
+[Collection("Engine")]
+public class EditorConfigPanelTests : LaunchedGame
+{
+    [Fact]
+    public void MovesATargetAndTheStarScoresSetInThePanelAreSaved()
+    {
+        EditorRun.OpenAsRememberedDesigner();
+        Assert.True(InputFeed.Click("tabConfig"));
+        Assert.Equal("20", GameObject.Find("InputMoves").GetComponent<InputField>().text);
+        Assert.Equal("1000", GameObject.Find("InputStar1").GetComponent<InputField>().text);
+        Assert.True(InputFeed.Type("InputMoves", "25"));
+        Assert.True(InputFeed.Type("InputStar1", "1500"));
+        Assert.True(InputFeed.Type("InputStar2", "3500"));
+        Assert.True(InputFeed.Type("InputStar3", "6000"));
+        Assert.True(InputFeed.Click("Target2"));
+        Assert.True(InputFeed.Click("TargetPretzel"));
+        Assert.True(InputFeed.Type("Target2/InputAmount", "12"));
+        Assert.True(InputFeed.Click("LELevelConfigPanel/buttonSave"));
+        EditorRun.Save();
+
+        MTJSONObject level = LevelEditorController.db.ReadLevelData(1);
+        Assert.Equal(25, level["moves"].i);
+        Assert.Equal(new[] { 1500, 3500, 6000 }, level["starScores"].list.ConvertAll(score => score.i).ToArray());
+        MTJSONObject target = level["targets"].list[1];
+        Assert.Equal((int)ItemType.Obstacle, target["type"].i);
+        Assert.Equal((int)ObstacleType.Pretzel, target["subType"].i);
+        Assert.Equal(12, target["num"].i);
+    }
+}
+
+/// <summary>Every draw item of the editor: a level drawn with five kinds, saved, and test-played to its end.</summary>
+[Collection("Engine")]
+public class EditorDrawItemsTests : LaunchedGame
+{
+    [Fact]
+    public void ALevelOfFiveKindsDrawnIsSavedAndTestPlayedToItsEnd()
+    {
+        EditorRun.OpenAsRememberedDesigner();
+        Assert.True(InputFeed.Click("tabConfig"));
+        Assert.True(InputFeed.Type("InputMoves", "1"));
+        Assert.True(InputFeed.Click("LELevelConfigPanel/buttonSave"));
+        Assert.True(InputFeed.Click("tabEditor"));
+        EditorRun.Draw("DrawItemPretzel", 400, 1060, 600, 1060);
+        EditorRun.Draw("DrawItemChain", 400, 960, 600, 960);
+        EditorRun.Draw("DrawItemBombHorizontal", 400, 860, 500, 860);
+        EditorRun.Draw("DrawItemCupCake", 700, 860, 800, 860);
+        EditorRun.Draw("DrawItemDyeRugRed", 700, 760, 800, 760);
+        EditorRun.Save();
+        string saved = MTJSON.Serialize(LevelEditorController.db.ReadLevelData(1));
+        foreach (string kind in new[] { "\"obstacle\":{\"type\":1", "\"obstacle\":{\"type\":3", "\"element\":{\"type\":2,\"subType\":1", "\"element\":{\"type\":3", "\"dyeRug\":1" })
+            Assert.Contains(kind, saved.Replace(" ", ""));
+
+        Assert.True(InputFeed.Click("tabEditor"));
+        Assert.True(InputFeed.Click("buttonTest"));
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        Assert.Equal(1, level.level.moves);
+        SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange)[0];
+        Vector3 from = EditorRun.ScreenPointOf(level, pick.activeCell), to = EditorRun.ScreenPointOf(level, pick.passiveCell);
+        InputFeed.Drag(from.x, from.y, to.x, to.y);
+        for (int i = 0; i < 900 && level.PlayStep != LevelPlayStep.Ended; i++) Frames.Run(1);
+        Assert.Equal(LevelPlayStep.Ended, level.PlayStep);
+        Assert.Equal(0, level.level.moves);
     }
 }

@@ -40,8 +40,7 @@ namespace Host
             // which LoadingScene fills for each scene (not found there otherwise).
             GameObject global = Root("Global", "HopVideoAds", "HopHelpshift");
             GameObject pools = Child(global, "Pools");
-            if (TypeNamed("HopPoolsManager") != null) Add(pools, "HopPoolsManager");
-            else Add(pools, "GameObjectPoolManager");
+            Add(pools, "HopPoolsManager");
         }
 
         // The script that loads the scene GameManager goes to behind the loading screen.
@@ -67,7 +66,18 @@ namespace Host
             Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
             // MapUIInfo, the tabbed info panel (it turns itself off in the Normal status); the normal map
             // panel beside it, shown in the Normal status (MapUIBase.hopEnvStatus)
-            Child(ui, "MapUIInfo", "MapUIInfo");
+            // (its tabs and panels: data/Resources/Scenes/MapUIInfo.prefab)
+            GameObject info = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/MapUIInfo"), ui.transform, false);
+            info.name = "MapUIInfo";
+            info.transform.Find("SkinCustomizePanel/_content").gameObject.SetActive(false);
+            // the star bar's highlights of its bar and its gift (materials: blank art)
+            Component gift = info.transform.Find("MapUITask/mapUIGift").GetComponent(TypeNamed("MapUIGift"));
+            Set(gift, "highlightMat", Resources.Load<Material>("Materials/MapUIGiftHighlight"));
+            Set(gift, "highlightMatGift", Resources.Load<Material>("Materials/MapUIGiftHighlightGift"));
+            // its show lasts half a second: the gift is looked at when the bar has come in
+            Component show = Find(info.transform.Find("MapUITask/mapUIGift/showAction").gameObject, "UIElementEffectCurveTemplateAction");
+            object curveInfo = show.GetType().GetField("info").GetValue(show);
+            curveInfo.GetType().GetField("duration").SetValue(curveInfo, 0.5f);
             GameObject normal = Child(ui, "MapUINormal", "MapUINormal");
             Component normalComponent = Find(normal, "MapUINormal");
             if (normalComponent != null)
@@ -83,6 +93,9 @@ namespace Host
             GameObject play = Child(normal, "ButtonPlay", typeof(Image).FullName, typeof(Button).FullName);
             Set(normalComponent, "ButtonPlay", play);
             Wire(play.GetComponent<Button>(), "onClick", normalComponent, "OnPlayClick");
+            // the home button (the task list) and the decorating button (the edit mode)
+            Wire(Child(normal, "ButtonHome", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnHomeClick");
+            Wire(Child(normal, "ButtonEditor", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnEditorClick");
             // The mail button (on the normal panel, which it hides when clicked): its Awake reads its content (first child) and the content's new-mail
             // marker (second child).
             GameObject mail = Child(normal, "MapUIMailButton");
@@ -97,6 +110,10 @@ namespace Host
             Set(hop, "uiOverlayRoot", overlay.GetComponent<Canvas>());
             // the bar of the map's side buttons (activity entries); its containers read HopEnvController.Current
             Child(ui, "MapButtonEntryController", "MapButtonEntryController");
+            // the cutscenes' player (it sets the map camera's size) and the black bars of a blocking cutscene
+            Set(Find(Root("CutsceneManager", "CutsceneManager"), "CutsceneManager"), "_camera", mapCamera);
+            // (with the skip button that a popup over the cutscene turns off)
+            Child(Child(ui, "BlackBar", "BlackBar"), "SkipButton", "SkipButton");
         }
 
         // The settings bar: its button opens the menu (the sound and music switches, the quit button) over an
@@ -488,6 +505,20 @@ namespace Host
             Wire(plus.GetComponent<Button>(), "onClick", goldView, "OnGoldPlusClick");
             GameObject star = Child(userInfo, "starPropertyView", "StarPropertyView");
             Set(Find(userInfo, "UserInfo"), "starPropertyView", Find(star, "StarPropertyView"));
+            // the lives: the heart (its icon under the heart group that the unlimited icon takes the
+            // place of) with the count and the refill time, the plus that opens the energy box
+            GameObject energy = Child(userInfo, "energyPropertyView", "EnergyPropertyView");
+            Component energyView = Find(energy, "EnergyPropertyView");
+            GameObject heart = Child(energy, "heart");
+            Set(energyView, "icon", Child(heart, "icon", "Image").transform);
+            Set(energyView, "heartNum", Child(heart, "heartNum", "Text").GetComponent<Text>());
+            Set(energyView, "heartCoolDown", Child(energy, "heartCoolDown", "Text").GetComponent<Text>());
+            Set(energyView, "unlimitedEnergyIcon", Child(energy, "unlimitedEnergyIcon", "Image").transform);
+            GameObject energyPlus = Child(energy, "plusView", typeof(Image).FullName, typeof(Button).FullName);
+            Set(energyView, "plusView", energyPlus);
+            Wire(energyPlus.GetComponent<Button>(), "onClick", energyView, "OnClick");
+            Set(energyView, "effectView", Add(energy, "UIElementEffect"));
+            Set(Find(userInfo, "UserInfo"), "_energyPropertyView", energyView);
         }
 
         private static GameObject Root(string name, params string[] types)

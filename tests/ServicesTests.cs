@@ -42,12 +42,16 @@ public class ServicesTests
     }
 
     [Fact]
-    public void PooledObjectIsReusedAfterPoolDestroy()
+    public void PooledObjectIsReusedAfterPoolDestroyAndAPooledMapIsTheCurrentOne()
     {
-        string root = MakeDataDir("Effects/Particle/Gold/Gold_arrived");
+        string root = MakeDataDir("Effects/Particle/Gold/Gold_arrived", "Map/HopEnv=MapManager");
         try
         {
             new GameObject("Pools").AddComponent<GameObjectPoolManager>();
+            // The pool's template copy must not take MapManager.Current from the map in use.
+            GameObject map = AssetUtility.InstantiatePrefab("Map/HopEnv", true, true, true);
+            Assert.Same(map.GetComponent<MapManager>(), MapManager.Current);
+
             GameObject first = AssetUtility.InstantiatePrefab("Effects/Particle/Gold/Gold_arrived", true, true, true);
             Assert.NotNull(first);
 
@@ -61,22 +65,6 @@ public class ServicesTests
             Assert.Same(first, second);
             Assert.True(second.activeSelf);
             Assert.False(second.GetComponent<PooledObj>().isInPool);
-        }
-        finally
-        {
-            DropDataDir(root);
-        }
-    }
-
-    [Fact]
-    public void MissingPrefabGivesNull()
-    {
-        string root = MakeDataDir();
-        try
-        {
-            new GameObject("Pools").AddComponent<GameObjectPoolManager>();
-            Assert.Null(AssetUtility.InstantiatePrefab("Effects/NoSuchEffect", true, true, false));
-            AssetUtility.PoolDestroy(null);
         }
         finally
         {

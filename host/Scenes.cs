@@ -242,6 +242,8 @@ namespace Host
             // the config panel, laid out in its prefab
             GameObject configPanel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("LevelEditor/LELevelConfigPanel"), ui.transform, false);
             configPanel.name = "LELevelConfigPanel";
+            // its lists to pick a target or an element weight from open on their buttons
+            foreach (string view in new[] { "allTargetsView", "allElementWeightsView" }) configPanel.transform.Find(view).gameObject.SetActive(false);
             // the panels' buttons, each button<Name> to its OnButton<Name>Click (the config panel's come with its layout)
             PanelButtons(ui, "LELevelListPanel", "LevelGo", "LevelAll", "Close", "LevelNew", "PullAll", "PushAll", "Help", "Reset", "Push", "Edit", "SaveAs", "SaveFor");
             PanelButtons(ui, "LELevelSeedPanel", "OK");

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Reflection;
 using EngineHost;
 
-/// <summary>A fresh program: the engine's world, the game's event registry and its listener AssetBundleHelper as a new start has them.</summary>
+/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings and its listener AssetBundleHelper as a new start has them.</summary>
 internal static class World
 {
     internal static void Fresh()
@@ -10,6 +10,8 @@ internal static class World
         Player.Reset();
         FieldInfo events = typeof(QuabeRex.EventManager).GetField("_events", BindingFlags.NonPublic | BindingFlags.Static);
         ((IDictionary)events.GetValue(null)).Clear();
+        // and the views' bindings to the models (a start box left open binds the level)
+        ((IDictionary)typeof(QuabeRex.ModelBinder).GetField("_bindings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         // its listener went with the registry: a new start makes a new one
         typeof(AssetBundleHelper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
@@ -80,7 +82,7 @@ public abstract class LaunchedGame : System.IDisposable
     public virtual void Dispose()
     {
         LevelEditor.LevelEditorController.testLevelConf = null;
-        Player.Reset();
+        World.Fresh();
         System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
         System.IO.Directory.Delete(_saveDir, true);
     }
@@ -95,16 +97,17 @@ internal sealed class ServerStandIn : System.IDisposable
     private readonly GameServerStandIn.Server _server;
     private readonly string _dataDir;
 
-    /// <summary>schedule: the server's activity schedule (data/activities.json) in place of the one it ships.</summary>
-    internal ServerStandIn(string schedule = null)
+    /// <summary>file, json: a file of the server's data folder (e.g. activities.json, its schedule) in place of the one it
+    /// ships, or added.</summary>
+    internal ServerStandIn(string file = null, string json = null)
     {
-        if (schedule != null)
+        if (file != null)
         {
             _dataDir = StateDir + "-data";
             System.IO.Directory.CreateDirectory(_dataDir);
-            foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameServerData")))
-                System.IO.File.Copy(file, System.IO.Path.Combine(_dataDir, System.IO.Path.GetFileName(file)));
-            System.IO.File.WriteAllText(System.IO.Path.Combine(_dataDir, "activities.json"), schedule);
+            foreach (string shipped in System.IO.Directory.GetFiles(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameServerData")))
+                System.IO.File.Copy(shipped, System.IO.Path.Combine(_dataDir, System.IO.Path.GetFileName(shipped)));
+            System.IO.File.WriteAllText(System.IO.Path.Combine(_dataDir, file), json);
         }
         _server = GameServerStandIn.Server.Start(0, StateDir, _dataDir, Log);
         System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", _server.Address);
@@ -116,5 +119,42 @@ internal sealed class ServerStandIn : System.IDisposable
         _server.Dispose();
         System.IO.Directory.Delete(StateDir, true);
         if (_dataDir != null) System.IO.Directory.Delete(_dataDir, true);
+    }
+}
+
+/// <summary>A loopback HTTP server for one test, where GAME_HTTP_BASE points the game's requests: each request's
+/// path and body get the answer the test gives; disposing stops it and clears the setting.</summary>
+internal sealed class LocalServer : System.IDisposable
+{
+    private readonly System.Net.HttpListener _listener = new System.Net.HttpListener();
+
+    internal LocalServer(System.Func<string, string, string> answer)
+    {
+        System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        _listener.Start();
+        System.Threading.Tasks.Task.Run(() =>
+        {
+            while (_listener.IsListening)
+            {
+                System.Net.HttpListenerContext context;
+                try { context = _listener.GetContext(); }
+                catch (System.Exception) { return; }
+                string body = new System.IO.StreamReader(context.Request.InputStream).ReadToEnd();
+                byte[] reply = System.Text.Encoding.UTF8.GetBytes(answer(context.Request.Url.AbsolutePath, body));
+                context.Response.OutputStream.Write(reply, 0, reply.Length);
+                context.Response.Close();
+            }
+        });
+        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", "http://127.0.0.1:" + port);
+    }
+
+    public void Dispose()
+    {
+        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
+        _listener.Stop();
     }
 }

@@ -32,6 +32,9 @@ public class Launcher : MonoBehaviour
         }
         GameManager.Instance.LaunchComplete += OnLaunchComplete;
         GameManager.Instance.Launch();
+        // The launch has started: the link the app was opened with is looked at (an upload link is taken now, the
+        // others once the map is up, DeepLink.OnLaunchGameEnd).
+        DeepLink.Instance.OnLaunchGameBegin();
     }
 
     void OnLaunchComplete()

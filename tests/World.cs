@@ -2,7 +2,8 @@ using System.Collections;
 using System.Reflection;
 using EngineHost;
 
-/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings and its listener AssetBundleHelper as a new start has them.</summary>
+/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings, its listener AssetBundleHelper
+/// and the upload manager's file paths as a new start has them.</summary>
 internal static class World
 {
     internal static void Fresh()
@@ -14,6 +15,10 @@ internal static class World
         ((IDictionary)typeof(QuabeRex.ModelBinder).GetField("_bindings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         // its listener went with the registry: a new start makes a new one
         typeof(AssetBundleHelper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // the save folder's files that the upload manager fixed at its first use: a new start fixes them in its own
+        typeof(LocalDataUploadManager).GetField("_zipFilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        for (int i = 0; i < LocalDataUploadManager.uploadFilePaths.Length; i++)
+            LocalDataUploadManager.uploadFilePaths[i] = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, System.IO.Path.GetFileName(LocalDataUploadManager.uploadFilePaths[i]));
     }
 
     /// <summary>The host's launch on a fresh world: LauncherScene, GameManager.Launch through GameConfig.Load,

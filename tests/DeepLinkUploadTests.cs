@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using EngineHost;
+using Xunit;
+
+/// <summary>An upload link that the game was opened with (matchington://uploaduserdata?feedbackId=…): asked at the start of
+/// the launch, the player agrees, and the game's files go up to the address the game server (the stand-in) gave.</summary>
+[Collection("Engine")]
+public class DeepLinkUploadTests : IDisposable
+{
+    private readonly string _saveDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+    private readonly ServerStandIn _server = new ServerStandIn();
+
+    public DeepLinkUploadTests()
+    {
+        Directory.CreateDirectory(_saveDir);
+        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", _saveDir);
+        Environment.SetEnvironmentVariable("GAME_DEEPLINK", "matchington://uploaduserdata?feedbackId=4711");
+    }
+
+    public void Dispose()
+    {
+        World.Fresh();
+        Environment.SetEnvironmentVariable("GAME_DEEPLINK", null);
+        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
+        _server.Dispose();
+        Directory.Delete(_saveDir, true);
+    }
+
+    [Fact]
+    public void AgreedToTheGamesFilesAreKeptByTheServer()
+    {
+        World.Fresh();
+        Host.SceneSetup.RegisterAll();
+        Scenes.Load("LauncherScene");
+        Frames.Run(5);
+        Assert.True(InputFeed.Click("confirmButton"));
+        for (int i = 0; i < 600 && !_server.Log.ToString().Contains("finishUploadByDeeplink"); i++) Frames.Run(1);
+
+        string[] kept = Directory.GetFiles(Path.Combine(_server.StateDir, "uploads"), "feedback-4711.zip", SearchOption.AllDirectories);
+        Assert.Single(kept);
+        Assert.True(new FileInfo(kept[0]).Length > 0);
+    }
+}

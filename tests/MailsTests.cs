@@ -1,22 +1,11 @@
-using System.IO;
 using EngineHost;
 using Xunit;
 
 /// <summary>The game server's mails (the stand-in's mails.json: one with 50 coins, one without) in the player's mail box,
 /// and a claimed one that the server, told of it, does not send again.</summary>
 [Collection("Engine")]
-public class MailsTests : LaunchedGame
+public class MailsTests : LaunchedWithServer
 {
-    private readonly ServerStandIn _server = new ServerStandIn();
-    private readonly string _secondSave = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        _server.Dispose();
-        if (Directory.Exists(_secondSave)) Directory.Delete(_secondSave, true);
-    }
-
     [Fact]
     public void TheServersMailsReachTheMailBoxAndAClaimedOneIsNotSentAgain()
     {
@@ -26,13 +15,11 @@ public class MailsTests : LaunchedGame
         int cash = GameManager.Instance.User.Cash;
 
         MailManager.current.Claim(gift);
-        for (int i = 0; i < 120 && !_server.Log.ToString().Contains("replyMailIdAccept"); i++) Frames.Run(1);
+        for (int i = 0; i < 120 && !Server.Log.ToString().Contains("replyMailIdAccept"); i++) Frames.Run(1);
         Assert.Equal(cash + 50, GameManager.Instance.User.Cash);
         Assert.Equal(1, MailManager.current.MailCount);
 
-        Directory.CreateDirectory(_secondSave);
-        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", _secondSave);
-        World.Launch();
+        LaunchInstalledAgain();
         Assert.Equal(1, MailManager.current.MailCount);
         Assert.Null(MailManager.current.GetMailData("welcome-gift"));
         Assert.NotNull(MailManager.current.GetMailData("welcome-note"));

@@ -8,16 +8,8 @@ using Xunit;
 /// <summary>The game server's time (the stand-in's clock) as the cheat panel shows and moves it, and the game's server
 /// time (TimeManager.ServerTime) following what the server answers.</summary>
 [Collection("Engine")]
-public class ServerTimeTests : LaunchedGame
+public class ServerTimeTests : LaunchedWithServer
 {
-    private readonly ServerStandIn _server = new ServerStandIn();
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        _server.Dispose();
-    }
-
     // The panel's times are wall times at UTC-8.
     private static long Seconds(string shown)
     {

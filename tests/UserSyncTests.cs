@@ -1,4 +1,3 @@
-using System.IO;
 using EngineHost;
 using UnityEngine;
 using Xunit;
@@ -6,18 +5,8 @@ using Xunit;
 /// <summary>The player's data kept by the game server (the stand-in): what one run sent after a level change is what
 /// the next run's sync gets back, here on a fresh save folder of the same device (the game installed again).</summary>
 [Collection("Engine")]
-public class UserSyncTests : LaunchedGame
+public class UserSyncTests : LaunchedWithServer
 {
-    private readonly ServerStandIn _server = new ServerStandIn();
-    private readonly string _secondSave = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
-
-    public override void Dispose()
-    {
-        base.Dispose();
-        _server.Dispose();
-        if (Directory.Exists(_secondSave)) Directory.Delete(_secondSave, true);
-    }
-
     [Fact]
     public void TheLevelReachedInOneRunComesBackFromTheServerAndTheNextRunTakesIt()
     {
@@ -34,9 +23,7 @@ public class UserSyncTests : LaunchedGame
         Assert.Equal(1, first.SyncNum);
         int cash = first.Cash, stars = first.StarInfo.Star;
 
-        Directory.CreateDirectory(_secondSave);
-        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", _secondSave);
-        World.Launch();
+        LaunchInstalledAgain();
         Assert.Equal(1, GameManager.Instance.User.LevelStatus.Level);
         // back from the background, the game syncs: the server's copy is further on, so the player is asked which to keep
         Player.Pause(true);

@@ -93,6 +93,28 @@ public abstract class LaunchedGame : System.IDisposable
     }
 }
 
+/// <summary>A launched game with the game server's stand-in beside it (Server), and a second start of the same device on a
+/// fresh save folder (the game installed again, LaunchInstalledAgain).</summary>
+public abstract class LaunchedWithServer : LaunchedGame
+{
+    internal readonly ServerStandIn Server = new ServerStandIn();
+    private readonly string _secondSave = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+
+    protected void LaunchInstalledAgain()
+    {
+        System.IO.Directory.CreateDirectory(_secondSave);
+        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", _secondSave);
+        World.Launch();
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        Server.Dispose();
+        if (System.IO.Directory.Exists(_secondSave)) System.IO.Directory.Delete(_secondSave, true);
+    }
+}
+
 /// <summary>The game server's stand-in (stubs/GameServer) in this process on a free loopback port, with a state folder
 /// of its own and GAME_HTTP_BASE pointed at it, as host/run.sh starts it beside the host; its log is kept in Log.</summary>
 internal sealed class ServerStandIn : System.IDisposable

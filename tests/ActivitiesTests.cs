@@ -9,7 +9,7 @@ using Xunit;
 [Collection("Engine")]
 public class ActivitiesTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn("activities.json", Schedule());
+    private readonly ServerStandIn _server = new ServerStandIn(Schedule());
 
     private static string Schedule()
     {

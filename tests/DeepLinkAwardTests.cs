@@ -12,7 +12,7 @@ public class DeepLinkAwardTests : LaunchedGame
     private static ServerStandIn OpenedWith(string link)
     {
         Environment.SetEnvironmentVariable("GAME_DEEPLINK", link);
-        return new ServerStandIn();
+        return new ServerStandIn(ServerStandIn.NoActivities);
     }
 
     public override void Dispose()

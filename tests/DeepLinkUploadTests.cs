@@ -9,7 +9,7 @@ using Xunit;
 public class DeepLinkUploadTests : IDisposable
 {
     private readonly string _saveDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-    private readonly ServerStandIn _server = new ServerStandIn();
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.NoActivities);
 
     public DeepLinkUploadTests()
     {

@@ -12,7 +12,7 @@ public class PlayerPrefsTests : LaunchedGame
     public void AStopMaintenanceWatcherSavedOutlivesTheEnginesPrefsAtQuitAndShowsAtTheNextStart()
     {
         // the game server's stand-in, whose emergency stop file announces a stop
-        using (new ServerStandIn("emergencyStop.json", "{\"emergencyStopInfo\":[{\"text\":\"Back soon\"}]}"))
+        using (new ServerStandIn(ServerStandIn.NoActivities, "emergencyStop.json", "{\"emergencyStopInfo\":[{\"text\":\"Back soon\"}]}"))
         {
             // back from the background, the watcher asks the server again and keeps the stop it announces
             Player.Pause(true);

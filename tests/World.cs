@@ -93,11 +93,11 @@ public abstract class LaunchedGame : System.IDisposable
     }
 }
 
-/// <summary>A launched game with the game server's stand-in beside it (Server), and a second start of the same device on a
-/// fresh save folder (the game installed again, LaunchInstalledAgain).</summary>
+/// <summary>A launched game with the game server's stand-in beside it (Server; no activity scheduled), and a second start of
+/// the same device on a fresh save folder (the game installed again, LaunchInstalledAgain).</summary>
 public abstract class LaunchedWithServer : LaunchedGame
 {
-    internal readonly ServerStandIn Server = new ServerStandIn();
+    internal readonly ServerStandIn Server = new ServerStandIn(ServerStandIn.NoActivities);
     private readonly string _secondSave = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
 
     protected void LaunchInstalledAgain()
@@ -124,17 +124,22 @@ internal sealed class ServerStandIn : System.IDisposable
     private readonly GameServerStandIn.Server _server;
     private readonly string _dataDir;
 
-    /// <summary>file, json: a file of the server's data folder (e.g. activities.json, its schedule) in place of the one it
-    /// ships, or added.</summary>
-    internal ServerStandIn(string file = null, string json = null)
+    /// <summary>A schedule of no activity, for a test of something else: the activities that the shipped schedule runs
+    /// each open their box on the map at start.</summary>
+    internal const string NoActivities = "{\"activities\": []}";
+
+    /// <summary>schedule: the server's activity schedule (data/activities.json) in place of the one it ships; file, json:
+    /// another file of its data folder in place of the shipped one, or added.</summary>
+    internal ServerStandIn(string schedule = null, string file = null, string json = null)
     {
-        if (file != null)
+        if (schedule != null || file != null)
         {
             _dataDir = StateDir + "-data";
             System.IO.Directory.CreateDirectory(_dataDir);
             foreach (string shipped in System.IO.Directory.GetFiles(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameServerData")))
                 System.IO.File.Copy(shipped, System.IO.Path.Combine(_dataDir, System.IO.Path.GetFileName(shipped)));
-            System.IO.File.WriteAllText(System.IO.Path.Combine(_dataDir, file), json);
+            if (schedule != null) System.IO.File.WriteAllText(System.IO.Path.Combine(_dataDir, "activities.json"), schedule);
+            if (file != null) System.IO.File.WriteAllText(System.IO.Path.Combine(_dataDir, file), json);
         }
         _server = GameServerStandIn.Server.Start(0, StateDir, _dataDir, Log);
         System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", _server.Address);

@@ -1,15 +1,15 @@
 /// <summary>
-/// What a level target (and an item on the board) is: an element, an obstacle, an addition, a
-/// collection, jam or a plank. Level data stores it as an int.
+/// Jam is pinned to 7 so that values stored as numbers keep their meaning; Plank follows as 8.
 /// </summary>
-public enum ItemType
+public enum  ItemType
 {
     None = 0,
-    Empty = None,
-    Element = 1,
-    Obstacle = 2,
-    Addition = 3,
-    Collection = 4,
-    Jam = 5,
-    Plank = 6,
-}
+    Empty = None,//the level editor's empty target
+    Collection, //加分道具
+    Addition,//提示道具
+    Element, //游戏元素
+    Obstacle, //障碍物
+    OutElement,//元素外处物品，树木 草丛
+    Jam = 7,//泡泡糖
+    Plank,//木板
+};

@@ -84,6 +84,7 @@ public class LevelTopBar : MonoBehaviour
         ModelBinder.BindProp(ModelPropKey.LevelMoves.ToString(), OnMoveChanged);
         ModelBinder.BindProp(ModelPropKey.LevelTargets.ToString(), OnTargetsChanged);
         ModelBinder.BindProp(ModelPropKey.LevelTargetsInstantly.ToString(), OnTargetsChangedInstantly);
+        ModelBinder.BindProp(ModelPropKey.LevelScore.ToString(), OnScoreChanged);
         EventManager.RegisterEvent<int>(LEVEL_MOVES_VIEW_UPDATE_INSTANT, OnMovesViewUpdated);
         EventManager.RegisterEvent<int>(MOVES_START_UPDATE, OnMovesViewStartUpdated);
     }
@@ -173,6 +174,7 @@ public class LevelTopBar : MonoBehaviour
         ModelBinder.UnbindProp(ModelPropKey.LevelMoves.ToString(), OnMoveChanged);
         ModelBinder.UnbindProp(ModelPropKey.LevelTargets.ToString(), OnTargetsChanged);
         ModelBinder.UnbindProp(ModelPropKey.LevelTargetsInstantly.ToString(), OnTargetsChangedInstantly);
+        ModelBinder.UnbindProp(ModelPropKey.LevelScore.ToString(), OnScoreChanged);
         EventManager.UnregisterEvent<int>(LEVEL_MOVES_VIEW_UPDATE_INSTANT, OnMovesViewUpdated);
         EventManager.UnregisterEvent<int>(MOVES_START_UPDATE, OnMovesViewStartUpdated);
     }
@@ -292,6 +294,13 @@ public class LevelTopBar : MonoBehaviour
     public void AddScore(int addNum)
     {
 		_score += addNum;
+    }
+
+    /// <summary>The level's score (LevelModel.score) moves the score bar, full at the upper bound.</summary>
+    public void OnScoreChanged(object score)
+    {
+        AddScore((int)score - _score);
+        scoreSlider.SetValueTween((float)_score / _scoreUpperBound);
     }
 
     public void OnMoveChanged(object changeValue)

@@ -1,0 +1,133 @@
+using System;
+using EngineHost;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The levels past 5 of the data as a player reaches them: the cheat panel's Unlock Level
+/// button, the map's play button, the start box, the level of levels.json and seeds_N.</summary>
+[Collection("Engine")]
+public class LevelsTests : LaunchedGame
+{
+    // The cheat panel opened from the map, the level typed in its field and its Unlock Level button.
+    static void UnlockLevel(int level)
+    {
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        CheatPanel panel = UnityEngine.Object.FindObjectOfType<CheatPanel>();
+        panel._inputField.text = level.ToString();
+        Button unlock = Array.Find(panel.GetComponentsInChildren<Button>(), b => b.GetComponentInChildren<Text>() != null && b.GetComponentInChildren<Text>().text == "Unlock Level");
+        panel.onButtonClick(unlock.gameObject);
+        panel.OnClose();
+        Frames.Run(30);
+    }
+
+    // The map's play button, the start box's play, then the level until it takes the player's input.
+    static LevelController PlayFromTheMap()
+    {
+        UnityEngine.Object.FindObjectOfType<MapUINormal>().OnPlayClick();
+        Frames.Run(120);
+        UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        return level;
+    }
+
+    static Vector3 ScreenPointOf(LevelController level, int row, int col)
+    {
+        return Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new Vector3(col, row, 0f)));
+    }
+
+    [Fact]
+    public void AtLevelSixTheSpoonIsUnlockedSpentOnACellAndWithNoneLeftItsBuyBoxOpens()
+    {
+        UnlockLevel(6);
+        Assert.Equal(6, GameManager.Instance.User.LevelStatus.Level);
+        LevelController level = PlayFromTheMap();
+        Assert.Equal(6, level.level.id);
+        Assert.Equal(30, level.level.moves);
+        UserModel user = GameManager.Instance.User;
+        Assert.Equal(0, user.GetProp(PropsType.Spoon, true));
+
+        // none yet: the spoon opens its buy box, which sells one for coins
+        LevelBottomBarItem spoon = BoostersTests.BarItem(PropsType.Spoon);
+        spoon.OnCliked();
+        Frames.Run(30);
+        PropBuyBox box = UnityEngine.Object.FindObjectOfType<PropBuyBox>();
+        Assert.NotNull(box);
+        int cash = user.Cash;
+        box.OnBuyItem();
+        Frames.Run(60);
+        Assert.Equal(1, user.GetProp(PropsType.Spoon, true));
+        Assert.True(user.Cash < cash);
+
+        // used on the cell (2,2): its piece goes and the spoon is spent
+        ElementModel target = level.level.currentGrid.GetCellAt(2, 2).element;
+        spoon.OnCliked();
+        Assert.Equal(PropsType.Spoon, LevelBottomBar.Current.ActiveProp);
+        Vector3 p = ScreenPointOf(level, 2, 2);
+        InputFeed.Drag(p.x, p.y, p.x, p.y);
+        Frames.Run(200);
+        Assert.True(target.isDead);
+        Assert.Equal(0, user.GetProp(PropsType.Spoon, true));
+    }
+
+    // The swap whose matches hold the most pretzel cells (then target pieces, then cells), by a drag.
+    static void BestSwap(LevelController level)
+    {
+        for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
+        SwapablePair best = null;
+        int bestScore = -1;
+        foreach (SwapablePair pair in Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange))
+        {
+            int score = Weight(pair.activeMatchInfo) + Weight(pair.passiveMatchInfo);
+            if (score > bestScore) { bestScore = score; best = pair; }
+        }
+        Vector3 from = ScreenPointOf(level, best.activeCell.row, best.activeCell.col), to = ScreenPointOf(level, best.passiveCell.row, best.passiveCell.col);
+        InputFeed.Drag(from.x, from.y, to.x, to.y);
+        Frames.Run(150);
+    }
+
+    static int Weight(MatchInfo match)
+    {
+        if (match == null) return 0;
+        int weight = match.matchCells.Count;
+        foreach (CellModel cell in match.matchCells) if (cell.obstacle != null) weight += 10;
+        return weight;
+    }
+
+    [Fact]
+    public void LevelSevensPretzelsClearedWinTheLevel()
+    {
+        UnlockLevel(7);
+        LevelController level = PlayFromTheMap();
+        Assert.Equal(7, level.level.id);
+        Assert.Equal(6, CountPretzels(level));
+
+        for (int move = 0; move < 40 && !level.level.isComplete; move++) BestSwap(level);
+        Assert.True(level.level.isComplete);
+        Assert.Equal(0, CountPretzels(level));
+        for (int i = 0; i < 1800 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        Assert.True(GameManager.Instance.User.LevelStatus.IsPass);
+    }
+
+    static int CountPretzels(LevelController level)
+    {
+        int count = 0;
+        GridModel grid = level.level.currentGrid;
+        for (int r = 0; r < grid.rowSpan; r++)
+            for (int c = 0; c < grid.colSpan; c++)
+                if (grid.GetCellAt(r, c) != null && grid.GetCellAt(r, c).obstacle != null && grid.GetCellAt(r, c).obstacle.type == ObstacleType.Pretzel) count++;
+        return count;
+    }
+
+    [Fact]
+    public void TheScoreBarMovesWithTheLevelsScore()
+    {
+        LevelController level = PlayFromTheMap();
+        BestSwap(level);
+        Assert.True(level.level.score > 0);
+        Assert.Equal(level.level.score, LevelTopBar.Current.Score);
+    }
+}

@@ -9,6 +9,7 @@ using QuabeRex.Utils;
 /// Written as json {"type": kind number, "subType": name, "num": n} or as text "id.num" with the
 /// id of UserModel.GetSystemId.
 /// </summary>
+[Serializable]
 public class SystemAwardItem
 {
     public SysteItemType type;

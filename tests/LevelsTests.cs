@@ -130,4 +130,19 @@ public class LevelsTests : LaunchedGame
         Assert.True(level.level.score > 0);
         Assert.Equal(level.level.score, LevelTopBar.Current.Score);
     }
+
+    [Fact]
+    public void QuitInALevelGoesThroughTheQuitBoxToTheRetryBoxAndTheMap()
+    {
+        PlayFromTheMap();
+        SettingsBar.Current.OnQuitClick();
+        Frames.Run(60);
+        UnityEngine.Object.FindObjectOfType<LevelQuit>().OnQuitClick();
+        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        Assert.True(LevelStartBase.IsRetry);
+        UnityEngine.Object.FindObjectOfType<LevelStart>().OnClose();
+        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        Assert.Equal("MapScene", Scenes.ActiveName);
+        Assert.False(GameManager.Instance.User.LevelStatus.IsPass);
+    }
 }

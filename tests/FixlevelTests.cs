@@ -27,7 +27,9 @@ public class FixlevelTests : LaunchedGame
         for (int i = 0; i < 900 && level.PlayStep != LevelPlayStep.Playing; i++) Frames.Run(1);
         Assert.Equal(LevelPlayStep.Playing, level.PlayStep);
         for (int i = 0; i < 300 && !level.IsOperatable(); i++) Frames.Run(1);
-        SwapablePair pair = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange)[0];
+        // one that matches no red, the level's target, so the level goes on
+        SwapablePair pair = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Find(p =>
+            (p.activeMatchInfo == null || p.activeMatchInfo.color != ElementColor.Red) && (p.passiveMatchInfo == null || p.passiveMatchInfo.color != ElementColor.Red));
         Vector3 from = ScreenPointOf(level, pair.activeCell), to = ScreenPointOf(level, pair.passiveCell);
         int moves = level.level.moves;
         InputFeed.Drag(from.x, from.y, to.x, to.y);

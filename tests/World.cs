@@ -8,6 +8,8 @@ internal static class World
     internal static void Fresh()
     {
         Player.Reset();
+        // a new program's Random starts from the stand-in's fixed seed
+        UnityEngine.Random.InitState(0);
         FieldInfo events = typeof(QuabeRex.EventManager).GetField("_events", BindingFlags.NonPublic | BindingFlags.Static);
         ((IDictionary)events.GetValue(null)).Clear();
         // its listener went with the registry: a new start makes a new one

@@ -178,6 +178,12 @@ namespace Host
             for (int i = 0; i < requires.Length; i++) requires[i] = Child(slots, "require" + i, "Require");
             Component bar = Find(topBar, "LevelTopBar");
             Set(bar, "requires", requires);
+            // the moves left: the panel counts up on its Text, which is the bar's step label too
+            GameObject moves = Child(topBar, "moves", "TopBarMovesPanel");
+            Component movesText = Find(Child(moves, "movesText", "Text"), "Text");
+            Set(Find(moves, "TopBarMovesPanel"), "_movesText", movesText);
+            Set(bar, "movesPanel", Find(moves, "TopBarMovesPanel"));
+            Set(bar, "stepLeftLabel", movesText);
             return bar;
         }
 

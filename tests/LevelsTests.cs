@@ -9,17 +9,22 @@ using Xunit;
 [Collection("Engine")]
 public class LevelsTests : LaunchedGame
 {
-    // The cheat panel opened from the map, the level typed in its field and its Unlock Level button.
-    static void UnlockLevel(int level)
+    // The cheat panel opened from the map, the text typed in its field and the button of that label.
+    static void Cheat(string label, string input)
     {
         PopupPanelManager.Current.ShowCheatBox();
         Frames.Run(30);
         CheatPanel panel = UnityEngine.Object.FindObjectOfType<CheatPanel>();
-        panel._inputField.text = level.ToString();
-        Button unlock = Array.Find(panel.GetComponentsInChildren<Button>(), b => b.GetComponentInChildren<Text>() != null && b.GetComponentInChildren<Text>().text == "Unlock Level");
-        panel.onButtonClick(unlock.gameObject);
+        panel._inputField.text = input;
+        Button button = Array.Find(panel.GetComponentsInChildren<Button>(), b => b.GetComponentInChildren<Text>() != null && b.GetComponentInChildren<Text>().text == label);
+        panel.onButtonClick(button.gameObject);
         panel.OnClose();
         Frames.Run(30);
+    }
+
+    static void UnlockLevel(int level)
+    {
+        Cheat("Unlock Level", level.ToString());
     }
 
     // The map's play button, the start box's play, then the level until it takes the player's input.
@@ -144,5 +149,31 @@ public class LevelsTests : LaunchedGame
         for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
         Assert.Equal("MapScene", Scenes.ActiveName);
         Assert.False(GameManager.Instance.User.LevelStatus.IsPass);
+    }
+
+    [Fact]
+    public void FiveMovesBoughtWithCoinsFlyToTheTopBarsMoves()
+    {
+        Cheat("+10000 Cash", "");
+        LevelController level = PlayFromTheMap();
+        // level 1's three moves spent on swaps that match no red, its target
+        for (int move = 0; move < 3; move++)
+        {
+            for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
+            SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Find(p =>
+                (p.activeMatchInfo == null || p.activeMatchInfo.color != ElementColor.Red) && (p.passiveMatchInfo == null || p.passiveMatchInfo.color != ElementColor.Red));
+            Vector3 from = ScreenPointOf(level, pick.activeCell.row, pick.activeCell.col), to = ScreenPointOf(level, pick.passiveCell.row, pick.passiveCell.col);
+            InputFeed.Drag(from.x, from.y, to.x, to.y);
+            Frames.Run(150);
+        }
+        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        int cash = GameManager.Instance.User.Cash;
+
+        UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnAdd5Moves();
+        Frames.Run(120);
+        Assert.Equal(cash - 900, GameManager.Instance.User.Cash);
+        Assert.Equal(5, level.level.moves);
+        Assert.Equal("5", LevelTopBar.Current.StepLeftLabel.text);
+        Assert.Equal(LevelPlayStep.Playing, level.PlayStep);
     }
 }

@@ -386,6 +386,8 @@ public class UserModel
     /// </summary>
     public bool UseSelectedStartProp(StartPropType type)
     {
+        // a chosen start prop goes on the board once
+        activeStartProps.Remove(type);
         if (activeUnlimitedStartProps.Contains(type))
         {
             return true;

@@ -176,4 +176,43 @@ public class LevelsTests : LaunchedGame
         Assert.Equal("5", LevelTopBar.Current.StepLeftLabel.text);
         Assert.Equal(LevelPlayStep.Playing, level.PlayStep);
     }
+
+    [Fact]
+    public void AtLevelTwelveAStartPropChosenInTheStartBoxIsSpentOnPlayAndOnTheBoard()
+    {
+        UnlockLevel(12);
+        Cheat("+10000 Cash", "");
+        UserModel user = GameManager.Instance.User;
+        UnityEngine.Object.FindObjectOfType<MapUINormal>().OnPlayClick();
+        Frames.Run(120);
+        LevelStart start = UnityEngine.Object.FindObjectOfType<LevelStart>();
+        Prop colorBomb = start.props[2];
+        Assert.Equal(StartPropType.ColorBomb, colorBomb.model.type);
+        Assert.False(colorBomb.model.locked);
+
+        // none yet: a tap opens the buy box, which sells one and brings the start box back
+        Assert.Equal(0, user.GetStartProp(StartPropType.ColorBomb, true));
+        colorBomb.OnClick();
+        Frames.Run(60);
+        UnityEngine.Object.FindObjectOfType<PropBuyBox>().OnBuyItem();
+        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        Assert.Equal(1, user.GetStartProp(StartPropType.ColorBomb, true));
+        Frames.Run(60);
+
+        start = UnityEngine.Object.FindObjectOfType<LevelStart>();
+        start.props[2].OnClick();
+        Assert.True(start.props[2].model.isUsed);
+        start.OnPlay();
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        Assert.Equal(12, level.level.id);
+        Assert.Equal(0, user.GetStartProp(StartPropType.ColorBomb, true));
+        int colourBombs = 0;
+        GridModel grid = level.level.currentGrid;
+        for (int r = 0; r < grid.rowSpan; r++)
+            for (int c = 0; c < grid.colSpan; c++)
+                if (grid.GetCellAt(r, c) != null && grid.GetCellAt(r, c).element != null && grid.GetCellAt(r, c).element.type == ElementType.Bomb && grid.GetCellAt(r, c).element.subType == 4) colourBombs++;
+        Assert.Equal(1, colourBombs);
+    }
 }

@@ -208,9 +208,14 @@ public class Engine : Singleton<Engine>
         }
         if (_isStable)
         {
-            // made stable from outside (the level's end cleared the commands): the round stops here
+            // made stable from outside: the level's end cleared the commands (the round stops here), or
+            // the tips' command (ElementSoftTutorialCmd) closed, whose round ends as any other
             round.End();
             _state = EngineState.RoundEnded;
+            if (LevelController.Current != null && LevelController.Current.PlayStep != LevelPlayStep.JammingTime)
+            {
+                RaiseStateChange();
+            }
             return;
         }
         if (_commander.StartSecondBombCmds())

@@ -35,7 +35,7 @@ public class LevelsTests : LaunchedGame
         UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
         for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
         LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        TestLevel.Settle(level, () => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable());
         return level;
     }
 
@@ -108,6 +108,7 @@ public class LevelsTests : LaunchedGame
         UnlockLevel(7);
         LevelController level = PlayFromTheMap();
         Assert.Equal(7, level.level.id);
+        Assert.True(GameManager.Instance.User.GetDataModel<UserCommonDataModel>().IsTutorCompleted("Rope"));
         Assert.Equal(6, CountPretzels(level));
 
         for (int move = 0; move < 40 && !level.level.isComplete; move++) BestSwap(level);
@@ -205,7 +206,7 @@ public class LevelsTests : LaunchedGame
         start.OnPlay();
         for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
         LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        TestLevel.Settle(level, () => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable());
         Assert.Equal(12, level.level.id);
         Assert.Equal(0, user.GetStartProp(StartPropType.ColorBomb, true));
         int colourBombs = 0;
@@ -214,5 +215,18 @@ public class LevelsTests : LaunchedGame
             for (int c = 0; c < grid.colSpan; c++)
                 if (grid.GetCellAt(r, c) != null && grid.GetCellAt(r, c).element != null && grid.GetCellAt(r, c).element.type == ElementType.Bomb && grid.GetCellAt(r, c).element.subType == 4) colourBombs++;
         Assert.Equal(1, colourBombs);
+    }
+
+    [Fact]
+    public void ANewUsersLevelOneShowsItsTutorialStepUntilTheFirstSwap()
+    {
+        LevelController level = PlayFromTheMap();
+        Assert.True(TutorManager.isTutorAct());
+        GameObject step = GameObject.Find("TutorStep(Clone)");
+        Assert.Equal(LangConfig.Current.GetLangByKey("tutor.level1.1"), step.GetComponentInChildren<Text>().text);
+
+        BestSwap(level);
+        Assert.False(TutorManager.isTutorAct());
+        Assert.True(GameManager.Instance.User.GetDataModel<UserCommonDataModel>().IsTutorCompleted("level_1"));
     }
 }

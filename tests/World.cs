@@ -57,13 +57,26 @@ internal static class TestLevel
     /// played up to where it takes the player's input.</summary>
     internal static LevelController Play(string levelJson)
     {
-        LevelEditor.LevelEditorController.testLevelConf = new LevelConfig(QuabeRex.Utils.MTJSON.Deserialize(levelJson).dict);
-        LevelEditor.LevelEditorController.testLevelSeed = 0;
-        GameManager.Instance.GotoLevelScene(1);
+        // the editor's test play (no tutorial starts in it)
+        GameManager.Instance.TestLevelSeed(1, 0, QuabeRex.Utils.MTJSON.Deserialize(levelJson));
         for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
         LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !level.IsOperatable(true); i++) Frames.Run(1);
+        Settle(level, () => level.IsOperatable(true));
         return level;
+    }
+
+    /// <summary>Frames until ready holds with no tips box (a new booster, an obstacle's soft guide) left: the player
+    /// taps each one through as it shows.</summary>
+    internal static void Settle(LevelController level, System.Func<bool> ready)
+    {
+        int still = 0;
+        for (int i = 0; i < 1800 && still < 60; i++)
+        {
+            UseNewPropTipsBox tips = UnityEngine.Object.FindObjectOfType<UseNewPropTipsBox>();
+            if (tips != null) tips.OnClick();
+            still = tips == null && ready() ? still + 1 : 0;
+            Frames.Run(1);
+        }
     }
 }
 

@@ -229,4 +229,35 @@ public class LevelsTests : LaunchedGame
         Assert.False(TutorManager.isTutorAct());
         Assert.True(GameManager.Instance.User.GetDataModel<UserCommonDataModel>().IsTutorCompleted("level_1"));
     }
+
+    [Fact]
+    public void WithNoLifeLeftTheStartOpensTheEnergyBoxWhoseRefillWithCoinsLeadsBackToTheStartBox()
+    {
+        UserModel user = GameManager.Instance.User;
+        while (user.EnergyStatus.Energy > 0)
+        {
+            PlayFromTheMap();
+            SettingsBar.Current.OnQuitClick();
+            Frames.Run(60);
+            Assert.True(InputFeed.Click("ButtonQuit"));
+            for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+            UnityEngine.Object.FindObjectOfType<LevelStart>().OnClose();
+            for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+            Frames.Run(600);
+        }
+        UnityEngine.Object.FindObjectOfType<MapUINormal>().OnPlayClick();
+        Frames.Run(120);
+        UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
+        Frames.Run(120);
+        EnergyBox box = UnityEngine.Object.FindObjectOfType<EnergyBox>();
+        Assert.NotNull(box);
+        Assert.True(box.countdownView.activeSelf);
+
+        int cash = user.Cash;
+        box.OnBuy();
+        Frames.Run(200);
+        Assert.Equal(cash - CommonConfig.diamondPriceOfFullEnergy, user.Cash);
+        Assert.True(user.EnergyStatus.IsFull);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelStart>());
+    }
 }

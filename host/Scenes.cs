@@ -153,6 +153,8 @@ namespace Host
             Component bottomBar = LevelBottomBarObject(ui);
             // the bar of the level's end (jamming time) that a tap skips; the win's end reads it
             Child(ui, "LevelSkipBar", "LevelSkipBar");
+            // the level's settings button, whose menu's quit opens the quit box (SettingsBar.OnQuitClick)
+            Child(ui, "SettingsBar", "SettingsBar");
             Root("EffectController", "EffectController");
             GameObject levelObject = Root("LevelController", "LevelController");
             Component level = Find(levelObject, "LevelController");
@@ -218,6 +220,12 @@ namespace Host
             for (int i = 0; i < requires.Length; i++) requires[i] = Child(slots, "require" + i, "Require");
             Component bar = Find(topBar, "LevelTopBar");
             Set(bar, "requires", requires);
+            // the moves left: the panel counts up on its Text, which is the bar's step label too
+            GameObject moves = Child(topBar, "moves", "TopBarMovesPanel");
+            Component movesText = Find(Child(moves, "movesText", "Text"), "Text");
+            Set(Find(moves, "TopBarMovesPanel"), "_movesText", movesText);
+            Set(bar, "movesPanel", Find(moves, "TopBarMovesPanel"));
+            Set(bar, "stepLeftLabel", movesText);
             return bar;
         }
 

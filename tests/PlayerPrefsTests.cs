@@ -11,9 +11,8 @@ public class PlayerPrefsTests : LaunchedGame
     [Fact]
     public void AStopMaintenanceWatcherSavedOutlivesTheEnginesPrefsAtQuitAndShowsAtTheNextStart()
     {
-        // a local server that announces an emergency stop, as the game's server would; every other command fails
-        using (new LocalServer((path, body) => body.Contains("\"getEmergencyStopInfo\"")
-            ? "{\"ret\":0,\"emergencyStopInfo\":[{\"text\":\"Back soon\"}]}" : "{\"ret\":-2}"))
+        // the game server's stand-in, whose emergency stop file announces a stop
+        using (new ServerStandIn(ServerStandIn.NoActivities, "emergencyStop.json", "{\"emergencyStopInfo\":[{\"text\":\"Back soon\"}]}"))
         {
             // back from the background, the watcher asks the server again and keeps the stop it announces
             Player.Pause(true);

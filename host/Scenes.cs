@@ -203,6 +203,8 @@ namespace Host
             Component bottomBar = LevelBottomBarObject(ui);
             // the bar of the level's end (jamming time) that a tap skips; the win's end reads it
             Child(ui, "LevelSkipBar", "LevelSkipBar");
+            // the level's settings button, whose menu's quit opens the quit box (SettingsBar.OnQuitClick)
+            Child(ui, "SettingsBar", "SettingsBar");
             Root("EffectController", "EffectController");
             GameObject levelObject = Root("LevelController", "LevelController");
             Component level = Find(levelObject, "LevelController");
@@ -268,6 +270,12 @@ namespace Host
             for (int i = 0; i < requires.Length; i++) requires[i] = Child(slots, "require" + i, "Require");
             Component bar = Find(topBar, "LevelTopBar");
             Set(bar, "requires", requires);
+            // the moves left: the panel counts up on its Text, which is the bar's step label too
+            GameObject moves = Child(topBar, "moves", "TopBarMovesPanel");
+            Component movesText = Find(Child(moves, "movesText", "Text"), "Text");
+            Set(Find(moves, "TopBarMovesPanel"), "_movesText", movesText);
+            Set(bar, "movesPanel", Find(moves, "TopBarMovesPanel"));
+            Set(bar, "stepLeftLabel", movesText);
             return bar;
         }
 
@@ -285,10 +293,15 @@ namespace Host
             // UserInfo, which every scene change resets as it leaves (GameManager.LoadLevelBefore)
             UserInfoObject(ui);
             Child(ui, "TutorialManager", "TutorialManager");
-            foreach (string panel in new[] { "PropertyViewManager", "LECellViewManager", "LELevelConfigPanel", "LELevelSeedPanel",
+            foreach (string panel in new[] { "PropertyViewManager", "LECellViewManager", "LELevelSeedPanel",
                 "LELevelListPanel", "LELevelSaveForPanel", "LECommonInputPanel", "LEWaitingPanel",
                 "LETakePhotoForGrid", "LELoginAndVersionSelect" })
                 Child(ui, panel, panel);
+            // the config panel, laid out in its prefab
+            GameObject configPanel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("LevelEditor/LELevelConfigPanel"), ui.transform, false);
+            configPanel.name = "LELevelConfigPanel";
+            // its lists to pick a target or an element weight from open on their buttons
+            foreach (string view in new[] { "allTargetsView", "allElementWeightsView" }) configPanel.transform.Find(view).gameObject.SetActive(false);
             // the panels' buttons, each button<Name> to its OnButton<Name>Click (the config panel's come with its layout)
             PanelButtons(ui, "LELevelListPanel", "LevelGo", "LevelAll", "Close", "LevelNew", "PullAll", "PushAll", "Help", "Reset", "Push", "Edit", "SaveAs", "SaveFor");
             PanelButtons(ui, "LELevelSeedPanel", "OK");
@@ -325,6 +338,7 @@ namespace Host
             GameObject levelList = ui.transform.Find("LELevelListPanel").gameObject;
             GameObject levelScroller = Child(levelList, "levelScroller", typeof(ScrollRect).FullName, "InfiniteScroll");
             Set(Find(levelList, "LELevelListPanel"), "levelScroller", levelScroller.GetComponent<ScrollRect>());
+            LevelListLayout(levelList, levelScroller);
             Component mainUI = LevelEditorMainUI(ui);
             LevelEditorOperations(ui, mainUI);
 
@@ -374,20 +388,14 @@ namespace Host
             GameObject allView = Child(main, "allDrawItemsView");
             allView.SetActive(false);
             Set(mainUI, "allDrawItemsView", allView);
-            Set(mainUI, "allDrawItems", Child(allView, "allDrawItems").transform);
+            GameObject allItems = Child(allView, "allDrawItems");
+            Set(mainUI, "allDrawItems", allItems.transform);
             EditorButton(allView, "allDrawItemsButtonClose", mainUI, "OnAllDrawItemsButtonCloseClick");
             GameObject drawItems = Child(bottom, "commonDrawItems");
             Set(mainUI, "commonDrawItems", drawItems.transform);
-            Type elementType = GameType("ElementType"), colorType = GameType("ElementColor");
-            foreach (string color in new[] { "Red", "Blue" })
-            {
-                GameObject item = Child(drawItems, "DrawItemJelly" + color, typeof(Image).FullName, typeof(Button).FullName, "LECellView");
-                Component element = Find(Child(item, "Element", "LEElement"), "LEElement");
-                Set(element, "_type", Enum.Parse(elementType, "Jelly"));
-                Set(element, "_color", Enum.Parse(colorType, color));
-            }
-            GameObject pretzelItem = Child(drawItems, "DrawItemPretzel", typeof(Image).FullName, typeof(Button).FullName, "LECellView");
-            Set(Find(Child(pretzelItem, "Obstacle", "LEObstacle"), "LEObstacle"), "_type", Enum.Parse(GameType("ObstacleType"), "Pretzel"));
+            foreach (string color in new[] { "Red", "Blue" }) DrawItem(drawItems, "Jelly" + color, "LEElement", "_type", "Jelly", "_color", color);
+            DrawItem(drawItems, "Pretzel", "LEObstacle", "_type", "Pretzel");
+            AllDrawItems(allItems);
             // the details panel: its content slides in from the right, its rows under a scroller
             GameObject content = Child(main, "detailsContent");
             Set(mainUI, "detailsContent", content.transform);
@@ -396,6 +404,88 @@ namespace Host
             Set(mainUI, "detailsItems", Child(scroller, "detailsItems").transform);
             EditorButton(content, "detailsButtonHandle", mainUI, "OnDetailsButtonHandleClick");
             return mainUI;
+        }
+
+        // The level list's rows (LELevelListItem: level, author, time and tags texts, a selector; a click picks
+        // it), which its InfiniteScroll fills; the tags of the level shown: child 0 the new tag's input, then
+        // a tag item (its delete button, 30 wide, and its text).
+        private static void LevelListLayout(GameObject levelList, GameObject levelScroller)
+        {
+            Component panel = Find(levelList, "LELevelListPanel");
+            GameObject levelItems = Child(levelScroller, "levelItems");
+            Set(Find(levelScroller, "InfiniteScroll"), "content", levelItems.transform);
+            Set(panel, "levelItems", levelItems.transform);
+            for (int i = 0; i < 6; i++)
+            {
+                GameObject row = Child(levelItems, "LevelItem" + i, typeof(Image).FullName, typeof(Button).FullName);
+                foreach (string text in new[] { "textLevel", "textAuthor", "textTime", "textTags" }) Child(row, text, typeof(Text).FullName);
+                Child(row, "Selector", typeof(Image).FullName);
+                Wire(row.GetComponent<Button>(), "onClick", Add(row, "LELevelListItem"), "OnClick");
+            }
+            GameObject tagScroller = Child(levelList, "tagScroller", typeof(ScrollRect).FullName);
+            Set(panel, "tagScroller", tagScroller.GetComponent<ScrollRect>());
+            GameObject tagItems = Child(tagScroller, "tagItems");
+            ((RectTransform)tagItems.transform).sizeDelta = new Vector2(600f, 200f);
+            Set(panel, "tagItems", tagItems.transform);
+            GameObject input = Child(tagItems, "InputNewTag", typeof(Image).FullName, typeof(InputField).FullName);
+            ((RectTransform)input.transform).sizeDelta = new Vector2(160f, 30f);
+            Wire(input.GetComponent<InputField>(), "onEndEdit", panel, "OnInputNewTagEndEdit", input);
+            GameObject tag = Child(tagItems, "TagItem", typeof(Image).FullName);
+            ((RectTransform)tag.transform).sizeDelta = new Vector2(100f, 30f);
+            GameObject delete = Child(tag, "buttonDelTag", typeof(Image).FullName, typeof(Button).FullName);
+            ((RectTransform)delete.transform).sizeDelta = new Vector2(30f, 30f);
+            Wire(delete.GetComponent<Button>(), "onClick", panel, "OnButtonDelTagClick", tag);
+            Child(tag, "textTag", typeof(Text).FullName);
+            tag.SetActive(false);
+        }
+
+        // Every draw item that the editor's properties draw: the jelly in each colour it offers, the bombs, each
+        // other element kind, each obstacle and collection, the dye rug in each colour, one of each other property.
+        private static void AllDrawItems(GameObject items)
+        {
+            foreach (string color in new[] { "Red", "Blue", "Green", "Yellow", "Purple", "Brown", "Pink", "MagicMirror" })
+                DrawItem(items, "Jelly" + color, "LEElement", "_type", "Jelly", "_color", color);
+            foreach (string bomb in new[] { "Horizontal", "Vertical", "Square", "Cross" })
+                DrawItem(items, "Bomb" + bomb, "LEElement", "_type", "Bomb", "_subType", (int)Enum.Parse(GameType("BombType"), bomb), "_color", "Red");
+            DrawItem(items, "BombColor", "LEElement", "_type", "Bomb", "_subType", (int)Enum.Parse(GameType("BombType"), "Color"));
+            foreach (string kind in Kinds("ElementType", "None", "Jelly", "Bomb", "Empty"))
+                DrawItem(items, kind, "LEElement", "_type", kind);
+            foreach (string kind in Kinds("ObstacleType", "None")) DrawItem(items, kind, "LEObstacle", "_type", kind);
+            foreach (string kind in Kinds("CollectionType", "None")) DrawItem(items, "Collection" + kind, "LECollection", "_type", kind);
+            foreach (string color in new[] { "Red", "Blue", "Green", "Yellow", "Purple", "Brown" })
+                DrawItem(items, "DyeRug" + color, "LEDyeRug", "_color", color);
+            foreach (string property in new[] { "LEDisable", "LEShaft", "LEConveyor", "LERoad", "LEJam", "LEPlank", "LECurtain",
+                "LEGenerator", "LEExit", "LETeleporter", "LENozzle", "LEDirection", "LEMoveToCamera" })
+                DrawItem(items, property.Substring(2), property);
+        }
+
+        // The names of an enum of the game's, each value once, but the ones left out.
+        private static List<string> Kinds(string enumName, params string[] leftOut)
+        {
+            Type type = GameType(enumName);
+            List<string> kinds = new List<string>();
+            List<object> values = new List<object>();
+            foreach (string name in Enum.GetNames(type))
+            {
+                object value = Enum.Parse(type, name);
+                if (Array.IndexOf(leftOut, name) >= 0 || Array.IndexOf(leftOut, value.ToString()) >= 0 || values.Contains(value)) continue;
+                values.Add(value);
+                kinds.Add(name);
+            }
+            return kinds;
+        }
+
+        // A draw item: a button on a cell that holds the property it draws, its fields (name, value: an enum's
+        // value by name) set.
+        private static void DrawItem(GameObject parent, string name, string property, params object[] fields)
+        {
+            GameObject item = Child(parent, "DrawItem" + name, typeof(Image).FullName, typeof(Button).FullName, "LECellView");
+            Component c = Find(Child(item, property.Substring(2), property), property);
+            for (int i = 0; c != null && i + 1 < fields.Length; i += 2)
+            {
+                FieldInfo f = c.GetType().GetField((string)fields[i], BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, (string)fields[i + 1]) : fields[i + 1]);
+            }
         }
 
         // The panel's buttons (under it), each button<Name> wired to the panel's OnButton<Name>Click.

@@ -2,7 +2,8 @@ using System.Collections;
 using System.Reflection;
 using EngineHost;
 
-/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings and its listener AssetBundleHelper as a new start has them.</summary>
+/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings, its listener AssetBundleHelper
+/// and the upload manager's file paths as a new start has them.</summary>
 internal static class World
 {
     internal static void Fresh()
@@ -14,12 +15,13 @@ internal static class World
         ((IDictionary)typeof(QuabeRex.ModelBinder).GetField("_bindings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         // its listener went with the registry: a new start makes a new one
         typeof(AssetBundleHelper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // the save folder's files that the upload manager fixed at its first use: a new start fixes them in its own
+        typeof(LocalDataUploadManager).GetField("_zipFilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        for (int i = 0; i < LocalDataUploadManager.uploadFilePaths.Length; i++)
+            LocalDataUploadManager.uploadFilePaths[i] = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, System.IO.Path.GetFileName(LocalDataUploadManager.uploadFilePaths[i]));
         // the consent state is read from the preferences once a program
         typeof(GDPRManager).GetField("_inited", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        // the data upload's files are named in the save folder of the program's start, and a link's upload starts afresh
-        string[] upload = LocalDataUploadManager.uploadFilePaths;
-        for (int i = 0; i < upload.Length; i++) upload[i] = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, System.IO.Path.GetFileName(upload[i]));
-        typeof(LocalDataUploadManager).GetField("_zipFilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // a link's upload starts afresh
         typeof(DeepLinkUploadUserDataManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
@@ -74,13 +76,93 @@ internal static class TestLevel
     /// played up to where it takes the player's input.</summary>
     internal static LevelController Play(string levelJson)
     {
-        LevelEditor.LevelEditorController.testLevelConf = new LevelConfig(QuabeRex.Utils.MTJSON.Deserialize(levelJson).dict);
-        LevelEditor.LevelEditorController.testLevelSeed = 0;
-        GameManager.Instance.GotoLevelScene(1);
+        // the editor's test play (no tutorial starts in it)
+        GameManager.Instance.TestLevelSeed(1, 0, QuabeRex.Utils.MTJSON.Deserialize(levelJson));
         for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
         LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !level.IsOperatable(true); i++) Frames.Run(1);
+        Settle(level, () => level.IsOperatable(true));
         return level;
+    }
+
+    /// <summary>Frames until ready holds with no tips box (a new booster, an obstacle's soft guide) left: the player
+    /// taps each one through as it shows.</summary>
+    internal static void Settle(LevelController level, System.Func<bool> ready)
+    {
+        int still = 0;
+        for (int i = 0; i < 1800 && still < 60; i++)
+        {
+            UseNewPropTipsBox tips = UnityEngine.Object.FindObjectOfType<UseNewPropTipsBox>();
+            if (tips != null) tips.OnClick();
+            still = tips == null && ready() ? still + 1 : 0;
+            Frames.Run(1);
+        }
+    }
+}
+
+/// <summary>The level the map's play button opens, played as the player plays it: the start box's play, then drags
+/// between the cells of swaps until the level ends; won, the reward panel's tap (after the gift an activity opens over
+/// it) brings the player back to the map.</summary>
+internal static class MapLevel
+{
+    internal static LevelController Play()
+    {
+        UnityEngine.Object.FindObjectOfType<MapUINormal>().OnPlayClick();
+        Frames.Run(120);
+        UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        return level;
+    }
+
+    internal static void Win()
+    {
+        LevelController level = Play();
+        PlayOut(level);
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        Frames.Run(300);
+        OpenGiftView gift = UnityEngine.Object.FindObjectOfType<OpenGiftView>();
+        if (gift != null)
+        {
+            gift.OnClick();
+            Frames.Run(120);
+        }
+        UnityEngine.Object.FindObjectOfType<UILevelReward>().OnClick();
+        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        Frames.Run(120);
+    }
+
+    /// <summary>Swaps until the level ends, those that match a target's colour first.</summary>
+    static void PlayOut(LevelController level)
+    {
+        for (int move = 0; move < 60 && !Ended(level); move++)
+        {
+            System.Collections.Generic.List<SwapablePair> pairs = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange);
+            if (pairs.Count == 0)
+            {
+                Frames.Run(60);
+                continue;
+            }
+            SwapablePair pick = pairs.Find(pair => level.level.targets.Exists(t => !t.isComplete && (Colour(pair.activeMatchInfo) == t.color || Colour(pair.passiveMatchInfo) == t.color))) ?? pairs[0];
+            UnityEngine.Vector3 from = ScreenPointOf(level, pick.activeCell), to = ScreenPointOf(level, pick.passiveCell);
+            InputFeed.Drag(from.x, from.y, to.x, to.y);
+            for (int i = 0; i < 600 && !level.IsOperatable() && !Ended(level); i++) Frames.Run(1);
+        }
+    }
+
+    internal static UnityEngine.Vector3 ScreenPointOf(LevelController level, CellModel cell)
+    {
+        return UnityEngine.Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new UnityEngine.Vector3(cell.col, cell.row, 0f)));
+    }
+
+    static bool Ended(LevelController level)
+    {
+        return level.PlayStep != LevelPlayStep.Playing || UnityEngine.Object.FindObjectOfType<UILevelReward>() != null;
+    }
+
+    static ElementColor Colour(MatchInfo match)
+    {
+        return match == null ? ElementColor.None : match.color;
     }
 }
 
@@ -124,6 +206,66 @@ internal sealed class SaveFolder : System.IDisposable
     }
 }
 
+/// <summary>A launched game with the game server's stand-in beside it (Server; no activity scheduled), and a second start of
+/// the same device on a fresh save folder (the game installed again, LaunchInstalledAgain).</summary>
+public abstract class LaunchedWithServer : LaunchedGame
+{
+    internal readonly ServerStandIn Server = new ServerStandIn(ServerStandIn.NoActivities);
+    private readonly string _secondSave = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+
+    protected void LaunchInstalledAgain()
+    {
+        System.IO.Directory.CreateDirectory(_secondSave);
+        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", _secondSave);
+        World.Launch();
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        Server.Dispose();
+        if (System.IO.Directory.Exists(_secondSave)) System.IO.Directory.Delete(_secondSave, true);
+    }
+}
+
+/// <summary>The game server's stand-in (stubs/GameServer) in this process on a free loopback port, with a state folder
+/// of its own and GAME_HTTP_BASE pointed at it, as host/run.sh starts it beside the host; its log is kept in Log.</summary>
+internal sealed class ServerStandIn : System.IDisposable
+{
+    internal readonly string StateDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-test-" + System.Guid.NewGuid().ToString("N"));
+    internal readonly System.IO.StringWriter Log = new System.IO.StringWriter();
+    private readonly GameServerStandIn.Server _server;
+
+    /// <summary>Its data folder: a copy of the one it ships, which a test may change between requests.</summary>
+    internal readonly string DataDir;
+
+    /// <summary>A schedule of no activity, for a test of something else: the activities that the shipped schedule runs
+    /// each open their box on the map at start.</summary>
+    internal const string NoActivities = "{\"activities\": []}";
+
+    /// <summary>schedule: the server's activity schedule (data/activities.json) in place of the one it ships; file, json:
+    /// another file of its data folder in place of the shipped one, or added.</summary>
+    internal ServerStandIn(string schedule = null, string file = null, string json = null)
+    {
+        DataDir = StateDir + "-data";
+        System.IO.Directory.CreateDirectory(DataDir);
+        foreach (string shipped in System.IO.Directory.GetFiles(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameServerData")))
+            System.IO.File.Copy(shipped, System.IO.Path.Combine(DataDir, System.IO.Path.GetFileName(shipped)));
+        if (schedule != null) System.IO.File.WriteAllText(System.IO.Path.Combine(DataDir, "activities.json"), schedule);
+        if (file != null) System.IO.File.WriteAllText(System.IO.Path.Combine(DataDir, file), json);
+        _server = GameServerStandIn.Server.Start(0, StateDir, DataDir, Log);
+        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", _server.Address);
+    }
+
+    public void Dispose()
+    {
+        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
+        _server.Dispose();
+        System.IO.Directory.Delete(StateDir, true);
+        System.IO.Directory.Delete(DataDir, true);
+    }
+}
+
 /// <summary>A loopback HTTP server for one test, where GAME_HTTP_BASE points the game's requests: each request's
 /// path and body get the answer the test gives; disposing stops it and clears the setting.</summary>
 internal sealed class LocalServer : System.IDisposable
@@ -158,37 +300,5 @@ internal sealed class LocalServer : System.IDisposable
     {
         System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
         _listener.Stop();
-    }
-}
-
-/// <summary>The game server's stand-in (stubs/GameServer) in this process on a free loopback port, with a state folder
-/// of its own and GAME_HTTP_BASE pointed at it, as host/run.sh starts it beside the host; its log is kept in Log.</summary>
-internal sealed class ServerStandIn : System.IDisposable
-{
-    internal readonly string StateDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-test-" + System.Guid.NewGuid().ToString("N"));
-    internal readonly System.IO.StringWriter Log = new System.IO.StringWriter();
-    private readonly GameServerStandIn.Server _server;
-
-    /// <summary>Its data folder: a copy of the one it ships, which a test may change between requests.</summary>
-    internal readonly string DataDir;
-
-    /// <summary>schedule: the server's activity schedule (data/activities.json) in place of the one it ships.</summary>
-    internal ServerStandIn(string schedule = null)
-    {
-        DataDir = StateDir + "-data";
-        System.IO.Directory.CreateDirectory(DataDir);
-        foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameServerData")))
-            System.IO.File.Copy(file, System.IO.Path.Combine(DataDir, System.IO.Path.GetFileName(file)));
-        if (schedule != null) System.IO.File.WriteAllText(System.IO.Path.Combine(DataDir, "activities.json"), schedule);
-        _server = GameServerStandIn.Server.Start(0, StateDir, DataDir, Log);
-        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", _server.Address);
-    }
-
-    public void Dispose()
-    {
-        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
-        _server.Dispose();
-        System.IO.Directory.Delete(StateDir, true);
-        System.IO.Directory.Delete(DataDir, true);
     }
 }

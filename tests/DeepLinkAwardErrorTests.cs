@@ -13,7 +13,7 @@ public class DeepLinkAwardErrorTests
         try
         {
             using (new SaveFolder())
-            using (new ServerStandIn())
+            using (new ServerStandIn(ServerStandIn.NoActivities))
             {
                 World.Launch();
                 World.RunUntil(() => UnityEngine.Object.FindObjectOfType<DeepLinkAwardErrorBox>() != null);

@@ -11,7 +11,7 @@ public class MaintenanceTests
     public void StopNoticeOfTheServerIsShownAtTheNextLaunchAndClearedWhenTheServerHasNone()
     {
         using (new SaveFolder())
-        using (ServerStandIn server = new ServerStandIn())
+        using (ServerStandIn server = new ServerStandIn(ServerStandIn.NoActivities))
         {
             File.WriteAllText(Path.Combine(server.DataDir, "emergencyStop.json"), "{\"emergencyStopInfo\": [{\"text\": \"Back at noon.\", \"stopVersions\": \"1.0.0\"}]}");
             World.Launch();

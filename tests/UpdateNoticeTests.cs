@@ -10,7 +10,7 @@ public class UpdateNoticeTests
     public void NewerDataVersionOnTheServerShowsTheUpdateNoticeWhoseCloseOpensTheStore()
     {
         using (new SaveFolder())
-        using (ServerStandIn server = new ServerStandIn())
+        using (ServerStandIn server = new ServerStandIn(ServerStandIn.NoActivities))
         {
             File.WriteAllText(Path.Combine(server.DataDir, "versions.json"), "{\"configVersion\": 0, \"dataVersion\": 99}");
             World.Launch();

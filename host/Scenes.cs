@@ -86,10 +86,10 @@ namespace Host
             // The mail button (on the normal panel, which it hides when clicked): its Awake reads its content (first child) and the content's new-mail
             // marker (second child).
             GameObject mail = Child(normal, "MapUIMailButton");
-            GameObject mailContent = Child(mail, "Content");
+            GameObject mailContent = Child(mail, "Content", typeof(Image).FullName, typeof(Button).FullName);
             Child(mailContent, "Icon");
             Child(mailContent, "Tips");
-            Add(mail, "MapUIMailButton");
+            Wire(mailContent.GetComponent<Button>(), "onClick", Add(mail, "MapUIMailButton"), "OnMailClick");
             GameObject env = Root("HopEnvController", "HopEnvController");
             Component hop = Find(env, "HopEnvController");
             Set(hop, "mapCamera", mapCamera);

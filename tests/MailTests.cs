@@ -1,0 +1,50 @@
+using EngineHost;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The mail box, opened by the map's mail button once the task that unlocks it (T_EntranceGreetVisitor,
+/// finished here from the cheat panel) is done: the task's local mail and the server stand-in's mails (mails.json).</summary>
+[Collection("Engine")]
+public class MailTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn();
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    private static void FinishTheUnlockingTask()
+    {
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        Assert.True(InputFeed.Type("_inputField", "T_EntranceGreetVisitor"));
+        Assert.True(InputFeed.Click("Finish Task"));
+        Assert.True(InputFeed.Click("closeButton"));
+        Frames.Run(60);
+    }
+
+    [Fact]
+    public void TheBoxListsTheLocalAndTheServerMailsAndAServerMailsRewardIsClaimed()
+    {
+        Assert.Null(Objects.Find("MapUIMailButton/Content"));
+        FinishTheUnlockingTask();
+        Assert.True(InputFeed.Click("MapUIMailButton/Content"));
+        Frames.Run(60);
+        Assert.NotNull(Object.FindObjectOfType<MailBoxUI>());
+        Assert.NotNull(Objects.Find("LocalMails_1"));
+        Assert.NotNull(Objects.Find("welcome-note"));
+
+        UserModel user = GameManager.Instance.User;
+        int cash = user.Cash;
+        Assert.True(InputFeed.Click("welcome-gift/acceptButton"));
+        Frames.Run(60);
+        Assert.Equal("Thank you for playing: here are 50 coins.", Object.FindObjectOfType<MailLetterPaper>().Text_Content.text);
+        Assert.True(InputFeed.Click("claimButton"));
+        Frames.Run(200);
+        Assert.Equal(cash + 50, user.Cash);
+        Assert.Null(MailManager.current.GetMailData("welcome-gift"));
+        Assert.Contains("\"cmd\":\"replyMailIdAccept\"", _server.Log.ToString());
+    }
+}

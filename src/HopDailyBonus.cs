@@ -158,7 +158,7 @@ public class HopDailyBonusModel
                     {
                         MTJSONObject item = MTJSONObject.CreateDict();
                         item.Set("type", (int)tempReward[j].type);
-                        item.Set("subType", tempReward[j].subType.ToString());
+                        item.Set("subType", tempReward[j].subType == null ? string.Empty : tempReward[j].subType.ToString());
                         item.Set("num", tempReward[j].num);
                         item.Set("trackSource", (int)tempReward[j].trackSource);
                         rewardsObj.Add(item);

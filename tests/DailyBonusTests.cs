@@ -1,0 +1,74 @@
+using System;
+using EngineHost;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The daily bonus (OrderActionDailyBonus on the map's start, DailyBonusBox): open from level 5 (CommonConf) once
+/// a day (1440 minutes) has passed since install, then once a new day of the server's time comes; the user's time is moved
+/// on the server stand-in from the cheat panel (/movetime) and the game started again on the same save folder.</summary>
+[Collection("Engine")]
+public class DailyBonusTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn();
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    // The cheat panel's time field is a wall time at UTC-8.
+    private static void MoveUserTimeAndStartAgain(int days, string level)
+    {
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        if (level != null)
+        {
+            Assert.True(InputFeed.Type("_inputField", level));
+            Assert.True(InputFeed.Click("Unlock Level"));
+        }
+        Assert.True(InputFeed.Type("userTimeText", DateTime.UtcNow.AddHours(-8).AddDays(days).ToString("yyyy/MM/dd HH:mm:ss")));
+        Assert.True(InputFeed.Click("userTimeSetButton"));
+        Frames.Run(5);
+        Player.Pause(true);
+        Frames.Run(2);
+        World.Launch();
+        // the server keeps the copy that the run before sent: this device's own (further on) is kept
+        UserSyncChooseBox sync = UnityEngine.Object.FindObjectOfType<UserSyncChooseBox>();
+        if (sync != null)
+        {
+            sync.OnChooseLocal();
+            Frames.Run(60);
+        }
+    }
+
+    private static DailyBonusBox Box()
+    {
+        for (int i = 0; i < 300; i++)
+        {
+            DailyBonusBox box = UnityEngine.Object.FindObjectOfType<DailyBonusBox>();
+            if (box != null) { Frames.Run(60); return box; }
+            Frames.Run(1);
+        }
+        return null;
+    }
+
+    [Fact]
+    public void FromLevelFiveADayAfterInstallTheBoxGivesDayOnesRewardAndTheNextDayDayTwos()
+    {
+        // the first day of a new player: no box
+        Assert.Null(Box());
+        int cash = GameManager.Instance.User.Cash;
+        MoveUserTimeAndStartAgain(2, "5");
+        Assert.NotNull(Box());
+        Assert.Equal(cash + 10, GameManager.Instance.User.Cash);
+        Assert.Equal(2, GameManager.Instance.User.dailybonus.dayIndex);
+
+        // the same day again: no box
+        MoveUserTimeAndStartAgain(2, null);
+        Assert.Null(Box());
+        MoveUserTimeAndStartAgain(3, null);
+        Assert.NotNull(Box());
+        Assert.Equal(cash + 30, GameManager.Instance.User.Cash);
+    }
+}

@@ -89,6 +89,7 @@ namespace Host
             Child(mailContent, "Icon");
             Child(mailContent, "Tips");
             Wire(mailContent.GetComponent<Button>(), "onClick", Add(mail, "MapUIMailButton"), "OnMailClick");
+            VisitPanelObject(ui);
             GameObject env = Root("HopEnvController", "HopEnvController");
             Component hop = Find(env, "HopEnvController");
             Set(hop, "mapCamera", mapCamera);
@@ -96,6 +97,25 @@ namespace Host
             Set(hop, "uiOverlayRoot", overlay.GetComponent<Canvas>());
             // the bar of the map's side buttons (activity entries); its containers read HopEnvController.Current
             Child(ui, "MapButtonEntryController", "MapButtonEntryController");
+        }
+
+        // The panel of a visit to another user's map (shown in the Visit status): the user's name, the friend buttons and
+        // the back button that ends the visit.
+        private static void VisitPanelObject(GameObject ui)
+        {
+            GameObject visitObject = Child(ui, "MapUIVisit", "MapUIVisit");
+            Component visit = Find(visitObject, "MapUIVisit");
+            if (visit == null) return;
+            FieldInfo status = visit.GetType().GetField("hopEnvStatus");
+            status.SetValue(visit, Enum.Parse(status.FieldType, "Visit"));
+            Set(visit, "userName", Child(visitObject, "userName", typeof(Text).FullName).GetComponent<Text>());
+            foreach (string[] button in new[] { new[] { "backButton", "OnBackClick" }, new[] { "addFriendButton", "OnAddClick" },
+                new[] { "becomeBestFriendButton", "OnBecomeBestFriendClick" }, new[] { "removeBestFriednButton", "OnRemoveBestFriendClick" } })
+            {
+                GameObject b = Child(visitObject, button[0], typeof(Image).FullName, typeof(Button).FullName);
+                if (button[0] != "backButton") Set(visit, button[0], b);
+                Wire(b.GetComponent<Button>(), "onClick", visit, button[1]);
+            }
         }
 
         // The settings bar: its button opens the menu (the sound and music switches, the quit button) over an

@@ -59,7 +59,13 @@ namespace GameServerStandIn
                 visited["visits"] = Call.Number(visited, "visits", 0) + 1;
                 store.Save(visited);
                 JsonObject data = visited["data"] as JsonObject;
-                return data == null ? new JsonObject() : (JsonObject)data.DeepClone();
+                if (data == null) return new JsonObject();
+                // the visited user's data, with whose it is (HopEnvController.RespondVisitEnd reads vid, vfbId, vfbName)
+                JsonObject answer = (JsonObject)data.DeepClone();
+                answer["vid"] = vid;
+                answer["vfbId"] = Call.Text(visited, "fbId") ?? "";
+                answer["vfbName"] = Call.Text(data, "fbName") ?? "";
+                return answer;
             });
             dispatch.AddCommand("tapTree", call => Append(store, call.DevId, "treeTaps", call.Json["vid"]));
             dispatch.AddCommand("getVisits", call =>

@@ -90,6 +90,7 @@ namespace Host
             Child(mailContent, "Tips");
             Wire(mailContent.GetComponent<Button>(), "onClick", Add(mail, "MapUIMailButton"), "OnMailClick");
             VisitPanelObject(ui);
+            SocialPanelObject(ui);
             GameObject env = Root("HopEnvController", "HopEnvController");
             Component hop = Find(env, "HopEnvController");
             Set(hop, "mapCamera", mapCamera);
@@ -116,6 +117,31 @@ namespace Host
                 if (button[0] != "backButton") Set(visit, button[0], b);
                 Wire(b.GetComponent<Button>(), "onClick", visit, button[1]);
             }
+        }
+
+        // The friends panel (shown in the Social status, a tab of MapUIInfo): the row template that MapUISocial copies a
+        // friend, with the friend's head, name and level, the gift and visit buttons (MapUISocialItem.Awake listens to
+        // them) and the delete buttons.
+        private static void SocialPanelObject(GameObject ui)
+        {
+            GameObject socialObject = Child(ui, "MapUISocial", "MapUISocial");
+            Component social = Find(socialObject, "MapUISocial");
+            if (social == null) return;
+            FieldInfo status = social.GetType().GetField("hopEnvStatus");
+            status.SetValue(social, Enum.Parse(status.FieldType, "Social"));
+            GameObject content = Child(socialObject, "content");
+            Set(social, "_content", content.transform);
+            GameObject row = Child(content, "item", "MapUISocialItem");
+            Component item = Find(row, "MapUISocialItem");
+            Set(item, "fullName", Child(row, "fullName", typeof(Text).FullName).GetComponent<Text>());
+            Set(item, "levelText", Child(row, "levelText", typeof(Text).FullName).GetComponent<Text>());
+            foreach (string button in new[] { "sendGiftButton", "visitButton", "deleteButton", "deleteButtonBest" })
+            {
+                Button b = Child(row, button, typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>();
+                Set(item, button, b);
+                if (button.StartsWith("delete")) Wire(b, "onClick", item, "DeleteFriend");
+            }
+            Set(social, "_itemPrefab", item);
         }
 
         // The settings bar: its button opens the menu (the sound and music switches, the quit button) over an

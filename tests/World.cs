@@ -2,7 +2,7 @@ using System.Collections;
 using System.Reflection;
 using EngineHost;
 
-/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings and its listener AssetBundleHelper as a new start has them.</summary>
+/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings and its listeners AssetBundleHelper and MailManager as a new start has them.</summary>
 internal static class World
 {
     internal static void Fresh()
@@ -14,6 +14,8 @@ internal static class World
         ((IDictionary)typeof(QuabeRex.ModelBinder).GetField("_bindings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         // its listener went with the registry: a new start makes a new one
         typeof(AssetBundleHelper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // and so did the mail box's keeper (its task listener, its mails): a new start makes a new one
+        typeof(MailManager).GetField("_current", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     /// <summary>The host's launch on a fresh world: LauncherScene, GameManager.Launch through GameConfig.Load,

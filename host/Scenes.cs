@@ -105,10 +105,8 @@ namespace Host
         private static void VisitPanelObject(GameObject ui)
         {
             GameObject visitObject = Child(ui, "MapUIVisit", "MapUIVisit");
-            Component visit = Find(visitObject, "MapUIVisit");
+            Component visit = MapPanel(visitObject, "MapUIVisit", "Visit");
             if (visit == null) return;
-            FieldInfo status = visit.GetType().GetField("hopEnvStatus");
-            status.SetValue(visit, Enum.Parse(status.FieldType, "Visit"));
             Set(visit, "userName", Child(visitObject, "userName", typeof(Text).FullName).GetComponent<Text>());
             foreach (string[] button in new[] { new[] { "backButton", "OnBackClick" }, new[] { "addFriendButton", "OnAddClick" },
                 new[] { "becomeBestFriendButton", "OnBecomeBestFriendClick" }, new[] { "removeBestFriednButton", "OnRemoveBestFriendClick" } })
@@ -119,16 +117,24 @@ namespace Host
             }
         }
 
+        // The map panel (a MapUIBase) of that type on the object, shown in that status; null when not in the build.
+        private static Component MapPanel(GameObject go, string typeName, string status)
+        {
+            Component panel = Find(go, typeName);
+            if (panel == null) return null;
+            FieldInfo field = panel.GetType().GetField("hopEnvStatus");
+            field.SetValue(panel, Enum.Parse(field.FieldType, status));
+            return panel;
+        }
+
         // The friends panel (shown in the Social status, a tab of MapUIInfo): the row template that MapUISocial copies a
         // friend, with the friend's head, name and level, the gift and visit buttons (MapUISocialItem.Awake listens to
         // them) and the delete buttons.
         private static void SocialPanelObject(GameObject ui)
         {
             GameObject socialObject = Child(ui, "MapUISocial", "MapUISocial");
-            Component social = Find(socialObject, "MapUISocial");
+            Component social = MapPanel(socialObject, "MapUISocial", "Social");
             if (social == null) return;
-            FieldInfo status = social.GetType().GetField("hopEnvStatus");
-            status.SetValue(social, Enum.Parse(status.FieldType, "Social"));
             GameObject content = Child(socialObject, "content");
             Set(social, "_content", content.transform);
             GameObject row = Child(content, "item", "MapUISocialItem");

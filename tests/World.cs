@@ -2,7 +2,8 @@ using System.Collections;
 using System.Reflection;
 using EngineHost;
 
-/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings and its listeners AssetBundleHelper and MailManager as a new start has them.</summary>
+/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings, its listeners AssetBundleHelper
+/// and MailManager and the upload manager's file paths as a new start has them.</summary>
 internal static class World
 {
     internal static void Fresh()
@@ -16,6 +17,10 @@ internal static class World
         typeof(AssetBundleHelper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         // and so did the mail box's keeper (its task listener, its mails): a new start makes a new one
         typeof(MailManager).GetField("_current", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // the save folder's files that the upload manager fixed at its first use: a new start fixes them in its own
+        typeof(LocalDataUploadManager).GetField("_zipFilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        for (int i = 0; i < LocalDataUploadManager.uploadFilePaths.Length; i++)
+            LocalDataUploadManager.uploadFilePaths[i] = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, System.IO.Path.GetFileName(LocalDataUploadManager.uploadFilePaths[i]));
     }
 
     /// <summary>The host's launch on a fresh world: LauncherScene, GameManager.Launch through GameConfig.Load,
@@ -59,13 +64,26 @@ internal static class TestLevel
     /// played up to where it takes the player's input.</summary>
     internal static LevelController Play(string levelJson)
     {
-        LevelEditor.LevelEditorController.testLevelConf = new LevelConfig(QuabeRex.Utils.MTJSON.Deserialize(levelJson).dict);
-        LevelEditor.LevelEditorController.testLevelSeed = 0;
-        GameManager.Instance.GotoLevelScene(1);
+        // the editor's test play (no tutorial starts in it)
+        GameManager.Instance.TestLevelSeed(1, 0, QuabeRex.Utils.MTJSON.Deserialize(levelJson));
         for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
         LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !level.IsOperatable(true); i++) Frames.Run(1);
+        Settle(level, () => level.IsOperatable(true));
         return level;
+    }
+
+    /// <summary>Frames until ready holds with no tips box (a new booster, an obstacle's soft guide) left: the player
+    /// taps each one through as it shows.</summary>
+    internal static void Settle(LevelController level, System.Func<bool> ready)
+    {
+        int still = 0;
+        for (int i = 0; i < 1800 && still < 60; i++)
+        {
+            UseNewPropTipsBox tips = UnityEngine.Object.FindObjectOfType<UseNewPropTipsBox>();
+            if (tips != null) tips.OnClick();
+            still = tips == null && ready() ? still + 1 : 0;
+            Frames.Run(1);
+        }
     }
 }
 
@@ -87,6 +105,67 @@ public abstract class LaunchedGame : System.IDisposable
         World.Fresh();
         System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
         System.IO.Directory.Delete(_saveDir, true);
+    }
+}
+
+/// <summary>A launched game with the game server's stand-in beside it (Server; no activity scheduled), and a second start of
+/// the same device on a fresh save folder (the game installed again, LaunchInstalledAgain).</summary>
+public abstract class LaunchedWithServer : LaunchedGame
+{
+    internal readonly ServerStandIn Server = new ServerStandIn(ServerStandIn.NoActivities);
+    private readonly string _secondSave = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+
+    protected void LaunchInstalledAgain()
+    {
+        System.IO.Directory.CreateDirectory(_secondSave);
+        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", _secondSave);
+        World.Launch();
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        Server.Dispose();
+        if (System.IO.Directory.Exists(_secondSave)) System.IO.Directory.Delete(_secondSave, true);
+    }
+}
+
+/// <summary>The game server's stand-in (stubs/GameServer) in this process on a free loopback port, with a state folder
+/// of its own and GAME_HTTP_BASE pointed at it, as host/run.sh starts it beside the host; its log is kept in Log.</summary>
+internal sealed class ServerStandIn : System.IDisposable
+{
+    internal readonly string StateDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-test-" + System.Guid.NewGuid().ToString("N"));
+    internal readonly System.IO.StringWriter Log = new System.IO.StringWriter();
+    private readonly GameServerStandIn.Server _server;
+    private readonly string _dataDir;
+
+    /// <summary>A schedule of no activity, for a test of something else: the activities that the shipped schedule runs
+    /// each open their box on the map at start.</summary>
+    internal const string NoActivities = "{\"activities\": []}";
+
+    /// <summary>schedule: the server's activity schedule (data/activities.json) in place of the one it ships; file, json:
+    /// another file of its data folder in place of the shipped one, or added.</summary>
+    internal ServerStandIn(string schedule = null, string file = null, string json = null)
+    {
+        if (schedule != null || file != null)
+        {
+            _dataDir = StateDir + "-data";
+            System.IO.Directory.CreateDirectory(_dataDir);
+            foreach (string shipped in System.IO.Directory.GetFiles(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameServerData")))
+                System.IO.File.Copy(shipped, System.IO.Path.Combine(_dataDir, System.IO.Path.GetFileName(shipped)));
+            if (schedule != null) System.IO.File.WriteAllText(System.IO.Path.Combine(_dataDir, "activities.json"), schedule);
+            if (file != null) System.IO.File.WriteAllText(System.IO.Path.Combine(_dataDir, file), json);
+        }
+        _server = GameServerStandIn.Server.Start(0, StateDir, _dataDir, Log);
+        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", _server.Address);
+    }
+
+    public void Dispose()
+    {
+        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
+        _server.Dispose();
+        System.IO.Directory.Delete(StateDir, true);
+        if (_dataDir != null) System.IO.Directory.Delete(_dataDir, true);
     }
 }
 
@@ -124,38 +203,5 @@ internal sealed class LocalServer : System.IDisposable
     {
         System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
         _listener.Stop();
-    }
-}
-
-/// <summary>The game server's stand-in (stubs/GameServer) in this process on a free loopback port, with a state folder
-/// of its own and GAME_HTTP_BASE pointed at it, as host/run.sh starts it beside the host; its log is kept in Log.</summary>
-internal sealed class ServerStandIn : System.IDisposable
-{
-    internal readonly string StateDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-test-" + System.Guid.NewGuid().ToString("N"));
-    internal readonly System.IO.StringWriter Log = new System.IO.StringWriter();
-    private readonly GameServerStandIn.Server _server;
-    private readonly string _dataDir;
-
-    /// <summary>schedule: the server's activity schedule (data/activities.json) in place of the one it ships.</summary>
-    internal ServerStandIn(string schedule = null)
-    {
-        if (schedule != null)
-        {
-            _dataDir = StateDir + "-data";
-            System.IO.Directory.CreateDirectory(_dataDir);
-            foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameServerData")))
-                System.IO.File.Copy(file, System.IO.Path.Combine(_dataDir, System.IO.Path.GetFileName(file)));
-            System.IO.File.WriteAllText(System.IO.Path.Combine(_dataDir, "activities.json"), schedule);
-        }
-        _server = GameServerStandIn.Server.Start(0, StateDir, _dataDir, Log);
-        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", _server.Address);
-    }
-
-    public void Dispose()
-    {
-        System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
-        _server.Dispose();
-        System.IO.Directory.Delete(StateDir, true);
-        if (_dataDir != null) System.IO.Directory.Delete(_dataDir, true);
     }
 }

@@ -104,7 +104,6 @@ namespace Host
             Child(mailContent, "Tips");
             Wire(mailContent.GetComponent<Button>(), "onClick", Add(mail, "MapUIMailButton"), "OnMailClick");
             VisitPanelObject(ui);
-            SocialPanelObject(ui);
             GameObject env = Root("HopEnvController", "HopEnvController");
             Component hop = Find(env, "HopEnvController");
             Set(hop, "mapCamera", mapCamera);
@@ -123,8 +122,10 @@ namespace Host
         private static void VisitPanelObject(GameObject ui)
         {
             GameObject visitObject = Child(ui, "MapUIVisit", "MapUIVisit");
-            Component visit = MapPanel(visitObject, "MapUIVisit", "Visit");
+            Component visit = Find(visitObject, "MapUIVisit");
             if (visit == null) return;
+            FieldInfo status = visit.GetType().GetField("hopEnvStatus");
+            status.SetValue(visit, Enum.Parse(status.FieldType, "Visit"));
             Set(visit, "userName", Child(visitObject, "userName", typeof(Text).FullName).GetComponent<Text>());
             foreach (string[] button in new[] { new[] { "backButton", "OnBackClick" }, new[] { "addFriendButton", "OnAddClick" },
                 new[] { "becomeBestFriendButton", "OnBecomeBestFriendClick" }, new[] { "removeBestFriednButton", "OnRemoveBestFriendClick" } })
@@ -133,39 +134,6 @@ namespace Host
                 if (button[0] != "backButton") Set(visit, button[0], b);
                 Wire(b.GetComponent<Button>(), "onClick", visit, button[1]);
             }
-        }
-
-        // The map panel (a MapUIBase) of that type on the object, shown in that status; null when not in the build.
-        private static Component MapPanel(GameObject go, string typeName, string status)
-        {
-            Component panel = Find(go, typeName);
-            if (panel == null) return null;
-            FieldInfo field = panel.GetType().GetField("hopEnvStatus");
-            field.SetValue(panel, Enum.Parse(field.FieldType, status));
-            return panel;
-        }
-
-        // The friends panel (shown in the Social status, a tab of MapUIInfo): the row template that MapUISocial copies a
-        // friend, with the friend's head, name and level, the gift and visit buttons (MapUISocialItem.Awake listens to
-        // them) and the delete buttons.
-        private static void SocialPanelObject(GameObject ui)
-        {
-            GameObject socialObject = Child(ui, "MapUISocial", "MapUISocial");
-            Component social = MapPanel(socialObject, "MapUISocial", "Social");
-            if (social == null) return;
-            GameObject content = Child(socialObject, "content");
-            Set(social, "_content", content.transform);
-            GameObject row = Child(content, "item", "MapUISocialItem");
-            Component item = Find(row, "MapUISocialItem");
-            Set(item, "fullName", Child(row, "fullName", typeof(Text).FullName).GetComponent<Text>());
-            Set(item, "levelText", Child(row, "levelText", typeof(Text).FullName).GetComponent<Text>());
-            foreach (string button in new[] { "sendGiftButton", "visitButton", "deleteButton", "deleteButtonBest" })
-            {
-                Button b = Child(row, button, typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>();
-                Set(item, button, b);
-                if (button.StartsWith("delete")) Wire(b, "onClick", item, "DeleteFriend");
-            }
-            Set(social, "_itemPrefab", item);
         }
 
         // The settings bar: its button opens the menu (the sound and music switches, the quit button) over an

@@ -3,8 +3,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The sales as a player meets them on the map: the new-neighbour sale that PromotionManager opens by itself
-/// (data/config NewNeighbourSaleConf: one level passed, 1800 seconds; IAPConf newneighborsale99 at 0.99, 300 coins).</summary>
+/// <summary>The sales as a player meets them on the map. PromotionManager's own: the new-neighbour sale (data/config
+/// NewNeighbourSaleConf: one level passed, 1800 seconds; IAPConf newneighborsale99 at 0.99, 300 coins) and the
+/// good-neighbour coin sale (CommonConf: one level passed, under 1000 coins; GoodNeighbourIAPConf's grade-0 gift
+/// goodneighbour099 at 0.99, 150 coins, for 1800 seconds), both opened once level 1 is won.</summary>
 [Collection("Engine")]
 public class SalesTests : LaunchedGame
 {
@@ -15,6 +17,9 @@ public class SalesTests : LaunchedGame
         Assert.Null(Object.FindObjectOfType<NewNeighbourActivityEntry>());
 
         WinLevelOne();
+        // the good-neighbour box comes first (PromotionCommon's order); closed, the new-neighbour popup follows
+        for (int i = 0; i < 900 && Object.FindObjectOfType<CoinSaleGiftBoxPop>() == null; i++) Frames.Run(1);
+        Object.FindObjectOfType<CoinSaleGiftBoxPop>().Close();
         for (int i = 0; i < 900 && Object.FindObjectOfType<NewNeighbourActivityMainUI>() == null; i++) Frames.Run(1);
         NewNeighbourActivityMainUI popup = Object.FindObjectOfType<NewNeighbourActivityMainUI>();
         Assert.NotNull(popup);
@@ -35,6 +40,28 @@ public class SalesTests : LaunchedGame
         Frames.Run(1800 * 30 + 60);
         Assert.False(PromotionNewNeighbour.Instance.IsOpen);
         Assert.Null(Object.FindObjectOfType<NewNeighbourActivityEntry>());
+    }
+
+    [Fact]
+    public void GoodNeighbourCoinSaleOpensForAUserUnderItsCoinsAndAnUnpaidBuyGrantsNothing()
+    {
+        Assert.Null(Object.FindObjectOfType<HopUIDiamondGiftEntry>());
+
+        WinLevelOne();
+        for (int i = 0; i < 900 && Object.FindObjectOfType<CoinSaleGiftBoxPop>() == null; i++) Frames.Run(1);
+        CoinSaleGiftBoxPop box = Object.FindObjectOfType<CoinSaleGiftBoxPop>();
+        Assert.NotNull(box);
+        Assert.NotNull(Object.FindObjectOfType<HopUIDiamondGiftEntry>());
+        Assert.Equal("com.matchington.mansion.goodneighbour099", PromotionGoodNeighbour.Instance.CurrentGift.iapKey);
+        Assert.Equal("$0.99", box.Price2.text);
+        Assert.Equal("150", box.Gold.text);
+
+        int cash = GameManager.Instance.User.Cash;
+        box.Purchase();
+        Frames.Run(60);
+        Assert.Equal("The purchase did not go through.", Object.FindObjectOfType<PurchasePromptBox>().GetComponentInChildren<Text>().text);
+        Assert.Equal(cash, GameManager.Instance.User.Cash);
+        Assert.True(PromotionGoodNeighbour.Instance.IsOpen);
     }
 
     // Level 1 of the data from the map's play button, won by the swap of the README's try, back to the map.

@@ -57,7 +57,7 @@ public class LevelEndTests : LaunchedGame
     }
 
     // The map's play button, the start box's play, then the level until it takes a swap.
-    static LevelController PlayLevelOne()
+    internal static LevelController PlayLevelOne()
     {
         Object.FindObjectOfType<MapUINormal>().OnPlayClick();
         Frames.Run(120);
@@ -70,7 +70,7 @@ public class LevelEndTests : LaunchedGame
     }
 
     // A drag between the cells of a swap that matches reds (the target) or one that matches none.
-    static void Swap(LevelController level, bool red)
+    internal static void Swap(LevelController level, bool red)
     {
         for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
         SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Find(pair => red == (IsRed(pair.activeMatchInfo) || IsRed(pair.passiveMatchInfo)));
@@ -79,7 +79,7 @@ public class LevelEndTests : LaunchedGame
         Frames.Run(150);
     }
 
-    static bool IsRed(MatchInfo match)
+    internal static bool IsRed(MatchInfo match)
     {
         return match != null && match.color == ElementColor.Red;
     }

@@ -64,14 +64,16 @@ public class SalesTests : LaunchedGame
         Assert.True(PromotionGoodNeighbour.Instance.IsOpen);
     }
 
-    // Level 1 of the data from the map's play button, won by the swap of the README's try, back to the map.
+    // Level 1 of the data from the map's play button (LevelEndTests), won by swaps that match its reds, back to the map.
     static void WinLevelOne()
     {
-        Object.FindObjectOfType<MapUINormal>().OnPlayClick();
-        Frames.Run(120);
-        Object.FindObjectOfType<LevelStart>().OnPlay();
-        Frames.Run(900);
-        InputFeed.Drag(784.6875f, 1028.0625f, 840.9375f, 1028.0625f);
+        LevelController level = LevelEndTests.PlayLevelOne();
+        for (int i = 0; i < 3 && !GameManager.Instance.User.LevelStatus.IsPass; i++)
+        {
+            for (int f = 0; f < 600 && !level.IsOperatable(); f++) Frames.Run(1);
+            if (level.PlayStep != LevelPlayStep.Playing) break;
+            LevelEndTests.Swap(level, Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Exists(pair => LevelEndTests.IsRed(pair.activeMatchInfo) || LevelEndTests.IsRed(pair.passiveMatchInfo)));
+        }
         for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
         Object.FindObjectOfType<UILevelReward>().OnClick();
         for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);

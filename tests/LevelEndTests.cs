@@ -59,6 +59,8 @@ public class LevelEndTests : LaunchedGame
     // The map's play button, the start box's play, then the level until it takes a swap.
     internal static LevelController PlayLevelOne()
     {
+        // the engine's random numbers from their start seed (a fresh program's), whatever other tests drew before
+        Random.InitState(0);
         Object.FindObjectOfType<MapUINormal>().OnPlayClick();
         Frames.Run(120);
         Object.FindObjectOfType<LevelStart>().OnPlay();

@@ -79,3 +79,75 @@ public class SalesTests : LaunchedGame
         for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
     }
 }
+
+/// <summary>The sales that the server's schedule runs (the stand-in): the sofa combination sale (its discountIAP
+/// combinationsofa499: 600 coins and a spoon at 4.99; its discountTitle's text) and the monkey box sale
+/// (MonkeyBoxSaleCommon/Weight: 100 coins a box, four prizes, five boxes), each with its entry on the side bar and its
+/// popup at the store's price; a buy ends unpaid with nothing granted.</summary>
+[Collection("Engine")]
+public class ScheduledSalesTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(Schedule());
+
+    private static string Schedule()
+    {
+        long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        return "{\"activities\": ["
+            + "{\"activityID\": 201, \"type\": \"Combination_Sofa_Sale\", \"startAt\": " + (now - 60) + ", \"endAt\": " + (now + 86400) + ", \"duration\": 1440,"
+            + " \"discountIAP\": \"com.matchington.mansion.combinationsofa499\", \"discountTitle\": \"Combination_Sofa_Sale_Title\"},"
+            + "{\"activityID\": 202, \"type\": \"MonkeyBoxSale\", \"startAt\": " + (now - 60) + ", \"endAt\": " + (now + 86400) + ", \"duration\": 1440}]}";
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void TheScheduledCombinationSaleShowsItsEntryAndItsContentsAndAnUnpaidBuyGrantsNothing()
+    {
+        for (int i = 0; i < 900 && Object.FindObjectOfType<CombinationSofaSaleActivityMainUI>() == null; i++) Frames.Run(1);
+        CombinationSofaSaleActivityMainUI popup = Object.FindObjectOfType<CombinationSofaSaleActivityMainUI>();
+        Assert.NotNull(popup);
+        Assert.NotNull(Object.FindObjectOfType<CombinationSofaSaleEntry>());
+        Assert.Equal("Sofa Sale", popup.textTitle.text);
+        Assert.Equal("$4.99", popup.textPrice.text);
+        Assert.Equal("600", popup.textAwardGold.text);
+        Assert.True(popup.awardItemViews[0].gameObject.activeSelf);
+        Assert.Equal(PropsType.Spoon, popup.awardItemViews[0].AwardItem.subType);
+        Assert.False(popup.awardItemViews[1].gameObject.activeSelf);
+
+        int cash = GameManager.Instance.User.Cash, spoons = GameManager.Instance.User.GetProp(PropsType.Spoon, true);
+        popup.purchaseBtn.onClick.Invoke();
+        Frames.Run(60);
+        Assert.Equal("The purchase did not go through.", Object.FindObjectOfType<PurchasePromptBox>().GetComponentInChildren<Text>().text);
+        Assert.Equal(cash, GameManager.Instance.User.Cash);
+        Assert.Equal(spoons, GameManager.Instance.User.GetProp(PropsType.Spoon, true));
+    }
+
+    [Fact]
+    public void TheScheduledMonkeyBoxSaleShowsItsPrizesAndAnUnpaidBuyLeavesItsBoxes()
+    {
+        // the sofa sale's popup comes first (PromotionCommon's order); closed, the monkey box's follows
+        for (int i = 0; i < 900 && Object.FindObjectOfType<CombinationSofaSaleActivityMainUI>() == null; i++) Frames.Run(1);
+        Object.FindObjectOfType<CombinationSofaSaleActivityMainUI>().closeBtn.onClick.Invoke();
+        for (int i = 0; i < 900 && Object.FindObjectOfType<MonkeyBoxSaleMain>() == null; i++) Frames.Run(1);
+        MonkeyBoxSaleMain popup = Object.FindObjectOfType<MonkeyBoxSaleMain>();
+        Assert.NotNull(popup);
+        Assert.NotNull(Object.FindObjectOfType<MonkeyBoxSaleEntry>());
+        Assert.Equal("100", popup.transform.Find("gold").GetComponent<Text>().text);
+        Assert.Equal("Boxes left: 5", popup.transform.Find("remainTimes").GetComponent<Text>().text);
+        Assert.Equal("$0.99", popup.transform.Find("purchaseBtn/price").GetComponent<Text>().text);
+        // one view a prize of MonkeyBoxSaleWeight: two spoons, a colour bomb, 300 coins, an hour of unlimited lives
+        string[] prizes = System.Array.ConvertAll(popup.transform.Find("awards").GetComponentsInChildren<SystemAwardItemView>(), view => view.AwardItem.type + " " + view.AwardItem.num);
+        Assert.Equal(new[] { "Prop 2", "StartProp 1", "Diamond 300", "UnlimitEnergy 60" }, prizes);
+
+        int cash = GameManager.Instance.User.Cash;
+        popup.transform.Find("purchaseBtn").GetComponent<Button>().onClick.Invoke();
+        Frames.Run(60);
+        Assert.Equal(5, PromotionMonkeySaleBox.Instance.RemainPurchaseTimes);
+        Assert.Equal(0, PromotionMonkeySaleBox.Instance.serverUserModel.boxNotOpenCount);
+        Assert.Equal(cash, GameManager.Instance.User.Cash);
+    }
+}

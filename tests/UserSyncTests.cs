@@ -8,7 +8,8 @@ using Xunit;
 [Collection("Engine")]
 public class UserSyncTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn();
+    // no activity on the schedule: a sale's popup on the map would come before the sync's question
+    private readonly ServerStandIn _server = new ServerStandIn("{\"activities\": []}");
     private readonly string _secondSave = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
 
     public override void Dispose()

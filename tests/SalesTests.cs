@@ -18,22 +18,15 @@ public class SalesTests : LaunchedGame
 
         WinLevelOne();
         // the good-neighbour box comes first (PromotionCommon's order); closed, the new-neighbour popup follows
-        for (int i = 0; i < 900 && Object.FindObjectOfType<CoinSaleGiftBoxPop>() == null; i++) Frames.Run(1);
-        Object.FindObjectOfType<CoinSaleGiftBoxPop>().Close();
-        for (int i = 0; i < 900 && Object.FindObjectOfType<NewNeighbourActivityMainUI>() == null; i++) Frames.Run(1);
-        NewNeighbourActivityMainUI popup = Object.FindObjectOfType<NewNeighbourActivityMainUI>();
+        Shown<CoinSaleGiftBoxPop>().Close();
+        NewNeighbourActivityMainUI popup = Shown<NewNeighbourActivityMainUI>();
         Assert.NotNull(popup);
         Assert.NotNull(Object.FindObjectOfType<NewNeighbourActivityEntry>());
         Assert.Equal("$0.99", popup.textPrice.text);
         Assert.Equal("300", popup.textGoldCount.text);
 
         // the buy button: the store answers unpaid, nothing is granted and the sale stays open
-        int cash = GameManager.Instance.User.Cash, spoons = GameManager.Instance.User.GetProp(PropsType.Spoon, true);
-        popup.purchaseBtn.onClick.Invoke();
-        Frames.Run(60);
-        Assert.Equal("The purchase did not go through.", Object.FindObjectOfType<PurchasePromptBox>().GetComponentInChildren<Text>().text);
-        Assert.Equal(cash, GameManager.Instance.User.Cash);
-        Assert.Equal(spoons, GameManager.Instance.User.GetProp(PropsType.Spoon, true));
+        BuyEndsUnpaid(popup.purchaseBtn.onClick.Invoke);
         Assert.True(PromotionNewNeighbour.Instance.IsOpen);
 
         // its duration later the sale has closed and its entry is gone
@@ -48,20 +41,33 @@ public class SalesTests : LaunchedGame
         Assert.Null(Object.FindObjectOfType<HopUIDiamondGiftEntry>());
 
         WinLevelOne();
-        for (int i = 0; i < 900 && Object.FindObjectOfType<CoinSaleGiftBoxPop>() == null; i++) Frames.Run(1);
-        CoinSaleGiftBoxPop box = Object.FindObjectOfType<CoinSaleGiftBoxPop>();
+        CoinSaleGiftBoxPop box = Shown<CoinSaleGiftBoxPop>();
         Assert.NotNull(box);
         Assert.NotNull(Object.FindObjectOfType<HopUIDiamondGiftEntry>());
         Assert.Equal("com.matchington.mansion.goodneighbour099", PromotionGoodNeighbour.Instance.CurrentGift.iapKey);
         Assert.Equal("$0.99", box.Price2.text);
         Assert.Equal("150", box.Gold.text);
 
-        int cash = GameManager.Instance.User.Cash;
-        box.Purchase();
+        BuyEndsUnpaid(box.Purchase);
+        Assert.True(PromotionGoodNeighbour.Instance.IsOpen);
+    }
+
+    // A popup that the game shows by itself, once it is up.
+    internal static T Shown<T>() where T : Object
+    {
+        for (int i = 0; i < 900 && Object.FindObjectOfType<T>() == null; i++) Frames.Run(1);
+        return Object.FindObjectOfType<T>();
+    }
+
+    // A buy that the store answers unpaid: the game's failed prompt, no coins and no boosters granted.
+    internal static void BuyEndsUnpaid(System.Action buy)
+    {
+        int cash = GameManager.Instance.User.Cash, spoons = GameManager.Instance.User.GetProp(PropsType.Spoon, true);
+        buy();
         Frames.Run(60);
         Assert.Equal("The purchase did not go through.", Object.FindObjectOfType<PurchasePromptBox>().GetComponentInChildren<Text>().text);
         Assert.Equal(cash, GameManager.Instance.User.Cash);
-        Assert.True(PromotionGoodNeighbour.Instance.IsOpen);
+        Assert.Equal(spoons, GameManager.Instance.User.GetProp(PropsType.Spoon, true));
     }
 
     // Level 1 of the data from the map's play button (LevelEndTests), won by swaps that match its reds, back to the map.
@@ -107,8 +113,7 @@ public class ScheduledSalesTests : LaunchedGame
     [Fact]
     public void TheScheduledCombinationSaleShowsItsEntryAndItsContentsAndAnUnpaidBuyGrantsNothing()
     {
-        for (int i = 0; i < 900 && Object.FindObjectOfType<CombinationSofaSaleActivityMainUI>() == null; i++) Frames.Run(1);
-        CombinationSofaSaleActivityMainUI popup = Object.FindObjectOfType<CombinationSofaSaleActivityMainUI>();
+        CombinationSofaSaleActivityMainUI popup = SalesTests.Shown<CombinationSofaSaleActivityMainUI>();
         Assert.NotNull(popup);
         Assert.NotNull(Object.FindObjectOfType<CombinationSofaSaleEntry>());
         Assert.Equal("Sofa Sale", popup.textTitle.text);
@@ -118,22 +123,15 @@ public class ScheduledSalesTests : LaunchedGame
         Assert.Equal(PropsType.Spoon, popup.awardItemViews[0].AwardItem.subType);
         Assert.False(popup.awardItemViews[1].gameObject.activeSelf);
 
-        int cash = GameManager.Instance.User.Cash, spoons = GameManager.Instance.User.GetProp(PropsType.Spoon, true);
-        popup.purchaseBtn.onClick.Invoke();
-        Frames.Run(60);
-        Assert.Equal("The purchase did not go through.", Object.FindObjectOfType<PurchasePromptBox>().GetComponentInChildren<Text>().text);
-        Assert.Equal(cash, GameManager.Instance.User.Cash);
-        Assert.Equal(spoons, GameManager.Instance.User.GetProp(PropsType.Spoon, true));
+        SalesTests.BuyEndsUnpaid(popup.purchaseBtn.onClick.Invoke);
     }
 
     [Fact]
     public void TheScheduledMonkeyBoxSaleShowsItsPrizesAndAnUnpaidBuyLeavesItsBoxes()
     {
         // the sofa sale's popup comes first (PromotionCommon's order); closed, the monkey box's follows
-        for (int i = 0; i < 900 && Object.FindObjectOfType<CombinationSofaSaleActivityMainUI>() == null; i++) Frames.Run(1);
-        Object.FindObjectOfType<CombinationSofaSaleActivityMainUI>().closeBtn.onClick.Invoke();
-        for (int i = 0; i < 900 && Object.FindObjectOfType<MonkeyBoxSaleMain>() == null; i++) Frames.Run(1);
-        MonkeyBoxSaleMain popup = Object.FindObjectOfType<MonkeyBoxSaleMain>();
+        SalesTests.Shown<CombinationSofaSaleActivityMainUI>().closeBtn.onClick.Invoke();
+        MonkeyBoxSaleMain popup = SalesTests.Shown<MonkeyBoxSaleMain>();
         Assert.NotNull(popup);
         Assert.NotNull(Object.FindObjectOfType<MonkeyBoxSaleEntry>());
         Assert.Equal("100", popup.transform.Find("gold").GetComponent<Text>().text);

@@ -439,6 +439,7 @@ public static class AssetUtility
     }
 
     public const string REWARD_ITEM_PREFAB = "UI/RewardItem";
+    public const string SYSTEM_AWARD_ITEM_VIEW_PREFAB = "UI/SystemAwardItemView";
 
     public static ComboAnim CreateComboAnim()
     {
@@ -461,9 +462,10 @@ public static class AssetUtility
         return LoadSprite("Icons/SystemItem/" + UserModel.GetSystemId(type, subType));
     }
 
+    /// <summary>The award view of a path, or the plain one (SYSTEM_AWARD_ITEM_VIEW_PREFAB) when the caller names none.</summary>
     public static SystemAwardItemView CreateSystemAwardItemView(string path)
     {
-        return InstantiateComponent<SystemAwardItemView>(path);
+        return InstantiateComponent<SystemAwardItemView>(string.IsNullOrEmpty(path) ? SYSTEM_AWARD_ITEM_VIEW_PREFAB : path);
     }
 
     /// <summary>A reward under parent: the reward item prefab with the item's icon and amount.</summary>

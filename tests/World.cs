@@ -3,7 +3,7 @@ using System.Reflection;
 using EngineHost;
 
 /// <summary>A fresh program: the engine's world, the game's event registry, the model bindings, its listeners AssetBundleHelper
-/// and MailManager and the upload manager's file paths as a new start has them.</summary>
+/// and MailManager, the upload manager's file paths and the sales as a new start has them.</summary>
 internal static class World
 {
     internal static void Fresh()
@@ -21,6 +21,10 @@ internal static class World
         typeof(LocalDataUploadManager).GetField("_zipFilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         for (int i = 0; i < LocalDataUploadManager.uploadFilePaths.Length; i++)
             LocalDataUploadManager.uploadFilePaths[i] = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, System.IO.Path.GetFileName(LocalDataUploadManager.uploadFilePaths[i]));
+        // and the sales (PromotionBase<T>.Instance, each with its open state and user model): a new start makes new ones
+        foreach (System.Type type in typeof(PromotionManager).Assembly.GetTypes())
+            if (!type.IsAbstract && type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(PromotionBase<>))
+                type.BaseType.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     /// <summary>The host's launch on a fresh world: LauncherScene, GameManager.Launch through GameConfig.Load,

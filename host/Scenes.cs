@@ -149,10 +149,11 @@ namespace Host
             // The mail button (on the normal panel, which it hides when clicked): its Awake reads its content (first child) and the content's new-mail
             // marker (second child).
             GameObject mail = Child(normal, "MapUIMailButton");
-            GameObject mailContent = Child(mail, "Content");
+            GameObject mailContent = Child(mail, "Content", typeof(Image).FullName, typeof(Button).FullName);
             Child(mailContent, "Icon");
             Child(mailContent, "Tips");
-            Add(mail, "MapUIMailButton");
+            Wire(mailContent.GetComponent<Button>(), "onClick", Add(mail, "MapUIMailButton"), "OnMailClick");
+            VisitPanelObject(ui);
             GameObject env = Root("HopEnvController", "HopEnvController");
             Component hop = Find(env, "HopEnvController");
             Set(hop, "mapCamera", mapCamera);
@@ -164,6 +165,25 @@ namespace Host
             Set(Find(Root("CutsceneManager", "CutsceneManager"), "CutsceneManager"), "_camera", mapCamera);
             // (with the skip button that a popup over the cutscene turns off)
             Child(Child(ui, "BlackBar", "BlackBar"), "SkipButton", "SkipButton");
+        }
+
+        // The panel of a visit to another user's map (shown in the Visit status): the user's name, the friend buttons and
+        // the back button that ends the visit.
+        private static void VisitPanelObject(GameObject ui)
+        {
+            GameObject visitObject = Child(ui, "MapUIVisit", "MapUIVisit");
+            Component visit = Find(visitObject, "MapUIVisit");
+            if (visit == null) return;
+            FieldInfo status = visit.GetType().GetField("hopEnvStatus");
+            status.SetValue(visit, Enum.Parse(status.FieldType, "Visit"));
+            Set(visit, "userName", Child(visitObject, "userName", typeof(Text).FullName).GetComponent<Text>());
+            foreach (string[] button in new[] { new[] { "backButton", "OnBackClick" }, new[] { "addFriendButton", "OnAddClick" },
+                new[] { "becomeBestFriendButton", "OnBecomeBestFriendClick" }, new[] { "removeBestFriednButton", "OnRemoveBestFriendClick" } })
+            {
+                GameObject b = Child(visitObject, button[0], typeof(Image).FullName, typeof(Button).FullName);
+                if (button[0] != "backButton") Set(visit, button[0], b);
+                Wire(b.GetComponent<Button>(), "onClick", visit, button[1]);
+            }
         }
 
         // The settings bar: its button opens the menu (the sound and music switches, the quit button) over an

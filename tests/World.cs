@@ -2,8 +2,8 @@ using System.Collections;
 using System.Reflection;
 using EngineHost;
 
-/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings, its listener AssetBundleHelper
-/// and the upload manager's file paths as a new start has them.</summary>
+/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings, its listeners AssetBundleHelper
+/// and MailManager, the upload manager's file paths and the sales as a new start has them.</summary>
 internal static class World
 {
     internal static void Fresh()
@@ -15,10 +15,16 @@ internal static class World
         ((IDictionary)typeof(QuabeRex.ModelBinder).GetField("_bindings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         // its listener went with the registry: a new start makes a new one
         typeof(AssetBundleHelper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // and so did the mail box's keeper (its task listener, its mails): a new start makes a new one
+        typeof(MailManager).GetField("_current", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         // the save folder's files that the upload manager fixed at its first use: a new start fixes them in its own
         typeof(LocalDataUploadManager).GetField("_zipFilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         for (int i = 0; i < LocalDataUploadManager.uploadFilePaths.Length; i++)
             LocalDataUploadManager.uploadFilePaths[i] = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, System.IO.Path.GetFileName(LocalDataUploadManager.uploadFilePaths[i]));
+        // and the sales (PromotionBase<T>.Instance, each with its open state and user model): a new start makes new ones
+        foreach (System.Type type in typeof(PromotionManager).Assembly.GetTypes())
+            if (!type.IsAbstract && type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(PromotionBase<>))
+                type.BaseType.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         // the consent state is read from the preferences once a program
         typeof(GDPRManager).GetField("_inited", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         // a link's upload starts afresh

@@ -1,0 +1,151 @@
+using EngineHost;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The sales as a player meets them on the map. PromotionManager's own: the new-neighbour sale (data/config
+/// NewNeighbourSaleConf: one level passed, 1800 seconds; IAPConf newneighborsale99 at 0.99, 300 coins) and the
+/// good-neighbour coin sale (CommonConf: one level passed, under 1000 coins; GoodNeighbourIAPConf's grade-0 gift
+/// goodneighbour099 at 0.99, 150 coins, for 1800 seconds), both opened once level 1 is won.</summary>
+[Collection("Engine")]
+public class SalesTests : LaunchedGame
+{
+    [Fact]
+    public void NewNeighbourSaleOpensAtItsLevelAnUnpaidBuyGrantsNothingAndItClosesAfterItsDuration()
+    {
+        // a new user has passed no level: no sale
+        Assert.Null(Object.FindObjectOfType<NewNeighbourActivityEntry>());
+
+        WinLevelOne();
+        // the good-neighbour box comes first (PromotionCommon's order); closed, the new-neighbour popup follows
+        Shown<CoinSaleGiftBoxPop>().Close();
+        NewNeighbourActivityMainUI popup = Shown<NewNeighbourActivityMainUI>();
+        Assert.NotNull(popup);
+        Assert.NotNull(Object.FindObjectOfType<NewNeighbourActivityEntry>());
+        Assert.Equal("$0.99", popup.textPrice.text);
+        Assert.Equal("300", popup.textGoldCount.text);
+
+        // the buy button: the store answers unpaid, nothing is granted and the sale stays open
+        BuyEndsUnpaid(popup.purchaseBtn.onClick.Invoke);
+        Assert.True(PromotionNewNeighbour.Instance.IsOpen);
+
+        // its duration later the sale has closed and its entry is gone
+        Frames.Run(1800 * 30 + 60);
+        Assert.False(PromotionNewNeighbour.Instance.IsOpen);
+        Assert.Null(Object.FindObjectOfType<NewNeighbourActivityEntry>());
+    }
+
+    [Fact]
+    public void GoodNeighbourCoinSaleOpensForAUserUnderItsCoinsAndAnUnpaidBuyGrantsNothing()
+    {
+        Assert.Null(Object.FindObjectOfType<HopUIDiamondGiftEntry>());
+
+        WinLevelOne();
+        CoinSaleGiftBoxPop box = Shown<CoinSaleGiftBoxPop>();
+        Assert.NotNull(box);
+        Assert.NotNull(Object.FindObjectOfType<HopUIDiamondGiftEntry>());
+        Assert.Equal("com.matchington.mansion.goodneighbour099", PromotionGoodNeighbour.Instance.CurrentGift.iapKey);
+        Assert.Equal("$0.99", box.Price2.text);
+        Assert.Equal("150", box.Gold.text);
+
+        BuyEndsUnpaid(box.Purchase);
+        Assert.True(PromotionGoodNeighbour.Instance.IsOpen);
+    }
+
+    // A popup that the game shows by itself, once it is up.
+    internal static T Shown<T>() where T : Object
+    {
+        for (int i = 0; i < 900 && Object.FindObjectOfType<T>() == null; i++) Frames.Run(1);
+        return Object.FindObjectOfType<T>();
+    }
+
+    // A buy that the store answers unpaid: the game's failed prompt, no coins and no boosters granted.
+    internal static void BuyEndsUnpaid(System.Action buy)
+    {
+        int cash = GameManager.Instance.User.Cash, spoons = GameManager.Instance.User.GetProp(PropsType.Spoon, true);
+        buy();
+        Frames.Run(60);
+        Assert.Equal("The purchase did not go through.", Object.FindObjectOfType<PurchasePromptBox>().GetComponentInChildren<Text>().text);
+        Assert.Equal(cash, GameManager.Instance.User.Cash);
+        Assert.Equal(spoons, GameManager.Instance.User.GetProp(PropsType.Spoon, true));
+    }
+
+    // Level 1 of the data from the map's play button (LevelEndTests), won by swaps that match its reds, back to the map.
+    static void WinLevelOne()
+    {
+        LevelController level = LevelEndTests.PlayLevelOne();
+        for (int i = 0; i < 3 && !GameManager.Instance.User.LevelStatus.IsPass; i++)
+        {
+            for (int f = 0; f < 600 && !level.IsOperatable(); f++) Frames.Run(1);
+            if (level.PlayStep != LevelPlayStep.Playing) break;
+            LevelEndTests.Swap(level, Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Exists(pair => LevelEndTests.IsRed(pair.activeMatchInfo) || LevelEndTests.IsRed(pair.passiveMatchInfo)));
+        }
+        for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        Object.FindObjectOfType<UILevelReward>().OnClick();
+        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+    }
+}
+
+/// <summary>The sales that the server's schedule runs (the stand-in): the sofa combination sale (its discountIAP
+/// combinationsofa499: 600 coins and a spoon at 4.99; its discountTitle's text) and the monkey box sale
+/// (MonkeyBoxSaleCommon/Weight: 100 coins a box, four prizes, five boxes), each with its entry on the side bar and its
+/// popup at the store's price; a buy ends unpaid with nothing granted.</summary>
+[Collection("Engine")]
+public class ScheduledSalesTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(Schedule());
+
+    private static string Schedule()
+    {
+        long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        return "{\"activities\": ["
+            + "{\"activityID\": 201, \"type\": \"Combination_Sofa_Sale\", \"startAt\": " + (now - 60) + ", \"endAt\": " + (now + 86400) + ", \"duration\": 1440,"
+            + " \"discountIAP\": \"com.matchington.mansion.combinationsofa499\", \"discountTitle\": \"Combination_Sofa_Sale_Title\"},"
+            + "{\"activityID\": 202, \"type\": \"MonkeyBoxSale\", \"startAt\": " + (now - 60) + ", \"endAt\": " + (now + 86400) + ", \"duration\": 1440}]}";
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void TheScheduledCombinationSaleShowsItsEntryAndItsContentsAndAnUnpaidBuyGrantsNothing()
+    {
+        CombinationSofaSaleActivityMainUI popup = SalesTests.Shown<CombinationSofaSaleActivityMainUI>();
+        Assert.NotNull(popup);
+        Assert.NotNull(Object.FindObjectOfType<CombinationSofaSaleEntry>());
+        Assert.Equal("Sofa Sale", popup.textTitle.text);
+        Assert.Equal("$4.99", popup.textPrice.text);
+        Assert.Equal("600", popup.textAwardGold.text);
+        Assert.True(popup.awardItemViews[0].gameObject.activeSelf);
+        Assert.Equal(PropsType.Spoon, popup.awardItemViews[0].AwardItem.subType);
+        Assert.False(popup.awardItemViews[1].gameObject.activeSelf);
+
+        SalesTests.BuyEndsUnpaid(popup.purchaseBtn.onClick.Invoke);
+    }
+
+    [Fact]
+    public void TheScheduledMonkeyBoxSaleShowsItsPrizesAndAnUnpaidBuyLeavesItsBoxes()
+    {
+        // the sofa sale's popup comes first (PromotionCommon's order); closed, the monkey box's follows
+        SalesTests.Shown<CombinationSofaSaleActivityMainUI>().closeBtn.onClick.Invoke();
+        MonkeyBoxSaleMain popup = SalesTests.Shown<MonkeyBoxSaleMain>();
+        Assert.NotNull(popup);
+        Assert.NotNull(Object.FindObjectOfType<MonkeyBoxSaleEntry>());
+        Assert.Equal("100", popup.transform.Find("gold").GetComponent<Text>().text);
+        Assert.Equal("Boxes left: 5", popup.transform.Find("remainTimes").GetComponent<Text>().text);
+        Assert.Equal("$0.99", popup.transform.Find("purchaseBtn/price").GetComponent<Text>().text);
+        // one view a prize of MonkeyBoxSaleWeight: two spoons, a colour bomb, 300 coins, an hour of unlimited lives
+        string[] prizes = System.Array.ConvertAll(popup.transform.Find("awards").GetComponentsInChildren<SystemAwardItemView>(), view => view.AwardItem.type + " " + view.AwardItem.num);
+        Assert.Equal(new[] { "Prop 2", "StartProp 1", "Diamond 300", "UnlimitEnergy 60" }, prizes);
+
+        int cash = GameManager.Instance.User.Cash;
+        popup.transform.Find("purchaseBtn").GetComponent<Button>().onClick.Invoke();
+        Frames.Run(60);
+        Assert.Equal(5, PromotionMonkeySaleBox.Instance.RemainPurchaseTimes);
+        Assert.Equal(0, PromotionMonkeySaleBox.Instance.serverUserModel.boxNotOpenCount);
+        Assert.Equal(cash, GameManager.Instance.User.Cash);
+    }
+}

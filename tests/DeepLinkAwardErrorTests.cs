@@ -9,7 +9,7 @@ public class DeepLinkAwardErrorTests
     [Fact]
     public void LinkWithAnUnknownKeyShowsTheAwardErrorOnTheMap()
     {
-        Environment.SetEnvironmentVariable("GAME_DEEPLINK", "matchington://award?key=abc");
+        Environment.SetEnvironmentVariable("GAME_DEEPLINK", GameNames.Link("award?key=abc"));
         try
         {
             using (new SaveFolder())

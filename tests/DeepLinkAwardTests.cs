@@ -7,7 +7,7 @@ using Xunit;
 [Collection("Engine")]
 public class DeepLinkAwardTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = OpenedWith("matchington://award?key=WELCOME50");
+    private readonly ServerStandIn _server = OpenedWith(GameNames.Link("award?key=WELCOME50"));
 
     private static ServerStandIn OpenedWith(string link)
     {

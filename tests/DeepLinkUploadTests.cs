@@ -3,7 +3,7 @@ using System.IO;
 using EngineHost;
 using Xunit;
 
-/// <summary>An upload link that the game was opened with (matchington://uploaduserdata?feedbackId=…): asked at the start of
+/// <summary>An upload link that the game was opened with (SCHEME://uploaduserdata?feedbackId=…, SCHEME being DeepLink's app-link scheme): asked at the start of
 /// the launch, the player agrees, and the game's files go up to the address the game server (the stand-in) gave.</summary>
 [Collection("Engine")]
 public class DeepLinkUploadTests : IDisposable
@@ -15,7 +15,7 @@ public class DeepLinkUploadTests : IDisposable
     {
         Directory.CreateDirectory(_saveDir);
         Environment.SetEnvironmentVariable("GAME_SAVE_DIR", _saveDir);
-        Environment.SetEnvironmentVariable("GAME_DEEPLINK", "matchington://uploaduserdata?feedbackId=4711");
+        Environment.SetEnvironmentVariable("GAME_DEEPLINK", GameNames.Link("uploaduserdata?feedbackId=4711"));
     }
 
     public void Dispose()

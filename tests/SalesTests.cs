@@ -44,7 +44,7 @@ public class SalesTests : LaunchedGame
         CoinSaleGiftBoxPop box = Shown<CoinSaleGiftBoxPop>();
         Assert.NotNull(box);
         Assert.NotNull(Object.FindObjectOfType<HopUIDiamondGiftEntry>());
-        Assert.Equal("com.matchington.mansion.goodneighbour099", PromotionGoodNeighbour.Instance.CurrentGift.iapKey);
+        Assert.Equal(GameNames.IapKey("goodneighbour099"), PromotionGoodNeighbour.Instance.CurrentGift.iapKey);
         Assert.Equal("$0.99", box.Price2.text);
         Assert.Equal("150", box.Gold.text);
 
@@ -100,7 +100,7 @@ public class ScheduledSalesTests : LaunchedGame
         long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         return "{\"activities\": ["
             + "{\"activityID\": 201, \"type\": \"Combination_Sofa_Sale\", \"startAt\": " + (now - 60) + ", \"endAt\": " + (now + 86400) + ", \"duration\": 1440,"
-            + " \"discountIAP\": \"com.matchington.mansion.combinationsofa499\", \"discountTitle\": \"Combination_Sofa_Sale_Title\"},"
+            + " \"discountIAP\": \"" + GameNames.IapKey("combinationsofa499") + "\", \"discountTitle\": \"Combination_Sofa_Sale_Title\"},"
             + "{\"activityID\": 202, \"type\": \"MonkeyBoxSale\", \"startAt\": " + (now - 60) + ", \"endAt\": " + (now + 86400) + ", \"duration\": 1440}]}";
     }
 

@@ -3,7 +3,7 @@
 // address on itself, /upload/DEVID/NAME, that keeps the file PUT there (state folder, uploads/) and gives it back on
 // GET. A deep link's upload (feedbackId) goes 1 (upload to the address given) → 2 (done) once its file is kept
 // and finished. A local file upload is wanted from the devices listed in data/uploadWanted.json (none ships).
-// exchangeDeepLink: a deep link's award (matchington://award?key=KEY) from data/deepLinkAwards.json
+// exchangeDeepLink: a deep link's award (SCHEME://award?key=KEY, SCHEME being the app-link scheme of src/DeepLink.cs) from data/deepLinkAwards.json
 // ({"KEY": ["Diamond.50", …]}); an unknown key is status 1.
 using System.IO;
 using System.Text.Json.Nodes;

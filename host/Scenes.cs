@@ -54,8 +54,13 @@ namespace Host
         // map UI under the UI canvas.
         private static void BuildMapScene()
         {
-            GameObject camera = MainCamera("MapCamera");
-            Component mapCamera = Add(camera, "MapCamera");
+            // the rig (MapCamera) and its camera, the main camera, which pans and zooms in it
+            GameObject rig = new GameObject("MapCamera");
+            GameObject camera = MainCamera("Main Camera");
+            camera.transform.SetParent(rig.transform, false);
+            camera.GetComponent<Camera>().orthographic = true;
+            Component mapCamera = Add(rig, "MapCamera");
+            Set(mapCamera, "camera", camera.GetComponent<Camera>());
             EventSystemObject();
             GameObject ui = UICanvas("UI");
             GameObject overlay = UICanvas("UIOverlay");

@@ -77,6 +77,14 @@ namespace EngineHost
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("scene ").Append(SceneManager.GetActiveScene().name).Append(", frame ").Append(Time.frameCount).Append('\n');
+            Camera main = Camera.main;
+            if (main != null)
+            {
+                Vector3 p = main.transform.position;
+                sb.Append("camera ").Append(main.name).Append(" at (").Append(p.x.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)).Append(", ")
+                    .Append(p.y.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)).Append(", ").Append(p.z.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture))
+                    .Append("), orthographicSize ").Append(main.orthographicSize.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)).Append('\n');
+            }
             foreach (Transform root in PlayerLoop.s_Roots.ToArray()) Describe(root, 0, sb);
             return sb.ToString();
         }

@@ -101,6 +101,8 @@ namespace Host
             // the home button (the task list) and the decorating button (the edit mode)
             Wire(Child(normal, "ButtonHome", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnHomeClick");
             Wire(Child(normal, "ButtonEditor", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnEditorClick");
+            // the world map button (the house, the island, downtown)
+            Wire(Child(normal, "ButtonWorldMap", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnWorldMapClick");
             // The mail button (on the normal panel, which it hides when clicked): its Awake reads its content (first child) and the content's new-mail
             // marker (second child).
             GameObject mail = Child(normal, "MapUIMailButton");

@@ -1,0 +1,49 @@
+using EngineHost;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The world map from the normal map panel's button: the house open, the island and downtown locked
+/// until their areas' tasks are done (here by the cheat panel's Finish Task), then the island entered.</summary>
+public class WorldMapTests : LaunchedGame
+{
+    private static WorldMapBox Open()
+    {
+        Assert.True(InputFeed.Click("ButtonWorldMap"));
+        Frames.Run(60);
+        return Object.FindObjectOfType<WorldMapBox>();
+    }
+
+    [Fact]
+    public void ALockedMapStaysShutAndTheIslandIsEnteredOnceItsTaskIsDone()
+    {
+        Frames.Run(60);
+        WorldMapBox box = Open();
+        Assert.NotNull(box);
+        Assert.True(box.transform.Find("_houseMark").gameObject.activeSelf);
+        Assert.False(box.transform.Find("_islandMark").gameObject.activeSelf);
+
+        // locked: the tap does nothing, the box stays
+        Assert.True(InputFeed.Click("islandButton"));
+        Frames.Run(60);
+        Assert.Equal(MapType.House, GameManager.Instance.User.CurrentMap);
+        Assert.True(box != null && box.gameObject.activeSelf);
+        Assert.True(InputFeed.Click("MapUIWorldMap/closeButton"));
+        Frames.Run(60);
+
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        Assert.True(InputFeed.Type("_inputField", "T_EntranceFixGate"));
+        Assert.True(InputFeed.Click("Finish Task"));
+        Assert.True(InputFeed.Click("CheatPanel/closeButton"));
+        Frames.Run(60);
+
+        Open();
+        Assert.True(InputFeed.Click("downtownButton"));
+        Frames.Run(60);
+        Assert.Equal(MapType.House, GameManager.Instance.User.CurrentMap);
+        Assert.True(InputFeed.Click("islandButton"));
+        Frames.Run(600);
+        Assert.Equal(MapType.Island, GameManager.Instance.User.CurrentMap);
+        Assert.True(MapManager.Current.mapArea["IslandBeach"].IsUnlock);
+    }
+}

@@ -11,10 +11,11 @@ public class MapObject : MonoBehaviour
     protected bool _pause;
     private int _skinIndex = -1;
 
-    /// <summary>The object's name.</summary>
+    /// <summary>The object's name, without the "(Clone)" that instantiating adds (a loaded character wakes
+    /// before MapManager renames it).</summary>
     public string id
     {
-        get { return name; }
+        get { return name.Replace("(Clone)", string.Empty); }
     }
 
     public MapObjectItem MapObjectItem

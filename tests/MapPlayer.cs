@@ -23,10 +23,12 @@ internal static class MapPlayer
         Frames.Run(30);
     }
 
-    /// <summary>Level 1 from the map's play button, won by one swap of reds (LevelEndTests' steps), and back to the map.</summary>
+    /// <summary>Level 1 from the map's play button, won by swaps of reds (LevelEndTests' steps; the board, drawn from the
+    /// random numbers that the map's walkers also draw, may want more than one), and back to the map.</summary>
     internal static void WinLevelOne()
     {
-        LevelEndTests.Swap(LevelEndTests.PlayLevelOne(), true);
+        LevelController level = LevelEndTests.PlayLevelOne();
+        for (int n = 0; n < 3 && level.PlayStep == LevelPlayStep.Playing && level.level.moves > 0; n++) LevelEndTests.Swap(level, true);
         for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
         Object.FindObjectOfType<UILevelReward>().OnClick();
         for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene() && MapManager.Current != null); i++) Frames.Run(1);

@@ -71,10 +71,9 @@ namespace CinemaDirector
             get { return _state; }
         }
 
-        public Transform Root
-        {
-            get { return transform.parent; }
-        }
+        // the object that its items' paths (TransformItem.itemName) start under: none unless set, so the paths
+        // are scene paths (a cutscene from the pool hangs under the pool's object, which no path names)
+        public Transform Root { get; set; }
 
         public CharacterTrackGroup[] CharacterTrackGroups
         {

@@ -108,7 +108,8 @@ namespace UnityEngine
     //   [PATH ]Type.field = V ... a serialized field of the root's (or PATH's) component of that type: each V
     //                             is a path in the prefab ('.' the root), given as the GameObject, its
     //                             Transform or its component of the field's type; several make an array or
-    //                             list; a field of number, bool, enum or string type takes the text
+    //                             list; a field of number, bool, enum or string type takes the text; of
+    //                             Vector3 type x,y,z; of Quaternion type its Euler angles x,y,z
     //   [PATH ]Type.member -> TARGET Type.Method [ARG]
     //                             the editor's wiring (a persistent call): the UnityEvent field or property
     //                             member of the root's (or PATH's) component of that type calls Method of
@@ -238,6 +239,14 @@ namespace UnityEngine
         {
             if (type == typeof(string)) return text;
             if (type.IsEnum) return Enum.Parse(type, text);
+            if (type == typeof(Vector3) || type == typeof(Quaternion))
+            {
+                // x,y,z: a position, or a rotation's Euler angles
+                string[] xyz = text.Split(',');
+                Vector3 v = new Vector3(float.Parse(xyz[0], System.Globalization.CultureInfo.InvariantCulture),
+                    float.Parse(xyz[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xyz[2], System.Globalization.CultureInfo.InvariantCulture));
+                return type == typeof(Vector3) ? (object)v : Quaternion.Euler(v);
+            }
             if (!typeof(Object).IsAssignableFrom(type)) return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
             GameObject at = Child(root, text);
             if (type == typeof(GameObject)) return at;

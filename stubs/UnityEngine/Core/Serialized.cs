@@ -3,7 +3,7 @@
 //  - FieldFiller: fills them as Unity's loader would: strings "", arrays and lists empty, [Serializable]
 //    classes new; for scene objects and prefabs also a null GameObject/Component reference gets a blank child
 //    object named after the field, carrying a RectTransform and that component, filled the same way a few
-//    levels deep (the blank placeholder for the missing layout and art).
+//    levels deep (the blank placeholder for the missing layout and art), unless [HideInInspector] (set by the code).
 //  - Cloner: Instantiate as a deep copy of the object tree and of its components' serialized fields, with
 //    references into the copied tree pointing to the copies.
 using System;
@@ -102,7 +102,8 @@ namespace UnityEngine
                 object value = f.GetValue(c);
                 if (typeof(Object).IsAssignableFrom(ft))
                 {
-                    if (placeholders && depth < PlaceholderDepth && ReferenceEquals(value, null))
+                    // a reference hidden from the inspector is the code's to set (none is stored in the layout)
+                    if (placeholders && depth < PlaceholderDepth && ReferenceEquals(value, null) && !f.IsDefined(typeof(HideInInspector), false))
                     {
                         Object made = Placeholder(c, f.Name, ft, depth);
                         if (made != null) f.SetValue(c, made);

@@ -81,13 +81,14 @@ namespace EngineHost
             if (main != null)
             {
                 Vector3 p = main.transform.position;
-                sb.Append("camera ").Append(main.name).Append(" at (").Append(p.x.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)).Append(", ")
-                    .Append(p.y.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)).Append(", ").Append(p.z.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture))
-                    .Append("), orthographicSize ").Append(main.orthographicSize.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)).Append('\n');
+                sb.Append("camera ").Append(main.name).Append(" at (").Append(Number(p.x)).Append(", ").Append(Number(p.y)).Append(", ").Append(Number(p.z))
+                    .Append("), orthographicSize ").Append(Number(main.orthographicSize)).Append('\n');
             }
             foreach (Transform root in PlayerLoop.s_Roots.ToArray()) Describe(root, 0, sb);
             return sb.ToString();
         }
+
+        private static string Number(float f) { return f.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture); }
 
         private static void Describe(Transform t, int depth, StringBuilder sb)
         {
@@ -109,6 +110,9 @@ namespace EngineHost
                 if (!string.IsNullOrEmpty(text)) texts.Add(c.GetType().Name + ".text=\"" + text.Replace("\n", "\\n") + "\"");
             }
             sb.Append(']');
+            // where a thing that walks or plays states stands (map characters, animals)
+            if (t.gameObject.GetComponent<UnityEngine.AI.NavMeshAgent>() != null || t.gameObject.GetComponent<Animator>() != null)
+                sb.Append(" at (").Append(Number(t.position.x)).Append(", ").Append(Number(t.position.y)).Append(", ").Append(Number(t.position.z)).Append(')');
             foreach (string s in texts) sb.Append(' ').Append(s);
             sb.Append('\n');
             foreach (Transform c in t.m_Children.ToArray()) Describe(c, depth + 1, sb);

@@ -1,0 +1,37 @@
+using EngineHost;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The map's characters and its cat: loaded with the Doorway's points, they walk between them, and a tap on
+/// a character plays its answer (ClickFeedbackConfig), a speech bubble over its head.</summary>
+public class MapCharactersTests : LaunchedGame
+{
+    [Fact]
+    public void TheCharactersWalkBetweenTheirPointsAndATapShowsABubble()
+    {
+        MapCharactorObject c1 = MapManager.Current.GetMapCharactorObject("C1");
+        MapCharactorObject c2 = MapManager.Current.GetMapCharactorObject("C2");
+        Assert.NotNull(c1);
+        Assert.NotNull(c2);
+        MapAnimal3D cat = Object.FindObjectOfType<MapAnimal3D>();
+        Assert.NotNull(cat);
+        Vector3 c1At = c1.transform.position, c2At = c2.transform.position, catAt = cat.transform.position;
+        bool c1Moved = false, c2Moved = false, catMoved = false;
+        for (int i = 0; i < 300; i++)
+        {
+            Frames.Run(1);
+            c1Moved |= c1.transform.position != c1At;
+            c2Moved |= c2.transform.position != c2At;
+            catMoved |= cat.transform.position != catAt;
+        }
+        Assert.True(c1Moved && c2Moved && catMoved);
+
+        for (int i = 0; i < 300 && !c1.CanClick(); i++) Frames.Run(1);
+        Assert.True(InputFeed.Click("C1"));
+        Frames.Run(10);
+        // the bubble over its head (BubbleExtension keeps one a head)
+        SpeechBubble bubble = c1.headRoot.Bubble<SpeechBubble>();
+        Assert.True(bubble.IsActive);
+        Assert.Equal("Hello there!", bubble.GetComponentInChildren<UnityEngine.UI.Text>().text);
+    }
+}

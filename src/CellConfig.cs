@@ -453,6 +453,7 @@ public class CharacterInfoConfig
     void ReadCharacterInfo(string conf)
     {
         characterInfos = new Dictionary<string, CharacterInfoItem>();
+        characterList.Clear();
 
         Dictionary<string, MTJSONObject> dict = GameConfig.Instance.GetConfig(conf).dict;
         if (dict != null)

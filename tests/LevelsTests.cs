@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using EngineHost;
 using UnityEngine;
 using UnityEngine.UI;
@@ -156,13 +157,15 @@ public class LevelsTests : LaunchedGame
     public void FiveMovesBoughtWithCoinsFlyToTheTopBarsMoves()
     {
         Cheat("+10000 Cash", "");
+        UnlockLevel(5);
         LevelController level = PlayFromTheMap();
-        // level 1's three moves spent on swaps that match no red, its target
-        for (int move = 0; move < 3; move++)
+        // level 5's moves spent on swaps that match no red where one is to be had: its 20 reds are not reached
+        while (level.level.moves > 0 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null)
         {
             for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
-            SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Find(p =>
-                (p.activeMatchInfo == null || p.activeMatchInfo.color != ElementColor.Red) && (p.passiveMatchInfo == null || p.passiveMatchInfo.color != ElementColor.Red));
+            List<SwapablePair> pairs = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange);
+            SwapablePair pick = pairs.Find(p =>
+                (p.activeMatchInfo == null || p.activeMatchInfo.color != ElementColor.Red) && (p.passiveMatchInfo == null || p.passiveMatchInfo.color != ElementColor.Red)) ?? pairs[0];
             Vector3 from = ScreenPointOf(level, pick.activeCell.row, pick.activeCell.col), to = ScreenPointOf(level, pick.passiveCell.row, pick.passiveCell.col);
             InputFeed.Drag(from.x, from.y, to.x, to.y);
             Frames.Run(150);

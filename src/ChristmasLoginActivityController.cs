@@ -457,7 +457,7 @@ public class ChristmasLoginActivityController : ActivityController
 
     protected override bool GetIsCanClose()
     {
-        return true;
+        return _userModel.timeLeft <= 0;
     }
 
     protected override void OnClosed(bool byServer)

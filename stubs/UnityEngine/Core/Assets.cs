@@ -118,6 +118,7 @@ namespace UnityEngine
     //                             bool or enum name; no ARG: the event's own values (Toggle.onValueChanged's
     //                             bool) for a method that takes them, else none. Instantiate copies it; a
     //                             click on the Button (Toggle ...) runs it. Read before the '=' and ':' forms.
+    //   [PATH ]Type.list[I].field = V   a field of the I-th element of a list/array of a serializable class
     // Fields left null get the blank placeholders as any other prefab's.
     internal static class Prefabs
     {
@@ -192,6 +193,8 @@ namespace UnityEngine
             string[] left = target.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             GameObject owner = left.Length > 1 ? Child(root, left[0]) : root;
             string member = left[left.Length - 1];
+            int bracket = member.IndexOf('[');
+            if (bracket > 0) { SetElementField(path, root, owner, member, bracket, values); return; }
             int dot = member.LastIndexOf('.');
             Type type = dot > 0 ? TypeLookup.Find(member.Substring(0, dot)) : null;
             Component c = type != null ? owner.GetComponent(type) : null;
@@ -214,6 +217,30 @@ namespace UnityEngine
                 if (ft.IsArray) list[i] = v; else list.Add(v);
             }
             f.SetValue(c, list);
+        }
+
+        // Type.list[i].field = V: a field of the i-th element (a serializable class, made as needed) of a list or
+        // array field, as the editor stores a list of such objects.
+        private static void SetElementField(string path, GameObject root, GameObject owner, string member, int bracket, string values)
+        {
+            int dot = member.LastIndexOf('.', bracket), close = member.IndexOf(']', bracket);
+            Type type = dot > 0 ? TypeLookup.Find(member.Substring(0, dot)) : null;
+            Component c = type != null ? owner.GetComponent(type) : null;
+            FieldInfo f = null;
+            for (Type t = c != null ? c.GetType() : null; t != null && f == null; t = t.BaseType)
+                f = t.GetField(member.Substring(dot + 1, bracket - dot - 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            Type element = f == null ? null : f.FieldType.IsArray ? f.FieldType.GetElementType() : Serialized.IsList(f.FieldType) ? f.FieldType.GetGenericArguments()[0] : null;
+            FieldInfo sub = element == null || close < 0 ? null : element.GetField(member.Substring(close + 2));
+            if (sub == null) { Debug.LogError("Prefab " + path + ": no field " + member); return; }
+            int index = int.Parse(member.Substring(bracket + 1, close - bracket - 1));
+            IList list = (IList)f.GetValue(c);
+            List<object> items = new List<object>();
+            if (list != null) foreach (object o in list) items.Add(o);
+            while (items.Count <= index) items.Add(Activator.CreateInstance(element));
+            sub.SetValue(items[index], Value(root, sub.FieldType, values));
+            IList made = f.FieldType.IsArray ? (IList)Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(f.FieldType);
+            for (int i = 0; i < items.Count; i++) { if (f.FieldType.IsArray) made[i] = items[i]; else made.Add(items[i]); }
+            f.SetValue(c, made);
         }
 
         private static void Wire(string path, GameObject root, string source, string call)

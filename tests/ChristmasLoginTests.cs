@@ -1,0 +1,53 @@
+using System;
+using EngineHost;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The Christmas login as its server's schedule runs it from a minute ago for two weeks: its opening cutscene
+/// on the map, its how-to, a level won from there, and the calendar that then stamps the day.</summary>
+[Collection("Engine")]
+public class ChristmasLoginTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(Schedule());
+
+    private static string Schedule()
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        return "{\"activities\": [{\"activityID\": 1010, \"type\": \"ChristmasLogin\", \"startAt\": " + (now - 60) + ", \"endAt\": "
+            + (now + 14 * 86400) + ", \"duration\": 20160}]}";
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void ALevelWonAfterTheOpeningStampsTheDayOnTheCalendar()
+    {
+        var controller = ActivityManager.Instance.GetController<ChristmasLoginActivityController>(ActivityType.ChristmasLogin);
+        var model = controller.GetUserModel<ChristmasLoginActivityUserModel>();
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>() == null; i++) Frames.Run(1);
+        Assert.True(model.isOpenCutsceneFinished);
+        Assert.Equal(ActivityPeriod.Started, controller.GetPeriod());
+        Assert.Equal(1, controller.GetAwardDay());
+
+        // the how-to's button opens the start box of the map's level; won, the calendar opens with day 1 stamped
+        Assert.True(InputFeed.Click("letsGoBtn"));
+        Frames.Run(120);
+        UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelEndTests.Swap(LevelController.Current, true);
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        UnityEngine.Object.FindObjectOfType<UILevelReward>().OnClick();
+        for (int i = 0; i < 1800 && UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityMainUI>() == null; i++) Frames.Run(1);
+        ChristmasLoginActivityMainUI calendar = UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityMainUI>();
+        Assert.NotNull(calendar);
+        Assert.Equal(1, model.alreadyGetCount);
+        Assert.True(calendar.loginItems[0].arrivedObj.activeSelf);
+        Assert.True(calendar.loginItems[1].notArriveObj.activeSelf);
+        // nothing more to stamp today
+        Assert.False(controller.IsCanGetAward());
+    }
+}

@@ -66,6 +66,8 @@ public class LevelEndTests : LaunchedGame
     // The map's play button, the start box's play, the loading screen, then the level until it takes a swap.
     internal static LevelController PlayLevelOne()
     {
+        // the engine's random numbers from their start seed (a fresh program's), whatever other tests drew before
+        Random.InitState(0);
         Object.FindObjectOfType<MapUINormal>().OnPlayClick();
         Frames.Run(120);
         Object.FindObjectOfType<LevelStart>().OnPlay();
@@ -84,18 +86,13 @@ public class LevelEndTests : LaunchedGame
     {
         for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
         SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Find(pair => red == (IsRed(pair.activeMatchInfo) || IsRed(pair.passiveMatchInfo)));
-        Vector3 from = ScreenPointOf(level, pick.activeCell), to = ScreenPointOf(level, pick.passiveCell);
+        Vector3 from = MapLevel.ScreenPointOf(level, pick.activeCell), to = MapLevel.ScreenPointOf(level, pick.passiveCell);
         InputFeed.Drag(from.x, from.y, to.x, to.y);
         Frames.Run(150);
     }
 
-    static bool IsRed(MatchInfo match)
+    internal static bool IsRed(MatchInfo match)
     {
         return match != null && match.color == ElementColor.Red;
-    }
-
-    static Vector3 ScreenPointOf(LevelController level, CellModel cell)
-    {
-        return Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new Vector3(cell.col, cell.row, 0f)));
     }
 }

@@ -2,8 +2,8 @@ using System.Collections;
 using System.Reflection;
 using EngineHost;
 
-/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings, its listener AssetBundleHelper
-/// and the upload manager's file paths as a new start has them.</summary>
+/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings, its listeners AssetBundleHelper
+/// and MailManager, the upload manager's file paths and the sales as a new start has them.</summary>
 internal static class World
 {
     internal static void Fresh()
@@ -15,10 +15,16 @@ internal static class World
         ((IDictionary)typeof(QuabeRex.ModelBinder).GetField("_bindings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         // its listener went with the registry: a new start makes a new one
         typeof(AssetBundleHelper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // and so did the mail box's keeper (its task listener, its mails): a new start makes a new one
+        typeof(MailManager).GetField("_current", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         // the save folder's files that the upload manager fixed at its first use: a new start fixes them in its own
         typeof(LocalDataUploadManager).GetField("_zipFilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         for (int i = 0; i < LocalDataUploadManager.uploadFilePaths.Length; i++)
             LocalDataUploadManager.uploadFilePaths[i] = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, System.IO.Path.GetFileName(LocalDataUploadManager.uploadFilePaths[i]));
+        // and the sales (PromotionBase<T>.Instance, each with its open state and user model): a new start makes new ones
+        foreach (System.Type type in typeof(PromotionManager).Assembly.GetTypes())
+            if (!type.IsAbstract && type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(PromotionBase<>))
+                type.BaseType.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
     /// <summary>The host's launch on a fresh world: LauncherScene, GameManager.Launch through GameConfig.Load,
@@ -82,6 +88,73 @@ internal static class TestLevel
             still = tips == null && ready() ? still + 1 : 0;
             Frames.Run(1);
         }
+    }
+}
+
+/// <summary>The level the map's play button opens, played as the player plays it: the start box's play, then drags
+/// between the cells of swaps until the level ends; won, the reward panel's tap (after the gift an activity opens over
+/// it) brings the player back to the map.</summary>
+internal static class MapLevel
+{
+    internal static LevelController Play()
+    {
+        UnityEngine.Object.FindObjectOfType<MapUINormal>().OnPlayClick();
+        Frames.Run(120);
+        UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        return level;
+    }
+
+    internal static void Win()
+    {
+        LevelController level = Play();
+        PlayOut(level);
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        Frames.Run(300);
+        OpenGiftView gift = UnityEngine.Object.FindObjectOfType<OpenGiftView>();
+        if (gift != null)
+        {
+            gift.OnClick();
+            Frames.Run(120);
+        }
+        UnityEngine.Object.FindObjectOfType<UILevelReward>().OnClick();
+        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        Frames.Run(120);
+    }
+
+    /// <summary>Swaps until the level ends, those that match a target's colour first.</summary>
+    static void PlayOut(LevelController level)
+    {
+        for (int move = 0; move < 60 && !Ended(level); move++)
+        {
+            System.Collections.Generic.List<SwapablePair> pairs = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange);
+            if (pairs.Count == 0)
+            {
+                Frames.Run(60);
+                continue;
+            }
+            SwapablePair pick = pairs.Find(pair => level.level.targets.Exists(t => !t.isComplete && (Colour(pair.activeMatchInfo) == t.color || Colour(pair.passiveMatchInfo) == t.color))) ?? pairs[0];
+            UnityEngine.Vector3 from = ScreenPointOf(level, pick.activeCell), to = ScreenPointOf(level, pick.passiveCell);
+            InputFeed.Drag(from.x, from.y, to.x, to.y);
+            for (int i = 0; i < 600 && !level.IsOperatable() && !Ended(level); i++) Frames.Run(1);
+        }
+    }
+
+    internal static UnityEngine.Vector3 ScreenPointOf(LevelController level, CellModel cell)
+    {
+        return UnityEngine.Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new UnityEngine.Vector3(cell.col, cell.row, 0f)));
+    }
+
+    static bool Ended(LevelController level)
+    {
+        return level.PlayStep != LevelPlayStep.Playing || UnityEngine.Object.FindObjectOfType<UILevelReward>() != null;
+    }
+
+    static ElementColor Colour(MatchInfo match)
+    {
+        return match == null ? ElementColor.None : match.color;
     }
 }
 

@@ -1,4 +1,3 @@
-using System;
 using EngineHost;
 using UnityEngine;
 using Xunit;
@@ -8,14 +7,7 @@ using Xunit;
 [Collection("Engine")]
 public class ChristmasLoginTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(Schedule());
-
-    private static string Schedule()
-    {
-        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        return "{\"activities\": [{\"activityID\": 1010, \"type\": \"ChristmasLogin\", \"startAt\": " + (now - 60) + ", \"endAt\": "
-            + (now + 14 * 86400) + ", \"duration\": 20160}]}";
-    }
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("ChristmasLogin", 1010, 20160));
 
     public override void Dispose()
     {

@@ -214,6 +214,14 @@ internal sealed class ServerStandIn : System.IDisposable
     /// each open their box on the map at start.</summary>
     internal const string NoActivities = "{\"activities\": []}";
 
+    /// <summary>A schedule of one activity of that kind and id, running from a minute ago for that many minutes.</summary>
+    internal static string RunningAlone(string type, int id, int minutes)
+    {
+        long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        return "{\"activities\": [{\"activityID\": " + id + ", \"type\": \"" + type + "\", \"startAt\": " + (now - 60) + ", \"endAt\": "
+            + (now + minutes * 60L) + ", \"duration\": " + minutes + "}]}";
+    }
+
     /// <summary>schedule: the server's activity schedule (data/activities.json) in place of the one it ships; file, json:
     /// another file of its data folder in place of the shipped one, or added.</summary>
     internal ServerStandIn(string schedule = null, string file = null, string json = null)

@@ -1,6 +1,6 @@
 // Stands in for AppLovin MAX's Android bridge (MaxSdkAndroid): no ad network is reachable, so a
 // rewarded ad never loads (its load ends in the load-failed event); showing one ends in the
-// failed-to-display event.
+// failed-to-display event. Whether the consent dialog applies is the setting GAME_CONSENT_APPLIES.
 public class MaxSdkAndroid : MaxSdkBase
 {
     // The network's "no fill" error code.
@@ -29,7 +29,11 @@ public class MaxSdkAndroid : MaxSdkBase
     public static void InitializeSdk()
     {
         Initialized = true;
-        MaxSdkCallbacks.SdkInitialized(new SdkConfiguration { ConsentDialogState = ConsentDialogState.Unknown });
+        // Whether the consent dialog applies to this player is the setting GAME_CONSENT_APPLIES (1 or true: it
+        // applies; unset or anything else: it does not).
+        string applies = System.Environment.GetEnvironmentVariable("GAME_CONSENT_APPLIES");
+        bool on = applies == "1" || string.Equals(applies, "true", System.StringComparison.OrdinalIgnoreCase);
+        MaxSdkCallbacks.SdkInitialized(new SdkConfiguration { ConsentDialogState = on ? ConsentDialogState.Applies : ConsentDialogState.DoesNotApply });
     }
 
     public static bool IsRewardedAdReady(string adUnitIdentifier)

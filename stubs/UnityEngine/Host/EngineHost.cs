@@ -77,9 +77,18 @@ namespace EngineHost
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("scene ").Append(SceneManager.GetActiveScene().name).Append(", frame ").Append(Time.frameCount).Append('\n');
+            Camera main = Camera.main;
+            if (main != null)
+            {
+                Vector3 p = main.transform.position;
+                sb.Append("camera ").Append(main.name).Append(" at (").Append(Number(p.x)).Append(", ").Append(Number(p.y)).Append(", ").Append(Number(p.z))
+                    .Append("), orthographicSize ").Append(Number(main.orthographicSize)).Append('\n');
+            }
             foreach (Transform root in PlayerLoop.s_Roots.ToArray()) Describe(root, 0, sb);
             return sb.ToString();
         }
+
+        private static string Number(float f) { return f.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture); }
 
         private static void Describe(Transform t, int depth, StringBuilder sb)
         {
@@ -101,6 +110,9 @@ namespace EngineHost
                 if (!string.IsNullOrEmpty(text)) texts.Add(c.GetType().Name + ".text=\"" + text.Replace("\n", "\\n") + "\"");
             }
             sb.Append(']');
+            // where a thing that walks or plays states stands (map characters, animals)
+            if (t.gameObject.GetComponent<UnityEngine.AI.NavMeshAgent>() != null || t.gameObject.GetComponent<Animator>() != null)
+                sb.Append(" at (").Append(Number(t.position.x)).Append(", ").Append(Number(t.position.y)).Append(", ").Append(Number(t.position.z)).Append(')');
             foreach (string s in texts) sb.Append(' ').Append(s);
             sb.Append('\n');
             foreach (Transform c in t.m_Children.ToArray()) Describe(c, depth + 1, sb);

@@ -47,4 +47,25 @@ public class MailTests : LaunchedGame
         Assert.Null(MailManager.current.GetMailData("welcome-gift"));
         Assert.Contains("\"cmd\":\"replyMailIdAccept\"", _server.Log.ToString());
     }
+
+    [Fact]
+    public void TwoMailsClaimedInTurnEachKeepTheirRewardInTheSave()
+    {
+        FinishTheUnlockingTask();
+        Assert.True(InputFeed.Click("MapUIMailButton/Content"));
+        Frames.Run(60);
+        int cash = GameManager.Instance.User.Cash;
+        foreach (string mail in new[] { "welcome-gift", "LocalMails_1" })
+        {
+            Assert.True(InputFeed.Click(mail + "/acceptButton"));
+            Frames.Run(60);
+            Assert.True(InputFeed.Click("claimButton"));
+            Frames.Run(200);
+            Assert.Null(MailManager.current.GetMailData(mail));
+        }
+        Player.Quit();
+
+        World.Launch();
+        Assert.Equal(cash + 70, GameManager.Instance.User.Cash);
+    }
 }

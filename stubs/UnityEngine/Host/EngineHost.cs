@@ -72,13 +72,29 @@ namespace EngineHost
             catch (TargetInvocationException) { return null; }
         }
 
-        /// <summary>The active objects as an indented tree, with their components (a Toggle's state) and shown texts, one object a line.</summary>
+        /// <summary>The active objects as an indented tree, with their components (a Toggle's state) and shown texts, one object a line;
+        /// a UI object off the screen says so (out of view).</summary>
         public static string Describe()
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("scene ").Append(SceneManager.GetActiveScene().name).Append(", frame ").Append(Time.frameCount).Append('\n');
             foreach (Transform root in PlayerLoop.s_Roots.ToArray()) Describe(root, 0, sb);
             return sb.ToString();
+        }
+
+        /// <summary>Whether a UI object's rect lies wholly off the screen (as a list's row parked aside), where no player sees it.</summary>
+        public static bool OutOfView(Transform t)
+        {
+            RectTransform rect = t as RectTransform;
+            Canvas canvas = rect == null ? null : t.GetComponentInParent<Canvas>();
+            if (canvas == null) return false;
+            canvas.rootCanvas.FitToScreen();
+            Vector3[] corners = new Vector3[4];
+            rect.GetWorldCorners(corners);
+            Camera camera = canvas.eventCamera;
+            Vector3 min = camera == null ? corners[0] : camera.WorldToScreenPoint(corners[0]);
+            Vector3 max = camera == null ? corners[2] : camera.WorldToScreenPoint(corners[2]);
+            return min.x > Screen.width || max.x < 0 || min.y > Screen.height || max.y < 0;
         }
 
         private static void Describe(Transform t, int depth, StringBuilder sb)
@@ -101,6 +117,7 @@ namespace EngineHost
                 if (!string.IsNullOrEmpty(text)) texts.Add(c.GetType().Name + ".text=\"" + text.Replace("\n", "\\n") + "\"");
             }
             sb.Append(']');
+            if (OutOfView(t) && (t.parent == null || !OutOfView(t.parent))) sb.Append(" (out of view)");
             foreach (string s in texts) sb.Append(' ').Append(s);
             sb.Append('\n');
             foreach (Transform c in t.m_Children.ToArray()) Describe(c, depth + 1, sb);

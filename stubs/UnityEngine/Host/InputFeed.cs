@@ -17,14 +17,16 @@ namespace EngineHost
         private const float DragThreshold = 10f;
 
         /// <summary>
-        /// Presses and lifts on the active object of that name or path: pointer enter, down, up, click and exit
+        /// Presses and lifts on the active object of that name or path (one on the screen, if the first found is off it): pointer enter, down, up, click and exit
         /// go to the object or its nearest parent that handles each (a Button's onClick, a Toggle's flip).
         /// Without an active object of that name, the button (toggle ...) whose label shows that text, as a
         /// player picks it among its copies. False if no such active object or nothing handled the press or click.
         /// </summary>
         public static bool Click(string nameOrPath)
         {
-            GameObject target = GameObject.Find(nameOrPath) ?? Labelled(nameOrPath);
+            GameObject target = GameObject.Find(nameOrPath);
+            if (target != null && Objects.OutOfView(target.transform)) target = InView(nameOrPath);
+            target = target ?? Labelled(nameOrPath);
             if (target == null) return false;
             PointerEventData data = NewPointer(ScreenPointOf(target));
             data.pointerPressRaycast = data.pointerCurrentRaycast = new RaycastResult
@@ -122,6 +124,18 @@ namespace EngineHost
         }
 
         // The first active Text showing the label whose object or a parent takes clicks.
+        /// <summary>The active object of that name or path that lies on the screen, as a player picks it among its copies.</summary>
+        private static GameObject InView(string nameOrPath)
+        {
+            string[] parts = nameOrPath.Split(new[] { '/' }, 2);
+            foreach (GameObject go in Objects.Active())
+            {
+                Transform t = go.name != parts[0] ? null : parts.Length == 1 ? go.transform : go.transform.Find(parts[1]);
+                if (t != null && t.gameObject.activeInHierarchy && !Objects.OutOfView(t)) return t.gameObject;
+            }
+            return null;
+        }
+
         private static GameObject Labelled(string label)
         {
             foreach (GameObject go in Objects.Active())

@@ -23,11 +23,14 @@ public class DeepLinkAwardTests : LaunchedGame
     }
 
     [Fact]
-    public void TheLinksKeyIsExchangedAtTheServerForItsCoins()
+    public void TheLinksKeyIsExchangedAtTheServerForItsCoinsShownInItsGiftBox()
     {
         UserModel user = GameManager.Instance.User;
         for (int i = 0; i < 600 && user.Cash == CommonConfig.initCash; i++) Frames.Run(1);
         Assert.Contains("\"hash\":\"WELCOME50\"", _server.Log.ToString());
         Assert.Equal(CommonConfig.initCash + 50, user.Cash);
+        Frames.Run(60);
+        Assert.NotNull(Objects.Find("OpenGiftView/_boxRoot").GetComponentInChildren<RewardBoxConfig>());
+        Assert.Equal("Congratulations!", Objects.Find("OpenGiftView/_content").GetComponent<UnityEngine.UI.Text>().text);
     }
 }

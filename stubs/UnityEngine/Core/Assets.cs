@@ -108,7 +108,8 @@ namespace UnityEngine
     //   [PATH ]Type.field = V ... a serialized field of the root's (or PATH's) component of that type: each V
     //                             is a path in the prefab ('.' the root), given as the GameObject, its
     //                             Transform or its component of the field's type; several make an array or
-    //                             list; a field of number, bool, enum or string type takes the text
+    //                             list; a field of number, bool, enum or string type takes the text; of
+    //                             Vector3 type x,y,z; of Quaternion type its Euler angles x,y,z
     //   [PATH ]Type.member -> TARGET Type.Method [ARG]
     //                             the editor's wiring (a persistent call): the UnityEvent field or property
     //                             member of the root's (or PATH's) component of that type calls Method of
@@ -118,6 +119,7 @@ namespace UnityEngine
     //                             bool or enum name; no ARG: the event's own values (Toggle.onValueChanged's
     //                             bool) for a method that takes them, else none. Instantiate copies it; a
     //                             click on the Button (Toggle ...) runs it. Read before the '=' and ':' forms.
+    //   [PATH ]Type.list[I].field = V   a field of the I-th element of a list/array of a serializable class
     // Fields left null get the blank placeholders as any other prefab's.
     internal static class Prefabs
     {
@@ -192,6 +194,8 @@ namespace UnityEngine
             string[] left = target.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             GameObject owner = left.Length > 1 ? Child(root, left[0]) : root;
             string member = left[left.Length - 1];
+            int bracket = member.IndexOf('[');
+            if (bracket > 0) { SetElementField(path, root, owner, member, bracket, values); return; }
             int dot = member.LastIndexOf('.');
             Type type = dot > 0 ? TypeLookup.Find(member.Substring(0, dot)) : null;
             Component c = type != null ? owner.GetComponent(type) : null;
@@ -216,6 +220,30 @@ namespace UnityEngine
             f.SetValue(c, list);
         }
 
+        // Type.list[i].field = V: a field of the i-th element (a serializable class, made as needed) of a list or
+        // array field, as the editor stores a list of such objects.
+        private static void SetElementField(string path, GameObject root, GameObject owner, string member, int bracket, string values)
+        {
+            int dot = member.LastIndexOf('.', bracket), close = member.IndexOf(']', bracket);
+            Type type = dot > 0 ? TypeLookup.Find(member.Substring(0, dot)) : null;
+            Component c = type != null ? owner.GetComponent(type) : null;
+            FieldInfo f = null;
+            for (Type t = c != null ? c.GetType() : null; t != null && f == null; t = t.BaseType)
+                f = t.GetField(member.Substring(dot + 1, bracket - dot - 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            Type element = f == null ? null : f.FieldType.IsArray ? f.FieldType.GetElementType() : Serialized.IsList(f.FieldType) ? f.FieldType.GetGenericArguments()[0] : null;
+            FieldInfo sub = element == null || close < 0 ? null : element.GetField(member.Substring(close + 2));
+            if (sub == null) { Debug.LogError("Prefab " + path + ": no field " + member); return; }
+            int index = int.Parse(member.Substring(bracket + 1, close - bracket - 1));
+            IList list = (IList)f.GetValue(c);
+            List<object> items = new List<object>();
+            if (list != null) foreach (object o in list) items.Add(o);
+            while (items.Count <= index) items.Add(Activator.CreateInstance(element));
+            sub.SetValue(items[index], Value(root, sub.FieldType, values));
+            IList made = f.FieldType.IsArray ? (IList)Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(f.FieldType);
+            for (int i = 0; i < items.Count; i++) { if (f.FieldType.IsArray) made[i] = items[i]; else made.Add(items[i]); }
+            f.SetValue(c, made);
+        }
+
         private static void Wire(string path, GameObject root, string source, string call)
         {
             char[] blanks = { ' ', '\t' };
@@ -238,6 +266,14 @@ namespace UnityEngine
         {
             if (type == typeof(string)) return text;
             if (type.IsEnum) return Enum.Parse(type, text);
+            if (type == typeof(Vector3) || type == typeof(Quaternion))
+            {
+                // x,y,z: a position, or a rotation's Euler angles
+                string[] xyz = text.Split(',');
+                Vector3 v = new Vector3(float.Parse(xyz[0], System.Globalization.CultureInfo.InvariantCulture),
+                    float.Parse(xyz[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xyz[2], System.Globalization.CultureInfo.InvariantCulture));
+                return type == typeof(Vector3) ? (object)v : Quaternion.Euler(v);
+            }
             if (!typeof(Object).IsAssignableFrom(type)) return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
             GameObject at = Child(root, text);
             if (type == typeof(GameObject)) return at;

@@ -78,6 +78,13 @@ namespace EngineHost
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("scene ").Append(SceneManager.GetActiveScene().name).Append(", frame ").Append(Time.frameCount).Append('\n');
+            Camera main = Camera.main;
+            if (main != null)
+            {
+                Vector3 p = main.transform.position;
+                sb.Append("camera ").Append(main.name).Append(" at (").Append(Number(p.x)).Append(", ").Append(Number(p.y)).Append(", ").Append(Number(p.z))
+                    .Append("), orthographicSize ").Append(Number(main.orthographicSize)).Append('\n');
+            }
             foreach (Transform root in PlayerLoop.s_Roots.ToArray()) Describe(root, 0, sb);
             return sb.ToString();
         }
@@ -96,6 +103,7 @@ namespace EngineHost
             Vector3 max = camera == null ? corners[2] : camera.WorldToScreenPoint(corners[2]);
             return min.x > Screen.width || max.x < 0 || min.y > Screen.height || max.y < 0;
         }
+        private static string Number(float f) { return f.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture); }
 
         private static void Describe(Transform t, int depth, StringBuilder sb)
         {
@@ -118,6 +126,9 @@ namespace EngineHost
             }
             sb.Append(']');
             if (OutOfView(t) && (t.parent == null || !OutOfView(t.parent))) sb.Append(" (out of view)");
+            // where a thing that walks or plays states stands (map characters, animals)
+            if (t.gameObject.GetComponent<UnityEngine.AI.NavMeshAgent>() != null || t.gameObject.GetComponent<Animator>() != null)
+                sb.Append(" at (").Append(Number(t.position.x)).Append(", ").Append(Number(t.position.y)).Append(", ").Append(Number(t.position.z)).Append(')');
             foreach (string s in texts) sb.Append(' ').Append(s);
             sb.Append('\n');
             foreach (Transform c in t.m_Children.ToArray()) Describe(c, depth + 1, sb);

@@ -34,12 +34,34 @@ public class BalloonActivityController : OpeningPopupActivityController
 
     public override string GetEntryPrefabPath { get { return ENTRY_PATH; } }
 
+    /// <summary>How many rivals the server is asked for at the start.</summary>
+    private const int RIVAL_COUNT = 9;
+
+    public override System.Type GetEntryType { get { return typeof(BalloonActivityEntry); } }
+
+    public override bool ContainsMapEntry()
+    {
+        return true;
+    }
+
+    protected override void OnStarted()
+    {
+        if (!_userModel.hasGotNPCHeadIconsAndNames && GameServerHelper.Instance != null)
+        {
+            GameServerHelper.Instance.GetEventCRobotsInfo(RIVAL_COUNT);
+        }
+    }
+
     protected override bool GetIsMapItemsReady()
     {
         return FireBalloon.instance != null;
     }
 
-    protected override void OnLevelWined(LevelStatus levelStatus)
+    /// <summary>
+    /// Counted when the won level has ended: the balloons of its moves left (the bonus time after
+    /// the win) are in the level's count by then.
+    /// </summary>
+    public override void OnLevelCompleted(LevelStatus levelStatus)
     {
         if (IsCanGetAwardsInLevel(levelStatus) && LevelController.Current != null)
         {
@@ -53,12 +75,46 @@ public class BalloonActivityController : OpeningPopupActivityController
     /// </summary>
     protected override void OnMapSceneShown(MapType mapType)
     {
+        CountBombCache();
+    }
+
+    private void CountBombCache()
+    {
         if (_userModel.bombCache != 0 && ActivityManager.IsStarted2TimeUp(GetPeriod()))
         {
             _userModel.playerScore = Math.Max(0, _userModel.playerScore + _userModel.bombCache);
             _userModel.bombCache = 0;
             _userModel.RefreshRankList();
         }
+    }
+
+    /// <summary>
+    /// When the time is up, on the main map: the award of the rank reached is paid (in the awards
+    /// box), once; the event closes after it.
+    /// </summary>
+    public override bool CheckActUIBlockMapSceneAutoShow(MapType mapType)
+    {
+        if (GameManager.Instance.IsActiveMainMapScene() && GetStatus() == ActivityStatus.Normal
+            && _userModel.timeLeft <= 0 && !_userModel.hasGotFinalAwards)
+        {
+            CountBombCache();
+            _userModel.hasGotFinalAwards = true;
+            BalloonActivityConfig.RankAward award = _userModel.playerScore > 0 ? BalloonActivityConfig.Current.GetRankAward(_userModel.curRank) : null;
+            if (award != null && award.awards.Count > 0 && PopupPanelManager.Current != null)
+            {
+                List<SystemAwardItem> awards = new List<SystemAwardItem>();
+                foreach (SystemAwardItem item in award.awards)
+                {
+                    SystemAwardItem copy = new SystemAwardItem(item.type, item.subType, item.num);
+                    copy.trackSource = TrackGotSource.BalloonActivity;
+                    awards.Add(copy);
+                }
+                PopupPanelManager.Current.ShowCollectAwardsView(new CollectAwardsView.CollectAwardsViewData(awards,
+                    RewardBoxSourceType.BalloonActivity, null, "Balloon_Reward_Text", true, "Balloon_Title"));
+                return true;
+            }
+        }
+        return false;
     }
 
     public void OnGetEventCRobotsInfoResult(List<MTJSONObject> data)
@@ -83,7 +139,8 @@ public class BalloonActivityController : OpeningPopupActivityController
 
     protected override bool GetIsCanClose()
     {
-        return _userModel.timeLeft <= 0;
+        // The event may close once it has ended and its award step has run.
+        return _userModel.timeLeft <= 0 && _userModel.hasGotFinalAwards;
     }
 
     /// <summary>

@@ -14,6 +14,8 @@ public class BalloonActivityUserModel : ActivityUserModel
     public int lastShownRank;
     public int lastShowIndex;
     public bool hasGotNPCHeadIconsAndNames;
+    /// <summary>The award of the rank reached has been paid at the end.</summary>
+    public bool hasGotFinalAwards;
     /// <summary>Rivals as the server sent them (fbId, name, score).</summary>
     public List<MTJSONObject> npcs = new List<MTJSONObject>();
 
@@ -40,6 +42,7 @@ public class BalloonActivityUserModel : ActivityUserModel
         lastShownRank = 0;
         lastShowIndex = 0;
         hasGotNPCHeadIconsAndNames = false;
+        hasGotFinalAwards = false;
         npcs.Clear();
     }
 
@@ -52,6 +55,7 @@ public class BalloonActivityUserModel : ActivityUserModel
         json.Add("lastShownRank", lastShownRank);
         json.Add("lastShowIndex", lastShowIndex);
         json.Add("hasGotNPCHeadIconsAndNames", hasGotNPCHeadIconsAndNames);
+        json.Add("hasGotFinalAwards", hasGotFinalAwards);
         MTJSONObject npcsJson = MTJSONObject.CreateList();
         for (int i = 0; i < npcs.Count; i++)
         {
@@ -72,6 +76,7 @@ public class BalloonActivityUserModel : ActivityUserModel
             lastShownRank = data.GetInt("lastShownRank", 0);
             lastShowIndex = data.GetInt("lastShowIndex", 0);
             hasGotNPCHeadIconsAndNames = data.GetBool("hasGotNPCHeadIconsAndNames");
+            hasGotFinalAwards = data.GetBool("hasGotFinalAwards");
             npcs.Clear();
             MTJSONObject npcsJson = data.Get("npcs");
             if (npcsJson != null && npcsJson.list != null)

@@ -42,4 +42,5 @@ public enum TrackGotSource
     SpringTreeComplete,
     TimeLimitedDecorActivityMap,
     ValentineDailyBird,
+    BalloonActivity,
 }

@@ -1,0 +1,105 @@
+using EngineHost;
+using Xunit;
+
+/// <summary>The balloon race as the server schedules it for a day: its box at the launch, its entry, the moves left
+/// of a won level counted as balloons into its score on the map.</summary>
+[Collection("Engine")]
+public class BalloonTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("DailyEvent_Balloon_A", 1440));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void AWonLevelsMovesLeftGoIntoTheScoreOnItsBox()
+    {
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>() == null; i++) Frames.Run(1);
+        BalloonActivityMainUI box = UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>();
+        Assert.Equal("0", box.scoreLabel.text);
+        Assert.Equal("Rank: 1", box.rankLabel.text);
+        Assert.Contains("\"cmd\":\"getEventCRobotsInfo\"", _server.Log.ToString());
+        box.ClosePanel();
+        Frames.Run(60);
+
+        var model = ActivityManager.Instance.GetController(ActivityType.DailyEvent_Balloon_A).GetUserModel() as BalloonActivityUserModel;
+        MapLevel.Win();
+        Assert.True(model.playerScore > 0);
+        Assert.Equal(0, model.bombCache);
+        Assert.True(InputFeed.Click("BalloonEntry(Clone)(Clone)"));
+        Frames.Run(60);
+        Assert.Equal(model.playerScore.ToString(), UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>().scoreLabel.text);
+    }
+
+    [Fact]
+    public void QuittingALostLevelWarnsThatItWinsNoBalloons()
+    {
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>() == null; i++) Frames.Run(1);
+        UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>().ClosePanel();
+        Frames.Run(60);
+        LevelController level = MapLevel.Play();
+        // level 1's three moves spent on swaps that match no red, its target
+        for (int move = 0; move < 3; move++)
+        {
+            for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
+            SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Find(p =>
+                (p.activeMatchInfo == null || p.activeMatchInfo.color != ElementColor.Red) && (p.passiveMatchInfo == null || p.passiveMatchInfo.color != ElementColor.Red));
+            UnityEngine.Vector3 from = MapLevel.ScreenPointOf(level, pick.activeCell), to = MapLevel.ScreenPointOf(level, pick.passiveCell);
+            InputFeed.Drag(from.x, from.y, to.x, to.y);
+            Frames.Run(150);
+        }
+        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+
+        UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
+        Frames.Run(60);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<BalloonCollectPromptAddFive>());
+        Assert.True(InputFeed.Click("keepButton"));
+        Frames.Run(60);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<AddFiveStep>());
+        UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("quitButton"));
+        // the level is lost: the retry box
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelStart>());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<BalloonCollectPromptAddFive>());
+    }
+}
+
+/// <summary>A balloon race of one minute: when its time is up on the map, the award of the rank reached is paid into
+/// the save and the race and its entry go.</summary>
+[Collection("Engine")]
+public class BalloonEndTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("DailyEvent_Balloon_A", 1));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void AtTheEndTheFirstRankIsPaidItsAward()
+    {
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>() == null; i++) Frames.Run(1);
+        UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>().ClosePanel();
+        Frames.Run(60);
+        var controller = ActivityManager.Instance.GetController(ActivityType.DailyEvent_Balloon_A);
+        MapLevel.Win();
+        int cash = GameManager.Instance.User.Cash;
+
+        for (int i = 0; i < 5000 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++) Frames.Run(1);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<CollectAwardsView>());
+        Assert.Equal(cash + 300, GameManager.Instance.User.Cash);
+        Frames.Run(600);
+        Assert.Equal(ActivityPeriod.Closed, controller.GetPeriod());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<BalloonActivityEntry>());
+        Player.Quit();
+        World.Launch();
+        Assert.Equal(cash + 300, GameManager.Instance.User.Cash);
+    }
+}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using QuabeRex.Utils;
+using UnityEngine;
 
 /// <summary>
 /// Controller for the balloon event: the balloons (bombs) a won level made are kept, and counted
@@ -55,6 +56,51 @@ public class BalloonActivityController : OpeningPopupActivityController
     protected override bool GetIsMapItemsReady()
     {
         return FireBalloon.instance != null;
+    }
+
+    /// <summary>
+    /// The balloon (FireBalloon) stands on the player's own main map from the start until the event
+    /// closes; a tap on it opens the event's box.
+    /// </summary>
+    protected override void UpdateMapItemsStatus(HopEnvStatus status)
+    {
+        if (!GameManager.Instance.IsMainMapScene() || status == HopEnvStatus.Visit)
+        {
+            if (FireBalloon.instance != null)
+            {
+                FireBalloon.instance.gameObject.SetActive(false);
+            }
+        }
+        else if (ActivityManager.IsStarted2TimeUp(GetPeriod()))
+        {
+            if (FireBalloon.instance == null && !GameManager.Instance.IsActivityMap())
+            {
+                string path = string.Format(ActivityCommonConfig.Instance.GetActivityMapItemPath(ActivityType.DailyEvent_Balloon_A), GameManager.Instance.User.CurrentMap);
+                GameObject prefab = AssetBundleManager.Instance.LoadAsset<GameObject>(path, null);
+                if (prefab != null)
+                {
+                    GameObject obj = GameObject.Instantiate(prefab);
+                    obj.name = ActivityCommonConfig.Instance.GetActivityMapItemName(ActivityType.DailyEvent_Balloon_A);
+                    EventTriggerListener.Get(obj).onClick += OnBalloonClicked;
+                }
+            }
+            if (FireBalloon.instance != null)
+            {
+                FireBalloon.instance.gameObject.SetActive(true);
+            }
+        }
+        else if (FireBalloon.instance != null)
+        {
+            UnityEngine.Object.Destroy(FireBalloon.instance.gameObject);
+        }
+    }
+
+    private void OnBalloonClicked(GameObject go)
+    {
+        if (GetPeriod() == ActivityPeriod.Started && FireBalloon.instance != null && FireBalloon.instance.IsCanClick())
+        {
+            PopupPanelManager.Current.ShowBalloonActivityMainUI();
+        }
     }
 
     /// <summary>

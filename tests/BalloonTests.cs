@@ -22,6 +22,7 @@ public class BalloonTests : LaunchedGame
         Assert.Equal("0", box.scoreLabel.text);
         Assert.Equal("Rank: 1", box.rankLabel.text);
         Assert.Contains("\"cmd\":\"getEventCRobotsInfo\"", _server.Log.ToString());
+        Assert.True(FireBalloon.instance != null && FireBalloon.instance.gameObject.activeInHierarchy);
         box.ClosePanel();
         Frames.Run(60);
 
@@ -98,6 +99,7 @@ public class BalloonEndTests : LaunchedGame
         Frames.Run(600);
         Assert.Equal(ActivityPeriod.Closed, controller.GetPeriod());
         Assert.Null(UnityEngine.Object.FindObjectOfType<BalloonActivityEntry>());
+        Assert.Null(FireBalloon.instance);
         Player.Quit();
         World.Launch();
         Assert.Equal(cash + 300, GameManager.Instance.User.Cash);

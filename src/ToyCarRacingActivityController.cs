@@ -1,6 +1,7 @@
 /// <summary>
 /// Controller for the toy-car race: the red pieces a won level collected are its score; each
-/// personal award tier the score reaches is granted on the next map visit.
+/// personal award tier the score reaches is granted on the next map visit. When its time is up, its
+/// end panel shows on the map, then it closes.
 /// </summary>
 public class ToyCarRacingActivityController : OpeningPopupActivityController
 {
@@ -30,7 +31,18 @@ public class ToyCarRacingActivityController : OpeningPopupActivityController
 
     public override string GetEntryPrefabPath { get { return ENTRY_PATH; } }
 
-    protected override void OnLevelWined(LevelStatus levelStatus)
+    public override System.Type GetEntryType { get { return typeof(ToyCarRacingActivityEntry); } }
+
+    public override bool ContainsMapEntry()
+    {
+        return true;
+    }
+
+    /// <summary>
+    /// Counted when the won level has ended: the red pieces its bonus time's bombs covered (a skip)
+    /// are in the level's count by then.
+    /// </summary>
+    public override void OnLevelCompleted(LevelStatus levelStatus)
     {
         if (IsCanGetAwardsInLevel(levelStatus) && LevelController.Current != null)
         {
@@ -45,7 +57,7 @@ public class ToyCarRacingActivityController : OpeningPopupActivityController
         {
             foreach (SystemAwardItem award in _userModel.pendingAwards)
             {
-                GameManager.Instance.User.GetAward(award, TrackGotSource.LevelReward);
+                GameManager.Instance.User.GetAward(award, TrackGotSource.ToyCarActivity);
             }
             _userModel.pendingAwards.Clear();
         }
@@ -56,8 +68,28 @@ public class ToyCarRacingActivityController : OpeningPopupActivityController
         PopupPanelManager.Current.ShowToyCarRacingActivityIntroUI(true);
     }
 
+    /// <summary>
+    /// When the time is up, on the main map: the awards still waiting are granted and the end panel
+    /// shows, once; the race closes after it.
+    /// </summary>
+    public override bool CheckActUIBlockMapSceneAutoShow(MapType mapType)
+    {
+        if (GameManager.Instance.IsActiveMainMapScene() && GetStatus() == ActivityStatus.Normal
+            && _userModel.timeLeft <= 0 && !_userModel.hasShownEndPanel)
+        {
+            OnMapSceneShown(mapType);
+            _userModel.hasShownEndPanel = true;
+            if (PopupPanelManager.Current != null)
+            {
+                PopupPanelManager.Current.ShowToyCarRacingEndPanel(null);
+                return true;
+            }
+        }
+        return false;
+    }
+
     protected override bool GetIsCanClose()
     {
-        return _userModel.timeLeft <= 0 && _userModel.pendingAwards.Count == 0;
+        return _userModel.timeLeft <= 0 && _userModel.pendingAwards.Count == 0 && _userModel.hasShownEndPanel;
     }
 }

@@ -9,6 +9,10 @@ using QuabeRex.Utils;
 public class ToyCarRacingActivityUserModel : ActivityUserModel
 {
     public int carId = 1;
+    /// <summary>A car has been chosen: the race is joined.</summary>
+    public bool hasJoined;
+    /// <summary>The end panel has shown once the time was up.</summary>
+    public bool hasShownEndPanel;
     public int score;
     /// <summary>Personal award tiers reached, in table order.</summary>
     public int personalAwardsReached;
@@ -32,6 +36,8 @@ public class ToyCarRacingActivityUserModel : ActivityUserModel
     {
         base.Reset();
         carId = 1;
+        hasJoined = false;
+        hasShownEndPanel = false;
         score = 0;
         personalAwardsReached = 0;
         pendingAwards.Clear();
@@ -41,6 +47,8 @@ public class ToyCarRacingActivityUserModel : ActivityUserModel
     {
         MTJSONObject json = base.SerializeToJson(clear);
         json.Add("carId", carId);
+        json.Add("hasJoined", hasJoined);
+        json.Add("hasShownEndPanel", hasShownEndPanel);
         json.Add("score", score);
         json.Add("personalAwardsReached", personalAwardsReached);
         MTJSONObject awards = MTJSONObject.CreateList();
@@ -58,6 +66,8 @@ public class ToyCarRacingActivityUserModel : ActivityUserModel
         if (data != null)
         {
             carId = data.GetInt("carId", 1);
+            hasJoined = data.GetBool("hasJoined");
+            hasShownEndPanel = data.GetBool("hasShownEndPanel");
             score = data.GetInt("score", 0);
             personalAwardsReached = data.GetInt("personalAwardsReached", 0);
             pendingAwards = SystemAwardList.Read(data.Get("pendingAwards"));

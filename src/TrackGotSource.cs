@@ -43,4 +43,5 @@ public enum TrackGotSource
     TimeLimitedDecorActivityMap,
     ValentineDailyBird,
     BalloonActivity,
+    ToyCarActivity,
 }

@@ -38,9 +38,59 @@ namespace Host
             Root("LoadingTips", typeof(Canvas).FullName, "LoadingTips");
             // HopVideoAds and HopHelpshift keep their object for the whole run, and with it the pools,
             // which LoadingScene fills for each scene (not found there otherwise).
+            ConsentObject(ui);
             GameObject global = Root("Global", "HopVideoAds", "HopHelpshift");
             GameObject pools = Child(global, "Pools");
             Add(pools, "HopPoolsManager");
+        }
+
+        // The consent screens (GDPRManager hides them as it wakes; the launch opens the consent panel while
+        // consent applies and is not given): the consent panel with its agree, privacy and service buttons,
+        // and the privacy and service panels, each a scrolled group of texts.
+        private static void ConsentObject(GameObject ui)
+        {
+            GameObject gdpr = Child(ui, "GDPRManager", "GDPRManager");
+            Component manager = Find(gdpr, "GDPRManager");
+            GameObject consent = ConsentPanel(gdpr, "consentUI", "GDPRConsentUI", "GDPR.consent.title", "GDPR.consent.text");
+            Component consentUI = Find(consent, "GDPRConsentUI");
+            string[][] buttons = { new[] { "GDPR.agree", "OnButtonAgreeClcik" }, new[] { "GDPR.privacy", "OnButtonPrivacyClcik" }, new[] { "GDPR.service", "OnButtonServiceClick" } };
+            foreach (string[] button in buttons)
+            {
+                GameObject go = Child(consent.transform.Find("mainContent").gameObject, button[0], typeof(Button).FullName);
+                Label(go, button[0]);
+                Wire(go.GetComponent<Button>(), "onClick", consentUI, button[1]);
+            }
+            Set(manager, "consentUI", consentUI);
+            Set(manager, "privacyUI", Find(ConsentPanel(gdpr, "privacyUI", "GDPRPrivacyUI", "GDPR.privacy", "GDPR.privacy.text"), "GDPRPrivacyUI"));
+            Set(manager, "serviceUI", Find(ConsentPanel(gdpr, "serviceUI", "GDPRServiceUI", "GDPR.service", "GDPR.service.text"), "GDPRServiceUI"));
+        }
+
+        private static GameObject ConsentPanel(GameObject gdpr, string name, string type, string titleKey, string textKey)
+        {
+            GameObject panel = Child(gdpr, name, type);
+            Component ui = Find(panel, type);
+            GameObject content = Child(panel, "mainContent");
+            Set(ui, "mainContent", content.transform);
+            Label(Child(content, "title"), titleKey);
+            GameObject scroll = Child(content, "scrollRect", typeof(ScrollRect).FullName);
+            GameObject group = Child(scroll, "gdprTextGroup", "GDPRLabelGroup");
+            Label(Child(group, "text"), textKey);
+            if (type != "GDPRConsentUI")
+                Wire(Child(content, "closeButton", typeof(Button).FullName).GetComponent<Button>(), "onClick", ui, "CloseView");
+            if (ui.GetType().GetField("scrollRect") != null)
+            {
+                Set(ui, "scrollRect", scroll.GetComponent<ScrollRect>());
+                Set(ui, "gdprTextGroup", Find(group, "GDPRLabelGroup"));
+            }
+            return panel;
+        }
+
+        // A text of the language tables (UITextLanguage shows it as its object first starts).
+        private static void Label(GameObject go, string key)
+        {
+            GameObject text = go.GetComponent<Button>() != null ? Child(go, "label") : go;
+            text.AddComponent<Text>();
+            Set(Add(text, "UITextLanguage"), "langKey", key);
         }
 
         // The script that loads the scene GameManager goes to behind the loading screen.
@@ -99,10 +149,11 @@ namespace Host
             // The mail button (on the normal panel, which it hides when clicked): its Awake reads its content (first child) and the content's new-mail
             // marker (second child).
             GameObject mail = Child(normal, "MapUIMailButton");
-            GameObject mailContent = Child(mail, "Content");
+            GameObject mailContent = Child(mail, "Content", typeof(Image).FullName, typeof(Button).FullName);
             Child(mailContent, "Icon");
             Child(mailContent, "Tips");
-            Add(mail, "MapUIMailButton");
+            Wire(mailContent.GetComponent<Button>(), "onClick", Add(mail, "MapUIMailButton"), "OnMailClick");
+            VisitPanelObject(ui);
             GameObject env = Root("HopEnvController", "HopEnvController");
             Component hop = Find(env, "HopEnvController");
             Set(hop, "mapCamera", mapCamera);
@@ -114,6 +165,25 @@ namespace Host
             Set(Find(Root("CutsceneManager", "CutsceneManager"), "CutsceneManager"), "_camera", mapCamera);
             // (with the skip button that a popup over the cutscene turns off)
             Child(Child(ui, "BlackBar", "BlackBar"), "SkipButton", "SkipButton");
+        }
+
+        // The panel of a visit to another user's map (shown in the Visit status): the user's name, the friend buttons and
+        // the back button that ends the visit.
+        private static void VisitPanelObject(GameObject ui)
+        {
+            GameObject visitObject = Child(ui, "MapUIVisit", "MapUIVisit");
+            Component visit = Find(visitObject, "MapUIVisit");
+            if (visit == null) return;
+            FieldInfo status = visit.GetType().GetField("hopEnvStatus");
+            status.SetValue(visit, Enum.Parse(status.FieldType, "Visit"));
+            Set(visit, "userName", Child(visitObject, "userName", typeof(Text).FullName).GetComponent<Text>());
+            foreach (string[] button in new[] { new[] { "backButton", "OnBackClick" }, new[] { "addFriendButton", "OnAddClick" },
+                new[] { "becomeBestFriendButton", "OnBecomeBestFriendClick" }, new[] { "removeBestFriednButton", "OnRemoveBestFriendClick" } })
+            {
+                GameObject b = Child(visitObject, button[0], typeof(Image).FullName, typeof(Button).FullName);
+                if (button[0] != "backButton") Set(visit, button[0], b);
+                Wire(b.GetComponent<Button>(), "onClick", visit, button[1]);
+            }
         }
 
         // The settings bar: its button opens the menu (the sound and music switches, the quit button) over an

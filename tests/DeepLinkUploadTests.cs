@@ -41,4 +41,22 @@ public class DeepLinkUploadTests : IDisposable
         Assert.Single(kept);
         Assert.True(new FileInfo(kept[0]).Length > 0);
     }
+
+    [Fact]
+    public void TheScreensShowTheirTextsAndTheSuccessScreensOKLeadsToTheMap()
+    {
+        World.Launch();
+        // the launcher waits under the question
+        Assert.Equal("LauncherScene", Scenes.ActiveName);
+        Assert.Equal("Upload Game Data", UnityEngine.Object.FindObjectOfType<DeepLinkAskUploadUserDataUI>().transform.Find("title").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(InputFeed.Click("confirmButton"));
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<DeepLinkUploadUserDataSuccessUI>() != null);
+        DeepLinkUploadUserDataSuccessUI success = UnityEngine.Object.FindObjectOfType<DeepLinkUploadUserDataSuccessUI>();
+        Assert.Equal("Success!", success.transform.Find("title").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<DeepLinkUploadingUserDataUI>());
+
+        Assert.True(InputFeed.Click("okButton"));
+        Frames.Run(600);
+        Assert.Equal("MapScene", Scenes.ActiveName);
+    }
 }

@@ -2,8 +2,8 @@ using System.Collections;
 using System.Reflection;
 using EngineHost;
 
-/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings, its listener AssetBundleHelper
-/// and the upload manager's file paths as a new start has them.</summary>
+/// <summary>A fresh program: the engine's world, the game's event registry, the model bindings, its listeners AssetBundleHelper
+/// and MailManager, the upload manager's file paths and the sales as a new start has them.</summary>
 internal static class World
 {
     internal static void Fresh()
@@ -15,10 +15,30 @@ internal static class World
         ((IDictionary)typeof(QuabeRex.ModelBinder).GetField("_bindings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         // its listener went with the registry: a new start makes a new one
         typeof(AssetBundleHelper).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // and so did the mail box's keeper (its task listener, its mails): a new start makes a new one
+        typeof(MailManager).GetField("_current", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         // the save folder's files that the upload manager fixed at its first use: a new start fixes them in its own
         typeof(LocalDataUploadManager).GetField("_zipFilePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         for (int i = 0; i < LocalDataUploadManager.uploadFilePaths.Length; i++)
             LocalDataUploadManager.uploadFilePaths[i] = System.IO.Path.Combine(UnityEngine.Application.persistentDataPath, System.IO.Path.GetFileName(LocalDataUploadManager.uploadFilePaths[i]));
+        // and the sales (PromotionBase<T>.Instance, each with its open state and user model): a new start makes new ones
+        foreach (System.Type type in typeof(PromotionManager).Assembly.GetTypes())
+            if (!type.IsAbstract && type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(PromotionBase<>))
+                type.BaseType.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // the consent state is read from the preferences once a program
+        typeof(GDPRManager).GetField("_inited", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        // a link's upload starts afresh
+        typeof(DeepLinkUploadUserDataManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    }
+
+    /// <summary>Frames, with real time between them for a server's answers, until done (at most some seconds).</summary>
+    internal static void RunUntil(System.Func<bool> done)
+    {
+        for (int i = 0; i < 500 && !done(); i++)
+        {
+            Frames.Run(10);
+            System.Threading.Thread.Sleep(10);
+        }
     }
 
     /// <summary>The host's launch on a fresh world: LauncherScene, GameManager.Launch through GameConfig.Load,
@@ -173,6 +193,25 @@ public abstract class LaunchedGame : System.IDisposable
     }
 }
 
+/// <summary>A save folder of its own (GAME_SAVE_DIR) for a test that starts the game itself; disposing ends the world and removes it.</summary>
+internal sealed class SaveFolder : System.IDisposable
+{
+    internal readonly string Dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+
+    internal SaveFolder()
+    {
+        System.IO.Directory.CreateDirectory(Dir);
+        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", Dir);
+    }
+
+    public void Dispose()
+    {
+        Player.Reset();
+        System.Environment.SetEnvironmentVariable("GAME_SAVE_DIR", null);
+        System.IO.Directory.Delete(Dir, true);
+    }
+}
+
 /// <summary>A launched game with the game server's stand-in beside it (Server; no activity scheduled), and a second start of
 /// the same device on a fresh save folder (the game installed again, LaunchInstalledAgain).</summary>
 public abstract class LaunchedWithServer : LaunchedGame
@@ -202,7 +241,9 @@ internal sealed class ServerStandIn : System.IDisposable
     internal readonly string StateDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-test-" + System.Guid.NewGuid().ToString("N"));
     internal readonly System.IO.StringWriter Log = new System.IO.StringWriter();
     private readonly GameServerStandIn.Server _server;
-    private readonly string _dataDir;
+
+    /// <summary>Its data folder: a copy of the one it ships, which a test may change between requests.</summary>
+    internal readonly string DataDir;
 
     /// <summary>A schedule of no activity, for a test of something else: the activities that the shipped schedule runs
     /// each open their box on the map at start.</summary>
@@ -212,16 +253,13 @@ internal sealed class ServerStandIn : System.IDisposable
     /// another file of its data folder in place of the shipped one, or added.</summary>
     internal ServerStandIn(string schedule = null, string file = null, string json = null)
     {
-        if (schedule != null || file != null)
-        {
-            _dataDir = StateDir + "-data";
-            System.IO.Directory.CreateDirectory(_dataDir);
-            foreach (string shipped in System.IO.Directory.GetFiles(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameServerData")))
-                System.IO.File.Copy(shipped, System.IO.Path.Combine(_dataDir, System.IO.Path.GetFileName(shipped)));
-            if (schedule != null) System.IO.File.WriteAllText(System.IO.Path.Combine(_dataDir, "activities.json"), schedule);
-            if (file != null) System.IO.File.WriteAllText(System.IO.Path.Combine(_dataDir, file), json);
-        }
-        _server = GameServerStandIn.Server.Start(0, StateDir, _dataDir, Log);
+        DataDir = StateDir + "-data";
+        System.IO.Directory.CreateDirectory(DataDir);
+        foreach (string shipped in System.IO.Directory.GetFiles(System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameServerData")))
+            System.IO.File.Copy(shipped, System.IO.Path.Combine(DataDir, System.IO.Path.GetFileName(shipped)));
+        if (schedule != null) System.IO.File.WriteAllText(System.IO.Path.Combine(DataDir, "activities.json"), schedule);
+        if (file != null) System.IO.File.WriteAllText(System.IO.Path.Combine(DataDir, file), json);
+        _server = GameServerStandIn.Server.Start(0, StateDir, DataDir, Log);
         System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", _server.Address);
     }
 
@@ -230,7 +268,7 @@ internal sealed class ServerStandIn : System.IDisposable
         System.Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
         _server.Dispose();
         System.IO.Directory.Delete(StateDir, true);
-        if (_dataDir != null) System.IO.Directory.Delete(_dataDir, true);
+        System.IO.Directory.Delete(DataDir, true);
     }
 }
 

@@ -92,8 +92,13 @@ public class BalloonEndTests : LaunchedGame
         var controller = ActivityManager.Instance.GetController(ActivityType.DailyEvent_Balloon_A);
         MapLevel.Win();
         int cash = GameManager.Instance.User.Cash;
-
-        for (int i = 0; i < 5000 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++) Frames.Run(1);
+        // the two sales that a first won level opens (good neighbour, new neighbour) closed as they show
+        for (int i = 0; i < 5000 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++)
+        {
+            if (UnityEngine.Object.FindObjectOfType<CoinSaleGiftBoxPop>() != null) InputFeed.Click("CoinScaleGiftBox/closeBtn");
+            if (UnityEngine.Object.FindObjectOfType<NewNeighbourActivityMainUI>() != null) InputFeed.Click("NewNeighbour_BuyPopup/closeBtn");
+            Frames.Run(1);
+        }
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<CollectAwardsView>());
         Assert.Equal(cash + 300, GameManager.Instance.User.Cash);
         Frames.Run(600);

@@ -42,4 +42,6 @@ public enum TrackGotSource
     SpringTreeComplete,
     TimeLimitedDecorActivityMap,
     ValentineDailyBird,
+    BalloonActivity,
+    ToyCarActivity,
 }

@@ -93,15 +93,17 @@ public class SalesTests : LaunchedGame
 [Collection("Engine")]
 public class ScheduledSalesTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(Schedule());
+    private readonly ServerStandIn _server = new ServerStandIn(Schedule(
+        "\"type\": \"Combination_Sofa_Sale\", \"duration\": 1440, \"discountIAP\": \"com.matchington.mansion.combinationsofa499\", \"discountTitle\": \"Combination_Sofa_Sale_Title\"",
+        "\"type\": \"MonkeyBoxSale\", \"duration\": 1440"));
 
-    private static string Schedule()
+    // A schedule of these activities (each row's own fields), started a minute ago and running a day.
+    internal static string Schedule(params string[] rows)
     {
         long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        return "{\"activities\": ["
-            + "{\"activityID\": 201, \"type\": \"Combination_Sofa_Sale\", \"startAt\": " + (now - 60) + ", \"endAt\": " + (now + 86400) + ", \"duration\": 1440,"
-            + " \"discountIAP\": \"com.matchington.mansion.combinationsofa499\", \"discountTitle\": \"Combination_Sofa_Sale_Title\"},"
-            + "{\"activityID\": 202, \"type\": \"MonkeyBoxSale\", \"startAt\": " + (now - 60) + ", \"endAt\": " + (now + 86400) + ", \"duration\": 1440}]}";
+        for (int i = 0; i < rows.Length; i++)
+            rows[i] = "{\"activityID\": " + (201 + i) + ", \"startAt\": " + (now - 60) + ", \"endAt\": " + (now + 86400) + ", " + rows[i] + "}";
+        return "{\"activities\": [" + string.Join(",", rows) + "]}";
     }
 
     public override void Dispose()

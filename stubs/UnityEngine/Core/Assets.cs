@@ -108,7 +108,8 @@ namespace UnityEngine
     //   [PATH ]Type.field = V ... a serialized field of the root's (or PATH's) component of that type: each V
     //                             is a path in the prefab ('.' the root), given as the GameObject, its
     //                             Transform or its component of the field's type; several make an array or
-    //                             list; a field of number, bool, enum or string type takes the text
+    //                             list; a field of number, bool, enum or string type takes the text;
+    //                             Type.field.N.sub = V ... the field sub of element N of an array field
     //   [PATH ]Type.member -> TARGET Type.Method [ARG]
     //                             the editor's wiring (a persistent call): the UnityEvent field or property
     //                             member of the root's (or PATH's) component of that type calls Method of
@@ -198,6 +199,7 @@ namespace UnityEngine
             FieldInfo f = null;
             for (Type t = c != null ? c.GetType() : null; t != null && f == null; t = t.BaseType)
                 f = t.GetField(member.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f == null && dot > 0 && Nested(root, owner, member.Split('.'), values)) return;
             if (f == null) { Debug.LogError("Prefab " + path + ": no field " + target); return; }
             string[] words = values.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             Type ft = f.FieldType;
@@ -232,6 +234,34 @@ namespace UnityEngine
                     : Wiring.Wire(from, Wiring.MemberName(left[left.Length - 1]), to, Wiring.MemberName(right[1]), arg != null, value);
             }
             if (error != null) Debug.LogError("Prefab " + path + ": " + error + " (" + source + " -> " + call + ")");
+        }
+
+        // Type.field.N.sub = V ...: a field of the Nth element of an array field of serializable classes or structs
+        // (the array made as long as needed), e.g. DuckMomAnimal._duckPaths.0.path = a b.
+        private static bool Nested(GameObject root, GameObject owner, string[] parts, string values)
+        {
+            Type type = parts.Length == 4 ? TypeLookup.Find(parts[0]) : null;
+            Component c = type != null ? owner.GetComponent(type) : null;
+            FieldInfo arrayField = c != null ? Array.Find(Serialized.GameFields(c.GetType()), x => x.Name == parts[1]) : null;
+            int index;
+            if (arrayField == null || !arrayField.FieldType.IsArray || !int.TryParse(parts[2], out index)) return false;
+            Type element = arrayField.FieldType.GetElementType();
+            FieldInfo sub = element.GetField(parts[3], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (sub == null) return false;
+            Array old = (Array)arrayField.GetValue(c), array = Array.CreateInstance(element, Math.Max(index + 1, old == null ? 0 : old.Length));
+            if (old != null) Array.Copy(old, array, old.Length);
+            object item = array.GetValue(index) ?? Serialized.New(element);
+            string[] words = values.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            if (sub.FieldType.IsArray)
+            {
+                Array list = Array.CreateInstance(sub.FieldType.GetElementType(), words.Length);
+                for (int i = 0; i < words.Length; i++) list.SetValue(Value(root, sub.FieldType.GetElementType(), words[i]), i);
+                sub.SetValue(item, list);
+            }
+            else sub.SetValue(item, Value(root, sub.FieldType, values));
+            array.SetValue(item, index);
+            arrayField.SetValue(c, array);
+            return true;
         }
 
         private static object Value(GameObject root, Type type, string text)

@@ -1,0 +1,51 @@
+using EngineHost;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The ducks' activity and its sale as the server's schedule (the stand-in) runs them: at start the ducks'
+/// screen, its entry and the ducks hidden on the map; once a level has been played the duck sale's gift box (IAPConf
+/// littleduck499: 600 coins and a spoon at 4.99) and its entry; a buy ends unpaid with nothing granted.</summary>
+[Collection("Engine")]
+public class DucksSaleTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ScheduledSalesTests.Schedule("\"type\": \"DailyEvent_Ducks\", \"duration\": 1440"));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void TheDuckSaleShowsItsGiftOnceALevelIsPlayedAndAnUnpaidBuyGrantsNothing()
+    {
+        FindDucksActivityMainUI ducks = SalesTests.Shown<FindDucksActivityMainUI>();
+        Assert.NotNull(ducks);
+        Assert.NotNull(Object.FindObjectOfType<FindDucksActivityEntry>());
+        Assert.Equal(7, System.Array.FindAll(FindDucksActivityMapDucksManager.instance.EggPoints, point => point.spineParent.childCount > 0).Length);
+        // no level played yet: no sale
+        Assert.Null(Object.FindObjectOfType<FindDucksGiftEntry>());
+        ducks.ClosePanel();
+        Frames.Run(60);
+
+        // level 1 started and given up, back on the map
+        LevelEndTests.PlayLevelOne();
+        SettingsBar.Current.OnQuitClick();
+        Frames.Run(60);
+        Object.FindObjectOfType<LevelQuit>().OnQuitClick();
+        for (int i = 0; i < 300 && Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        Object.FindObjectOfType<LevelStart>().OnClose();
+
+        FindDucksGiftBox box = SalesTests.Shown<FindDucksGiftBox>();
+        Assert.NotNull(box);
+        Assert.NotNull(Object.FindObjectOfType<FindDucksGiftEntry>());
+        Assert.Equal("$4.99", box.transform.Find("babyView/CurrentPrice").GetComponent<Text>().text);
+        Assert.Equal("600", box.transform.Find("babyView/GoldInfo/Num").GetComponent<Text>().text);
+        Assert.Equal("1", box.transform.Find("babyView/PropItem1/Num").GetComponent<Text>().text);
+        Assert.Equal("$4.99", box.transform.Find("purchaseButton/Content/Text").GetComponent<Text>().text);
+
+        SalesTests.BuyEndsUnpaid(box.Purchase);
+        Assert.Equal("com.matchington.mansion.littleduck499", PromotionFindDucks.Instance.currentGift.iapKey);
+    }
+}

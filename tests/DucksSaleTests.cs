@@ -4,8 +4,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The ducks' activity and its sale as the server's schedule (the stand-in) runs them: at start the ducks'
-/// screen, its entry and the ducks hidden on the map; once a level has been played the duck sale's gift box (IAPConf
-/// littleduck499: 600 coins and a spoon at 4.99) and its entry; a buy ends unpaid with nothing granted.</summary>
+/// screen, its entry and the ducks hidden on the map; a won level finds a duck (five bring a reward); once a level has
+/// been played the duck sale's gift box (IAPConf littleduck499: 600 coins and a spoon at 4.99) and its entry; a buy
+/// ends unpaid with nothing granted.</summary>
 [Collection("Engine")]
 public class DucksSaleTests : LaunchedGame
 {
@@ -47,5 +48,18 @@ public class DucksSaleTests : LaunchedGame
 
         SalesTests.BuyEndsUnpaid(box.Purchase);
         Assert.Equal("com.matchington.mansion.littleduck499", PromotionFindDucks.Instance.currentGift.iapKey);
+    }
+
+    [Fact]
+    public void AWonLevelFindsADuckThatTheEntryCountsTowardItsReward()
+    {
+        SalesTests.Shown<FindDucksActivityMainUI>().ClosePanel();
+        Frames.Run(60);
+        SalesTests.WinLevelOne();
+        Frames.Run(600);
+        FindDucksActivityUserModel ducks = QuabeRex.Singleton<ActivityManager>.Instance.GetUserModel<FindDucksActivityUserModel>(ActivityType.DailyEvent_Ducks);
+        Assert.Equal(1, ducks.ducksCount);
+        Assert.Equal(0, ducks.ducksCache);
+        Assert.Equal("1/5", Object.FindObjectOfType<FindDucksActivityEntry>().transform.Find("Content/count").GetComponent<Text>().text);
     }
 }

@@ -71,7 +71,7 @@ public class SalesTests : LaunchedGame
     }
 
     // Level 1 of the data from the map's play button (LevelEndTests), won by swaps that match its reds, back to the map.
-    static void WinLevelOne()
+    internal static void WinLevelOne()
     {
         LevelController level = LevelEndTests.PlayLevelOne();
         for (int i = 0; i < 3 && !GameManager.Instance.User.LevelStatus.IsPass; i++)

@@ -47,7 +47,7 @@ public class DucksSaleTests : LaunchedGame
         Assert.Equal("$4.99", box.transform.Find("purchaseButton/Content/Text").GetComponent<Text>().text);
 
         SalesTests.BuyEndsUnpaid(box.Purchase);
-        Assert.Equal("com.matchington.mansion.littleduck499", PromotionFindDucks.Instance.currentGift.iapKey);
+        Assert.Equal(PromotionFindDucks.IAP_KEY_BABY_GIFT, PromotionFindDucks.Instance.currentGift.iapKey);
     }
 
     [Fact]

@@ -44,7 +44,7 @@ public class SalesTests : LaunchedGame
         CoinSaleGiftBoxPop box = Shown<CoinSaleGiftBoxPop>();
         Assert.NotNull(box);
         Assert.NotNull(Object.FindObjectOfType<HopUIDiamondGiftEntry>());
-        Assert.Equal("com.matchington.mansion.goodneighbour099", PromotionGoodNeighbour.Instance.CurrentGift.iapKey);
+        Assert.Equal(GameNames.IapKey("goodneighbour099"), PromotionGoodNeighbour.Instance.CurrentGift.iapKey);
         Assert.Equal("$0.99", box.Price2.text);
         Assert.Equal("150", box.Gold.text);
 
@@ -94,7 +94,7 @@ public class SalesTests : LaunchedGame
 public class ScheduledSalesTests : LaunchedGame
 {
     private readonly ServerStandIn _server = new ServerStandIn(Schedule(
-        "\"type\": \"Combination_Sofa_Sale\", \"duration\": 1440, \"discountIAP\": \"com.matchington.mansion.combinationsofa499\", \"discountTitle\": \"Combination_Sofa_Sale_Title\"",
+        "\"type\": \"Combination_Sofa_Sale\", \"duration\": 1440, \"discountIAP\": \"" + GameNames.IapKey("combinationsofa499") + "\", \"discountTitle\": \"Combination_Sofa_Sale_Title\"",
         "\"type\": \"MonkeyBoxSale\", \"duration\": 1440"));
 
     // A schedule of these activities (each row's own fields), started a minute ago and running a day.

@@ -109,6 +109,8 @@ namespace Host
             EventSystemObject();
             GameObject ui = UICanvas("UI");
             GameObject overlay = UICanvas("UIOverlay");
+            // the UI canvas's camera, by which the found ducks and their lives box place themselves on it
+            ui.GetComponent<Canvas>().worldCamera = new GameObject("UICamera").AddComponent<Camera>();
             UserInfoObject(ui);
             Child(ui, "TutorialManager", "TutorialManager");
             SettingsBarObject(ui);

@@ -4,9 +4,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The ducks' activity and its sale as the server's schedule (the stand-in) runs them: at start the ducks'
-/// screen, its entry and the ducks hidden on the map; a won level finds a duck (five bring a reward); once a level has
-/// been played the duck sale's gift box (IAPConf littleduck499: 600 coins and a spoon at 4.99) and its entry; a buy
-/// ends unpaid with nothing granted.</summary>
+/// screen, its entry and the ducks hidden on the map; a won level or a tap on a hidden duck finds a duck (five bring a
+/// reward); once a level has been played the duck sale's gift box (IAPConf littleduck499: 600 coins and a spoon at
+/// 4.99) and its entry; a buy ends unpaid with nothing granted.</summary>
 [Collection("Engine")]
 public class DucksSaleTests : LaunchedGame
 {
@@ -60,6 +60,20 @@ public class DucksSaleTests : LaunchedGame
         FindDucksActivityUserModel ducks = QuabeRex.Singleton<ActivityManager>.Instance.GetUserModel<FindDucksActivityUserModel>(ActivityType.DailyEvent_Ducks);
         Assert.Equal(1, ducks.ducksCount);
         Assert.Equal(0, ducks.ducksCache);
+        Assert.Equal("1/5", Object.FindObjectOfType<FindDucksActivityEntry>().transform.Find("Content/count").GetComponent<Text>().text);
+    }
+
+    [Fact]
+    public void ADuckTappedOnTheMapFliesToTheEntry()
+    {
+        SalesTests.Shown<FindDucksActivityMainUI>().ClosePanel();
+        Frames.Run(60);
+        FindDucksMapItem duck = System.Array.Find(FindDucksActivityMapDucksManager.instance.EggPoints, point => point.gameObject.activeInHierarchy && point.spineParent.childCount > 0);
+        // the map's tap at the duck's place on the screen
+        MapManager.Current.ShootingMap(Camera.main.WorldToScreenPoint(duck.transform.Find("Point/collider").position));
+        Frames.Run(300);
+        Assert.False(duck.gameObject.activeSelf);
+        Assert.Equal(1, QuabeRex.Singleton<ActivityManager>.Instance.GetUserModel<FindDucksActivityUserModel>(ActivityType.DailyEvent_Ducks).ducksCount);
         Assert.Equal("1/5", Object.FindObjectOfType<FindDucksActivityEntry>().transform.Find("Content/count").GetComponent<Text>().text);
     }
 }

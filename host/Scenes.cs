@@ -104,8 +104,13 @@ namespace Host
         // map UI under the UI canvas.
         private static void BuildMapScene()
         {
-            GameObject camera = MainCamera("MapCamera");
-            Component mapCamera = Add(camera, "MapCamera");
+            // the rig (MapCamera) and its camera, the main camera, which pans and zooms in it
+            GameObject rig = new GameObject("MapCamera");
+            GameObject camera = MainCamera("Main Camera");
+            camera.transform.SetParent(rig.transform, false);
+            camera.GetComponent<Camera>().orthographic = true;
+            Component mapCamera = Add(rig, "MapCamera");
+            Set(mapCamera, "camera", camera.GetComponent<Camera>());
             EventSystemObject();
             GameObject ui = UICanvas("UI");
             GameObject overlay = UICanvas("UIOverlay");
@@ -148,6 +153,8 @@ namespace Host
             // the home button (the task list) and the decorating button (the edit mode)
             Wire(Child(normal, "ButtonHome", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnHomeClick");
             Wire(Child(normal, "ButtonEditor", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnEditorClick");
+            // the world map button (the house, the island, downtown)
+            Wire(Child(normal, "ButtonWorldMap", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnWorldMapClick");
             // The mail button (on the normal panel, which it hides when clicked): its Awake reads its content (first child) and the content's new-mail
             // marker (second child).
             GameObject mail = Child(normal, "MapUIMailButton");

@@ -30,6 +30,8 @@ public class LevelsTests : LaunchedGame
     // The map's play button, the start box's play, then the level until it takes the player's input.
     static LevelController PlayFromTheMap()
     {
+        // the engine's random numbers from their start seed (a fresh program's), whatever other tests drew before
+        UnityEngine.Random.InitState(0);
         UnityEngine.Object.FindObjectOfType<MapUINormal>().OnPlayClick();
         Frames.Run(120);
         UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();

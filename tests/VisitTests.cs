@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>A visit to a user that the server has seen (HopEnvController.StartVisit, from the cheat panel's "Visit UID"):
 /// the server's visit request answers that user's kept data with its id, and the map shows it in the Visit status with
-/// the visit panel (MapUIVisit). The only user the stand-in has seen here is this device's own.</summary>
+/// the visit panel (MapUIVisit), whose back button brings the player home. The only user the stand-in has seen here is this device's own.</summary>
 [Collection("Engine")]
 public class VisitTests : LaunchedGame
 {
@@ -37,5 +37,11 @@ public class VisitTests : LaunchedGame
         Assert.Equal(SystemInfo.deviceUniqueIdentifier, HopEnvController.Current.VisitId);
         Assert.Equal(VisitFriendType.ServerRandom, HopEnvController.Current.VisitFriendType);
         Assert.NotNull(Objects.Find("MapUIVisit/addFriendButton"));
+
+        // the visit panel's back button brings the player home
+        Assert.True(InputFeed.Click("backButton"));
+        Frames.Run(300);
+        Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
+        Assert.Null(Objects.Find("MapUIVisit"));
     }
 }

@@ -154,7 +154,7 @@ public static class AssetUtility
 
     public static GameObject CreateCollection(string path)
     {
-        return InstantiatePrefab(path);
+        return CreatePlain(path);
     }
 
     public static Sprite CreatePreLevelGroupIcon()

@@ -268,4 +268,22 @@ public class EditorDrawItemsTests : LaunchedGame
         Assert.Equal(LevelPlayStep.Ended, level.PlayStep);
         Assert.Equal(0, level.level.moves);
     }
+
+    [Fact]
+    public void ALevelWithACollectionDrawnIsTestPlayed()
+    {
+        EditorRun.OpenAsRememberedDesigner();
+        Assert.True(InputFeed.Click("tabEditor"));
+        EditorRun.Draw("DrawItemCollectionToyDuck", 400, 960, 600, 960);
+        EditorRun.Save();
+        Assert.Contains("\"collection\":{\"type\":2", MTJSON.Serialize(LevelEditorController.db.ReadLevelData(1)).Replace(" ", ""));
+        Assert.True(InputFeed.Click("tabEditor"));
+        Assert.True(InputFeed.Click("buttonTest"));
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        Assert.Equal(LevelPlayStep.Playing, level.PlayStep);
+        Grid grid = level.currGridView;
+        Assert.NotNull(grid.GetCollection(grid.model.collections[0]));
+    }
 }

@@ -109,8 +109,7 @@ namespace UnityEngine
     //                             is a path in the prefab ('.' the root), given as the GameObject, its
     //                             Transform or its component of the field's type; several make an array or
     //                             list; a field of number, bool, enum or string type takes the text; of
-    //                             Vector3 type x,y,z; of Quaternion type its Euler angles x,y,z;
-    //                             Type.field.N.sub = V ... the field sub of element N of an array field
+    //                             Vector3 type x,y,z; of Quaternion type its Euler angles x,y,z
     //   [PATH ]Type.member -> TARGET Type.Method [ARG]
     //                             the editor's wiring (a persistent call): the UnityEvent field or property
     //                             member of the root's (or PATH's) component of that type calls Method of
@@ -120,7 +119,8 @@ namespace UnityEngine
     //                             bool or enum name; no ARG: the event's own values (Toggle.onValueChanged's
     //                             bool) for a method that takes them, else none. Instantiate copies it; a
     //                             click on the Button (Toggle ...) runs it. Read before the '=' and ':' forms.
-    //   [PATH ]Type.list[I].field = V   a field of the I-th element of a list/array of a serializable class
+    //   [PATH ]Type.list[I].field = V ...   a field (V as above) of the I-th element of a list or array of a
+    //                             serializable class or struct
     // Fields left null get the blank placeholders as any other prefab's.
     internal static class Prefabs
     {
@@ -203,27 +203,27 @@ namespace UnityEngine
             FieldInfo f = null;
             for (Type t = c != null ? c.GetType() : null; t != null && f == null; t = t.BaseType)
                 f = t.GetField(member.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f == null && dot > 0 && Nested(root, owner, member.Split('.'), values)) return;
             if (f == null) { Debug.LogError("Prefab " + path + ": no field " + target); return; }
-            string[] words = values.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            Type ft = f.FieldType;
+            f.SetValue(c, FieldValue(root, f.FieldType, values));
+        }
+
+        // A field's value from the words V ...: each word an element of an array or list field, else the whole text.
+        private static object FieldValue(GameObject root, Type ft, string values)
+        {
             Type element = ft.IsArray ? ft.GetElementType() : Serialized.IsList(ft) ? ft.GetGenericArguments()[0] : null;
-            if (element == null)
-            {
-                f.SetValue(c, Value(root, ft, values));
-                return;
-            }
+            if (element == null) return Value(root, ft, values);
+            string[] words = values.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             IList list = ft.IsArray ? (IList)Array.CreateInstance(element, words.Length) : (IList)Activator.CreateInstance(ft);
             for (int i = 0; i < words.Length; i++)
             {
                 object v = Value(root, element, words[i]);
                 if (ft.IsArray) list[i] = v; else list.Add(v);
             }
-            f.SetValue(c, list);
+            return list;
         }
 
-        // Type.list[i].field = V: a field of the i-th element (a serializable class, made as needed) of a list or
-        // array field, as the editor stores a list of such objects.
+        // Type.list[i].field = V ...: a field of the i-th element (a serializable class or struct, made as needed) of a
+        // list or array field, as the editor stores a list of such objects.
         private static void SetElementField(string path, GameObject root, GameObject owner, string member, int bracket, string values)
         {
             int dot = member.LastIndexOf('.', bracket), close = member.IndexOf(']', bracket);
@@ -233,14 +233,14 @@ namespace UnityEngine
             for (Type t = c != null ? c.GetType() : null; t != null && f == null; t = t.BaseType)
                 f = t.GetField(member.Substring(dot + 1, bracket - dot - 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
             Type element = f == null ? null : f.FieldType.IsArray ? f.FieldType.GetElementType() : Serialized.IsList(f.FieldType) ? f.FieldType.GetGenericArguments()[0] : null;
-            FieldInfo sub = element == null || close < 0 ? null : element.GetField(member.Substring(close + 2));
+            FieldInfo sub = element == null || close < 0 ? null : element.GetField(member.Substring(close + 2), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (sub == null) { Debug.LogError("Prefab " + path + ": no field " + member); return; }
             int index = int.Parse(member.Substring(bracket + 1, close - bracket - 1));
             IList list = (IList)f.GetValue(c);
             List<object> items = new List<object>();
             if (list != null) foreach (object o in list) items.Add(o);
-            while (items.Count <= index) items.Add(Activator.CreateInstance(element));
-            sub.SetValue(items[index], Value(root, sub.FieldType, values));
+            while (items.Count <= index) items.Add(Serialized.New(element));
+            sub.SetValue(items[index], FieldValue(root, sub.FieldType, values));
             IList made = f.FieldType.IsArray ? (IList)Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(f.FieldType);
             for (int i = 0; i < items.Count; i++) { if (f.FieldType.IsArray) made[i] = items[i]; else made.Add(items[i]); }
             f.SetValue(c, made);
@@ -262,34 +262,6 @@ namespace UnityEngine
                     : Wiring.Wire(from, Wiring.MemberName(left[left.Length - 1]), to, Wiring.MemberName(right[1]), arg != null, value);
             }
             if (error != null) Debug.LogError("Prefab " + path + ": " + error + " (" + source + " -> " + call + ")");
-        }
-
-        // Type.field.N.sub = V ...: a field of the Nth element of an array field of serializable classes or structs
-        // (the array made as long as needed), e.g. DuckMomAnimal._duckPaths.0.path = a b.
-        private static bool Nested(GameObject root, GameObject owner, string[] parts, string values)
-        {
-            Type type = parts.Length == 4 ? TypeLookup.Find(parts[0]) : null;
-            Component c = type != null ? owner.GetComponent(type) : null;
-            FieldInfo arrayField = c != null ? Array.Find(Serialized.GameFields(c.GetType()), x => x.Name == parts[1]) : null;
-            int index;
-            if (arrayField == null || !arrayField.FieldType.IsArray || !int.TryParse(parts[2], out index)) return false;
-            Type element = arrayField.FieldType.GetElementType();
-            FieldInfo sub = element.GetField(parts[3], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (sub == null) return false;
-            Array old = (Array)arrayField.GetValue(c), array = Array.CreateInstance(element, Math.Max(index + 1, old == null ? 0 : old.Length));
-            if (old != null) Array.Copy(old, array, old.Length);
-            object item = array.GetValue(index) ?? Serialized.New(element);
-            string[] words = values.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            if (sub.FieldType.IsArray)
-            {
-                Array list = Array.CreateInstance(sub.FieldType.GetElementType(), words.Length);
-                for (int i = 0; i < words.Length; i++) list.SetValue(Value(root, sub.FieldType.GetElementType(), words[i]), i);
-                sub.SetValue(item, list);
-            }
-            else sub.SetValue(item, Value(root, sub.FieldType, values));
-            array.SetValue(item, index);
-            arrayField.SetValue(c, array);
-            return true;
         }
 
         private static object Value(GameObject root, Type type, string text)

@@ -133,7 +133,13 @@ internal static class MapLevel
             gift.OnClick();
             Frames.Run(120);
         }
-        UnityEngine.Object.FindObjectOfType<UILevelReward>().OnClick();
+        // a tap on each screen of the reward panel (an activity's screen, then the level's own) until the map loads
+        for (int tap = 0; tap < 4 && Scenes.ActiveName == "LevelScene"; tap++)
+        {
+            UILevelReward reward = UnityEngine.Object.FindObjectOfType<UILevelReward>();
+            if (reward != null) reward.OnClick();
+            Frames.Run(300);
+        }
         for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
         Frames.Run(120);
     }

@@ -76,13 +76,13 @@ public class AnimalBallActivityController : ActivityController
         return _userModel;
     }
 
-    public override Type GetEntryType { get { return null; } }
+    public override Type GetEntryType { get { return typeof(AnimalBallActivityEntry); } }
 
     public override string GetEntryPrefabPath { get { return ICON_PREFAB; } }
 
     public override bool ContainsMapEntry()
     {
-        return false;
+        return true;
     }
 
     protected override bool GetIsMapItemsReady()

@@ -83,13 +83,16 @@ namespace GameServerStandIn
                 new JsonObject { ["got1stFbConnGift"] = Call.Text(store.User(call.DevId), "firstFbReward") == "true" });
             dispatch.AddCommand("getEventCRobotsInfo", call =>
             {
-                // The rivals of the ranked events: other users it has seen, as many as asked for.
+                // The rivals of the ranked events: other users it has seen that have a name (their Facebook name; the
+                // snowball and animal ball read it as name), as many as asked for.
                 JsonArray users = new JsonArray();
                 long wanted = Call.Number(call.Json, "num", 0);
                 foreach (JsonObject other in store.Users())
                     if (users.Count < wanted && Call.Text(other, "devId") != call.DevId)
                     {
                         JsonObject rival = FriendOf(other);
+                        if ((string)rival["fbName"] == "") continue;
+                        rival["name"] = (string)rival["fbName"];
                         rival["score"] = 0;
                         users.Add(rival);
                     }

@@ -370,7 +370,8 @@ public class DailyBonusBox : PopupPanel
             // The cutscene is set before the panel closes, so the map can pick it up afterwards.
             MapManager.Current.NextCutsceneId = _configItem.CutsceneId; //设定将要进入的剧本ID
         }
-        _upperRewardsRoot.gameObject.SetActive(false);
+        // The props are taken, and fly, while their root is shown (hidden, it holds no active props and they
+        // can not move); the root is hidden when the last one lands.
         FlyProp[] flyProps = _upperRewardsRoot.GetComponentsInChildren<FlyProp>();
         int flyingCount = flyProps.Length;
         for (int i = 0; i < flyProps.Length; ++i)
@@ -386,6 +387,7 @@ public class DailyBonusBox : PopupPanel
                 flyingCount--;
                 if (flyingCount == 0)
                 {
+                    _upperRewardsRoot.gameObject.SetActive(false);
                     PopupPanelManager.Current.HideDailyBonus(this, PopupPanelCloseType.OK);
                     AddSkinReward();
                 }

@@ -5,7 +5,8 @@ using Xunit;
 
 /// <summary>The daily bonus (OrderActionDailyBonus on the map's start, DailyBonusBox): open from level 5 (CommonConf) once
 /// a day (1440 minutes) has passed since install, then once a new day of the server's time comes; the user's time is moved
-/// on the server stand-in from the cheat panel (/movetime) and the game started again on the same save folder.</summary>
+/// on the server stand-in from the cheat panel (/movetime) and the game started again on the same save folder. The box's
+/// claim closes it.</summary>
 [Collection("Engine")]
 public class DailyBonusTests : LaunchedGame
 {
@@ -53,6 +54,16 @@ public class DailyBonusTests : LaunchedGame
         return null;
     }
 
+    // The claim button shows once the box's Spine animation raises its "chuxian" event (from the skeleton data the
+    // prefab names); its click flies the reward and closes the box.
+    private static void ClaimAndClose()
+    {
+        int frames = 0;
+        while (!InputFeed.Click("_claimButton") && frames++ < 600) Frames.Run(1);
+        Frames.Run(300);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<DailyBonusBox>());
+    }
+
     [Fact]
     public void FromLevelFiveADayAfterInstallTheBoxGivesDayOnesRewardAndTheNextDayDayTwos()
     {
@@ -63,6 +74,7 @@ public class DailyBonusTests : LaunchedGame
         Assert.NotNull(Box());
         Assert.Equal(cash + 10, GameManager.Instance.User.Cash);
         Assert.Equal(2, GameManager.Instance.User.dailybonus.dayIndex);
+        ClaimAndClose();
 
         // the same day again: no box
         MoveUserTimeAndStartAgain(2, null);
@@ -70,5 +82,6 @@ public class DailyBonusTests : LaunchedGame
         MoveUserTimeAndStartAgain(3, null);
         Assert.NotNull(Box());
         Assert.Equal(cash + 30, GameManager.Instance.User.Cash);
+        ClaimAndClose();
     }
 }

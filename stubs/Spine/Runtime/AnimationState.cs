@@ -1,8 +1,9 @@
 // Stands in for the Spine runtime's AnimationState, AnimationStateData and TrackEntry: tracks of
 // animations set or queued by name, moved on by Update. An entry's Complete is raised each time its
 // time passes the end of its animation (every loop when looping), End when it leaves its track, and
-// Start when it begins; the Delay of the entry playing holds its time back by that long. Animations
-// have no keyed events (there is no skeleton data), so Event is never raised. Mix times only bring
+// Start when it begins; the Delay of the entry playing holds its time back by that long. Event is
+// raised (on the entry, then on the state) for each event keyed on the entry's animation (from the
+// skeleton data) as its time passes the key, before the Complete of that step. Mix times only bring
 // a queued entry in earlier (its delay counts from the end of the entry before, less their mix), as
 // nothing is drawn.
 using System.Collections.Generic;
@@ -48,6 +49,9 @@ namespace Spine
         public Animation animation;
         internal TrackEntry next;
         int _completedLoops;
+
+        // Where the animation stood when its events were last taken; below 0 before the first step.
+        internal float animationLast = -1f;
 
         public event AnimationState.TrackEntryDelegate Start;
         public event AnimationState.TrackEntryDelegate End;
@@ -136,6 +140,14 @@ namespace Spine
             if (End != null)
             {
                 End(this);
+            }
+        }
+
+        internal void RaiseEvent(Event e)
+        {
+            if (Event != null)
+            {
+                Event(this, e);
             }
         }
 
@@ -279,7 +291,7 @@ namespace Spine
                 if (next != null && current.TrackTime + entryDelta >= next.Delay)
                 {
                     float carried = current.TrackTime + entryDelta - next.Delay;
-                    Completions(current, current.Advance(next.Delay - current.TrackTime));
+                    Step(current, next.Delay - current.TrackTime);
                     if (_tracks[i] != current)
                     {
                         continue;
@@ -290,12 +302,31 @@ namespace Spine
                     StartEntry(next);
                     if (_tracks[i] == next)
                     {
-                        Completions(next, next.Advance(carried));
+                        Step(next, carried);
                     }
                     continue;
                 }
-                Completions(current, current.Advance(entryDelta));
+                Step(current, entryDelta);
             }
+        }
+
+        // Moves an entry on: the events keyed on its animation that its time passed, then its completions.
+        void Step(TrackEntry entry, float delta)
+        {
+            int ends = entry.Advance(delta);
+            float time = entry.AnimationTime;
+            var fired = new ExposedList<Event>();
+            entry.animation.FiredEvents(entry.animationLast, time, fired);
+            entry.animationLast = time;
+            foreach (Event e in fired)
+            {
+                entry.RaiseEvent(e);
+                if (Event != null)
+                {
+                    Event(entry, e);
+                }
+            }
+            Completions(entry, ends);
         }
 
         Animation Find(string animationName)

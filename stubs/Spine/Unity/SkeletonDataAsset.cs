@@ -1,19 +1,23 @@
-// Stands in for Spine-Unity's SkeletonDataAsset: the asset that holds a skeleton's exported data.
-// The exported files are not here, so it gives a SkeletonData that makes animations and skins as
-// they are asked for (see SkeletonData).
+// Stands in for Spine-Unity's SkeletonDataAsset: the asset that holds a skeleton's exported data
+// (skeletonJSON, the exported JSON as a TextAsset; a prefab names the asset by its resource path, a
+// <path>.asset file). Its SkeletonData is read from that JSON (SkeletonJson); an asset without one
+// (a component given no asset) gives a SkeletonData that makes animations and skins as they are
+// asked for (see SkeletonData).
 using UnityEngine;
 
 namespace Spine.Unity
 {
     public class SkeletonDataAsset : ScriptableObject
     {
+        public TextAsset skeletonJSON;
+
         SkeletonData _skeletonData;
 
         public SkeletonData GetSkeletonData(bool quiet)
         {
             if (_skeletonData == null)
             {
-                _skeletonData = new SkeletonData(name);
+                _skeletonData = skeletonJSON == null ? new SkeletonData(name) : new SkeletonJson().ReadSkeletonData(name, skeletonJSON.text);
             }
             return _skeletonData;
         }

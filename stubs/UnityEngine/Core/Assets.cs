@@ -107,7 +107,8 @@ namespace UnityEngine
     //                             way) with those components
     //   [PATH ]Type.field = V ... a serialized field of the root's (or PATH's) component of that type: each V
     //                             is a path in the prefab ('.' the root), given as the GameObject, its
-    //                             Transform or its component of the field's type; several make an array or
+    //                             Transform or its component of the field's type (for a field of an asset
+    //                             type, e.g. a ScriptableObject, a resource path); several make an array or
     //                             list; a field of number, bool, enum or string type takes the text; of
     //                             Vector3 type x,y,z; of Quaternion type its Euler angles x,y,z
     //   [PATH ]Type.member -> TARGET Type.Method [ARG]
@@ -171,6 +172,24 @@ namespace UnityEngine
                 return go;
             }
             finally { PlayerLoop.EndAsset(); }
+        }
+
+        // A ScriptableObject's asset file <path>.asset: `field = V` a line (V as a prefab field's value).
+        internal static Object LoadAsset(string path, string file, Type t)
+        {
+            Object asset = Resources.Placeholder(path, t);
+            foreach (string raw in File.ReadAllLines(file))
+            {
+                string line = raw.Trim();
+                int eq = line.IndexOf('=');
+                if (line.Length == 0 || line.StartsWith("#") || eq <= 0) continue;
+                FieldInfo f = null;
+                for (Type at = t; at != null && f == null; at = at.BaseType)
+                    f = at.GetField(line.Substring(0, eq).Trim(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (f == null) { Debug.LogError("Asset " + path + ": no field " + line.Substring(0, eq).Trim()); continue; }
+                f.SetValue(asset, FieldValue(null, f.FieldType, line.Substring(eq + 1).Trim()));
+            }
+            return asset;
         }
 
         private static GameObject Child(GameObject root, string childPath)
@@ -277,6 +296,7 @@ namespace UnityEngine
                 return type == typeof(Vector3) ? (object)v : Quaternion.Euler(v);
             }
             if (!typeof(Object).IsAssignableFrom(type)) return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+            if (type != typeof(Object) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return Resources.Load(text, type);
             GameObject at = Child(root, text);
             if (type == typeof(GameObject)) return at;
             if (typeof(Transform).IsAssignableFrom(type)) return at.transform;

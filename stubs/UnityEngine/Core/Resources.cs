@@ -3,6 +3,7 @@
 //                  (full or short type name, looked up in every loaded assembly; blank lines and # comments skipped);
 //                  the root carries a RectTransform unless a line names Transform;
 //   <path>.txt / .json / .bytes / .csv / .xml   a TextAsset;
+//   <path>.asset   a ScriptableObject asking for it: `field = V` a line, V as a prefab field's value;
 //   anything else (Sprite, Texture2D, AudioClip, Material, Font ...) is a blank placeholder named after the path.
 // A missing prefab or text asset is null, as in Unity.
 using System;
@@ -76,6 +77,7 @@ namespace UnityEngine
                     }
                 return null;
             }
+            if (typeof(ScriptableObject).IsAssignableFrom(t) && File.Exists(FileOf(path, ".asset"))) return Prefabs.LoadAsset(path, FileOf(path, ".asset"), t);
             if (wantsPrefab || t.IsAbstract) return null;
             return Placeholder(path, t);
         }

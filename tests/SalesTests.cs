@@ -151,3 +151,35 @@ public class ScheduledSalesTests : LaunchedGame
         Assert.Equal(cash, GameManager.Instance.User.Cash);
     }
 }
+
+/// <summary>The Thanksgiving sale as the server's schedule runs it alone: its entry and its popup by itself with the four
+/// gifts of PromotionThanksGiving (IAPConf thanksgivingfree, thanksgiving399, thanksgiving999, thanksgivingfinal), the
+/// paid ones at the store's price; a paid buy ends unpaid with nothing granted, and the final gift takes no buy before
+/// the three before it are bought.</summary>
+[Collection("Engine")]
+public class ThanksgivingSaleTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("Feature_Thanksgiving_Sale", 1023, 1440));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void TheThanksgivingSaleShowsItsFourGiftsAndAnUnpaidBuyGrantsNothing()
+    {
+        ThanksGivingSaleActivityMainUI popup = SalesTests.Shown<ThanksGivingSaleActivityMainUI>();
+        Assert.NotNull(popup);
+        Assert.NotNull(Object.FindObjectOfType<ThanksGivingSaleActivityEntry>());
+        Assert.Equal("$3.99", popup.priceTexts[1].text);
+        Assert.Equal("$9.99", popup.priceTexts[2].text);
+        string[] awards = System.Array.ConvertAll(popup.awardsViews, view => string.Join(" ", System.Array.ConvertAll(view.GetComponentsInChildren<SystemAwardItemView>(), award => award.AwardItem.type + " " + award.AwardItem.num)));
+        Assert.Equal(new[] { "Diamond 50", "Diamond 450 Prop 1", "Diamond 1300 Prop 2", "Diamond 200" }, awards);
+        Assert.False(popup.payBtns[3].enabled);
+
+        SalesTests.BuyEndsUnpaid(popup.payBtns[1].onClick.Invoke);
+        Assert.Empty(PromotionThanksGiving.Instance.userModel.PurchasedIAPKeys);
+    }
+}

@@ -183,3 +183,72 @@ public class ThanksgivingSaleTests : LaunchedGame
         Assert.Empty(PromotionThanksGiving.Instance.userModel.PurchasedIAPKeys);
     }
 }
+
+/// <summary>The Valentine sale as the server's schedule runs it alone: its entry and its popup by itself (IAPConf
+/// valentinesday999: 1300 coins and two of each of three boosters at 9.99); the popup's info button opens the love-bird
+/// box with the five days' rewards of ValentineBirdRewardsConf, whose close brings the popup back; a buy ends unpaid with
+/// nothing granted and no bird (the birds come only with a bought gift).</summary>
+[Collection("Engine")]
+public class ValentineSaleTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("ValentineSale", 1027, 1440));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void TheValentineSaleShowsItsGiftAndItsBirdsRewardsAndAnUnpaidBuyGrantsNothing()
+    {
+        ValentineSaleActivityMainUI popup = SalesTests.Shown<ValentineSaleActivityMainUI>();
+        Assert.NotNull(popup);
+        Assert.NotNull(Object.FindObjectOfType<ValentineSaleActivityEntry>());
+        Assert.Equal("$9.99", popup.textPrice.text);
+
+        popup.infoBtn.onClick.Invoke();
+        BirdLoginMainUI birds = SalesTests.Shown<BirdLoginMainUI>();
+        string[] days = birds.loginStateList.ConvertAll(day => day.curDay + ": " + string.Join(" ", System.Array.ConvertAll(System.Array.FindAll(day.awardItemViews, view => view.gameObject.activeSelf), view => view.AwardItem.type + " " + view.AwardItem.num))).ToArray();
+        Assert.Equal(new[] { "1: Diamond 100", "2: Diamond 100 UnlimitEnergy 30", "3: Diamond 200 Prop 1", "4: Diamond 200 StartProp 1", "5: Diamond 500 StartProp 1" }, days);
+        Frames.Run(60);
+        birds.bgBtn.onClick.Invoke();
+
+        popup = SalesTests.Shown<ValentineSaleActivityMainUI>();
+        SalesTests.BuyEndsUnpaid(popup.purchaseBtn.onClick.Invoke);
+        Assert.False(BirdLoginController.Instance.GetUserModel().purchaseGift);
+        Assert.Null(ValentineSaleMapBirdController.Instance);
+    }
+}
+
+/// <summary>The Valentine sale in its preview (the schedule's previewStartAt passed, startAt a day on, level 1): its entry
+/// counts down to the opening and opens the notice ValentineSale_ForeshownPopup with the opening level; no gift popup.</summary>
+[Collection("Engine")]
+public class ValentineSalePreviewTests : LaunchedGame
+{
+    private static readonly long Now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    private readonly ServerStandIn _server = new ServerStandIn("{\"activities\": [{\"activityID\": 1027, \"type\": \"ValentineSale\", \"previewStartAt\": "
+        + (Now - 60) + ", \"startAt\": " + (Now + 86400) + ", \"endAt\": " + (Now + 4 * 86400) + ", \"duration\": 1440, \"level\": 1}]}");
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void TheValentineSaleInItsPreviewShowsItsNoticeFromItsEntry()
+    {
+        ValentineSaleActivityEntry entry = SalesTests.Shown<ValentineSaleActivityEntry>();
+        Assert.NotNull(entry);
+        Assert.True(PromotionValentine.Instance.IsPreOpen);
+        Assert.Null(Object.FindObjectOfType<ValentineSaleActivityMainUI>());
+
+        entry.OnClick();
+        ValentineSaleActivityPreopenUI notice = SalesTests.Shown<ValentineSaleActivityPreopenUI>();
+        Assert.NotNull(notice);
+        Frames.Run(2);
+        Assert.Equal("The Valentine's Day Sale opens soon, for players from level 1!", notice.transform.Find("Content/Text/DesText").GetComponent<Text>().text);
+        Assert.StartsWith("23:", notice.textTimeLeft.text);
+    }
+}

@@ -1,0 +1,56 @@
+using EngineHost;
+using Xunit;
+
+/// <summary>The board game as its server's schedule runs it from a minute ago for a week: its opening cutscene, its entry
+/// and the board on the map, the start cell's award and the day's roll moved to the cell it pays.</summary>
+[Collection("Engine")]
+public class BoardGameTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("BoardGame", 1012, 10080));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    /// <summary>Frames until the collect view of a board's award shows; its coins, then a tap on it. paid: the coins that
+    /// came into the save from the call to its close.</summary>
+    static int NextAward(out int paid)
+    {
+        int before = GameManager.Instance.User.Cash;
+        for (int i = 0; i < 3000 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++)
+        {
+            if (UnityEngine.Object.FindObjectOfType<CoinSaleGiftBoxPop>() != null) InputFeed.Click("CoinScaleGiftBox/closeBtn");
+            if (UnityEngine.Object.FindObjectOfType<NewNeighbourActivityMainUI>() != null) InputFeed.Click("NewNeighbour_BuyPopup/closeBtn");
+            Frames.Run(1);
+        }
+        CollectAwardsView view = UnityEngine.Object.FindObjectOfType<CollectAwardsView>();
+        for (int i = 0; i < 300 && !view.continueView.activeSelf; i++) Frames.Run(1);
+        int coins = int.Parse(view.GetComponentInChildren<SystemAwardItemView>().GetComponentsInChildren<UnityEngine.UI.Text>()[0].text);
+        Assert.True(InputFeed.Click("CollectAwardsView/mainContent"));
+        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() != null; i++) Frames.Run(1);
+        paid = GameManager.Instance.User.Cash - before;
+        return coins;
+    }
+
+    [Fact]
+    public void TheDaysRollPaysTheCellItLandsOn()
+    {
+        var controller = ActivityManager.Instance.GetController<BoardGameActivityController>(ActivityType.BoardGame);
+        var model = controller.GetUserModel<BoardGameActivityUserModel>();
+        Assert.True(model.isOpenCutsceneFinished);
+        Assert.NotNull(BoardGameActivityEntry.Instance);
+        Assert.NotNull(BoardGameActivityMapController.Current);
+        Assert.NotNull(BoardGameActivityMainUI.Current);
+        // the start cell's award, then the day's roll (policy A: 3) to cell 3
+        int paid;
+        Assert.Equal(10, NextAward(out paid));
+        Assert.Equal(40, NextAward(out paid));
+        Assert.Equal(40, paid);
+        Assert.Equal(3, model.CurrIndex);
+        // the board closes by itself once it has nothing left to roll
+        for (int i = 0; i < 600 && BoardGameActivityMainUI.Current != null; i++) Frames.Run(1);
+        Assert.Null(BoardGameActivityMainUI.Current);
+    }
+}

@@ -2,7 +2,7 @@ using EngineHost;
 using Xunit;
 
 /// <summary>The board game as its server's schedule runs it from a minute ago for a week: its opening cutscene, its entry
-/// and the board on the map, the start cell's award and the day's roll moved to the cell it pays.</summary>
+/// and the board on the map, the start cell's award and the day's roll moved to the cell it pays, a won level's roll.</summary>
 [Collection("Engine")]
 public class BoardGameTests : LaunchedGame
 {
@@ -35,7 +35,7 @@ public class BoardGameTests : LaunchedGame
     }
 
     [Fact]
-    public void TheDaysRollPaysTheCellItLandsOn()
+    public void TheDaysRollAndAWonLevelsRollMoveThePiece()
     {
         var controller = ActivityManager.Instance.GetController<BoardGameActivityController>(ActivityType.BoardGame);
         var model = controller.GetUserModel<BoardGameActivityUserModel>();
@@ -43,14 +43,22 @@ public class BoardGameTests : LaunchedGame
         Assert.NotNull(BoardGameActivityEntry.Instance);
         Assert.NotNull(BoardGameActivityMapController.Current);
         Assert.NotNull(BoardGameActivityMainUI.Current);
-        // the start cell's award, then the day's roll (policy A: 3) to cell 3
+        // the start cell's award, then the day's roll (its policy's first: 3 or 5) to the cell that pays it
         int paid;
         Assert.Equal(10, NextAward(out paid));
-        Assert.Equal(40, NextAward(out paid));
-        Assert.Equal(40, paid);
-        Assert.Equal(3, model.CurrIndex);
+        int coins = NextAward(out paid);
+        Assert.True(model.CurrIndex == 3 || model.CurrIndex == 5);
+        Assert.Equal((int)BoardGameActivityConfig.Current.GetGridConfig(model.CurrIndex).Award.num, coins);
+        Assert.Equal(coins, paid);
         // the board closes by itself once it has nothing left to roll
         for (int i = 0; i < 600 && BoardGameActivityMainUI.Current != null; i++) Frames.Run(1);
         Assert.Null(BoardGameActivityMainUI.Current);
+
+        // a won level's roll: the board opens by itself and the piece moves on
+        int from = model.CurrIndex;
+        MapLevel.Win();
+        for (int i = 0; i < 3000 && model.CurrIndex == from; i++) Frames.Run(1);
+        Assert.NotEqual(from, model.CurrIndex);
+        Assert.Equal(1, model.DailyPassLevelCount);
     }
 }

@@ -62,3 +62,34 @@ public class BoardGameTests : LaunchedGame
         Assert.Equal(1, model.DailyPassLevelCount);
     }
 }
+
+/// <summary>A board game of one minute: once its time is up on the map, its closing cutscene plays and the game, its
+/// entry and its board on the map go.</summary>
+[Collection("Engine")]
+public class BoardGameEndTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("BoardGame", 1012, 1));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void AtTheEndItsClosingCutscenePlaysAndItGoes()
+    {
+        var controller = ActivityManager.Instance.GetController<BoardGameActivityController>(ActivityType.BoardGame);
+        var model = controller.GetUserModel<BoardGameActivityUserModel>();
+        for (int i = 0; i < 6000 && !model.isCloseCutsceneFinished; i++)
+        {
+            if (UnityEngine.Object.FindObjectOfType<CollectAwardsView>() != null) InputFeed.Click("CollectAwardsView/mainContent");
+            Frames.Run(1);
+        }
+        Assert.True(model.isCloseCutsceneFinished);
+        Frames.Run(600);
+        Assert.Equal(ActivityPeriod.Closed, controller.GetPeriod());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<BoardGameActivityEntry>());
+        Assert.Null(BoardGameActivityMapController.Current);
+    }
+}

@@ -109,7 +109,8 @@ namespace UnityEngine
     //                             is a path in the prefab ('.' the root), given as the GameObject, its
     //                             Transform or its component of the field's type; several make an array or
     //                             list; a field of number, bool, enum or string type takes the text; of
-    //                             Vector3 type x,y,z; of Quaternion type its Euler angles x,y,z
+    //                             Vector3 type x,y,z; of Quaternion type its Euler angles x,y,z; of an asset
+    //                             type (Material, Sprite ...) a resource path (its blank placeholder)
     //   [PATH ]Type.member -> TARGET Type.Method [ARG]
     //                             the editor's wiring (a persistent call): the UnityEvent field or property
     //                             member of the root's (or PATH's) component of that type calls Method of
@@ -277,6 +278,8 @@ namespace UnityEngine
                 return type == typeof(Vector3) ? (object)v : Quaternion.Euler(v);
             }
             if (!typeof(Object).IsAssignableFrom(type)) return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+            // an asset (Material, Mesh, Sprite ...): the blank placeholder at that resource path
+            if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return Resources.Load(text, type);
             GameObject at = Child(root, text);
             if (type == typeof(GameObject)) return at;
             if (typeof(Transform).IsAssignableFrom(type)) return at.transform;

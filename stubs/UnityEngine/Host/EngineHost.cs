@@ -121,6 +121,9 @@ namespace EngineHost
                 if (b != null && !b.enabled) sb.Append("(disabled)");
                 UnityEngine.UI.Toggle toggle = c as UnityEngine.UI.Toggle;
                 if (toggle != null) sb.Append(toggle.isOn ? "(on)" : "(off)");
+                // the material a skinned mesh wears (a map character's skin)
+                SkinnedMeshRenderer skinned = c as SkinnedMeshRenderer;
+                if (skinned != null && skinned.sharedMaterial != null) sb.Append('(').Append(skinned.sharedMaterial.name).Append(')');
                 string text = TextOf(c);
                 if (!string.IsNullOrEmpty(text)) texts.Add(c.GetType().Name + ".text=\"" + text.Replace("\n", "\\n") + "\"");
             }

@@ -123,6 +123,8 @@ public static class AssetUtility
         if (cutscene != null)
         {
             cutscene.path = path;
+            // known by its id, as CutsceneManager.Has/Get and the feedback tables name it
+            cutscene.name = cutscene.name.Replace("(Clone)", string.Empty);
         }
         return cutscene;
     }

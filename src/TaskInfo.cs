@@ -57,6 +57,8 @@ public class TaskInfo
             if (send)
             {
                 EventManager.ExecuteEvent<string>(FinishTaskEvent, _id);
+                // the event (EventConfig) that this task completes plays after the task's cutscene
+                EventCutsceneTrigger.Current.OnComplete(_id);
             }
             List<string> effects = TaskConfig.Current.GetEffectItems(_id);
             if (effects != null)

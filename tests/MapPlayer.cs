@@ -14,13 +14,17 @@ internal static class MapPlayer
         return Object.FindObjectOfType<MapUITaskItem>();
     }
 
-    /// <summary>Taps the list's first card and runs on until the map is back to its normal status.</summary>
+    /// <summary>Taps the list's first card and runs on until the map is back to its normal status (and stays so for
+    /// 30 frames: an event that the task completes plays its cutscene a frame after the task's).</summary>
     internal static void DoFirstTask()
     {
         OpenTaskList().OnButtonClick();
-        for (int i = 0; i < 900 && !(HopEnvController.Current.Status == HopEnvStatus.Normal && MapManager.Current.User.taskLastAndNewState.LastCompleteTask != null
-            && !CutsceneManager.Current.Has(CutsceneStartType.Block)); i++) Frames.Run(1);
-        Frames.Run(30);
+        for (int i = 0, quiet = 0; i < 900 && quiet < 30; i++)
+        {
+            Frames.Run(1);
+            quiet = HopEnvController.Current.Status == HopEnvStatus.Normal && MapManager.Current.User.taskLastAndNewState.LastCompleteTask != null
+                && !CutsceneManager.Current.Has(CutsceneStartType.Block) ? quiet + 1 : 0;
+        }
     }
 
     /// <summary>Level 1 from the map's play button, won by swaps of reds (LevelEndTests' steps; the board, drawn from the

@@ -277,6 +277,7 @@ public class HalloweenActivityController : ActivityController
         {
             foreach (SystemAwardItem item in _awardsCache)
             {
+                item.trackSource = TrackGotSource.HalloweenActivity;
                 GameManager.Instance.User.GetAward(item, TrackGotSource.HalloweenActivity);
                 if (item.type == SysteItemType.Diamond)
                 {

@@ -1,0 +1,75 @@
+using EngineHost;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The Halloween event as its server's schedule runs it: its opening box's OK to its own map (MapType.Halloween),
+/// the map's play button to a level of its first stage, won, back on its map a stage further, and the stage's award once its
+/// two levels are won.</summary>
+[Collection("Engine")]
+public class HalloweenEventTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("Halloween_Event_A", 1008, 10080));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void ItsLevelsWonOnItsMapMoveItsStageOnAndPayItsAward()
+    {
+        Frames.Run(300);
+        var model = ActivityManager.Instance.GetController<HalloweenActivityController>(ActivityType.Halloween_Event_A).GetUserModel<HalloweenActivityUserModel>();
+        Assert.True(InputFeed.Click("HalloweenIntroPopup/okBtn"));
+        WaitForItsMap();
+        Assert.Equal(MapType.Halloween, GameManager.Instance.User.CurrentMap);
+        Assert.Equal("1-1", HalloweenActivityMapUI.Instance.levelLabel.text);
+        WinItsLevel();
+        Assert.Equal(1, model.winCount);
+        Assert.Equal(3, model.energyLeft);
+        Assert.Equal("1-2", HalloweenActivityMapUI.Instance.levelLabel.text);
+
+        // the stage's last level: its award paid, its box shown; closed, the next stage
+        int cash = GameManager.Instance.User.Cash;
+        int levelCoins = WinItsLevel();
+        Assert.Equal(cash + levelCoins + HalloweenActivityConfig.Current.GetAwards(0)[0].num, GameManager.Instance.User.Cash);
+        Assert.True(model.GetIsGotPeriodAwards(0));
+        for (int i = 0; i < 600 && Object.FindObjectOfType<OpenGiftView>() == null; i++) Frames.Run(1);
+        Object.FindObjectOfType<OpenGiftView>().OnClick();
+        for (int i = 0; i < 600 && model.period == 0; i++) Frames.Run(1);
+        Assert.Equal(1, model.period);
+        Assert.Equal("2-1", HalloweenActivityMapUI.Instance.levelLabel.text);
+
+        // the award's coins are in the save: a new start has them
+        int saved = GameManager.Instance.User.Cash;
+        World.Launch();
+        Assert.Equal(saved, GameManager.Instance.User.Cash);
+    }
+
+    private static void WaitForItsMap()
+    {
+        for (int i = 0; i < 1200 && !(HalloweenActivityMapUI.Instance != null && GameManager.Instance.isMapScene() && !LoadingTips.Instance.isLoading); i++) Frames.Run(1);
+        Frames.Run(300);
+    }
+
+    // the level's coins
+    private static int WinItsLevel()
+    {
+        Random.InitState(0);
+        Assert.True(InputFeed.Click("levelBtn"));
+        Frames.Run(120);
+        Object.FindObjectOfType<LevelStartHalloween>().OnPlay();
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        Assert.True(GameManager.Instance.CurrLevelStatus.IsHalloweenActivityLevel());
+        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        LevelEndTests.Swap(level, true);
+        for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        int coins = LevelTopBar.Current.CoinReward;
+        Object.FindObjectOfType<UILevelReward>().OnClick();
+        for (int i = 0; i < 900 && Scenes.ActiveName != "MapScene"; i++) Frames.Run(1);
+        WaitForItsMap();
+        return coins;
+    }
+}

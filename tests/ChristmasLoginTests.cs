@@ -43,3 +43,34 @@ public class ChristmasLoginTests : LaunchedGame
         Assert.False(controller.IsCanGetAward());
     }
 }
+
+/// <summary>The Christmas login's end: a schedule that closes a minute after the launch; once it has passed, the closing
+/// cutscene and the box of its awards (unlimited lives and one of each start prop), which a tap takes into the user's data.</summary>
+[Collection("Engine")]
+public class ChristmasLoginEndTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("ChristmasLogin", 1010, 1));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void ItsWindowClosedItsAwardsAreTakenIntoTheUsersData()
+    {
+        var controller = ActivityManager.Instance.GetController<ChristmasLoginActivityController>(ActivityType.ChristmasLogin);
+        var model = controller.GetUserModel<ChristmasLoginActivityUserModel>();
+        UserModel user = GameManager.Instance.User;
+        int squares = user.GetStartProp(StartPropType.Square, false);
+        for (int i = 0; i < 40000 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++) Frames.Run(1);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<CollectAwardsView>());
+        Assert.True(model.isCloseCutsceneFinished);
+
+        Assert.True(InputFeed.Click("CollectAwardsView/mainContent"));
+        Frames.Run(600);
+        Assert.Equal(squares + 1, user.GetStartProp(StartPropType.Square, false));
+        Assert.True(user.EnergyStatus.IsUnLimitEnergy);
+    }
+}

@@ -73,3 +73,35 @@ public class HalloweenEventTests : LaunchedGame
         return coins;
     }
 }
+
+/// <summary>The Halloween event's end while the player is on its map: a schedule that closes a minute after the launch;
+/// once it has passed, the alert that the event is over, and after it the way back to the home map.</summary>
+[Collection("Engine")]
+public class HalloweenEventEndTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("Halloween_Event_A", 1008, 1));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void ItsWindowClosedOnItsMapTheAlertLeadsBackHome()
+    {
+        Frames.Run(300);
+        Assert.True(InputFeed.Click("HalloweenIntroPopup/okBtn"));
+        for (int i = 0; i < 1200 && HalloweenActivityMapUI.Instance == null; i++) Frames.Run(1);
+        Assert.Equal(MapType.Halloween, GameManager.Instance.User.CurrentMap);
+
+        for (int i = 0; i < 40000 && Object.FindObjectOfType<Alert>() == null; i++) Frames.Run(1);
+        Alert alert = Object.FindObjectOfType<Alert>();
+        Assert.NotNull(alert);
+        Assert.Equal(LangConfig.Current.GetLangByKey("Halloween_Event_End"), alert.GetComponentInChildren<UnityEngine.UI.Text>().text);
+        Assert.Equal(ActivityPeriod.Closed, ActivityManager.Instance.GetPeriod(ActivityType.Halloween_Event_A));
+        Assert.True(InputFeed.Click("btnOK"));
+        for (int i = 0; i < 1200 && GameManager.Instance.User.CurrentMap == MapType.Halloween; i++) Frames.Run(1);
+        Assert.Equal(MapType.House, GameManager.Instance.User.CurrentMap);
+    }
+}

@@ -121,6 +121,8 @@ namespace Host
             SettingsBarObject(ui);
             Child(ui, "FullScreenMaskForCutscene", "FullScreenMaskForCutscene");
             Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
+            // the toast (PromptInfo.Current, e.g. the visit panel's "friend request sent"); it hides itself until shown
+            Child(ui, "PromptInfo", "PromptInfo");
             // MapUIInfo, the tabbed info panel (it turns itself off in the Normal status); the normal map
             // panel beside it, shown in the Normal status (MapUIBase.hopEnvStatus)
             // (its tabs and panels: data/Resources/Scenes/MapUIInfo.prefab)

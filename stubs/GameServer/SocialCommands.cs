@@ -1,6 +1,7 @@
 // Part of the stand-in of the game's own server: friends, gifts and visits (src/GameServerHelper.cs), from the
 // users it has seen and what they sent. A user's friends are the users with a Facebook id whose id one of the two
-// named in syncFbFriends; a user with no Facebook id has none. Gifts sent and asked for go to the receiver's inbox
+// named in syncFbFriends (none for a user with no Facebook id), and the users it asked to be friends with
+// (requestFriend, the visit panel's add button) less those it removed (deleteFriends). Gifts sent and asked for go to the receiver's inbox
 // (getInboxMessages) until accepted; visits are counted on the user visited, whose kept data is the visit's answer.
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -104,14 +105,24 @@ namespace GameServerStandIn
             List<JsonObject> friends = new List<JsonObject>();
             JsonObject me = store.User(devId);
             string myFb = Call.Text(me, "fbId") ?? "";
-            if (myFb.Length == 0) return friends;
             foreach (JsonObject other in store.Users())
             {
-                string fb = Call.Text(other, "fbId") ?? "";
-                if (fb.Length == 0 || Call.Text(other, "devId") == devId) continue;
-                if (Names(me["fbFriends"], fb) || Names(other["fbFriends"], myFb)) friends.Add(other);
+                string fb = Call.Text(other, "fbId") ?? "", id = Call.Text(other, "devId");
+                if (id == devId) continue;
+                bool fbFriend = myFb.Length > 0 && fb.Length > 0 && (Names(me["fbFriends"], fb) || Names(other["fbFriends"], myFb));
+                if (fbFriend || Names(me["requested"], id) && !Removed(me, id)) friends.Add(other);
             }
             return friends;
+        }
+
+        // deleteFriends keeps each request's list of ids
+        private static bool Removed(JsonObject me, string id)
+        {
+            JsonArray lists = me["deleted"] as JsonArray;
+            if (lists != null)
+                foreach (JsonNode list in lists)
+                    if (Names(list, id)) return true;
+            return false;
         }
 
         private static bool Names(JsonNode list, string id)

@@ -1,0 +1,114 @@
+using System.IO;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using EngineHost;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The map's social tab (MapUIInfo's toggle of MapUISocial): shown once T_EntranceMeettheNeighbors
+/// (GameConfig.VISITING_UNLOCK_TASK, finished here from the cheat panel) is done; its rows are the friends the server
+/// lists, here a neighbour whom the player visited and asked to be a friend (the visit panel's add button), and a row's
+/// visit button visits that neighbour.</summary>
+[Collection("Engine")]
+public class SocialTests : LaunchedGame
+{
+    private const string Neighbour = "a1b2c3d4e5f60718293a4b5c6d7e8f90";
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.NoActivities);
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    // Another device's game sends its user to the server as this one does when it goes to the background: its
+    // "save" request, with the data this game sent.
+    private void ANeighbourSavesItsGame()
+    {
+        Player.Pause(true);
+        Frames.Run(5);
+        Player.Pause(false);
+        Frames.Run(120);
+        string mine = Path.Combine(_server.StateDir, "users", SystemInfo.deviceUniqueIdentifier + ".json");
+        JsonObject data = (JsonObject)JsonNode.Parse(File.ReadAllText(mine))["data"].DeepClone();
+        data["devId"] = Neighbour;
+        data["cmd"] = "save";
+        using (HttpClient http = new HttpClient())
+        {
+            http.PostAsync(System.Environment.GetEnvironmentVariable("GAME_HTTP_BASE") + "/gateway/v1", new StringContent(data.ToJsonString())).Wait();
+        }
+    }
+
+    // The server's answers come on their own time: frames run until the condition holds.
+    private static void Until(System.Func<bool> condition)
+    {
+        for (int i = 0; i < 600 && !condition(); i++)
+        {
+            Frames.Run(1);
+            System.Threading.Thread.Sleep(5);
+        }
+        Frames.Run(60);
+    }
+
+    private static void Cheat(string input, string button)
+    {
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        Assert.True(InputFeed.Type("_inputField", input));
+        Assert.True(InputFeed.Click(button));
+        Assert.True(InputFeed.Click("CheatPanel/closeButton"));
+        Frames.Run(300);
+    }
+
+    private static void OpenTheInfoPanel()
+    {
+        Assert.True(InputFeed.Click("ButtonHome"));
+        Frames.Run(120);
+        Assert.NotNull(Objects.Find("MapUIInfo/toggles/task"));
+    }
+
+    [Fact]
+    public void AfterTheTaskTheSocialTabListsAVisitedFriendWhoseRowVisitsThem()
+    {
+        ANeighbourSavesItsGame();
+        Cheat(Neighbour, "Visit UID");
+        Until(() => Objects.Find("MapUIVisit/addFriendButton") != null);
+        Assert.True(InputFeed.Click("addFriendButton"));
+        Assert.Equal("Friend request sent!", PromptInfo.Current.proText.text);
+        Assert.True(InputFeed.Click("backButton"));
+        Frames.Run(300);
+        Assert.Contains("\"stranger\":\"" + Neighbour + "\"", _server.Log.ToString());
+
+        // before the task: no social tab
+        OpenTheInfoPanel();
+        Assert.Null(Objects.Find("MapUIInfo/toggles/social"));
+        Assert.True(InputFeed.Click("backButton"));
+        Frames.Run(120);
+
+        Cheat(GameConfig.VISITING_UNLOCK_TASK, "Finish Task");
+        // the next start asks the server for the friends
+        Player.Pause(true);
+        Frames.Run(2);
+        World.Launch();
+        UserSyncChooseBox sync = Object.FindObjectOfType<UserSyncChooseBox>();
+        if (sync != null)
+        {
+            sync.OnChooseLocal();
+            Frames.Run(60);
+        }
+        Until(() => GameManager.Instance.User.GetFriendCount() > 0);
+        OpenTheInfoPanel();
+        Assert.True(InputFeed.Click("social"));
+        Frames.Run(120);
+        Assert.Equal(HopEnvStatus.Social, HopEnvController.Current.Status);
+        MapUISocialItem row = Object.FindObjectOfType<MapUISocialItem>();
+        Assert.Equal(Neighbour, row.model.Id);
+
+        Assert.True(InputFeed.Click("visitButton"));
+        Until(() => Objects.Find("MapUIVisit") != null);
+        Assert.Equal(HopEnvStatus.Visit, HopEnvController.Current.Status);
+        Assert.Equal(Neighbour, HopEnvController.Current.VisitId);
+        Assert.Equal(VisitFriendType.DefaultFriend, HopEnvController.Current.VisitFriendType);
+        Assert.Null(Objects.Find("MapUIVisit/addFriendButton"));
+    }
+}

@@ -441,7 +441,7 @@ public class MailManager
     public MailData AddLocalMail(string mailId, MailData.EMailType eType=MailData.EMailType.LocalMail)
     {
         var md = MailData.CreateMailFromConfig(mailId, eType);
-        if (md.maxNum > 0)
+        if (md != null && md.maxNum > 0)
         {
             var hasGotNum = HasGotMailNum(mailId);
             if (hasGotNum >= md.maxNum)
@@ -449,7 +449,7 @@ public class MailManager
                 return null;
             }
         }
-        if (md.maxNumInBox > 0)
+        if (md != null && md.maxNumInBox > 0)
         {
             var listMail = GetMailListWithId(mailId);
             if (listMail.Count >= md.maxNumInBox)

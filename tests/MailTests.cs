@@ -68,4 +68,24 @@ public class MailTests : LaunchedGame
         World.Launch();
         Assert.Equal(cash + 70, GameManager.Instance.User.Cash);
     }
+
+    [Fact]
+    public void TheVersionsMailShowsOnTheStartAfterTheUnlockItsRewardIsClaimedAndItDoesNotComeAgain()
+    {
+        FinishTheUnlockingTask();
+        Player.Quit();
+
+        World.Launch();
+        MailLetterPaper letter = Object.FindObjectOfType<MailLetterPaper>();
+        Assert.Equal("Thank you for updating the game! Here are 30 coins to welcome the new version.", letter.Text_Content.text);
+        int cash = GameManager.Instance.User.Cash;
+        Assert.True(InputFeed.Click("claimButton"));
+        Frames.Run(200);
+        Assert.Equal(cash + 30, GameManager.Instance.User.Cash);
+        Player.Quit();
+
+        World.Launch();
+        Assert.Null(Object.FindObjectOfType<MailLetterPaper>());
+        Assert.Equal(cash + 30, GameManager.Instance.User.Cash);
+    }
 }

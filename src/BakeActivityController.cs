@@ -35,6 +35,19 @@ public class BakeActivityController : OpeningPopupActivityController
 
     public override string GetEntryPrefabPath { get { return ENTRY_PATH; } }
 
+    /// <summary>Its badge is on the level start box and the win screen (BakeActivityLevelEntry).</summary>
+    public override System.Type GetEntryType { get { return typeof(BakeActivityLevelEntry); } }
+
+    public override bool ContainsMapEntry()
+    {
+        return true;
+    }
+
+    public override ActivityEntryType GetActivityEntryType()
+    {
+        return ActivityEntryType.LevelStart;
+    }
+
     /// <summary>Spine skin of the cake the current level bakes; empty before one is drawn.</summary>
     public string GetLevelCakeSkin()
     {

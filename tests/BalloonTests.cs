@@ -41,32 +41,7 @@ public class BalloonTests : LaunchedGame
         for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>() == null; i++) Frames.Run(1);
         UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>().ClosePanel();
         Frames.Run(60);
-        LevelController level = MapLevel.Play();
-        // level 1's three moves spent on swaps that match no red, its target
-        for (int move = 0; move < 3; move++)
-        {
-            for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
-            SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Find(p =>
-                (p.activeMatchInfo == null || p.activeMatchInfo.color != ElementColor.Red) && (p.passiveMatchInfo == null || p.passiveMatchInfo.color != ElementColor.Red));
-            UnityEngine.Vector3 from = MapLevel.ScreenPointOf(level, pick.activeCell), to = MapLevel.ScreenPointOf(level, pick.passiveCell);
-            InputFeed.Drag(from.x, from.y, to.x, to.y);
-            Frames.Run(150);
-        }
-        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
-
-        UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
-        Frames.Run(60);
-        Assert.NotNull(UnityEngine.Object.FindObjectOfType<BalloonCollectPromptAddFive>());
-        Assert.True(InputFeed.Click("keepButton"));
-        Frames.Run(60);
-        Assert.NotNull(UnityEngine.Object.FindObjectOfType<AddFiveStep>());
-        UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
-        Frames.Run(60);
-        Assert.True(InputFeed.Click("quitButton"));
-        // the level is lost: the retry box
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
-        Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelStart>());
-        Assert.Null(UnityEngine.Object.FindObjectOfType<BalloonCollectPromptAddFive>());
+        MapLevel.LoseLevelOneThroughTheWarning<BalloonCollectPromptAddFive>();
     }
 }
 

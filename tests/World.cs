@@ -121,11 +121,34 @@ internal static class MapLevel
         return level;
     }
 
-    internal static void Win()
+    /// <summary>Level 1 lost (its three moves on swaps that match no red, its target), its five more moves refused: the
+    /// activity's warning T shows; kept playing, the Add5 box is back; refused again and quit, the level is lost (the
+    /// retry box) and the warning gone.</summary>
+    internal static void LoseLevelOneThroughTheWarning<T>() where T : UnityEngine.Component
     {
         LevelController level = Play();
-        PlayOut(level);
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false);
+        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
+        Frames.Run(60);
+        Xunit.Assert.NotNull(UnityEngine.Object.FindObjectOfType<T>());
+        Xunit.Assert.True(InputFeed.Click("keepButton"));
+        Frames.Run(60);
+        Xunit.Assert.NotNull(UnityEngine.Object.FindObjectOfType<AddFiveStep>());
+        UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
+        Frames.Run(60);
+        Xunit.Assert.True(InputFeed.Click("quitButton"));
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        Xunit.Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelStart>());
+        Xunit.Assert.Null(UnityEngine.Object.FindObjectOfType<T>());
+    }
+
+    /// <summary>first: the swaps to pick before the others (e.g. those that match an activity's pieces).</summary>
+    internal static void Win(System.Predicate<SwapablePair> first = null)
+    {
+        LevelController level = Play();
+        PlayOut(level, first);
+        for (int i = 0; i < 1800 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
         Frames.Run(300);
         OpenGiftView gift = UnityEngine.Object.FindObjectOfType<OpenGiftView>();
         if (gift != null)
@@ -138,8 +161,8 @@ internal static class MapLevel
         Frames.Run(120);
     }
 
-    /// <summary>Swaps until the level ends, those that match a target's colour first.</summary>
-    static void PlayOut(LevelController level)
+    /// <summary>Swaps until the level ends, those that match a target's colour first (after those of first).</summary>
+    static void PlayOut(LevelController level, System.Predicate<SwapablePair> first)
     {
         for (int move = 0; move < 60 && !Ended(level); move++)
         {
@@ -149,7 +172,7 @@ internal static class MapLevel
                 Frames.Run(60);
                 continue;
             }
-            SwapablePair pick = pairs.Find(pair => level.level.targets.Exists(t => !t.isComplete && (Colour(pair.activeMatchInfo) == t.color || Colour(pair.passiveMatchInfo) == t.color))) ?? pairs[0];
+            SwapablePair pick = (first == null ? null : pairs.Find(first)) ?? pairs.Find(pair => level.level.targets.Exists(t => !t.isComplete && (Colour(pair.activeMatchInfo) == t.color || Colour(pair.passiveMatchInfo) == t.color))) ?? pairs[0];
             UnityEngine.Vector3 from = ScreenPointOf(level, pick.activeCell), to = ScreenPointOf(level, pick.passiveCell);
             InputFeed.Drag(from.x, from.y, to.x, to.y);
             for (int i = 0; i < 600 && !level.IsOperatable() && !Ended(level); i++) Frames.Run(1);

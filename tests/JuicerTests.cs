@@ -1,0 +1,98 @@
+using EngineHost;
+using Xunit;
+
+/// <summary>The juicer as the server schedules it for a day: its opening cutscene, its cart and entry on the map, its box
+/// by itself with its guide, whose juice pays the first customer into the save.</summary>
+[Collection("Engine")]
+public class JuicerTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("JuicerEvent", 1440));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void TheGuidesJuicePaysItsCustomerIntoTheSave()
+    {
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null; i++) Frames.Run(1);
+        Frames.Run(60);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<JuicerActivityEntry>());
+        Assert.NotNull(JuicerActivityMapCar.Instance);
+        var model = ActivityManager.Instance.GetUserModel<JuicerActivityUserModel>(ActivityType.JuicerEvent);
+        Assert.Equal("5", Text("fruits/red/count"));
+
+        // the guide: three taps, then the make-juice button: the first customer's juice, 20 coins; its box stays open
+        // until the guide is over
+        int cash = GameManager.Instance.User.Cash;
+        foreach (string step in new[] { "step1", "step2", "step3" })
+        {
+            Assert.True(InputFeed.Click(step));
+            Frames.Run(10);
+        }
+        Assert.True(InputFeed.Click("makeJuice"));
+        for (int i = 0; i < 900 && UnityEngine.GameObject.Find("step5") == null; i++) Frames.Run(1);
+        Assert.Equal(1, model.completedOrdersCount);
+        Assert.Equal(cash + 20, GameManager.Instance.User.Cash);
+        Assert.Equal("0", Text("fruits/red/count"));
+        Assert.True(InputFeed.Click("step5"));
+        Frames.Run(10);
+        Assert.True(InputFeed.Click("makeJuice"));
+        Frames.Run(120);
+        Assert.True(model.isTutoShown);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>());
+        UnityEngine.Object.FindObjectOfType<AddStarBox>().OnClose();
+        Frames.Run(60);
+
+        int paid = GameManager.Instance.User.Cash;
+        Player.Quit();
+        World.Launch();
+        Assert.Equal(paid, GameManager.Instance.User.Cash);
+    }
+
+    static string Text(string path)
+    {
+        return UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>().transform.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+    }
+}
+
+/// <summary>A juicer of one minute: when its time is up on the map (its guide done), its closing cutscene plays and its
+/// cart and entry go.</summary>
+[Collection("Engine")]
+public class JuicerEndTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("JuicerEvent", 1));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void AtTheEndItsClosingCutscenePlaysAndItGoes()
+    {
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null; i++) Frames.Run(1);
+        Frames.Run(60);
+        var controller = ActivityManager.Instance.GetController(ActivityType.JuicerEvent);
+        foreach (string step in new[] { "step1", "step2", "step3", "makeJuice" })
+        {
+            Assert.True(InputFeed.Click(step));
+            Frames.Run(10);
+        }
+        for (int i = 0; i < 900 && UnityEngine.GameObject.Find("step5") == null; i++) Frames.Run(1);
+        Assert.True(InputFeed.Click("step5"));
+        Frames.Run(10);
+        Assert.True(InputFeed.Click("makeJuice"));
+        Frames.Run(60);
+        UnityEngine.Object.FindObjectOfType<AddStarBox>().OnClose();
+
+        Frames.Run(4000);
+        Assert.Equal(ActivityPeriod.Closed, controller.GetPeriod());
+        Assert.True(controller.GetUserModel().isCloseCutsceneFinished);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<JuicerActivityEntry>());
+        Assert.Null(JuicerActivityMapCar.Instance);
+    }
+}

@@ -650,6 +650,10 @@ public class Engine : Singleton<Engine>
                     if (!canFormComplex)
                     {
                         index = _level.TryAddElimItemToTargets(ItemType.Element, (int)elem.type, elem.color);
+                        // a piece taken counts for the level's activities: its colour (the juicer's fruit), a red for
+                        // the toy car
+                        LevelController.Current.OnCollectElementForCarEvent(elem);
+                        LevelController.Current.OnCollectElementForJuicer(elem);
                     }
                     for (int r = elem.row; r < elem.row + elem.rowSpan; r++)
                     {

@@ -2,7 +2,7 @@ using EngineHost;
 using Xunit;
 
 /// <summary>The juicer as the server schedules it for a day: its opening cutscene, its cart and entry on the map, its box
-/// by itself with its guide, whose juice pays the first customer into the save.</summary>
+/// by itself with its guide, whose juice pays the first customer into the save; a won level's pieces become its fruit.</summary>
 [Collection("Engine")]
 public class JuicerTests : LaunchedGame
 {
@@ -15,7 +15,7 @@ public class JuicerTests : LaunchedGame
     }
 
     [Fact]
-    public void TheGuidesJuicePaysItsCustomerIntoTheSave()
+    public void TheGuidesJuicePaysItsCustomerAndAWonLevelBringsFruit()
     {
         for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null; i++) Frames.Run(1);
         Frames.Run(60);
@@ -45,6 +45,23 @@ public class JuicerTests : LaunchedGame
         Assert.Null(UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>());
         UnityEngine.Object.FindObjectOfType<AddStarBox>().OnClose();
         Frames.Run(60);
+
+        // a won level's red, yellow and green pieces are the juicer's fruit: its box shows them
+        MapLevel.Win();
+        for (int i = 0; i < 600; i++)
+        {
+            if (UnityEngine.Object.FindObjectOfType<CoinSaleGiftBoxPop>() != null) InputFeed.Click("CoinScaleGiftBox/closeBtn");
+            if (UnityEngine.Object.FindObjectOfType<NewNeighbourActivityMainUI>() != null) InputFeed.Click("NewNeighbour_BuyPopup/closeBtn");
+            Frames.Run(1);
+        }
+        int red = model.elementsData[ElementColor.Red];
+        Assert.True(red > 0);
+        if (UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null)
+        {
+            Assert.True(InputFeed.Click("Juicer_Entry(Clone)(Clone)"));
+            Frames.Run(120);
+        }
+        Assert.Equal(red.ToString(), Text("fruits/red/count"));
 
         int paid = GameManager.Instance.User.Cash;
         Player.Quit();

@@ -69,6 +69,33 @@ public class JuicerTests : LaunchedGame
         Assert.Equal(paid, GameManager.Instance.User.Cash);
     }
 
+    [Fact]
+    public void QuittingALostLevelWarnsThatItsFruitIsLost()
+    {
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null; i++) Frames.Run(1);
+        Frames.Run(60);
+        DoTheGuide();
+        MapLevel.LoseLevelOneThroughTheWarning<JuicerLevelQuitConfirm>();
+    }
+
+    /// <summary>The guide on the box that opened by itself: three taps, the make-juice button, the empty juicer's tap, the
+    /// make-juice button again (no fruit: the box closes for the add-star box, closed).</summary>
+    internal static void DoTheGuide()
+    {
+        foreach (string step in new[] { "step1", "step2", "step3", "makeJuice" })
+        {
+            Assert.True(InputFeed.Click(step));
+            Frames.Run(10);
+        }
+        for (int i = 0; i < 900 && UnityEngine.GameObject.Find("step5") == null; i++) Frames.Run(1);
+        Assert.True(InputFeed.Click("step5"));
+        Frames.Run(10);
+        Assert.True(InputFeed.Click("makeJuice"));
+        Frames.Run(60);
+        UnityEngine.Object.FindObjectOfType<AddStarBox>().OnClose();
+        Frames.Run(60);
+    }
+
     static string Text(string path)
     {
         return UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>().transform.Find(path).GetComponent<UnityEngine.UI.Text>().text;
@@ -94,17 +121,7 @@ public class JuicerEndTests : LaunchedGame
         for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null; i++) Frames.Run(1);
         Frames.Run(60);
         var controller = ActivityManager.Instance.GetController(ActivityType.JuicerEvent);
-        foreach (string step in new[] { "step1", "step2", "step3", "makeJuice" })
-        {
-            Assert.True(InputFeed.Click(step));
-            Frames.Run(10);
-        }
-        for (int i = 0; i < 900 && UnityEngine.GameObject.Find("step5") == null; i++) Frames.Run(1);
-        Assert.True(InputFeed.Click("step5"));
-        Frames.Run(10);
-        Assert.True(InputFeed.Click("makeJuice"));
-        Frames.Run(60);
-        UnityEngine.Object.FindObjectOfType<AddStarBox>().OnClose();
+        JuicerTests.DoTheGuide();
 
         Frames.Run(4000);
         Assert.Equal(ActivityPeriod.Closed, controller.GetPeriod());

@@ -111,7 +111,7 @@ public class JuicerActivityConfig
         {
             JuicerRewardConf conf = new JuicerRewardConf();
             conf.juiceCount = row.GetInt(KeyJuicerRewardConfEnum.juiceCount.ToString(), 0);
-            conf.rewards = SystemAwardList.Read(row.Get(KeyJuicerRewardConfEnum.rewards.ToString()));
+            conf.rewards = Awards(row.Get(KeyJuicerRewardConfEnum.rewards.ToString()));
             juiceRewards.Add(conf);
         }
 
@@ -139,7 +139,7 @@ public class JuicerActivityConfig
             }
             foreach (MTJSONObject rewards in List(row.Get(KeyJuicerNpcConfEnum.rewards.ToString())))
             {
-                conf.rewards.Add(SystemAwardList.Read(rewards));
+                conf.rewards.Add(Awards(rewards));
             }
             List<MTJSONObject> weights = List(row.Get(KeyJuicerNpcConfEnum.weightJuiceCount.ToString()));
             for (int i = 0; i < weights.Count; i++)
@@ -150,7 +150,7 @@ public class JuicerActivityConfig
                 conf.weightJuiceCount.Add(weight);
             }
             conf.weightNpc = row.GetInt(KeyJuicerNpcConfEnum.weightNpc.ToString(), 0);
-            conf.specialRewards = SystemAwardList.Read(row.Get(KeyJuicerNpcConfEnum.specialReward.ToString()));
+            conf.specialRewards = Awards(row.Get(KeyJuicerNpcConfEnum.specialReward.ToString()));
             conf.specialTime = row.GetInt(KeyJuicerNpcConfEnum.specialTime.ToString(), 0);
             juiceNpcs[conf.npcID] = conf;
         }
@@ -173,7 +173,7 @@ public class JuicerActivityConfig
                     data.juices.Add(ReadColor(color));
                 }
                 data.isSpecial = order.GetBool("isSpecial");
-                data.specialRewards = SystemAwardList.Read(order.Get("specialRewards"));
+                data.specialRewards = Awards(order.Get("specialRewards"));
                 globalConfig.newGuideOrders.Add(data);
             }
         }
@@ -251,6 +251,18 @@ public class JuicerActivityConfig
                 globalConfig.newGuideElements[colors[i]] = json.list[i].i;
             }
         }
+    }
+
+    /// <summary>The juicer's awards: the gift view that shows them tells its close to the juicer (their source names
+    /// RewardBoxSourceType.JuicerEvent).</summary>
+    private static List<SystemAwardItem> Awards(MTJSONObject json)
+    {
+        List<SystemAwardItem> awards = SystemAwardList.Read(json);
+        foreach (SystemAwardItem award in awards)
+        {
+            award.trackSource = TrackGotSource.JuicerEvent;
+        }
+        return awards;
     }
 
     private static ElementColor ReadColor(MTJSONObject json)

@@ -102,6 +102,65 @@ public class JuicerTests : LaunchedGame
     }
 }
 
+/// <summary>The juicer played to its goal: levels won for fruit, juices made for the customers who can be served, the
+/// special order's and the milestones' chests opened, until its goal of 10 orders ends it.</summary>
+[Collection("Engine")]
+public class JuicerGoalTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("JuicerEvent", 1440));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void TheMilestonesPayAndTheGoalEndsIt()
+    {
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null; i++) Frames.Run(1);
+        Frames.Run(60);
+        JuicerTests.DoTheGuide();
+        var controller = ActivityManager.Instance.GetController<JuicerActivityController>(ActivityType.JuicerEvent);
+        var model = (JuicerActivityUserModel)controller.GetUserModel();
+        for (int level = 0; level < 8 && model.completedOrdersCount < 10; level++)
+        {
+            MapLevel.Win();
+            for (int i = 0; i < 600; i++)
+            {
+                if (UnityEngine.Object.FindObjectOfType<CoinSaleGiftBoxPop>() != null) InputFeed.Click("CoinScaleGiftBox/closeBtn");
+                if (UnityEngine.Object.FindObjectOfType<NewNeighbourActivityMainUI>() != null) InputFeed.Click("NewNeighbour_BuyPopup/closeBtn");
+                Frames.Run(1);
+            }
+            if (!controller.CanMakeJuice()) continue;
+            if (UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null)
+            {
+                Assert.True(InputFeed.Click("Juicer_Entry(Clone)(Clone)"));
+                Frames.Run(120);
+            }
+            int cash = GameManager.Instance.User.Cash, completed = model.completedOrdersCount;
+            Assert.True(InputFeed.Click("makeJuice"));
+            // each chest (a special order's, a milestone's) opened as it shows, until the juices' round is over
+            for (int i = 0; i < 1500 && (controller.juicerProcessingState != JuicerActivityController.JuicerProcessingState.None
+                || UnityEngine.Object.FindObjectOfType<OpenGiftView>() != null); i++)
+            {
+                Frames.Run(1);
+                OpenGiftView chest = UnityEngine.Object.FindObjectOfType<OpenGiftView>();
+                if (chest != null && !chest.IsShowingOrHiding()) chest.OnClick();
+            }
+            Assert.Equal(JuicerActivityController.JuicerProcessingState.None, controller.juicerProcessingState);
+            Assert.True(model.completedOrdersCount > completed);
+            Assert.True(GameManager.Instance.User.Cash > cash);
+            if (UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() != null) UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>().OnCloseBtnClicked();
+            Frames.Run(600);
+        }
+        Assert.True(model.completedOrdersCount >= 10);
+        Assert.Equal(new[] { true, true, true }, model.rewardsTakenFlag);
+        Assert.Equal(ActivityPeriod.Closed, controller.GetPeriod());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<JuicerActivityEntry>());
+    }
+}
+
 /// <summary>A juicer of one minute: when its time is up on the map (its guide done), its closing cutscene plays and its
 /// cart and entry go.</summary>
 [Collection("Engine")]

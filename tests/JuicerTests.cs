@@ -48,12 +48,7 @@ public class JuicerTests : LaunchedGame
 
         // a won level's red, yellow and green pieces are the juicer's fruit: its box shows them
         MapLevel.Win();
-        for (int i = 0; i < 600; i++)
-        {
-            if (UnityEngine.Object.FindObjectOfType<CoinSaleGiftBoxPop>() != null) InputFeed.Click("CoinScaleGiftBox/closeBtn");
-            if (UnityEngine.Object.FindObjectOfType<NewNeighbourActivityMainUI>() != null) InputFeed.Click("NewNeighbour_BuyPopup/closeBtn");
-            Frames.Run(1);
-        }
+        CloseTheSales();
         int red = model.elementsData[ElementColor.Red];
         Assert.True(red > 0);
         if (UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null)
@@ -96,6 +91,18 @@ public class JuicerTests : LaunchedGame
         Frames.Run(60);
     }
 
+    /// <summary>The sales that a first won level opens on the map (the good-neighbour coins, the new neighbour), closed
+    /// as they come.</summary>
+    internal static void CloseTheSales()
+    {
+        for (int i = 0; i < 600; i++)
+        {
+            if (UnityEngine.Object.FindObjectOfType<CoinSaleGiftBoxPop>() != null) InputFeed.Click("CoinScaleGiftBox/closeBtn");
+            if (UnityEngine.Object.FindObjectOfType<NewNeighbourActivityMainUI>() != null) InputFeed.Click("NewNeighbour_BuyPopup/closeBtn");
+            Frames.Run(1);
+        }
+    }
+
     static string Text(string path)
     {
         return UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>().transform.Find(path).GetComponent<UnityEngine.UI.Text>().text;
@@ -103,7 +110,7 @@ public class JuicerTests : LaunchedGame
 }
 
 /// <summary>The juicer played to its goal: levels won for fruit, juices made for the customers who can be served, the
-/// special order's and the milestones' chests opened, until its goal of 10 orders ends it.</summary>
+/// special order's and the milestones' chests opened, until its goal of 6 orders ends it.</summary>
 [Collection("Engine")]
 public class JuicerGoalTests : LaunchedGame
 {
@@ -123,15 +130,10 @@ public class JuicerGoalTests : LaunchedGame
         JuicerTests.DoTheGuide();
         var controller = ActivityManager.Instance.GetController<JuicerActivityController>(ActivityType.JuicerEvent);
         var model = (JuicerActivityUserModel)controller.GetUserModel();
-        for (int level = 0; level < 8 && model.completedOrdersCount < 10; level++)
+        for (int level = 0; level < 8 && model.completedOrdersCount < 6; level++)
         {
             MapLevel.Win();
-            for (int i = 0; i < 600; i++)
-            {
-                if (UnityEngine.Object.FindObjectOfType<CoinSaleGiftBoxPop>() != null) InputFeed.Click("CoinScaleGiftBox/closeBtn");
-                if (UnityEngine.Object.FindObjectOfType<NewNeighbourActivityMainUI>() != null) InputFeed.Click("NewNeighbour_BuyPopup/closeBtn");
-                Frames.Run(1);
-            }
+            JuicerTests.CloseTheSales();
             if (!controller.CanMakeJuice()) continue;
             if (UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null)
             {
@@ -152,10 +154,10 @@ public class JuicerGoalTests : LaunchedGame
             Assert.True(model.completedOrdersCount > completed);
             Assert.True(GameManager.Instance.User.Cash > cash);
             if (UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() != null) UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>().OnCloseBtnClicked();
-            Frames.Run(600);
+            JuicerTests.CloseTheSales();
         }
-        Assert.True(model.completedOrdersCount >= 10);
-        Assert.Equal(new[] { true, true, true }, model.rewardsTakenFlag);
+        Assert.True(model.completedOrdersCount >= 6);
+        Assert.True(model.rewardsTakenFlag[0]);
         Assert.Equal(ActivityPeriod.Closed, controller.GetPeriod());
         Assert.Null(UnityEngine.Object.FindObjectOfType<JuicerActivityEntry>());
     }

@@ -2,13 +2,13 @@ using EngineHost;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The time-limited decor as its server's schedule runs it (house "1"): its opening letter, whose button takes the
+/// <summary>The time-limited decor as its server's schedule runs it (house "house1"): its opening letter, whose button takes the
 /// house's key into the user's data and shows the house's brief, and its entry on the map.</summary>
 [Collection("Engine")]
 public class TimeLimitedDecorOpeningTests : LaunchedGame
 {
     private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("TimeLimitedDecor", 1013, 10080)
-        .Replace("\"duration\"", "\"unlockHouseIds\": \"1\", \"duration\""));
+        .Replace("\"duration\"", "\"unlockHouseIds\": \"house1\", \"duration\""));
 
     public override void Dispose()
     {
@@ -22,7 +22,7 @@ public class TimeLimitedDecorOpeningTests : LaunchedGame
         Frames.Run(300);
         var controller = ActivityManager.Instance.GetController<TimeLimitedDecorActivityController>(ActivityType.TimeLimitedDecor);
         TimeLimitedDecorHouseInfo house = controller.GetDefaultHouseInfo();
-        Assert.Equal("1", house.config.houseId);
+        Assert.Equal("house1", house.config.houseId);
         Assert.NotNull(Object.FindObjectOfType<TimeLimitedDecorActivityOpenMailUI>());
         Assert.False(house.gotHouseKey);
 

@@ -1,0 +1,59 @@
+using EngineHost;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The time-limited decor past its opening (house "house1"): the brief's button into the house's own map (MapType.house1)
+/// with its HUD and the inspiration in place of the stars, the HUD's play button to the main level with pieces that carry
+/// inspiration, won, and back in the house with the inspiration the level collected added.</summary>
+[Collection("Engine")]
+public class TimeLimitedDecorTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("TimeLimitedDecor", 1013, 10080)
+        .Replace("\"duration\"", "\"unlockHouseIds\": \"house1\", \"duration\""));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void ALevelWonFromItsHouseBringsThePlayerBackToItWithTheLevelsInspiration()
+    {
+        Frames.Run(300);
+        Assert.True(InputFeed.Click("getKeyBtn"));
+        Frames.Run(120);
+        Assert.True(InputFeed.Click("goBtn"));
+        WaitForTheHouse();
+        Assert.Equal(MapType.house1, GameManager.Instance.User.CurrentMap);
+        Assert.NotNull(TimeLimitedDecorMapController.Current);
+        Assert.NotNull(Object.FindObjectOfType<TimeLimitedDecoActivityInspirationPropertyView>());
+        var house = GameManager.Instance.User.GetDataModel<TimeLimitedDecorHouseUserDataModel>();
+        Assert.Equal(0, house.inspiration);
+
+        Random.InitState(0);
+        Assert.True(InputFeed.Click("playBtn"));
+        Frames.Run(120);
+        Object.FindObjectOfType<LevelStart>().OnPlay();
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        int carrying = 0;
+        foreach (var row in level.level.currentGrid.cells) foreach (CellModel cell in row) if (cell != null && cell.element != null && cell.element.hasInspiration) carrying++;
+        Assert.Equal(TimeLimitedDecorActivityCommonConf.Instance.initialInspirationElemCount, carrying);
+        LevelEndTests.Swap(level, true);
+        for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        int carried = level.levelLog.inspiration;
+        Object.FindObjectOfType<UILevelReward>().OnClick();
+        for (int i = 0; i < 900 && Scenes.ActiveName != "MapScene"; i++) Frames.Run(1);
+        WaitForTheHouse();
+        Assert.Equal(MapType.house1, GameManager.Instance.User.CurrentMap);
+        Assert.Equal(carried, house.inspiration);
+    }
+
+    private static void WaitForTheHouse()
+    {
+        for (int i = 0; i < 1200 && !(TimeLimitedDecoActivityMapUI.Instance != null && GameManager.Instance.isMapScene() && !LoadingTips.Instance.isLoading); i++) Frames.Run(1);
+        Frames.Run(300);
+    }
+}

@@ -56,14 +56,8 @@ public class HalloweenEventTests : LaunchedGame
     // the level's coins
     private static int WinItsLevel()
     {
-        Random.InitState(0);
-        Assert.True(InputFeed.Click("levelBtn"));
-        Frames.Run(120);
-        Object.FindObjectOfType<LevelStartHalloween>().OnPlay();
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
-        LevelController level = LevelController.Current;
+        LevelController level = LevelEndTests.PlayFrom("levelBtn");
         Assert.True(GameManager.Instance.CurrLevelStatus.IsHalloweenActivityLevel());
-        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
         LevelEndTests.Swap(level, true);
         for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
         int coins = LevelTopBar.Current.CoinReward;

@@ -81,6 +81,19 @@ public class LevelEndTests : LaunchedGame
         return level;
     }
 
+    // A button of the map that opens a level's start box (an event's map HUD too), its play, then the level until it takes a swap.
+    internal static LevelController PlayFrom(string button)
+    {
+        Random.InitState(0);
+        Assert.True(InputFeed.Click(button));
+        Frames.Run(120);
+        Object.FindObjectOfType<LevelStartBase>().OnPlay();
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        return level;
+    }
+
     // A drag between the cells of a swap that matches reds (the target) or one that matches none.
     internal static void Swap(LevelController level, bool red)
     {

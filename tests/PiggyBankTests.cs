@@ -69,13 +69,7 @@ public class PiggyBankTests : LaunchedGame
 
     private static void WinTheMapsLevel()
     {
-        Random.InitState(0);
-        Object.FindObjectOfType<MapUINormal>().OnPlayClick();
-        Frames.Run(120);
-        Object.FindObjectOfType<LevelStart>().OnPlay();
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
-        LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        LevelController level = LevelEndTests.PlayFrom("ButtonPlay");
         for (int move = 0; move < 60 && !level.level.isComplete && level.PlayStep == LevelPlayStep.Playing; move++)
         {
             for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);

@@ -31,13 +31,7 @@ public class TimeLimitedDecorTests : LaunchedGame
         var house = GameManager.Instance.User.GetDataModel<TimeLimitedDecorHouseUserDataModel>();
         Assert.Equal(0, house.inspiration);
 
-        Random.InitState(0);
-        Assert.True(InputFeed.Click("playBtn"));
-        Frames.Run(120);
-        Object.FindObjectOfType<LevelStart>().OnPlay();
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
-        LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        LevelController level = LevelEndTests.PlayFrom("playBtn");
         int carrying = 0;
         foreach (var row in level.level.currentGrid.cells) foreach (CellModel cell in row) if (cell != null && cell.element != null && cell.element.hasInspiration) carrying++;
         Assert.Equal(TimeLimitedDecorActivityCommonConf.Instance.initialInspirationElemCount, carrying);

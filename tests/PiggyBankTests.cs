@@ -100,3 +100,27 @@ public class PiggyBankTests : LaunchedGame
         return weight;
     }
 }
+
+/// <summary>The piggy bank's end: a schedule that closes a minute after the launch; once it has passed, its entry leaves the map.</summary>
+[Collection("Engine")]
+public class PiggyBankEndTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("SaveMoney_B", 1014, 1));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void ItsWindowClosedItsEntryLeavesTheMap()
+    {
+        Assert.True(InputFeed.Click("PiggyBank_Buypoup/closeBtn"));
+        Frames.Run(60);
+        Assert.NotNull(Object.FindObjectOfType<SaveMoneyActivityEntry>());
+        for (int i = 0; i < 40000 && Object.FindObjectOfType<SaveMoneyActivityEntry>() != null; i++) Frames.Run(1);
+        Assert.Null(Object.FindObjectOfType<SaveMoneyActivityEntry>());
+        Assert.NotEqual(ActivityPeriod.Started, PromotionSaveMoney.Instance.controller.GetPeriod());
+    }
+}

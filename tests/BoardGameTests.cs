@@ -1,0 +1,95 @@
+using EngineHost;
+using Xunit;
+
+/// <summary>The board game as its server's schedule runs it from a minute ago for a week: its opening cutscene, its entry
+/// and the board on the map, the start cell's award and the day's roll moved to the cell it pays, a won level's roll.</summary>
+[Collection("Engine")]
+public class BoardGameTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("BoardGame", 1012, 10080));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    /// <summary>Frames until the collect view of a board's award shows; its coins, then a tap on it. paid: the coins that
+    /// came into the save from the call to its close.</summary>
+    static int NextAward(out int paid)
+    {
+        int before = GameManager.Instance.User.Cash;
+        for (int i = 0; i < 3000 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++)
+        {
+            if (UnityEngine.Object.FindObjectOfType<CoinSaleGiftBoxPop>() != null) InputFeed.Click("CoinScaleGiftBox/closeBtn");
+            if (UnityEngine.Object.FindObjectOfType<NewNeighbourActivityMainUI>() != null) InputFeed.Click("NewNeighbour_BuyPopup/closeBtn");
+            Frames.Run(1);
+        }
+        CollectAwardsView view = UnityEngine.Object.FindObjectOfType<CollectAwardsView>();
+        for (int i = 0; i < 300 && !view.continueView.activeSelf; i++) Frames.Run(1);
+        int coins = int.Parse(view.GetComponentInChildren<SystemAwardItemView>().GetComponentsInChildren<UnityEngine.UI.Text>()[0].text);
+        Assert.True(InputFeed.Click("CollectAwardsView/mainContent"));
+        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() != null; i++) Frames.Run(1);
+        paid = GameManager.Instance.User.Cash - before;
+        return coins;
+    }
+
+    [Fact]
+    public void TheDaysRollAndAWonLevelsRollMoveThePiece()
+    {
+        var controller = ActivityManager.Instance.GetController<BoardGameActivityController>(ActivityType.BoardGame);
+        var model = controller.GetUserModel<BoardGameActivityUserModel>();
+        Assert.True(model.isOpenCutsceneFinished);
+        Assert.NotNull(BoardGameActivityEntry.Instance);
+        Assert.NotNull(BoardGameActivityMapController.Current);
+        Assert.NotNull(BoardGameActivityMainUI.Current);
+        // the start cell's award, then the day's roll (its policy's first: 3 or 5) to the cell that pays it
+        int paid;
+        Assert.Equal(10, NextAward(out paid));
+        int coins = NextAward(out paid);
+        Assert.True(model.CurrIndex == 3 || model.CurrIndex == 5);
+        Assert.Equal((int)BoardGameActivityConfig.Current.GetGridConfig(model.CurrIndex).Award.num, coins);
+        Assert.Equal(coins, paid);
+        // the board closes by itself once it has nothing left to roll
+        for (int i = 0; i < 600 && BoardGameActivityMainUI.Current != null; i++) Frames.Run(1);
+        Assert.Null(BoardGameActivityMainUI.Current);
+
+        // a won level's roll: the board opens by itself and the piece moves on
+        int from = model.CurrIndex;
+        MapLevel.Win();
+        for (int i = 0; i < 3000 && model.CurrIndex == from; i++) Frames.Run(1);
+        Assert.NotEqual(from, model.CurrIndex);
+        Assert.Equal(1, model.DailyPassLevelCount);
+    }
+}
+
+/// <summary>A board game of one minute: once its time is up on the map, its closing cutscene plays and the game, its
+/// entry and its board on the map go.</summary>
+[Collection("Engine")]
+public class BoardGameEndTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("BoardGame", 1012, 1));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void AtTheEndItsClosingCutscenePlaysAndItGoes()
+    {
+        var controller = ActivityManager.Instance.GetController<BoardGameActivityController>(ActivityType.BoardGame);
+        var model = controller.GetUserModel<BoardGameActivityUserModel>();
+        for (int i = 0; i < 6000 && !model.isCloseCutsceneFinished; i++)
+        {
+            if (UnityEngine.Object.FindObjectOfType<CollectAwardsView>() != null) InputFeed.Click("CollectAwardsView/mainContent");
+            Frames.Run(1);
+        }
+        Assert.True(model.isCloseCutsceneFinished);
+        Frames.Run(600);
+        Assert.Equal(ActivityPeriod.Closed, controller.GetPeriod());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<BoardGameActivityEntry>());
+        Assert.Null(BoardGameActivityMapController.Current);
+    }
+}

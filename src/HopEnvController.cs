@@ -704,7 +704,9 @@ public class HopEnvController : MonoBehaviour
             // 删除前空
             Destroy(_mapManager.gameObject);
             // Cleared right away, because Destroy only takes effect at the end of the frame and
-            // MapManager.Current would otherwise still point at the dying map.
+            // MapManager.Current would otherwise still point at the dying map; the dying map stops
+            // updating too, as its characters and points read MapManager.Current.
+            _mapManager.enabled = false;
             MapManager.Current = null;
             _mapManager = null;
         }

@@ -46,4 +46,37 @@ public class WorldMapTests : LaunchedGame
         Assert.Equal(MapType.Island, GameManager.Instance.User.CurrentMap);
         Assert.True(MapManager.Current.mapArea["IslandBeach"].IsUnlock);
     }
+
+    [Fact]
+    public void TheHousesCharactersStayBehindWhenTheIslandIsEntered()
+    {
+        Frames.Run(600);
+        Assert.Equal(2, MapManager.Current.Charactors.Count);
+        Open();
+        Assert.True(InputFeed.Click("islandButton"));
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("MapUIWorldMap/closeButton"));
+        Frames.Run(60);
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        Assert.True(InputFeed.Type("_inputField", "T_EntranceFixGate"));
+        Assert.True(InputFeed.Click("Finish Task"));
+        Assert.True(InputFeed.Click("CheatPanel/closeButton"));
+        Frames.Run(60);
+        Open();
+
+        // the house's map is left while its walkers are free: its last frame must not move them on
+        System.IO.TextWriter console = System.Console.Out;
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.Console.SetOut(log);
+        try
+        {
+            Assert.True(InputFeed.Click("islandButton"));
+            Frames.Run(60);
+        }
+        finally { System.Console.SetOut(console); }
+        Assert.DoesNotContain("EXCEPTION", log.ToString());
+        Assert.Equal(MapType.Island, GameManager.Instance.User.CurrentMap);
+        Assert.Empty(MapManager.Current.Charactors);
+    }
 }

@@ -1254,6 +1254,11 @@ public class UserModel
         json.Set("loadingTips", loadingTipsStatus.SerializeToJson());
         json.Set("dailyBonus", dailybonus.SerializeToJson());
         json.Set("videoAds", videoAdsModel.SerializeToJson());
+        if (_currUser)
+        {
+            // The mail box (MailManager) is this device's player's: its kept mails, got-counts and version mark.
+            json.Set("mailBox", MailManager.current.SerializeToJson());
+        }
 
         if (type != UserDataSerializeType.ServerFull)
         {
@@ -1428,6 +1433,13 @@ public class UserModel
         if (part != null)
         {
             videoAdsModel.DeserializeFromJson(part);
+        }
+        part = json.Get("mailBox");
+        if (_currUser && part != null)
+        {
+            // Cleared first, as a load starts the box empty (MailManager.Clear).
+            MailManager.current.Clear();
+            MailManager.current.DeserializeFromJson(part);
         }
         part = json.Get("friends");
         if (part != null && part.list != null)

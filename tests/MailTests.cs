@@ -70,12 +70,20 @@ public class MailTests : LaunchedGame
     }
 
     [Fact]
-    public void TheVersionsMailShowsOnTheStartAfterTheUnlockItsRewardIsClaimedAndItDoesNotComeAgain()
+    public void TheVersionsMailIsNotShownForTheVersionInWhichTheBoxWasUnlockedAndItsCheatLetterIsClaimedOnce()
     {
         FinishTheUnlockingTask();
         Player.Quit();
 
         World.Launch();
+        Assert.Null(Object.FindObjectOfType<MailLetterPaper>());
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        Assert.True(InputFeed.Click("添加版本更新邮件"));
+        Assert.True(InputFeed.Click("closeButton"));
+        Frames.Run(120);
+        Assert.True(InputFeed.Click("HalloweenIntroPopup/closeBtn"));
+        Frames.Run(120);
         MailLetterPaper letter = Object.FindObjectOfType<MailLetterPaper>();
         Assert.Equal("Thank you for updating the game! Here are 30 coins to welcome the new version.", letter.Text_Content.text);
         int cash = GameManager.Instance.User.Cash;
@@ -87,5 +95,28 @@ public class MailTests : LaunchedGame
         World.Launch();
         Assert.Null(Object.FindObjectOfType<MailLetterPaper>());
         Assert.Equal(cash + 30, GameManager.Instance.User.Cash);
+    }
+
+    [Fact]
+    public void AKeptLocalMailAndAClaimedMailsCountOutliveARestart()
+    {
+        FinishTheUnlockingTask();
+        Player.Quit();
+
+        World.Launch();
+        Assert.True(InputFeed.Click("MapUIMailButton/Content"));
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("LocalMails_1/acceptButton"));
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("claimButton"));
+        Frames.Run(200);
+        Player.Quit();
+
+        World.Launch();
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        Assert.True(InputFeed.Type("_inputField", "LocalMails_1"));
+        Assert.True(InputFeed.Click("<color=#8B4232FF>add local mail</color>"));
+        Assert.Null(MailManager.current.GetMailData("LocalMails_1"));
     }
 }

@@ -69,13 +69,7 @@ public class PiggyBankTests : LaunchedGame
 
     private static void WinTheMapsLevel()
     {
-        Random.InitState(0);
-        Object.FindObjectOfType<MapUINormal>().OnPlayClick();
-        Frames.Run(120);
-        Object.FindObjectOfType<LevelStart>().OnPlay();
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
-        LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        LevelController level = LevelEndTests.PlayFrom("ButtonPlay");
         for (int move = 0; move < 60 && !level.level.isComplete && level.PlayStep == LevelPlayStep.Playing; move++)
         {
             for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
@@ -104,5 +98,29 @@ public class PiggyBankTests : LaunchedGame
         int weight = match.matchCells.Count;
         foreach (TargetModel target in level.level.targets) if (target.color == match.color) weight += 10 * match.matchCells.Count;
         return weight;
+    }
+}
+
+/// <summary>The piggy bank's end: a schedule that closes a minute after the launch; once it has passed, its entry leaves the map.</summary>
+[Collection("Engine")]
+public class PiggyBankEndTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("SaveMoney_B", 1014, 1));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void ItsWindowClosedItsEntryLeavesTheMap()
+    {
+        Assert.True(InputFeed.Click("PiggyBank_Buypoup/closeBtn"));
+        Frames.Run(60);
+        Assert.NotNull(Object.FindObjectOfType<SaveMoneyActivityEntry>());
+        for (int i = 0; i < 40000 && Object.FindObjectOfType<SaveMoneyActivityEntry>() != null; i++) Frames.Run(1);
+        Assert.Null(Object.FindObjectOfType<SaveMoneyActivityEntry>());
+        Assert.NotEqual(ActivityPeriod.Started, PromotionSaveMoney.Instance.controller.GetPeriod());
     }
 }

@@ -42,11 +42,11 @@ public class BalloonTests : LaunchedGame
         UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>().ClosePanel();
         Frames.Run(60);
         LevelController level = MapLevel.Play();
-        // level 1's three moves spent on swaps that match no red, its target
+        // level 1's three moves spent on swaps that match no red, its target (the topmost: the pieces below stay as they were)
         for (int move = 0; move < 3; move++)
         {
             for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
-            SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Find(p =>
+            SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).FindLast(p =>
                 (p.activeMatchInfo == null || p.activeMatchInfo.color != ElementColor.Red) && (p.passiveMatchInfo == null || p.passiveMatchInfo.color != ElementColor.Red));
             UnityEngine.Vector3 from = MapLevel.ScreenPointOf(level, pick.activeCell), to = MapLevel.ScreenPointOf(level, pick.passiveCell);
             InputFeed.Drag(from.x, from.y, to.x, to.y);

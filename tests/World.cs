@@ -29,6 +29,8 @@ internal static class World
         typeof(GDPRManager).GetField("_inited", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         // a link's upload starts afresh
         typeof(DeepLinkUploadUserDataManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // the loading screen's first tip is drawn at random, once a program (the draw moves every later one)
+        typeof(RandomLoadingTips).GetField("_currIndex", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
     }
 
     /// <summary>Frames, with real time between them for a server's answers, until done (at most some seconds).</summary>

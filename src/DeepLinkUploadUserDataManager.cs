@@ -65,6 +65,12 @@ public class DeepLinkUploadUserDataManager
         get { return _isStarted; }
     }
 
+    /// <summary>An upload in hand: none once it has ended (succeeded, failed, given up) or been cleared.</summary>
+    public bool isUploading
+    {
+        get { return _curTaskInfo != null; }
+    }
+
     public void StartUpload(string feedbackId)
     {
         if (!_isStarted)

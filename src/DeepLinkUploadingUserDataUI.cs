@@ -21,9 +21,9 @@ public class DeepLinkUploadingUserDataUI : PopupPanel
     {
         base.OnShowEffectDone();
 
-        // If Clear ran before the show effect ended, no event will arrive to close this panel, so
-        // it closes itself.
-        if (!DeepLinkUploadUserDataManager.Instance.isStarted)
+        // If the upload ended or Clear ran before the show effect ended, no event will arrive to
+        // close this panel, so it closes itself.
+        if (!DeepLinkUploadUserDataManager.Instance.isUploading)
         {
             Close();
         }

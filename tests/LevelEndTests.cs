@@ -81,11 +81,27 @@ public class LevelEndTests : LaunchedGame
         return level;
     }
 
-    // A drag between the cells of a swap that matches reds (the target) or one that matches none.
-    internal static void Swap(LevelController level, bool red)
+    // A button of the map that opens a level's start box (an event's map HUD too), its play, then the level until it takes a swap.
+    internal static LevelController PlayFrom(string button)
+    {
+        Random.InitState(0);
+        Assert.True(InputFeed.Click(button));
+        Frames.Run(120);
+        Object.FindObjectOfType<LevelStartBase>().OnPlay();
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        return level;
+    }
+
+    // A drag between the cells of a swap that matches reds (the target) or one that matches none; the lowest such swap,
+    // or the topmost (after which the pieces below stay as they were: on some boards only that leaves a swap of no red).
+    internal static void Swap(LevelController level, bool red, bool topmost = false)
     {
         for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
-        SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Find(pair => red == (IsRed(pair.activeMatchInfo) || IsRed(pair.passiveMatchInfo)));
+        System.Predicate<SwapablePair> match = pair => red == (IsRed(pair.activeMatchInfo) || IsRed(pair.passiveMatchInfo));
+        System.Collections.Generic.List<SwapablePair> pairs = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange);
+        SwapablePair pick = topmost ? pairs.FindLast(match) : pairs.Find(match);
         Vector3 from = MapLevel.ScreenPointOf(level, pick.activeCell), to = MapLevel.ScreenPointOf(level, pick.passiveCell);
         InputFeed.Drag(from.x, from.y, to.x, to.y);
         Frames.Run(150);

@@ -70,7 +70,7 @@ public class JuicerTests : LaunchedGame
         for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null; i++) Frames.Run(1);
         Frames.Run(60);
         DoTheGuide();
-        MapLevel.LoseLevelOneThroughTheWarning<JuicerLevelQuitConfirm>();
+        MapLevel.LoseLevelOneThroughTheWarning<JuicerLevelQuitConfirm>(true);
     }
 
     /// <summary>The guide on the box that opened by itself: three taps, the make-juice button, the empty juicer's tap, the

@@ -94,11 +94,14 @@ public class LevelEndTests : LaunchedGame
         return level;
     }
 
-    // A drag between the cells of a swap that matches reds (the target) or one that matches none.
-    internal static void Swap(LevelController level, bool red)
+    // A drag between the cells of a swap that matches reds (the target) or one that matches none; the lowest such swap,
+    // or the topmost (after which the pieces below stay as they were: on some boards only that leaves a swap of no red).
+    internal static void Swap(LevelController level, bool red, bool topmost = false)
     {
         for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
-        SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Find(pair => red == (IsRed(pair.activeMatchInfo) || IsRed(pair.passiveMatchInfo)));
+        System.Predicate<SwapablePair> match = pair => red == (IsRed(pair.activeMatchInfo) || IsRed(pair.passiveMatchInfo));
+        System.Collections.Generic.List<SwapablePair> pairs = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange);
+        SwapablePair pick = topmost ? pairs.FindLast(match) : pairs.Find(match);
         Vector3 from = MapLevel.ScreenPointOf(level, pick.activeCell), to = MapLevel.ScreenPointOf(level, pick.passiveCell);
         InputFeed.Drag(from.x, from.y, to.x, to.y);
         Frames.Run(150);

@@ -356,6 +356,12 @@ public class Engine : Singleton<Engine>
         {
             return;
         }
+        // in a level that counts for the time-limited decor, a new piece may carry inspiration (its drop probability by the max level)
+        TimeLimitedDecorActivityController decor = Singleton<ActivityManager>.Instance.GetController<TimeLimitedDecorActivityController>(ActivityType.TimeLimitedDecor, false);
+        if (decor != null && decor.IsCanGetAwardsInLevel(Singleton<GameManager>.Instance.CurrLevelStatus))
+        {
+            elem.RandomInspiration(TimeLimitedDecorActivityCommonConf.Instance.GetInspirationDropProbability(Singleton<GameManager>.Instance.User.CurrMaxLevel));
+        }
         // The new element starts one cell before the generator, off the board, and moves in.
         elem.SetPosition(cell.row - (int)cell.direction.y, cell.col - (int)cell.direction.x);
         Grid view = LevelController.Current.currGridView;
@@ -651,9 +657,10 @@ public class Engine : Singleton<Engine>
                     {
                         index = _level.TryAddElimItemToTargets(ItemType.Element, (int)elem.type, elem.color);
                         // a piece taken counts for the level's activities: its colour (the juicer's fruit), a red for
-                        // the toy car
+                        // the toy car, its inspiration (the time-limited decor)
                         LevelController.Current.OnCollectElementForCarEvent(elem);
                         LevelController.Current.OnCollectElementForJuicer(elem);
+                        LevelController.Current.OnCollectEleForInspiration(elem);
                     }
                     for (int r = elem.row; r < elem.row + elem.rowSpan; r++)
                     {

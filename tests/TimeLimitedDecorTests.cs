@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>The time-limited decor past its opening (house "house1"): the brief's button into the house's own map (MapType.house1)
 /// with its HUD and the inspiration in place of the stars, the HUD's play button to the main level with pieces that carry
-/// inspiration, won, and back in the house with the inspiration the level collected added.</summary>
+/// inspiration, swaps that take them, won, and back in the house with the inspiration the level collected added.</summary>
 [Collection("Engine")]
 public class TimeLimitedDecorTests : LaunchedGame
 {
@@ -35,14 +35,38 @@ public class TimeLimitedDecorTests : LaunchedGame
         int carrying = 0;
         foreach (var row in level.level.currentGrid.cells) foreach (CellModel cell in row) if (cell != null && cell.element != null && cell.element.hasInspiration) carrying++;
         Assert.Equal(TimeLimitedDecorActivityCommonConf.Instance.initialInspirationElemCount, carrying);
-        LevelEndTests.Swap(level, true);
+        // swaps that take a piece carrying inspiration (or else match no red), then one that matches the target's reds
+        for (int move = 0; move < 2 && level.levelLog.inspiration == 0; move++)
+        {
+            var pairs = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange);
+            SwapablePair pick = pairs.Find(pair => Takes(pair.activeMatchInfo, pair.passiveCell, pair) || Takes(pair.passiveMatchInfo, pair.activeCell, pair))
+                ?? pairs.Find(pair => !LevelEndTests.IsRed(pair.activeMatchInfo) && !LevelEndTests.IsRed(pair.passiveMatchInfo));
+            Vector3 from = MapLevel.ScreenPointOf(level, pick.activeCell), to = MapLevel.ScreenPointOf(level, pick.passiveCell);
+            InputFeed.Drag(from.x, from.y, to.x, to.y);
+            Frames.Run(150);
+            for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
+        }
+        Assert.True(level.levelLog.inspiration > 0);
+        if (level.PlayStep == LevelPlayStep.Playing && Object.FindObjectOfType<UILevelReward>() == null) LevelEndTests.Swap(level, true);
         for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
         int carried = level.levelLog.inspiration;
         Object.FindObjectOfType<UILevelReward>().OnClick();
         for (int i = 0; i < 900 && Scenes.ActiveName != "MapScene"; i++) Frames.Run(1);
         WaitForTheHouse();
         Assert.Equal(MapType.house1, GameManager.Instance.User.CurrentMap);
+        Assert.True(carried > 0);
         Assert.Equal(carried, house.inspiration);
+    }
+
+    // a match at one cell of the swap takes the piece the other cell sends there and those it lines up with
+    private static bool Takes(MatchInfo match, CellModel sender, SwapablePair pair)
+    {
+        return match != null && (Carries(sender) || match.matchCells.Exists(cell => cell != pair.activeCell && cell != pair.passiveCell && Carries(cell)));
+    }
+
+    private static bool Carries(CellModel cell)
+    {
+        return cell.element != null && cell.element.hasInspiration;
     }
 
     private static void WaitForTheHouse()

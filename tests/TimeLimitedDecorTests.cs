@@ -27,6 +27,7 @@ public class TimeLimitedDecorTests : LaunchedGame
         WaitForTheHouse();
         Assert.Equal(MapType.house1, GameManager.Instance.User.CurrentMap);
         Assert.NotNull(TimeLimitedDecorMapController.Current);
+        Assert.NotNull(MapManager.Current.GetMapEnviromentObject("O_tld_1_1"));
         Assert.NotNull(Object.FindObjectOfType<TimeLimitedDecoActivityInspirationPropertyView>());
         var house = GameManager.Instance.User.GetDataModel<TimeLimitedDecorHouseUserDataModel>();
         Assert.Equal(0, house.inspiration);

@@ -59,6 +59,24 @@ public class TimeLimitedDecorTests : LaunchedGame
         Assert.Equal(carried, house.inspiration);
     }
 
+    [Fact]
+    public void AHouseObjectThatCostsMoreInspirationThanHeldAsksForALevel()
+    {
+        Frames.Run(300);
+        Assert.True(InputFeed.Click("getKeyBtn"));
+        Frames.Run(120);
+        Assert.True(InputFeed.Click("goBtn"));
+        WaitForTheHouse();
+        Assert.True(InputFeed.Click("tld_1_1"));
+        Frames.Run(300);
+        Assert.True(InputFeed.Click("confirmButton"));
+        Frames.Run(300);
+        Assert.NotNull(Object.FindObjectOfType<TimeLimitedDecorActivityAddInspirationPromptUI>());
+        Assert.True(InputFeed.Click("TimeLimitedAddInspiration/playBtn"));
+        Frames.Run(300);
+        Assert.NotNull(Object.FindObjectOfType<LevelStart>());
+    }
+
     // a match at one cell of the swap takes the piece the other cell sends there and those it lines up with
     private static bool Takes(MatchInfo match, CellModel sender, SwapablePair pair)
     {

@@ -20,11 +20,7 @@ public class TimeLimitedDecorTests : LaunchedGame
     [Fact]
     public void ALevelWonFromItsHouseBringsThePlayerBackToItWithTheLevelsInspiration()
     {
-        Frames.Run(300);
-        Assert.True(InputFeed.Click("getKeyBtn"));
-        Frames.Run(120);
-        Assert.True(InputFeed.Click("goBtn"));
-        WaitForTheHouse();
+        EnterTheHouse();
         Assert.Equal(MapType.house1, GameManager.Instance.User.CurrentMap);
         Assert.NotNull(TimeLimitedDecorMapController.Current);
         Assert.NotNull(MapManager.Current.GetMapEnviromentObject("O_tld_1_1"));
@@ -62,11 +58,7 @@ public class TimeLimitedDecorTests : LaunchedGame
     [Fact]
     public void AHouseObjectThatCostsMoreInspirationThanHeldAsksForALevel()
     {
-        Frames.Run(300);
-        Assert.True(InputFeed.Click("getKeyBtn"));
-        Frames.Run(120);
-        Assert.True(InputFeed.Click("goBtn"));
-        WaitForTheHouse();
+        EnterTheHouse();
         Assert.True(InputFeed.Click("tld_1_1"));
         Frames.Run(300);
         Assert.True(InputFeed.Click("confirmButton"));
@@ -86,6 +78,16 @@ public class TimeLimitedDecorTests : LaunchedGame
     private static bool Carries(CellModel cell)
     {
         return cell.element != null && cell.element.hasInspiration;
+    }
+
+    // the opening letter's key taken, the house's brief's go
+    private static void EnterTheHouse()
+    {
+        Frames.Run(300);
+        Assert.True(InputFeed.Click("getKeyBtn"));
+        Frames.Run(120);
+        Assert.True(InputFeed.Click("goBtn"));
+        WaitForTheHouse();
     }
 
     private static void WaitForTheHouse()

@@ -167,6 +167,10 @@ public class GameObjectPoolManager : MonoBehaviour
             return null;
         }
         PooledObj obj = pool.Get();
+        // Handed out as a new instance is: at the root of the active scene, which it ends with (the
+        // pool skips its instances destroyed meanwhile), not kept with the pools for the whole run.
+        obj.transform.SetParent(null, false);
+        UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(obj.gameObject, UnityEngine.SceneManagement.SceneManager.GetActiveScene());
         obj.gameObject.SetActive(true);
         return obj.gameObject;
     }

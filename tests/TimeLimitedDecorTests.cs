@@ -53,6 +53,9 @@ public class TimeLimitedDecorTests : LaunchedGame
         Assert.Equal(MapType.house1, GameManager.Instance.User.CurrentMap);
         Assert.True(carried > 0);
         Assert.Equal(carried, house.inspiration);
+        // the house's map made anew, its area with its object and task marker (the map before the level ended with its scene)
+        Assert.NotNull(MapManager.Current.GetMapEnviromentObject("O_tld_1_1"));
+        Assert.True(InputFeed.Click("tld_1_1"));
     }
 
     [Fact]

@@ -97,6 +97,15 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
+        // As Unity's: a root object (with its children) moves into a loaded scene.
+        public static void MoveGameObjectToScene(GameObject go, Scene scene)
+        {
+            SceneData d = Data(scene.m_Handle);
+            if (go == null || d == null || !d.Loaded) { Debug.LogError("MoveGameObjectToScene: no object or no loaded scene."); return; }
+            if (go.transform.parent != null) { Debug.LogError("Gameobject is not a root in a scene"); return; }
+            foreach (Transform t in go.GetComponentsInChildren<Transform>(true)) t.m_GameObject.m_SceneHandle = d.Handle;
+        }
+
         public static Scene GetSceneByName(string name)
         {
             foreach (SceneData d in s_Scenes) if (d.Loaded && d.Name == name) return new Scene(d.Handle);

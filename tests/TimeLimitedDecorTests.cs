@@ -56,6 +56,13 @@ public class TimeLimitedDecorTests : LaunchedGame
         // the house's map made anew, its area with its object and task marker (the map before the level ended with its scene)
         Assert.NotNull(MapManager.Current.GetMapEnviromentObject("O_tld_1_1"));
         Assert.True(InputFeed.Click("tld_1_1"));
+        Frames.Run(300);
+        // the decorating panel's confirm spends the level's inspiration on the house's object
+        Assert.True(InputFeed.Click("confirmButton"));
+        Frames.Run(300);
+        Assert.True(house.GetHouseInfo("house1").IsObjUnlocked("tld_1_1"));
+        // (the house's one object bought completes it, and the activity's end clears what inspiration is left)
+        Assert.True(house.inspiration < carried);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using QuabeRex.Utils;
 
@@ -10,6 +11,8 @@ using QuabeRex.Utils;
 public class BeachActivityConfig
 {
     private readonly HashSet<int> _levelGroups = new HashSet<int>();
+    private readonly Dictionary<int, List<int>> _levels = new Dictionary<int, List<int>>();
+    private readonly Dictionary<int, List<string>> _rewards = new Dictionary<int, List<string>>();
     private readonly Dictionary<string, int> _pointUnlockWins = new Dictionary<string, int>();
 
     public static BeachActivityConfig Current
@@ -27,6 +30,8 @@ public class BeachActivityConfig
     public void Init()
     {
         _levelGroups.Clear();
+        _levels.Clear();
+        _rewards.Clear();
         MTJSONObject levels = ConfigTableUtil.ReadRows("BeachActivityLevels", false);
         if (levels != null)
         {
@@ -36,6 +41,21 @@ public class BeachActivityConfig
                 if (int.TryParse(row.Key, out group))
                 {
                     _levelGroups.Add(group);
+                    List<int> ids = new List<int>();
+                    List<string> rewards = new List<string>();
+                    foreach (KeyBeachActivityLevelsEnum key in Enum.GetValues(typeof(KeyBeachActivityLevelsEnum)))
+                    {
+                        if (key <= KeyBeachActivityLevelsEnum.level_8)
+                        {
+                            ids.Add(row.Value.GetInt(key.ToString(), 0));
+                        }
+                        else
+                        {
+                            rewards.Add(row.Value.GetString(key.ToString(), string.Empty));
+                        }
+                    }
+                    _levels[group] = ids;
+                    _rewards[group] = rewards;
                 }
             }
         }
@@ -49,6 +69,20 @@ public class BeachActivityConfig
                 _pointUnlockWins[row.Key] = row.Value.GetInt(KeyBeachActivityCommonConfEnum.v0.ToString(), 0);
             }
         }
+    }
+
+    /// <summary>The group's level ids, level_1..level_8.</summary>
+    public List<int> GetLevels(int levelGroup)
+    {
+        List<int> ids;
+        return _levels.TryGetValue(levelGroup, out ids) ? ids : new List<int>();
+    }
+
+    /// <summary>The group's award of a reward stage (0-based), e.g. "Diamond.50"; empty if none.</summary>
+    public string GetReward(int levelGroup, int stage)
+    {
+        List<string> rewards;
+        return _rewards.TryGetValue(levelGroup, out rewards) && stage < rewards.Count ? rewards[stage] : string.Empty;
     }
 
     public bool IsLevelGroupLegal(int levelGroup)

@@ -44,6 +44,24 @@ public class BeachActivityController : OpeningPopupActivityController
 
     public override string GetEntryPrefabPath { get { return ENTRY_PATH; } }
 
+    public override System.Type GetEntryType { get { return typeof(BeachActivityEntry); } }
+
+    public override bool ContainsMapEntry()
+    {
+        return true;
+    }
+
+    /// <summary>The level of the group for the next win in a row (the last one past the group's end).</summary>
+    public override int GetNextLevelId()
+    {
+        var levels = BeachActivityConfig.Current.GetLevels(GetConfig().LevelGroup);
+        if (levels.Count == 0)
+        {
+            return -1;
+        }
+        return levels[System.Math.Min(_userModel.winCount, levels.Count - 1)];
+    }
+
     protected override void OnInited()
     {
         winCountBeforeLevel = -1;
@@ -97,12 +115,24 @@ public class BeachActivityController : OpeningPopupActivityController
                 if (_userModel.winCount >= REWARD_LEVELS[i])
                 {
                     _userModel.rewardStatus = i + 1;
+                    SendReward(i);
                 }
             }
             if (_userModel.rewardStatus >= REWARD_LEVELS.Length)
             {
                 _userModel.isCompleted = true;
             }
+        }
+    }
+
+    /// <summary>Pays the award of a reward stage into the user.</summary>
+    private void SendReward(int stage)
+    {
+        string reward = BeachActivityConfig.Current.GetReward(GetConfig().LevelGroup, stage);
+        if (!string.IsNullOrEmpty(reward))
+        {
+            SystemAwardItem item = new SystemAwardItem(reward, TrackGotSource.BeachActivity);
+            GameManager.Instance.User.GetAward(item, TrackGotSource.BeachActivity);
         }
     }
 

@@ -44,4 +44,5 @@ public enum TrackGotSource
     ValentineDailyBird,
     BalloonActivity,
     ToyCarActivity,
+    BeachActivity,
 }

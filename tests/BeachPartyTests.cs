@@ -2,7 +2,8 @@ using EngineHost;
 using Xunit;
 
 /// <summary>The beach levels (BranchLevelEvent) as the server schedules them with their level group: the entry on the map
-/// and the intro box at the launch, its OK to the main box (wins in a row, shovels).</summary>
+/// and the intro box at the launch, its OK to the main box (wins in a row, shovels); its levels (side levels 120101-120108)
+/// played from that box and won in a row, the third win paying the first stage's award (50 coins) into the save.</summary>
 [Collection("Engine")]
 public class BeachPartyTests : LaunchedGame
 {
@@ -24,5 +25,38 @@ public class BeachPartyTests : LaunchedGame
         BeachActivityMainUI box = UnityEngine.Object.FindObjectOfType<BeachActivityMainUI>();
         Assert.Equal("Wins in a row: 0", box.winLabel.text);
         Assert.Equal("Shovels: 3", box.energyLabel.text);
+    }
+
+    [Fact]
+    public void ItsLevelsWonInARowPayTheFirstStagesAward()
+    {
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BeachActivityIntroUI>() == null; i++) Frames.Run(1);
+        var model = ActivityManager.Instance.GetController(ActivityType.BranchLevelEvent).GetUserModel() as BeachActivityUserModel;
+        Assert.True(InputFeed.Click("BeachParty_ExplainPopup/okBtn"));
+        Frames.Run(60);
+        int cash = GameManager.Instance.User.Cash;
+        for (int win = 1; win <= 3; win++)
+        {
+            LevelController level = LevelEndTests.PlayFrom("Beachparty_MainPanel/playBtn");
+            Assert.Equal(120100 + win, GameManager.Instance.CurrLevelStatus.Level);
+            Assert.True(GameManager.Instance.CurrLevelStatus.IsBeachActivityLevel());
+            LevelEndTests.Swap(level, true);
+            for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+            cash += LevelTopBar.Current.CoinReward;
+            UnityEngine.Object.FindObjectOfType<UILevelReward>().OnClick();
+            for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+            Frames.Run(300);
+            Assert.Equal(win, model.winCount);
+            Assert.Equal(3, model.energyLeft);
+            Assert.True(InputFeed.Click("BeachPartyEntry(Clone)(Clone)"));
+            Frames.Run(60);
+        }
+        Assert.Equal("Wins in a row: 3", UnityEngine.Object.FindObjectOfType<BeachActivityMainUI>().winLabel.text);
+        Assert.Equal(1, model.rewardStatus);
+        Assert.Equal(cash + 50, GameManager.Instance.User.Cash);
+
+        // the award is in the save: a new start has it
+        World.Launch();
+        Assert.Equal(cash + 50, GameManager.Instance.User.Cash);
     }
 }

@@ -60,3 +60,29 @@ public class BeachPartyTests : LaunchedGame
         Assert.Equal(cash + 50, GameManager.Instance.User.Cash);
     }
 }
+
+/// <summary>The beach levels' end: a schedule row that closes a minute after the launch; once it has passed, the event is
+/// closed and its entry gone from the map.</summary>
+[Collection("Engine")]
+public class BeachPartyEndTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("BranchLevelEvent", 1004, 1).Replace("\"duration\"", "\"levelGroup\": 1, \"duration\""));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void WhenItsWindowClosesItsEntryGoes()
+    {
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BeachActivityIntroUI>() == null; i++) Frames.Run(1);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<BeachActivityEntry>());
+        Assert.True(InputFeed.Click("BeachParty_ExplainPopup/closeBtn"));
+        for (int i = 0; i < 40000 && ActivityManager.Instance.GetPeriod(ActivityType.BranchLevelEvent) != ActivityPeriod.Closed; i++) Frames.Run(1);
+        Assert.Equal(ActivityPeriod.Closed, ActivityManager.Instance.GetPeriod(ActivityType.BranchLevelEvent));
+        Frames.Run(300);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<BeachActivityEntry>());
+    }
+}

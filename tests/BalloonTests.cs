@@ -41,7 +41,7 @@ public class BalloonTests : LaunchedGame
         for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>() == null; i++) Frames.Run(1);
         UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>().ClosePanel();
         Frames.Run(60);
-        MapLevel.LoseLevelOneThroughTheWarning<BalloonCollectPromptAddFive>();
+        MapLevel.LoseLevelOneThroughTheWarning<BalloonCollectPromptAddFive>(true);
     }
 }
 

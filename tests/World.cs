@@ -29,6 +29,8 @@ internal static class World
         typeof(GDPRManager).GetField("_inited", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         // a link's upload starts afresh
         typeof(DeepLinkUploadUserDataManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // the loading screen's first tip is drawn at random, once a program (the draw moves every later one)
+        typeof(RandomLoadingTips).GetField("_currIndex", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
     }
 
     /// <summary>Frames, with real time between them for a server's answers, until done (at most some seconds).</summary>
@@ -124,10 +126,10 @@ internal static class MapLevel
     /// <summary>Level 1 lost (its three moves on swaps that match no red, its target), its five more moves refused: the
     /// activity's warning T shows; kept playing, the Add5 box is back; refused again and quit, the level is lost (the
     /// retry box) and the warning gone.</summary>
-    internal static void LoseLevelOneThroughTheWarning<T>() where T : UnityEngine.Component
+    internal static void LoseLevelOneThroughTheWarning<T>(bool topmost = false) where T : UnityEngine.Component
     {
         LevelController level = Play();
-        for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false);
+        for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false, topmost);
         for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
         UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
         Frames.Run(60);

@@ -17,12 +17,7 @@ public class MailTests : LaunchedGame
 
     private static void FinishTheUnlockingTask()
     {
-        PopupPanelManager.Current.ShowCheatBox();
-        Frames.Run(30);
-        Assert.True(InputFeed.Type("_inputField", "T_EntranceGreetVisitor"));
-        Assert.True(InputFeed.Click("Finish Task"));
-        Assert.True(InputFeed.Click("closeButton"));
-        Frames.Run(60);
+        MapPlayer.Cheat("T_EntranceGreetVisitor", "Finish Task");
     }
 
     [Fact]

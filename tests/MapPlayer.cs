@@ -29,6 +29,17 @@ internal static class MapPlayer
 
     /// <summary>Level 1 from the map's play button, won by swaps of reds (LevelEndTests' steps; the board, drawn from the
     /// random numbers that the map's walkers also draw, may want more than one), and back to the map.</summary>
+    /// <summary>The cheat panel: input typed, its button clicked, the panel closed, frames run.</summary>
+    internal static void Cheat(string input, string button, int frames = 60)
+    {
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        Assert.True(InputFeed.Type("_inputField", input));
+        Assert.True(InputFeed.Click(button));
+        Assert.True(InputFeed.Click("CheatPanel/closeButton"));
+        Frames.Run(frames);
+    }
+
     internal static void WinLevelOne()
     {
         LevelController level = LevelEndTests.PlayLevelOne();

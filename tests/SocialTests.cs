@@ -50,16 +50,6 @@ public class SocialTests : LaunchedGame
         Frames.Run(60);
     }
 
-    private static void Cheat(string input, string button)
-    {
-        PopupPanelManager.Current.ShowCheatBox();
-        Frames.Run(30);
-        Assert.True(InputFeed.Type("_inputField", input));
-        Assert.True(InputFeed.Click(button));
-        Assert.True(InputFeed.Click("CheatPanel/closeButton"));
-        Frames.Run(300);
-    }
-
     private static void OpenTheInfoPanel()
     {
         Assert.True(InputFeed.Click("ButtonHome"));
@@ -71,7 +61,7 @@ public class SocialTests : LaunchedGame
     public void AfterTheTaskTheSocialTabListsAVisitedFriendWhoseRowVisitsThem()
     {
         ANeighbourSavesItsGame();
-        Cheat(Neighbour, "Visit UID");
+        MapPlayer.Cheat(Neighbour, "Visit UID", 300);
         Until(() => Objects.Find("MapUIVisit/addFriendButton") != null);
         Assert.True(InputFeed.Click("addFriendButton"));
         Assert.Equal("Friend request sent!", PromptInfo.Current.proText.text);
@@ -85,7 +75,7 @@ public class SocialTests : LaunchedGame
         Assert.True(InputFeed.Click("backButton"));
         Frames.Run(120);
 
-        Cheat(GameConfig.VISITING_UNLOCK_TASK, "Finish Task");
+        MapPlayer.Cheat(GameConfig.VISITING_UNLOCK_TASK, "Finish Task", 300);
         // the next start asks the server for the friends
         Player.Pause(true);
         Frames.Run(2);

@@ -30,12 +30,7 @@ public class WorldMapTests : LaunchedGame
         Assert.True(InputFeed.Click("MapUIWorldMap/closeButton"));
         Frames.Run(60);
 
-        PopupPanelManager.Current.ShowCheatBox();
-        Frames.Run(30);
-        Assert.True(InputFeed.Type("_inputField", "T_EntranceFixGate"));
-        Assert.True(InputFeed.Click("Finish Task"));
-        Assert.True(InputFeed.Click("CheatPanel/closeButton"));
-        Frames.Run(60);
+        MapPlayer.Cheat("T_EntranceFixGate", "Finish Task");
 
         Open();
         Assert.True(InputFeed.Click("downtownButton"));
@@ -57,12 +52,7 @@ public class WorldMapTests : LaunchedGame
         Frames.Run(60);
         Assert.True(InputFeed.Click("MapUIWorldMap/closeButton"));
         Frames.Run(60);
-        PopupPanelManager.Current.ShowCheatBox();
-        Frames.Run(30);
-        Assert.True(InputFeed.Type("_inputField", "T_EntranceFixGate"));
-        Assert.True(InputFeed.Click("Finish Task"));
-        Assert.True(InputFeed.Click("CheatPanel/closeButton"));
-        Frames.Run(60);
+        MapPlayer.Cheat("T_EntranceFixGate", "Finish Task");
         Open();
 
         // the house's map is left while its walkers are free: its last frame must not move them on

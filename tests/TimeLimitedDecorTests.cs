@@ -2,9 +2,10 @@ using EngineHost;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The time-limited decor past its opening (house "house1"): the brief's button into the house's own map (MapType.house1)
-/// with its HUD and the inspiration in place of the stars, the HUD's play button to the main level with pieces that carry
-/// inspiration, swaps that take them, won, and back in the house with the inspiration the level collected added.</summary>
+/// <summary>The time-limited decor (house "house1"): its opening letter, whose button takes the house's key and shows
+/// its brief, its entry; the brief's button into the house's own map (MapType.house1) with its HUD and the inspiration
+/// in place of the stars, the HUD's play button to the main level with pieces that carry inspiration, swaps that take
+/// them, won, and back in the house with the inspiration the level collected added.</summary>
 [Collection("Engine")]
 public class TimeLimitedDecorTests : LaunchedGame
 {
@@ -15,6 +16,24 @@ public class TimeLimitedDecorTests : LaunchedGame
     {
         base.Dispose();
         _server.Dispose();
+    }
+
+    [Fact]
+    public void TheLettersButtonTakesTheHousesKeyAndShowsItsBrief()
+    {
+        Frames.Run(300);
+        var controller = ActivityManager.Instance.GetController<TimeLimitedDecorActivityController>(ActivityType.TimeLimitedDecor);
+        TimeLimitedDecorHouseInfo house = controller.GetDefaultHouseInfo();
+        Assert.Equal("house1", house.config.houseId);
+        Assert.NotNull(Object.FindObjectOfType<TimeLimitedDecorActivityOpenMailUI>());
+        Assert.False(house.gotHouseKey);
+
+        Assert.True(InputFeed.Click("getKeyBtn"));
+        Frames.Run(120);
+        Assert.True(house.gotHouseKey);
+        Assert.Null(Object.FindObjectOfType<TimeLimitedDecorActivityOpenMailUI>());
+        Assert.NotNull(Object.FindObjectOfType<TimeLimitedDecorActivityHouseBriefUI>());
+        Assert.NotNull(Object.FindObjectOfType<TimeLimitedDecorActivityEntry>());
     }
 
     [Fact]

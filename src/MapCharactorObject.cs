@@ -102,6 +102,12 @@ public class MapCharactorObject : MapObject
     /// </summary>
     private int _currentSkinIndex = 0;
 
+    /// <summary>A character wears the skin that CharactorSkinConfig gives it for the player's tasks and map.</summary>
+    protected override int PlayersSkin(MapObjectItem item, UserModel user)
+    {
+        return CharactorSkinConfig.Instance.GetCurrentSkinIndex(id, user);
+    }
+
     public override void SetSkin(int index)
     {
         base.SetSkin(index);

@@ -78,7 +78,7 @@ public class MapObject : MonoBehaviour
         _skinIndex = index;
     }
 
-    /// <summary>Shows the skin that the map's player has for this object (a character's: CharactorSkinConfig).</summary>
+    /// <summary>Shows the skin that the map's player has for this object.</summary>
     public virtual void RecoverSkin()
     {
         MapObjectItem item = MapObjectItem;
@@ -87,8 +87,13 @@ public class MapObject : MonoBehaviour
             SetSkin(0);
             return;
         }
-        // a character wears the skin that CharactorSkinConfig gives it for the player's tasks and map
-        SetSkin(this is MapCharactorObject ? CharactorSkinConfig.Instance.GetCurrentSkinIndex(id, MapManager.Current.User) : item.Skin(MapManager.Current.User));
+        SetSkin(PlayersSkin(item, MapManager.Current.User));
+    }
+
+    /// <summary>The skin that user has for this object.</summary>
+    protected virtual int PlayersSkin(MapObjectItem item, UserModel user)
+    {
+        return item.Skin(user);
     }
 
     /// <summary>Plays a code-made or skeleton animation (MapSkinAnim) on the object's look.</summary>

@@ -16,9 +16,10 @@ public class ActivityUserDataModel : IDataModel {
 
     // 存储活动的数据
     public MTJSONObject SerializeToJson(UserDataSerializeType type) {
-        // Only server saves write anything. Each controller's model is stored under its config Id,
-        // and controllers that are missing are skipped.
-        if (type == UserDataSerializeType.SerializeToServer) {
+        // Both this device's save and the server's copy hold it: ActivityManager reads it back at the
+        // next start. Each controller's model is stored under its config Id, and controllers that
+        // are missing are skipped.
+        if (type == UserDataSerializeType.SerializeToServer || type == UserDataSerializeType.Local) {
             foreach (var actStruct in QuabeRex.Singleton<ActivityManager>.Instance.AllActivityStructs) {
                 if (actStruct == null || actStruct.actController == null) {
                     continue;
@@ -31,12 +32,11 @@ public class ActivityUserDataModel : IDataModel {
             return Data;
         }
 
-        // Every other save type writes an empty dictionary.
         return MTJSONObject.CreateDict();
     }
 
     public void DeserializeFromJson(MTJSONObject jsonData, UserDataDeserializeType type) {
-        if (type == UserDataDeserializeType.DeserializeFromServer) {
+        if (type == UserDataDeserializeType.DeserializeFromServer || type == UserDataDeserializeType.Local) {
             Data = jsonData;
         }
     }

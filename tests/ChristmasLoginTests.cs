@@ -26,6 +26,19 @@ public class ChristmasLoginTests : LaunchedGame
         Assert.Equal(1, controller.GetAwardDay());
 
         // the how-to's button opens the start box of the map's level; won, the calendar opens with day 1 stamped
+        WinALevelFromTheHowTo();
+        ChristmasLoginActivityMainUI calendar = UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityMainUI>();
+        Assert.NotNull(calendar);
+        Assert.Equal(1, model.alreadyGetCount);
+        Assert.True(calendar.loginItems[0].arrivedObj.activeSelf);
+        Assert.True(calendar.loginItems[1].notArriveObj.activeSelf);
+        // nothing more to stamp today
+        Assert.False(controller.IsCanGetAward());
+    }
+
+    /// <summary>The how-to's button, the start box's play, a level won, its reward box tapped: on the map the calendar opens.</summary>
+    private static void WinALevelFromTheHowTo()
+    {
         Assert.True(InputFeed.Click("letsGoBtn"));
         Frames.Run(120);
         UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
@@ -34,13 +47,28 @@ public class ChristmasLoginTests : LaunchedGame
         for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
         UnityEngine.Object.FindObjectOfType<UILevelReward>().OnClick();
         for (int i = 0; i < 1800 && UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityMainUI>() == null; i++) Frames.Run(1);
-        ChristmasLoginActivityMainUI calendar = UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityMainUI>();
-        Assert.NotNull(calendar);
+    }
+
+    [Fact]
+    public void TheDaysStampTakenIsKeptInTheSaveForTheNextStart()
+    {
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>() == null; i++) Frames.Run(1);
+        WinALevelFromTheHowTo();
+        // the day's reward tapped: the calendar closes on the day's cutscene
+        Frames.Run(300);
+        Assert.True(InputFeed.Click("ChristmasLoginCalendar/reward"));
+        Frames.Run(300);
+        Player.Quit();
+
+        // a new start reads the stamp back from user.db: no opening again, day 1 stamped and its cutscene played
+        World.Launch();
+        ChristmasLoginActivityUserModel model = null;
+        World.RunUntil(() => (model = ActivityManager.Instance.GetUserModel<ChristmasLoginActivityUserModel>(ActivityType.ChristmasLogin)) != null && model.startTime > 0);
+        Frames.Run(300);
         Assert.Equal(1, model.alreadyGetCount);
-        Assert.True(calendar.loginItems[0].arrivedObj.activeSelf);
-        Assert.True(calendar.loginItems[1].notArriveObj.activeSelf);
-        // nothing more to stamp today
-        Assert.False(controller.IsCanGetAward());
+        Assert.True(model.cutsceneFinishStateList[0]);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>());
+        Assert.False(ActivityManager.Instance.GetController<ChristmasLoginActivityController>(ActivityType.ChristmasLogin).IsCanGetAward());
     }
 }
 

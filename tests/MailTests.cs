@@ -77,7 +77,10 @@ public class MailTests : LaunchedGame
         Assert.True(InputFeed.Click("添加版本更新邮件"));
         Assert.True(InputFeed.Click("closeButton"));
         Frames.Run(120);
-        Assert.True(InputFeed.Click("HalloweenIntroPopup/closeBtn"));
+        // the schedule's openings come one a start (each kept as seen): this start's is the time-limited decor's letter
+        Assert.True(InputFeed.Click("TimeLimitedStartLetter/getKeyBtn"));
+        Frames.Run(120);
+        Assert.True(InputFeed.Click("TimeLimitedRoomIntro/closeBtn"));
         Frames.Run(120);
         MailLetterPaper letter = Object.FindObjectOfType<MailLetterPaper>();
         Assert.Equal("Thank you for updating the game! Here are 30 coins to welcome the new version.", letter.Text_Content.text);

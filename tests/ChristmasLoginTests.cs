@@ -70,6 +70,23 @@ public class ChristmasLoginTests : LaunchedGame
         Assert.Null(UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>());
         Assert.False(ActivityManager.Instance.GetController<ChristmasLoginActivityController>(ActivityType.ChristmasLogin).IsCanGetAward());
     }
+
+    [Fact]
+    public void ALevelOutOfMovesDuringTheEventOffersFiveMoreInTheChristmasBoxAndClosedIsLost()
+    {
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>() == null; i++) Frames.Run(1);
+        Assert.True(InputFeed.Click("closeBtn"));
+        Frames.Run(60);
+        LevelController level = MapLevel.Play();
+        for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false);
+        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        Assert.Equal("ChristmasLoginAdd5", UnityEngine.Object.FindObjectOfType<AddFiveStep>().name);
+
+        Assert.True(InputFeed.Click("ChristmasLoginAdd5/closeButton"));
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelStart>());
+        Assert.Equal(0, ActivityManager.Instance.GetUserModel<ChristmasLoginActivityUserModel>(ActivityType.ChristmasLogin).alreadyGetCount);
+    }
 }
 
 /// <summary>The Christmas login's end: a schedule that closes a minute after the launch; once it has passed, the closing

@@ -72,6 +72,25 @@ public class ChristmasLoginTests : LaunchedGame
     }
 
     [Fact]
+    public void ItsEntryOnTheMapShowsTheTimeLeftAndItsTapOpensTheCalendar()
+    {
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>() == null; i++) Frames.Run(1);
+        Assert.True(InputFeed.Click("closeBtn"));
+        Frames.Run(200);
+        ChristmasLoginActivityEntry entry = UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityEntry>();
+        Assert.NotNull(entry);
+        Assert.Equal("13d 23h", entry.timeLabel.text);
+
+        Assert.True(InputFeed.Click(entry.name));
+        Frames.Run(60);
+        // opened by hand: its buttons are on and today's day is marked
+        ChristmasLoginActivityMainUI calendar = UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityMainUI>();
+        Assert.NotNull(calendar);
+        Assert.True(calendar.normalPlayBtn.enabled);
+        Assert.True(calendar.loginItems[0].redBorderObj.activeSelf);
+    }
+
+    [Fact]
     public void ALevelOutOfMovesDuringTheEventOffersFiveMoreInTheChristmasBoxAndClosedIsLost()
     {
         for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>() == null; i++) Frames.Run(1);
@@ -112,6 +131,7 @@ public class ChristmasLoginEndTests : LaunchedGame
         for (int i = 0; i < 40000 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++) Frames.Run(1);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<CollectAwardsView>());
         Assert.True(model.isCloseCutsceneFinished);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityEntry>());
 
         Assert.True(InputFeed.Click("CollectAwardsView/mainContent"));
         Frames.Run(600);

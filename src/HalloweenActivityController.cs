@@ -161,6 +161,7 @@ public class HalloweenActivityController : ActivityController
             {
                 UIManager.Instance.AddToHolder(UIHolderType.HUD, AssetUtility.InstantiatePrefab(MAP_UI_PREFAB).transform);
             }
+            ShowEnergyPropertyView();
             if (_lastLevelRes == 1)
             {
                 // After a win the map is built one step behind, so that OnLevelWin in
@@ -751,7 +752,19 @@ public class HalloweenActivityController : ActivityController
     private void GotoHalloweenMap()
     {
         HopEnvController.Current.ChangeMap(MapType.Halloween.ToString(), null, HopEnvStatus.HalloweenMap, HopEnvController.Current.Status);
+        ShowEnergyPropertyView();
+        _lastLevelRes = -1;
+    }
 
+    /// <summary>
+    /// Also made again when the Halloween map scene is loaded anew (after a level): the view went with the old scene's UserInfo.
+    /// </summary>
+    private void ShowEnergyPropertyView()
+    {
+        if (_energyPropView != null)
+        {
+            return;
+        }
         _energyPropView = GameObject.Instantiate(AssetBundleManager.Instance.LoadAsset<GameObject>(ENERGY_PROP_VIEW_PREFAB)).GetComponent<HalloweenActivityEnergyPropertyView>();
         if (_energyPropView != null)
         {
@@ -764,7 +777,6 @@ public class HalloweenActivityController : ActivityController
 
             UserInfo.Current.SetCurrEnergyPropertyView(_energyPropView);
         }
-        _lastLevelRes = -1;
     }
 
     private void OnPrepareLeaveHalloweenMap()

@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>The Halloween event as its server's schedule runs it: its opening box's OK to its own map (MapType.Halloween),
 /// the map's play button to a level of its first stage, won, back on its map a stage further, and the stage's award once its
-/// two levels are won.</summary>
+/// two levels are won; its levels lost, its attempts spent and bought back.</summary>
 [Collection("Engine")]
 public class HalloweenEventTests : LaunchedGame
 {
@@ -45,6 +45,91 @@ public class HalloweenEventTests : LaunchedGame
         int saved = GameManager.Instance.User.Cash;
         World.Launch();
         Assert.Equal(saved, GameManager.Instance.User.Cash);
+    }
+
+    // A level lost on its map: its moves out, its +5 box (Halloween_Add5) refused, the attempts-lost warning
+    // (Halloween_AttemptsLostPopup), kept playing (the +5 box again) or given up (the retry box, one attempt gone); the last
+    // attempt lost goes straight back to the map, where the play button opens the candies box (Halloween_BuyCandies) and its
+    // refill is paid in coins.
+    [Fact]
+    public void ItsAttemptsSpentByLostLevelsAreBoughtBackWithCoins()
+    {
+        Frames.Run(300);
+        var model = ActivityManager.Instance.GetController<HalloweenActivityController>(ActivityType.Halloween_Event_A).GetUserModel<HalloweenActivityUserModel>();
+        Assert.True(InputFeed.Click("HalloweenIntroPopup/okBtn"));
+        WaitForItsMap();
+        LevelController level = LevelEndTests.PlayFrom("levelBtn");
+        Assert.Equal(2, model.energyLeft);
+
+        RunOutOfMoves(level);
+        Assert.True(InputFeed.Click("Halloween_Add5/closeButton"));
+        Frames.Run(60);
+        Assert.NotNull(Object.FindObjectOfType<HalloweenPromptQuitLevel>());
+        Assert.True(InputFeed.Click("keepButton"));
+        Frames.Run(120);
+        Assert.NotNull(Object.FindObjectOfType<AddFiveStep>());
+        GiveUp();
+        Assert.NotNull(Object.FindObjectOfType<LevelStartHalloween>());
+        Assert.Equal(2, model.energyLeft);
+
+        // the retry spends the second attempt, its loss the third: the stage's wins are gone, and so is the retry box
+        level = Retry(level);
+        Assert.Equal(1, model.energyLeft);
+        RunOutOfMoves(level);
+        Assert.True(InputFeed.Click("Halloween_Add5/closeButton"));
+        GiveUp();
+        level = Retry(level);
+        Assert.Equal(0, model.energyLeft);
+        RunOutOfMoves(level);
+        Assert.True(InputFeed.Click("Halloween_Add5/closeButton"));
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("quitButton"));
+        for (int i = 0; i < 1200 && !(Scenes.ActiveName == "MapScene" && HalloweenActivityMapUI.Instance != null && !LoadingTips.Instance.isLoading); i++) Frames.Run(1);
+        Frames.Run(600);
+        Assert.Equal(0, model.energyLeft);
+        // the map loaded anew after the level shows the attempts again in place of the lives
+        Assert.IsType<HalloweenActivityEnergyPropertyView>(UserInfo.Current.energyPropertyView);
+
+        // no attempt left: the play button opens the candies box; its refill costs energyPrice coins
+        Assert.True(InputFeed.Click("levelBtn"));
+        Frames.Run(60);
+        Assert.NotNull(HalloweenActivityBuyEnergyUI.instance);
+        Assert.Null(Object.FindObjectOfType<LevelStartHalloween>());
+        int cash = GameManager.Instance.User.Cash;
+        Assert.True(InputFeed.Click("Halloween_BuyCandies/outOfEnergy/buyButton"));
+        Frames.Run(120);
+        Assert.Equal(3, model.energyLeft);
+        Assert.Equal(cash - HalloweenActivityConfig.Current.energyPrice, GameManager.Instance.User.Cash);
+        Assert.Null(HalloweenActivityBuyEnergyUI.instance);
+    }
+
+    // the level's moves spent on swaps that match none of its red target, until its +5 box shows
+    private static void RunOutOfMoves(LevelController level)
+    {
+        while (level.level.moves > 0 && Object.FindObjectOfType<AddFiveStep>() == null) LevelEndTests.Swap(level, false, true);
+        for (int i = 0; i < 300 && Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        Assert.NotNull(Object.FindObjectOfType<AddFiveStep>());
+    }
+
+    // the retry box's play: the level anew, its board from the engine's random numbers at their start seed (as PlayFrom)
+    private static LevelController Retry(LevelController lost)
+    {
+        Random.InitState(0);
+        Assert.True(InputFeed.Click("buttonRetry"));
+        for (int i = 0; i < 600 && LevelController.Current == lost; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        return level;
+    }
+
+    // the +5 box refused again, the warning's quit: the level is lost (the retry box)
+    private static void GiveUp()
+    {
+        Object.FindObjectOfType<AddFiveStep>().OnClose();
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("quitButton"));
+        for (int i = 0; i < 900 && Object.FindObjectOfType<LevelStartHalloween>() == null; i++) Frames.Run(1);
+        Frames.Run(60);
     }
 
     private static void WaitForItsMap()

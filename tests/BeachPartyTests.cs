@@ -30,10 +30,7 @@ public class BeachPartyTests : LaunchedGame
     [Fact]
     public void ItsLevelsWonInARowPayTheFirstStagesAward()
     {
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BeachActivityIntroUI>() == null; i++) Frames.Run(1);
-        var model = ActivityManager.Instance.GetController(ActivityType.BranchLevelEvent).GetUserModel() as BeachActivityUserModel;
-        Assert.True(InputFeed.Click("BeachParty_ExplainPopup/okBtn"));
-        Frames.Run(60);
+        BeachActivityUserModel model = OpenItsMainBox();
         int cash = GameManager.Instance.User.Cash;
         for (int win = 1; win <= 3; win++)
         {
@@ -58,6 +55,15 @@ public class BeachPartyTests : LaunchedGame
         // the award is in the save: a new start has it
         World.Launch();
         Assert.Equal(cash + 50, GameManager.Instance.User.Cash);
+    }
+
+    /// <summary>The intro box at the launch, its OK to the main box; the event's saved state.</summary>
+    internal static BeachActivityUserModel OpenItsMainBox()
+    {
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BeachActivityIntroUI>() == null; i++) Frames.Run(1);
+        Assert.True(InputFeed.Click("BeachParty_ExplainPopup/okBtn"));
+        Frames.Run(60);
+        return ActivityManager.Instance.GetController(ActivityType.BranchLevelEvent).GetUserModel() as BeachActivityUserModel;
     }
 }
 
@@ -84,5 +90,46 @@ public class BeachPartyEndTests : LaunchedGame
         Assert.Equal(ActivityPeriod.Closed, ActivityManager.Instance.GetPeriod(ActivityType.BranchLevelEvent));
         Frames.Run(300);
         Assert.Null(UnityEngine.Object.FindObjectOfType<BeachActivityEntry>());
+    }
+}
+
+/// <summary>A beach level lost (its three moves on swaps that match no red, its target) and its five more moves refused:
+/// the beach's warning BeachParty_ShovelReduce; kept playing, the Add5 box is back; refused again and quit, the level is
+/// lost (its retry box) and the shovel it took is spent: 2 left on the map, the wins in a row kept.</summary>
+[Collection("Engine")]
+public class BeachPartyShovelReduceTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("BranchLevelEvent", 1004, 10080).Replace("\"duration\"", "\"levelGroup\": 1, \"duration\""));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void ALostLevelGivenUpSpendsItsShovel()
+    {
+        BeachActivityUserModel model = BeachPartyTests.OpenItsMainBox();
+        LevelController level = LevelEndTests.PlayFrom("Beachparty_MainPanel/playBtn");
+        Assert.Equal(120101, GameManager.Instance.CurrLevelStatus.Level);
+        for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false);
+        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
+        Frames.Run(60);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<BeachActivityQuitLevel>());
+        Assert.Equal("Quit now and the shovel this level took is lost!", UnityEngine.GameObject.Find("BeachParty_ShovelReduce/text").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(InputFeed.Click("keepButton"));
+        Frames.Run(60);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<AddFiveStep>());
+        UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("quitButton"));
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<LevelStartBase>() == null; i++) Frames.Run(1);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<BeachActivityQuitLevel>());
+        UnityEngine.Object.FindObjectOfType<LevelStartBase>().OnClose();
+        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        Assert.Equal(2, model.energyLeft);
+        Assert.Equal(0, model.winCount);
     }
 }

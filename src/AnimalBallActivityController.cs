@@ -248,7 +248,8 @@ public class AnimalBallActivityController : ActivityController
     }
 
     /// <summary>
-    /// Grants the award of the final rank once, after time is up (from the result box).
+    /// Grants the award of the final rank once, after time is up (from the result box), and shows
+    /// it in the collect view, which pays it.
     /// </summary>
     public void SendAwardsAndOpenGiftView()
     {
@@ -256,10 +257,13 @@ public class AnimalBallActivityController : ActivityController
         {
             return;
         }
-        foreach (SystemAwardItem item in AnimalBallActivityConfig.Instance.GetLastAwardByRank(_userModel.curRank))
+        System.Collections.Generic.List<SystemAwardItem> items = AnimalBallActivityConfig.Instance.GetLastAwardByRank(_userModel.curRank);
+        foreach (SystemAwardItem item in items)
         {
-            GameManager.Instance.User.GetAward(item, TrackGotSource.AnimalBallActivity);
+            item.trackSource = TrackGotSource.AnimalBallActivity;
         }
+        PopupPanelManager.Current.ShowCollectAwardsView(new CollectAwardsView.CollectAwardsViewData(items,
+            RewardBoxSourceType.AnimalBallActivity, null, string.Empty, true, "Animalball_Reward_Title"));
         _userModel.hasGotOverAwards = true;
     }
 

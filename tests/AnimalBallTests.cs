@@ -71,3 +71,47 @@ public class AnimalBallTests : LaunchedGame
         Assert.Equal(cash, GameManager.Instance.User.Cash);
     }
 }
+
+/// <summary>An animal ball of one minute: when its time is up on the map, its rank box opens on its end and the award of
+/// the rank reached is paid into the save in its collect view; the event and its entry then go.</summary>
+[Collection("Engine")]
+public class AnimalBallEndTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("AnimalballEvent", 1015, 1));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void AtTheEndTheRankReachedIsPaidItsAward()
+    {
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<AnimalBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        var controller = ActivityManager.Instance.GetController<AnimalBallActivityController>(ActivityType.AnimalballEvent);
+        var model = controller.GetUserModel<AnimalBallActivityUserModel>();
+        int cash = GameManager.Instance.User.Cash;
+        bool overShown = false;
+        for (int i = 0; i < 6000 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++)
+        {
+            AnimalBallActivityMainUI box = UnityEngine.Object.FindObjectOfType<AnimalBallActivityMainUI>();
+            overShown |= box != null && box.overText.activeSelf;
+            Frames.Run(1);
+        }
+        Assert.True(overShown);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<CollectAwardsView>());
+        Assert.True(model.hasGotOverAwards);
+        int award = 0;
+        foreach (SystemAwardItem item in AnimalBallActivityConfig.Instance.GetLastAwardByRank(model.curRank)) award += (int)item.num;
+        Assert.True(award > 0);
+        Assert.Equal(cash + award, GameManager.Instance.User.Cash);
+        Assert.True(InputFeed.Click("CollectAwardsView/mainContent"));
+        Frames.Run(600);
+        Assert.Equal(ActivityPeriod.Closed, controller.GetPeriod());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<AnimalBallActivityEntry>());
+        Player.Quit();
+        World.Launch();
+        Assert.Equal(cash + award, GameManager.Instance.User.Cash);
+    }
+}

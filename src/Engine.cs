@@ -1599,22 +1599,66 @@ public class Engine : Singleton<Engine>
         AddCommond(new UseGuitarStartPropCmd(cells, awards));
     }
 
+    /// <summary>
+    /// At a swap of a level that the snowball fight scores: the swaps left before its snowman throws (the
+    /// config's operateCount, at least one) count down; at the last one it throws the level's snowballs.
+    /// </summary>
     public void PlaySnowBallCountDown()
     {
         if (!round.isSnowBallTriggered)
         {
             round.isSnowBallTriggered = true;
-            _commander.AddCommand(new SnowBallActivityCountDownCmd(1));
+            SnowBallActivityController snowBall = ActivityManager.Instance.GetController<SnowBallActivityController>(ActivityType.SnowballEvent);
+            if (snowBall == null || !CanGetLevelActivityAward(ActivityType.SnowballEvent) || snowBall.GetSnowCount(true) <= 0)
+            {
+                return;
+            }
+            int left = SwapsLeftBeforeThrow(snowBall.GetOperateCount());
+            if (left > 0)
+            {
+                _commander.AddCommand(new SnowBallActivityCountDownCmd(left));
+            }
+            else if (left == 0)
+            {
+                AddCommond(new SnowManCmd(snowBall.GetSnowCount(true), snowBall.GetPerSnowScore()));
+            }
         }
     }
 
+    /// <summary>The animal ball's thrower, as the snowball's snowman.</summary>
     public void PlayAnimalBallCountDown()
     {
         if (!round.isAnimalBallTriggered)
         {
             round.isAnimalBallTriggered = true;
-            _commander.AddCommand(new AnimalBallActivityCountDownCmd(1));
+            AnimalBallActivityController animalBall = ActivityManager.Instance.GetController<AnimalBallActivityController>(ActivityType.AnimalballEvent);
+            if (animalBall == null || !CanGetLevelActivityAward(ActivityType.AnimalballEvent) || animalBall.GetBallCount(true) <= 0)
+            {
+                return;
+            }
+            int left = SwapsLeftBeforeThrow(AnimalBallActivityConfig.Instance.GetOperateCount());
+            if (left > 0)
+            {
+                _commander.AddCommand(new AnimalBallActivityCountDownCmd(left));
+            }
+            else if (left == 0)
+            {
+                AddCommond(new AnimalManCmd(animalBall.GetBallCount(true), AnimalBallActivityConfig.Instance.GetPerBallScore()));
+            }
         }
+    }
+
+    bool CanGetLevelActivityAward(ActivityType type)
+    {
+        LevelActivityController levelActivity = LevelController.Current == null || LevelController.Current.activityManager == null
+            ? null : LevelController.Current.activityManager.GetLevelActivityController(type);
+        return levelActivity != null && levelActivity.CanGetAward();
+    }
+
+    /// <summary>Swaps still to make after this one (the level log counts the swaps made before it).</summary>
+    int SwapsLeftBeforeThrow(int operateCount)
+    {
+        return Math.Max(1, operateCount) - (LevelController.Current.levelLog.SwapCount + 1);
     }
 
     public void OnCleanCollectionModel(CollectionModel collection)

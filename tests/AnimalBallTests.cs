@@ -70,6 +70,40 @@ public class AnimalBallTests : LaunchedGame
         World.Launch();
         Assert.Equal(cash, GameManager.Instance.User.Cash);
     }
+
+    [Fact]
+    public void ItsPetCountsTheSwapsDownThenThrowsTheLevelsBall()
+    {
+        var controller = OnTheMap();
+        LevelController level = MapLevel.Play();
+        Assert.Equal(1, controller.GetBallCount(true));
+        // the config's two swaps: the first counts down, the second throws the level's one ball at a cell
+        Assert.Contains("AnimalBallCountDown", BallLevel.SwapSeeing(level));
+        int bombs = level.levelLog.bombExplode;
+        var seen = BallLevel.SwapSeeing(level);
+        Assert.Contains("ManThrowAnimalBall", seen);
+        Assert.Contains("AnimalBallHint", seen);
+        Assert.Contains("LevelAnimalFlyBall", seen);
+        Assert.Contains("LevelAnimalBallBombEffect", seen);
+        Assert.Contains("AnimalBallText +" + AnimalBallActivityConfig.Instance.GetPerBallScore(), seen);
+        Assert.True(level.levelLog.bombExplode > bombs);
+    }
+
+    [Fact]
+    public void ALevelQuitLosesItsBallSoTheNextThrowsNone()
+    {
+        var controller = OnTheMap();
+        BallLevel.QuitLosesTheBall(() => controller.GetBallCount(true), "AnimalBallCountDown", "ManThrowAnimalBall");
+    }
+
+    /// <summary>The how-to that the launch opens closed.</summary>
+    AnimalBallActivityController OnTheMap()
+    {
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<AnimalBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        Assert.True(InputFeed.Click("AnimalBallNotice/closeBtn"));
+        Frames.Run(60);
+        return ActivityManager.Instance.GetController<AnimalBallActivityController>(ActivityType.AnimalballEvent);
+    }
 }
 
 /// <summary>An animal ball of one minute: when its time is up on the map, its rank box opens on its end and the award of

@@ -53,6 +53,87 @@ public class SnowballTests : LaunchedGame
         World.Launch();
         Assert.Equal(cash + 20, GameManager.Instance.User.Cash);
     }
+
+    [Fact]
+    public void ItsSnowmanCountsTheSwapsDownThenThrowsTheLevelsBall()
+    {
+        var controller = OnTheMap();
+        LevelController level = MapLevel.Play();
+        Assert.Equal(1, controller.GetSnowCount(true));
+        // the config's two swaps: the first counts down, the second throws the level's one ball at a cell
+        Assert.Contains("SnowBallCountDown", BallLevel.SwapSeeing(level));
+        int bombs = level.levelLog.bombExplode;
+        var seen = BallLevel.SwapSeeing(level);
+        Assert.Contains("ManThrowSnowBall", seen);
+        Assert.Contains("SnowBallHint", seen);
+        Assert.Contains("LevelSnowBallBombEffect", seen);
+        Assert.Contains("SnowBallText +" + controller.GetPerSnowScore(), seen);
+        Assert.True(level.levelLog.bombExplode > bombs);
+    }
+
+    [Fact]
+    public void ALevelQuitLosesItsBallSoTheNextThrowsNone()
+    {
+        var controller = OnTheMap();
+        BallLevel.QuitLosesTheBall(() => controller.GetSnowCount(true), "SnowBallCountDown", "ManThrowSnowBall");
+    }
+
+    /// <summary>The how-to that the launch opens closed.</summary>
+    SnowBallActivityController OnTheMap()
+    {
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        Assert.True(InputFeed.Click("SnowBallNotice/closeBtn"));
+        Frames.Run(60);
+        return ActivityManager.Instance.GetController<SnowBallActivityController>(ActivityType.SnowballEvent);
+    }
+}
+
+/// <summary>The balls that a ball event's thrower throws in a level.</summary>
+internal static class BallLevel
+{
+    /// <summary>A swap that matches no red (level 1's target) and the frames until the board is still again: the objects
+    /// that showed meanwhile, by their prefab's name ("(Clone)" dropped), a points text's with its text.</summary>
+    internal static System.Collections.Generic.HashSet<string> SwapSeeing(LevelController level)
+    {
+        var seen = new System.Collections.Generic.HashSet<string>();
+        for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
+        SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange)
+            .Find(pair => !LevelEndTests.IsRed(pair.activeMatchInfo) && !LevelEndTests.IsRed(pair.passiveMatchInfo)
+                && pair.activeCell.element.type != ElementType.Bomb && pair.passiveCell.element.type != ElementType.Bomb);
+        UnityEngine.Vector3 from = MapLevel.ScreenPointOf(level, pick.activeCell), to = MapLevel.ScreenPointOf(level, pick.passiveCell);
+        InputFeed.Drag(from.x, from.y, to.x, to.y);
+        for (int i = 0; i < 600 && (i < 30 || !level.IsOperatable()); i++)
+        {
+            foreach (UnityEngine.Transform t in UnityEngine.Object.FindObjectsOfType<UnityEngine.Transform>())
+            {
+                string name = t.name.Replace("(Clone)", "");
+                UnityEngine.UI.Text text = name.EndsWith("BallText") ? t.GetComponentInChildren<UnityEngine.UI.Text>() : null;
+                seen.Add(text == null ? name : name + " " + text.text);
+            }
+            Frames.Run(1);
+        }
+        return seen;
+    }
+
+    /// <summary>A level started with the ball, counted down at its first swap and given up through its quit box, and played
+    /// again from the retry box: the ball lost, its two swaps neither count down nor throw.</summary>
+    internal static void QuitLosesTheBall(System.Func<int> balls, string countDown, string thrower)
+    {
+        LevelController level = MapLevel.Play();
+        Assert.Contains(countDown, SwapSeeing(level));
+        SettingsBar.Current.OnQuitClick();
+        Frames.Run(60);
+        UnityEngine.Object.FindObjectOfType<LevelQuit>().OnQuitClick();
+        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        Frames.Run(120);
+        UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
+        for (int i = 0; i < 900 && !(LevelController.Current != null && LevelController.Current != level && LevelController.Current.IsOperatable()); i++) Frames.Run(1);
+        Assert.Equal(0, balls());
+        var seen = SwapSeeing(LevelController.Current);
+        seen.UnionWith(SwapSeeing(LevelController.Current));
+        Assert.DoesNotContain(countDown, seen);
+        Assert.DoesNotContain(thrower, seen);
+    }
 }
 
 /// <summary>A snowball fight of one minute: when its time is up on the map, its rank box opens on its end and the chest of

@@ -40,6 +40,22 @@ public class PiggyBankTests : LaunchedGame
     }
 
     [Fact]
+    public void ItsInfoButtonExplainsTheFirstTargetAndClosesBackToTheSale()
+    {
+        Assert.True(InputFeed.Click("PiggyBank_Buypoup/infoBtn"));
+        Frames.Run(10);
+        // its close waits for the pig's strike
+        Assert.False(InputFeed.Click("PiggyBank_Explainpoup/closeBtn"));
+        Frames.Run(120);
+        Assert.Equal(LangConfig.Current.GetLangByKey("PiggyBank_explain", SaveMoneyConfig.Instance.staticItem.firstTargetCount.ToString()),
+            GameObject.Find("PiggyBank_Explainpoup/titleText").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(InputFeed.Click("PiggyBank_Explainpoup/closeBtn"));
+        Frames.Run(120);
+        Assert.Null(Object.FindObjectOfType<SaveMoneyActivityInfoUI>());
+        Assert.NotNull(Object.FindObjectOfType<SaveMoneyActivityMainUI>());
+    }
+
+    [Fact]
     public void PastItsFirstTargetItsBreakBuyGoesToTheStoreAndEndsUnpaid()
     {
         var model = (SaveMoneyActivityUserModel)PromotionSaveMoney.Instance.userModel;

@@ -1153,6 +1153,13 @@ public class Engine : Singleton<Engine>
                 break;
             case BombType.Color:
                 _commander.AddCommand(other != null ? new ElimColorCmd(bomb, other) : new ElimColorCmd(bomb));
+                if (other != null)
+                {
+                    // swapped, the colour bomb leaves its cell (the command ends its view, then the cell takes
+                    // pieces again); tapped, the command's own effect holds the cell until it goes
+                    cell.RemoveElement();
+                    cell.ForbidToReceive();
+                }
                 break;
             case BombType.Cross:
                 _commander.AddCommand(new ElimSquareStripedCmd(cell.row, cell.col));

@@ -45,4 +45,24 @@ public class BoardTests : LaunchedGame
         Assert.True(level.level.targets[0].numElim >= 3);
         Assert.True(Engine.Instance.isStable);
     }
+
+    [Fact]
+    public void TwoColourBombsSwappedLeaveEveryCellAPieceWithItsView()
+    {
+        // the level's two colour bombs (0 here) on (2,1) and (2,2)
+        int[][] colors = { Colors[0], Colors[1], new[] { 2, 0, 0, 3, 1 }, Colors[3], Colors[4] };
+        LevelController level = TestLevel.Play(TestLevel.Json(colors, "[0,0,1,1,1,1]").Replace("{\"type\":1,\"color\":0}", "{\"type\":2,\"subType\":4}"));
+        for (int i = 0; i < 300 && !(Engine.Instance.isStable && Engine.Instance.isRoundEnded); i++) Frames.Run(1);
+        GridModel grid = level.level.currentGrid;
+
+        level.swapActiveCell = grid.GetCellAt(2, 1);
+        level.swapPassiveCell = grid.GetCellAt(2, 2);
+        level.DoSwap();
+        Frames.Run(600);
+
+        Assert.True(Engine.Instance.isStable && Engine.Instance.isRoundEnded);
+        for (int r = 0; r < 5; r++)
+            for (int c = 0; c < 5; c++)
+                Assert.NotNull(level.currGridView.GetElement(grid.GetCellAt(r, c).element));
+    }
 }

@@ -9,8 +9,13 @@ using Xunit;
 [Collection("Engine")]
 public class TimeLimitedDecorTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("TimeLimitedDecor", 1013, 10080)
-        .Replace("\"duration\"", "\"unlockHouseIds\": \"house1\", \"duration\""));
+    private readonly ServerStandIn _server = new ServerStandIn(Schedule(10080));
+
+    // the server's schedule: the time-limited decor alone, from a minute ago for the minutes given, its house "house1"
+    internal static string Schedule(int minutes)
+    {
+        return ServerStandIn.RunningAlone("TimeLimitedDecor", 1013, minutes).Replace("\"duration\"", "\"unlockHouseIds\": \"house1\", \"duration\"");
+    }
 
     public override void Dispose()
     {
@@ -110,7 +115,7 @@ public class TimeLimitedDecorTests : LaunchedGame
     }
 
     // the opening letter's key taken, the house's brief's go
-    private static void EnterTheHouse()
+    internal static void EnterTheHouse()
     {
         Frames.Run(300);
         Assert.True(InputFeed.Click("getKeyBtn"));
@@ -119,9 +124,51 @@ public class TimeLimitedDecorTests : LaunchedGame
         WaitForTheHouse();
     }
 
-    private static void WaitForTheHouse()
+    internal static void WaitForTheHouse()
     {
         for (int i = 0; i < 1200 && !(TimeLimitedDecoActivityMapUI.Instance != null && GameManager.Instance.isMapScene() && !LoadingTips.Instance.isLoading); i++) Frames.Run(1);
         Frames.Run(300);
+    }
+}
+
+/// <summary>The time-limited decor house's progress (house "house1", its one object tld_1_1): the object bought with
+/// inspiration (the cheat panel's Add Inspiration 200) moves the house's progress to its TLDActivityFeedBack row, whose
+/// text the progress box shows until it closes by itself; the object is the player's, kept in the save over a restart.</summary>
+[Collection("Engine")]
+public class TimeLimitedDecorProgressTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(TimeLimitedDecorTests.Schedule(10080));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void AnObjectBoughtShowsTheHousesProgressAndIsKeptInTheSave()
+    {
+        TimeLimitedDecorTests.EnterTheHouse();
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        Assert.True(InputFeed.Click("Add Inspiration 200"));
+        Assert.True(InputFeed.Click("closeButton"));
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("tld_1_1"));
+        Frames.Run(300);
+        Assert.True(InputFeed.Click("confirmButton"));
+        Frames.Run(30);
+
+        TimeLimitedDecorFeedBackView box = Object.FindObjectOfType<TimeLimitedDecorFeedBackView>();
+        Assert.NotNull(box);
+        Assert.Equal(LangConfig.Current.GetLangByKey("TLD_FeedBack_1"), box.GetComponentInChildren<UnityEngine.UI.Text>().text);
+        Frames.Run(300);
+        Assert.Null(Object.FindObjectOfType<TimeLimitedDecorFeedBackView>());
+
+        // the program closed and started again on the same save folder
+        Player.Quit();
+        World.Launch();
+        Assert.True(GameManager.Instance.User.GetDataModel<TimeLimitedDecorHouseUserDataModel>().GetHouseInfo("house1").IsObjUnlocked("tld_1_1"));
+        Assert.True(GameManager.Instance.User.GetSkinStatus("tld_1_1", false).IsOwnSkin(0));
     }
 }

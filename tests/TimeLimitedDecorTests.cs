@@ -172,3 +172,39 @@ public class TimeLimitedDecorProgressTests : LaunchedGame
         Assert.True(GameManager.Instance.User.GetSkinStatus("tld_1_1", false).IsOwnSkin(0));
     }
 }
+
+/// <summary>A time-limited decor of one minute whose time runs out while the player is in its house: its end box, whose
+/// button takes the player home to the houses list (the house failed), whose back leads to the home map, where the
+/// closing cutscene for an unfinished house plays and the entry goes.</summary>
+[Collection("Engine")]
+public class TimeLimitedDecorEndTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(TimeLimitedDecorTests.Schedule(1));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void AtTheEndInItsHouseTheEndBoxTakesThePlayerHomeAndTheClosingCutscenePlays()
+    {
+        TimeLimitedDecorTests.EnterTheHouse();
+        var controller = ActivityManager.Instance.GetController<TimeLimitedDecorActivityController>(ActivityType.TimeLimitedDecor);
+        for (int i = 0; i < 6000 && Object.FindObjectOfType<TimeLimitedDecoActivityEndPromptUI>() == null; i++) Frames.Run(1);
+        Assert.Equal(ActivityPeriod.Closed, controller.GetPeriod());
+        Assert.True(InputFeed.Click("TimeLimitedEndPromptPanel/confirmBtn"));
+        for (int i = 0; i < 1200 && GameManager.Instance.User.CurrentMap != MapType.House; i++) Frames.Run(1);
+        Frames.Run(600);
+        Assert.Equal(HopEnvStatus.TimeLimitedDecorUIMap, HopEnvController.Current.Status);
+        TimeLimitedDecorActivityHouseItemUI card = Object.FindObjectOfType<TimeLimitedDecorActivityHouseItemUI>();
+        Assert.Equal("house1", card.houseInfo.config.houseId);
+
+        Assert.True(InputFeed.Click("MapUIInfo/backButton"));
+        for (int i = 0; i < 1200 && !controller.GetUserModel().isCloseCutsceneFinished; i++) Frames.Run(1);
+        Assert.True(controller.GetUserModel().isCloseCutsceneFinished);
+        Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
+        Assert.Null(Object.FindObjectOfType<TimeLimitedDecorActivityEntry>());
+    }
+}

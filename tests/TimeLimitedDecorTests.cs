@@ -164,6 +164,8 @@ public class TimeLimitedDecorProgressTests : LaunchedGame
         Assert.Equal(LangConfig.Current.GetLangByKey("TLD_FeedBack_1"), box.GetComponentInChildren<UnityEngine.UI.Text>().text);
         Frames.Run(300);
         Assert.Null(Object.FindObjectOfType<TimeLimitedDecorFeedBackView>());
+        // the house complete closes the event, and once the box has closed its closing cutscene for a complete house plays
+        Assert.True(ActivityManager.Instance.GetController<TimeLimitedDecorActivityController>(ActivityType.TimeLimitedDecor).GetUserModel().isCloseCutsceneFinished);
 
         // the program closed and started again on the same save folder
         Player.Quit();

@@ -143,6 +143,12 @@ public class UserModel
     public static UserModel Create(bool currUser = false, MTJSONObject json = null, UserDataDeserializeType type = UserDataDeserializeType.Local)
     {
         UserModel user = new UserModel(currUser);
+        // The data models start from their reset state, as for a player started over; a saved user's are read over it
+        // (UnlimitedStartPropModel reads its props only into the items that Reset made).
+        for (int i = 0; i < user._dataModelsInOrder.Count; i++)
+        {
+            user._dataModelsInOrder[i].Reset();
+        }
         if (json == null)
         {
             user.InitNewUser();
@@ -166,11 +172,6 @@ public class UserModel
         EnergyStatus.Energy = EnergyStatus.MaxEnergy;
         EnergyStatus.LastEnergyTime = TimeUtil.GetUTCTimestamp();
         avataId = 1;
-        // The data models start from their reset state, as for a player started over.
-        for (int i = 0; i < _dataModelsInOrder.Count; i++)
-        {
-            _dataModelsInOrder[i].Reset();
-        }
     }
 
     public bool CurrUser { get { return _currUser; } }

@@ -1146,6 +1146,17 @@ public class Engine : Singleton<Engine>
     void TriggerBomb(CellModel cell, ElementModel other)
     {
         ElementModel bomb = cell.element;
+        if (other != null && other.isColorBomb && !bomb.isColorBomb)
+        {
+            // a colour bomb swapped with another bomb: the colour bomb's command takes that one in
+            TriggerBomb(grid.GetCellAt(other.row, other.col), bomb);
+            return;
+        }
+        if (other != null && other.isBomb && TriggerBombPair(cell, bomb, other))
+        {
+            round.isAnyBombExploded = true;
+            return;
+        }
         switch ((BombType)bomb.subType)
         {
             case BombType.Square:
@@ -1169,6 +1180,47 @@ public class Engine : Singleton<Engine>
                 break;
         }
         round.isAnyBombExploded = true;
+    }
+
+    /// <summary>
+    /// Two bombs swapped together start their pair's command; false for a pair that has none (the
+    /// first bomb goes off alone). The sweeps take both pieces; a piece that the command only fades
+    /// leaves its cell, which the command's blast opens again.
+    /// </summary>
+    bool TriggerBombPair(CellModel cell, ElementModel bomb, ElementModel other)
+    {
+        CellModel otherCell = grid.GetCellAt(other.row, other.col);
+        if (bomb.isColorBomb && other.isColorBomb)
+        {
+            _commander.AddCommand(new ElimColorColorCmd(bomb, other));
+            cell.RemoveElement();
+            cell.ForbidToReceive();
+            otherCell.RemoveElement();
+            otherCell.ForbidToReceive();
+        }
+        else if (bomb.isSquareBomb && other.isSquareBomb)
+        {
+            _commander.AddCommand(new ElimSquareSquareCmd(bomb, other));
+            otherCell.RemoveElement();
+            otherCell.ForbidToReceive();
+        }
+        else if ((BombType)bomb.subType == BombType.Cross && (BombType)other.subType == BombType.Cross)
+        {
+            _commander.AddCommand(new ElimCrossCrossCmd(bomb, other));
+        }
+        else if (bomb.isStripedBomb && other.isStripedBomb)
+        {
+            _commander.AddCommand(new ElimStripedStripedCmd(bomb, other));
+        }
+        else if ((bomb.isSquareBomb && other.isStripedBomb) || (bomb.isStripedBomb && other.isSquareBomb))
+        {
+            _commander.AddCommand(new ElimSquareStripedCmd(bomb, other, cell));
+        }
+        else
+        {
+            return false;
+        }
+        return true;
     }
 
     /// <summary>The elements of that colour that a colour bomb takes (the ones that show it and may be hit).</summary>

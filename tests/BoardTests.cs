@@ -46,14 +46,25 @@ public class BoardTests : LaunchedGame
         Assert.True(Engine.Instance.isStable);
     }
 
-    [Fact]
-    public void TwoColourBombsSwappedLeaveEveryCellAPieceWithItsView()
+    // A colour bomb, a horizontal striped bomb, a square bomb, a cross bomb (the level takes the bombs' colours off)
+    const string Colour = "{\"type\":2,\"subType\":4}", Striped = "{\"type\":2,\"subType\":1}",
+        Square = "{\"type\":2,\"subType\":3}", Cross = "{\"type\":2,\"subType\":5}";
+
+    /// <summary>The level with the two bombs on (2,1) and (2,2), swapped: the second is the first piece, on (2,1).
+    /// Returns the pieces before the swap, [row][col]; after it every cell holds a piece with its view.</summary>
+    static ElementModel[][] SwapTwoBombs(string first, string second, out GridModel grid)
     {
-        // the level's two colour bombs (0 here) on (2,1) and (2,2)
-        int[][] colors = { Colors[0], Colors[1], new[] { 2, 0, 0, 3, 1 }, Colors[3], Colors[4] };
-        LevelController level = TestLevel.Play(TestLevel.Json(colors, "[0,0,1,1,1,1]").Replace("{\"type\":1,\"color\":0}", "{\"type\":2,\"subType\":4}"));
+        int[][] colors = { Colors[0], Colors[1], new[] { 2, 0, 9, 3, 1 }, Colors[3], Colors[4] };
+        LevelController level = TestLevel.Play(TestLevel.Json(colors, "[0,0,1,1,1,1]")
+            .Replace("{\"type\":1,\"color\":0}", first).Replace("{\"type\":1,\"color\":9}", second));
         for (int i = 0; i < 300 && !(Engine.Instance.isStable && Engine.Instance.isRoundEnded); i++) Frames.Run(1);
-        GridModel grid = level.level.currentGrid;
+        grid = level.level.currentGrid;
+        ElementModel[][] before = new ElementModel[5][];
+        for (int r = 0; r < 5; r++)
+        {
+            before[r] = new ElementModel[5];
+            for (int c = 0; c < 5; c++) before[r][c] = grid.GetCellAt(r, c).element;
+        }
 
         level.swapActiveCell = grid.GetCellAt(2, 1);
         level.swapPassiveCell = grid.GetCellAt(2, 2);
@@ -64,5 +75,48 @@ public class BoardTests : LaunchedGame
         for (int r = 0; r < 5; r++)
             for (int c = 0; c < 5; c++)
                 Assert.NotNull(level.currGridView.GetElement(grid.GetCellAt(r, c).element));
+        return before;
+    }
+
+    /// <summary>The piece was taken: dead, or on no cell of the board.</summary>
+    static bool Gone(ElementModel e, GridModel grid)
+    {
+        for (int r = 0; r < 5; r++)
+            for (int c = 0; c < 5; c++)
+                if (grid.GetCellAt(r, c).element == e) return e.isDead;
+        return true;
+    }
+
+    [Fact]
+    public void TwoColourBombsSwappedLeaveEveryCellAPieceWithItsView()
+    {
+        GridModel grid;
+        ElementModel[][] before = SwapTwoBombs(Colour, Colour, out grid);
+
+        // the two colour bombs clear the whole board
+        Assert.All(before, row => Assert.All(row, e => Assert.True(Gone(e, grid))));
+    }
+
+    [Fact]
+    public void AStripedBombSwappedOntoAColourBombTakesEveryPieceOfTheMajorColour()
+    {
+        GridModel grid;
+        ElementModel[][] before = SwapTwoBombs(Colour, Striped, out grid);
+
+        // the blues (five, met before the five greens; red is the level's target), not only the stripe's row
+        Assert.All(new[] { before[0][2], before[1][4], before[3][1], before[4][3] }, e => Assert.True(Gone(e, grid)));
+    }
+
+    [Theory]
+    [InlineData(Striped, Striped, "20 21 22 23 24 01 11 31 41")] // a row and a column
+    [InlineData(Square, Striped, "10 11 12 13 14 20 21 22 23 24 30 31 32 33 34")] // three rows
+    [InlineData(Square, Square, "21 22")] // the second square goes into the first
+    [InlineData(Cross, Cross, "20 21 22 23 24 01 11 31 41 10 30 12 32 03 43")] // a row, a column, the diagonals
+    public void TwoBombsSwappedTogetherTakeTheirPairsCells(string first, string second, string cells)
+    {
+        GridModel grid;
+        ElementModel[][] before = SwapTwoBombs(first, second, out grid);
+
+        Assert.All(cells.Split(' '), rc => Assert.True(Gone(before[rc[0] - '0'][rc[1] - '0'], grid), rc));
     }
 }

@@ -234,7 +234,7 @@ namespace Host
             Component bottomBar = LevelBottomBarObject(ui);
             // the bar of the level's end (jamming time) that a tap skips; the win's end reads it
             Child(ui, "LevelSkipBar", "LevelSkipBar");
-            // the level's settings button, whose menu's quit opens the quit box (SettingsBar.OnQuitClick)
+            // the level's settings button, whose menu's quit hands the player's choice to the level (SettingsBar.OnQuitClick)
             Child(ui, "SettingsBar", "SettingsBar");
             Root("EffectController", "EffectController");
             GameObject levelObject = Root("LevelController", "LevelController");

@@ -71,7 +71,7 @@ public class SettingsBar : MonoBehaviour
     public void OnQuitClick()
     {
         SetMenuOpen(false);
-        PopupPanelManager.Current.ShowQuitConfirmBox();
+        LevelController.Current.UserChoseQuitLevel();
     }
 
     private void SetMenuOpen(bool open)

@@ -30,8 +30,8 @@ public class DucksSaleTests : LaunchedGame
         ducks.ClosePanel();
         Frames.Run(60);
 
-        // level 1 started and given up, back on the map
-        LevelEndTests.PlayLevelOne();
+        // level 1 started, a move made and given up, back on the map
+        LevelEndTests.Swap(LevelEndTests.PlayLevelOne(), false);
         SettingsBar.Current.OnQuitClick();
         Frames.Run(60);
         Object.FindObjectOfType<LevelQuit>().OnQuitClick();

@@ -141,9 +141,10 @@ public class LevelsTests : LaunchedGame
     }
 
     [Fact]
-    public void QuitInALevelGoesThroughTheQuitBoxToTheRetryBoxAndTheMap()
+    public void QuitInALevelAfterAMoveGoesThroughTheQuitBoxToTheRetryBoxAndTheMap()
     {
-        PlayFromTheMap();
+        int energy = GameManager.Instance.User.EnergyStatus.Energy;
+        LevelEndTests.Swap(PlayFromTheMap(), false);
         SettingsBar.Current.OnQuitClick();
         Frames.Run(60);
         UnityEngine.Object.FindObjectOfType<LevelQuit>().OnQuitClick();
@@ -153,6 +154,23 @@ public class LevelsTests : LaunchedGame
         for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
         Assert.Equal("MapScene", Scenes.ActiveName);
         Assert.False(GameManager.Instance.User.LevelStatus.IsPass);
+        Assert.Equal(energy - 1, GameManager.Instance.User.EnergyStatus.Energy);
+    }
+
+    // Before any move the quit asks nothing: the level is left for the map and its life given back.
+    [Fact]
+    public void QuitInALevelBeforeAnyMoveGoesStraightToTheMapWithTheLifeKept()
+    {
+        int energy = GameManager.Instance.User.EnergyStatus.Energy;
+        PlayFromTheMap();
+        Assert.Equal(energy - 1, GameManager.Instance.User.EnergyStatus.Energy);
+        SettingsBar.Current.OnQuitClick();
+        Frames.Run(60);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<LevelQuit>());
+        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        Assert.Equal("MapScene", Scenes.ActiveName);
+        Assert.Equal(energy, GameManager.Instance.User.EnergyStatus.Energy);
+        Assert.Equal(1, GameManager.Instance.User.LevelStatus.Level);
     }
 
     [Fact]
@@ -241,7 +259,7 @@ public class LevelsTests : LaunchedGame
         UserModel user = GameManager.Instance.User;
         while (user.EnergyStatus.Energy > 0)
         {
-            PlayFromTheMap();
+            LevelEndTests.Swap(PlayFromTheMap(), false);
             SettingsBar.Current.OnQuitClick();
             Frames.Run(60);
             Assert.True(InputFeed.Click("ButtonQuit"));

@@ -103,6 +103,24 @@ public class HalloweenEventTests : LaunchedGame
         Assert.Null(HalloweenActivityBuyEnergyUI.instance);
     }
 
+    // A quit from the settings bar after a move: the attempts-lost warning in place of the level's own quit box; its quit
+    // loses the level (the retry box).
+    [Fact]
+    public void AQuitAfterAMoveInItsLevelWarnsThatTheAttemptIsLost()
+    {
+        Frames.Run(300);
+        Assert.True(InputFeed.Click("HalloweenIntroPopup/okBtn"));
+        WaitForItsMap();
+        LevelEndTests.Swap(LevelEndTests.PlayFrom("levelBtn"), false, true);
+        SettingsBar.Current.OnQuitClick();
+        Frames.Run(60);
+        Assert.NotNull(Object.FindObjectOfType<HalloweenPromptQuitLevel>());
+        Assert.Null(Object.FindObjectOfType<LevelQuit>());
+        Assert.True(InputFeed.Click("quitButton"));
+        for (int i = 0; i < 900 && Object.FindObjectOfType<LevelStartHalloween>() == null; i++) Frames.Run(1);
+        Assert.NotNull(Object.FindObjectOfType<LevelStartHalloween>());
+    }
+
     // the level's moves spent on swaps that match none of its red target, until its +5 box shows
     private static void RunOutOfMoves(LevelController level)
     {

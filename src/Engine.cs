@@ -1160,7 +1160,8 @@ public class Engine : Singleton<Engine>
         switch ((BombType)bomb.subType)
         {
             case BombType.Square:
-                _commander.AddCommand(new ElimSquareCmd(bomb));
+                // the colourless square (the game's bombs lose their colour, GameConfig.HOP_TYPE 0) clears its area
+                _commander.AddCommand(new ElimSquareNoColorCmd(bomb));
                 break;
             case BombType.Color:
                 _commander.AddCommand(other != null ? new ElimColorCmd(bomb, other) : new ElimColorCmd(bomb));
@@ -1200,7 +1201,7 @@ public class Engine : Singleton<Engine>
         }
         else if (bomb.isSquareBomb && other.isSquareBomb)
         {
-            _commander.AddCommand(new ElimSquareSquareCmd(bomb, other));
+            _commander.AddCommand(new ElimSquareSquareNoColorCmd(bomb, other));
             otherCell.RemoveElement();
             otherCell.ForbidToReceive();
         }

@@ -50,13 +50,15 @@ public class BoardTests : LaunchedGame
     const string Colour = "{\"type\":2,\"subType\":4}", Striped = "{\"type\":2,\"subType\":1}",
         Square = "{\"type\":2,\"subType\":3}", Cross = "{\"type\":2,\"subType\":5}";
 
-    /// <summary>The level with the two bombs on (2,1) and (2,2), swapped: the second is the first piece, on (2,1).
+    /// <summary>The level with the two bombs (or a bomb and a piece) on (2,1) and (2,2), and a third piece on (2,4)
+    /// when given, swapped: the second is the first piece, on (2,1).
     /// Returns the pieces before the swap, [row][col]; after it every cell holds a piece with its view.</summary>
-    static ElementModel[][] SwapTwoBombs(string first, string second, out GridModel grid)
+    static ElementModel[][] SwapTwoBombs(string first, string second, out GridModel grid, string third = null)
     {
-        int[][] colors = { Colors[0], Colors[1], new[] { 2, 0, 9, 3, 1 }, Colors[3], Colors[4] };
+        int[][] colors = { Colors[0], Colors[1], new[] { 2, 0, 9, 3, third == null ? 1 : 8 }, Colors[3], Colors[4] };
         LevelController level = TestLevel.Play(TestLevel.Json(colors, "[0,0,1,1,1,1]")
-            .Replace("{\"type\":1,\"color\":0}", first).Replace("{\"type\":1,\"color\":9}", second));
+            .Replace("{\"type\":1,\"color\":0}", first).Replace("{\"type\":1,\"color\":9}", second)
+            .Replace("{\"type\":1,\"color\":8}", third ?? ""));
         for (int i = 0; i < 300 && !(Engine.Instance.isStable && Engine.Instance.isRoundEnded); i++) Frames.Run(1);
         grid = level.level.currentGrid;
         ElementModel[][] before = new ElementModel[5][];
@@ -107,10 +109,25 @@ public class BoardTests : LaunchedGame
         Assert.All(new[] { before[0][2], before[1][4], before[3][1], before[4][3] }, e => Assert.True(Gone(e, grid)));
     }
 
+    // a yellow piece: swapped with a bomb, it makes no match
+    const string Yellow = "{\"type\":1,\"color\":4}";
+
+    [Fact]
+    public void ASquareBombSwappedWithAPieceClearsTheSquareAroundIt()
+    {
+        GridModel grid;
+        ElementModel[][] before = SwapTwoBombs(Square, Yellow, out grid);
+
+        // the square bomb, now on (2,2), takes the 3x3 around it
+        for (int r = 1; r <= 3; r++)
+            for (int c = 1; c <= 3; c++)
+                Assert.True(Gone(before[r][c], grid), r + "" + c);
+    }
+
     [Theory]
     [InlineData(Striped, Striped, "20 21 22 23 24 01 11 31 41")] // a row and a column
     [InlineData(Square, Striped, "10 11 12 13 14 20 21 22 23 24 30 31 32 33 34")] // three rows
-    [InlineData(Square, Square, "21 22")] // the second square goes into the first
+    [InlineData(Square, Square, "21 22 00 03 40 43")] // the second square goes into the first, which clears the 5x5 around it
     [InlineData(Cross, Cross, "20 21 22 23 24 01 11 31 41 10 30 12 32 03 43")] // a row, a column, the diagonals
     public void TwoBombsSwappedTogetherTakeTheirPairsCells(string first, string second, string cells)
     {

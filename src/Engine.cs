@@ -42,6 +42,7 @@ public class Engine : Singleton<Engine>
     private Dictionary<ElementModel, ElementModel> _delayBornElements = new Dictionary<ElementModel, ElementModel>();
     private HashSet<CellModel> _sideElimCells = new HashSet<CellModel>();
     private HashSet<CellModel> _elimedThisStep = new HashSet<CellModel>();
+    private HashSet<ElementModel> _firedBombs = new HashSet<ElementModel>();
     private List<KeyValuePair<GridPosition, Vector2[]>> _sideShakes = new List<KeyValuePair<GridPosition, Vector2[]>>();
     private List<TargetFinder> _targetFinders = new List<TargetFinder>();
 
@@ -100,6 +101,7 @@ public class Engine : Singleton<Engine>
         _sideElimCells.Clear();
         _sideShakes.Clear();
         _targetFinders.Clear();
+        _firedBombs.Clear();
         _matchCount = 0;
         _cheatRoundEnd = false;
         _isStable = true;
@@ -180,6 +182,7 @@ public class Engine : Singleton<Engine>
     void EndRound()
     {
         ResetCellsOnStable();
+        _firedBombs.Clear();
         _isStable = true;
         round.End();
         _state = EngineState.RoundEnded;
@@ -661,6 +664,11 @@ public class Engine : Singleton<Engine>
                         LevelController.Current.OnCollectElementForCarEvent(elem);
                         LevelController.Current.OnCollectElementForJuicer(elem);
                         LevelController.Current.OnCollectEleForInspiration(elem);
+                    }
+                    if (elem.isBomb && !_firedBombs.Contains(elem))
+                    {
+                        // a bomb taken by a blast goes off in turn (one going off already is not set off again by its own blast)
+                        TriggerBomb(cell, null);
                     }
                     for (int r = elem.row; r < elem.row + elem.rowSpan; r++)
                     {
@@ -1146,6 +1154,11 @@ public class Engine : Singleton<Engine>
     void TriggerBomb(CellModel cell, ElementModel other)
     {
         ElementModel bomb = cell.element;
+        _firedBombs.Add(bomb);
+        if (other != null)
+        {
+            _firedBombs.Add(other);
+        }
         if (other != null && other.isColorBomb && !bomb.isColorBomb)
         {
             // a colour bomb swapped with another bomb: the colour bomb's command takes that one in

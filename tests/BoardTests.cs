@@ -124,6 +124,16 @@ public class BoardTests : LaunchedGame
                 Assert.True(Gone(before[r][c], grid), r + "" + c);
     }
 
+    [Fact]
+    public void ABombInAnotherBombsBlastGoesOffInTurn()
+    {
+        GridModel grid;
+        // the horizontal striped bomb, now on (2,2), takes row 2, where a vertical striped bomb on (2,4) takes column 4
+        ElementModel[][] before = SwapTwoBombs(Striped, Yellow, out grid, "{\"type\":2,\"subType\":2}");
+
+        Assert.All(new[] { before[0][4], before[1][4], before[3][4], before[4][4] }, e => Assert.True(Gone(e, grid)));
+    }
+
     [Theory]
     [InlineData(Striped, Striped, "20 21 22 23 24 01 11 31 41")] // a row and a column
     [InlineData(Square, Striped, "10 11 12 13 14 20 21 22 23 24 30 31 32 33 34")] // three rows

@@ -1,5 +1,7 @@
 /// <summary>
-/// Sub type of a Bomb (or Fish) element: 1 and 2 are the striped bombs, which an unset bomb becomes.
+/// Sub type of a Bomb (or Fish) element: 1 and 2 are the striped bombs, which an unset bomb becomes. The
+/// numbers are the first commit's: 6 the cross bomb (ElementModel.isCrossBomb, MatchCmd's magic mirror), 5
+/// its dye bomb (ElementModel.isDyeBomb), which no BombType names.
 /// </summary>
 public enum BombType
 {
@@ -8,8 +10,8 @@ public enum BombType
     Vertical = 2,
     Square = 3,
     Color = 4,
-    Cross = 5,
-    HorOrVer = 6,
+    Cross = 6,
+    HorOrVer = 10,
     BigBomb2x2 = 7,
     RandomBomb = 8,
     MusicRange = 9,

@@ -48,7 +48,7 @@ public class BoardTests : LaunchedGame
 
     // A colour bomb, a horizontal striped bomb, a square bomb, a cross bomb (the level takes the bombs' colours off)
     const string Colour = "{\"type\":2,\"subType\":4}", Striped = "{\"type\":2,\"subType\":1}",
-        Square = "{\"type\":2,\"subType\":3}", Cross = "{\"type\":2,\"subType\":5}";
+        Square = "{\"type\":2,\"subType\":3}", Cross = "{\"type\":2,\"subType\":6}";
 
     /// <summary>The level with the two bombs (or a bomb and a piece) on (2,1) and (2,2), and a third piece on (2,4)
     /// when given, swapped: the second is the first piece, on (2,1).
@@ -132,6 +132,16 @@ public class BoardTests : LaunchedGame
         ElementModel[][] before = SwapTwoBombs(Striped, Yellow, out grid, "{\"type\":2,\"subType\":2}");
 
         Assert.All(new[] { before[0][4], before[1][4], before[3][4], before[4][4] }, e => Assert.True(Gone(e, grid)));
+    }
+
+    [Fact]
+    public void ACrossBombOfTheLevelsNumberSwappedWithAPieceTakesThreeRowsAndThreeColumns()
+    {
+        GridModel grid;
+        // the level's cross bomb (subType 6, as ElementModel and MatchCmd make it), now on (2,2)
+        ElementModel[][] before = SwapTwoBombs(Cross, Yellow, out grid);
+
+        Assert.All(new[] { before[0][1], before[4][3], before[1][0], before[3][4], before[2][2] }, e => Assert.True(Gone(e, grid)));
     }
 
     [Theory]

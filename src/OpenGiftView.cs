@@ -5,8 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// A gift box that opens to show its awards (Data): the box (a prefab, or the object the box was
-/// opened from), a title and a content text, then the awards one after the other (ARRAY_DELAY).
+/// A gift box that opens to show its awards (Data): the box (a prefab, or the box object its caller
+/// made), which goes with the view, a title and a content text, then the awards one after the other (ARRAY_DELAY).
 /// A tap once all are out lets the awards go: the top bar counts in what it held back, the view
 /// hides, and OPEN_GIFT_VIEW_CLOSED tells the awards' source.
 /// </summary>
@@ -55,21 +55,14 @@ public class OpenGiftView : PopupPanel
     {
         base.OnShowEffectStart();
         _data = _popupPanelAnimInfo.data as Data;
-        if (!string.IsNullOrEmpty(_data.boxPrefabPath))
-        {
-            _box = _data.box;
-            if (_box != null)
-            {
-                _box.transform.SetParent(_boxRoot, false);
-            }
-        }
+        // A box the caller made for the view (on the effect layer, or its own panel's box, which it then makes anew) is
+        // the view's, as the box made from a prefab: it goes with the view.
+        _box = !string.IsNullOrEmpty(_data.boxPrefabPath) ? _data.box
+            : _data.spawnClickEffectTar != null ? _data.spawnClickEffectTar.gameObject : null;
         if (_box != null)
         {
+            _box.transform.SetParent(_boxRoot, false);
             _data.rewardBoxConfig = _box.GetComponent<RewardBoxConfig>();
-        }
-        else if (_data.spawnClickEffectTar != null)
-        {
-            _data.rewardBoxConfig = _data.spawnClickEffectTar.GetComponent<RewardBoxConfig>();
         }
         _title.text = string.IsNullOrEmpty(_data.titleWindowPrefabPath) ? string.Empty : LangConfig.Current.GetLangByKey(_data.titleWindowPrefabPath);
         _content.text = string.IsNullOrEmpty(_data.contentWindowPrefabPath) ? string.Empty : LangConfig.Current.GetLangByKey(_data.contentWindowPrefabPath);

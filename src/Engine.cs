@@ -1180,10 +1180,8 @@ public class Engine : Singleton<Engine>
                 _commander.AddCommand(other != null ? new ElimColorCmd(bomb, other) : new ElimColorCmd(bomb));
                 if (other != null)
                 {
-                    // swapped, the colour bomb leaves its cell (the command ends its view, then the cell takes
-                    // pieces again); tapped, the command's own effect holds the cell until it goes
-                    cell.RemoveElement();
-                    cell.ForbidToReceive();
+                    // swapped, the colour bomb leaves its cell; tapped, the command's own effect holds the cell until it goes
+                    LeaveCell(cell);
                 }
                 break;
             case BombType.Cross:
@@ -1207,16 +1205,13 @@ public class Engine : Singleton<Engine>
         if (bomb.isColorBomb && other.isColorBomb)
         {
             _commander.AddCommand(new ElimColorColorCmd(bomb, other));
-            cell.RemoveElement();
-            cell.ForbidToReceive();
-            otherCell.RemoveElement();
-            otherCell.ForbidToReceive();
+            LeaveCell(cell);
+            LeaveCell(otherCell);
         }
         else if (bomb.isSquareBomb && other.isSquareBomb)
         {
             _commander.AddCommand(new ElimSquareSquareNoColorCmd(bomb, other));
-            otherCell.RemoveElement();
-            otherCell.ForbidToReceive();
+            LeaveCell(otherCell);
         }
         else if ((BombType)bomb.subType == BombType.Cross && (BombType)other.subType == BombType.Cross)
         {
@@ -1235,6 +1230,16 @@ public class Engine : Singleton<Engine>
             return false;
         }
         return true;
+    }
+
+    /// <summary>
+    /// A bomb that its command only fades leaves its cell at once (no piece stays without a view); the cell takes
+    /// no falling piece until the command's blast opens it again.
+    /// </summary>
+    void LeaveCell(CellModel cell)
+    {
+        cell.RemoveElement();
+        cell.ForbidToReceive();
     }
 
     /// <summary>The elements of that colour that a colour bomb takes (the ones that show it and may be hit).</summary>

@@ -139,3 +139,39 @@ public class ChristmasLoginEndTests : LaunchedGame
         Assert.True(user.EnergyStatus.IsUnLimitEnergy);
     }
 }
+
+/// <summary>The Christmas login opened five days ago (five days open to stamp): each won level stamps the next day, up to
+/// the fourth, whose calendar strikes day 4, shows its reward and closes on it as days 1-3 do.</summary>
+[Collection("Engine")]
+public class ChristmasLoginDaysTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn("{\"activities\": [{\"activityID\": 1010, \"type\": \"ChristmasLogin\", \"startAt\": "
+        + (System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 5 * 86400) + ", \"endAt\": " + (System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 9 * 86400) + ", \"duration\": 20160}]}");
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void FourLevelsWonStampTheFourthDayAndItsCalendarClosesOnItsReward()
+    {
+        var model = ActivityManager.Instance.GetUserModel<ChristmasLoginActivityUserModel>(ActivityType.ChristmasLogin);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>() != null);
+        Assert.True(InputFeed.Click("closeBtn"));
+        Frames.Run(60);
+        for (int day = 1; day <= 4; day++)
+        {
+            MapLevel.Win();
+            World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityMainUI>() != null);
+            Frames.Run(300);
+            Assert.True(InputFeed.Click("ChristmasLoginCalendar/reward"));
+            Frames.Run(300);
+            Assert.Equal(day, model.alreadyGetCount);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityMainUI>());
+        }
+        // the fourth day's cutscene played from its row (MCut E_Seasonal_Christmas_Day4)
+        Assert.True(model.cutsceneFinishStateList[3]);
+    }
+}

@@ -65,6 +65,16 @@ public class BeachPartyTests : LaunchedGame
         Frames.Run(60);
         return ActivityManager.Instance.GetController(ActivityType.BranchLevelEvent).GetUserModel() as BeachActivityUserModel;
     }
+
+    [Fact]
+    public void ItsMainBoxShowsTheTimeLeftAndItsCloseHidesIt()
+    {
+        OpenItsMainBox();
+        Assert.Equal("6d 23h", UnityEngine.Object.FindObjectOfType<BeachActivityMainUI>().timeLabel.text);
+        Assert.True(InputFeed.Click("Beachparty_MainPanel/closeBtn"));
+        Frames.Run(60);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<BeachActivityMainUI>());
+    }
 }
 
 /// <summary>The beach levels' end: a schedule row that closes a minute after the launch; once it has passed, the event is

@@ -166,6 +166,20 @@ public class BeachActivityController : OpeningPopupActivityController
         return _userModel.winCount;
     }
 
+    /// <summary>Goes from the home map to the beach map behind the beach's loading screen (its entry, its main box).</summary>
+    public void EnterBeachMap()
+    {
+        if (GameManager.Instance.User.CurrentMap != MapType.BeachParty)
+        {
+            LoadingTips.Instance.Show(true, GotoBeachMap, LoadingAnimBase.LoadingAnimType.BeachAnim);
+        }
+    }
+
+    private void GotoBeachMap()
+    {
+        HopEnvController.Current.ChangeMap(MapType.BeachParty.ToString(), null, HopEnvStatus.BeachPartyMap, HopEnvController.Current.Status);
+    }
+
     /// <summary>Goes back from the beach map to the map the player came from.</summary>
     public void LeaveBeachMap()
     {
@@ -183,6 +197,16 @@ public class BeachActivityController : OpeningPopupActivityController
     protected override bool GetIsCanClose()
     {
         return _userModel.isCompleted || _userModel.timeLeft <= 0;
+    }
+
+    /// <summary>Ended while the player is on the beach map: the time-up box, whose OK leaves it (BeachActivityTimeUp).</summary>
+    protected override void OnClosed(bool byServer)
+    {
+        base.OnClosed(byServer);
+        if (GameManager.Instance.User.CurrentMap == MapType.BeachParty && PopupPanelManager.Current != null)
+        {
+            PopupPanelManager.Current.ShowBeachActivityTimeUpUI();
+        }
     }
 
     /// <summary>

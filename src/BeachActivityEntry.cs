@@ -2,7 +2,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The beach event's button on the map's side bar (BeachActivityController.ENTRY_PATH): the time
-/// left under it; a tap opens the event's main box.
+/// left under it; a tap goes to the beach map, and there opens the event's main box.
 /// </summary>
 public class BeachActivityEntry : ActivityEntry
 {
@@ -23,7 +23,14 @@ public class BeachActivityEntry : ActivityEntry
         if (QuabeRex.Singleton<ActivityManager>.Instance.GetPeriod(ActivityType.BranchLevelEvent) == ActivityPeriod.Started
             && PopupPanelManager.Current != null)
         {
-            PopupPanelManager.Current.ShowBeachActivityMainUI();
+            if (GameManager.Instance.User.CurrentMap != MapType.BeachParty)
+            {
+                QuabeRex.Singleton<ActivityManager>.Instance.GetController<BeachActivityController>(ActivityType.BranchLevelEvent).EnterBeachMap();
+            }
+            else
+            {
+                PopupPanelManager.Current.ShowBeachActivityMainUI();
+            }
         }
     }
 

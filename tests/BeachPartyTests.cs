@@ -43,6 +43,7 @@ public class BeachPartyTests : LaunchedGame
             UnityEngine.Object.FindObjectOfType<UILevelReward>().OnClick();
             for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
             Frames.Run(300);
+            Assert.Equal(MapType.BeachParty, GameManager.Instance.User.CurrentMap);
             Assert.Equal(win, model.winCount);
             Assert.Equal(3, model.energyLeft);
             Assert.True(InputFeed.Click("BeachPartyEntry(Clone)(Clone)"));
@@ -57,13 +58,28 @@ public class BeachPartyTests : LaunchedGame
         Assert.Equal(cash + 50, GameManager.Instance.User.Cash);
     }
 
-    /// <summary>The intro box at the launch, its OK to the main box; the event's saved state.</summary>
+    /// <summary>The intro box at the launch, its OK to the main box, its play to the beach map, and there the entry's
+    /// tap to the main box again; the event's saved state.</summary>
     internal static BeachActivityUserModel OpenItsMainBox()
     {
         for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BeachActivityIntroUI>() == null; i++) Frames.Run(1);
         Assert.True(InputFeed.Click("BeachParty_ExplainPopup/okBtn"));
         Frames.Run(60);
+        Assert.True(InputFeed.Click("Beachparty_MainPanel/playBtn"));
+        OnItsMap();
+        Assert.True(InputFeed.Click("BeachPartyEntry(Clone)(Clone)"));
+        Frames.Run(60);
         return ActivityManager.Instance.GetController(ActivityType.BranchLevelEvent).GetUserModel() as BeachActivityUserModel;
+    }
+
+    /// <summary>The beach's loading screen, then the beach map (MapType.BeachParty) shown.</summary>
+    internal static void OnItsMap()
+    {
+        Frames.Run(30);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<BeachAnim>());
+        World.RunUntil(() => GameManager.Instance.User.CurrentMap == MapType.BeachParty && GameManager.Instance.IsActiveMapScene() && UnityEngine.Object.FindObjectOfType<BeachAnim>() == null);
+        Frames.Run(120);
+        Assert.Equal(HopEnvStatus.BeachPartyMap, HopEnvController.Current.Status);
     }
 
     [Fact]
@@ -123,7 +139,7 @@ public class BeachPartyShovelReduceTests : LaunchedGame
         BeachActivityUserModel model = BeachPartyTests.OpenItsMainBox();
         LevelController level = LevelEndTests.PlayFrom("Beachparty_MainPanel/playBtn");
         Assert.Equal(120101, GameManager.Instance.CurrLevelStatus.Level);
-        for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false);
+        for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false, true);
         for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
         UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
         Frames.Run(60);
@@ -141,5 +157,67 @@ public class BeachPartyShovelReduceTests : LaunchedGame
         for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
         Assert.Equal(2, model.energyLeft);
         Assert.Equal(0, model.winCount);
+    }
+}
+
+/// <summary>The beach's own map: its entry leads there; with no shovel left its main box's play opens the box for more
+/// shovels in place of a level; its end while there shows the time-up box, whose OK goes home.</summary>
+[Collection("Engine")]
+public class BeachPartyMapTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("BranchLevelEvent", 1004, 2).Replace("\"duration\"", "\"levelGroup\": 1, \"duration\""));
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void ItsEntryLeadsToItsMapAndItsEndThereShowsTheTimeUpBoxWhoseOkGoesHome()
+    {
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BeachActivityIntroUI>() == null; i++) Frames.Run(1);
+        Assert.True(InputFeed.Click("BeachParty_ExplainPopup/closeBtn"));
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("BeachPartyEntry(Clone)(Clone)"));
+        BeachPartyTests.OnItsMap();
+
+        for (int i = 0; i < 12000 && UnityEngine.Object.FindObjectOfType<BeachActivityTimeUp>() == null; i++) Frames.Run(1);
+        Frames.Run(60);
+        Assert.Equal("The Beach Party is over. Back home you go!", UnityEngine.GameObject.Find("BeachParty_TimeUp/text").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.True(InputFeed.Click("BeachParty_TimeUp/okBtn"));
+        World.RunUntil(() => GameManager.Instance.User.CurrentMap == MapType.House && GameManager.Instance.IsActiveMapScene());
+        Frames.Run(300);
+        Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<BeachActivityTimeUp>());
+    }
+
+    [Fact]
+    public void WithNoShovelLeftItsPlayOpensTheBoxForMoreInPlaceOfALevel()
+    {
+        BeachActivityUserModel model = BeachPartyTests.OpenItsMainBox();
+        // the cheat panel's shovels set to one, then a level lost spends it
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        Assert.True(InputFeed.Type("_inputField", "1"));
+        Assert.True(InputFeed.Click("BranchLevelEvent Set Energy"));
+        Assert.True(InputFeed.Click("CheatPanel/closeButton"));
+        Frames.Run(60);
+        LevelController level = LevelEndTests.PlayFrom("Beachparty_MainPanel/playBtn");
+        for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false, true);
+        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("quitButton"));
+        World.RunUntil(() => Scenes.ActiveName == "MapScene" && GameManager.Instance.IsActiveMapScene());
+        Frames.Run(300);
+        Assert.Equal(0, model.energyLeft);
+
+        Assert.True(InputFeed.Click("BeachPartyEntry(Clone)(Clone)"));
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("Beachparty_MainPanel/playBtn"));
+        Frames.Run(60);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<BeachActivityBuyEnergyUI>());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<LevelStartBase>());
     }
 }

@@ -55,4 +55,24 @@ public class LanguageTests : LaunchedGame
         Dictionary<string, MTJSONObject> fr = MTJSON.Deserialize(File.ReadAllText(Path.Combine(dir, "langConf_fr.txt"))).dict;
         Assert.Equal(new string[0], en.Keys.Where(k => !fr.ContainsKey(k)).ToArray());
     }
+
+    [Fact]
+    public void EveryOfferedLanguageHasATableWithEveryKeyOfTheEnglishOne()
+    {
+        string dir = Path.Combine(Path.GetDirectoryName(Application.streamingAssetsPath), "Resources");
+        Dictionary<string, MTJSONObject> en = MTJSON.Deserialize(File.ReadAllText(Path.Combine(dir, "langConf_en.txt"))).dict;
+        List<string> missing = new List<string>();
+        foreach (string code in LangConfig.ActiveLang)
+        {
+            string file = Path.Combine(dir, LangConfig.CONFIG_PREFIX + code + ".txt");
+            if (!File.Exists(file))
+            {
+                missing.Add(code + ": no table");
+                continue;
+            }
+            Dictionary<string, MTJSONObject> table = MTJSON.Deserialize(File.ReadAllText(file)).dict;
+            missing.AddRange(en.Keys.Where(k => !table.ContainsKey(k)).Select(k => code + ": " + k));
+        }
+        Assert.Equal(new string[0], missing.ToArray());
+    }
 }

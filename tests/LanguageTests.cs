@@ -48,15 +48,6 @@ public class LanguageTests : LaunchedGame
     }
 
     [Fact]
-    public void TheFrenchTableHasEveryKeyOfTheEnglishOne()
-    {
-        string dir = Path.Combine(Path.GetDirectoryName(Application.streamingAssetsPath), "Resources");
-        Dictionary<string, MTJSONObject> en = MTJSON.Deserialize(File.ReadAllText(Path.Combine(dir, "langConf_en.txt"))).dict;
-        Dictionary<string, MTJSONObject> fr = MTJSON.Deserialize(File.ReadAllText(Path.Combine(dir, "langConf_fr.txt"))).dict;
-        Assert.Equal(new string[0], en.Keys.Where(k => !fr.ContainsKey(k)).ToArray());
-    }
-
-    [Fact]
     public void EveryOfferedLanguageHasATableWithEveryKeyOfTheEnglishOne()
     {
         string dir = Path.Combine(Path.GetDirectoryName(Application.streamingAssetsPath), "Resources");

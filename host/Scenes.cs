@@ -118,7 +118,7 @@ namespace Host
             ui.GetComponent<Canvas>().worldCamera = new GameObject("UICamera").AddComponent<Camera>();
             UserInfoObject(ui);
             Child(ui, "TutorialManager", "TutorialManager");
-            SettingsBarObject(ui);
+            SettingsBarObject(ui, false);
             Child(ui, "FullScreenMaskForCutscene", "FullScreenMaskForCutscene");
             Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
             // the toast (PromptInfo.Current, e.g. the visit panel's "friend request sent"); it hides itself until shown
@@ -155,6 +155,11 @@ namespace Host
             // the home button (the task list) and the decorating button (the edit mode)
             Wire(Child(normal, "ButtonHome", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnHomeClick");
             Wire(Child(normal, "ButtonEditor", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnEditorClick");
+            // the top bar's settings button (UserInfo.settingButton, shown with the bar), which opens the settings box
+            GameObject userInfo = ui.transform.Find("UserInfo").gameObject;
+            GameObject setting = Child(userInfo, "settingButton", typeof(Image).FullName, typeof(Button).FullName);
+            Set(Find(userInfo, "UserInfo"), "settingButton", setting);
+            Wire(setting.GetComponent<Button>(), "onClick", normalComponent, "OnSettingClick");
             // the world map button (the house, the island, downtown)
             Wire(Child(normal, "ButtonWorldMap", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnWorldMapClick");
             // The mail button (on the normal panel, which it hides when clicked): its Awake reads its content (first child) and the content's new-mail
@@ -197,9 +202,9 @@ namespace Host
             }
         }
 
-        // The settings bar: its button opens the menu (the sound and music switches, the quit button) over an
+        // The settings bar: its button opens the menu (the sound and music switches, in a level the quit button) over an
         // overlay whose touch closes it.
-        private static void SettingsBarObject(GameObject ui)
+        private static Component SettingsBarObject(GameObject ui, bool withQuit)
         {
             GameObject barObject = Child(ui, "SettingsBar", "SettingsBar");
             Component bar = Find(barObject, "SettingsBar");
@@ -215,7 +220,8 @@ namespace Host
                 Set(bar, toggle, t);
                 Wire(t, "onValueChanged", bar, toggle == "_sound" ? "OnSound" : "OnMusic");
             }
-            Wire(Child(menu, "quitButton", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", bar, "OnQuitClick");
+            if (withQuit) Wire(Child(menu, "quitButton", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", bar, "OnQuitClick");
+            return bar;
         }
 
         // LevelController (the board) with the level's camera (its CameraAdapter gives the design size) and UI.
@@ -235,12 +241,13 @@ namespace Host
             // the bar of the level's end (jamming time) that a tap skips; the win's end reads it
             Child(ui, "LevelSkipBar", "LevelSkipBar");
             // the level's settings button, whose menu's quit hands the player's choice to the level (SettingsBar.OnQuitClick)
-            Child(ui, "SettingsBar", "SettingsBar");
+            Component settingsBar = SettingsBarObject(ui, true);
             Root("EffectController", "EffectController");
             GameObject levelObject = Root("LevelController", "LevelController");
             Component level = Find(levelObject, "LevelController");
             Set(level, "topBar", topBar);
             Set(level, "bottomBar", bottomBar);
+            Set(level, "settingBar", settingsBar);
             // one board camera (the last GridCamera to wake is the current one), which the mask and
             // the border follow; they copy their materials when they wake
             Component gridCamera = Find(Child(levelObject, "gridCamera", "GridCamera"), "GridCamera");

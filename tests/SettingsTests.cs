@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The settings box of the map: the sound and music switches, kept in the user's save.</summary>
+/// <summary>The settings box of the map (its button on the top bar): the sound and music switches, kept in the user's save;
+/// the level's settings bar.</summary>
 public class SettingsTests : LaunchedGame
 {
     private static SettingBox OpenSettings()
@@ -31,5 +32,43 @@ public class SettingsTests : LaunchedGame
         Assert.False(box.transform.Find("_sound").GetComponent<Toggle>().isOn);
         Assert.False(box.transform.Find("_music").GetComponent<Toggle>().isOn);
         Assert.Equal(CommonConfig.GameVersion, box.transform.Find("_version").GetComponent<Text>().text);
+    }
+
+    // The level's bar is the one the level hides at its win (LevelController.settingBar): its music switch is kept
+    // for the next start, and its quit after a move opens the quit box.
+    [Fact]
+    public void InALevelTheSettingsBarsMusicAndQuitAnswerClicks()
+    {
+        Random.InitState(0);   // the board as a fresh program draws it (LevelsTests.PlayFromTheMap): its swap of no red wins nothing
+        LevelController level = MapLevel.Play();
+        Assert.Same(level.settingBar, Object.FindObjectOfType<SettingsBar>());
+        Assert.Single(Object.FindObjectsOfType<SettingsBar>());
+        Assert.True(InputFeed.Click("settingsBarButton"));
+        Assert.True(InputFeed.Click("_music"));
+        Assert.False(GameManager.Instance.User.MusicEnabled);
+        Assert.True(InputFeed.Click("_overlay"));
+        LevelEndTests.Swap(level, false);
+        Assert.Equal(2, level.level.moves);
+        Assert.True(InputFeed.Click("settingsBarButton"));
+        Assert.True(InputFeed.Click("quitButton"));
+        Frames.Run(60);
+        Assert.NotNull(Object.FindObjectOfType<LevelQuit>());
+
+        Player.Quit();
+        World.Launch();
+        Assert.False(GameManager.Instance.User.MusicEnabled);
+    }
+
+    // On the map the top bar's settings button opens the settings box; the map's settings bar has no quit (no level to leave).
+    [Fact]
+    public void OnTheMapTheSettingsButtonOpensTheBoxAndTheBarHasNoQuit()
+    {
+        Assert.True(InputFeed.Click("settingButton"));
+        Frames.Run(60);
+        Assert.NotNull(Object.FindObjectOfType<SettingBox>());
+        Object.FindObjectOfType<SettingBox>().OnClose();
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("settingsBarButton"));
+        Assert.False(InputFeed.Click("quitButton"));
     }
 }

@@ -233,6 +233,20 @@ public class LuckyStreakTests : LaunchedGame
         Assert.Equal(0, model.streakCount);
         Assert.Equal(1, model.lastStreakCount);
     }
+
+    // A won level, then the next one lost: its warning, kept playing (the Add5 box again), then given up breaks the streak.
+    [Fact]
+    public void TheNextLevelLostWarnsAndItsGiveUpBreaksTheStreak()
+    {
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>() == null; i++) Frames.Run(1);
+        UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>().ClosePanel();
+        Frames.Run(60);
+        var controller = ActivityManager.Instance.GetController<LuckyStreakActivityController>(ActivityType.DailyEvent_LuckyStreak);
+        MapLevel.Win();
+        Assert.Equal(1, controller.GetStreakCount(false));
+        MapLevel.LoseLevelOneThroughTheWarning<LuckyStreakPomptAddFive>(false, true);
+        Assert.Equal(0, controller.GetStreakCount(false));
+    }
 }
 
 /// <summary>The guitar streak: its box at start, the musician on the map, a won level's streak on its box, put aside
@@ -270,5 +284,19 @@ public class GuitarStreakTests : LaunchedGame
         MapLevel.Play();
         Assert.Equal(0, model.streakCount);
         Assert.Equal(1, model.lastStreakCount);
+    }
+
+    // A won level, then the next one lost: its warning, kept playing (the Add5 box again), then given up breaks the streak.
+    [Fact]
+    public void TheNextLevelLostWarnsAndItsGiveUpBreaksTheStreak()
+    {
+        for (int i = 0; i < 600 && GuitarStreakActivityMainUI.Instance == null; i++) Frames.Run(1);
+        GuitarStreakActivityMainUI.Instance.ClosePanel();
+        Frames.Run(60);
+        var controller = ActivityManager.Instance.GetController<GuitarStreakActivityController>(ActivityType.DailyEvent_GuitarStreak);
+        MapLevel.Win();
+        Assert.Equal(1, controller.GetStreakCount(false));
+        MapLevel.LoseLevelOneThroughTheWarning<GuitarStreakPomptAddFive>(false, true);
+        Assert.Equal(0, controller.GetStreakCount(false));
     }
 }

@@ -125,11 +125,19 @@ internal static class MapLevel
 
     /// <summary>Level 1 lost (its three moves on swaps that match no red, its target), its five more moves refused: the
     /// activity's warning T shows; kept playing, the Add5 box is back; refused again and quit, the level is lost (the
-    /// retry box) and the warning gone.</summary>
-    internal static void LoseLevelOneThroughTheWarning<T>(bool topmost = false) where T : UnityEngine.Component
+    /// retry box) and the warning gone. oneMoveLeft: the map's level, its moves set to one (the cheat panel's Set Moves).</summary>
+    internal static void LoseLevelOneThroughTheWarning<T>(bool topmost = false, bool oneMoveLeft = false) where T : UnityEngine.Component
     {
         LevelController level = Play();
-        for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false, topmost);
+        if (oneMoveLeft)
+        {
+            PopupPanelManager.Current.ShowCheatBox();
+            Frames.Run(30);
+            InputFeed.Type("_inputField", "1");
+            Xunit.Assert.True(InputFeed.Click("Set Moves"));   // the panel closes itself
+            Frames.Run(60);
+        }
+        for (int move = 0; move < (oneMoveLeft ? 1 : 3); move++) LevelEndTests.Swap(level, false, topmost);
         for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
         UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
         Frames.Run(60);

@@ -7,7 +7,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>A change of language from the settings box: the list, the confirm box, the map loaded again in it.</summary>
+/// <summary>A change of language from the settings box: the list, the confirm box, the map loaded again in it; the texts
+/// that the screens name are in the tables.</summary>
 public class LanguageTests : LaunchedGame
 {
     private static string SettingsTitle()
@@ -54,5 +55,41 @@ public class LanguageTests : LaunchedGame
         Dictionary<string, MTJSONObject> en = MTJSON.Deserialize(File.ReadAllText(Path.Combine(dir, "langConf_en.txt"))).dict;
         Dictionary<string, MTJSONObject> fr = MTJSON.Deserialize(File.ReadAllText(Path.Combine(dir, "langConf_fr.txt"))).dict;
         Assert.Equal(new string[0], en.Keys.Where(k => !fr.ContainsKey(k)).ToArray());
+    }
+
+    private static string Shown(string path)
+    {
+        return GameObject.Find(path).GetComponent<Text>().text;
+    }
+
+    // The texts that the energy box, a start prop's buy box and level 20's new-booster tip name are in the table.
+    [Fact]
+    public void TheLivesBoxTheStartPropsBuyBoxAndTheNewBoosterTipShowTheirTexts()
+    {
+        Assert.True(InputFeed.Click("plusView"));
+        Frames.Run(60);
+        Assert.Equal("Full lives!", Shown("EnergyBox/mainContent/titleFull"));
+        Assert.True(InputFeed.Click("EnergyBox/mainContent/closeButton"));
+        Frames.Run(60);
+
+        MapPlayer.Cheat("20", "Unlock Level");
+        Assert.True(InputFeed.Click("ButtonPlay"));
+        Frames.Run(120);
+        Object.FindObjectOfType<LevelStart>().props[2].OnClick();
+        Frames.Run(60);
+        Assert.Equal("Colour Bomb", Shown("PropBuyBox/titleText"));
+        Assert.Equal("Buy Colour Bomb", Shown("PropBuyBox/buyName"));
+        Assert.Equal("Starts the level with a colour bomb on the board.", Shown("PropBuyBox/desText"));
+        Assert.True(InputFeed.Click("PropBuyBox/closeButton"));
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("buttonPlay"));
+        Frames.Run(900);
+        // the pretzel's two pages, then the broom's tip (its unlock level, 18, passed)
+        for (int page = 0; page < 2; page++)
+        {
+            Assert.True(InputFeed.Click("UseNewPropTipsBox/bg"));
+            Frames.Run(60);
+        }
+        Assert.Equal("A new booster: the Broom! Tap it, then a piece, to clear its row and column.", Shown("UseNewPropTipsBox/_dialogContent/_content"));
     }
 }

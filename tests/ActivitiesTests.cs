@@ -247,6 +247,23 @@ public class LuckyStreakTests : LaunchedGame
         MapLevel.LoseLevelOneThroughTheWarning<LuckyStreakPomptAddFive>(false, true);
         Assert.Equal(0, controller.GetStreakCount(false));
     }
+
+    // No streak yet: a lost level's refused moves lead straight to the retry box, no warning.
+    [Fact]
+    public void ALostLevelWithNoStreakHasNoWarning()
+    {
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>() == null; i++) Frames.Run(1);
+        UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>().ClosePanel();
+        Frames.Run(60);
+        UnityEngine.Random.InitState(0);   // the board as a fresh program draws it: its swaps of no red win nothing
+        LevelController level = MapLevel.Play();
+        for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false);
+        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        Assert.True(InputFeed.Click("Add5/closeButton"));
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelStart>());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<LuckyStreakPomptAddFive>());
+    }
 }
 
 /// <summary>The guitar streak: its box at start, the musician on the map, a won level's streak on its box, put aside

@@ -46,6 +46,8 @@ public class SettingsTests : LaunchedGame
         Assert.True(InputFeed.Click("settingsBarButton"));
         Assert.True(InputFeed.Click("_music"));
         Assert.False(GameManager.Instance.User.MusicEnabled);
+        Frames.Run(1);
+        Assert.True(SoundManager.Instance.GetComponent<AudioSource>().mute);
         Assert.True(InputFeed.Click("_overlay"));
         LevelEndTests.Swap(level, false);
         Assert.Equal(2, level.level.moves);

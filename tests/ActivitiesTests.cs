@@ -233,6 +233,37 @@ public class LuckyStreakTests : LaunchedGame
         Assert.Equal(0, model.streakCount);
         Assert.Equal(1, model.lastStreakCount);
     }
+
+    // A won level, then the next one lost: its warning, kept playing (the Add5 box again), then given up breaks the streak.
+    [Fact]
+    public void TheNextLevelLostWarnsAndItsGiveUpBreaksTheStreak()
+    {
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>() == null; i++) Frames.Run(1);
+        UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>().ClosePanel();
+        Frames.Run(60);
+        var controller = ActivityManager.Instance.GetController<LuckyStreakActivityController>(ActivityType.DailyEvent_LuckyStreak);
+        MapLevel.Win();
+        Assert.Equal(1, controller.GetStreakCount(false));
+        MapLevel.LoseLevelOneThroughTheWarning<LuckyStreakPomptAddFive>(false, true);
+        Assert.Equal(0, controller.GetStreakCount(false));
+    }
+
+    // No streak yet: a lost level's refused moves lead straight to the retry box, no warning.
+    [Fact]
+    public void ALostLevelWithNoStreakHasNoWarning()
+    {
+        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>() == null; i++) Frames.Run(1);
+        UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>().ClosePanel();
+        Frames.Run(60);
+        UnityEngine.Random.InitState(0);   // the board as a fresh program draws it: its swaps of no red win nothing
+        LevelController level = MapLevel.Play();
+        for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false);
+        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        Assert.True(InputFeed.Click("Add5/closeButton"));
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelStart>());
+        Assert.Null(UnityEngine.Object.FindObjectOfType<LuckyStreakPomptAddFive>());
+    }
 }
 
 /// <summary>The guitar streak: its box at start, the musician on the map, a won level's streak on its box, put aside
@@ -270,5 +301,19 @@ public class GuitarStreakTests : LaunchedGame
         MapLevel.Play();
         Assert.Equal(0, model.streakCount);
         Assert.Equal(1, model.lastStreakCount);
+    }
+
+    // A won level, then the next one lost: its warning, kept playing (the Add5 box again), then given up breaks the streak.
+    [Fact]
+    public void TheNextLevelLostWarnsAndItsGiveUpBreaksTheStreak()
+    {
+        for (int i = 0; i < 600 && GuitarStreakActivityMainUI.Instance == null; i++) Frames.Run(1);
+        GuitarStreakActivityMainUI.Instance.ClosePanel();
+        Frames.Run(60);
+        var controller = ActivityManager.Instance.GetController<GuitarStreakActivityController>(ActivityType.DailyEvent_GuitarStreak);
+        MapLevel.Win();
+        Assert.Equal(1, controller.GetStreakCount(false));
+        MapLevel.LoseLevelOneThroughTheWarning<GuitarStreakPomptAddFive>(false, true);
+        Assert.Equal(0, controller.GetStreakCount(false));
     }
 }

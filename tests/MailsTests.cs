@@ -1,4 +1,5 @@
 using EngineHost;
+using UnityEngine;
 using Xunit;
 
 /// <summary>The game server's mails (the stand-in's mails.json: one with 50 coins, one without) in the player's mail box,
@@ -23,5 +24,69 @@ public class MailsTests : LaunchedWithServer
         Assert.Equal(1, MailManager.current.MailCount);
         Assert.Null(MailManager.current.GetMailData("welcome-gift"));
         Assert.NotNull(MailManager.current.GetMailData("welcome-note"));
+    }
+    private const string Neighbour = "a1b2c3d4e5f60718293a4b5c6d7e8f90";
+
+    // A request of another device's game to the gateway, as it sends it; the server's answer.
+    private static string Post(string cmd, string devId, string fields)
+    {
+        using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+            return http.PostAsync(System.Environment.GetEnvironmentVariable("GAME_HTTP_BASE") + "/gateway/v1", new System.Net.Http.StringContent(
+                "{\"cmd\":\"" + cmd + "\",\"devId\":\"" + devId + "\",\"fbId\":\"\"" + fields + "}")).Result.Content.ReadAsStringAsync().Result;
+    }
+
+    private void LaunchAgain(int mails)
+    {
+        Player.Quit();
+        World.Launch();
+        World.RunUntil(() => MailManager.current.MailCount == mails);
+    }
+
+    private static MailData Only(MailBoxUI.TabType tab)
+    {
+        return Assert.Single(MailManager.current.GetMailListByType(tab));
+    }
+
+    /// <summary>A neighbour's device asks this one for a life and sends it one (askGift, sendGift): on the next start both are
+    /// mails from the neighbour; the life accepted adds a life, the ask accepted sends the neighbour one; neither comes again.</summary>
+    [Fact]
+    public void ANeighboursAskAndLifeComeAsMailsAndTheAcceptedAskSendsALifeBack()
+    {
+        string me = SystemInfo.deviceUniqueIdentifier;
+        Post("askGift", Neighbour, ",\"friends\":[\"" + me + "\"]");
+        Post("sendGift", Neighbour, ",\"receivers\":[\"" + me + "\"]");
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        Assert.True(InputFeed.Click("-1 Life"));
+        Assert.True(InputFeed.Click("CheatPanel/closeButton"));
+        LaunchAgain(4);
+        MailData ask = Only(MailBoxUI.TabType.GiftRequest), life = Only(MailBoxUI.TabType.Gift);
+        Assert.Equal(Neighbour, ask.FromUid);
+        Assert.Equal(Neighbour, life.FromUid);
+        int lives = GameManager.Instance.User.EnergyStatus.Energy;
+
+        MailManager.current.Accept(life.ID);
+        MailManager.current.Accept(ask.ID);
+        Assert.Equal(lives + 1, GameManager.Instance.User.EnergyStatus.Energy);
+        World.RunUntil(() => Post("getMailList", Neighbour, ",\"lastSendTime\":-1").Contains("\"fromUid\":\"" + me + "\""));
+        Assert.Contains("\"fromUid\":\"" + me + "\",\"fromfbId\":\"" + me + "\",\"name\":\"\",\"sendTime\":", Post("getMailList", Neighbour, ",\"lastSendTime\":-1"));
+        LaunchAgain(2);
+        Assert.Empty(MailManager.current.GetMailListByType(MailBoxUI.TabType.Gift));
+        Assert.Empty(MailManager.current.GetMailListByType(MailBoxUI.TabType.GiftRequest));
+    }
+
+    /// <summary>A life sent while the lives are full is not taken (the full-lives notice) and comes again at the next start.</summary>
+    [Fact]
+    public void ALifeNotTakenWithFullLivesComesAgain()
+    {
+        Post("sendGift", Neighbour, ",\"receivers\":[\"" + SystemInfo.deviceUniqueIdentifier + "\"]");
+        LaunchAgain(3);
+        string id = Only(MailBoxUI.TabType.Gift).ID;
+        MailManager.current.Accept(id);
+        Frames.Run(60);
+        Assert.NotNull(Object.FindObjectOfType<Alert>());
+        Assert.True(MailManager.current.HasMail(id));
+        LaunchAgain(3);
+        Assert.Equal(Neighbour, Only(MailBoxUI.TabType.Gift).FromUid);
     }
 }

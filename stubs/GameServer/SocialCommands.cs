@@ -2,7 +2,7 @@
 // users it has seen and what they sent. A user's friends are the users with a Facebook id whose id one of the two
 // named in syncFbFriends (none for a user with no Facebook id), and the users it asked to be friends with
 // (requestFriend, the visit panel's add button) less those it removed (deleteFriends). Gifts sent and asked for go to the receiver's inbox
-// (getInboxMessages) until accepted; visits are counted on the user visited, whose kept data is the visit's answer.
+// (getInboxMessages, and getMailList's life mails, MailCommands) until accepted or replied to; visits are counted on the user visited, whose kept data is the visit's answer.
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
@@ -155,14 +155,17 @@ namespace GameServerStandIn
         private static JsonObject Gift(Store store, Call call, string listKey, string recordKey, string type)
         {
             JsonArray to = call.Json[listKey] as JsonArray ?? new JsonArray();
-            long now = store.Now(call.DevId);
             foreach (JsonNode id in to)
-            {
-                if (id == null) continue;
-                Append(store, call.DevId, recordKey, new JsonObject { ["id"] = id.ToString(), ["time"] = now });
-                Append(store, id.ToString(), "inbox", new JsonObject { ["fbid1"] = call.DevId, ["type"] = type, ["time"] = now });
-            }
+                if (id != null) Give(store, call.DevId, id.ToString(), recordKey, type);
             return new JsonObject();
+        }
+
+        /// <summary>A gift or ask from one user to another: in the sender's record and the receiver's inbox.</summary>
+        internal static void Give(Store store, string from, string to, string recordKey, string type)
+        {
+            long now = store.Now(from);
+            Append(store, from, recordKey, new JsonObject { ["id"] = to, ["time"] = now });
+            Append(store, to, "inbox", new JsonObject { ["fbid1"] = from, ["type"] = type, ["time"] = now });
         }
 
         private static JsonObject Keep(Store store, string devId, string key, JsonNode value)

@@ -33,4 +33,18 @@ public class DeepLinkAwardTests : LaunchedGame
         Assert.NotNull(Objects.Find("OpenGiftView/_boxRoot").GetComponentInChildren<RewardBoxConfig>());
         Assert.Equal("Congratulations!", Objects.Find("OpenGiftView/_content").GetComponent<UnityEngine.UI.Text>().text);
     }
+    /// <summary>The same link at a second start: the server pays a key once, so its error box says it was collected and no
+    /// coins come.</summary>
+    [Fact]
+    public void TheKeyClaimedAgainPaysNothingAndItsErrorBoxSaysSo()
+    {
+        UserModel user = GameManager.Instance.User;
+        for (int i = 0; i < 600 && user.Cash == CommonConfig.initCash; i++) Frames.Run(1);
+        Player.Quit();
+        World.Launch();
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<DeepLinkAwardErrorBox>() != null);
+        DeepLinkAwardErrorBox box = UnityEngine.Object.FindObjectOfType<DeepLinkAwardErrorBox>();
+        Assert.Equal("This gift has already been collected or has expired.", box.textLangMsg.GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(CommonConfig.initCash + 50, GameManager.Instance.User.Cash);
+    }
 }

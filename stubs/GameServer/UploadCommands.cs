@@ -4,7 +4,8 @@
 // GET. A deep link's upload (feedbackId) goes 1 (upload to the address given) → 2 (done) once its file is kept
 // and finished. A local file upload is wanted from the devices listed in data/uploadWanted.json (none ships).
 // exchangeDeepLink: a deep link's award (SCHEME://award?key=KEY, SCHEME being the app-link scheme of src/DeepLink.cs) from data/deepLinkAwards.json
-// ({"KEY": ["Diamond.50", …]}); an unknown key is status 1.
+// ({"KEY": ["Diamond.50", …]}), paid once to each user (the claims kept with the user): a key it already paid is
+// status 6 (src/OrderAction.cs: "already collected or expired"), an unknown key status 1.
 using System.IO;
 using System.Text.Json.Nodes;
 
@@ -49,8 +50,16 @@ namespace GameServerStandIn
             dispatch.AddCommand("exchangeDeepLink", call =>
             {
                 JsonObject awards = store.Data("deepLinkAwards.json") as JsonObject;
-                JsonNode reward = awards == null ? null : awards[Call.Text(call.Json, "hash") ?? ""];
-                return new JsonObject { ["status"] = reward == null ? 1 : 0, ["reward"] = reward == null ? new JsonArray() : reward.DeepClone() };
+                string key = Call.Text(call.Json, "hash") ?? "";
+                JsonNode reward = awards == null ? null : awards[key];
+                JsonObject user = store.User(call.DevId);
+                JsonObject claimed = user["deepLinkClaims"] as JsonObject ?? new JsonObject();
+                if (reward == null || claimed.ContainsKey(key))
+                    return new JsonObject { ["status"] = reward == null ? 1 : 6, ["reward"] = new JsonArray() };
+                claimed[key] = Store.Clock();
+                user["deepLinkClaims"] = claimed;
+                store.Save(user);
+                return new JsonObject { ["status"] = 0, ["reward"] = reward.DeepClone() };
             });
         }
 

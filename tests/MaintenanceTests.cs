@@ -13,11 +13,13 @@ public class MaintenanceTests
         using (new SaveFolder())
         using (ServerStandIn server = new ServerStandIn(ServerStandIn.NoActivities))
         {
-            File.WriteAllText(Path.Combine(server.DataDir, "emergencyStop.json"), "{\"emergencyStopInfo\": [{\"text\": \"Back at noon.\", \"stopVersions\": \"1.0.0\"}]}");
+            File.WriteAllText(Path.Combine(server.DataDir, "emergencyStop.json"), "{\"emergencyStopInfo\": [{\"text\": \"Back at noon.\", \"stopVersions\": \"1.46.3\"}]}");
             World.Launch();
             Assert.Equal("MapScene", Scenes.ActiveName);
             Assert.NotNull(MaintenanceBox.Current);
             Assert.True(MaintenanceBox.Current.otherStateView.activeSelf);
+            // the stop names this build: kept as the server listed it
+            Assert.Equal("1.46.3", MTPlayerPrefs.GetString("MaintenanceWatcher.StopVersions", null));
             Player.Quit();
 
             World.Launch();

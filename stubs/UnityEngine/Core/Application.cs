@@ -41,7 +41,8 @@ namespace UnityEngine
                     ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
             }
         }
-        public static string version { get { return "1.0.0"; } }
+        // This build's version (the player settings' bundle version): the one the game shows, CommonConf's GooglePlay.
+        public static string version { get { return "1.46.3"; } }
         public static string identifier { get { return "game.host"; } }
 
         public static string dataPath { get { return DataPaths.DataDir; } }

@@ -18,7 +18,7 @@ public class SnowballTests : LaunchedGame
     [Fact]
     public void AWonLevelScoresAndItsRankBoxPaysTheFirstAward()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        PastThePostcard();
         var controller = ActivityManager.Instance.GetController<SnowBallActivityController>(ActivityType.SnowballEvent);
         var model = controller.GetUserModel<SnowBallActivityUserModel>();
         Assert.True(model.isOpenCutsceneFinished);
@@ -78,10 +78,36 @@ public class SnowballTests : LaunchedGame
         BallLevel.QuitLosesTheBall(() => controller.GetSnowCount(true), "SnowBallCountDown", "ManThrowSnowBall");
     }
 
+    /// <summary>The opening cutscene's postcard tapped away once it has shown, and frames until the how-to opens.</summary>
+    internal static void PastThePostcard()
+    {
+        for (int i = 0; i < 900 && SnowBallActivityPictureUI.Instance == null; i++) Frames.Run(1);
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("SnowBallPostcard/bg"));
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() == null; i++) Frames.Run(1);
+    }
+
+    /// <summary>The opening cutscene holds on its postcard (its item PopupSnowBallPicture) and the how-to waits; a tap closes
+    /// the card, the cutscene ends and the how-to opens.</summary>
+    [Fact]
+    public void TheOpeningCutsceneHoldsOnItsPostcardUntilATapClosesIt()
+    {
+        for (int i = 0; i < 900 && SnowBallActivityPictureUI.Instance == null; i++) Frames.Run(1);
+        Assert.Equal(CinemaDirector.Cutscene.CutsceneState.Paused, Objects.Find("E_Seasonal_Snowball_Begin").GetComponent<CinemaDirector.Cutscene>().State);
+        Frames.Run(600);
+        Assert.NotNull(Objects.Find("SnowBallPostcard"));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>());
+        Assert.True(InputFeed.Click("SnowBallPostcard/bg"));
+        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        Assert.Null(Objects.Find("SnowBallPostcard"));
+        Assert.True(ActivityManager.Instance.GetController<SnowBallActivityController>(ActivityType.SnowballEvent)
+            .GetUserModel<SnowBallActivityUserModel>().isOpenCutsceneFinished);
+    }
+
     /// <summary>The how-to that the launch opens closed.</summary>
     SnowBallActivityController OnTheMap()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        PastThePostcard();
         Assert.True(InputFeed.Click("SnowBallNotice/closeBtn"));
         Frames.Run(60);
         return ActivityManager.Instance.GetController<SnowBallActivityController>(ActivityType.SnowballEvent);
@@ -152,7 +178,7 @@ public class SnowballEndTests : LaunchedGame
     [Fact]
     public void AtTheEndTheRankReachedIsPaidItsChest()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        SnowballTests.PastThePostcard();
         var controller = ActivityManager.Instance.GetController<SnowBallActivityController>(ActivityType.SnowballEvent);
         var model = controller.GetUserModel<SnowBallActivityUserModel>();
         int cash = GameManager.Instance.User.Cash;

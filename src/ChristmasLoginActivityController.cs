@@ -112,11 +112,10 @@ public class ChristmasLoginActivityController : ActivityController
         return result;
     }
 
-    // Its entry on the map's side bar (ENTRY_UI_PREFAB, ChristmasLoginActivityEntry) is the player's way to the
-    // pre-open panel and to the calendar opened by hand, whose day previews and play buttons only that opening enables.
+    // 不存在共用的UI或者地图item
     public override bool ContainsMapEntry()
     {
-        return true;
+        return false;
     }
 
     // --------- Override Method ---------

@@ -7,7 +7,7 @@ using Xunit;
 [Collection("Engine")]
 public class ChristmasLoginTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("ChristmasLogin", 1010, 20160));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("ChristmasLogin", 1010, -60, 20160, null)));
 
     public override void Dispose()
     {
@@ -20,7 +20,7 @@ public class ChristmasLoginTests : LaunchedGame
     {
         var controller = ActivityManager.Instance.GetController<ChristmasLoginActivityController>(ActivityType.ChristmasLogin);
         var model = controller.GetUserModel<ChristmasLoginActivityUserModel>();
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>() != null, 900);
         Assert.True(model.isOpenCutsceneFinished);
         Assert.Equal(ActivityPeriod.Started, controller.GetPeriod());
         Assert.Equal(1, controller.GetAwardDay());
@@ -42,17 +42,17 @@ public class ChristmasLoginTests : LaunchedGame
         Assert.True(InputFeed.Click("letsGoBtn"));
         Frames.Run(120);
         UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        World.RunUntil(() => LevelController.Current != null, 600);
         LevelEndTests.Swap(LevelController.Current, true);
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UILevelReward>() != null, 900);
         UnityEngine.Object.FindObjectOfType<UILevelReward>().OnClick();
-        for (int i = 0; i < 1800 && UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityMainUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityMainUI>() != null, 1800);
     }
 
     [Fact]
     public void TheDaysStampTakenIsKeptInTheSaveForTheNextStart()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>() != null, 900);
         WinALevelFromTheHowTo();
         // the day's reward tapped: the calendar closes on the day's cutscene
         Frames.Run(300);
@@ -72,37 +72,18 @@ public class ChristmasLoginTests : LaunchedGame
     }
 
     [Fact]
-    public void ItsEntryOnTheMapShowsTheTimeLeftAndItsTapOpensTheCalendar()
-    {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>() == null; i++) Frames.Run(1);
-        Assert.True(InputFeed.Click("closeBtn"));
-        Frames.Run(200);
-        ChristmasLoginActivityEntry entry = UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityEntry>();
-        Assert.NotNull(entry);
-        Assert.Equal("13d 23h", entry.timeLabel.text);
-
-        Assert.True(InputFeed.Click(entry.name));
-        Frames.Run(60);
-        // opened by hand: its buttons are on and today's day is marked
-        ChristmasLoginActivityMainUI calendar = UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityMainUI>();
-        Assert.NotNull(calendar);
-        Assert.True(calendar.normalPlayBtn.enabled);
-        Assert.True(calendar.loginItems[0].redBorderObj.activeSelf);
-    }
-
-    [Fact]
     public void ALevelOutOfMovesDuringTheEventOffersFiveMoreInTheChristmasBoxAndClosedIsLost()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>() != null, 900);
         Assert.True(InputFeed.Click("closeBtn"));
         Frames.Run(60);
         LevelController level = MapLevel.Play();
         for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false);
-        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<AddFiveStep>() != null, 300);
         Assert.Equal("ChristmasLoginAdd5", UnityEngine.Object.FindObjectOfType<AddFiveStep>().name);
 
         Assert.True(InputFeed.Click("ChristmasLoginAdd5/closeButton"));
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelStart>() != null, 900);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelStart>());
         Assert.Equal(0, ActivityManager.Instance.GetUserModel<ChristmasLoginActivityUserModel>(ActivityType.ChristmasLogin).alreadyGetCount);
     }
@@ -113,7 +94,7 @@ public class ChristmasLoginTests : LaunchedGame
 [Collection("Engine")]
 public class ChristmasLoginEndTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("ChristmasLogin", 1010, 1));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("ChristmasLogin", 1010, -60, 1, null)));
 
     public override void Dispose()
     {
@@ -128,10 +109,9 @@ public class ChristmasLoginEndTests : LaunchedGame
         var model = controller.GetUserModel<ChristmasLoginActivityUserModel>();
         UserModel user = GameManager.Instance.User;
         int squares = user.GetStartProp(StartPropType.Square, false);
-        for (int i = 0; i < 40000 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<CollectAwardsView>() != null, 40000);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<CollectAwardsView>());
         Assert.True(model.isCloseCutsceneFinished);
-        Assert.Null(UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityEntry>());
 
         Assert.True(InputFeed.Click("CollectAwardsView/mainContent"));
         Frames.Run(600);

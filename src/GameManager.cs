@@ -177,8 +177,6 @@ public partial class GameManager : QuabeRex.Singleton<GameManager>
 		if (_isLaunched) {
             return;
 		}
-		// A link the app was opened with (the data upload) is handled from the start of the launch.
-		DeepLink.Instance.OnLaunchGameBegin();
 		InitStreamAssetsManager ();
 	}
 
@@ -1172,7 +1170,6 @@ public partial class GameManager : QuabeRex.Singleton<GameManager>
     {
         // Runs before launch too.
         LocalDataUploadManager.Update();
-        DeepLinkUploadUserDataManager.Instance.Update();
 		if (!_isLaunched)
             return;
 

@@ -291,7 +291,7 @@ public class GameServerHelper : MonoBehaviour
     public void GetRealTime(Action<WWW> callBack = null)
     {
         string url = urlGeneral + "/time";
-        this.StartCoroutine(this.ConnectServerForCheatTime(url, callBack, false));
+        this.StartCoroutine(this.ConnectServerForCheatTime(url, callBack));
     }
 
     public void GetUserTime(Action<WWW> callBack = null)
@@ -315,18 +315,11 @@ public class GameServerHelper : MonoBehaviour
         this.StartCoroutine(this.ConnectServerForCheatTime(url, callBack));
     }
 
-    /// <summary>userTime: the answer is the user's time on the server (the server time the game goes by), not the real time.</summary>
-    private IEnumerator ConnectServerForCheatTime(string url, Action<WWW> callBack = null, bool userTime = true)
+    private IEnumerator ConnectServerForCheatTime(string url, Action<WWW> callBack = null)
     {
         WWW www = new WWW(url);
 
         yield return www;
-
-        long seconds;
-        if (userTime && string.IsNullOrEmpty(www.error) && long.TryParse(www.text, out seconds))
-        {
-            TimeManager.Instance.SetServerTime(seconds);
-        }
 
         if (callBack != null)
         {

@@ -27,16 +27,28 @@ public class ServerTimeTests : LaunchedWithServer
         Assert.StartsWith("Time:", panel.timeText.text);
         Assert.InRange(Seconds(panel.timeText.text.Substring(5)), now - 60, now + 60);
 
-        // a year on for this user: the server keeps the move, gives the user's time back, and the game goes by it
+        // a year on for this user: the server keeps the move and gives the user's time back; the game goes by it from
+        // the next gateway answer's serverTime (the resume's sync)
         Assert.True(InputFeed.Type("userTimeText", "2027/12/13 00:00:00"));
         Assert.True(InputFeed.Click("userTimeSetButton"));
         Frames.Run(5);
         long moved = Seconds("2027/12/13 00:00:00");
         Assert.InRange(Seconds(panel.userTimeText.placeholder.GetComponent<Text>().text), moved - 60, moved + 60);
+        Resume();
         Assert.InRange(TimeManager.Instance.ServerTime, moved - 60, moved + 60);
 
         Assert.True(InputFeed.Click("userTimeResetButton"));
         Frames.Run(5);
+        Resume();
         Assert.InRange(TimeManager.Instance.ServerTime, now - 60, now + 60);
+    }
+
+    private static void Resume()
+    {
+        long before = TimeManager.Instance.ServerTime;
+        Player.Pause(true);
+        Frames.Run(2);
+        Player.Pause(false);
+        World.RunUntil(() => System.Math.Abs(TimeManager.Instance.ServerTime - before) > 3600);
     }
 }

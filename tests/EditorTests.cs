@@ -93,7 +93,7 @@ public class EditorTests
             World.Launch();
             FreshEditor();
             GameManager.Instance.GotoLevelEditorScene(0);
-            for (int i = 0; i < 600 && !(LevelEditorController.current != null && LevelEditorController.levelModel.isValid); i++) Frames.Run(1);
+            World.RunUntil(() => LevelEditorController.current != null && LevelEditorController.levelModel.isValid, 600);
             Frames.Run(2);
             LECellView cell = LevelEditorController.current.grid.GetCell(4, 6);
             Assert.Null(cell.GetProperty<LEObstacle>());
@@ -135,13 +135,13 @@ internal static class EditorRun
         PopupPanelManager.Current.ShowCheatBox();
         Frames.Run(30);
         Assert.True(InputFeed.Click("levelEditorBtn"));
-        for (int i = 0; i < 600 && LevelEditorController.current == null; i++) Frames.Run(1);
+        World.RunUntil(() => LevelEditorController.current != null, 600);
         Frames.Run(10);
     }
 
     internal static void WaitForLevel()
     {
-        for (int i = 0; i < 600 && !LevelEditorController.levelModel.isValid; i++) Frames.Run(1);
+        World.RunUntil(() => LevelEditorController.levelModel.isValid, 600);
         Frames.Run(2);
     }
 
@@ -202,21 +202,17 @@ public class EditorLevelListTests : LaunchedGame
     }
 }
 
-/// <summary>The editor's config panel: the moves, a target and the star scores set there and saved with the level.</summary>
+/// <summary>The editor's config panel: the moves and a target set there and saved with the level.</summary>
 [Collection("Engine")]
 public class EditorConfigPanelTests : LaunchedGame
 {
     [Fact]
-    public void MovesATargetAndTheStarScoresSetInThePanelAreSaved()
+    public void MovesAndATargetSetInThePanelAreSaved()
     {
         EditorRun.OpenAsRememberedDesigner();
         Assert.True(InputFeed.Click("tabConfig"));
         Assert.Equal("20", GameObject.Find("InputMoves").GetComponent<InputField>().text);
-        Assert.Equal("1000", GameObject.Find("InputStar1").GetComponent<InputField>().text);
         Assert.True(InputFeed.Type("InputMoves", "25"));
-        Assert.True(InputFeed.Type("InputStar1", "1500"));
-        Assert.True(InputFeed.Type("InputStar2", "3500"));
-        Assert.True(InputFeed.Type("InputStar3", "6000"));
         Assert.True(InputFeed.Click("Target2"));
         Assert.True(InputFeed.Click("TargetPretzel"));
         Assert.True(InputFeed.Type("Target2/InputAmount", "12"));
@@ -225,7 +221,6 @@ public class EditorConfigPanelTests : LaunchedGame
 
         MTJSONObject level = LevelEditorController.db.ReadLevelData(1);
         Assert.Equal(25, level["moves"].i);
-        Assert.Equal(new[] { 1500, 3500, 6000 }, level["starScores"].list.ConvertAll(score => score.i).ToArray());
         MTJSONObject target = level["targets"].list[1];
         Assert.Equal((int)ItemType.Obstacle, target["type"].i);
         Assert.Equal((int)ObstacleType.Pretzel, target["subType"].i);
@@ -257,14 +252,14 @@ public class EditorDrawItemsTests : LaunchedGame
 
         Assert.True(InputFeed.Click("tabEditor"));
         Assert.True(InputFeed.Click("buttonTest"));
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        World.RunUntil(() => LevelController.Current != null, 600);
         LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        World.RunUntil(() => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable(), 900);
         Assert.Equal(1, level.level.moves);
         SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange)[0];
         Vector3 from = EditorRun.ScreenPointOf(level, pick.activeCell), to = EditorRun.ScreenPointOf(level, pick.passiveCell);
         InputFeed.Drag(from.x, from.y, to.x, to.y);
-        for (int i = 0; i < 900 && level.PlayStep != LevelPlayStep.Ended; i++) Frames.Run(1);
+        World.RunUntil(() => level.PlayStep == LevelPlayStep.Ended, 900);
         Assert.Equal(LevelPlayStep.Ended, level.PlayStep);
         Assert.Equal(0, level.level.moves);
     }
@@ -279,9 +274,9 @@ public class EditorDrawItemsTests : LaunchedGame
         Assert.Contains("\"collection\":{\"type\":2", MTJSON.Serialize(LevelEditorController.db.ReadLevelData(1)).Replace(" ", ""));
         Assert.True(InputFeed.Click("tabEditor"));
         Assert.True(InputFeed.Click("buttonTest"));
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        World.RunUntil(() => LevelController.Current != null, 600);
         LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        World.RunUntil(() => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable(), 900);
         Assert.Equal(LevelPlayStep.Playing, level.PlayStep);
         Grid grid = level.currGridView;
         Assert.NotNull(grid.GetCollection(grid.model.collections[0]));

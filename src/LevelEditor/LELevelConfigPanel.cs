@@ -38,7 +38,6 @@ namespace LevelEditor
 		private string _allElemWeightsFrom;
 		
 		private const int TARGET_TOTAL = 3;
-		private const int STAR_TOTAL = 3;
 
 		private void Awake()
 		{
@@ -412,24 +411,12 @@ namespace LevelEditor
 			
 			InputField inputMoves = commonView.Find("TextMoves/InputMoves").GetComponent<InputField>();
 			inputMoves.text = moves.ToString();
-
-			for (int i = 1; i <= STAR_TOTAL; i++)
-			{
-				InputField inputStar = commonView.Find("TextStar" + i + "/InputStar" + i).GetComponent<InputField>();
-				inputStar.text = _levelModel.GetStarScore(i).ToString();
-			}
 		}
 	
 		private void SaveCommon()
 		{
 			InputField inputMoves = commonView.Find("TextMoves/InputMoves").GetComponent<InputField>();
 			_levelModel.SetMoves(ParseInputTextToInt(inputMoves.text));
-
-			for (int i = 1; i <= STAR_TOTAL; i++)
-			{
-				InputField inputStar = commonView.Find("TextStar" + i + "/InputStar" + i).GetComponent<InputField>();
-				_levelModel.SetStarScore(i, ParseInputTextToInt(inputStar.text));
-			}
 		}
 
 		//

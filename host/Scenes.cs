@@ -477,7 +477,7 @@ namespace Host
             foreach (string color in new[] { "Red", "Blue", "Green", "Yellow", "Purple", "Brown", "Pink", "MagicMirror" })
                 DrawItem(items, "Jelly" + color, "LEElement", "_type", "Jelly", "_color", color);
             foreach (string bomb in new[] { "Horizontal", "Vertical", "Square", "Cross" })
-                DrawItem(items, "Bomb" + bomb, "LEElement", "_type", "Bomb", "_subType", (int)Enum.Parse(GameType("BombType"), bomb), "_color", "Red");
+                DrawItem(items, "Bomb" + bomb, "LEElement", "_type", "Bomb", "_subType", (int)Enum.Parse(GameType("BombType"), bomb));
             DrawItem(items, "BombColor", "LEElement", "_type", "Bomb", "_subType", (int)Enum.Parse(GameType("BombType"), "Color"));
             foreach (string kind in Kinds("ElementType", "None", "Jelly", "Bomb", "Empty"))
                 DrawItem(items, kind, "LEElement", "_type", kind);

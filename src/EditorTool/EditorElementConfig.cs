@@ -63,6 +63,7 @@ namespace EditorTool
             rowSpan = 1;
             colSpan = 1;
             subType = (int)bombType;
+            this.bombType = bombType;
             this.color = color;
         }
 

@@ -4,18 +4,15 @@ using UnityEngine.UI;
 /// Main box of the baking event (BakingEventExchange): the time left, the cakes baked today and in all;
 /// its hint button opens the intro again.
 /// </summary>
-public class BakeActivityMainUI : PopupPanel
+public class BakeActivityMainUI : ActivityPopupPanel
 {
-    public Text timeLabel;
     public Text todayLabel;
     public Text totalLabel;
-
-    private double _lastTimeLeft = -1;
 
     protected override void OnShowEffectStart()
     {
         base.OnShowEffectStart();
-        BakeActivityUserModel model = GetModel();
+        BakeActivityUserModel model = userModel as BakeActivityUserModel;
         if (model == null)
         {
             OnClose();
@@ -25,14 +22,13 @@ public class BakeActivityMainUI : PopupPanel
         totalLabel.text = model.totalCakesCount.ToString();
     }
 
-    void Update()
+    protected override ActivityType GetActivityType()
     {
-        BakeActivityUserModel model = GetModel();
-        if (model != null && _lastTimeLeft != model.timeLeft)
-        {
-            timeLabel.text = UserInfo.FormatUnlimitedTime((int)model.timeLeft);
-            _lastTimeLeft = model.timeLeft;
-        }
+        return ActivityType.HappyCooking;
+    }
+
+    protected override void OnUpdate()
+    {
     }
 
     public void OnHint()
@@ -43,11 +39,11 @@ public class BakeActivityMainUI : PopupPanel
 
     public void OnClose()
     {
-        PopupPanelManager.Current.HideBakeActivityMainUI(this);
+        ClosePanel();
     }
 
-    private static BakeActivityUserModel GetModel()
+    protected override void ClosePanel()
     {
-        return QuabeRex.Singleton<ActivityManager>.Instance.GetUserModel<BakeActivityUserModel>(ActivityType.HappyCooking);
+        PopupPanelManager.Current.HideBakeActivityMainUI(this);
     }
 }

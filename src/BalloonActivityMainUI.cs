@@ -4,19 +4,16 @@ using UnityEngine.UI;
 /// Main box of the balloon event, shown from the map (MapUIBalloonBox): the time left, the balloons
 /// counted into the score, the player's rank among the rivals and the award of that rank.
 /// </summary>
-public class BalloonActivityMainUI : PopupPanel
+public class BalloonActivityMainUI : ActivityPopupPanel
 {
-    public Text timeLabel;
     public Text scoreLabel;
     public Text rankLabel;
     public Text awardLabel;
 
-    private double _lastTimeLeft = -1;
-
     protected override void OnShowEffectStart()
     {
         base.OnShowEffectStart();
-        BalloonActivityUserModel model = GetModel();
+        BalloonActivityUserModel model = userModel as BalloonActivityUserModel;
         if (model == null)
         {
             ClosePanel();
@@ -31,24 +28,22 @@ public class BalloonActivityMainUI : PopupPanel
         model.lastShownRank = model.curRank;
     }
 
-    void Update()
+    protected override ActivityType GetActivityType()
     {
-        BalloonActivityUserModel model = GetModel();
-        if (model != null && _lastTimeLeft != model.timeLeft)
-        {
-            timeLabel.text = UserInfo.FormatUnlimitedTime((int)model.timeLeft);
-            _lastTimeLeft = model.timeLeft;
-        }
+        return ActivityType.DailyEvent_Balloon_A;
     }
 
-    public void ClosePanel()
+    protected override void OnUpdate()
+    {
+    }
+
+    public void OnClose()
+    {
+        ClosePanel();
+    }
+
+    protected override void ClosePanel()
     {
         PopupPanelManager.Current.HideBalloonActivityMainUI(this);
-    }
-
-    private static BalloonActivityUserModel GetModel()
-    {
-        ActivityController controller = QuabeRex.Singleton<ActivityManager>.Instance.GetController(ActivityType.DailyEvent_Balloon_A);
-        return controller != null ? controller.GetUserModel() as BalloonActivityUserModel : null;
     }
 }

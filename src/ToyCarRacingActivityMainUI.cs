@@ -4,19 +4,16 @@ using UnityEngine.UI;
 /// Main box of the toy-car race (ToyCarRacing_Main): the time left, the car, the red pieces collected
 /// and the score of the next personal award.
 /// </summary>
-public class ToyCarRacingActivityMainUI : PopupPanel
+public class ToyCarRacingActivityMainUI : ActivityPopupPanel
 {
-    public Text timeLabel;
     public Text carLabel;
     public Text scoreLabel;
     public Text nextAwardLabel;
 
-    private double _lastTimeLeft = -1;
-
     protected override void OnShowEffectStart()
     {
         base.OnShowEffectStart();
-        ToyCarRacingActivityUserModel model = GetModel();
+        ToyCarRacingActivityUserModel model = userModel as ToyCarRacingActivityUserModel;
         if (model == null)
         {
             OnClose();
@@ -30,23 +27,22 @@ public class ToyCarRacingActivityMainUI : PopupPanel
             : LangConfig.Current.GetLangByKey("ToyCar_AllAwards");
     }
 
-    void Update()
+    protected override ActivityType GetActivityType()
     {
-        ToyCarRacingActivityUserModel model = GetModel();
-        if (model != null && _lastTimeLeft != model.timeLeft)
-        {
-            timeLabel.text = UserInfo.FormatUnlimitedTime((int)model.timeLeft);
-            _lastTimeLeft = model.timeLeft;
-        }
+        return ActivityType.ToyCarEvent;
+    }
+
+    protected override void OnUpdate()
+    {
     }
 
     public void OnClose()
     {
-        PopupPanelManager.Current.HideToyCarRacingActivityMainUI(this);
+        ClosePanel();
     }
 
-    private static ToyCarRacingActivityUserModel GetModel()
+    protected override void ClosePanel()
     {
-        return QuabeRex.Singleton<ActivityManager>.Instance.GetUserModel<ToyCarRacingActivityUserModel>(ActivityType.ToyCarEvent);
+        PopupPanelManager.Current.HideToyCarRacingActivityMainUI(this);
     }
 }

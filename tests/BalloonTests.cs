@@ -6,7 +6,7 @@ using Xunit;
 [Collection("Engine")]
 public class BalloonTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("DailyEvent_Balloon_A", 1440));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("DailyEvent_Balloon_A", 201, -60, 1440, null)));
 
     public override void Dispose()
     {
@@ -17,13 +17,13 @@ public class BalloonTests : LaunchedGame
     [Fact]
     public void AWonLevelsMovesLeftGoIntoTheScoreOnItsBox()
     {
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>() != null, 600);
         BalloonActivityMainUI box = UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>();
         Assert.Equal("0", box.scoreLabel.text);
         Assert.Equal("Rank: 1", box.rankLabel.text);
         Assert.Contains("\"cmd\":\"getEventCRobotsInfo\"", _server.Log.ToString());
         Assert.True(FireBalloon.instance != null && FireBalloon.instance.gameObject.activeInHierarchy);
-        box.ClosePanel();
+        box.OnClose();
         Frames.Run(60);
 
         var model = ActivityManager.Instance.GetController(ActivityType.DailyEvent_Balloon_A).GetUserModel() as BalloonActivityUserModel;
@@ -38,8 +38,8 @@ public class BalloonTests : LaunchedGame
     [Fact]
     public void QuittingALostLevelWarnsThatItWinsNoBalloons()
     {
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>() == null; i++) Frames.Run(1);
-        UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>().ClosePanel();
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>() != null, 600);
+        UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>().OnClose();
         Frames.Run(60);
         MapLevel.LoseLevelOneThroughTheWarning<BalloonCollectPromptAddFive>(true);
     }
@@ -50,7 +50,7 @@ public class BalloonTests : LaunchedGame
 [Collection("Engine")]
 public class BalloonEndTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("DailyEvent_Balloon_A", 1));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("DailyEvent_Balloon_A", 201, -60, 1, null)));
 
     public override void Dispose()
     {
@@ -61,8 +61,8 @@ public class BalloonEndTests : LaunchedGame
     [Fact]
     public void AtTheEndTheFirstRankIsPaidItsAward()
     {
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>() == null; i++) Frames.Run(1);
-        UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>().ClosePanel();
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>() != null, 600);
+        UnityEngine.Object.FindObjectOfType<BalloonActivityMainUI>().OnClose();
         Frames.Run(60);
         var controller = ActivityManager.Instance.GetController(ActivityType.DailyEvent_Balloon_A);
         MapLevel.Win();

@@ -3,16 +3,15 @@ using UnityEngine;
 
 /// <summary>
 /// The juicer's first-time guide on its main box: steps[i] is the step NewGuideStep (i + 1), an object carrying its
-/// JuicerActivityTutorialTrack. The box's show (UI_VIEW_SHOW_FINISHED of the box) brings the first step while the
-/// tutorial has not been shown, and the juices of the guide made (the box's FinishAllAnimations raises it again)
-/// bring EmptyJuicer; a tap on a step shows the next one (Next); JuiceButton and JuiceButtonShowLevel wait for the
-/// make-juice button: they hide once the juices are being made or the guide is over.
+/// JuicerActivityTutorialTrack. A step goes to the next by the prefab's wiring (each step's button, and the make-juice
+/// button for the steps that wait for it, set the steps' GameObjects active). This class keeps what no wiring can say:
+/// nothing of the first commit listens to the box's UI_VIEW_SHOW_FINISHED (its show, and JuicerActivityMainUI's
+/// HandleOnJuiceMaken during the guide), which brings the first step while the tutorial has not been shown and
+/// EmptyJuicer once the guide's juice is made; and a prefab file cannot store the steps inactive, so they start hidden.
 /// </summary>
 public class JuicerActivityGuide : MonoBehaviour
 {
     public GameObject[] steps;
-
-    private int _current = -1;
 
     void Awake()
     {
@@ -53,34 +52,8 @@ public class JuicerActivityGuide : MonoBehaviour
         }
     }
 
-    /// <summary>A step's tap: the step after it.</summary>
-    public void Next()
-    {
-        if (_current >= 0 && _current + 1 < steps.Length)
-        {
-            Show(_current + 1);
-        }
-    }
-
-    void Update()
-    {
-        if (_current < 0)
-        {
-            return;
-        }
-        JuicerActivityController controller = ActivityManager.Instance.GetController<JuicerActivityController>(ActivityType.JuicerEvent, false);
-        JuicerActivityController.NewGuideStep step = (JuicerActivityController.NewGuideStep)(_current + 1);
-        if (controller == null
-            || step == JuicerActivityController.NewGuideStep.JuiceButton && controller.juicerProcessingState != JuicerActivityController.JuicerProcessingState.None
-            || step == JuicerActivityController.NewGuideStep.JuiceButtonShowLevel && controller.newGuideStep == JuicerActivityController.NewGuideStep.None)
-        {
-            Show(-1);
-        }
-    }
-
     private void Show(int index)
     {
-        _current = index;
         for (int i = 0; i < steps.Length; i++)
         {
             if (steps[i] != null && steps[i].activeSelf != (i == index))

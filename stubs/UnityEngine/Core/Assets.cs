@@ -114,7 +114,8 @@ namespace UnityEngine
     //   [PATH ]Type.member -> TARGET Type.Method [ARG]
     //                             the editor's wiring (a persistent call): the UnityEvent field or property
     //                             member of the root's (or PATH's) component of that type calls Method of
-    //                             TARGET's component of that type (TARGET a path, '.' the root); ARG is the
+    //                             TARGET's component of that type (TARGET a path, '.' the root; of the
+    //                             type GameObject: TARGET's GameObject itself, e.g. SetActive); ARG is the
     //                             argument the editor stores: @PATH an object of the prefab (the GameObject,
     //                             or its component of the parameter's type), else a literal string, number,
     //                             bool or enum name; no ARG: the event's own values (Toggle.onValueChanged's
@@ -274,7 +275,8 @@ namespace UnityEngine
             if (error == null)
             {
                 Component from = Wiring.ComponentNamed(left.Length > 1 ? Child(root, left[0]) : root, left[left.Length - 1]);
-                Component to = Wiring.ComponentNamed(Child(root, right[0]), right[1]);
+                // TARGET GameObject.Method: a method of the GameObject itself (SetActive), as the editor offers it.
+                Object to = right[1].StartsWith("GameObject.") ? Child(root, right[0]) : (Object)Wiring.ComponentNamed(Child(root, right[0]), right[1]);
                 string arg = right.Length > 2 ? right[2].Trim() : null;
                 object value = arg != null && arg.StartsWith("@") ? Child(root, arg.Substring(1)) : (object)arg;
                 error = from == null || to == null ? "no component " + (from == null ? left[left.Length - 1] : right[1])

@@ -10,15 +10,7 @@ using Xunit;
 [Collection("Engine")]
 public class ActivitiesTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(Schedule());
-
-    private static string Schedule()
-    {
-        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        return "{\"activities\": ["
-            + "{\"activityID\": 101, \"type\": \"DailyEvent_FoodTruck_B\", \"startAt\": " + (now - 60) + ", \"endAt\": " + (now + 86400) + ", \"duration\": 1440},"
-            + "{\"activityID\": 102, \"type\": \"DailyEvent_Balloon_A\", \"startAt\": " + (now + 86400) + ", \"endAt\": " + (now + 2 * 86400) + ", \"duration\": 1440}]}";
-    }
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("DailyEvent_FoodTruck_B", 101, -60, 1440, null), ("DailyEvent_Balloon_A", 102, 86400, 1440, null)));
 
     public override void Dispose()
     {
@@ -42,24 +34,12 @@ public class ActivitiesTests : LaunchedGame
     }
 }
 
-/// <summary>A schedule of the server's stand-in with one activity, from a minute ago for the minutes given (in a window
-/// of a day); extra: more fields of its row.</summary>
-internal static class DailySchedule
-{
-    internal static string Of(string type, int minutes, string extra = "")
-    {
-        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        return "{\"activities\": [{\"activityID\": 201, \"type\": \"" + type + "\", \"startAt\": " + (now - 60) + ", \"endAt\": "
-            + (now + 86400) + ", \"duration\": " + minutes + extra + "}]}";
-    }
-}
-
 /// <summary>The food truck as the server schedules it for a day: its opening cutscene, truck, entry and screen, a
 /// scoop a won level and two spoons at the second, kept in the save.</summary>
 [Collection("Engine")]
 public class FoodTruckTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("DailyEvent_FoodTruck_B", 1440));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("DailyEvent_FoodTruck_B", 201, -60, 1440, null)));
 
     public override void Dispose()
     {
@@ -71,7 +51,7 @@ public class FoodTruckTests : LaunchedGame
     public void TheTruckOpensWithItsCutsceneCountsWonLevelsAndPaysTwoSpoonsAtTheSecondScoop()
     {
         var controller = ActivityManager.Instance.GetController<FoodTruckActivityController>(ActivityType.DailyEvent_FoodTruck_B);
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<FoodTruckActivityMainUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<FoodTruckActivityMainUI>() != null, 600);
         FoodTruckActivityMainUI box = UnityEngine.Object.FindObjectOfType<FoodTruckActivityMainUI>();
         // the opening cutscene has played (ReadyToStart no more), the truck and the entry are on the map
         Assert.Equal(ActivityStatus.Normal, controller.GetStatus());
@@ -99,7 +79,7 @@ public class FoodTruckTests : LaunchedGame
 [Collection("Engine")]
 public class FoodTruckEndTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("DailyEvent_FoodTruck_B", 1));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("DailyEvent_FoodTruck_B", 201, -60, 1, null)));
 
     public override void Dispose()
     {
@@ -111,7 +91,7 @@ public class FoodTruckEndTests : LaunchedGame
     public void AtTheEndOfItsTimeTheTruckLeavesWithItsEndCutscene()
     {
         var controller = ActivityManager.Instance.GetController<FoodTruckActivityController>(ActivityType.DailyEvent_FoodTruck_B);
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<FoodTruckActivityMainUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<FoodTruckActivityMainUI>() != null, 600);
         UnityEngine.Object.FindObjectOfType<FoodTruckActivityMainUI>().ClosePanel();
         Assert.NotNull(IcecreamCar.instance);
 
@@ -128,7 +108,7 @@ public class FoodTruckEndTests : LaunchedGame
 [Collection("Engine")]
 public class OpenPresentTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("OpenPresent", 1440, ", \"awardCount\": 1"));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("OpenPresent", 201, -60, 1440, "\"awardCount\": 1")));
 
     public override void Dispose()
     {
@@ -139,7 +119,7 @@ public class OpenPresentTests : LaunchedGame
     [Fact]
     public void AWonLevelOpensThePresentAndPaysItsCoins()
     {
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<OpenPresentActivityMainUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<OpenPresentActivityMainUI>() != null, 600);
         OpenPresentActivityMainUI box = UnityEngine.Object.FindObjectOfType<OpenPresentActivityMainUI>();
         Assert.NotNull(box);
         box.OnClosed();
@@ -147,7 +127,7 @@ public class OpenPresentTests : LaunchedGame
 
         int cash = GameManager.Instance.User.Cash;
         LevelEndTests.Swap(MapLevel.Play(), true);
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<OpenGiftView>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<OpenGiftView>() != null, 900);
         Assert.Equal("Present opened!", UnityEngine.Object.FindObjectOfType<OpenGiftView>().GetComponentInChildren<UnityEngine.UI.Text>().text);
         int paid = cash + LevelTopBar.Current.CoinReward + 50;
         Assert.Equal(paid, GameManager.Instance.User.Cash);
@@ -162,7 +142,7 @@ public class OpenPresentTests : LaunchedGame
 [Collection("Engine")]
 public class DailyWinTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("DailyWinEvent", 1440));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("DailyWinEvent", 201, -60, 1440, null)));
 
     public override void Dispose()
     {
@@ -173,12 +153,12 @@ public class DailyWinTests : LaunchedGame
     [Fact]
     public void AWonLevelsStickerIsTradedForTheRewardItPays()
     {
-        for (int i = 0; i < 600 && DailyWinActivityMainUI.Instance == null; i++) Frames.Run(1);
+        World.RunUntil(() => DailyWinActivityMainUI.Instance != null, 600);
         DailyWinActivityMainUI.Instance.ClosePanel();
         Frames.Run(120);
 
         MapLevel.Win();
-        for (int i = 0; i < 600 && DailyWinActivityMainUI.Instance == null; i++) Frames.Run(1);
+        World.RunUntil(() => DailyWinActivityMainUI.Instance != null, 600);
         var model = ActivityManager.Instance.GetController<DailyWinActivityController>(ActivityType.DailyWinEvent).GetUserModel<DailyWinActivityUserModel>();
         Assert.Equal(1, model.paperCount);
         Frames.Run(120);
@@ -203,7 +183,7 @@ public class DailyWinTests : LaunchedGame
 [Collection("Engine")]
 public class LuckyStreakTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("DailyEvent_LuckyStreak", 1440));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("DailyEvent_LuckyStreak", 201, -60, 1440, null)));
 
     public override void Dispose()
     {
@@ -214,7 +194,7 @@ public class LuckyStreakTests : LaunchedGame
     [Fact]
     public void AWonLevelMakesTheStreakAndTheNextLevelPutsItAside()
     {
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>() != null, 600);
         UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>().ClosePanel();
         Frames.Run(60);
         var model = ActivityManager.Instance.GetController<LuckyStreakActivityController>(ActivityType.DailyEvent_LuckyStreak).GetUserModel<LuckyStreakActivityUserModel>();
@@ -222,7 +202,7 @@ public class LuckyStreakTests : LaunchedGame
         MapLevel.Win();
         Assert.Equal(1, model.streakCount);
         PopupPanelManager.Current.ShowLuckyStreakActivityMainUI("2");
-        for (int i = 0; i < 120 && UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>() != null, 120);
         Frames.Run(60);
         Assert.Equal("1 win in a row! Keep going!", UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>().chatBubbleLabel.GetComponent<UnityEngine.UI.Text>().text);
         UnityEngine.Object.FindObjectOfType<LuckyStreakActivityMainUI>().ClosePanel();
@@ -240,7 +220,7 @@ public class LuckyStreakTests : LaunchedGame
 [Collection("Engine")]
 public class GuitarStreakTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("DailyEvent_GuitarStreak", 1440));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("DailyEvent_GuitarStreak", 201, -60, 1440, null)));
 
     public override void Dispose()
     {
@@ -251,7 +231,7 @@ public class GuitarStreakTests : LaunchedGame
     [Fact]
     public void AWonLevelMakesTheStreakAndTheNextLevelPutsItAside()
     {
-        for (int i = 0; i < 600 && GuitarStreakActivityMainUI.Instance == null; i++) Frames.Run(1);
+        World.RunUntil(() => GuitarStreakActivityMainUI.Instance != null, 600);
         Assert.NotNull(GuitarStreakActivityMapItem.Instance);
         GuitarStreakActivityMainUI.Instance.ClosePanel();
         Frames.Run(60);
@@ -260,7 +240,7 @@ public class GuitarStreakTests : LaunchedGame
         MapLevel.Win();
         Assert.Equal(1, model.streakCount);
         PopupPanelManager.Current.ShowGuitarStreakActivityMainUI("2");
-        for (int i = 0; i < 120 && GuitarStreakActivityMainUI.Instance == null; i++) Frames.Run(1);
+        World.RunUntil(() => GuitarStreakActivityMainUI.Instance != null, 120);
         Frames.Run(60);
         Assert.Equal("1 win in a row!", GuitarStreakActivityMainUI.Instance.streakLabel.GetComponent<UnityEngine.UI.Text>().text);
         GuitarStreakActivityMainUI.Instance.ClosePanel();

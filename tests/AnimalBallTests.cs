@@ -7,7 +7,7 @@ using Xunit;
 [Collection("Engine")]
 public class AnimalBallTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = Seen(new ServerStandIn(ServerStandIn.RunningAlone("AnimalballEvent", 1015, 10080)));
+    private readonly ServerStandIn _server = Seen(new ServerStandIn(ServerStandIn.Schedule(("AnimalballEvent", 1015, -60, 10080, null))));
 
     /// <summary>Another player the server kept, with Facebook id and name.</summary>
     internal static ServerStandIn Seen(ServerStandIn server)
@@ -26,7 +26,7 @@ public class AnimalBallTests : LaunchedGame
     [Fact]
     public void AWonLevelScoresAmongTheServersRivalsAndPaysTheFirstAward()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<AnimalBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<AnimalBallActivityTutoUI>() != null, 900);
         var controller = ActivityManager.Instance.GetController<AnimalBallActivityController>(ActivityType.AnimalballEvent);
         var model = controller.GetUserModel<AnimalBallActivityUserModel>();
         Assert.True(model.isOpenCutsceneFinished);
@@ -99,7 +99,7 @@ public class AnimalBallTests : LaunchedGame
     /// <summary>The how-to that the launch opens closed.</summary>
     AnimalBallActivityController OnTheMap()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<AnimalBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<AnimalBallActivityTutoUI>() != null, 900);
         Assert.True(InputFeed.Click("AnimalBallNotice/closeBtn"));
         Frames.Run(60);
         return ActivityManager.Instance.GetController<AnimalBallActivityController>(ActivityType.AnimalballEvent);
@@ -111,7 +111,7 @@ public class AnimalBallTests : LaunchedGame
 [Collection("Engine")]
 public class AnimalBallEndTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("AnimalballEvent", 1015, 1));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("AnimalballEvent", 1015, -60, 1, null)));
 
     public override void Dispose()
     {
@@ -122,7 +122,7 @@ public class AnimalBallEndTests : LaunchedGame
     [Fact]
     public void AtTheEndTheRankReachedIsPaidItsAward()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<AnimalBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<AnimalBallActivityTutoUI>() != null, 900);
         var controller = ActivityManager.Instance.GetController<AnimalBallActivityController>(ActivityType.AnimalballEvent);
         var model = controller.GetUserModel<AnimalBallActivityUserModel>();
         int cash = GameManager.Instance.User.Cash;

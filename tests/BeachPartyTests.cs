@@ -7,7 +7,7 @@ using Xunit;
 [Collection("Engine")]
 public class BeachPartyTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("BranchLevelEvent", 1004, 10080).Replace("\"duration\"", "\"levelGroup\": 1, \"duration\""));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("BranchLevelEvent", 1004, -60, 10080, "\"levelGroup\": 1")));
 
     public override void Dispose()
     {
@@ -18,7 +18,7 @@ public class BeachPartyTests : LaunchedGame
     [Fact]
     public void ItsIntroLeadsToItsMainBox()
     {
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BeachActivityIntroUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<BeachActivityIntroUI>() != null, 600);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<BeachActivityEntry>());
         Assert.True(InputFeed.Click("BeachParty_ExplainPopup/okBtn"));
         Frames.Run(60);
@@ -38,10 +38,10 @@ public class BeachPartyTests : LaunchedGame
             Assert.Equal(120100 + win, GameManager.Instance.CurrLevelStatus.Level);
             Assert.True(GameManager.Instance.CurrLevelStatus.IsBeachActivityLevel());
             LevelEndTests.Swap(level, true);
-            for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+            World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UILevelReward>() != null, 900);
             cash += LevelTopBar.Current.CoinReward;
             UnityEngine.Object.FindObjectOfType<UILevelReward>().OnClick();
-            for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+            World.RunUntil(() => Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene(), 900);
             Frames.Run(300);
             Assert.Equal(win, model.winCount);
             Assert.Equal(3, model.energyLeft);
@@ -60,7 +60,7 @@ public class BeachPartyTests : LaunchedGame
     /// <summary>The intro box at the launch, its OK to the main box; the event's saved state.</summary>
     internal static BeachActivityUserModel OpenItsMainBox()
     {
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BeachActivityIntroUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<BeachActivityIntroUI>() != null, 600);
         Assert.True(InputFeed.Click("BeachParty_ExplainPopup/okBtn"));
         Frames.Run(60);
         return ActivityManager.Instance.GetController(ActivityType.BranchLevelEvent).GetUserModel() as BeachActivityUserModel;
@@ -72,7 +72,7 @@ public class BeachPartyTests : LaunchedGame
 [Collection("Engine")]
 public class BeachPartyEndTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("BranchLevelEvent", 1004, 1).Replace("\"duration\"", "\"levelGroup\": 1, \"duration\""));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("BranchLevelEvent", 1004, -60, 1, "\"levelGroup\": 1")));
 
     public override void Dispose()
     {
@@ -83,10 +83,10 @@ public class BeachPartyEndTests : LaunchedGame
     [Fact]
     public void WhenItsWindowClosesItsEntryGoes()
     {
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BeachActivityIntroUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<BeachActivityIntroUI>() != null, 600);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<BeachActivityEntry>());
         Assert.True(InputFeed.Click("BeachParty_ExplainPopup/closeBtn"));
-        for (int i = 0; i < 40000 && ActivityManager.Instance.GetPeriod(ActivityType.BranchLevelEvent) != ActivityPeriod.Closed; i++) Frames.Run(1);
+        World.RunUntil(() => ActivityManager.Instance.GetPeriod(ActivityType.BranchLevelEvent) == ActivityPeriod.Closed, 40000);
         Assert.Equal(ActivityPeriod.Closed, ActivityManager.Instance.GetPeriod(ActivityType.BranchLevelEvent));
         Frames.Run(300);
         Assert.Null(UnityEngine.Object.FindObjectOfType<BeachActivityEntry>());
@@ -99,7 +99,7 @@ public class BeachPartyEndTests : LaunchedGame
 [Collection("Engine")]
 public class BeachPartyShovelReduceTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("BranchLevelEvent", 1004, 10080).Replace("\"duration\"", "\"levelGroup\": 1, \"duration\""));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("BranchLevelEvent", 1004, -60, 10080, "\"levelGroup\": 1")));
 
     public override void Dispose()
     {
@@ -114,7 +114,7 @@ public class BeachPartyShovelReduceTests : LaunchedGame
         LevelController level = LevelEndTests.PlayFrom("Beachparty_MainPanel/playBtn");
         Assert.Equal(120101, GameManager.Instance.CurrLevelStatus.Level);
         for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false);
-        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<AddFiveStep>() != null, 300);
         UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
         Frames.Run(60);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<BeachActivityQuitLevel>());
@@ -125,10 +125,10 @@ public class BeachPartyShovelReduceTests : LaunchedGame
         UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
         Frames.Run(60);
         Assert.True(InputFeed.Click("quitButton"));
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<LevelStartBase>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelStartBase>() != null, 900);
         Assert.Null(UnityEngine.Object.FindObjectOfType<BeachActivityQuitLevel>());
         UnityEngine.Object.FindObjectOfType<LevelStartBase>().OnClose();
-        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        World.RunUntil(() => Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene(), 900);
         Assert.Equal(2, model.energyLeft);
         Assert.Equal(0, model.winCount);
     }

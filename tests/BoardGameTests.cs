@@ -6,7 +6,7 @@ using Xunit;
 [Collection("Engine")]
 public class BoardGameTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("BoardGame", 1012, 10080));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("BoardGame", 1012, -60, 10080, null)));
 
     public override void Dispose()
     {
@@ -26,10 +26,10 @@ public class BoardGameTests : LaunchedGame
             Frames.Run(1);
         }
         CollectAwardsView view = UnityEngine.Object.FindObjectOfType<CollectAwardsView>();
-        for (int i = 0; i < 300 && !view.continueView.activeSelf; i++) Frames.Run(1);
+        World.RunUntil(() => view.continueView.activeSelf, 300);
         int coins = int.Parse(view.GetComponentInChildren<SystemAwardItemView>().GetComponentsInChildren<UnityEngine.UI.Text>()[0].text);
         Assert.True(InputFeed.Click("CollectAwardsView/mainContent"));
-        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() != null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null, 300);
         paid = GameManager.Instance.User.Cash - before;
         return coins;
     }
@@ -51,13 +51,13 @@ public class BoardGameTests : LaunchedGame
         Assert.Equal((int)BoardGameActivityConfig.Current.GetGridConfig(model.CurrIndex).Award.num, coins);
         Assert.Equal(coins, paid);
         // the board closes by itself once it has nothing left to roll
-        for (int i = 0; i < 600 && BoardGameActivityMainUI.Current != null; i++) Frames.Run(1);
+        World.RunUntil(() => BoardGameActivityMainUI.Current == null, 600);
         Assert.Null(BoardGameActivityMainUI.Current);
 
         // a won level's roll: the board opens by itself and the piece moves on
         int from = model.CurrIndex;
         MapLevel.Win();
-        for (int i = 0; i < 3000 && model.CurrIndex == from; i++) Frames.Run(1);
+        World.RunUntil(() => model.CurrIndex != from, 3000);
         Assert.NotEqual(from, model.CurrIndex);
         Assert.Equal(1, model.DailyPassLevelCount);
     }
@@ -68,7 +68,7 @@ public class BoardGameTests : LaunchedGame
 [Collection("Engine")]
 public class BoardGameEndTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("BoardGame", 1012, 1));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("BoardGame", 1012, -60, 1, null)));
 
     public override void Dispose()
     {

@@ -21,7 +21,7 @@ public class BoardTests : LaunchedGame
     {
         LevelController level = TestLevel.Play(TestLevel.Json(Colors, "[0,0,1,1,1,1]"));
         // the settle round that the start runs ends before the player's swap
-        for (int i = 0; i < 300 && !(Engine.Instance.isStable && Engine.Instance.isRoundEnded); i++) Frames.Run(1);
+        World.RunUntil(() => Engine.Instance.isStable && Engine.Instance.isRoundEnded, 300);
         GridModel grid = level.level.currentGrid;
 
         List<ElementModel> reds = new List<ElementModel> { grid.GetCellAt(0, 0).element, grid.GetCellAt(0, 1).element, grid.GetCellAt(0, 3).element };
@@ -59,7 +59,7 @@ public class BoardTests : LaunchedGame
         LevelController level = TestLevel.Play(TestLevel.Json(colors, "[0,0,1,1,1,1]")
             .Replace("{\"type\":1,\"color\":0}", first).Replace("{\"type\":1,\"color\":9}", second)
             .Replace("{\"type\":1,\"color\":8}", third ?? ""));
-        for (int i = 0; i < 300 && !(Engine.Instance.isStable && Engine.Instance.isRoundEnded); i++) Frames.Run(1);
+        World.RunUntil(() => Engine.Instance.isStable && Engine.Instance.isRoundEnded, 300);
         grid = level.level.currentGrid;
         ElementModel[][] before = new ElementModel[5][];
         for (int r = 0; r < 5; r++)

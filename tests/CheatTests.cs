@@ -22,7 +22,7 @@ public class CheatTests : LaunchedGame
 
         Assert.True(InputFeed.Click("levelEditorBtn"));
         Assert.Equal(SceneType.LevelEditorScene, GameManager.Instance.CurrSceneType);
-        for (int i = 0; i < 300 && Scenes.ActiveName == "MapScene"; i++) Frames.Run(1);
+        World.RunUntil(() => Scenes.ActiveName != "MapScene", 300);
         Assert.Equal("LoadingScene", Scenes.ActiveName);
     }
 

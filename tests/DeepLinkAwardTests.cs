@@ -26,7 +26,7 @@ public class DeepLinkAwardTests : LaunchedGame
     public void TheLinksKeyIsExchangedAtTheServerForItsCoinsShownInItsGiftBox()
     {
         UserModel user = GameManager.Instance.User;
-        for (int i = 0; i < 600 && user.Cash == CommonConfig.initCash; i++) Frames.Run(1);
+        World.RunUntil(() => user.Cash != CommonConfig.initCash, 600);
         Assert.Contains("\"hash\":\"WELCOME50\"", _server.Log.ToString());
         Assert.Equal(CommonConfig.initCash + 50, user.Cash);
         Frames.Run(60);

@@ -35,7 +35,7 @@ public class DeepLinkUploadTests : IDisposable
         Scenes.Load("LauncherScene");
         Frames.Run(5);
         Assert.True(InputFeed.Click("confirmButton"));
-        for (int i = 0; i < 600 && !_server.Log.ToString().Contains("finishUploadByDeeplink"); i++) Frames.Run(1);
+        World.RunUntil(() => _server.Log.ToString().Contains("finishUploadByDeeplink"), 600);
 
         string[] kept = Directory.GetFiles(Path.Combine(_server.StateDir, "uploads"), "feedback-4711.zip", SearchOption.AllDirectories);
         Assert.Single(kept);

@@ -10,7 +10,7 @@ using Xunit;
 [Collection("Engine")]
 public class DucksSaleTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ScheduledSalesTests.Schedule("\"type\": \"DailyEvent_Ducks\", \"duration\": 1440"));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("DailyEvent_Ducks", 201, -60, 1440, null)));
 
     public override void Dispose()
     {
@@ -35,7 +35,7 @@ public class DucksSaleTests : LaunchedGame
         SettingsBar.Current.OnQuitClick();
         Frames.Run(60);
         Object.FindObjectOfType<LevelQuit>().OnQuitClick();
-        for (int i = 0; i < 300 && Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<LevelStart>() != null, 300);
         Object.FindObjectOfType<LevelStart>().OnClose();
 
         FindDucksGiftBox box = SalesTests.Shown<FindDucksGiftBox>();
@@ -55,7 +55,7 @@ public class DucksSaleTests : LaunchedGame
     {
         SalesTests.Shown<FindDucksActivityMainUI>().ClosePanel();
         Frames.Run(60);
-        SalesTests.WinLevelOne();
+        MapLevel.Win();
         Frames.Run(600);
         FindDucksActivityUserModel ducks = QuabeRex.Singleton<ActivityManager>.Instance.GetUserModel<FindDucksActivityUserModel>(ActivityType.DailyEvent_Ducks);
         Assert.Equal(1, ducks.ducksCount);

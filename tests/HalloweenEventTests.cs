@@ -8,7 +8,7 @@ using Xunit;
 [Collection("Engine")]
 public class HalloweenEventTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("Halloween_Event_A", 1008, 10080));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("Halloween_Event_A", 1008, -60, 10080, null)));
 
     public override void Dispose()
     {
@@ -25,19 +25,21 @@ public class HalloweenEventTests : LaunchedGame
         WaitForItsMap();
         Assert.Equal(MapType.Halloween, GameManager.Instance.User.CurrentMap);
         Assert.Equal("1-1", HalloweenActivityMapUI.Instance.levelLabel.text);
-        WinItsLevel();
+        MapLevel.Win(null, "levelBtn");
+        WaitForItsMap();
         Assert.Equal(1, model.winCount);
         Assert.Equal(3, model.energyLeft);
         Assert.Equal("1-2", HalloweenActivityMapUI.Instance.levelLabel.text);
 
         // the stage's last level: its award paid, its box shown; closed, the next stage
         int cash = GameManager.Instance.User.Cash;
-        int levelCoins = WinItsLevel();
+        int levelCoins = MapLevel.Win(null, "levelBtn");
+        WaitForItsMap();
         Assert.Equal(cash + levelCoins + HalloweenActivityConfig.Current.GetAwards(0)[0].num, GameManager.Instance.User.Cash);
         Assert.True(model.GetIsGotPeriodAwards(0));
-        for (int i = 0; i < 600 && Object.FindObjectOfType<OpenGiftView>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<OpenGiftView>() != null, 600);
         Object.FindObjectOfType<OpenGiftView>().OnClick();
-        for (int i = 0; i < 600 && model.period == 0; i++) Frames.Run(1);
+        World.RunUntil(() => model.period != 0, 600);
         Assert.Equal(1, model.period);
         Assert.Equal("2-1", HalloweenActivityMapUI.Instance.levelLabel.text);
 
@@ -84,7 +86,7 @@ public class HalloweenEventTests : LaunchedGame
         Assert.True(InputFeed.Click("Halloween_Add5/closeButton"));
         Frames.Run(60);
         Assert.True(InputFeed.Click("quitButton"));
-        for (int i = 0; i < 1200 && !(Scenes.ActiveName == "MapScene" && HalloweenActivityMapUI.Instance != null && !LoadingTips.Instance.isLoading); i++) Frames.Run(1);
+        World.RunUntil(() => Scenes.ActiveName == "MapScene" && HalloweenActivityMapUI.Instance != null && !LoadingTips.Instance.isLoading, 1200);
         Frames.Run(600);
         Assert.Equal(0, model.energyLeft);
         // the map loaded anew after the level shows the attempts again in place of the lives
@@ -117,7 +119,7 @@ public class HalloweenEventTests : LaunchedGame
         Assert.NotNull(Object.FindObjectOfType<HalloweenPromptQuitLevel>());
         Assert.Null(Object.FindObjectOfType<LevelQuit>());
         Assert.True(InputFeed.Click("quitButton"));
-        for (int i = 0; i < 900 && Object.FindObjectOfType<LevelStartHalloween>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<LevelStartHalloween>() != null, 900);
         Assert.NotNull(Object.FindObjectOfType<LevelStartHalloween>());
     }
 
@@ -125,7 +127,7 @@ public class HalloweenEventTests : LaunchedGame
     private static void RunOutOfMoves(LevelController level)
     {
         while (level.level.moves > 0 && Object.FindObjectOfType<AddFiveStep>() == null) LevelEndTests.Swap(level, false, true);
-        for (int i = 0; i < 300 && Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<AddFiveStep>() != null, 300);
         Assert.NotNull(Object.FindObjectOfType<AddFiveStep>());
     }
 
@@ -134,9 +136,9 @@ public class HalloweenEventTests : LaunchedGame
     {
         Random.InitState(0);
         Assert.True(InputFeed.Click("buttonRetry"));
-        for (int i = 0; i < 600 && LevelController.Current == lost; i++) Frames.Run(1);
+        World.RunUntil(() => LevelController.Current != lost, 600);
         LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        World.RunUntil(() => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable(), 900);
         return level;
     }
 
@@ -146,28 +148,14 @@ public class HalloweenEventTests : LaunchedGame
         Object.FindObjectOfType<AddFiveStep>().OnClose();
         Frames.Run(60);
         Assert.True(InputFeed.Click("quitButton"));
-        for (int i = 0; i < 900 && Object.FindObjectOfType<LevelStartHalloween>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<LevelStartHalloween>() != null, 900);
         Frames.Run(60);
     }
 
     private static void WaitForItsMap()
     {
-        for (int i = 0; i < 1200 && !(HalloweenActivityMapUI.Instance != null && GameManager.Instance.isMapScene() && !LoadingTips.Instance.isLoading); i++) Frames.Run(1);
+        World.RunUntil(() => HalloweenActivityMapUI.Instance != null && GameManager.Instance.isMapScene() && !LoadingTips.Instance.isLoading, 1200);
         Frames.Run(300);
-    }
-
-    // the level's coins
-    private static int WinItsLevel()
-    {
-        LevelController level = LevelEndTests.PlayFrom("levelBtn");
-        Assert.True(GameManager.Instance.CurrLevelStatus.IsHalloweenActivityLevel());
-        LevelEndTests.Swap(level, true);
-        for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
-        int coins = LevelTopBar.Current.CoinReward;
-        Object.FindObjectOfType<UILevelReward>().OnClick();
-        for (int i = 0; i < 900 && Scenes.ActiveName != "MapScene"; i++) Frames.Run(1);
-        WaitForItsMap();
-        return coins;
     }
 }
 
@@ -176,7 +164,7 @@ public class HalloweenEventTests : LaunchedGame
 [Collection("Engine")]
 public class HalloweenEventEndTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("Halloween_Event_A", 1008, 1));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("Halloween_Event_A", 1008, -60, 1, null)));
 
     public override void Dispose()
     {
@@ -189,16 +177,16 @@ public class HalloweenEventEndTests : LaunchedGame
     {
         Frames.Run(300);
         Assert.True(InputFeed.Click("HalloweenIntroPopup/okBtn"));
-        for (int i = 0; i < 1200 && HalloweenActivityMapUI.Instance == null; i++) Frames.Run(1);
+        World.RunUntil(() => HalloweenActivityMapUI.Instance != null, 1200);
         Assert.Equal(MapType.Halloween, GameManager.Instance.User.CurrentMap);
 
-        for (int i = 0; i < 40000 && Object.FindObjectOfType<Alert>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<Alert>() != null, 40000);
         Alert alert = Object.FindObjectOfType<Alert>();
         Assert.NotNull(alert);
         Assert.Equal(LangConfig.Current.GetLangByKey("Halloween_Event_End"), alert.GetComponentInChildren<UnityEngine.UI.Text>().text);
         Assert.Equal(ActivityPeriod.Closed, ActivityManager.Instance.GetPeriod(ActivityType.Halloween_Event_A));
         Assert.True(InputFeed.Click("btnOK"));
-        for (int i = 0; i < 1200 && GameManager.Instance.User.CurrentMap == MapType.Halloween; i++) Frames.Run(1);
+        World.RunUntil(() => GameManager.Instance.User.CurrentMap != MapType.Halloween, 1200);
         Assert.Equal(MapType.House, GameManager.Instance.User.CurrentMap);
     }
 }

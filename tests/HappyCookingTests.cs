@@ -6,7 +6,7 @@ using Xunit;
 [Collection("Engine")]
 public class HappyCookingTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("HappyCooking", 1440));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("HappyCooking", 201, -60, 1440, null)));
 
     public override void Dispose()
     {
@@ -17,7 +17,7 @@ public class HappyCookingTests : LaunchedGame
     [Fact]
     public void AWonLevelsCakePiecesBakeACake()
     {
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BakeActivityIntroUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<BakeActivityIntroUI>() != null, 600);
         Assert.True(InputFeed.Click("okButton"));
         Frames.Run(60);
         var model = ActivityManager.Instance.GetUserModel<BakeActivityUserModel>(ActivityType.HappyCooking);
@@ -57,7 +57,7 @@ public class HappyCookingTests : LaunchedGame
     [Fact]
     public void QuittingALostLevelWarnsThatItsCakeIsNotBaked()
     {
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BakeActivityIntroUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<BakeActivityIntroUI>() != null, 600);
         Assert.True(InputFeed.Click("okButton"));
         Frames.Run(60);
         MapLevel.LoseLevelOneThroughTheWarning<BakeEventLevelQuitConfirm>();
@@ -79,7 +79,7 @@ public class HappyCookingTests : LaunchedGame
 [Collection("Engine")]
 public class HappyCookingEndTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("HappyCooking", 1));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("HappyCooking", 201, -60, 1, null)));
 
     public override void Dispose()
     {
@@ -90,7 +90,7 @@ public class HappyCookingEndTests : LaunchedGame
     [Fact]
     public void AtTheEndItClosesAndItsBadgeGoes()
     {
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<BakeActivityIntroUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<BakeActivityIntroUI>() != null, 600);
         Assert.True(InputFeed.Click("okButton"));
         var controller = ActivityManager.Instance.GetController(ActivityType.HappyCooking);
         Frames.Run(4000);

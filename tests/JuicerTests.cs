@@ -6,7 +6,7 @@ using Xunit;
 [Collection("Engine")]
 public class JuicerTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("JuicerEvent", 1440));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("JuicerEvent", 201, -60, 1440, null)));
 
     public override void Dispose()
     {
@@ -17,7 +17,7 @@ public class JuicerTests : LaunchedGame
     [Fact]
     public void TheGuidesJuicePaysItsCustomerAndAWonLevelBringsFruit()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() != null, 900);
         Frames.Run(60);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<JuicerActivityEntry>());
         Assert.NotNull(JuicerActivityMapCar.Instance);
@@ -33,7 +33,7 @@ public class JuicerTests : LaunchedGame
             Frames.Run(10);
         }
         Assert.True(InputFeed.Click("makeJuice"));
-        for (int i = 0; i < 900 && UnityEngine.GameObject.Find("step5") == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.GameObject.Find("step5") != null, 900);
         Assert.Equal(1, model.completedOrdersCount);
         Assert.Equal(cash + 20, GameManager.Instance.User.Cash);
         Assert.Equal("0", Text("fruits/red/count"));
@@ -67,7 +67,7 @@ public class JuicerTests : LaunchedGame
     [Fact]
     public void QuittingALostLevelWarnsThatItsFruitIsLost()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() != null, 900);
         Frames.Run(60);
         DoTheGuide();
         MapLevel.LoseLevelOneThroughTheWarning<JuicerLevelQuitConfirm>(true);
@@ -82,7 +82,7 @@ public class JuicerTests : LaunchedGame
             Assert.True(InputFeed.Click(step));
             Frames.Run(10);
         }
-        for (int i = 0; i < 900 && UnityEngine.GameObject.Find("step5") == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.GameObject.Find("step5") != null, 900);
         Assert.True(InputFeed.Click("step5"));
         Frames.Run(10);
         Assert.True(InputFeed.Click("makeJuice"));
@@ -114,7 +114,7 @@ public class JuicerTests : LaunchedGame
 [Collection("Engine")]
 public class JuicerGoalTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("JuicerEvent", 1440));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("JuicerEvent", 201, -60, 1440, null)));
 
     public override void Dispose()
     {
@@ -125,7 +125,7 @@ public class JuicerGoalTests : LaunchedGame
     [Fact]
     public void TheMilestonesPayAndTheGoalEndsIt()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() != null, 900);
         Frames.Run(60);
         JuicerTests.DoTheGuide();
         var controller = ActivityManager.Instance.GetController<JuicerActivityController>(ActivityType.JuicerEvent);
@@ -168,7 +168,7 @@ public class JuicerGoalTests : LaunchedGame
 [Collection("Engine")]
 public class JuicerEndTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("JuicerEvent", 1));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("JuicerEvent", 201, -60, 1, null)));
 
     public override void Dispose()
     {
@@ -179,7 +179,7 @@ public class JuicerEndTests : LaunchedGame
     [Fact]
     public void AtTheEndItsClosingCutscenePlaysAndItGoes()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<JuicerActivityMainUI>() != null, 900);
         Frames.Run(60);
         var controller = ActivityManager.Instance.GetController(ActivityType.JuicerEvent);
         JuicerTests.DoTheGuide();

@@ -15,7 +15,7 @@ public class LevelEndTests : LaunchedGame
         int stars = GameManager.Instance.User.StarInfo.Star, cash = GameManager.Instance.User.Cash;
 
         Swap(level, true);
-        for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<UILevelReward>() != null, 900);
         Assert.True(GameManager.Instance.User.LevelStatus.IsPass);
         Assert.Equal(stars + 1, GameManager.Instance.User.StarInfo.Star);
         // the coins: the pass reward and those of the bombs that the two moves left became
@@ -25,7 +25,7 @@ public class LevelEndTests : LaunchedGame
 
         // the reward panel waits for a tap, then the level's end goes on through the ads to the map
         Object.FindObjectOfType<UILevelReward>().OnClick();
-        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        World.RunUntil(() => Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene(), 900);
         Assert.Equal("MapScene", Scenes.ActiveName);
         Assert.Equal(2, GameManager.Instance.User.LevelStatus.Level);
 
@@ -48,15 +48,15 @@ public class LevelEndTests : LaunchedGame
             Swap(level, false);
             Assert.Equal(moves - move - 1, level.level.moves);
         }
-        for (int i = 0; i < 300 && Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<AddFiveStep>() != null, 300);
         Assert.Equal(LevelPlayStep.Ended, level.PlayStep);
 
         // no five more moves: the level is failed and its start box comes again; closed, the map
         Object.FindObjectOfType<AddFiveStep>().OnClose();
-        for (int i = 0; i < 300 && Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<LevelStart>() != null, 300);
         Assert.True(LevelStartBase.IsRetry);
         Object.FindObjectOfType<LevelStart>().OnClose();
-        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        World.RunUntil(() => Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene(), 900);
         Assert.Equal("MapScene", Scenes.ActiveName);
         Assert.False(GameManager.Instance.User.LevelStatus.IsPass);
         Assert.Equal(1, GameManager.Instance.User.LevelStatus.Level);
@@ -72,11 +72,11 @@ public class LevelEndTests : LaunchedGame
         Frames.Run(120);
         Object.FindObjectOfType<LevelStart>().OnPlay();
         Assert.True(LoadingTips.Instance.isLoading);
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        World.RunUntil(() => LevelController.Current != null, 600);
         Assert.Equal("LevelScene", Scenes.ActiveName);
         Assert.False(LoadingTips.Instance.isLoading);
         LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        World.RunUntil(() => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable(), 900);
         Assert.Equal(1, level.level.id);
         return level;
     }
@@ -88,9 +88,9 @@ public class LevelEndTests : LaunchedGame
         Assert.True(InputFeed.Click(button));
         Frames.Run(120);
         Object.FindObjectOfType<LevelStartBase>().OnPlay();
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        World.RunUntil(() => LevelController.Current != null, 600);
         LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        World.RunUntil(() => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable(), 900);
         return level;
     }
 
@@ -98,7 +98,7 @@ public class LevelEndTests : LaunchedGame
     // or the topmost (after which the pieces below stay as they were: on some boards only that leaves a swap of no red).
     internal static void Swap(LevelController level, bool red, bool topmost = false)
     {
-        for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
+        World.RunUntil(() => level.IsOperatable(), 600);
         System.Predicate<SwapablePair> match = pair => red == (IsRed(pair.activeMatchInfo) || IsRed(pair.passiveMatchInfo));
         System.Collections.Generic.List<SwapablePair> pairs = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange);
         SwapablePair pick = topmost ? pairs.FindLast(match) : pairs.Find(match);

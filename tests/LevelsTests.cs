@@ -36,7 +36,7 @@ public class LevelsTests : LaunchedGame
         UnityEngine.Object.FindObjectOfType<MapUINormal>().OnPlayClick();
         Frames.Run(120);
         UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        World.RunUntil(() => LevelController.Current != null, 600);
         LevelController level = LevelController.Current;
         TestLevel.Settle(level, () => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable());
         return level;
@@ -84,7 +84,7 @@ public class LevelsTests : LaunchedGame
     // The swap whose matches hold the most pretzel cells (then target pieces, then cells), by a drag.
     static void BestSwap(LevelController level)
     {
-        for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
+        World.RunUntil(() => level.IsOperatable(), 600);
         SwapablePair best = null;
         int bestScore = -1;
         foreach (SwapablePair pair in Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange))
@@ -117,7 +117,7 @@ public class LevelsTests : LaunchedGame
         for (int move = 0; move < 40 && !level.level.isComplete; move++) BestSwap(level);
         Assert.True(level.level.isComplete);
         Assert.Equal(0, CountPretzels(level));
-        for (int i = 0; i < 1800 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UILevelReward>() != null, 1800);
         Assert.True(GameManager.Instance.User.LevelStatus.IsPass);
     }
 
@@ -148,10 +148,10 @@ public class LevelsTests : LaunchedGame
         SettingsBar.Current.OnQuitClick();
         Frames.Run(60);
         UnityEngine.Object.FindObjectOfType<LevelQuit>().OnQuitClick();
-        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelStart>() != null, 300);
         Assert.True(LevelStartBase.IsRetry);
         UnityEngine.Object.FindObjectOfType<LevelStart>().OnClose();
-        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        World.RunUntil(() => Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene(), 900);
         Assert.Equal("MapScene", Scenes.ActiveName);
         Assert.False(GameManager.Instance.User.LevelStatus.IsPass);
         Assert.Equal(energy - 1, GameManager.Instance.User.EnergyStatus.Energy);
@@ -167,7 +167,7 @@ public class LevelsTests : LaunchedGame
         SettingsBar.Current.OnQuitClick();
         Frames.Run(60);
         Assert.Null(UnityEngine.Object.FindObjectOfType<LevelQuit>());
-        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        World.RunUntil(() => Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene(), 900);
         Assert.Equal("MapScene", Scenes.ActiveName);
         Assert.Equal(energy, GameManager.Instance.User.EnergyStatus.Energy);
         Assert.Equal(1, GameManager.Instance.User.LevelStatus.Level);
@@ -182,7 +182,7 @@ public class LevelsTests : LaunchedGame
         // level 5's moves spent on swaps that match no red where one is to be had: its 20 reds are not reached
         while (level.level.moves > 0 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null)
         {
-            for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
+            World.RunUntil(() => level.IsOperatable(), 600);
             List<SwapablePair> pairs = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange);
             SwapablePair pick = pairs.Find(p =>
                 (p.activeMatchInfo == null || p.activeMatchInfo.color != ElementColor.Red) && (p.passiveMatchInfo == null || p.passiveMatchInfo.color != ElementColor.Red)) ?? pairs[0];
@@ -190,7 +190,7 @@ public class LevelsTests : LaunchedGame
             InputFeed.Drag(from.x, from.y, to.x, to.y);
             Frames.Run(150);
         }
-        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<AddFiveStep>() != null, 300);
         int cash = GameManager.Instance.User.Cash;
 
         UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnAdd5Moves();
@@ -219,7 +219,7 @@ public class LevelsTests : LaunchedGame
         colorBomb.OnClick();
         Frames.Run(60);
         UnityEngine.Object.FindObjectOfType<PropBuyBox>().OnBuyItem();
-        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelStart>() != null, 300);
         Assert.Equal(1, user.GetStartProp(StartPropType.ColorBomb, true));
         Frames.Run(60);
 
@@ -227,7 +227,7 @@ public class LevelsTests : LaunchedGame
         start.props[2].OnClick();
         Assert.True(start.props[2].model.isUsed);
         start.OnPlay();
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        World.RunUntil(() => LevelController.Current != null, 600);
         LevelController level = LevelController.Current;
         TestLevel.Settle(level, () => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable());
         Assert.Equal(12, level.level.id);
@@ -263,9 +263,9 @@ public class LevelsTests : LaunchedGame
             SettingsBar.Current.OnQuitClick();
             Frames.Run(60);
             Assert.True(InputFeed.Click("ButtonQuit"));
-            for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+            World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelStart>() != null, 300);
             UnityEngine.Object.FindObjectOfType<LevelStart>().OnClose();
-            for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+            World.RunUntil(() => Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene(), 900);
             Frames.Run(600);
         }
         UnityEngine.Object.FindObjectOfType<MapUINormal>().OnPlayClick();

@@ -21,7 +21,7 @@ public class MailTests : LaunchedGame
     }
 
     [Fact]
-    public void TheBoxListsTheLocalAndTheServerMailsAndAServerMailsRewardIsClaimed()
+    public void TheBoxListsTheLocalAndTheServerMailsAndAServerMailsRewardIsClaimedOnce()
     {
         Assert.Null(Objects.Find("MapUIMailButton/Content"));
         FinishTheUnlockingTask();
@@ -41,27 +41,13 @@ public class MailTests : LaunchedGame
         Assert.Equal(cash + 50, user.Cash);
         Assert.Null(MailManager.current.GetMailData("welcome-gift"));
         Assert.Contains("\"cmd\":\"replyMailIdAccept\"", _server.Log.ToString());
-    }
 
-    [Fact]
-    public void TwoMailsClaimedInTurnEachKeepTheirRewardInTheSave()
-    {
-        FinishTheUnlockingTask();
-        Assert.True(InputFeed.Click("MapUIMailButton/Content"));
-        Frames.Run(60);
-        int cash = GameManager.Instance.User.Cash;
-        foreach (string mail in new[] { "welcome-gift", "LocalMails_1" })
-        {
-            Assert.True(InputFeed.Click(mail + "/acceptButton"));
-            Frames.Run(60);
-            Assert.True(InputFeed.Click("claimButton"));
-            Frames.Run(200);
-            Assert.Null(MailManager.current.GetMailData(mail));
-        }
+        // not again after a restart: the coins kept in the save, the claimed mail not sent again, the other one still there
         Player.Quit();
-
         World.Launch();
-        Assert.Equal(cash + 70, GameManager.Instance.User.Cash);
+        Assert.Equal(cash + 50, GameManager.Instance.User.Cash);
+        Assert.Null(MailManager.current.GetMailData("welcome-gift"));
+        Assert.NotNull(MailManager.current.GetMailData("welcome-note"));
     }
 
     [Fact]

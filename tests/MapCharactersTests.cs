@@ -26,7 +26,7 @@ public class MapCharactersTests : LaunchedGame
         }
         Assert.True(c1Moved && c2Moved && catMoved);
 
-        for (int i = 0; i < 300 && !c1.CanClick(); i++) Frames.Run(1);
+        World.RunUntil(() => c1.CanClick(), 300);
         Assert.True(InputFeed.Click("C1"));
         Frames.Run(10);
         // the bubble over its head (BubbleExtension keeps one a head)

@@ -3,13 +3,13 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The map as the player goes through it: the task list from the home button, a task card's tap
-/// (its cutscene played to the end), and level 1 won for a star.</summary>
+/// (its cutscene played to the end), and the cheat panel.</summary>
 internal static class MapPlayer
 {
     internal static MapUITaskItem OpenTaskList()
     {
         Object.FindObjectOfType<MapUINormal>().OnHomeClick();
-        for (int i = 0; i < 300 && HopEnvController.Current.Status != HopEnvStatus.Task; i++) Frames.Run(1);
+        World.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Task, 300);
         Frames.Run(60);
         return Object.FindObjectOfType<MapUITaskItem>();
     }
@@ -38,16 +38,5 @@ internal static class MapPlayer
         Assert.True(InputFeed.Click(button));
         Assert.True(InputFeed.Click("CheatPanel/closeButton"));
         Frames.Run(frames);
-    }
-
-    internal static void WinLevelOne()
-    {
-        LevelController level = LevelEndTests.PlayLevelOne();
-        for (int n = 0; n < 3 && level.PlayStep == LevelPlayStep.Playing && level.level.moves > 0; n++) LevelEndTests.Swap(level, true);
-        for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
-        Object.FindObjectOfType<UILevelReward>().OnClick();
-        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene() && MapManager.Current != null); i++) Frames.Run(1);
-        Frames.Run(300);
-        Assert.Equal(1, GameManager.Instance.User.StarInfo.Star);
     }
 }

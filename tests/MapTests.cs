@@ -13,14 +13,14 @@ public class MapTests : LaunchedGame
         MapEnviromentObject door = MapManager.Current.GetMapEnviromentObject("O_DoorwayDoor");
         Assert.Equal(-1, door.CurrentSkinIndex);
         MapPlayer.DoFirstTask();
-        MapPlayer.WinLevelOne();
+        MapLevel.Win();
         door = MapManager.Current.GetMapEnviromentObject("O_DoorwayDoor");
 
         MapPlayer.OpenTaskList().OnButtonClick();
-        for (int i = 0; i < 300 && !CutsceneManager.Current.Has("Assets/Art/AbResources/Cutscence/Doorway/CS_DoorwayFixDoor.prefab", true); i++) Frames.Run(1);
+        World.RunUntil(() => CutsceneManager.Current.Has("Assets/Art/AbResources/Cutscence/Doorway/CS_DoorwayFixDoor.prefab", true), 300);
         Assert.Equal(HopEnvStatus.Cutscene, HopEnvController.Current.Status);
         Assert.Equal(0, user.StarInfo.Star);
-        for (int i = 0; i < 300 && HopEnvController.Current.Status != HopEnvStatus.Normal; i++) Frames.Run(1);
+        World.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Normal, 300);
 
         Assert.Equal(TaskStatus.Finish, user.GetTaskInfo("T_DoorwayFixDoor").Status);
         Assert.Equal(0, door.CurrentSkinIndex);

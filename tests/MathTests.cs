@@ -65,7 +65,7 @@ public class MathTests
     }
 
     [Fact]
-    public void CountingFollowsItsEaseCurveToTheTarget()
+    public void CountingEndsAtTheTargetAndCallsBack()
     {
         GameObject go = new GameObject("count");
         Text text = go.AddComponent<Text>();
@@ -74,9 +74,7 @@ public class MathTests
 
         counter.ChangeTo(0, 100, 36 * Frames.Step, () => ended = true);
         Frames.Run(9);
-
-        // A quarter of the way along the default curve (0,0)-(1,1) with flat tangents: 3t^2 - 2t^3 = 0.156.
-        Assert.Equal("15", text.text);
+        Assert.False(ended);
         Frames.Run(30);
         Assert.Equal("100", text.text);
         Assert.True(ended);

@@ -8,7 +8,7 @@ public class NextAreaTests : LaunchedGame
     public void FinishingTheDoorwayOpensTheEntranceAndItsFirstTask()
     {
         MapPlayer.DoFirstTask();
-        MapPlayer.WinLevelOne();
+        MapLevel.Win();
         MapPlayer.DoFirstTask();
         Assert.False(MapManager.Current.mapArea["Entrance"].IsUnlock);
 
@@ -22,7 +22,7 @@ public class NextAreaTests : LaunchedGame
     {
         UserModel user = GameManager.Instance.User;
         MapPlayer.DoFirstTask();
-        MapPlayer.WinLevelOne();
+        MapLevel.Win();
         MapPlayer.DoFirstTask();
         MapPlayer.DoFirstTask();
 
@@ -33,10 +33,10 @@ public class NextAreaTests : LaunchedGame
 
         MapPlayer.OpenTaskList().OnButtonClick();
         string cutscene = "Assets/Art/AbResources/Cutscence/Entrance/CS_EntranceFixGate.prefab";
-        for (int i = 0; i < 300 && !CutsceneManager.Current.Has(cutscene, true); i++) EngineHost.Frames.Run(1);
+        World.RunUntil(() => CutsceneManager.Current.Has(cutscene, true), 300);
         Assert.True(CutsceneManager.Current.Has(cutscene, true));
         Assert.Equal(TaskStatus.Finish, user.GetTaskInfo("T_EntranceFixGate").Status);
-        for (int i = 0; i < 300 && HopEnvController.Current.Status != HopEnvStatus.Normal; i++) EngineHost.Frames.Run(1);
+        World.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Normal, 300);
         Assert.Equal(0, gate.CurrentSkinIndex);
         Assert.Equal("T_EntrancePlantFlowers", MapPlayer.OpenTaskList().taskKey);
     }

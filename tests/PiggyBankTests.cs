@@ -8,7 +8,7 @@ using Xunit;
 [Collection("Engine")]
 public class PiggyBankTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("SaveMoney_B", 1014, 10080));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("SaveMoney_B", 1014, -60, 10080, null)));
 
     public override void Dispose()
     {
@@ -62,7 +62,7 @@ public class PiggyBankTests : LaunchedGame
         Assert.True(InputFeed.Click("PiggyBank_Buypoup/closeBtn"));
         Frames.Run(60);
         // levels won from the map, each by the swaps that take most of its target pieces, until the bank holds its first target
-        for (int n = 0; n < 6 && !model.firstTargetArrive; n++) WinTheMapsLevel();
+        for (int n = 0; n < 6 && !model.firstTargetArrive; n++) MapLevel.Win();
         Assert.True(model.firstTargetArrive);
         int saved = model.curMoneyCount, cash = GameManager.Instance.User.Cash;
         Assert.True(saved >= SaveMoneyConfig.Instance.staticItem.firstTargetCount);
@@ -70,50 +70,17 @@ public class PiggyBankTests : LaunchedGame
         // the new neighbour's sale that level 2 opens, closed; the won coins fly into the pig's entry
         InputFeed.Click("NewNeighbour_BuyPopup/closeBtn");
         var controller = (SaveMoneyActivityController)PromotionSaveMoney.Instance.controller;
-        for (int i = 0; i < 900 && controller.FlyScore != 0; i++) Frames.Run(1);
+        World.RunUntil(() => controller.FlyScore == 0, 900);
         Frames.Run(60);
         Object.FindObjectOfType<SaveMoneyActivityEntry>().OnClick();
-        for (int i = 0; i < 120 && Object.FindObjectOfType<SaveMoneyActivityMainUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<SaveMoneyActivityMainUI>() != null, 120);
         Assert.True(InputFeed.Click("PiggyBank_Buypoup/purchaseBtn"));
-        for (int i = 0; i < 300 && Object.FindObjectOfType<PurchasePromptBox>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<PurchasePromptBox>() != null, 300);
         // the store answers unpaid: nothing bought, the bank still holds its coins
         Assert.NotNull(Object.FindObjectOfType<PurchasePromptBox>());
         Assert.Null(Object.FindObjectOfType<SaveMoneyActivityNotifyUI>());
         Assert.Equal(cash, GameManager.Instance.User.Cash);
         Assert.Equal(saved, model.curMoneyCount);
-    }
-
-    private static void WinTheMapsLevel()
-    {
-        LevelController level = LevelEndTests.PlayFrom("ButtonPlay");
-        for (int move = 0; move < 60 && !level.level.isComplete && level.PlayStep == LevelPlayStep.Playing; move++)
-        {
-            for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
-            SwapablePair best = null;
-            int bestScore = -1;
-            foreach (SwapablePair pair in Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange))
-            {
-                int score = Targets(level, pair.activeMatchInfo) + Targets(level, pair.passiveMatchInfo);
-                if (score > bestScore) { bestScore = score; best = pair; }
-            }
-            Vector3 from = MapLevel.ScreenPointOf(level, best.activeCell), to = MapLevel.ScreenPointOf(level, best.passiveCell);
-            InputFeed.Drag(from.x, from.y, to.x, to.y);
-            Frames.Run(150);
-        }
-        for (int i = 0; i < 1800 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
-        Object.FindObjectOfType<UILevelReward>().OnClick();
-        for (int i = 0; i < 1800 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene() && MapManager.Current != null
-            && !LoadingTips.Instance.isLoading); i++) Frames.Run(1);
-        Frames.Run(300);
-    }
-
-    // the pieces of the level's target colours that a match takes (then any match)
-    private static int Targets(LevelController level, MatchInfo match)
-    {
-        if (match == null) return 0;
-        int weight = match.matchCells.Count;
-        foreach (TargetModel target in level.level.targets) if (target.color == match.color) weight += 10 * match.matchCells.Count;
-        return weight;
     }
 }
 
@@ -121,7 +88,7 @@ public class PiggyBankTests : LaunchedGame
 [Collection("Engine")]
 public class PiggyBankEndTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("SaveMoney_B", 1014, 1));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("SaveMoney_B", 1014, -60, 1, null)));
 
     public override void Dispose()
     {
@@ -135,7 +102,7 @@ public class PiggyBankEndTests : LaunchedGame
         Assert.True(InputFeed.Click("PiggyBank_Buypoup/closeBtn"));
         Frames.Run(60);
         Assert.NotNull(Object.FindObjectOfType<SaveMoneyActivityEntry>());
-        for (int i = 0; i < 40000 && Object.FindObjectOfType<SaveMoneyActivityEntry>() != null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<SaveMoneyActivityEntry>() == null, 40000);
         Assert.Null(Object.FindObjectOfType<SaveMoneyActivityEntry>());
         Assert.NotEqual(ActivityPeriod.Started, PromotionSaveMoney.Instance.controller.GetPeriod());
     }

@@ -16,7 +16,7 @@ public class SalesTests : LaunchedGame
         // a new user has passed no level: no sale
         Assert.Null(Object.FindObjectOfType<NewNeighbourActivityEntry>());
 
-        WinLevelOne();
+        MapLevel.Win();
         // the good-neighbour box comes first (PromotionCommon's order); closed, the new-neighbour popup follows
         Shown<CoinSaleGiftBoxPop>().Close();
         NewNeighbourActivityMainUI popup = Shown<NewNeighbourActivityMainUI>();
@@ -40,7 +40,7 @@ public class SalesTests : LaunchedGame
     {
         Assert.Null(Object.FindObjectOfType<HopUIDiamondGiftEntry>());
 
-        WinLevelOne();
+        MapLevel.Win();
         CoinSaleGiftBoxPop box = Shown<CoinSaleGiftBoxPop>();
         Assert.NotNull(box);
         Assert.NotNull(Object.FindObjectOfType<HopUIDiamondGiftEntry>());
@@ -55,7 +55,7 @@ public class SalesTests : LaunchedGame
     // A popup that the game shows by itself, once it is up.
     internal static T Shown<T>() where T : Object
     {
-        for (int i = 0; i < 900 && Object.FindObjectOfType<T>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<T>() != null, 900);
         return Object.FindObjectOfType<T>();
     }
 
@@ -69,21 +69,6 @@ public class SalesTests : LaunchedGame
         Assert.Equal(cash, GameManager.Instance.User.Cash);
         Assert.Equal(spoons, GameManager.Instance.User.GetProp(PropsType.Spoon, true));
     }
-
-    // Level 1 of the data from the map's play button (LevelEndTests), won by swaps that match its reds, back to the map.
-    internal static void WinLevelOne()
-    {
-        LevelController level = LevelEndTests.PlayLevelOne();
-        for (int i = 0; i < 3 && !GameManager.Instance.User.LevelStatus.IsPass; i++)
-        {
-            for (int f = 0; f < 600 && !level.IsOperatable(); f++) Frames.Run(1);
-            if (level.PlayStep != LevelPlayStep.Playing) break;
-            LevelEndTests.Swap(level, Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange).Exists(pair => LevelEndTests.IsRed(pair.activeMatchInfo) || LevelEndTests.IsRed(pair.passiveMatchInfo)));
-        }
-        for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
-        Object.FindObjectOfType<UILevelReward>().OnClick();
-        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
-    }
 }
 
 /// <summary>The sales that the server's schedule runs (the stand-in): the sofa combination sale (its discountIAP
@@ -93,18 +78,9 @@ public class SalesTests : LaunchedGame
 [Collection("Engine")]
 public class ScheduledSalesTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(Schedule(
-        "\"type\": \"Combination_Sofa_Sale\", \"duration\": 1440, \"discountIAP\": \"" + GameNames.IapKey("combinationsofa499") + "\", \"discountTitle\": \"Combination_Sofa_Sale_Title\"",
-        "\"type\": \"MonkeyBoxSale\", \"duration\": 1440"));
-
-    // A schedule of these activities (each row's own fields), started a minute ago and running a day.
-    internal static string Schedule(params string[] rows)
-    {
-        long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        for (int i = 0; i < rows.Length; i++)
-            rows[i] = "{\"activityID\": " + (201 + i) + ", \"startAt\": " + (now - 60) + ", \"endAt\": " + (now + 86400) + ", " + rows[i] + "}";
-        return "{\"activities\": [" + string.Join(",", rows) + "]}";
-    }
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(
+        ("Combination_Sofa_Sale", 201, -60, 1440, "\"discountIAP\": \"" + GameNames.IapKey("combinationsofa499") + "\", \"discountTitle\": \"Combination_Sofa_Sale_Title\""),
+        ("MonkeyBoxSale", 202, -60, 1440, null)));
 
     public override void Dispose()
     {
@@ -159,7 +135,7 @@ public class ScheduledSalesTests : LaunchedGame
 [Collection("Engine")]
 public class ThanksgivingSaleTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("Feature_Thanksgiving_Sale", 1023, 1440));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("Feature_Thanksgiving_Sale", 1023, -60, 1440, null)));
 
     public override void Dispose()
     {
@@ -191,7 +167,7 @@ public class ThanksgivingSaleTests : LaunchedGame
 [Collection("Engine")]
 public class ValentineSaleTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("ValentineSale", 1027, 1440));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("ValentineSale", 1027, -60, 1440, null)));
 
     public override void Dispose()
     {

@@ -7,7 +7,7 @@ using Xunit;
 [Collection("Engine")]
 public class HalloweenOpeningTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("Halloween_Event_A", 1008, 10080));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("Halloween_Event_A", 1008, -60, 10080, null)));
 
     public override void Dispose()
     {

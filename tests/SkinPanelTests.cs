@@ -11,7 +11,7 @@ public class SkinPanelTests : LaunchedGame
     public void TheDoorsSkinPickedInThePanelIsKeptAfterARestart()
     {
         MapPlayer.DoFirstTask();
-        MapPlayer.WinLevelOne();
+        MapLevel.Win();
         MapPlayer.DoFirstTask();
 
         UnityEngine.Object.FindObjectOfType<MapUINormal>().OnEditorClick();

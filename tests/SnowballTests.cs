@@ -7,7 +7,7 @@ using Xunit;
 [Collection("Engine")]
 public class SnowballTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("SnowballEvent", 1011, 10080));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("SnowballEvent", 1011, -60, 10080, null)));
 
     public override void Dispose()
     {
@@ -18,7 +18,7 @@ public class SnowballTests : LaunchedGame
     [Fact]
     public void AWonLevelScoresAndItsRankBoxPaysTheFirstAward()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() != null, 900);
         var controller = ActivityManager.Instance.GetController<SnowBallActivityController>(ActivityType.SnowballEvent);
         var model = controller.GetUserModel<SnowBallActivityUserModel>();
         Assert.True(model.isOpenCutsceneFinished);
@@ -43,7 +43,7 @@ public class SnowballTests : LaunchedGame
         // the player among the rivals of the rank list
         Assert.Equal(model.npcs.Count + 1, model.rankList.Count);
         int cash = GameManager.Instance.User.Cash;
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<CollectAwardsView>() != null, 900);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<CollectAwardsView>());
         Assert.True(model.getFirstScoreAward);
         Assert.False(model.getSecondScoreAward);
@@ -81,7 +81,7 @@ public class SnowballTests : LaunchedGame
     /// <summary>The how-to that the launch opens closed.</summary>
     SnowBallActivityController OnTheMap()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() != null, 900);
         Assert.True(InputFeed.Click("SnowBallNotice/closeBtn"));
         Frames.Run(60);
         return ActivityManager.Instance.GetController<SnowBallActivityController>(ActivityType.SnowballEvent);
@@ -96,7 +96,7 @@ internal static class BallLevel
     internal static System.Collections.Generic.HashSet<string> SwapSeeing(LevelController level)
     {
         var seen = new System.Collections.Generic.HashSet<string>();
-        for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
+        World.RunUntil(() => level.IsOperatable(), 600);
         SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange)
             .Find(pair => !LevelEndTests.IsRed(pair.activeMatchInfo) && !LevelEndTests.IsRed(pair.passiveMatchInfo)
                 && pair.activeCell.element.type != ElementType.Bomb && pair.passiveCell.element.type != ElementType.Bomb);
@@ -124,10 +124,10 @@ internal static class BallLevel
         SettingsBar.Current.OnQuitClick();
         Frames.Run(60);
         UnityEngine.Object.FindObjectOfType<LevelQuit>().OnQuitClick();
-        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelStart>() != null, 300);
         Frames.Run(120);
         UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
-        for (int i = 0; i < 900 && !(LevelController.Current != null && LevelController.Current != level && LevelController.Current.IsOperatable()); i++) Frames.Run(1);
+        World.RunUntil(() => LevelController.Current != null && LevelController.Current != level && LevelController.Current.IsOperatable(), 900);
         Assert.Equal(0, balls());
         var seen = SwapSeeing(LevelController.Current);
         seen.UnionWith(SwapSeeing(LevelController.Current));
@@ -141,7 +141,7 @@ internal static class BallLevel
 [Collection("Engine")]
 public class SnowballEndTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("SnowballEvent", 1011, 1));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("SnowballEvent", 1011, -60, 1, null)));
 
     public override void Dispose()
     {
@@ -152,7 +152,7 @@ public class SnowballEndTests : LaunchedGame
     [Fact]
     public void AtTheEndTheRankReachedIsPaidItsChest()
     {
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() != null, 900);
         var controller = ActivityManager.Instance.GetController<SnowBallActivityController>(ActivityType.SnowballEvent);
         var model = controller.GetUserModel<SnowBallActivityUserModel>();
         int cash = GameManager.Instance.User.Cash;

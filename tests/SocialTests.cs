@@ -39,17 +39,6 @@ public class SocialTests : LaunchedGame
         }
     }
 
-    // The server's answers come on their own time: frames run until the condition holds.
-    private static void Until(System.Func<bool> condition)
-    {
-        for (int i = 0; i < 600 && !condition(); i++)
-        {
-            Frames.Run(1);
-            System.Threading.Thread.Sleep(5);
-        }
-        Frames.Run(60);
-    }
-
     private static void OpenTheInfoPanel()
     {
         Assert.True(InputFeed.Click("ButtonHome"));
@@ -62,7 +51,8 @@ public class SocialTests : LaunchedGame
     {
         ANeighbourSavesItsGame();
         MapPlayer.Cheat(Neighbour, "Visit UID", 300);
-        Until(() => Objects.Find("MapUIVisit/addFriendButton") != null);
+        World.RunUntil(() => Objects.Find("MapUIVisit/addFriendButton") != null);
+        Frames.Run(60);
         Assert.True(InputFeed.Click("addFriendButton"));
         Assert.Equal("Friend request sent!", PromptInfo.Current.proText.text);
         Assert.True(InputFeed.Click("backButton"));
@@ -86,7 +76,8 @@ public class SocialTests : LaunchedGame
             sync.OnChooseLocal();
             Frames.Run(60);
         }
-        Until(() => GameManager.Instance.User.GetFriendCount() > 0);
+        World.RunUntil(() => GameManager.Instance.User.GetFriendCount() > 0);
+        Frames.Run(60);
         OpenTheInfoPanel();
         Assert.True(InputFeed.Click("social"));
         Frames.Run(120);
@@ -95,7 +86,8 @@ public class SocialTests : LaunchedGame
         Assert.Equal(Neighbour, row.model.Id);
 
         Assert.True(InputFeed.Click("visitButton"));
-        Until(() => Objects.Find("MapUIVisit") != null);
+        World.RunUntil(() => Objects.Find("MapUIVisit") != null);
+        Frames.Run(60);
         Assert.Equal(HopEnvStatus.Visit, HopEnvController.Current.Status);
         Assert.Equal(Neighbour, HopEnvController.Current.VisitId);
         Assert.Equal(VisitFriendType.DefaultFriend, HopEnvController.Current.VisitFriendType);

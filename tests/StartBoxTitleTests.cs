@@ -15,7 +15,7 @@ public class StartBoxTitleTests : LaunchedGame
 
         // closed, the box is gone (and with it its listeners of the player's level)
         box.OnClose();
-        for (int i = 0; i < 300 && box != null; i++) Frames.Run(1);
+        World.RunUntil(() => box == null, 300);
         Assert.True(box == null);
     }
 }

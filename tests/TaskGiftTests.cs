@@ -11,12 +11,12 @@ public class TaskGiftTests : LaunchedGame
     {
         UserModel user = GameManager.Instance.User;
         MapPlayer.DoFirstTask();
-        MapPlayer.WinLevelOne();
+        MapLevel.Win();
         MapPlayer.DoFirstTask();
         int cash = user.Cash;
 
         MapPlayer.OpenTaskList();
-        for (int i = 0; i < 600 && Object.FindObjectOfType<OpenGiftView>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<OpenGiftView>() != null, 600);
         OpenGiftView view = Object.FindObjectOfType<OpenGiftView>();
         Assert.NotNull(view);
         Assert.Equal(cash + 100, user.Cash);

@@ -9,13 +9,7 @@ using Xunit;
 [Collection("Engine")]
 public class TimeLimitedDecorTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(Schedule(10080));
-
-    // the server's schedule: the time-limited decor alone, from a minute ago for the minutes given, its house "house1"
-    internal static string Schedule(int minutes)
-    {
-        return ServerStandIn.RunningAlone("TimeLimitedDecor", 1013, minutes).Replace("\"duration\"", "\"unlockHouseIds\": \"house1\", \"duration\"");
-    }
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("TimeLimitedDecor", 1013, -60, 10080, "\"unlockHouseIds\": \"house1\"")));
 
     public override void Dispose()
     {
@@ -65,14 +59,14 @@ public class TimeLimitedDecorTests : LaunchedGame
             Vector3 from = MapLevel.ScreenPointOf(level, pick.activeCell), to = MapLevel.ScreenPointOf(level, pick.passiveCell);
             InputFeed.Drag(from.x, from.y, to.x, to.y);
             Frames.Run(150);
-            for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
+            World.RunUntil(() => level.IsOperatable(), 600);
         }
         Assert.True(level.levelLog.inspiration > 0);
         if (level.PlayStep == LevelPlayStep.Playing && Object.FindObjectOfType<UILevelReward>() == null) LevelEndTests.Swap(level, true);
-        for (int i = 0; i < 900 && Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<UILevelReward>() != null, 900);
         int carried = level.levelLog.inspiration;
         Object.FindObjectOfType<UILevelReward>().OnClick();
-        for (int i = 0; i < 900 && Scenes.ActiveName != "MapScene"; i++) Frames.Run(1);
+        World.RunUntil(() => Scenes.ActiveName == "MapScene", 900);
         WaitForTheHouse();
         Assert.Equal(MapType.house1, GameManager.Instance.User.CurrentMap);
         Assert.True(carried > 0);
@@ -126,7 +120,7 @@ public class TimeLimitedDecorTests : LaunchedGame
 
     internal static void WaitForTheHouse()
     {
-        for (int i = 0; i < 1200 && !(TimeLimitedDecoActivityMapUI.Instance != null && GameManager.Instance.isMapScene() && !LoadingTips.Instance.isLoading); i++) Frames.Run(1);
+        World.RunUntil(() => TimeLimitedDecoActivityMapUI.Instance != null && GameManager.Instance.isMapScene() && !LoadingTips.Instance.isLoading, 1200);
         Frames.Run(300);
     }
 }
@@ -137,7 +131,7 @@ public class TimeLimitedDecorTests : LaunchedGame
 [Collection("Engine")]
 public class TimeLimitedDecorProgressTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(TimeLimitedDecorTests.Schedule(10080));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("TimeLimitedDecor", 1013, -60, 10080, "\"unlockHouseIds\": \"house1\"")));
 
     public override void Dispose()
     {
@@ -181,7 +175,7 @@ public class TimeLimitedDecorProgressTests : LaunchedGame
 [Collection("Engine")]
 public class TimeLimitedDecorEndTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(TimeLimitedDecorTests.Schedule(1));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("TimeLimitedDecor", 1013, -60, 1, "\"unlockHouseIds\": \"house1\"")));
 
     public override void Dispose()
     {
@@ -194,17 +188,17 @@ public class TimeLimitedDecorEndTests : LaunchedGame
     {
         TimeLimitedDecorTests.EnterTheHouse();
         var controller = ActivityManager.Instance.GetController<TimeLimitedDecorActivityController>(ActivityType.TimeLimitedDecor);
-        for (int i = 0; i < 6000 && Object.FindObjectOfType<TimeLimitedDecoActivityEndPromptUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => Object.FindObjectOfType<TimeLimitedDecoActivityEndPromptUI>() != null, 6000);
         Assert.Equal(ActivityPeriod.Closed, controller.GetPeriod());
         Assert.True(InputFeed.Click("TimeLimitedEndPromptPanel/confirmBtn"));
-        for (int i = 0; i < 1200 && GameManager.Instance.User.CurrentMap != MapType.House; i++) Frames.Run(1);
+        World.RunUntil(() => GameManager.Instance.User.CurrentMap == MapType.House, 1200);
         Frames.Run(600);
         Assert.Equal(HopEnvStatus.TimeLimitedDecorUIMap, HopEnvController.Current.Status);
         TimeLimitedDecorActivityHouseItemUI card = Object.FindObjectOfType<TimeLimitedDecorActivityHouseItemUI>();
         Assert.Equal("house1", card.houseInfo.config.houseId);
 
         Assert.True(InputFeed.Click("MapUIInfo/backButton"));
-        for (int i = 0; i < 1200 && !controller.GetUserModel().isCloseCutsceneFinished; i++) Frames.Run(1);
+        World.RunUntil(() => controller.GetUserModel().isCloseCutsceneFinished, 1200);
         Assert.True(controller.GetUserModel().isCloseCutsceneFinished);
         Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
         Assert.Null(Object.FindObjectOfType<TimeLimitedDecorActivityEntry>());

@@ -9,7 +9,7 @@ using Xunit;
 [Collection("Engine")]
 public class ToyCarTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("ToyCarEvent", 1440));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("ToyCarEvent", 201, -60, 1440, null)));
 
     public override void Dispose()
     {
@@ -20,7 +20,7 @@ public class ToyCarTests : LaunchedGame
     [Fact]
     public void TheCarChosenRacesAndTheGoalsReachedPayTheirAwards()
     {
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<ToyCarRacingActivityIntroUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ToyCarRacingActivityIntroUI>() != null, 600);
         Assert.True(InputFeed.Click("joinButton"));
         Frames.Run(60);
         Assert.True(InputFeed.Click("car2"));
@@ -60,7 +60,7 @@ public class ToyCarTests : LaunchedGame
 [Collection("Engine")]
 public class ToyCarEndTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(DailySchedule.Of("ToyCarEvent", 1));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("ToyCarEvent", 201, -60, 1, null)));
 
     public override void Dispose()
     {
@@ -71,12 +71,12 @@ public class ToyCarEndTests : LaunchedGame
     [Fact]
     public void AtTheEndItsEndPanelShowsAndTheRaceGoes()
     {
-        for (int i = 0; i < 600 && UnityEngine.Object.FindObjectOfType<ToyCarRacingActivityIntroUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ToyCarRacingActivityIntroUI>() != null, 600);
         UnityEngine.Object.FindObjectOfType<ToyCarRacingActivityIntroUI>().OnClose();
         Frames.Run(60);
         var controller = ActivityManager.Instance.GetController(ActivityType.ToyCarEvent);
 
-        for (int i = 0; i < 5000 && UnityEngine.Object.FindObjectOfType<ToyCarRacingActivityEndPanel>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ToyCarRacingActivityEndPanel>() != null);
         ToyCarRacingActivityEndPanel end = UnityEngine.Object.FindObjectOfType<ToyCarRacingActivityEndPanel>();
         Assert.NotNull(end);
         Frames.Run(600);

@@ -18,7 +18,7 @@ public class UserSyncTests : LaunchedWithServer
         Assert.True(InputFeed.Click("Sync User Data"));
         Assert.True(InputFeed.Click("closeButton"));
         UserModel first = GameManager.Instance.User;
-        for (int i = 0; i < 600 && first.SyncNum == 0; i++) Frames.Run(1);
+        World.RunUntil(() => first.SyncNum != 0, 600);
         // the server kept the data sent (userSyncCheck, then save) and counted it
         Assert.Equal(1, first.SyncNum);
         int cash = first.Cash, stars = first.StarInfo.Star;

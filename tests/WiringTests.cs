@@ -52,7 +52,7 @@ public class WiringTests : LaunchedGame
     public void TheLevelEditorsTabsAndOperationButtonsAnswerClicks()
     {
         GameManager.Instance.GotoLevelEditorScene(1);
-        for (int i = 0; i < 600 && LevelEditor.LevelEditorController.current == null; i++) Frames.Run(1);
+        World.RunUntil(() => LevelEditor.LevelEditorController.current != null, 600);
         Frames.Run(10);
 
         Assert.True(InputFeed.Click("tabEditor"));

@@ -33,13 +33,13 @@ internal static class World
         typeof(RandomLoadingTips).GetField("_currIndex", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
     }
 
-    /// <summary>Frames, with real time between them for a server's answers, until done (at most some seconds).</summary>
-    internal static void RunUntil(System.Func<bool> done)
+    /// <summary>Frames until done (at most that many), with real time every ten of them for a server's answers.</summary>
+    internal static void RunUntil(System.Func<bool> done, int frames = 5000)
     {
-        for (int i = 0; i < 500 && !done(); i++)
+        for (int i = 0; i < frames && !done(); i++)
         {
-            Frames.Run(10);
-            System.Threading.Thread.Sleep(10);
+            Frames.Run(1);
+            if (i % 10 == 9) System.Threading.Thread.Sleep(10);
         }
     }
 
@@ -86,7 +86,7 @@ internal static class TestLevel
     {
         // the editor's test play (no tutorial starts in it)
         GameManager.Instance.TestLevelSeed(1, 0, QuabeRex.Utils.MTJSON.Deserialize(levelJson));
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        World.RunUntil(() => LevelController.Current != null, 600);
         LevelController level = LevelController.Current;
         Settle(level, () => level.IsOperatable(true));
         return level;
@@ -112,14 +112,15 @@ internal static class TestLevel
 /// it) brings the player back to the map.</summary>
 internal static class MapLevel
 {
-    internal static LevelController Play()
+    internal static LevelController Play(string playButton = null)
     {
-        UnityEngine.Object.FindObjectOfType<MapUINormal>().OnPlayClick();
+        if (playButton == null) UnityEngine.Object.FindObjectOfType<MapUINormal>().OnPlayClick();
+        else Xunit.Assert.True(InputFeed.Click(playButton));
         Frames.Run(120);
-        UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        UnityEngine.Object.FindObjectOfType<LevelStartBase>().OnPlay();
+        World.RunUntil(() => LevelController.Current != null, 600);
         LevelController level = LevelController.Current;
-        for (int i = 0; i < 900 && !(level.PlayStep == LevelPlayStep.Playing && level.IsOperatable()); i++) Frames.Run(1);
+        World.RunUntil(() => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable(), 900);
         return level;
     }
 
@@ -130,7 +131,7 @@ internal static class MapLevel
     {
         LevelController level = Play();
         for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false, topmost);
-        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<AddFiveStep>() != null, 300);
         UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
         Frames.Run(60);
         Xunit.Assert.NotNull(UnityEngine.Object.FindObjectOfType<T>());
@@ -140,17 +141,19 @@ internal static class MapLevel
         UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
         Frames.Run(60);
         Xunit.Assert.True(InputFeed.Click("quitButton"));
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelStart>() != null, 900);
         Xunit.Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelStart>());
         Xunit.Assert.Null(UnityEngine.Object.FindObjectOfType<T>());
     }
 
-    /// <summary>first: the swaps to pick before the others (e.g. those that match an activity's pieces).</summary>
-    internal static void Win(System.Predicate<SwapablePair> first = null)
+    /// <summary>The level that the map's play button opens (or an event map's own button, e.g. levelBtn) won; back on the
+    /// map. first: the swaps to pick before the others (e.g. those that match an activity's pieces). Its coins.</summary>
+    internal static int Win(System.Predicate<SwapablePair> first = null, string playButton = null)
     {
-        LevelController level = Play();
+        LevelController level = Play(playButton);
         PlayOut(level, first);
-        for (int i = 0; i < 1800 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UILevelReward>() != null, 1800);
+        int coins = LevelTopBar.Current.CoinReward;
         Frames.Run(300);
         OpenGiftView gift = UnityEngine.Object.FindObjectOfType<OpenGiftView>();
         if (gift != null)
@@ -165,8 +168,9 @@ internal static class MapLevel
             if (reward != null) reward.OnClick();
             Frames.Run(300);
         }
-        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
-        Frames.Run(120);
+        World.RunUntil(() => Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene() && !LoadingTips.Instance.isLoading, 1800);
+        Frames.Run(300);
+        return coins;
     }
 
     /// <summary>Swaps until the level ends, those that match a target's colour first (after those of first).</summary>
@@ -183,7 +187,7 @@ internal static class MapLevel
             SwapablePair pick = (first == null ? null : pairs.Find(first)) ?? pairs.Find(pair => level.level.targets.Exists(t => !t.isComplete && (Colour(pair.activeMatchInfo) == t.color || Colour(pair.passiveMatchInfo) == t.color))) ?? pairs[0];
             UnityEngine.Vector3 from = ScreenPointOf(level, pick.activeCell), to = ScreenPointOf(level, pick.passiveCell);
             InputFeed.Drag(from.x, from.y, to.x, to.y);
-            for (int i = 0; i < 600 && !level.IsOperatable() && !Ended(level); i++) Frames.Run(1);
+            World.RunUntil(() => level.IsOperatable() || Ended(level), 600);
         }
     }
 
@@ -280,12 +284,17 @@ internal sealed class ServerStandIn : System.IDisposable
     /// each open their box on the map at start.</summary>
     internal const string NoActivities = "{\"activities\": []}";
 
-    /// <summary>A schedule of one activity of that kind and id, running from a minute ago for that many minutes.</summary>
-    internal static string RunningAlone(string type, int id, int minutes)
+    /// <summary>A schedule of these activities: each its kind, id, start (seconds from now: -60 a minute ago), minutes
+    /// (from now, or from a start ahead) and its other fields (or null).</summary>
+    internal static string Schedule(params (string type, int id, long from, int minutes, string fields)[] rows)
     {
         long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        return "{\"activities\": [{\"activityID\": " + id + ", \"type\": \"" + type + "\", \"startAt\": " + (now - 60) + ", \"endAt\": "
-            + (now + minutes * 60L) + ", \"duration\": " + minutes + "}]}";
+        string[] json = new string[rows.Length];
+        for (int i = 0; i < rows.Length; i++)
+            json[i] = "{\"activityID\": " + rows[i].id + ", \"type\": \"" + rows[i].type + "\", \"startAt\": " + (now + rows[i].from) + ", \"endAt\": "
+                + (now + System.Math.Max(0, rows[i].from) + rows[i].minutes * 60L) + ", " + (rows[i].fields == null ? "" : rows[i].fields + ", ")
+                + "\"duration\": " + rows[i].minutes + "}";
+        return "{\"activities\": [" + string.Join(",", json) + "]}";
     }
 
     /// <summary>schedule: the server's activity schedule (data/activities.json) in place of the one it ships; file, json:

@@ -51,6 +51,7 @@ public class DeepLinkUploadTests : IDisposable
         Assert.Equal("Upload Game Data", UnityEngine.Object.FindObjectOfType<DeepLinkAskUploadUserDataUI>().transform.Find("title").GetComponent<UnityEngine.UI.Text>().text);
         Assert.True(InputFeed.Click("confirmButton"));
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<DeepLinkUploadUserDataSuccessUI>() != null);
+        Frames.Run(1);
         DeepLinkUploadUserDataSuccessUI success = UnityEngine.Object.FindObjectOfType<DeepLinkUploadUserDataSuccessUI>();
         Assert.Equal("Success!", success.transform.Find("title").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Null(UnityEngine.Object.FindObjectOfType<DeepLinkUploadingUserDataUI>());

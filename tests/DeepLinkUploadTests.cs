@@ -35,7 +35,7 @@ public class DeepLinkUploadTests : IDisposable
         Scenes.Load("LauncherScene");
         Frames.Run(5);
         Assert.True(InputFeed.Click("confirmButton"));
-        for (int i = 0; i < 600 && !_server.Log.ToString().Contains("finishUploadByDeeplink"); i++) Frames.Run(1);
+        World.RunUntil(() => _server.Log.ToString().Contains("finishUploadByDeeplink"), 600);
 
         string[] kept = Directory.GetFiles(Path.Combine(_server.StateDir, "uploads"), "feedback-4711.zip", SearchOption.AllDirectories);
         Assert.Single(kept);
@@ -51,6 +51,7 @@ public class DeepLinkUploadTests : IDisposable
         Assert.Equal("Upload Game Data", UnityEngine.Object.FindObjectOfType<DeepLinkAskUploadUserDataUI>().transform.Find("title").GetComponent<UnityEngine.UI.Text>().text);
         Assert.True(InputFeed.Click("confirmButton"));
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<DeepLinkUploadUserDataSuccessUI>() != null);
+        Frames.Run(1);
         DeepLinkUploadUserDataSuccessUI success = UnityEngine.Object.FindObjectOfType<DeepLinkUploadUserDataSuccessUI>();
         Assert.Equal("Success!", success.transform.Find("title").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Null(UnityEngine.Object.FindObjectOfType<DeepLinkUploadingUserDataUI>());

@@ -7,7 +7,7 @@ using Xunit;
 [Collection("Engine")]
 public class SnowballTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("SnowballEvent", 1011, 10080));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("SnowballEvent", 1011, -60, 10080, null)));
 
     public override void Dispose()
     {
@@ -43,7 +43,7 @@ public class SnowballTests : LaunchedGame
         // the player among the rivals of the rank list
         Assert.Equal(model.npcs.Count + 1, model.rankList.Count);
         int cash = GameManager.Instance.User.Cash;
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<CollectAwardsView>() != null, 900);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<CollectAwardsView>());
         Assert.True(model.getFirstScoreAward);
         Assert.False(model.getSecondScoreAward);
@@ -81,10 +81,10 @@ public class SnowballTests : LaunchedGame
     /// <summary>The opening cutscene's postcard tapped away once it has shown, and frames until the how-to opens.</summary>
     internal static void PastThePostcard()
     {
-        for (int i = 0; i < 900 && SnowBallActivityPictureUI.Instance == null; i++) Frames.Run(1);
+        World.RunUntil(() => SnowBallActivityPictureUI.Instance != null, 900);
         Frames.Run(60);
         Assert.True(InputFeed.Click("SnowBallPostcard/bg"));
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() != null, 900);
     }
 
     /// <summary>The opening cutscene holds on its postcard (its item PopupSnowBallPicture) and the how-to waits; a tap closes
@@ -92,13 +92,13 @@ public class SnowballTests : LaunchedGame
     [Fact]
     public void TheOpeningCutsceneHoldsOnItsPostcardUntilATapClosesIt()
     {
-        for (int i = 0; i < 900 && SnowBallActivityPictureUI.Instance == null; i++) Frames.Run(1);
+        World.RunUntil(() => SnowBallActivityPictureUI.Instance != null, 900);
         Assert.Equal(CinemaDirector.Cutscene.CutsceneState.Paused, Objects.Find("E_Seasonal_Snowball_Begin").GetComponent<CinemaDirector.Cutscene>().State);
         Frames.Run(600);
         Assert.NotNull(Objects.Find("SnowBallPostcard"));
         Assert.Null(UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>());
         Assert.True(InputFeed.Click("SnowBallPostcard/bg"));
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<SnowBallActivityTutoUI>() != null, 900);
         Assert.Null(Objects.Find("SnowBallPostcard"));
         Assert.True(ActivityManager.Instance.GetController<SnowBallActivityController>(ActivityType.SnowballEvent)
             .GetUserModel<SnowBallActivityUserModel>().isOpenCutsceneFinished);
@@ -122,7 +122,7 @@ internal static class BallLevel
     internal static System.Collections.Generic.HashSet<string> SwapSeeing(LevelController level)
     {
         var seen = new System.Collections.Generic.HashSet<string>();
-        for (int i = 0; i < 600 && !level.IsOperatable(); i++) Frames.Run(1);
+        World.RunUntil(() => level.IsOperatable(), 600);
         SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange)
             .Find(pair => !LevelEndTests.IsRed(pair.activeMatchInfo) && !LevelEndTests.IsRed(pair.passiveMatchInfo)
                 && pair.activeCell.element.type != ElementType.Bomb && pair.passiveCell.element.type != ElementType.Bomb);
@@ -150,10 +150,10 @@ internal static class BallLevel
         SettingsBar.Current.OnQuitClick();
         Frames.Run(60);
         UnityEngine.Object.FindObjectOfType<LevelQuit>().OnQuitClick();
-        for (int i = 0; i < 300 && UnityEngine.Object.FindObjectOfType<LevelStart>() == null; i++) Frames.Run(1);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelStart>() != null, 300);
         Frames.Run(120);
         UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
-        for (int i = 0; i < 900 && !(LevelController.Current != null && LevelController.Current != level && LevelController.Current.IsOperatable()); i++) Frames.Run(1);
+        World.RunUntil(() => LevelController.Current != null && LevelController.Current != level && LevelController.Current.IsOperatable(), 900);
         Assert.Equal(0, balls());
         var seen = SwapSeeing(LevelController.Current);
         seen.UnionWith(SwapSeeing(LevelController.Current));
@@ -167,7 +167,7 @@ internal static class BallLevel
 [Collection("Engine")]
 public class SnowballEndTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.RunningAlone("SnowballEvent", 1011, 1));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("SnowballEvent", 1011, -60, 1, null)));
 
     public override void Dispose()
     {

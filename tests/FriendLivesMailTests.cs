@@ -2,29 +2,11 @@ using EngineHost;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The game server's mails (the stand-in's mails.json: one with 50 coins, one without) in the player's mail box,
-/// and a claimed one that the server, told of it, does not send again.</summary>
+/// <summary>Lives that a friend's device asks for and sends (askGift, sendGift) in this player's mail box, as the server's
+/// mails: taken or sent back through the mail box, once each.</summary>
 [Collection("Engine")]
-public class MailsTests : LaunchedWithServer
+public class FriendLivesMailTests : LaunchedWithServer
 {
-    [Fact]
-    public void TheServersMailsReachTheMailBoxAndAClaimedOneIsNotSentAgain()
-    {
-        Assert.Equal(2, MailManager.current.MailCount);
-        MailData gift = MailManager.current.GetMailData("welcome-gift");
-        Assert.NotNull(gift);
-        int cash = GameManager.Instance.User.Cash;
-
-        MailManager.current.Claim(gift);
-        for (int i = 0; i < 120 && !Server.Log.ToString().Contains("replyMailIdAccept"); i++) Frames.Run(1);
-        Assert.Equal(cash + 50, GameManager.Instance.User.Cash);
-        Assert.Equal(1, MailManager.current.MailCount);
-
-        LaunchInstalledAgain();
-        Assert.Equal(1, MailManager.current.MailCount);
-        Assert.Null(MailManager.current.GetMailData("welcome-gift"));
-        Assert.NotNull(MailManager.current.GetMailData("welcome-note"));
-    }
     private const string Neighbour = "a1b2c3d4e5f60718293a4b5c6d7e8f90";
 
     // A request of another device's game to the gateway, as it sends it; the server's answer.

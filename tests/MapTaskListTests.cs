@@ -40,4 +40,13 @@ public class MapTaskListTests : LaunchedGame
         Assert.NotNull(Object.FindObjectOfType<AddStarBox>());
         Assert.Equal(TaskStatus.Active, GameManager.Instance.User.GetTaskInfo("T_DoorwayFixDoor").Status);
     }
+
+    [Fact]
+    public void TheCardSlidesInByWindow2InAndATapOnItOpensItsTask()
+    {
+        MapPlayer.OpenTaskList();
+        Assert.True(InputFeed.Click("MapUITask/holder/item/content"));
+        Frames.Run(5);
+        Assert.NotEqual(TaskStatus.Active, GameManager.Instance.User.GetTaskInfo("T_DoorwayCleanUp").Status);
+    }
 }

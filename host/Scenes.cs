@@ -153,7 +153,22 @@ namespace Host
             Set(normalComponent, "ButtonPlay", play);
             Wire(play.GetComponent<Button>(), "onClick", normalComponent, "OnPlayClick");
             // the home button (the task list) and the decorating button (the edit mode)
-            Wire(Child(normal, "ButtonHome", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnHomeClick");
+            // (with its ButtonHome, whose caution mark shows while new tasks wait and whose click hides it and the notice)
+            GameObject home = Child(normal, "ButtonHome", typeof(Image).FullName, typeof(Button).FullName, "ButtonHome");
+            Set(Find(home, "ButtonHome"), "caution", Find(Child(home, "caution", "SkeletonGraphic"), "SkeletonGraphic"));
+            Wire(home.GetComponent<Button>(), "onClick", normalComponent, "OnHomeClick");
+            Wire(home.GetComponent<Button>(), "onClick", Find(home, "ButtonHome"), "OnClick");
+            // the notice of new tasks (TaskInfo.NewTaskEvent): its first item, copied up to maxCount, each with the task's
+            // icon and its animator; a tap on one opens the task list
+            Component newTask = Find(Child(ui, "NewTaskPopup", "NewTaskPopup"), "NewTaskPopup");
+            GameObject newTaskItem = Child(newTask.gameObject, "item1", "NewTaskPopupItem", typeof(Animator).FullName, typeof(Image).FullName, typeof(Button).FullName);
+            Component item = Find(newTaskItem, "NewTaskPopupItem");
+            Set(item, "iconImage", Child(newTaskItem, "iconImage", typeof(Image).FullName).GetComponent<Image>());
+            Set(item, "_animator", newTaskItem.GetComponent<Animator>());
+            Wire(newTaskItem.GetComponent<Button>(), "onClick", item, "OnClick");
+            Set(item, "container", newTask);
+            Set(newTask, "_itemPrefab", item);
+            Set(newTask, "maxCount", 3);
             Wire(Child(normal, "ButtonEditor", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnEditorClick");
             // the world map button (the house, the island, downtown)
             Wire(Child(normal, "ButtonWorldMap", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnWorldMapClick");

@@ -49,4 +49,26 @@ public class MapTaskListTests : LaunchedGame
         Frames.Run(5);
         Assert.NotEqual(TaskStatus.Active, GameManager.Instance.User.GetTaskInfo("T_DoorwayCleanUp").Status);
     }
+
+    [Fact]
+    public void ADoneTaskShowsItsNewTasksInTheNoticeAndMarksTheHomeButtonUntilItsClick()
+    {
+        MapPlayer.OpenTaskList().OnButtonClick();
+        NewTaskPopupItem shown = null;
+        for (int i = 0; i < 900 && shown == null; i++)
+        {
+            Frames.Run(1);
+            shown = System.Array.Find(Object.FindObjectsOfType<NewTaskPopupItem>(), item => item.TestState(NewTaskPopupItem.State.Show));
+        }
+        Assert.NotNull(shown);
+        Assert.NotNull(shown.iconImage.sprite);
+        for (int i = 0; i < 600 && HopEnvController.Current.Status != HopEnvStatus.Normal; i++) Frames.Run(1);
+        Frames.Run(120);
+        ButtonHome home = Object.FindObjectOfType<ButtonHome>();
+        Assert.True(GameManager.Instance.User.NewTaskAvailable);
+        Assert.Equal(Vector3.one, home.caution.transform.localScale);
+
+        Assert.True(InputFeed.Click("ButtonHome"));
+        Assert.False(GameManager.Instance.User.NewTaskAvailable);
+    }
 }

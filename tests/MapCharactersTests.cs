@@ -34,4 +34,20 @@ public class MapCharactersTests : LaunchedGame
         Assert.True(bubble.IsActive);
         Assert.Equal("Hello there!", bubble.GetComponentInChildren<UnityEngine.UI.Text>().text);
     }
+
+    [Fact]
+    public void TheCatPlaysItsIdlesInTurnWithNoError()
+    {
+        Animator cat = Object.FindObjectOfType<MapAnimal3D>().GetComponent<Animator>();
+        int errors = Player.ErrorCount;
+        bool idle = false, sat = false;
+        for (int i = 0; i < 6000 && !(idle && sat); i++)
+        {
+            Frames.Run(1);
+            idle |= cat.GetCurrentAnimatorStateInfo(0).IsName("Idle");
+            sat |= cat.GetCurrentAnimatorStateInfo(0).IsName("Sit");
+        }
+        Assert.True(idle && sat);
+        Assert.Equal(errors, Player.ErrorCount);
+    }
 }

@@ -69,4 +69,27 @@ public class WorldMapTests : LaunchedGame
         Assert.Equal(MapType.Island, GameManager.Instance.User.CurrentMap);
         Assert.Empty(MapManager.Current.Charactors);
     }
+
+    [Fact]
+    public void DowntownAndTheIslandHaveTheirPedestriansWalkingTheirPaths()
+    {
+        MapPlayer.Cheat("T_EntrancePlantFlowers", "Finish Task");
+        foreach (string button in new[] { "downtownButton", "islandButton" })
+        {
+            Open();
+            Assert.True(InputFeed.Click(button));
+            Frames.Run(600);
+            MapNPCManager manager = Object.FindObjectOfType<MapNPCManager>();
+            MapNPCController walker = null;
+            for (int i = 0; i < 900 && walker == null; i++, Frames.Run(1))
+                walker = System.Array.Find(manager.GetComponentsInChildren<MapNPCController>(), c => c.CurrentState == MapNPCController.ActionState.GoStraigth);
+            Assert.NotNull(walker);
+            Transform npc = manager.transform.Find(walker.NPCName);
+            Vector3 at = npc.position;
+            Frames.Run(10);
+            Assert.NotEqual(at, npc.position);
+            Assert.True(System.Array.Exists(manager.GetComponentsInChildren<MapNPCController>(), c => c.CurrentState == MapNPCController.ActionState.StandStill
+                || c.CurrentState == MapNPCController.ActionState.SitStill || c.CurrentState == MapNPCController.ActionState.ChatStill || c.CurrentState == MapNPCController.ActionState.SpecialStill));
+        }
+    }
 }

@@ -1320,7 +1320,7 @@ public class HopEnvController : MonoBehaviour
             MapEnviromentObject obj = MapManager.Current.GetMapEnviromentObject(objids[i]);
             if (obj != null)
             {
-                int currSkinIndex = MapManager.Current.User.GetSkinStatus(mapObjItem.skinId, true).CurrSkin;
+                int currSkinIndex = obj.CurrentSkinIndex;
                 // 不论焦点不焦点，各自储存
                 _previewOrigalSkins.Add(obj, currSkinIndex);
                 dicSkins.Add(obj, 1);

@@ -31,4 +31,17 @@ public class SkinPreviewTests : LaunchedGame
         Frames.Run(120);
         Assert.Null(Object.FindObjectOfType<SkinPreviewUI>());
     }
+
+    [Fact]
+    public void ThePreviewOfADoorNotBuiltLeavesItUnbuilt()
+    {
+        MapEnviromentObject door = MapManager.Current.GetMapEnviromentObject("O_DoorwayDoor");
+        Assert.Equal(-1, door.CurrentSkinIndex);
+        Assert.True(HopEnvController.Current.StartPreviewSkins(false, new System.Collections.Generic.List<string> { "O_DoorwayDoor" }, null, "Christmas_1"));
+        Frames.Run(120);
+        Assert.True(InputFeed.Click("backButton"));
+        Frames.Run(120);
+        Assert.Equal(-1, door.CurrentSkinIndex);
+        Assert.Null(door.CurrSkin);
+    }
 }

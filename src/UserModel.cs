@@ -592,7 +592,7 @@ public class UserModel
         }
     }
 
-    /// <summary>The map the player was on before the current one.</summary>
+    /// <summary>The map the player was on before the current one; loaded from the save, the map last exited.</summary>
     public MapType LastMap { get { return _lastMap; } }
 
     /// <summary>The furthest of the home maps (house, island, downtown) the player has reached.</summary>
@@ -1183,8 +1183,8 @@ public class UserModel
         json.Set("starInfo", StarInfo.SerializeToJson());
         json.Set("energy", EnergyStatus.SerializeToJson());
         json.Set("levelStatus", LevelStatus.SerializeToJson(type));
-        json.Set("currentMap", (int)_currentMap);
-        json.Set("lastMap", (int)_lastMap);
+        // the map being exited: a launch finds it as LastMap and reopens it (HopEnvController.LoadMap)
+        json.Set("lastMap", (int)_currentMap);
         json.Set("topMap", (int)_topMap);
         json.Set("props", EnumDictToJson(_props));
         json.Set("startProps", EnumDictToJson(_startProps));
@@ -1315,7 +1315,6 @@ public class UserModel
             LevelStatus.DeserializeFromJson(part, type);
         }
 
-        _currentMap = (MapType)json.GetInt("currentMap", (int)_currentMap);
         _lastMap = (MapType)json.GetInt("lastMap", (int)_lastMap);
         _topMap = (MapType)json.GetInt("topMap", (int)_topMap);
         JsonToEnumDict(json.Get("props"), _props);

@@ -92,4 +92,25 @@ public class WorldMapTests : LaunchedGame
                 || c.CurrentState == MapNPCController.ActionState.SitStill || c.CurrentState == MapNPCController.ActionState.ChatStill || c.CurrentState == MapNPCController.ActionState.SpecialStill));
         }
     }
+
+    [Fact]
+    public void AStartReopensTheMapLastExited()
+    {
+        MapPlayer.Cheat("T_EntranceFixGate", "Finish Task");
+        Open();
+        Assert.True(InputFeed.Click("islandButton"));
+        Frames.Run(600);
+        Player.Quit();
+        World.Launch();
+        Assert.Equal(MapType.Island, GameManager.Instance.User.CurrentMap);
+        Assert.True(MapManager.Current.mapArea.ContainsKey("IslandBeach"));
+
+        Open();
+        Assert.True(InputFeed.Click("houseButton"));
+        Frames.Run(600);
+        Player.Quit();
+        World.Launch();
+        Assert.Equal(MapType.House, GameManager.Instance.User.CurrentMap);
+        Assert.True(MapManager.Current.mapArea.ContainsKey("Doorway"));
+    }
 }

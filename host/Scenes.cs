@@ -186,7 +186,17 @@ namespace Host
             Set(hop, "uiRoot", ui.GetComponent<Canvas>());
             Set(hop, "uiOverlayRoot", overlay.GetComponent<Canvas>());
             // the bar of the map's side buttons (activity entries); its containers read HopEnvController.Current
-            Child(ui, "MapButtonEntryController", "MapButtonEntryController");
+            // (each side's column from the top of the screen down, as many rows as the screen holds: the class's default of
+            // four left a fifth entry hidden, its countdown unwritten)
+            GameObject entries = Child(ui, "MapButtonEntryController", "MapButtonEntryController");
+            foreach (string side in new[] { "_leftContainer", "_rightContainer" })
+            {
+                Component column = Find(Child(entries, side, "MapButtonEntryContainer"), "MapButtonEntryContainer");
+                ((RectTransform)column.transform).anchoredPosition = new Vector2(0f, 700f);
+                Set(column, "itemHeight", 90f);
+                Set(column, "maxShowCount", 17);
+                Set(Find(entries, "MapButtonEntryController"), side, column);
+            }
             // the cutscenes' player (it sets the map camera's size) and the black bars of a blocking cutscene
             Set(Find(Root("CutsceneManager", "CutsceneManager"), "CutsceneManager"), "_camera", mapCamera);
             // (with the skip button that a popup over the cutscene turns off)

@@ -252,3 +252,37 @@ public class ValentineSalePreviewTests : LaunchedGame
         Assert.StartsWith("23:", notice.textTimeLeft.text);
     }
 }
+
+/// <summary>Every sale of the shipped schedule running at once: each entry on the side bar shows its countdown.</summary>
+[Collection("Engine")]
+public class AllScheduledSalesTests : LaunchedGame
+{
+    private readonly ServerStandIn _server = new ServerStandIn(SalesOfTheShippedSchedule());
+
+    private static string SalesOfTheShippedSchedule()
+    {
+        string[] sales = { "Feature_", "feature_", "Apple_", "Combination_", "MonkeyBoxSale", "ValentineSale", "SaveMoney_B" };
+        System.Text.Json.Nodes.JsonNode schedule = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(
+            System.IO.Path.Combine(System.AppContext.BaseDirectory, "GameServerData", "activities.json")));
+        System.Text.Json.Nodes.JsonArray rows = schedule["activities"].AsArray();
+        for (int i = rows.Count - 1; i >= 0; i--)
+            if (!System.Array.Exists(sales, prefix => ((string)rows[i]["type"]).StartsWith(prefix))) rows.RemoveAt(i);
+        return schedule.ToJsonString();
+    }
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        _server.Dispose();
+    }
+
+    [Fact]
+    public void EverySaleEntryShowsItsCountdown()
+    {
+        Frames.Run(2400);
+        MapButtonEntry[] entries = Object.FindObjectsOfType<MapButtonEntry>();
+        Assert.Equal(17, entries.Length);
+        foreach (MapButtonEntry entry in entries)
+            Assert.True(System.Array.Exists(entry.GetComponentsInChildren<Text>(), text => System.Text.RegularExpressions.Regex.IsMatch(text.text, @"^\d+d \d+h$")), entry.name);
+    }
+}

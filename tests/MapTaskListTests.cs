@@ -70,5 +70,6 @@ public class MapTaskListTests : LaunchedGame
 
         Assert.True(InputFeed.Click("ButtonHome"));
         Assert.False(GameManager.Instance.User.NewTaskAvailable);
+        Assert.DoesNotContain(Object.FindObjectsOfType<NewTaskPopupItem>(), item => item.TestState(NewTaskPopupItem.State.Show) || item.TestState(NewTaskPopupItem.State.Waiting));
     }
 }

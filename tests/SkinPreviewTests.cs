@@ -44,4 +44,19 @@ public class SkinPreviewTests : LaunchedGame
         Assert.Equal(-1, door.CurrentSkinIndex);
         Assert.Null(door.CurrSkin);
     }
+
+    [Fact]
+    public void ThePreviewOfABuiltDoorGivesItsBuiltLookBack()
+    {
+        MapPlayer.Cheat("T_DoorwayFixDoor", "Finish Task");
+        MapEnviromentObject door = MapManager.Current.GetMapEnviromentObject("O_DoorwayDoor");
+        Assert.Equal(0, door.CurrentSkinIndex);
+        Assert.True(HopEnvController.Current.StartPreviewSkins(false, new System.Collections.Generic.List<string> { "O_DoorwayDoor" }, null, "Christmas_1"));
+        Frames.Run(120);
+        Assert.Equal(1, door.CurrentSkinIndex);
+        Assert.True(InputFeed.Click("backButton"));
+        Frames.Run(120);
+        Assert.Equal(0, door.CurrentSkinIndex);
+        Assert.True(door.CurrSkin.activeSelf);
+    }
 }

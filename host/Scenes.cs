@@ -153,7 +153,22 @@ namespace Host
             Set(normalComponent, "ButtonPlay", play);
             Wire(play.GetComponent<Button>(), "onClick", normalComponent, "OnPlayClick");
             // the home button (the task list) and the decorating button (the edit mode)
-            Wire(Child(normal, "ButtonHome", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnHomeClick");
+            // (with its ButtonHome, whose caution mark shows while new tasks wait and whose click hides it and the notice)
+            GameObject home = Child(normal, "ButtonHome", typeof(Image).FullName, typeof(Button).FullName, "ButtonHome");
+            Set(Find(home, "ButtonHome"), "caution", Find(Child(home, "caution", "SkeletonGraphic"), "SkeletonGraphic"));
+            Wire(home.GetComponent<Button>(), "onClick", normalComponent, "OnHomeClick");
+            Wire(home.GetComponent<Button>(), "onClick", Find(home, "ButtonHome"), "OnClick");
+            // the notice of new tasks (TaskInfo.NewTaskEvent): its first item, copied up to maxCount, each with the task's
+            // icon and its animator; a tap on one opens the task list
+            Component newTask = Find(Child(ui, "NewTaskPopup", "NewTaskPopup"), "NewTaskPopup");
+            GameObject newTaskItem = Child(newTask.gameObject, "item1", "NewTaskPopupItem", typeof(Animator).FullName, typeof(Image).FullName, typeof(Button).FullName);
+            Component item = Find(newTaskItem, "NewTaskPopupItem");
+            Set(item, "iconImage", Child(newTaskItem, "iconImage", typeof(Image).FullName).GetComponent<Image>());
+            Set(item, "_animator", newTaskItem.GetComponent<Animator>());
+            Wire(newTaskItem.GetComponent<Button>(), "onClick", item, "OnClick");
+            Set(item, "container", newTask);
+            Set(newTask, "_itemPrefab", item);
+            Set(newTask, "maxCount", 3);
             Wire(Child(normal, "ButtonEditor", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnEditorClick");
             // the top bar's settings button (UserInfo.settingButton, shown with the bar), which opens the settings box
             GameObject userInfo = ui.transform.Find("UserInfo").gameObject;
@@ -176,7 +191,17 @@ namespace Host
             Set(hop, "uiRoot", ui.GetComponent<Canvas>());
             Set(hop, "uiOverlayRoot", overlay.GetComponent<Canvas>());
             // the bar of the map's side buttons (activity entries); its containers read HopEnvController.Current
-            Child(ui, "MapButtonEntryController", "MapButtonEntryController");
+            // (each side's column from the top of the screen down, as many rows as the screen holds: the class's default of
+            // four left a fifth entry hidden, its countdown unwritten)
+            GameObject entries = Child(ui, "MapButtonEntryController", "MapButtonEntryController");
+            foreach (string side in new[] { "_leftContainer", "_rightContainer" })
+            {
+                Component column = Find(Child(entries, side, "MapButtonEntryContainer"), "MapButtonEntryContainer");
+                ((RectTransform)column.transform).anchoredPosition = new Vector2(0f, 700f);
+                Set(column, "itemHeight", 90f);
+                Set(column, "maxShowCount", 17);
+                Set(Find(entries, "MapButtonEntryController"), side, column);
+            }
             // the cutscenes' player (it sets the map camera's size) and the black bars of a blocking cutscene
             Set(Find(Root("CutsceneManager", "CutsceneManager"), "CutsceneManager"), "_camera", mapCamera);
             // (with the skip button that a popup over the cutscene turns off)

@@ -62,7 +62,7 @@ public class MapTaskListTests : LaunchedGame
         }
         Assert.NotNull(shown);
         Assert.NotNull(shown.iconImage.sprite);
-        for (int i = 0; i < 600 && HopEnvController.Current.Status != HopEnvStatus.Normal; i++) Frames.Run(1);
+        World.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Normal, 600);
         Frames.Run(120);
         ButtonHome home = Object.FindObjectOfType<ButtonHome>();
         Assert.True(GameManager.Instance.User.NewTaskAvailable);

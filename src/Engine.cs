@@ -665,9 +665,11 @@ public class Engine : Singleton<Engine>
                         LevelController.Current.OnCollectElementForJuicer(elem);
                         LevelController.Current.OnCollectEleForInspiration(elem);
                     }
-                    if (elem.isBomb && !_firedBombs.Contains(elem))
+                    bool setOff = elem.isBomb && !_firedBombs.Contains(elem);
+                    if (setOff)
                     {
-                        // a bomb taken by a blast goes off in turn (one going off already is not set off again by its own blast)
+                        // a bomb taken by a blast goes off in turn (one going off already is not set off again by its own blast);
+                        // its own command plays and takes its view (a colour bomb's holds its cell until then)
                         TriggerBomb(cell, null);
                     }
                     for (int r = elem.row; r < elem.row + elem.rowSpan; r++)
@@ -690,7 +692,7 @@ public class Engine : Singleton<Engine>
                             view.ShowCollectAnim(index);
                         }
                     }
-                    if (!canFormComplex)
+                    if (!canFormComplex && !setOff)
                     {
                         _commander.AddCommand(ElimCommandFor(elem, index));
                     }

@@ -156,4 +156,15 @@ public class BoardTests : LaunchedGame
 
         Assert.All(cells.Split(' '), rc => Assert.True(Gone(before[rc[0] - '0'][rc[1] - '0'], grid), rc));
     }
+
+    [Fact]
+    public void AColourBombInAStripesBlastGoesOffAndLeavesNoViewlessBombOnItsCell()
+    {
+        GridModel grid;
+        // the horizontal striped bomb, now on (2,2), takes row 2, where a colour bomb on (2,4) goes off in turn (its
+        // command holds its cell till it ends; a viewless bomb left there threw at each jamming time's next step)
+        ElementModel[][] before = SwapTwoBombs(Striped, Yellow, out grid, Colour);
+
+        Assert.True(Gone(before[2][4], grid));
+    }
 }

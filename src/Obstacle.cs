@@ -141,6 +141,7 @@ public class Obstacle : ItemView
 				EffectController ec = EffectController.Current;
 				// 3d变化
 				temObj.transform.localScale = new Vector3 (0.9f, 0.9f, 1);
+				ec.ItemFlyToTarget (temObj, index, ec.uiEffectsHolder, 0.4f);
 				return true;
 			}
 		}

@@ -119,6 +119,12 @@ public class LevelsTests : LaunchedGame
         Assert.Equal(0, CountPretzels(level));
         for (int i = 0; i < 1800 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++) Frames.Run(1);
         Assert.True(GameManager.Instance.User.LevelStatus.IsPass);
+        // its moves left went off as bombs, the reward panel came, and no pretzel's view (nor its copy that flew to the
+        // target) is left on the board; its tap leads to the map
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<Obstacle>());
+        Assert.True(InputFeed.Click("continueWord"));
+        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        Assert.Equal(8, GameManager.Instance.User.LevelStatus.Level);
     }
 
     static int CountPretzels(LevelController level)

@@ -261,17 +261,25 @@ namespace Host
             Set(Find(propMask, "GridMaskForUseProp"), "_tileGameObj", Child(propMask, "_tileGameObj", "SpriteRenderer"));
         }
 
-        // The level's bottom bar with the three props it shows (LevelBottomBar.Init), each with the
-        // collider that takes its taps; it wakes before LevelController, which inits it.
+        // The level's bottom bar with the three props it shows (LevelBottomBar.Init), each a button wired to its
+        // own OnCliked, with the collider that the bar turns off while another prop is armed; it wakes before
+        // LevelController, which inits it.
         private static Component LevelBottomBarObject(GameObject ui)
         {
             GameObject bar = Child(ui, "LevelBottomBar", "LevelBottomBar");
             Type propsType = typeof(QuabeRex.EventManager).Assembly.GetType("PropsType");
             foreach (string prop in new[] { "Spoon", "Broom", "Glove" })
             {
-                GameObject item = Child(bar, prop, "LevelBottomBarItem");
+                GameObject item = Child(bar, prop, "LevelBottomBarItem", typeof(Button).FullName);
                 Child(item, "collider", typeof(BoxCollider2D).FullName);
                 Set(Find(item, "LevelBottomBarItem"), "type", Enum.Parse(propsType, prop));
+                Wire(item.GetComponent<Button>(), "onClick", Find(item, "LevelBottomBarItem"), "OnCliked");
+                // its count, shown on its numText by the prop's count view
+                GameObject numText = Child(item, "numText", typeof(Text).FullName);
+                Set(Find(item, "LevelBottomBarItem"), "numText", numText.GetComponent<Text>());
+                Component count = Add(numText, "PropPropertyView");
+                Set(count, "_propertyText", numText.GetComponent<Text>());
+                Set(count, "_selfPropType", Enum.Parse(propsType, prop));
             }
             return Find(bar, "LevelBottomBar");
         }

@@ -49,4 +49,41 @@ public class BoostersTests : LaunchedGame
         Assert.Equal(1, user.GetProp(PropsType.Spoon, true));
         Assert.Equal(PropsType.None, LevelBottomBar.Current.ActiveProp);
     }
+
+    /// <summary>Level 20 from the map (the cheat panel's coins and unlock), its tips tapped through: a tap on each bar
+    /// item reaches its own OnCliked (none left: its buy box, whose buy shows 1 on the item's count), and the broom
+    /// bought, tapped and put on a cell is spent there.</summary>
+    [Fact]
+    public void EachBottomBarItemsTapBuysItsOwnBoosterAndTheBroomIsSpentOnACell()
+    {
+        MapPlayer.Cheat("", "+10000 Cash");
+        MapPlayer.Cheat("20", "Unlock Level");
+        Assert.True(InputFeed.Click("ButtonPlay"));
+        Frames.Run(120);
+        Assert.True(InputFeed.Click("buttonPlay"));
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        LevelController level = LevelController.Current;
+        TestLevel.Settle(level, () => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable());
+        UserModel user = GameManager.Instance.User;
+
+        foreach (PropsType type in new[] { PropsType.Spoon, PropsType.Broom, PropsType.Glove })
+        {
+            Assert.True(InputFeed.Click(type.ToString()));
+            Frames.Run(30);
+            Assert.True(InputFeed.Click("buyButton"));
+            Frames.Run(60);
+            Assert.Equal(1, user.GetProp(type, true));
+            Assert.Equal("1", BarItem(type).numText.text);
+        }
+
+        ElementModel target = level.level.currentGrid.GetCellAt(2, 2).element;
+        Assert.True(InputFeed.Click("Broom"));
+        Assert.Equal(PropsType.Broom, LevelBottomBar.Current.ActiveProp);
+        Vector3 screen = Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new Vector3(2, 2, 0)));
+        InputFeed.Drag(screen.x, screen.y, screen.x, screen.y);
+        Frames.Run(200);
+        Assert.True(target.isDead);
+        Assert.Equal(0, user.GetProp(PropsType.Broom, true));
+        Assert.Equal("0", BarItem(PropsType.Broom).numText.text);
+    }
 }

@@ -271,4 +271,30 @@ public class GuitarStreakTests : LaunchedGame
         Assert.Equal(0, model.streakCount);
         Assert.Equal(1, model.lastStreakCount);
     }
+
+    [Fact]
+    public void AfterTwoWinsInARowTheNextLevelStartsWithTheStreaksBoostersOnTheBoard()
+    {
+        for (int i = 0; i < 600 && GuitarStreakActivityMainUI.Instance == null; i++) Frames.Run(1);
+        GuitarStreakActivityMainUI.Instance.ClosePanel();
+        Frames.Run(60);
+        MapLevel.Win();
+        MapLevel.Win();
+
+        // the third level: its start flies the guitar's two boosters onto the board, the square award as the cross bomb
+        // its skin shows (GameConfig.GetBombType) and a colour bomb
+        LevelController level = MapLevel.Play();
+        Frames.Run(600);
+        GridModel grid = level.level.currentGrid;
+        int cross = 0, colour = 0;
+        for (int r = 0; r < grid.rowSpan; r++)
+            for (int c = 0; c < grid.colSpan; c++)
+            {
+                ElementModel e = grid.GetCellAt(r, c) != null ? grid.GetCellAt(r, c).element : null;
+                if (e != null && e.type == ElementType.Bomb && e.subType == (int)BombType.Cross) cross++;
+                if (e != null && e.isColorBomb) colour++;
+            }
+        Assert.Equal(1, cross);
+        Assert.Equal(1, colour);
+    }
 }

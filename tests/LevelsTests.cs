@@ -289,4 +289,23 @@ public class LevelsTests : LaunchedGame
         Assert.True(user.EnergyStatus.IsFull);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelStart>());
     }
+
+    /// <summary>Level 10, hard in data/config/HardLevelConf (its type's coin rate 150 in HardLevelCommonConf), reached and
+    /// the game started again: the play button takes the hard look, the start box is the hard one, and in the level
+    /// the rate raises its coins (the double-coins video gives way).</summary>
+    [Fact]
+    public void AHardLevelOfTheTableShowsTheHardStartBoxAndTakesItsCoinRate()
+    {
+        UnlockLevel(10);
+        Player.Quit();
+        World.Launch();
+        Assert.True(HardLevelController.Instance.ShouldShowHardLevel());
+        Assert.True(InputFeed.Click("ButtonPlay"));
+        Frames.Run(120);
+        Assert.NotNull(GameObject.Find("HardLevelStartbox"));
+        Assert.True(InputFeed.Click("buttonPlay"));
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        Assert.Equal(150, HardLevelController.Instance.HardLevelRewardRate());
+        Assert.True(HardLevelController.Instance.NeedIncreaseHardLevelReward());
+    }
 }

@@ -119,6 +119,12 @@ public class LevelsTests : LaunchedGame
         Assert.Equal(0, CountPretzels(level));
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UILevelReward>() != null, 1800);
         Assert.True(GameManager.Instance.User.LevelStatus.IsPass);
+        // its moves left went off as bombs, the reward panel came, and no pretzel's view (nor its copy that flew to the
+        // target) is left on the board; its tap leads to the map
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<Obstacle>());
+        Assert.True(InputFeed.Click("continueWord"));
+        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        Assert.Equal(8, GameManager.Instance.User.LevelStatus.Level);
     }
 
     static int CountPretzels(LevelController level)
@@ -282,5 +288,24 @@ public class LevelsTests : LaunchedGame
         Assert.Equal(cash - CommonConfig.diamondPriceOfFullEnergy, user.Cash);
         Assert.True(user.EnergyStatus.IsFull);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelStart>());
+    }
+
+    /// <summary>Level 10, hard in data/config/HardLevelConf (its type's coin rate 150 in HardLevelCommonConf), reached and
+    /// the game started again: the play button takes the hard look, the start box is the hard one, and in the level
+    /// the rate raises its coins (the double-coins video gives way).</summary>
+    [Fact]
+    public void AHardLevelOfTheTableShowsTheHardStartBoxAndTakesItsCoinRate()
+    {
+        UnlockLevel(10);
+        Player.Quit();
+        World.Launch();
+        Assert.True(HardLevelController.Instance.ShouldShowHardLevel());
+        Assert.True(InputFeed.Click("ButtonPlay"));
+        Frames.Run(120);
+        Assert.NotNull(GameObject.Find("HardLevelStartbox"));
+        Assert.True(InputFeed.Click("buttonPlay"));
+        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        Assert.Equal(150, HardLevelController.Instance.HardLevelRewardRate());
+        Assert.True(HardLevelController.Instance.NeedIncreaseHardLevelReward());
     }
 }

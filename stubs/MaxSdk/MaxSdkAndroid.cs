@@ -1,6 +1,9 @@
 // Stands in for AppLovin MAX's Android bridge (MaxSdkAndroid): no ad network is reachable, so a
-// rewarded ad never loads (its load ends in the load-failed event); showing one ends in the
-// failed-to-display event. Whether the consent dialog applies is the setting GAME_CONSENT_APPLIES.
+// rewarded ad asked for loads at once as a blank ad (the loaded event; ready until it is shown), and
+// showing it raises what the SDK raises for an ad watched to its end: displayed, received-reward,
+// hidden. Whether the consent dialog applies is the setting GAME_CONSENT_APPLIES.
+using System.Collections.Generic;
+
 public class MaxSdkAndroid : MaxSdkBase
 {
     // The network's "no fill" error code.
@@ -10,6 +13,8 @@ public class MaxSdkAndroid : MaxSdkBase
     internal static string UserId;
     internal static string SdkKey;
     internal static bool Initialized;
+    // The ad units whose blank rewarded ad is loaded and not yet shown.
+    internal static readonly HashSet<string> LoadedRewarded = new HashSet<string>();
 
     public static void SetSdkKey(string sdkKey)
     {
@@ -29,6 +34,7 @@ public class MaxSdkAndroid : MaxSdkBase
     public static void InitializeSdk()
     {
         Initialized = true;
+        LoadedRewarded.Clear();
         // Whether the consent dialog applies to this player is the setting GAME_CONSENT_APPLIES (1 or true: it
         // applies; unset or anything else: it does not).
         string applies = System.Environment.GetEnvironmentVariable("GAME_CONSENT_APPLIES");
@@ -38,16 +44,24 @@ public class MaxSdkAndroid : MaxSdkBase
 
     public static bool IsRewardedAdReady(string adUnitIdentifier)
     {
-        return false;
+        return LoadedRewarded.Contains(adUnitIdentifier);
     }
 
     public static void LoadRewardedAd(string adUnitIdentifier)
     {
-        MaxSdkCallbacks.RewardedAdLoadFailed(adUnitIdentifier, NoFill);
+        LoadedRewarded.Add(adUnitIdentifier);
+        MaxSdkCallbacks.RewardedAdLoaded(adUnitIdentifier);
     }
 
     public static void ShowRewardedAd(string adUnitIdentifier)
     {
-        MaxSdkCallbacks.RewardedAdFailedToDisplay(adUnitIdentifier, NoFill);
+        if (!LoadedRewarded.Remove(adUnitIdentifier))
+        {
+            MaxSdkCallbacks.RewardedAdFailedToDisplay(adUnitIdentifier, NoFill);
+            return;
+        }
+        MaxSdkCallbacks.RewardedAdDisplayed(adUnitIdentifier);
+        MaxSdkCallbacks.RewardedAdReceivedReward(adUnitIdentifier, new Reward());
+        MaxSdkCallbacks.RewardedAdHidden(adUnitIdentifier);
     }
 }

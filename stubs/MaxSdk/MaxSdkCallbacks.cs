@@ -29,19 +29,42 @@ public static class MaxSdkCallbacks
         }
     }
 
-    internal static void RewardedAdLoadFailed(string adUnitId, int errorCode)
-    {
-        if (OnRewardedAdLoadFailedEvent != null)
-        {
-            OnRewardedAdLoadFailedEvent(adUnitId, errorCode);
-        }
-    }
-
     internal static void RewardedAdFailedToDisplay(string adUnitId, int errorCode)
     {
         if (OnRewardedAdFailedToDisplayEvent != null)
         {
             OnRewardedAdFailedToDisplayEvent(adUnitId, errorCode);
+        }
+    }
+    internal static void RewardedAdLoaded(string adUnitId)
+    {
+        if (OnRewardedAdLoadedEvent != null)
+        {
+            OnRewardedAdLoadedEvent(adUnitId);
+        }
+    }
+
+    internal static void RewardedAdDisplayed(string adUnitId)
+    {
+        if (OnRewardedAdDisplayedEvent != null)
+        {
+            OnRewardedAdDisplayedEvent(adUnitId);
+        }
+    }
+
+    internal static void RewardedAdReceivedReward(string adUnitId, MaxSdkBase.Reward reward)
+    {
+        if (OnRewardedAdReceivedRewardEvent != null)
+        {
+            OnRewardedAdReceivedRewardEvent(adUnitId, reward);
+        }
+    }
+
+    internal static void RewardedAdHidden(string adUnitId)
+    {
+        if (OnRewardedAdHiddenEvent != null)
+        {
+            OnRewardedAdHiddenEvent(adUnitId);
         }
     }
 }

@@ -2,12 +2,12 @@ using EngineHost;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The video-ad buttons with the server's ad settings (the stand-in's getIncentiveAdsConfig: isOpen on) and
-/// no ad loaded (the ad network's stand-in fills none): each button takes its no-ad branch.</summary>
+/// <summary>The video-ad buttons with the server's ad settings (the stand-in's getIncentiveAdsConfig: isOpen on;
+/// getFunctionStatus: rewarded ads on) and the ad network's stand-in, whose blank ad loads at once and is watched to its end.</summary>
 [Collection("Engine")]
 public class AdsTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn();
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.NoActivities);
 
     public override void Dispose()
     {
@@ -15,16 +15,85 @@ public class AdsTests : LaunchedGame
         _server.Dispose();
     }
 
+    static int Bombs(LevelController level, int subType)
+    {
+        int count = 0;
+        GridModel grid = level.level.currentGrid;
+        for (int r = 0; r < grid.rowSpan; r++)
+            for (int c = 0; c < grid.colSpan; c++)
+                if (grid.GetCellAt(r, c) != null && grid.GetCellAt(r, c).element != null && grid.GetCellAt(r, c).element.type == ElementType.Bomb && grid.GetCellAt(r, c).element.subType == subType) count++;
+        return count;
+    }
+
+    static void Wait(System.Func<bool> done, int frames = 900)
+    {
+        for (int i = 0; i < frames && !done(); i++) Frames.Run(1);
+    }
+
+    // The start box's ad: its reward box, the config's first award (a square bomb, AutoStartProp Square) on the board
+    // at level 3's start; the level's own limit (levelMaxNum 1): the level's next start box has no ad button.
     [Fact]
-    public void WithTheAdsOpenAndNoAdLoadedTheStartBoxsAdButtonStaysHidden()
+    public void TheStartBoxsAdGrantsASquareBombOnTheBoardOnceALevel()
     {
         Assert.True(GameManager.Instance.User.videoAdsModel.config.isOpen);
+        MapPlayer.Cheat("3", "Unlock Level");
         Assert.True(InputFeed.Click("ButtonPlay"));
         Frames.Run(120);
-        LevelStart box = Object.FindObjectOfType<LevelStart>();
-        Assert.NotNull(box);
-        Assert.False(HopVideoAds.instance.IsCachedRewarded());
-        Assert.False(box.GetComponentInChildren<AdsButtonStartBox>(true).gameObject.activeSelf);
+        Assert.True(InputFeed.Click("_adsButton"));
+        Frames.Run(200);
+        Assert.Null(Object.FindObjectOfType<LevelStart>());
+        Assert.NotNull(Object.FindObjectOfType<StartBoxAdsRewardBox>());
+        Assert.Equal(1, GameManager.Instance.User.videoAdsModel.watchCountCurLevel);
+        Assert.True(InputFeed.Click("_playButton"));
+        Wait(() => LevelController.Current != null && LevelController.Current.PlayStep == LevelPlayStep.Playing && LevelController.Current.IsOperatable());
+        Frames.Run(120);
+        LevelController level = LevelController.Current;
+        Assert.Equal(1, Bombs(level, 6));
+
+        // quit after a move: the retry box of this level shows no ad button
+        LevelEndTests.Swap(level, false);
+        SettingsBar.Current.OnQuitClick();
+        Frames.Run(60);
+        Object.FindObjectOfType<LevelQuit>().OnQuitClick();
+        Wait(() => Object.FindObjectOfType<LevelStart>() != null);
+        Frames.Run(60);
+        Assert.False(Object.FindObjectOfType<LevelStart>().GetComponentInChildren<AdsButtonStartBox>(true).gameObject.activeSelf);
         Assert.False(InputFeed.Click("_adsButton"));
+    }
+
+    // A lost level's +5 box: its wheel button (AdsButtonColdDownAdd5) opens the wheel, whose ad spins it to the
+    // config's first prize, 5 moves, that the claim gives the level; once a lost level (watchTimes 1) the next +5 box
+    // shows the wheel button no more.
+    [Fact]
+    public void ALostLevelsWheelSpunForAnAdGivesFiveMovesOnceALoss()
+    {
+        Random.InitState(0);
+        LevelController level = MapLevel.Play();
+        for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false);
+        Wait(() => Object.FindObjectOfType<AddFiveStep>() != null);
+        Frames.Run(60);
+        Assert.True(InputFeed.Click("turnplateButton"));
+        Wait(() => Object.FindObjectOfType<AddFiveTurnplateBox>() != null);
+        Frames.Run(150);
+        Assert.Null(Object.FindObjectOfType<AddFiveStep>());
+        Assert.True(InputFeed.Click("_buttonGetReward"));
+        Wait(() => InputFeed.Click("_buttonClaim"), 1200);
+        Wait(() => Object.FindObjectOfType<AddFiveTurnplateBox>() == null);
+        Frames.Run(120);
+        Assert.Equal(5, level.level.moves);
+        Assert.Equal(LevelPlayStep.Playing, level.PlayStep);
+        Assert.Equal(1, GameManager.Instance.User.videoAdsModel.watchedCountAddFiveTurnplate);
+
+        // the level lost again (its moves set to 1 by the cheat panel, a swap of no red)
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        CheatPanel panel = Object.FindObjectOfType<CheatPanel>();
+        panel._inputField.text = "1";
+        panel.onButtonClick(System.Array.Find(panel.GetComponentsInChildren<UnityEngine.UI.Button>(), b => b.GetComponentInChildren<UnityEngine.UI.Text>() != null && b.GetComponentInChildren<UnityEngine.UI.Text>().text == "Set Moves").gameObject);
+        Frames.Run(30);
+        LevelEndTests.Swap(level, false);
+        Wait(() => Object.FindObjectOfType<AddFiveStep>() != null);
+        Frames.Run(60);
+        Assert.False(Object.FindObjectOfType<AddFiveStep>().GetComponentInChildren<AdsButtonColdDownAdd5>(true).gameObject.activeSelf);
     }
 }

@@ -110,7 +110,8 @@ namespace UnityEngine
     //                             Transform or its component of the field's type (for a field of an asset
     //                             type, e.g. a ScriptableObject, a resource path); several make an array or
     //                             list; a field of number, bool, enum or string type takes the text; of
-    //                             Vector3 type x,y,z; of Quaternion type its Euler angles x,y,z
+    //                             Vector3 type x,y,z; of Quaternion type its Euler angles x,y,z; of
+    //                             AnimationCurve type its keys, time,value a word
     //   [PATH ]Type.member -> TARGET Type.Method [ARG]
     //                             the editor's wiring (a persistent call): the UnityEvent field or property
     //                             member of the root's (or PATH's) component of that type calls Method of
@@ -294,6 +295,17 @@ namespace UnityEngine
                 Vector3 v = new Vector3(float.Parse(xyz[0], System.Globalization.CultureInfo.InvariantCulture),
                     float.Parse(xyz[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xyz[2], System.Globalization.CultureInfo.InvariantCulture));
                 return type == typeof(Vector3) ? (object)v : Quaternion.Euler(v);
+            }
+            if (type == typeof(AnimationCurve))
+            {
+                // time,value ...: the curve's keys
+                List<Keyframe> keys = new List<Keyframe>();
+                foreach (string key in text.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    string[] tv = key.Split(',');
+                    keys.Add(new Keyframe(float.Parse(tv[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(tv[1], System.Globalization.CultureInfo.InvariantCulture)));
+                }
+                return new AnimationCurve(keys.ToArray());
             }
             if (!typeof(Object).IsAssignableFrom(type)) return Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
             if (type != typeof(Object) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return Resources.Load(text, type);

@@ -18,6 +18,8 @@ public class UILevelReward : MonoBehaviour
     public Text continueWord;
     [SerializeField]
     private GameObject _levelReward;
+    [SerializeField]
+    private AdsButtonColdDownDoubleLevelWinCoins _doubleCoinsButton;
 
     private PropertyViewDelayInfo<int> _starDelayInfo;
     private PropertyViewDelayInfo<int> _goldDelayInfo;
@@ -82,12 +84,17 @@ public class UILevelReward : MonoBehaviour
         {
             _levelReward.SetActive(true);
         }
+        if (_doubleCoinsButton != null)
+        {
+            _doubleCoinsButton.CheckVisibleAndSetActive();
+        }
         ShowContinueText(true);
     }
 
     /// <summary>
     /// A video ad watched for more coins: the level's coins come to the config's multiple of them
-    /// (LevelTopBar.CoinReward times levelWinCoinsTimes), held back on the top bar like the rest.
+    /// (LevelTopBar.CoinReward times levelWinCoinsTimes), shown on the level's coin counter and held
+    /// back on the top bar like the rest; the button that gave them fades away.
     /// </summary>
     public void DoubleCoins()
     {
@@ -98,6 +105,11 @@ public class UILevelReward : MonoBehaviour
         }
         GameManager.Instance.User.AddCash(extra, TrackGotSource.VideoAds);
         _adsGoldDelayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, extra);
+        LevelTopBar.Current.AddCash(extra);
+        if (_doubleCoinsButton != null)
+        {
+            _doubleCoinsButton.FadeAway();
+        }
     }
 
     public void ShowContinueText(bool show)

@@ -96,4 +96,43 @@ public class AdsTests : LaunchedGame
         Frames.Run(60);
         Assert.False(Object.FindObjectOfType<AddFiveStep>().GetComponentInChildren<AdsButtonColdDownAdd5>(true).gameObject.activeSelf);
     }
+
+    // A won level's reward panel (from level 3, the config's levelWinCoins): its ad doubles the level's coins on the
+    // coin counter and in the save, and the button fades away, no more to be clicked.
+    [Fact]
+    public void AWonLevelsDoubleCoinsAdDoublesItsCoinsOnce()
+    {
+        MapPlayer.Cheat("3", "Unlock Level");
+        Random.InitState(0);
+        LevelController level = MapLevel.Play();
+        // swaps of the target's colour first, until the level is won
+        for (int move = 0; move < 60 && level.PlayStep == LevelPlayStep.Playing; move++)
+        {
+            System.Collections.Generic.List<SwapablePair> pairs = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange);
+            ElementColor target = level.level.targets[0].color;
+            SwapablePair pick = pairs.Find(p => (p.activeMatchInfo != null && p.activeMatchInfo.color == target) || (p.passiveMatchInfo != null && p.passiveMatchInfo.color == target)) ?? pairs[0];
+            Vector3 from = MapLevel.ScreenPointOf(level, pick.activeCell), to = MapLevel.ScreenPointOf(level, pick.passiveCell);
+            InputFeed.Drag(from.x, from.y, to.x, to.y);
+            Wait(() => level.IsOperatable() || level.PlayStep != LevelPlayStep.Playing, 600);
+        }
+        Wait(() => Object.FindObjectOfType<UILevelReward>() != null && Object.FindObjectOfType<UILevelReward>().continueWord.gameObject.activeSelf, 1800);
+        int coins = LevelTopBar.Current.CoinReward, cash = GameManager.Instance.User.Cash;
+        Assert.True(coins > 0);
+        Assert.True(InputFeed.Click("doubleCoinsButton"));
+        Frames.Run(60);
+        Assert.Equal(2 * coins, LevelTopBar.Current.CoinReward);
+        Assert.Equal((2 * coins).ToString(), LevelTopBar.Current.LabelCoinCount.text);
+        Assert.Equal(cash + coins, GameManager.Instance.User.Cash);
+        Assert.Equal(1, GameManager.Instance.User.videoAdsModel.watchedCountLevelWin);
+        // faded away: a second click takes nothing
+        Assert.False(Object.FindObjectOfType<AdsButtonColdDownDoubleLevelWinCoins>().GetComponent<UnityEngine.UI.Button>().interactable);
+        InputFeed.Click("doubleCoinsButton");
+        Frames.Run(60);
+        Assert.Equal(cash + coins, GameManager.Instance.User.Cash);
+
+        Object.FindObjectOfType<UILevelReward>().OnClick();
+        Wait(() => Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene(), 1800);
+        Frames.Run(300);
+        Assert.Equal((cash + coins).ToString(), UserInfo.Current.goldPropertyView.text.text);
+    }
 }

@@ -10,6 +10,8 @@ public class VideoAdsRewardBox : PopupPanel
 {
     [SerializeField]
     private GameObject _coinAnim;
+    [SerializeField]
+    private AdsButtonTaskReward _adsButton;
     public float coinAnimDelay = 0.3f;
     public float coinAnimTime = 1f;
     public float watchAnotherTime = 0.3f;
@@ -23,6 +25,12 @@ public class VideoAdsRewardBox : PopupPanel
     private float _coinTimeLeft = -1f;
     private float _watchAnotherLeft = -1f;
     private Action _onWatchAnother;
+
+    protected override void OnShowEffectStart()
+    {
+        base.OnShowEffectStart();
+        _adsButton.CheckVisibleAndSetActive();
+    }
 
     protected override void OnShowEffectDone()
     {

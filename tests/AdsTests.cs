@@ -135,4 +135,33 @@ public class AdsTests : LaunchedGame
         Frames.Run(300);
         Assert.Equal((cash + coins).ToString(), UserInfo.Current.goldPropertyView.text.text);
     }
+
+    // The task panel's ad (from level 3, the config's task row): its coins and the reward box, whose own ad
+    // (AdsButtonTaskReward) gives them again; the day's count (dailyMaxNum 3) spent, the reward box's button hides
+    // and the task panel's with it.
+    [Fact]
+    public void TheTaskPanelsAdGivesItsCoinsUntilTheDaysCountIsSpent()
+    {
+        MapPlayer.Cheat("3", "Unlock Level");
+        int cash = GameManager.Instance.User.Cash;
+        MapPlayer.OpenTaskList();
+        AdsButtonTask task = Object.FindObjectOfType<AdsButtonTask>();
+        Assert.NotNull(task);
+        Assert.True(InputFeed.Click("MapUITask/holder/videoAds/_adsButton"));
+        Frames.Run(60);
+        Assert.Equal(cash + 20, GameManager.Instance.User.Cash);
+        Assert.NotNull(Object.FindObjectOfType<VideoAdsRewardBox>());
+        Frames.Run(180);
+        Assert.True(InputFeed.Click("watchAnotherButton"));
+        Frames.Run(120);
+        Assert.Equal(cash + 40, GameManager.Instance.User.Cash);
+        Frames.Run(180);
+        Assert.True(InputFeed.Click("watchAnotherButton"));
+        Frames.Run(180);
+        Assert.Equal(cash + 60, GameManager.Instance.User.Cash);
+        Assert.Equal(3, GameManager.Instance.User.videoAdsModel.watchedCountTask);
+        Assert.Null(Object.FindObjectOfType<AdsButtonTaskReward>());
+        Assert.False(InputFeed.Click("watchAnotherButton"));
+        Assert.False(Object.FindObjectOfType<MapUITask>().GetComponentInChildren<AdsButtonTask>(true).transform.parent.gameObject.activeSelf);
+    }
 }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Speeds up a building map task (data: the task id): it shows the build's time left and what
 /// finishing now costs (nothing for a free build), and on speed-up takes the coins and finishes
-/// the task.
+/// the task; a video ad (AdsButtonBuildSpeedUp) takes time off the build.
 /// </summary>
 public class TimeSpeedUpBox : PopupPanel
 {
@@ -13,6 +13,8 @@ public class TimeSpeedUpBox : PopupPanel
     private Text _timeLeft;
     [SerializeField]
     private Text _cost;
+    [SerializeField]
+    private AdsButtonBuildSpeedUp _adsButton;
 
     private string _taskId;
     private int _buildCost;
@@ -21,6 +23,9 @@ public class TimeSpeedUpBox : PopupPanel
     {
         base.OnShowEffectStart();
         _taskId = _popupPanelAnimInfo.data as string;
+        // the video ad that shortens this task's build
+        _adsButton.taskInfo = GameManager.Instance.User.GetTaskInfo(_taskId);
+        _adsButton.CheckVisibleAndSetActive();
         Refresh();
     }
 

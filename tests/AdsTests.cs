@@ -97,24 +97,13 @@ public class AdsTests : LaunchedGame
         Assert.False(Object.FindObjectOfType<AddFiveStep>().GetComponentInChildren<AdsButtonColdDownAdd5>(true).gameObject.activeSelf);
     }
 
-    // A won level's reward panel (from level 3, the config's levelWinCoins): its ad doubles the level's coins on the
-    // coin counter and in the save, and the button fades away, no more to be clicked.
+    // A won level's reward panel (the config's levelWinCoins): its ad doubles the level's coins on the coin counter
+    // and in the save, and the button fades away, no more to be clicked.
     [Fact]
     public void AWonLevelsDoubleCoinsAdDoublesItsCoinsOnce()
     {
-        MapPlayer.Cheat("3", "Unlock Level");
-        Random.InitState(0);
-        LevelController level = MapLevel.Play();
-        // swaps of the target's colour first, until the level is won
-        for (int move = 0; move < 60 && level.PlayStep == LevelPlayStep.Playing; move++)
-        {
-            System.Collections.Generic.List<SwapablePair> pairs = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange);
-            ElementColor target = level.level.targets[0].color;
-            SwapablePair pick = pairs.Find(p => (p.activeMatchInfo != null && p.activeMatchInfo.color == target) || (p.passiveMatchInfo != null && p.passiveMatchInfo.color == target)) ?? pairs[0];
-            Vector3 from = MapLevel.ScreenPointOf(level, pick.activeCell), to = MapLevel.ScreenPointOf(level, pick.passiveCell);
-            InputFeed.Drag(from.x, from.y, to.x, to.y);
-            Wait(() => level.IsOperatable() || level.PlayStep != LevelPlayStep.Playing, 600);
-        }
+        LevelController level = LevelEndTests.PlayLevelOne();
+        for (int n = 0; n < 3 && level.PlayStep == LevelPlayStep.Playing && level.level.moves > 0; n++) LevelEndTests.Swap(level, true);
         Wait(() => Object.FindObjectOfType<UILevelReward>() != null && Object.FindObjectOfType<UILevelReward>().continueWord.gameObject.activeSelf, 1800);
         int coins = LevelTopBar.Current.CoinReward, cash = GameManager.Instance.User.Cash;
         Assert.True(coins > 0);

@@ -123,6 +123,7 @@ namespace UnityEngine
     //                             click on the Button (Toggle ...) runs it. Read before the '=' and ':' forms.
     //   [PATH ]Type.list[I].field = V ...   a field (V as above) of the I-th element of a list or array of a
     //                             serializable class or struct
+    //   [PATH ]GameObject.active = false     the object is held inactive in the prefab
     // Fields left null get the blank placeholders as any other prefab's.
     internal static class Prefabs
     {
@@ -218,6 +219,8 @@ namespace UnityEngine
             int bracket = member.IndexOf('[');
             if (bracket > 0) { SetElementField(path, root, owner, member, bracket, values); return; }
             int dot = member.LastIndexOf('.');
+            // GameObject.active = false: an object that the prefab holds inactive
+            if (member == "GameObject.active") { owner.m_ActiveSelf = bool.Parse(values); return; }
             Type type = dot > 0 ? TypeLookup.Find(member.Substring(0, dot)) : null;
             Component c = type != null ? owner.GetComponent(type) : null;
             FieldInfo f = null;

@@ -61,7 +61,7 @@ public class BoostersTests : LaunchedGame
         Assert.True(InputFeed.Click("ButtonPlay"));
         Frames.Run(120);
         Assert.True(InputFeed.Click("buttonPlay"));
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        World.RunUntil(() => LevelController.Current != null, 600);
         LevelController level = LevelController.Current;
         TestLevel.Settle(level, () => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable());
         UserModel user = GameManager.Instance.User;

@@ -123,7 +123,7 @@ public class LevelsTests : LaunchedGame
         // target) is left on the board; its tap leads to the map
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<Obstacle>());
         Assert.True(InputFeed.Click("continueWord"));
-        for (int i = 0; i < 900 && !(Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene()); i++) Frames.Run(1);
+        World.RunUntil(() => Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene(), 900);
         Assert.Equal(8, GameManager.Instance.User.LevelStatus.Level);
     }
 
@@ -304,7 +304,7 @@ public class LevelsTests : LaunchedGame
         Frames.Run(120);
         Assert.NotNull(GameObject.Find("HardLevelStartbox"));
         Assert.True(InputFeed.Click("buttonPlay"));
-        for (int i = 0; i < 600 && LevelController.Current == null; i++) Frames.Run(1);
+        World.RunUntil(() => LevelController.Current != null, 600);
         Assert.Equal(150, HardLevelController.Instance.HardLevelRewardRate());
         Assert.True(HardLevelController.Instance.NeedIncreaseHardLevelReward());
     }

@@ -34,6 +34,9 @@ namespace Host
             Child(ui, "Launcher", "Launcher");
             Child(ui, "PopupPanelManager", "PopupPanelManager");
             Child(ui, "ConnectingServerCanvas", typeof(CanvasGroup).FullName, "CanvasGroupFade", "ConnectingServerCanvas");
+            // the toast (PromptInfo.Current, e.g. the visit panel's "friend request sent"), kept for the whole run as the
+            // UIManager's global cache (a copy in the map, refused at the map's next load, stayed shown with no text)
+            Child(ui, "PromptInfo", "PromptInfo");
             Child(ui, "TutorialManager", "TutorialManager");
             Root("LoadingTips", typeof(Canvas).FullName, "LoadingTips");
             // HopVideoAds and HopHelpshift keep their object for the whole run, and with it the pools,
@@ -121,8 +124,6 @@ namespace Host
             SettingsBarObject(ui, false);
             Child(ui, "FullScreenMaskForCutscene", "FullScreenMaskForCutscene");
             Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
-            // the toast (PromptInfo.Current, e.g. the visit panel's "friend request sent"); it hides itself until shown
-            Child(ui, "PromptInfo", "PromptInfo");
             // MapUIInfo, the tabbed info panel (it turns itself off in the Normal status); the normal map
             // panel beside it, shown in the Normal status (MapUIBase.hopEnvStatus)
             // (its tabs and panels: data/Resources/Scenes/MapUIInfo.prefab)
@@ -643,7 +644,7 @@ namespace Host
             GameObject heart = Child(energy, "heart");
             Set(energyView, "icon", Child(heart, "icon", "Image").transform);
             Set(energyView, "heartNum", Child(heart, "heartNum", "Text").GetComponent<Text>());
-            Set(energyView, "heartCoolDown", Child(energy, "heartCoolDown", "Text").GetComponent<Text>());
+            Set(energyView, "heartCoolDown", Child(energy, "heartCoolDown", "Text", "UITextAutoUpdateArabic").GetComponent<Text>());
             Set(energyView, "unlimitedEnergyIcon", Child(energy, "unlimitedEnergyIcon", "Image").transform);
             GameObject energyPlus = Child(energy, "plusView", typeof(Image).FullName, typeof(Button).FullName);
             Set(energyView, "plusView", energyPlus);

@@ -4,18 +4,27 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Rewrites its Text for right-to-left display (joined Arabic letters, wrapped lines) while the
-/// language is Arabic.
+/// language is Arabic: each new text once, at the end of the frame it was set in, or at once by
+/// UpdateForArabic (before a size is read).
 /// </summary>
 [RequireComponent(typeof(Text))]
 public class UITextAutoUpdateArabic : MonoBehaviour
 {
+    string _updated;
+
+    void LateUpdate()
+    {
+        UpdateForArabic();
+    }
+
     public void UpdateForArabic()
     {
-        if (!LangConfig.Current.IsArabic())
+        Text text = GetComponent<Text>();
+        if (!LangConfig.Current.IsArabic() || text.text == _updated)
         {
             return;
         }
-        Text text = GetComponent<Text>();
         text.text = EasyArabicCore.CorrectWithLineWrapping(null, text);
+        _updated = text.text;
     }
 }

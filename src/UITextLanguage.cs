@@ -100,5 +100,10 @@ public class UITextLanguage : MonoBehaviour
             return;
         }
         Text.text = GetLangByKey(FullKey, _arg);
+        if (LangConfig.Current.IsArabic())
+        {
+            // joined letters, right to left, as ComboAnim shapes a key's text
+            Text.text = EasyAlphabetArabic.EasyArabicCore.CorrectWithLineWrapping(null, Text);
+        }
     }
 }

@@ -103,4 +103,15 @@ public class LanguageTests : LaunchedGame
         }
         Assert.Equal("A new booster: the Broom! Tap it, then a piece, to clear its row and column.", Shown("UseNewPropTipsBox/_dialogContent/_content"));
     }
+
+    // Arabic chosen: the labels of keys and the map's lives text are shaped (joined letters, right to left) as the code's
+    // own EasyArabicCore does it; the map loaded again leaves no empty toast on it.
+    [Fact]
+    public void ArabicChosenShowsShapedTextsAndTheMapLoadedAgainNoEmptyToast()
+    {
+        ChooseLanguage("ar");
+        Assert.Equal(EasyAlphabetArabic.EasyArabicCore.CorrectString("الإعدادات", 0, false), SettingsTitle());
+        Assert.Equal(EasyAlphabetArabic.EasyArabicCore.CorrectString("ممتلئ", 0, false), Shown("energyPropertyView/heartCoolDown"));
+        Assert.Null(Object.FindObjectOfType<PromptInfo>());
+    }
 }

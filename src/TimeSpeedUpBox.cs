@@ -31,7 +31,7 @@ public class TimeSpeedUpBox : PopupPanel
 
     private void Update()
     {
-        if (IsShowing())
+        if (!IsHiding())
         {
             Refresh();
         }

@@ -187,4 +187,32 @@ public class AdsTests : LaunchedGame
         Assert.False(Object.FindObjectOfType<EnergyBox>().GetComponentInChildren<AdsButtonEnergy>(true).gameObject.activeSelf);
         Assert.Equal(4, GameManager.Instance.User.EnergyStatus.Energy);
     }
+
+    // A timed task's build (T_EntranceFixGate, an hour): its sign on the map (MapBuildingInfoObject) opens the speed-up
+    // box, whose ad (AdsButtonBuildSpeedUp, the config's buildingSpeedUp row: 3600 s) takes the hour off, its time left shown.
+    [Fact]
+    public void TheBuildSignsSpeedUpAdTakesAnHourOffTheBuild()
+    {
+        MapPlayer.Cheat("3", "Unlock Level");
+        MapPlayer.Cheat("T_DoorwayLayRug", "Finish Task", 120);
+        for (int i = 0; i < 4 && Object.FindObjectOfType<PopupPanel>() != null; i++)
+        {
+            Assert.True(InputFeed.Click(Object.FindObjectOfType<PopupPanel>().name + "/closeBtn"));
+            Frames.Run(120);
+        }
+        MapPlayer.DoFirstTask();
+        TaskInfo gate = GameManager.Instance.User.GetTaskInfo("T_EntranceFixGate");
+        Assert.Equal(TaskStatus.Build, gate.Status);
+        long start = gate.SBuildTime;
+        Assert.True(InputFeed.Click("T_EntranceFixGate"));
+        Wait(() => Object.FindObjectOfType<TimeSpeedUpBox>() != null);
+        Frames.Run(60);
+        UnityEngine.UI.Text left = GameObject.Find("TimeSpeedUpBox/_timeLeft").GetComponent<UnityEngine.UI.Text>();
+        Assert.NotEqual("00:00", left.text);
+        Assert.True(InputFeed.Click("TimeSpeedUpBox/adsButton"));
+        Frames.Run(120);
+        Assert.Equal(start - 3600, gate.SBuildTime);
+        Assert.Equal(1, GameManager.Instance.User.videoAdsModel.watchedCountBuildingSpeedUp);
+        Assert.Equal("00:00", left.text);
+    }
 }

@@ -25,11 +25,6 @@ public class AdsTests : LaunchedGame
         return count;
     }
 
-    static void Wait(System.Func<bool> done, int frames = 900)
-    {
-        for (int i = 0; i < frames && !done(); i++) Frames.Run(1);
-    }
-
     // The start box's ad: its reward box, the config's first award (a square bomb, AutoStartProp Square) on the board
     // at level 3's start; the level's own limit (levelMaxNum 1): the level's next start box has no ad button.
     [Fact]
@@ -45,7 +40,7 @@ public class AdsTests : LaunchedGame
         Assert.NotNull(Object.FindObjectOfType<StartBoxAdsRewardBox>());
         Assert.Equal(1, GameManager.Instance.User.videoAdsModel.watchCountCurLevel);
         Assert.True(InputFeed.Click("_playButton"));
-        Wait(() => LevelController.Current != null && LevelController.Current.PlayStep == LevelPlayStep.Playing && LevelController.Current.IsOperatable());
+        World.RunUntil(() => LevelController.Current != null && LevelController.Current.PlayStep == LevelPlayStep.Playing && LevelController.Current.IsOperatable());
         Frames.Run(120);
         LevelController level = LevelController.Current;
         Assert.Equal(1, Bombs(level, 6));
@@ -55,7 +50,7 @@ public class AdsTests : LaunchedGame
         SettingsBar.Current.OnQuitClick();
         Frames.Run(60);
         Object.FindObjectOfType<LevelQuit>().OnQuitClick();
-        Wait(() => Object.FindObjectOfType<LevelStart>() != null);
+        World.RunUntil(() => Object.FindObjectOfType<LevelStart>() != null);
         Frames.Run(60);
         Assert.False(Object.FindObjectOfType<LevelStart>().GetComponentInChildren<AdsButtonStartBox>(true).gameObject.activeSelf);
         Assert.False(InputFeed.Click("_adsButton"));
@@ -70,15 +65,15 @@ public class AdsTests : LaunchedGame
         Random.InitState(0);
         LevelController level = MapLevel.Play();
         for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false);
-        Wait(() => Object.FindObjectOfType<AddFiveStep>() != null);
+        World.RunUntil(() => Object.FindObjectOfType<AddFiveStep>() != null);
         Frames.Run(60);
         Assert.True(InputFeed.Click("turnplateButton"));
-        Wait(() => Object.FindObjectOfType<AddFiveTurnplateBox>() != null);
+        World.RunUntil(() => Object.FindObjectOfType<AddFiveTurnplateBox>() != null);
         Frames.Run(150);
         Assert.Null(Object.FindObjectOfType<AddFiveStep>());
         Assert.True(InputFeed.Click("_buttonGetReward"));
-        Wait(() => InputFeed.Click("_buttonClaim"), 1200);
-        Wait(() => Object.FindObjectOfType<AddFiveTurnplateBox>() == null);
+        World.RunUntil(() => InputFeed.Click("_buttonClaim"), 1200);
+        World.RunUntil(() => Object.FindObjectOfType<AddFiveTurnplateBox>() == null);
         Frames.Run(120);
         Assert.Equal(5, level.level.moves);
         Assert.Equal(LevelPlayStep.Playing, level.PlayStep);
@@ -92,7 +87,7 @@ public class AdsTests : LaunchedGame
         panel.onButtonClick(System.Array.Find(panel.GetComponentsInChildren<UnityEngine.UI.Button>(), b => b.GetComponentInChildren<UnityEngine.UI.Text>() != null && b.GetComponentInChildren<UnityEngine.UI.Text>().text == "Set Moves").gameObject);
         Frames.Run(30);
         LevelEndTests.Swap(level, false);
-        Wait(() => Object.FindObjectOfType<AddFiveStep>() != null);
+        World.RunUntil(() => Object.FindObjectOfType<AddFiveStep>() != null);
         Frames.Run(60);
         Assert.False(Object.FindObjectOfType<AddFiveStep>().GetComponentInChildren<AdsButtonColdDownAdd5>(true).gameObject.activeSelf);
     }
@@ -104,7 +99,7 @@ public class AdsTests : LaunchedGame
     {
         LevelController level = LevelEndTests.PlayLevelOne();
         for (int n = 0; n < 3 && level.PlayStep == LevelPlayStep.Playing && level.level.moves > 0; n++) LevelEndTests.Swap(level, true);
-        Wait(() => Object.FindObjectOfType<UILevelReward>() != null && Object.FindObjectOfType<UILevelReward>().continueWord.gameObject.activeSelf, 1800);
+        World.RunUntil(() => Object.FindObjectOfType<UILevelReward>() != null && Object.FindObjectOfType<UILevelReward>().continueWord.gameObject.activeSelf, 1800);
         int coins = LevelTopBar.Current.CoinReward, cash = GameManager.Instance.User.Cash;
         Assert.True(coins > 0);
         Assert.True(InputFeed.Click("doubleCoinsButton"));
@@ -120,7 +115,7 @@ public class AdsTests : LaunchedGame
         Assert.Equal(cash + coins, GameManager.Instance.User.Cash);
 
         Object.FindObjectOfType<UILevelReward>().OnClick();
-        Wait(() => Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene(), 1800);
+        World.RunUntil(() => Scenes.ActiveName == "MapScene" && GameManager.Instance.isMapScene(), 1800);
         Frames.Run(300);
         Assert.Equal((cash + coins).ToString(), UserInfo.Current.goldPropertyView.text.text);
     }
@@ -172,7 +167,7 @@ public class AdsTests : LaunchedGame
         for (int watched = 1; watched <= 3; watched++)
         {
             Assert.True(InputFeed.Click("plusView"));
-            Wait(() => Object.FindObjectOfType<EnergyBox>() != null);
+            World.RunUntil(() => Object.FindObjectOfType<EnergyBox>() != null);
             Frames.Run(60);
             Assert.True(InputFeed.Click("EnergyBox/mainContent/_adsButton"));
             Frames.Run(120);
@@ -182,7 +177,7 @@ public class AdsTests : LaunchedGame
             Frames.Run(120);
         }
         Assert.True(InputFeed.Click("plusView"));
-        Wait(() => Object.FindObjectOfType<EnergyBox>() != null);
+        World.RunUntil(() => Object.FindObjectOfType<EnergyBox>() != null);
         Frames.Run(60);
         Assert.False(Object.FindObjectOfType<EnergyBox>().GetComponentInChildren<AdsButtonEnergy>(true).gameObject.activeSelf);
         Assert.Equal(4, GameManager.Instance.User.EnergyStatus.Energy);

@@ -39,11 +39,12 @@ public class AnimalBallTests : LaunchedGame
         Assert.Equal(AnimalBallActivityConfig.Instance.GetBallTotalScore(1), model.playerScore);
         // the rank box opens by itself over the map; the first award's strike pays it with its collect view
         AnimalBallActivityMainUI box = null;
-        for (int i = 0; i < 3000 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++)
+        World.RunUntil(() =>
         {
+            if (!(UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null)) return true;
             if (UnityEngine.Object.FindObjectOfType<CoinSaleGiftBoxPop>() != null) InputFeed.Click("CoinScaleGiftBox/closeBtn");
-            Frames.Run(1);
-        }
+            return false;
+        }, 3000);
         box = UnityEngine.Object.FindObjectOfType<AnimalBallActivityMainUI>();
         Assert.NotNull(box);
         Assert.Equal(model.npcs.Count + 1, model.rankList.Count);
@@ -127,12 +128,13 @@ public class AnimalBallEndTests : LaunchedGame
         var model = controller.GetUserModel<AnimalBallActivityUserModel>();
         int cash = GameManager.Instance.User.Cash;
         bool overShown = false;
-        for (int i = 0; i < 6000 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++)
+        World.RunUntil(() =>
         {
+            if (!(UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null)) return true;
             AnimalBallActivityMainUI box = UnityEngine.Object.FindObjectOfType<AnimalBallActivityMainUI>();
             overShown |= box != null && box.overText.activeSelf;
-            Frames.Run(1);
-        }
+            return false;
+        }, 6000);
         Assert.True(overShown);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<CollectAwardsView>());
         Assert.True(model.hasGotOverAwards);

@@ -68,12 +68,13 @@ public class BalloonEndTests : LaunchedGame
         MapLevel.Win();
         int cash = GameManager.Instance.User.Cash;
         // the two sales that a first won level opens (good neighbour, new neighbour) closed as they show
-        for (int i = 0; i < 5000 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++)
+        World.RunUntil(() =>
         {
+            if (!(UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null)) return true;
             if (UnityEngine.Object.FindObjectOfType<CoinSaleGiftBoxPop>() != null) InputFeed.Click("CoinScaleGiftBox/closeBtn");
             if (UnityEngine.Object.FindObjectOfType<NewNeighbourActivityMainUI>() != null) InputFeed.Click("NewNeighbour_BuyPopup/closeBtn");
-            Frames.Run(1);
-        }
+            return false;
+        }, 5000);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<CollectAwardsView>());
         Assert.Equal(cash + 300, GameManager.Instance.User.Cash);
         Frames.Run(600);

@@ -19,12 +19,13 @@ public class BoardGameTests : LaunchedGame
     static int NextAward(out int paid)
     {
         int before = GameManager.Instance.User.Cash;
-        for (int i = 0; i < 3000 && UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null; i++)
+        World.RunUntil(() =>
         {
+            if (!(UnityEngine.Object.FindObjectOfType<CollectAwardsView>() == null)) return true;
             if (UnityEngine.Object.FindObjectOfType<CoinSaleGiftBoxPop>() != null) InputFeed.Click("CoinScaleGiftBox/closeBtn");
             if (UnityEngine.Object.FindObjectOfType<NewNeighbourActivityMainUI>() != null) InputFeed.Click("NewNeighbour_BuyPopup/closeBtn");
-            Frames.Run(1);
-        }
+            return false;
+        }, 3000);
         CollectAwardsView view = UnityEngine.Object.FindObjectOfType<CollectAwardsView>();
         World.RunUntil(() => view.continueView.activeSelf, 300);
         int coins = int.Parse(view.GetComponentInChildren<SystemAwardItemView>().GetComponentsInChildren<UnityEngine.UI.Text>()[0].text);
@@ -81,11 +82,12 @@ public class BoardGameEndTests : LaunchedGame
     {
         var controller = ActivityManager.Instance.GetController<BoardGameActivityController>(ActivityType.BoardGame);
         var model = controller.GetUserModel<BoardGameActivityUserModel>();
-        for (int i = 0; i < 6000 && !model.isCloseCutsceneFinished; i++)
+        World.RunUntil(() =>
         {
+            if (!(!model.isCloseCutsceneFinished)) return true;
             if (UnityEngine.Object.FindObjectOfType<CollectAwardsView>() != null) InputFeed.Click("CollectAwardsView/mainContent");
-            Frames.Run(1);
-        }
+            return false;
+        }, 6000);
         Assert.True(model.isCloseCutsceneFinished);
         Frames.Run(600);
         Assert.Equal(ActivityPeriod.Closed, controller.GetPeriod());

@@ -45,21 +45,17 @@ public class DailyBonusTests : LaunchedGame
 
     private static DailyBonusBox Box()
     {
-        for (int i = 0; i < 300; i++)
-        {
-            DailyBonusBox box = UnityEngine.Object.FindObjectOfType<DailyBonusBox>();
-            if (box != null) { Frames.Run(60); return box; }
-            Frames.Run(1);
-        }
-        return null;
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<DailyBonusBox>() != null, 300);
+        DailyBonusBox box = UnityEngine.Object.FindObjectOfType<DailyBonusBox>();
+        if (box != null) Frames.Run(60);
+        return box;
     }
 
     // The claim button shows once the box's Spine animation raises its "chuxian" event (from the skeleton data the
     // prefab names); its click flies the reward and closes the box.
     private static void ClaimAndClose()
     {
-        int frames = 0;
-        while (!InputFeed.Click("_claimButton") && frames++ < 600) Frames.Run(1);
+        World.RunUntil(() => InputFeed.Click("_claimButton"), 600);
         Frames.Run(300);
         Assert.Null(UnityEngine.Object.FindObjectOfType<DailyBonusBox>());
     }

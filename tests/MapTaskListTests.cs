@@ -55,11 +55,7 @@ public class MapTaskListTests : LaunchedGame
     {
         MapPlayer.OpenTaskList().OnButtonClick();
         NewTaskPopupItem shown = null;
-        for (int i = 0; i < 900 && shown == null; i++)
-        {
-            Frames.Run(1);
-            shown = System.Array.Find(Object.FindObjectsOfType<NewTaskPopupItem>(), item => item.TestState(NewTaskPopupItem.State.Show));
-        }
+        World.RunUntil(() => (shown = System.Array.Find(Object.FindObjectsOfType<NewTaskPopupItem>(), item => item.TestState(NewTaskPopupItem.State.Show))) != null, 900);
         Assert.NotNull(shown);
         Assert.NotNull(shown.iconImage.sprite);
         World.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Normal, 600);

@@ -27,11 +27,12 @@ public class PiggyBankTests : LaunchedGame
         LevelController level = LevelEndTests.PlayLevelOne();
         LevelEndTests.Swap(level, true);
         bool boxShown = false;
-        for (int i = 0; i < 900 && UnityEngine.Object.FindObjectOfType<UILevelReward>() == null; i++)
+        World.RunUntil(() =>
         {
+            if (!(UnityEngine.Object.FindObjectOfType<UILevelReward>() == null)) return true;
             boxShown |= UnityEngine.Object.FindObjectOfType<PiggyLevelReward>() != null;
-            Frames.Run(1);
-        }
+            return false;
+        }, 900);
         Assert.True(boxShown);
         // the level's coin reward, ten times over
         Assert.Equal(LevelTopBar.Current.CoinReward * 10, model.curMoneyCount);

@@ -33,12 +33,13 @@ public class SnowballTests : LaunchedGame
         Assert.Equal(2, model.playerSnowLevel);
         SnowBallActivityMainUI box = null;
         // the two sales that a first won level opens (good neighbour, new neighbour) closed as they show
-        for (int i = 0; i < 3000 && (box = UnityEngine.Object.FindObjectOfType<SnowBallActivityMainUI>()) == null; i++)
+        World.RunUntil(() =>
         {
+            if (!((box = UnityEngine.Object.FindObjectOfType<SnowBallActivityMainUI>()) == null)) return true;
             if (UnityEngine.Object.FindObjectOfType<CoinSaleGiftBoxPop>() != null) InputFeed.Click("CoinScaleGiftBox/closeBtn");
             if (UnityEngine.Object.FindObjectOfType<NewNeighbourActivityMainUI>() != null) InputFeed.Click("NewNeighbour_BuyPopup/closeBtn");
-            Frames.Run(1);
-        }
+            return false;
+        }, 3000);
         Assert.NotNull(box);
         // the player among the rivals of the rank list
         Assert.Equal(model.npcs.Count + 1, model.rankList.Count);
@@ -183,12 +184,13 @@ public class SnowballEndTests : LaunchedGame
         var model = controller.GetUserModel<SnowBallActivityUserModel>();
         int cash = GameManager.Instance.User.Cash;
         bool overShown = false;
-        for (int i = 0; i < 6000 && UnityEngine.Object.FindObjectOfType<OpenGiftView>() == null; i++)
+        World.RunUntil(() =>
         {
+            if (!(UnityEngine.Object.FindObjectOfType<OpenGiftView>() == null)) return true;
             SnowBallActivityMainUI box = UnityEngine.Object.FindObjectOfType<SnowBallActivityMainUI>();
             overShown |= box != null && box.overText.activeSelf;
-            Frames.Run(1);
-        }
+            return false;
+        }, 6000);
         Assert.True(overShown);
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<OpenGiftView>());
         Assert.True(model.hasGotOverAwards);

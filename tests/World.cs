@@ -97,13 +97,14 @@ internal static class TestLevel
     internal static void Settle(LevelController level, System.Func<bool> ready)
     {
         int still = 0;
-        for (int i = 0; i < 1800 && still < 60; i++)
+        World.RunUntil(() =>
         {
+            if (!(still < 60)) return true;
             UseNewPropTipsBox tips = UnityEngine.Object.FindObjectOfType<UseNewPropTipsBox>();
             if (tips != null) tips.OnClick();
             still = tips == null && ready() ? still + 1 : 0;
-            Frames.Run(1);
-        }
+            return false;
+        }, 1800);
     }
 }
 

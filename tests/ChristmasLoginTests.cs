@@ -125,8 +125,7 @@ public class ChristmasLoginEndTests : LaunchedGame
 [Collection("Engine")]
 public class ChristmasLoginDaysTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn("{\"activities\": [{\"activityID\": 1010, \"type\": \"ChristmasLogin\", \"startAt\": "
-        + (System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 5 * 86400) + ", \"endAt\": " + (System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 9 * 86400) + ", \"duration\": 20160}]}");
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("ChristmasLogin", 1010, -5 * 86400, 20160, null)));
 
     public override void Dispose()
     {

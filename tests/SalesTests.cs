@@ -203,8 +203,7 @@ public class ValentineSaleTests : LaunchedGame
 public class ValentineSalePreviewTests : LaunchedGame
 {
     private static readonly long Now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-    private readonly ServerStandIn _server = new ServerStandIn("{\"activities\": [{\"activityID\": 1027, \"type\": \"ValentineSale\", \"previewStartAt\": "
-        + (Now - 60) + ", \"startAt\": " + (Now + 86400) + ", \"endAt\": " + (Now + 4 * 86400) + ", \"duration\": 1440, \"level\": 1}]}");
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("ValentineSale", 1027, 86400, 1440, "\"previewStartAt\": " + (Now - 60) + ", \"level\": 1")));
 
     public override void Dispose()
     {

@@ -39,13 +39,7 @@ public class ChristmasLoginTests : LaunchedGame
     /// <summary>The how-to's button, the start box's play, a level won, its reward box tapped: on the map the calendar opens.</summary>
     private static void WinALevelFromTheHowTo()
     {
-        Assert.True(InputFeed.Click("letsGoBtn"));
-        Frames.Run(120);
-        UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
-        World.RunUntil(() => LevelController.Current != null, 600);
-        LevelEndTests.Swap(LevelController.Current, true);
-        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UILevelReward>() != null, 900);
-        UnityEngine.Object.FindObjectOfType<UILevelReward>().OnClick();
+        MapLevel.Win(playButton: "letsGoBtn");
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityMainUI>() != null, 1800);
     }
 

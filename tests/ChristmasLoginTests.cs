@@ -39,13 +39,7 @@ public class ChristmasLoginTests : LaunchedGame
     /// <summary>The how-to's button, the start box's play, a level won, its reward box tapped: on the map the calendar opens.</summary>
     private static void WinALevelFromTheHowTo()
     {
-        Assert.True(InputFeed.Click("letsGoBtn"));
-        Frames.Run(120);
-        UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
-        World.RunUntil(() => LevelController.Current != null, 600);
-        LevelEndTests.Swap(LevelController.Current, true);
-        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UILevelReward>() != null, 900);
-        UnityEngine.Object.FindObjectOfType<UILevelReward>().OnClick();
+        MapLevel.Win(playButton: "letsGoBtn");
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityMainUI>() != null, 1800);
     }
 
@@ -125,8 +119,7 @@ public class ChristmasLoginEndTests : LaunchedGame
 [Collection("Engine")]
 public class ChristmasLoginDaysTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn("{\"activities\": [{\"activityID\": 1010, \"type\": \"ChristmasLogin\", \"startAt\": "
-        + (System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 5 * 86400) + ", \"endAt\": " + (System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 9 * 86400) + ", \"duration\": 20160}]}");
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("ChristmasLogin", 1010, -5 * 86400, 20160, null)));
 
     public override void Dispose()
     {

@@ -7,16 +7,11 @@ using UnityEngine;
 /// button for the steps that wait for it, set the steps' GameObjects active). This class keeps what no wiring can say:
 /// nothing of the first commit listens to the box's UI_VIEW_SHOW_FINISHED (its show, and JuicerActivityMainUI's
 /// HandleOnJuiceMaken during the guide), which brings the first step while the tutorial has not been shown and
-/// EmptyJuicer once the guide's juice is made; and a prefab file cannot store the steps inactive, so they start hidden.
+/// EmptyJuicer once the guide's juice is made, and the steps hidden as the box closes (they start hidden in the prefab).
 /// </summary>
 public class JuicerActivityGuide : MonoBehaviour
 {
     public GameObject[] steps;
-
-    void Awake()
-    {
-        Show(-1);
-    }
 
     void OnEnable()
     {

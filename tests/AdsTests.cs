@@ -200,7 +200,7 @@ public class AdsTests : LaunchedGame
         Assert.Equal(TaskStatus.Build, gate.Status);
         long start = gate.SBuildTime;
         Assert.True(InputFeed.Click("T_EntranceFixGate"));
-        Wait(() => Object.FindObjectOfType<TimeSpeedUpBox>() != null);
+        World.RunUntil(() => Object.FindObjectOfType<TimeSpeedUpBox>() != null, 900);
         Frames.Run(60);
         UnityEngine.UI.Text left = GameObject.Find("TimeSpeedUpBox/_timeLeft").GetComponent<UnityEngine.UI.Text>();
         Assert.NotEqual("00:00", left.text);

@@ -24,6 +24,7 @@ public class UILevelReward : MonoBehaviour
     private PropertyViewDelayInfo<int> _starDelayInfo;
     private PropertyViewDelayInfo<int> _goldDelayInfo;
     private PropertyViewDelayInfo<int> _adsGoldDelayInfo;
+    private PropertyViewDelayInfo<int> _hardGoldDelayInfo;
     private ActivityLvRewardUIManager _activityRewards;
     private bool _showingActivities;
 
@@ -87,6 +88,19 @@ public class UILevelReward : MonoBehaviour
         if (_doubleCoinsButton != null)
         {
             _doubleCoinsButton.CheckVisibleAndSetActive();
+        }
+        // A hard main level's coins come to its type's coin rate (HardLevelController), in place of the
+        // double-coins video that hides itself there; shown and held back as the video's are.
+        if (HardLevelController.Instance.NeedIncreaseHardLevelReward())
+        {
+            float ratio;
+            int extra = HardLevelController.Instance.HardLevelCoinRewardNum(LevelTopBar.Current.CoinReward, out ratio) - LevelTopBar.Current.CoinReward;
+            if (extra > 0)
+            {
+                GameManager.Instance.User.AddCash(extra, TrackGotSource.LevelReward);
+                _hardGoldDelayInfo = UserInfo.Current.goldPropertyView.AddDelayInfo(float.MaxValue, extra);
+                LevelTopBar.Current.AddCash(extra);
+            }
         }
         ShowContinueText(true);
     }
@@ -157,6 +171,11 @@ public class UILevelReward : MonoBehaviour
         {
             UserInfo.Current.goldPropertyView.RemoveDelayInfo(_adsGoldDelayInfo);
             _adsGoldDelayInfo = null;
+        }
+        if (_hardGoldDelayInfo != null)
+        {
+            UserInfo.Current.goldPropertyView.RemoveDelayInfo(_hardGoldDelayInfo);
+            _hardGoldDelayInfo = null;
         }
         gameObject.SetActive(false);
         RewardPanelController.current.Excute(RewardPanelController.ExcuteStatues.ShowingAds);

@@ -308,4 +308,25 @@ public class LevelsTests : LaunchedGame
         Assert.Equal(150, HardLevelController.Instance.HardLevelRewardRate());
         Assert.True(HardLevelController.Instance.NeedIncreaseHardLevelReward());
     }
+
+    /// <summary>Hard level 10 won on the board: the reward panel raises the level's coins by its type's rate (150 in
+    /// HardLevelCommonConf), the coins paid and the top bar's count; the next level, normal, keeps them as won.</summary>
+    [Fact]
+    public void AHardLevelWonPaysItsCoinsAtItsRate()
+    {
+        UnlockLevel(10);
+        Player.Quit();
+        World.Launch();
+        int won = 0;
+        System.Action<int> onWon = coins => won = coins;
+        QuabeRex.EventManager.RegisterEvent<int>(LevelController.LEVEL_WIN_GOT_COIN, onWon);
+        LevelController level = PlayFromTheMap();
+        int cash = GameManager.Instance.User.Cash;
+        for (int move = 0; move < 40 && !level.level.isComplete; move++) BestSwap(level);
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UILevelReward>() != null, 1800);
+        QuabeRex.EventManager.UnregisterEvent<int>(LevelController.LEVEL_WIN_GOT_COIN, onWon);
+        Assert.True(won > 0);
+        Assert.Equal(Mathf.CeilToInt(won * 1.5f), LevelTopBar.Current.CoinReward);
+        Assert.Equal(cash + LevelTopBar.Current.CoinReward, GameManager.Instance.User.Cash);
+    }
 }

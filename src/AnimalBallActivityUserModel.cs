@@ -522,6 +522,12 @@ public class AnimalBallActivityUserModel : ActivityUserModel
         /// a new one.
         /// </summary>
         private MTJSONObject _data;
+        /// <summary>
+        /// The tables the category's row is read from, and what a step's roll is multiplied by;
+        /// not saved: the rival's owner sets them.
+        /// </summary>
+        public AnimalBallActivityConfig config = AnimalBallActivityConfig.Instance;
+        public int scoreUnit = 10;
 
         public NPCModel() {}
 
@@ -535,7 +541,7 @@ public class AnimalBallActivityUserModel : ActivityUserModel
         public void RefreshNPCScore(bool isFirstTime, long now, DateTime nowTime, long openTime,
                                     DateTime localDateOpenTime)
         {
-            var itemData = AnimalBallActivityConfig.Instance.GetNpcItemDataByCategory(category);
+            var itemData = config.GetNpcItemDataByCategory(category);
             var refreshMinLerp = itemData.refreshTime;
             DateTime localDateBeginRefreshTime;
             if (isFirstTime)
@@ -573,9 +579,9 @@ public class AnimalBallActivityUserModel : ActivityUserModel
                 {
                     refreshCurCount++;
                     var scoreLerp = UnityEngine.Random.Range(itemData.oneLevelScoreMin, itemData.oneLevelScoreMax);
-                    // Step scores are multiples of 10. For example, with a minimum of 3 and a
-                    // maximum of 6, each step adds 30, 40 or 50.
-                    scoreLerp *= 10;
+                    // Step scores are multiples of scoreUnit. For example, with a minimum of 3, a
+                    // maximum of 6 and the ball's unit 10, each step adds 30, 40 or 50.
+                    scoreLerp *= scoreUnit;
                     score += scoreLerp;
                     lastRefreshTime = now;
                 }
@@ -611,7 +617,7 @@ public class AnimalBallActivityUserModel : ActivityUserModel
                         for (var j = 0; j < remainRefreshCount; j++)
                         {
                             var scoreLerp = UnityEngine.Random.Range(itemData.oneLevelScoreMin, itemData.oneLevelScoreMax);
-                            scoreLerp *= 10;
+                            scoreLerp *= scoreUnit;
                             score += scoreLerp;
                         }
                     }
@@ -637,7 +643,7 @@ public class AnimalBallActivityUserModel : ActivityUserModel
                             for (var i = 0; i < refreshCountMax; i++)
                             {
                                 var scoreLerp = UnityEngine.Random.Range(itemData.oneLevelScoreMin, itemData.oneLevelScoreMax);
-                                scoreLerp *= 10;
+                                scoreLerp *= scoreUnit;
                                 score += scoreLerp;
                             }
                         }
@@ -686,7 +692,7 @@ public class AnimalBallActivityUserModel : ActivityUserModel
 
                 refreshCurCount++;
                 var scoreLerp = UnityEngine.Random.Range(scoreMin, scoreMax);
-                scoreLerp *= 10;
+                scoreLerp *= scoreUnit;
                 score += scoreLerp;
                 lastRefreshTime = utcTime;
             }

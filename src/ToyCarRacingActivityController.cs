@@ -1,7 +1,8 @@
 /// <summary>
 /// Controller for the toy-car race: the red pieces a won level collected are its score; each
-/// personal award tier the score reaches is granted on the next map visit. When its time is up, its
-/// end panel shows on the map, then it closes.
+/// personal award tier the score reaches is granted on the next map visit; the other racers'
+/// pillows move the cars on each map visit. When its time is up, its end panel shows on the map;
+/// closed, it pays the award of the place the player's car finished, then the race closes.
 /// </summary>
 public class ToyCarRacingActivityController : OpeningPopupActivityController
 {
@@ -51,6 +52,14 @@ public class ToyCarRacingActivityController : OpeningPopupActivityController
         }
     }
 
+    protected override void OnReadyToShowMapScene(MapType mapType)
+    {
+        if (_userModel.hasJoined && GetPeriod() == ActivityPeriod.Started)
+        {
+            _userModel.RefreshTeams(false);
+        }
+    }
+
     protected override void OnMapSceneShown(MapType mapType)
     {
         if (_userModel.pendingAwards.Count > 0)
@@ -70,26 +79,62 @@ public class ToyCarRacingActivityController : OpeningPopupActivityController
 
     /// <summary>
     /// When the time is up, on the main map: the awards still waiting are granted and the end panel
-    /// shows, once; the race closes after it.
+    /// shows, once, paying the team award as it closes (on a later visit if it was not closed);
+    /// the race closes after it.
     /// </summary>
     public override bool CheckActUIBlockMapSceneAutoShow(MapType mapType)
     {
         if (GameManager.Instance.IsActiveMainMapScene() && GetStatus() == ActivityStatus.Normal
-            && _userModel.timeLeft <= 0 && !_userModel.hasShownEndPanel)
+            && _userModel.timeLeft <= 0)
         {
-            OnMapSceneShown(mapType);
-            _userModel.hasShownEndPanel = true;
-            if (PopupPanelManager.Current != null)
+            if (!_userModel.hasShownEndPanel)
             {
-                PopupPanelManager.Current.ShowToyCarRacingEndPanel(null);
+                OnMapSceneShown(mapType);
+                _userModel.hasShownEndPanel = true;
+                if (PopupPanelManager.Current != null)
+                {
+                    PopupPanelManager.Current.ShowToyCarRacingEndPanel(PayTeamAwards);
+                    return true;
+                }
+            }
+            else if (_userModel.hasJoined && !_userModel.hasGotTeamAwards && PopupPanelManager.Current != null)
+            {
+                PayTeamAwards();
                 return true;
             }
         }
         return false;
     }
 
+    /// <summary>
+    /// Pays once the awards of the place the player's car finished (ToyCarActivityTeamAwards' row
+    /// of that place), shown in the collect view under the place's title.
+    /// </summary>
+    public void PayTeamAwards()
+    {
+        if (!_userModel.hasJoined || _userModel.hasGotTeamAwards)
+        {
+            return;
+        }
+        _userModel.hasGotTeamAwards = true;
+        _userModel.RefreshTeams(false);
+        int place = _userModel.GetPlace();
+        System.Collections.Generic.List<System.Collections.Generic.List<SystemAwardItem>> rows = ToyCarActivityConfig.Current.teamAwards;
+        if (place >= 1 && place <= rows.Count && PopupPanelManager.Current != null)
+        {
+            foreach (SystemAwardItem award in rows[place - 1])
+            {
+                award.trackSource = TrackGotSource.ToyCarActivity;
+            }
+            PopupPanelManager.Current.ShowCollectAwardsView(new CollectAwardsView.CollectAwardsViewData(rows[place - 1],
+                RewardBoxSourceType.ToyCarActivity, null, string.Empty, true, "ToyCar_Place" + place));
+        }
+        GameManager.Instance.SaveData();
+    }
+
     protected override bool GetIsCanClose()
     {
-        return _userModel.timeLeft <= 0 && _userModel.pendingAwards.Count == 0 && _userModel.hasShownEndPanel;
+        return _userModel.timeLeft <= 0 && _userModel.pendingAwards.Count == 0 && _userModel.hasShownEndPanel
+            && (!_userModel.hasJoined || _userModel.hasGotTeamAwards);
     }
 }

@@ -1,14 +1,15 @@
 using UnityEngine.UI;
 
 /// <summary>
-/// Main box of the toy-car race (ToyCarRacing_Main): the time left, the car, the red pieces collected
-/// and the score of the next personal award.
+/// Main box of the toy-car race (ToyCarRacing_Main): the time left, the car, the red pieces collected,
+/// the score of the next personal award and the cars' standing, a line a place.
 /// </summary>
 public class ToyCarRacingActivityMainUI : ActivityPopupPanel
 {
     public Text carLabel;
     public Text scoreLabel;
     public Text nextAwardLabel;
+    public Text[] teamLabels;
 
     protected override void OnShowEffectStart()
     {
@@ -25,6 +26,14 @@ public class ToyCarRacingActivityMainUI : ActivityPopupPanel
         nextAwardLabel.text = model.personalAwardsReached < tiers.Count
             ? LangConfig.Current.GetLangByKey("ToyCar_NextAward", tiers[model.personalAwardsReached].score.ToString())
             : LangConfig.Current.GetLangByKey("ToyCar_AllAwards");
+        model.RefreshTeams(false);
+        var standing = model.GetStanding();
+        for (int i = 0; i < teamLabels.Length; i++)
+        {
+            teamLabels[i].text = i < standing.Count
+                ? LangConfig.Current.GetLangByKey("ToyCar_Standing", (i + 1).ToString(), standing[i].carId.ToString(), model.GetTeamScore(standing[i]).ToString())
+                : string.Empty;
+        }
     }
 
     protected override ActivityType GetActivityType()

@@ -1,6 +1,6 @@
 /// <summary>
 /// Team choice box of the toy-car race (ToyCarRacing_Choose): one button a car; the car chosen races
-/// (its bricks fly in the levels) and the box of the race joined follows.
+/// (its bricks fly in the levels), the cars' teams are made and the box of the race joined follows.
 /// </summary>
 public class ToyCarRacingActivitySelectTeamUI : PopupPanel
 {
@@ -19,6 +19,7 @@ public class ToyCarRacingActivitySelectTeamUI : PopupPanel
         ToyCarRacingActivityUserModel model = controller.GetUserModel() as ToyCarRacingActivityUserModel;
         model.carId = carId;
         model.hasJoined = true;
+        model.MakeTeams(GameManager.Instance.User.GetDataModel<DailyPassLevelCountUserModel>().DailyPassLevelCount);
         GameManager.Instance.SaveData();
         PopupPanelManager.Current.HideToyCarRacingActivitySelectTeamUI(this);
         PopupPanelManager.Current.ShowToyCarRacingActivityStartRaceUI();

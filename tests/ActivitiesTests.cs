@@ -35,7 +35,7 @@ public class ActivitiesTests : LaunchedGame
 }
 
 /// <summary>The food truck as the server schedules it for a day: its opening cutscene, truck, entry and screen, a
-/// scoop a won level and two spoons at the second, kept in the save.</summary>
+/// scoop a won level, two spoons at the second, kept in the save, and 50 coins at the fifth.</summary>
 [Collection("Engine")]
 public class FoodTruckTests : LaunchedGame
 {
@@ -48,7 +48,7 @@ public class FoodTruckTests : LaunchedGame
     }
 
     [Fact]
-    public void TheTruckOpensWithItsCutsceneCountsWonLevelsAndPaysTwoSpoonsAtTheSecondScoop()
+    public void TheTruckOpensWithItsCutsceneCountsWonLevelsAndPaysItsRowsAtTheSecondAndFifthScoops()
     {
         var controller = ActivityManager.Instance.GetController<FoodTruckActivityController>(ActivityType.DailyEvent_FoodTruck_B);
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<FoodTruckActivityMainUI>() != null, 600);
@@ -71,6 +71,15 @@ public class FoodTruckTests : LaunchedGame
         Player.Quit();
         World.Launch();
         Assert.Equal(spoons + 2, GameManager.Instance.User.GetProp(PropsType.Spoon, true));
+
+        // three more scoops from the cheat panel (its button closes it): the fifth pays its row's 50 coins
+        int cash = GameManager.Instance.User.Cash;
+        PopupPanelManager.Current.ShowCheatBox();
+        Frames.Run(30);
+        Assert.True(InputFeed.Type("_inputField", "3"));
+        Assert.True(InputFeed.Click("Add Icecream"));
+        Assert.Equal(5, ActivityManager.Instance.GetController<FoodTruckActivityController>(ActivityType.DailyEvent_FoodTruck_B).GetUserModel<FoodTruckActivityUserModel>().foodCount);
+        Assert.Equal(cash + 50, GameManager.Instance.User.Cash);
     }
 }
 

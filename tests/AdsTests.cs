@@ -25,7 +25,7 @@ public class AdsTests : LaunchedGame
         return count;
     }
 
-    // The start box's ad: its reward box, the config's first award (a square bomb, AutoStartProp Square) on the board
+    // The start box's ad: its reward box with its prize's text, the config's first award (a square bomb, AutoStartProp Square) on the board
     // at level 3's start; the level's own limit (levelMaxNum 1): the level's next start box has no ad button.
     [Fact]
     public void TheStartBoxsAdGrantsASquareBombOnTheBoardOnceALevel()
@@ -37,7 +37,7 @@ public class AdsTests : LaunchedGame
         Assert.True(InputFeed.Click("_adsButton"));
         Frames.Run(200);
         Assert.Null(Object.FindObjectOfType<LevelStart>());
-        Assert.NotNull(Object.FindObjectOfType<StartBoxAdsRewardBox>());
+        Assert.Equal("Start the level with a booster on the board!", Object.FindObjectOfType<StartBoxAdsRewardBox>().transform.Find("_textDes").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Equal(1, GameManager.Instance.User.videoAdsModel.watchCountCurLevel);
         Assert.True(InputFeed.Click("_playButton"));
         World.RunUntil(() => LevelController.Current != null && LevelController.Current.PlayStep == LevelPlayStep.Playing && LevelController.Current.IsOperatable());

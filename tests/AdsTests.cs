@@ -149,27 +149,33 @@ public class AdsTests : LaunchedGame
         Assert.False(Object.FindObjectOfType<MapUITask>().GetComponentInChildren<AdsButtonTask>(true).transform.parent.gameObject.activeSelf);
     }
 
-    // The lives box's ad (from level 3, the config's energyRecover row) with lives missing: a life each, the day's
-    // count (dailyMaxNum 3) then spent, the box opens without the ad button.
+    // The lives box's ad (from level 3, the config's energyRecover row): none at full lives; with lives missing a life
+    // each, the day's count (dailyMaxNum 3) then spent, the box opens without the ad button.
     [Fact]
     public void TheLivesBoxsAdAddsALifeThreeTimesADay()
     {
-        MapPlayer.Cheat("3", "Unlock Level");
-        for (int i = 0; i < 4; i++) MapPlayer.Cheat("", "-1 Life", 1);
-        Frames.Run(120);
+        MapPlayer.Cheat("3", "Unlock Level", 120);
         // the sales that level 3 opens, closed
         for (int i = 0; i < 4 && Object.FindObjectOfType<PopupPanel>() != null; i++)
         {
             Assert.True(InputFeed.Click(Object.FindObjectOfType<PopupPanel>().name + "/closeBtn"));
             Frames.Run(120);
         }
+        // at full lives the box hides the ad with the buy and ask buttons
+        Assert.True(InputFeed.Click("plusView"));
+        World.RunUntil(() => Object.FindObjectOfType<EnergyBox>() != null);
+        Frames.Run(60);
+        Assert.False(Object.FindObjectOfType<EnergyBox>().GetComponentInChildren<AdsButtonEnergy>(true).gameObject.activeInHierarchy);
+        Object.FindObjectOfType<EnergyBox>().OnClose();
+        Frames.Run(120);
+        for (int i = 0; i < 4; i++) MapPlayer.Cheat("", "-1 Life", 1);
         Assert.Equal(1, GameManager.Instance.User.EnergyStatus.Energy);
         for (int watched = 1; watched <= 3; watched++)
         {
             Assert.True(InputFeed.Click("plusView"));
             World.RunUntil(() => Object.FindObjectOfType<EnergyBox>() != null);
             Frames.Run(60);
-            Assert.True(InputFeed.Click("EnergyBox/mainContent/_adsButton"));
+            Assert.True(InputFeed.Click("EnergyBox/mainContent/countdownView/_adsButton"));
             Frames.Run(120);
             Assert.Equal(1 + watched, GameManager.Instance.User.EnergyStatus.Energy);
             Assert.Equal((1 + watched).ToString(), ((EnergyPropertyView)UserInfo.Current.energyPropertyView).heartNum.text);

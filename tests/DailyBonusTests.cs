@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>The daily bonus (OrderActionDailyBonus on the map's start, DailyBonusBox): open from level 5 (CommonConf) once
 /// a day (1440 minutes) has passed since install, then once a new day of the server's time comes; the user's time is moved
 /// on the server stand-in from the cheat panel (/movetime) and the game started again on the same save folder. The box's
-/// claim closes it.</summary>
+/// reward icon grows in by its curve; its claim closes it.</summary>
 [Collection("Engine")]
 public class DailyBonusTests : LaunchedGame
 {
@@ -67,9 +67,15 @@ public class DailyBonusTests : LaunchedGame
         Assert.Null(Box());
         int cash = GameManager.Instance.User.Cash;
         MoveUserTimeAndStartAgain(2, "5");
-        Assert.NotNull(Box());
+        DailyBonusBox box = Box();
+        Assert.NotNull(box);
         Assert.Equal(cash + 10, GameManager.Instance.User.Cash);
         Assert.Equal(2, GameManager.Instance.User.dailybonus.dayIndex);
+        // the reward's icon grows from nothing by its curve (CurveTemplate/DailyBonus_Reward) to its full size
+        Transform icon = box.transform.Find("_upperRewardsRoot/reward0");
+        World.RunUntil(() => icon.localScale.x > 0.99f, 600);
+        Assert.Equal(1f, icon.localScale.x, 2);
+        Assert.Equal(1f, icon.localScale.y, 2);
         ClaimAndClose();
 
         // the same day again: no box

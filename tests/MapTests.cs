@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>A task done from the task list: its stars spent, its building cutscene played, its object built on
-/// the map in the player's skin and the next task opened.</summary>
+/// the map in the player's skin and the next task opened; a tap on the map away from the buttons.</summary>
 public class MapTests : LaunchedGame
 {
     [Fact]
@@ -26,5 +26,16 @@ public class MapTests : LaunchedGame
         Assert.Equal(0, door.CurrentSkinIndex);
         Assert.True(door.CurrSkin.activeInHierarchy);
         Assert.Equal(new System.Collections.Generic.List<string> { "T_DoorwayLayRug" }, user.GetTasks(TaskStatus.Active, TaskStatus.Build));
+    }
+
+    [Fact]
+    public void ATapOnTheMapAwayFromEveryButtonOpensNothing()
+    {
+        // the home button's hidden mark (zero scale) over the screen's corner, the notice's hidden items at its centre
+        InputFeed.Drag(100, 300, 100, 300);
+        InputFeed.Drag(540, 960, 540, 960);
+        Frames.Run(60);
+        Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
+        Assert.False(MapUIInfo.Current.gameObject.activeSelf);
     }
 }

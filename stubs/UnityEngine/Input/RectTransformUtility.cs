@@ -31,9 +31,12 @@ namespace UnityEngine
             return true;
         }
 
+        // A rect flattened to nothing on an axis (world scale zero) holds no point.
         internal static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
             Vector2 local;
+            Vector3 scale = rect.lossyScale;
+            if (scale.x == 0f || scale.y == 0f) return false;
             return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local) && rect.rect.Contains(local);
         }
 

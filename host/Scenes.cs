@@ -166,6 +166,9 @@ namespace Host
             Component item = Find(newTaskItem, "NewTaskPopupItem");
             Set(item, "iconImage", Child(newTaskItem, "iconImage", typeof(Image).FullName).GetComponent<Image>());
             Set(item, "_animator", newTaskItem.GetComponent<Animator>());
+            // its animator's states: waiting, sliding out and hidden at zero scale, slid in at full scale; it starts hidden
+            newTaskItem.GetComponent<Animator>().runtimeAnimatorController = NewTaskItemStates();
+            newTaskItem.transform.localScale = Vector3.zero;
             Wire(newTaskItem.GetComponent<Button>(), "onClick", item, "OnClick");
             Set(item, "container", newTask);
             Set(newTask, "_itemPrefab", item);
@@ -207,6 +210,21 @@ namespace Host
             Set(Find(Root("CutsceneManager", "CutsceneManager"), "CutsceneManager"), "_camera", mapCamera);
             // (with the skip button that a popup over the cutscene turns off)
             Child(Child(ui, "BlackBar", "BlackBar"), "SkipButton", "SkipButton");
+        }
+
+        // The new-task notice item's animator controller: a clip a state, each scaling the item to its end pose.
+        private static RuntimeAnimatorController NewTaskItemStates()
+        {
+            RuntimeAnimatorController states = new RuntimeAnimatorController { name = "NewTaskPopupItem" };
+            foreach (string state in new[] { "Waiting", "SlideIn", "SlideOut", "Hided" })
+            {
+                AnimationClip clip = new AnimationClip { name = state };
+                float shown = state == "SlideIn" ? 1f : 0f;
+                foreach (string axis in new[] { "x", "y", "z" })
+                    clip.SetCurve("", typeof(Transform), "localScale." + axis, AnimationCurve.Linear(0f, 1f - shown, 0.25f, shown));
+                states.m_Clips.Add(clip);
+            }
+            return states;
         }
 
         // The panel of a visit to another user's map (shown in the Visit status): the user's name, the friend buttons and

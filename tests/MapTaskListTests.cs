@@ -53,19 +53,27 @@ public class MapTaskListTests : LaunchedGame
     [Fact]
     public void ADoneTaskShowsItsNewTasksInTheNoticeAndMarksTheHomeButtonUntilItsClick()
     {
+        ButtonHome home = Object.FindObjectOfType<ButtonHome>();
+        Assert.True(Objects.OutOfView(home.caution.transform));
+        Assert.All(Object.FindObjectsOfType<NewTaskPopupItem>(), item => Assert.True(Objects.OutOfView(item.transform)));
         MapPlayer.OpenTaskList().OnButtonClick();
         NewTaskPopupItem shown = null;
         World.RunUntil(() => (shown = System.Array.Find(Object.FindObjectsOfType<NewTaskPopupItem>(), item => item.TestState(NewTaskPopupItem.State.Show))) != null, 900);
         Assert.NotNull(shown);
         Assert.NotNull(shown.iconImage.sprite);
+        Assert.False(Objects.OutOfView(shown.transform));
         World.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Normal, 600);
         Frames.Run(120);
-        ButtonHome home = Object.FindObjectOfType<ButtonHome>();
         Assert.True(GameManager.Instance.User.NewTaskAvailable);
-        Assert.Equal(Vector3.one, home.caution.transform.localScale);
+        Assert.False(Objects.OutOfView(home.caution.transform));
 
         Assert.True(InputFeed.Click("ButtonHome"));
         Assert.False(GameManager.Instance.User.NewTaskAvailable);
         Assert.DoesNotContain(Object.FindObjectsOfType<NewTaskPopupItem>(), item => item.TestState(NewTaskPopupItem.State.Show) || item.TestState(NewTaskPopupItem.State.Waiting));
+        Assert.All(Object.FindObjectsOfType<NewTaskPopupItem>(), item => Assert.True(Objects.OutOfView(item.transform)));
+        World.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Task, 300);
+        MapUIInfo.Current.OnBackClick();
+        Frames.Run(120);
+        Assert.True(Objects.OutOfView(home.caution.transform));
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Animation (legacy), AnimationState, AnimationClip and PlayMode: the clips added and
-// which of them play. A clip plays from Play until its length has passed on Time.time, unless it loops or clamps.
+// which of them play. A clip plays from Play until its length has passed on Time.time, unless it loops or clamps;
+// sampled, its curves pose an object.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -7,7 +8,43 @@ namespace UnityEngine
 {
     public class AnimationClip : Object
     {
+        // A curve set on the clip: of the property of that type's component on the object at that path under the animated one.
+        class Binding
+        {
+            public string path, property;
+            public System.Type type;
+            public AnimationCurve curve;
+        }
+
+        readonly List<Binding> m_Curves = new List<Binding>();
+
         public float length { get; internal set; }
+
+        // A float property ("alpha") or one axis of a vector one ("localScale.x").
+        public void SetCurve(string relativePath, System.Type type, string propertyName, AnimationCurve curve)
+        {
+            m_Curves.Add(new Binding { path = relativePath ?? "", type = type, property = propertyName, curve = curve });
+            Keyframe[] keys = curve.keys;
+            if (keys.Length > 0) length = Mathf.Max(length, keys[keys.Length - 1].time);
+        }
+
+        // Sets the properties its curves animate on the object and its children to their values at that time.
+        public void SampleAnimation(GameObject go, float time)
+        {
+            foreach (Binding b in m_Curves)
+            {
+                Transform at = b.path.Length == 0 ? go.transform : go.transform.Find(b.path);
+                Component c = at == null ? null : at.GetComponent(b.type);
+                string[] property = b.property.Split('.');
+                System.Reflection.PropertyInfo p = c == null ? null : c.GetType().GetProperty(property[0]);
+                if (p == null) continue;
+                float value = b.curve.Evaluate(time);
+                if (property.Length == 1) { p.SetValue(c, value, null); continue; }
+                Vector3 v = (Vector3)p.GetValue(c, null);
+                v["xyz".IndexOf(property[1][0])] = value;
+                p.SetValue(c, v, null);
+            }
+        }
     }
 
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }

@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Animator (Mecanim): keeps the state last played per layer and the parameters set,
-// moves nothing. GetCurrentAnimatorStateInfo(layer).IsName reports the state last played on that layer.
+// Stand-in for UnityEngine.Animator (Mecanim): keeps the state last played per layer and the parameters set;
+// a played state poses the object as its clip ends (no time runs within a state).
+// GetCurrentAnimatorStateInfo(layer).IsName reports the state last played on that layer.
 using System.Collections.Generic;
 using System.Text;
 
@@ -74,6 +75,11 @@ namespace UnityEngine
             info.m_ShortNameHash = shortHash;
             info.m_FullPathHash = fullHash;
             m_States[layer < 0 ? 0 : layer] = info;
+            // the pose the state ends in: its clip (the controller's clip of the state's name) sampled at its end
+            if (runtimeAnimatorController == null) return;
+            foreach (AnimationClip clip in runtimeAnimatorController.m_Clips)
+                if (clip != null && (StringToHash(clip.name) == shortHash || StringToHash("Base Layer." + clip.name) == fullHash))
+                    clip.SampleAnimation(gameObject, clip.length);
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

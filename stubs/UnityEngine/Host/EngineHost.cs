@@ -89,9 +89,12 @@ namespace EngineHost
             return sb.ToString();
         }
 
-        /// <summary>Whether a UI object's rect lies wholly off the screen (as a list's row parked aside), where no player sees it.</summary>
+        /// <summary>Whether a UI object's rect lies wholly off the screen (as a list's row parked aside), or an object is
+        /// flattened to nothing (world scale zero on an axis), where no player sees it.</summary>
         public static bool OutOfView(Transform t)
         {
+            Vector3 scale = t.lossyScale;
+            if (scale.x == 0f || scale.y == 0f) return true;
             RectTransform rect = t as RectTransform;
             Canvas canvas = rect == null ? null : t.GetComponentInParent<Canvas>();
             if (canvas == null) return false;

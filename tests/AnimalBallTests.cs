@@ -94,6 +94,7 @@ public class AnimalBallTests : LaunchedGame
     public void ALevelQuitLosesItsBallSoTheNextThrowsNone()
     {
         var controller = OnTheMap();
+        UnityEngine.Random.InitState(0);
         BallLevel.QuitLosesTheBall(() => controller.GetBallCount(true), "AnimalBallCountDown", "ManThrowAnimalBall");
     }
 

@@ -71,6 +71,7 @@ public class ChristmasLoginTests : LaunchedGame
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<ChristmasLoginActivityPreUI>() != null, 900);
         Assert.True(InputFeed.Click("closeBtn"));
         Frames.Run(60);
+        UnityEngine.Random.InitState(0);
         LevelController level = MapLevel.Play();
         for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false);
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<AddFiveStep>() != null, 300);

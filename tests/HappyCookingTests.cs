@@ -60,6 +60,7 @@ public class HappyCookingTests : LaunchedGame
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<BakeActivityIntroUI>() != null, 600);
         Assert.True(InputFeed.Click("okButton"));
         Frames.Run(60);
+        UnityEngine.Random.InitState(0);
         MapLevel.LoseLevelOneThroughTheWarning<BakeEventLevelQuitConfirm>();
     }
 

@@ -36,6 +36,20 @@ public class MapCharactersTests : LaunchedGame
     }
 
     [Fact]
+    public void TheCatWalksToEachOfItsThreeSpotsWhereThePrefabPlacesThem()
+    {
+        Transform cat = Object.FindObjectOfType<MapAnimal3D>().transform;
+        Vector3[] spots = { new Vector3(-3f, 0f, 3f), new Vector3(2f, 0f, 4f), new Vector3(4f, 0f, -2f) };
+        bool[] reached = new bool[spots.Length];
+        World.RunUntil(() =>
+        {
+            for (int i = 0; i < spots.Length; i++) reached[i] |= (cat.position - spots[i]).magnitude < 0.1f;
+            return System.Array.TrueForAll(reached, r => r);
+        }, 9000);
+        Assert.All(reached, Assert.True);
+    }
+
+    [Fact]
     public void TheCatPlaysItsIdlesInTurnWithNoError()
     {
         Animator cat = Object.FindObjectOfType<MapAnimal3D>().GetComponent<Animator>();

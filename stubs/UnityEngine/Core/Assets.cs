@@ -125,6 +125,7 @@ namespace UnityEngine
     //   [PATH ]Type.list[I].field = V ...   a field (V as above) of the I-th element of a list or array of a
     //                             serializable class or struct
     //   [PATH ]GameObject.active = false     the object is held inactive in the prefab
+    //   [PATH ]Transform.m_LocalPosition = x,y,z   the object's local position
     // Fields left null get the blank placeholders as any other prefab's.
     internal static class Prefabs
     {
@@ -222,6 +223,8 @@ namespace UnityEngine
             int dot = member.LastIndexOf('.');
             // GameObject.active = false: an object that the prefab holds inactive
             if (member == "GameObject.active") { owner.m_ActiveSelf = bool.Parse(values); return; }
+            // set as the engine sets a local position (a RectTransform's x and y through its anchored position)
+            if (member == "Transform.m_LocalPosition") { owner.transform.localPosition = (Vector3)Value(root, typeof(Vector3), values); return; }
             Type type = dot > 0 ? TypeLookup.Find(member.Substring(0, dot)) : null;
             Component c = type != null ? owner.GetComponent(type) : null;
             FieldInfo f = null;

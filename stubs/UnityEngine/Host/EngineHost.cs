@@ -132,8 +132,9 @@ namespace EngineHost
             }
             sb.Append(']');
             if (OutOfView(t) && (t.parent == null || !OutOfView(t.parent))) sb.Append(" (out of view)");
-            // where a thing that walks or plays states stands (map characters, animals)
-            if (t.gameObject.GetComponent<UnityEngine.AI.NavMeshAgent>() != null || t.gameObject.GetComponent<Animator>() != null)
+            // where a thing that walks or plays states stands (map characters, animals, the map's walkers: the game's MapNPCObject)
+            if (t.gameObject.GetComponent<UnityEngine.AI.NavMeshAgent>() != null || t.gameObject.GetComponent<Animator>() != null
+                || t.gameObject.m_Components.Exists(c => c.GetType().Name == "MapNPCObject"))
                 sb.Append(" at (").Append(Number(t.position.x)).Append(", ").Append(Number(t.position.y)).Append(", ").Append(Number(t.position.z)).Append(')');
             foreach (string s in texts) sb.Append(' ').Append(s);
             sb.Append('\n');

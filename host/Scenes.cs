@@ -331,8 +331,22 @@ namespace Host
                 Component count = Add(numText, "PropPropertyView");
                 Set(count, "_propertyText", numText.GetComponent<Text>());
                 Set(count, "_selfPropType", Enum.Parse(propsType, prop));
+                // the tip a tap on the locked item shows: the level that unlocks it; held hidden until then
+                GameObject tips = Child(item, "_lockTips");
+                Label(tips, "gameProp.lockTips");
+                Set(Find(tips, "UITextLanguage"), "_arg", UnlockLevel(Enum.Parse(propsType, prop)).ToString());
+                tips.SetActive(false);
+                Set(Find(item, "LevelBottomBarItem"), "_lockTips", tips);
             }
             return Find(bar, "LevelBottomBar");
+        }
+
+        // The level that unlocks the prop (PropConfig.Current, the config loaded by then).
+        private static int UnlockLevel(object prop)
+        {
+            Type config = GameType("PropConfig");
+            object current = config.GetProperty("Current").GetValue(null, null);
+            return (int)config.GetMethod("GetPropUnlockLevel").Invoke(current, new[] { prop });
         }
 
         // A blank material or texture in each serialized field of c that wants one (the art the scene file would give).

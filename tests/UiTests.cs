@@ -94,3 +94,17 @@ public class UiTests
         }
     }
 }
+
+/// <summary>The level's bottom bar as the host builds it: a locked booster's tap shows the tip of the level that unlocks it.</summary>
+public class LevelBottomBarTests : LaunchedGame
+{
+    [Fact]
+    public void ALockedBoostersTapShowsTheLevelThatUnlocksItAndNoTipShowsBefore()
+    {
+        MapLevel.Play();
+        Assert.Empty(System.Array.FindAll(Object.FindObjectsOfType<Text>(), t => t.name == "_lockTips"));
+        Assert.True(InputFeed.Click("Broom"));
+        Frames.Run(5);
+        Assert.Equal("Unlocks at level 18", GameObject.Find("Broom/_lockTips").GetComponent<Text>().text);
+    }
+}

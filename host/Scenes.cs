@@ -166,6 +166,9 @@ namespace Host
             Component item = Find(newTaskItem, "NewTaskPopupItem");
             Set(item, "iconImage", Child(newTaskItem, "iconImage", typeof(Image).FullName).GetComponent<Image>());
             Set(item, "_animator", newTaskItem.GetComponent<Animator>());
+            // its animator's states: waiting, sliding out and hidden at zero scale, slid in at full scale; it starts hidden
+            newTaskItem.GetComponent<Animator>().runtimeAnimatorController = NewTaskItemStates();
+            newTaskItem.transform.localScale = Vector3.zero;
             Wire(newTaskItem.GetComponent<Button>(), "onClick", item, "OnClick");
             Set(item, "container", newTask);
             Set(newTask, "_itemPrefab", item);
@@ -207,6 +210,21 @@ namespace Host
             Set(Find(Root("CutsceneManager", "CutsceneManager"), "CutsceneManager"), "_camera", mapCamera);
             // (with the skip button that a popup over the cutscene turns off)
             Child(Child(ui, "BlackBar", "BlackBar"), "SkipButton", "SkipButton");
+        }
+
+        // The new-task notice item's animator controller: a clip a state, each scaling the item to its end pose.
+        private static RuntimeAnimatorController NewTaskItemStates()
+        {
+            RuntimeAnimatorController states = new RuntimeAnimatorController { name = "NewTaskPopupItem" };
+            foreach (string state in new[] { "Waiting", "SlideIn", "SlideOut", "Hided" })
+            {
+                AnimationClip clip = new AnimationClip { name = state };
+                float shown = state == "SlideIn" ? 1f : 0f;
+                foreach (string axis in new[] { "x", "y", "z" })
+                    clip.SetCurve("", typeof(Transform), "localScale." + axis, AnimationCurve.Linear(0f, 1f - shown, 0.25f, shown));
+                states.m_Clips.Add(clip);
+            }
+            return states;
         }
 
         // The panel of a visit to another user's map (shown in the Visit status): the user's name, the friend buttons and
@@ -313,8 +331,22 @@ namespace Host
                 Component count = Add(numText, "PropPropertyView");
                 Set(count, "_propertyText", numText.GetComponent<Text>());
                 Set(count, "_selfPropType", Enum.Parse(propsType, prop));
+                // the tip a tap on the locked item shows: the level that unlocks it; held hidden until then
+                GameObject tips = Child(item, "_lockTips");
+                Label(tips, "gameProp.lockTips");
+                Set(Find(tips, "UITextLanguage"), "_arg", UnlockLevel(Enum.Parse(propsType, prop)).ToString());
+                tips.SetActive(false);
+                Set(Find(item, "LevelBottomBarItem"), "_lockTips", tips);
             }
             return Find(bar, "LevelBottomBar");
+        }
+
+        // The level that unlocks the prop (PropConfig.Current, the config loaded by then).
+        private static int UnlockLevel(object prop)
+        {
+            Type config = GameType("PropConfig");
+            object current = config.GetProperty("Current").GetValue(null, null);
+            return (int)config.GetMethod("GetPropUnlockLevel").Invoke(current, new[] { prop });
         }
 
         // A blank material or texture in each serialized field of c that wants one (the art the scene file would give).

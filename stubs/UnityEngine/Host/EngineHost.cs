@@ -89,9 +89,12 @@ namespace EngineHost
             return sb.ToString();
         }
 
-        /// <summary>Whether a UI object's rect lies wholly off the screen (as a list's row parked aside), where no player sees it.</summary>
+        /// <summary>Whether a UI object's rect lies wholly off the screen (as a list's row parked aside), or an object is
+        /// flattened to nothing (world scale zero on an axis), where no player sees it.</summary>
         public static bool OutOfView(Transform t)
         {
+            Vector3 scale = t.lossyScale;
+            if (scale.x == 0f || scale.y == 0f) return true;
             RectTransform rect = t as RectTransform;
             Canvas canvas = rect == null ? null : t.GetComponentInParent<Canvas>();
             if (canvas == null) return false;
@@ -129,8 +132,9 @@ namespace EngineHost
             }
             sb.Append(']');
             if (OutOfView(t) && (t.parent == null || !OutOfView(t.parent))) sb.Append(" (out of view)");
-            // where a thing that walks or plays states stands (map characters, animals)
-            if (t.gameObject.GetComponent<UnityEngine.AI.NavMeshAgent>() != null || t.gameObject.GetComponent<Animator>() != null)
+            // where a thing that walks or plays states stands (map characters, animals, the map's walkers: the game's MapNPCObject)
+            if (t.gameObject.GetComponent<UnityEngine.AI.NavMeshAgent>() != null || t.gameObject.GetComponent<Animator>() != null
+                || t.gameObject.m_Components.Exists(c => c.GetType().Name == "MapNPCObject"))
                 sb.Append(" at (").Append(Number(t.position.x)).Append(", ").Append(Number(t.position.y)).Append(", ").Append(Number(t.position.z)).Append(')');
             foreach (string s in texts) sb.Append(' ').Append(s);
             sb.Append('\n');

@@ -7,7 +7,8 @@ using Xunit;
 [Collection("Engine")]
 public class SnowballTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("SnowballEvent", 1011, -60, 10080, null)));
+    // no robots: their names would draw from the random sequence that level 1's board (and its non-red swaps) comes from
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("SnowballEvent", 1011, -60, 10080, null)), "robots.json", "{\"robots\": []}");
 
     public override void Dispose()
     {

@@ -3,6 +3,7 @@
 // named in syncFbFriends (none for a user with no Facebook id), and the users it asked to be friends with
 // (requestFriend, the visit panel's add button) less those it removed (deleteFriends). Gifts sent and asked for go to the receiver's inbox
 // (getInboxMessages, and getMailList's life mails, MailCommands) until accepted or replied to; visits are counted on the user visited, whose kept data is the visit's answer.
+// The ranked events' rivals (getEventCRobotsInfo) are the named users it has seen, then the robots of data/robots.json.
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
@@ -84,8 +85,9 @@ namespace GameServerStandIn
                 new JsonObject { ["got1stFbConnGift"] = Call.Text(store.User(call.DevId), "firstFbReward") == "true" });
             dispatch.AddCommand("getEventCRobotsInfo", call =>
             {
-                // The rivals of the ranked events: other users it has seen that have a name (their Facebook name; the
-                // snowball and animal ball read it as name), as many as asked for.
+                // The rivals of the ranked events, as many as asked for: other users it has seen that have a name
+                // (their Facebook name, read as name), then the robots of data/robots.json (name, and fbId: the
+                // head icon's name).
                 JsonArray users = new JsonArray();
                 long wanted = Call.Number(call.Json, "num", 0);
                 foreach (JsonObject other in store.Users())
@@ -97,6 +99,11 @@ namespace GameServerStandIn
                         rival["score"] = 0;
                         users.Add(rival);
                     }
+                JsonNode data = store.Data("robots.json");
+                JsonArray robots = data == null ? null : data["robots"] as JsonArray;
+                if (robots != null)
+                    foreach (JsonNode robot in robots)
+                        if (users.Count < wanted && robot != null) users.Add(robot.DeepClone());
                 return new JsonObject { ["users"] = users };
             });
             dispatch.AddCommand("fbSync", call => Keep(store, call.DevId, "facebook", call.Json.DeepClone()));

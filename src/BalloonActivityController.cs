@@ -35,9 +35,6 @@ public class BalloonActivityController : OpeningPopupActivityController
 
     public override string GetEntryPrefabPath { get { return ENTRY_PATH; } }
 
-    /// <summary>How many rivals the server is asked for at the start.</summary>
-    private const int RIVAL_COUNT = 9;
-
     public override System.Type GetEntryType { get { return typeof(BalloonActivityEntry); } }
 
     public override bool ContainsMapEntry()
@@ -45,11 +42,23 @@ public class BalloonActivityController : OpeningPopupActivityController
         return true;
     }
 
+    /// <summary>
+    /// The rivals are made from the groups that the player's group (by the levels passed a day) picks, and
+    /// the server is asked for as many robots to name them.
+    /// </summary>
     protected override void OnStarted()
     {
-        if (!_userModel.hasGotNPCHeadIconsAndNames && GameServerHelper.Instance != null)
+        DailyPassLevelCountUserModel dailyPass = GameManager.Instance.User.GetDataModel<DailyPassLevelCountUserModel>();
+        _userModel.CreateNPCs(BalloonActivityConfig.Current.GetNPCGroups(dailyPass.DailyPassLevelCount));
+        AskRobots();
+        _userModel.RefreshRankList();
+    }
+
+    private void AskRobots()
+    {
+        if (!_userModel.isClosed && !_userModel.hasGotNPCHeadIconsAndNames && _userModel.npcs.Count > 0 && GameServerHelper.Instance != null)
         {
-            GameServerHelper.Instance.GetEventCRobotsInfo(RIVAL_COUNT);
+            GameServerHelper.Instance.GetEventCRobotsInfo(_userModel.npcs.Count);
         }
     }
 
@@ -117,16 +126,18 @@ public class BalloonActivityController : OpeningPopupActivityController
 
     /// <summary>
     /// The balloons kept since the last map visit go into the score (a negative cache takes it
-    /// down, never below 0), and the rank is worked out again.
+    /// down, never below 0), the rivals move on and the rank is worked out again; rivals still
+    /// unnamed are named by the server.
     /// </summary>
     protected override void OnMapSceneShown(MapType mapType)
     {
+        AskRobots();
         CountBombCache();
     }
 
     private void CountBombCache()
     {
-        if (_userModel.bombCache != 0 && ActivityManager.IsStarted2TimeUp(GetPeriod()))
+        if (ActivityManager.IsStarted2TimeUp(GetPeriod()))
         {
             _userModel.playerScore = Math.Max(0, _userModel.playerScore + _userModel.bombCache);
             _userModel.bombCache = 0;
@@ -165,15 +176,12 @@ public class BalloonActivityController : OpeningPopupActivityController
 
     public void OnGetEventCRobotsInfoResult(List<MTJSONObject> data)
     {
-        // Rivals are taken once; later answers are ignored.
-        if (_userModel.hasGotNPCHeadIconsAndNames || data == null)
+        // The rivals are named once; later answers are ignored.
+        if (_userModel.hasGotNPCHeadIconsAndNames || data == null || _userModel.npcs.Count == 0)
         {
             return;
         }
-        _userModel.npcs.Clear();
-        _userModel.npcs.AddRange(data);
-        _userModel.hasGotNPCHeadIconsAndNames = true;
-        _userModel.RefreshRankList();
+        _userModel.SetNPCHeadIconsAndNames(data);
         UpdatePeriod();
         RefreshResidentElements();
     }

@@ -227,7 +227,7 @@ public class ElimColorCmd : BaseCommand
             // First try a colour that is neither a level target nor taken by another bomb; if none
             // is left, fall back to any major colour.
             _targetColor = Engine.Instance.GetMajorColor(_exceptColors, IsOtherElemComplex);
-            if (_targetColor != ElementColor.Waiting)
+            if (_targetColor != ElementColor.None)
             {
                 _exceptColors.Add(_targetColor);
             }

@@ -1244,14 +1244,15 @@ public class Engine : Singleton<Engine>
         cell.ForbidToReceive();
     }
 
-    /// <summary>The elements of that colour that a colour bomb takes (the ones that show it and may be hit).</summary>
+    /// <summary>The elements of that colour that a colour bomb takes (the ones that show it and may be hit); none for None
+    /// (no colour was left to choose).</summary>
     public List<ElementModel> GetColorBombTargets(ElementColor color, List<ElementModel> except, bool onlyPlain = false)
     {
         List<ElementModel> result = new List<ElementModel>();
         ForEachCell(grid.activeRange, (cell) =>
         {
             ElementModel elem = cell.element;
-            if (elem != null && !elem.isDead && cell.showedColor == color && !cell.HasDeadLock
+            if (elem != null && !elem.isDead && color != ElementColor.None && cell.showedColor == color && !cell.HasDeadLock
                 && (except == null || !except.Contains(elem)) && (!onlyPlain || !elem.isBomb) && !result.Contains(elem))
             {
                 result.Add(elem);
@@ -1261,8 +1262,17 @@ public class Engine : Singleton<Engine>
         return result;
     }
 
-    /// <summary>The colour most cells show, leaving out the given ones; Waiting when none is left.</summary>
-    public ElementColor GetMajorColor(List<ElementColor> exceptColors = null, bool onlyPlain = false)
+    /// <summary>The colour most cells show, leaving out the given ones; Waiting when none is left (LevelSkipBar's colour bombs and
+    /// Elim8DirectionCmd read it so).</summary>
+    public ElementColor GetMajorColor(List<ElementColor> exceptColors = null)
+    {
+        ElementColor major = GetMajorColor(exceptColors, false);
+        return major == ElementColor.None ? ElementColor.Waiting : major;
+    }
+
+    /// <summary>The colour most cells show, leaving out the given ones and, onlyPlain, the bombs' cells; None when none is
+    /// left (ElimColorCmd reads it so).</summary>
+    public ElementColor GetMajorColor(List<ElementColor> exceptColors, bool onlyPlain)
     {
         Dictionary<ElementColor, int> counts = new Dictionary<ElementColor, int>();
         ForEachCell(grid.activeRange, (cell) =>
@@ -1277,7 +1287,7 @@ public class Engine : Singleton<Engine>
             }
             return false;
         });
-        ElementColor major = ElementColor.Waiting;
+        ElementColor major = ElementColor.None;
         int best = 0;
         foreach (KeyValuePair<ElementColor, int> kv in counts)
         {

@@ -34,8 +34,8 @@ namespace Host
             Child(ui, "Launcher", "Launcher");
             Child(ui, "PopupPanelManager", "PopupPanelManager");
             Child(ui, "ConnectingServerCanvas", typeof(CanvasGroup).FullName, "CanvasGroupFade", "ConnectingServerCanvas");
-            // the toast (PromptInfo.Current, e.g. the visit panel's "friend request sent"), kept for the whole run as the
-            // UIManager's global cache (a copy in the map, refused at the map's next load, stayed shown with no text)
+            // the toast (PromptInfo.Current, e.g. the visit panel's "friend request sent"), made once here and kept for the
+            // whole run as the UIManager's global cache; no other scene makes one
             Child(ui, "PromptInfo", "PromptInfo");
             Child(ui, "TutorialManager", "TutorialManager");
             Root("LoadingTips", typeof(Canvas).FullName, "LoadingTips");
@@ -192,8 +192,7 @@ namespace Host
             Set(hop, "uiRoot", ui.GetComponent<Canvas>());
             Set(hop, "uiOverlayRoot", overlay.GetComponent<Canvas>());
             // the bar of the map's side buttons (activity entries); its containers read HopEnvController.Current
-            // (each side's column from the top of the screen down, as many rows as the screen holds: the class's default of
-            // four left a fifth entry hidden, its countdown unwritten)
+            // (each side's column from the top of the screen down, showing as many entries as the screen holds, 17)
             GameObject entries = Child(ui, "MapButtonEntryController", "MapButtonEntryController");
             foreach (string side in new[] { "_leftContainer", "_rightContainer" })
             {

@@ -162,7 +162,7 @@ public class BoardTests : LaunchedGame
     {
         GridModel grid;
         // the horizontal striped bomb, now on (2,2), takes row 2, where a colour bomb on (2,4) goes off in turn (its
-        // command holds its cell till it ends; a viewless bomb left there threw at each jamming time's next step)
+        // command holds its cell till it ends, and the bomb leaves it)
         ElementModel[][] before = SwapTwoBombs(Striped, Yellow, out grid, Colour);
 
         Assert.True(Gone(before[2][4], grid));

@@ -80,12 +80,7 @@ public class AdsTests : LaunchedGame
         Assert.Equal(1, GameManager.Instance.User.videoAdsModel.watchedCountAddFiveTurnplate);
 
         // the level lost again (its moves set to 1 by the cheat panel, a swap of no red)
-        PopupPanelManager.Current.ShowCheatBox();
-        Frames.Run(30);
-        CheatPanel panel = Object.FindObjectOfType<CheatPanel>();
-        panel._inputField.text = "1";
-        panel.onButtonClick(System.Array.Find(panel.GetComponentsInChildren<UnityEngine.UI.Button>(), b => b.GetComponentInChildren<UnityEngine.UI.Text>() != null && b.GetComponentInChildren<UnityEngine.UI.Text>().text == "Set Moves").gameObject);
-        Frames.Run(30);
+        MapPlayer.Cheat("1", "Set Moves", 30);
         LevelEndTests.Swap(level, false);
         World.RunUntil(() => Object.FindObjectOfType<AddFiveStep>() != null);
         Frames.Run(60);
@@ -97,7 +92,7 @@ public class AdsTests : LaunchedGame
     [Fact]
     public void AWonLevelsDoubleCoinsAdDoublesItsCoinsOnce()
     {
-        LevelController level = LevelEndTests.PlayLevelOne();
+        LevelController level = MapLevel.Play(startSeed: true);
         for (int n = 0; n < 3 && level.PlayStep == LevelPlayStep.Playing && level.level.moves > 0; n++) LevelEndTests.Swap(level, true);
         World.RunUntil(() => Object.FindObjectOfType<UILevelReward>() != null && Object.FindObjectOfType<UILevelReward>().continueWord.gameObject.activeSelf, 1800);
         int coins = LevelTopBar.Current.CoinReward, cash = GameManager.Instance.User.Cash;

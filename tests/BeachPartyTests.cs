@@ -34,7 +34,7 @@ public class BeachPartyTests : LaunchedGame
         int cash = GameManager.Instance.User.Cash;
         for (int win = 1; win <= 3; win++)
         {
-            LevelController level = LevelEndTests.PlayFrom("Beachparty_MainPanel/playBtn");
+            LevelController level = MapLevel.Play("Beachparty_MainPanel/playBtn", startSeed: true);
             Assert.Equal(120100 + win, GameManager.Instance.CurrLevelStatus.Level);
             Assert.True(GameManager.Instance.CurrLevelStatus.IsBeachActivityLevel());
             LevelEndTests.Swap(level, true);
@@ -137,7 +137,7 @@ public class BeachPartyShovelReduceTests : LaunchedGame
     public void ALostLevelGivenUpSpendsItsShovel()
     {
         BeachActivityUserModel model = BeachPartyTests.OpenItsMainBox();
-        LevelController level = LevelEndTests.PlayFrom("Beachparty_MainPanel/playBtn");
+        LevelController level = MapLevel.Play("Beachparty_MainPanel/playBtn", startSeed: true);
         Assert.Equal(120101, GameManager.Instance.CurrLevelStatus.Level);
         for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false, true);
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<AddFiveStep>() != null, 300);
@@ -197,13 +197,8 @@ public class BeachPartyMapTests : LaunchedGame
     {
         BeachActivityUserModel model = BeachPartyTests.OpenItsMainBox();
         // the cheat panel's shovels set to one, then a level lost spends it
-        PopupPanelManager.Current.ShowCheatBox();
-        Frames.Run(30);
-        Assert.True(InputFeed.Type("_inputField", "1"));
-        Assert.True(InputFeed.Click("BranchLevelEvent Set Energy"));
-        Assert.True(InputFeed.Click("CheatPanel/closeButton"));
-        Frames.Run(60);
-        LevelController level = LevelEndTests.PlayFrom("Beachparty_MainPanel/playBtn");
+        MapPlayer.Cheat("1", "BranchLevelEvent Set Energy");
+        LevelController level = MapLevel.Play("Beachparty_MainPanel/playBtn", startSeed: true);
         for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false, true);
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<AddFiveStep>() != null, 300);
         UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();

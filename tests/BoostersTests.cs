@@ -27,44 +27,17 @@ public class BoostersTests : LaunchedGame
         return Array.Find(UnityEngine.Object.FindObjectsOfType<LevelBottomBarItem>(), i => i.type == type);
     }
 
+    /// <summary>On the test board at level 20 (the three boosters unlocked, data/config PropConf; the coins from the cheat
+    /// panel): a tap on each bar item by name reaches its own OnCliked (none left: its buy box, whose buy shows 1 on the
+    /// item's count); the spoon tapped, then the cell (2,2): its piece goes, the spoon is spent, its count "0".</summary>
     [Fact]
-    public void SpoonFromTheBottomBarTappedOnACellClearsItsPieceAndIsSpent()
-    {
-        UserModel user = GameManager.Instance.User;
-        user.LevelStatus.Reset(6);   // level 6 reached: the spoon (data/config PropConf) is unlocked
-        user.AddProp(PropsType.Spoon, 2, TrackGotSource.Cheat);
-        LevelController level = PlayTestLevel();
-        GridModel grid = level.level.currentGrid;
-        ElementModel target = grid.GetCellAt(2, 2).element;
-
-        // The bar's spoon button, then a tap on the board's cell (2,2).
-        BarItem(PropsType.Spoon).OnCliked();
-        Assert.Equal(PropsType.Spoon, LevelBottomBar.Current.ActiveProp);
-        Vector3 screen = Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new Vector3(2, 2, 0)));
-        InputFeed.Drag(screen.x, screen.y, screen.x, screen.y);
-        Frames.Run(150);
-
-        Assert.True(target.isDead);
-        Assert.NotNull(grid.GetCellAt(2, 2).element);
-        Assert.Equal(1, user.GetProp(PropsType.Spoon, true));
-        Assert.Equal(PropsType.None, LevelBottomBar.Current.ActiveProp);
-    }
-
-    /// <summary>Level 20 from the map (the cheat panel's coins and unlock), its tips tapped through: a tap on each bar
-    /// item reaches its own OnCliked (none left: its buy box, whose buy shows 1 on the item's count), and the broom
-    /// bought, tapped and put on a cell is spent there.</summary>
-    [Fact]
-    public void EachBottomBarItemsTapBuysItsOwnBoosterAndTheBroomIsSpentOnACell()
+    public void EachBottomBarItemsTapBuysItsOwnBoosterAndTheSpoonTappedOnACellClearsItsPieceAndIsSpent()
     {
         MapPlayer.Cheat("", "+10000 Cash");
-        MapPlayer.Cheat("20", "Unlock Level");
-        Assert.True(InputFeed.Click("ButtonPlay"));
-        Frames.Run(120);
-        Assert.True(InputFeed.Click("buttonPlay"));
-        World.RunUntil(() => LevelController.Current != null, 600);
-        LevelController level = LevelController.Current;
-        TestLevel.Settle(level, () => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable());
         UserModel user = GameManager.Instance.User;
+        user.LevelStatus.Reset(20);
+        LevelController level = PlayTestLevel();
+        GridModel grid = level.level.currentGrid;
 
         foreach (PropsType type in new[] { PropsType.Spoon, PropsType.Broom, PropsType.Glove })
         {
@@ -76,14 +49,17 @@ public class BoostersTests : LaunchedGame
             Assert.Equal("1", BarItem(type).numText.text);
         }
 
-        ElementModel target = level.level.currentGrid.GetCellAt(2, 2).element;
-        Assert.True(InputFeed.Click("Broom"));
-        Assert.Equal(PropsType.Broom, LevelBottomBar.Current.ActiveProp);
-        Vector3 screen = Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new Vector3(2, 2, 0)));
+        ElementModel target = grid.GetCellAt(2, 2).element;
+        Assert.True(InputFeed.Click("Spoon"));
+        Assert.Equal(PropsType.Spoon, LevelBottomBar.Current.ActiveProp);
+        Vector3 screen = MapLevel.ScreenPointOf(level, grid.GetCellAt(2, 2));
         InputFeed.Drag(screen.x, screen.y, screen.x, screen.y);
-        Frames.Run(200);
+        Frames.Run(150);
+
         Assert.True(target.isDead);
-        Assert.Equal(0, user.GetProp(PropsType.Broom, true));
-        Assert.Equal("0", BarItem(PropsType.Broom).numText.text);
+        Assert.NotNull(grid.GetCellAt(2, 2).element);
+        Assert.Equal(0, user.GetProp(PropsType.Spoon, true));
+        Assert.Equal("0", BarItem(PropsType.Spoon).numText.text);
+        Assert.Equal(PropsType.None, LevelBottomBar.Current.ActiveProp);
     }
 }

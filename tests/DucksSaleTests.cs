@@ -31,7 +31,7 @@ public class DucksSaleTests : LaunchedGame
         Frames.Run(60);
 
         // level 1 started, a move made and given up, back on the map
-        LevelEndTests.Swap(LevelEndTests.PlayLevelOne(), false);
+        LevelEndTests.Swap(MapLevel.Play(startSeed: true), false);
         SettingsBar.Current.OnQuitClick();
         Frames.Run(60);
         Object.FindObjectOfType<LevelQuit>().OnQuitClick();

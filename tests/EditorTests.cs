@@ -160,11 +160,6 @@ internal static class EditorRun
         InputFeed.Drag(x1, y1, x2, y2);
     }
 
-    internal static Vector3 ScreenPointOf(LevelController level, CellModel cell)
-    {
-        return Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new Vector3(cell.col, cell.row, 0f)));
-    }
-
     /// <summary>The level tab's save (its alert closed).</summary>
     internal static void Save()
     {
@@ -257,7 +252,7 @@ public class EditorDrawItemsTests : LaunchedGame
         World.RunUntil(() => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable(), 900);
         Assert.Equal(1, level.level.moves);
         SwapablePair pick = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange)[0];
-        Vector3 from = EditorRun.ScreenPointOf(level, pick.activeCell), to = EditorRun.ScreenPointOf(level, pick.passiveCell);
+        Vector3 from = MapLevel.ScreenPointOf(level, pick.activeCell), to = MapLevel.ScreenPointOf(level, pick.passiveCell);
         InputFeed.Drag(from.x, from.y, to.x, to.y);
         World.RunUntil(() => level.PlayStep == LevelPlayStep.Ended, 900);
         Assert.Equal(LevelPlayStep.Ended, level.PlayStep);

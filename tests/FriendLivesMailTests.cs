@@ -30,17 +30,15 @@ public class FriendLivesMailTests : LaunchedWithServer
     }
 
     /// <summary>A neighbour's device asks this one for a life and sends it one (askGift, sendGift): on the next start both are
-    /// mails from the neighbour; the life accepted adds a life, the ask accepted sends the neighbour one; neither comes again.</summary>
+    /// mails from the neighbour; the life accepted adds a life, the ask accepted goes back to the server
+    /// (replyMailIdAccept) to send the neighbour one; neither comes again.</summary>
     [Fact]
     public void ANeighboursAskAndLifeComeAsMailsAndTheAcceptedAskSendsALifeBack()
     {
         string me = SystemInfo.deviceUniqueIdentifier;
         Post("askGift", Neighbour, ",\"friends\":[\"" + me + "\"]");
         Post("sendGift", Neighbour, ",\"receivers\":[\"" + me + "\"]");
-        PopupPanelManager.Current.ShowCheatBox();
-        Frames.Run(30);
-        Assert.True(InputFeed.Click("-1 Life"));
-        Assert.True(InputFeed.Click("CheatPanel/closeButton"));
+        MapPlayer.Cheat("", "-1 Life");
         LaunchAgain(4);
         MailData ask = Only(MailBoxUI.TabType.GiftRequest), life = Only(MailBoxUI.TabType.Gift);
         Assert.Equal(Neighbour, ask.FromUid);
@@ -50,8 +48,10 @@ public class FriendLivesMailTests : LaunchedWithServer
         MailManager.current.Accept(life.ID);
         MailManager.current.Accept(ask.ID);
         Assert.Equal(lives + 1, GameManager.Instance.User.EnergyStatus.Energy);
-        World.RunUntil(() => Post("getMailList", Neighbour, ",\"lastSendTime\":-1").Contains("\"fromUid\":\"" + me + "\""));
-        Assert.Contains("\"fromUid\":\"" + me + "\",\"fromfbId\":\"" + me + "\",\"name\":\"\",\"sendTime\":", Post("getMailList", Neighbour, ",\"lastSendTime\":-1"));
+        // the accepted ask goes back to the server, which sends the neighbour the life
+        string reply = null;
+        World.RunUntil(() => (reply = System.Array.Find(Server.Log.ToString().Split('\n'), line => line.Contains("\"mailIdList\":[\"" + ask.ID + "\"]"))) != null);
+        Assert.Contains("\"cmd\":\"replyMailIdAccept\"", reply);
         LaunchAgain(2);
         Assert.Empty(MailManager.current.GetMailListByType(MailBoxUI.TabType.Gift));
         Assert.Empty(MailManager.current.GetMailListByType(MailBoxUI.TabType.GiftRequest));

@@ -60,7 +60,7 @@ public class HalloweenEventTests : LaunchedGame
         var model = ActivityManager.Instance.GetController<HalloweenActivityController>(ActivityType.Halloween_Event_A).GetUserModel<HalloweenActivityUserModel>();
         Assert.True(InputFeed.Click("HalloweenIntroPopup/okBtn"));
         WaitForItsMap();
-        LevelController level = LevelEndTests.PlayFrom("levelBtn");
+        LevelController level = MapLevel.Play("levelBtn", startSeed: true);
         Assert.Equal(2, model.energyLeft);
 
         RunOutOfMoves(level);
@@ -113,7 +113,7 @@ public class HalloweenEventTests : LaunchedGame
         Frames.Run(300);
         Assert.True(InputFeed.Click("HalloweenIntroPopup/okBtn"));
         WaitForItsMap();
-        LevelEndTests.Swap(LevelEndTests.PlayFrom("levelBtn"), false, true);
+        LevelEndTests.Swap(MapLevel.Play("levelBtn", startSeed: true), false, true);
         SettingsBar.Current.OnQuitClick();
         Frames.Run(60);
         Assert.NotNull(Object.FindObjectOfType<HalloweenPromptQuitLevel>());

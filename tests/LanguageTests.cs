@@ -73,13 +73,20 @@ public class LanguageTests : LaunchedGame
         return GameObject.Find(path).GetComponent<Text>().text;
     }
 
+    // The label shows the texts of its keys (as its code joins them), none of them a raw key (a key that no table holds).
+    private static void ShowsTextsOf(string path, params string[] keys)
+    {
+        Assert.Equal(new string[0], keys.Where(k => LangConfig.Current.GetLangByKey(k) == k).ToArray());
+        Assert.Equal(string.Join(" ", keys.Select(k => LangConfig.Current.GetLangByKey(k))), Shown(path));
+    }
+
     // The texts that the energy box, a start prop's buy box and level 20's new-booster tip name are in the table.
     [Fact]
     public void TheLivesBoxTheStartPropsBuyBoxAndTheNewBoosterTipShowTheirTexts()
     {
         Assert.True(InputFeed.Click("plusView"));
         Frames.Run(60);
-        Assert.Equal("Full lives!", Shown("EnergyBox/mainContent/titleFull"));
+        ShowsTextsOf("EnergyBox/mainContent/titleFull", "energyBox.titleFull");
         Assert.True(InputFeed.Click("EnergyBox/mainContent/closeButton"));
         Frames.Run(60);
 
@@ -88,9 +95,9 @@ public class LanguageTests : LaunchedGame
         Frames.Run(120);
         Object.FindObjectOfType<LevelStart>().props[2].OnClick();
         Frames.Run(60);
-        Assert.Equal("Colour Bomb", Shown("PropBuyBox/titleText"));
-        Assert.Equal("Buy Colour Bomb", Shown("PropBuyBox/buyName"));
-        Assert.Equal("Starts the level with a colour bomb on the board.", Shown("PropBuyBox/desText"));
+        ShowsTextsOf("PropBuyBox/titleText", "startProp.name.ColorBomb");
+        ShowsTextsOf("PropBuyBox/buyName", "propBuy.button", "startProp.name.ColorBomb");
+        ShowsTextsOf("PropBuyBox/desText", "startProp.des.ColorBomb");
         Assert.True(InputFeed.Click("PropBuyBox/closeButton"));
         Frames.Run(60);
         Assert.True(InputFeed.Click("buttonPlay"));
@@ -101,7 +108,7 @@ public class LanguageTests : LaunchedGame
             Assert.True(InputFeed.Click("UseNewPropTipsBox/bg"));
             Frames.Run(60);
         }
-        Assert.Equal("A new booster: the Broom! Tap it, then a piece, to clear its row and column.", Shown("UseNewPropTipsBox/_dialogContent/_content"));
+        ShowsTextsOf("UseNewPropTipsBox/_dialogContent/_content", "NewBooster1InLevel");
     }
 
     // Arabic chosen: the labels of keys and the map's lives text are shaped (joined letters, right to left) as the code's

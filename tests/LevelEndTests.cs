@@ -11,7 +11,8 @@ public class LevelEndTests : LaunchedGame
     [Fact]
     public void AWonLevelBringsThePlayerBackToTheMapAtTheNextLevelSaved()
     {
-        LevelController level = PlayLevelOne();
+        LevelController level = MapLevel.Play(startSeed: true);
+        Assert.Equal(1, level.level.id);
         int stars = GameManager.Instance.User.StarInfo.Star, cash = GameManager.Instance.User.Cash;
 
         Swap(level, true);
@@ -38,7 +39,7 @@ public class LevelEndTests : LaunchedGame
     public void ALostLevelMovesOutAndGivenUpLeavesTheLevelNotPassed()
     {
         int energy = GameManager.Instance.User.EnergyStatus.Energy;
-        LevelController level = PlayLevelOne();
+        LevelController level = MapLevel.Play(startSeed: true);
         Assert.Equal(energy - 1, GameManager.Instance.User.EnergyStatus.Energy);
 
         // each swap that matches spends a move
@@ -61,37 +62,6 @@ public class LevelEndTests : LaunchedGame
         Assert.False(GameManager.Instance.User.LevelStatus.IsPass);
         Assert.Equal(1, GameManager.Instance.User.LevelStatus.Level);
         Assert.Equal(energy - 1, GameManager.Instance.User.EnergyStatus.Energy);
-    }
-
-    // The map's play button, the start box's play, the loading screen, then the level until it takes a swap.
-    internal static LevelController PlayLevelOne()
-    {
-        // the engine's random numbers from their start seed (a fresh program's), whatever other tests drew before
-        Random.InitState(0);
-        Object.FindObjectOfType<MapUINormal>().OnPlayClick();
-        Frames.Run(120);
-        Object.FindObjectOfType<LevelStart>().OnPlay();
-        Assert.True(LoadingTips.Instance.isLoading);
-        World.RunUntil(() => LevelController.Current != null, 600);
-        Assert.Equal("LevelScene", Scenes.ActiveName);
-        Assert.False(LoadingTips.Instance.isLoading);
-        LevelController level = LevelController.Current;
-        World.RunUntil(() => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable(), 900);
-        Assert.Equal(1, level.level.id);
-        return level;
-    }
-
-    // A button of the map that opens a level's start box (an event's map HUD too), its play, then the level until it takes a swap.
-    internal static LevelController PlayFrom(string button)
-    {
-        Random.InitState(0);
-        Assert.True(InputFeed.Click(button));
-        Frames.Run(120);
-        Object.FindObjectOfType<LevelStartBase>().OnPlay();
-        World.RunUntil(() => LevelController.Current != null, 600);
-        LevelController level = LevelController.Current;
-        World.RunUntil(() => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable(), 900);
-        return level;
     }
 
     // A drag between the cells of a swap that matches reds (the target) or one that matches none; the lowest such swap,

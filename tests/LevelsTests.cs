@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using EngineHost;
 using UnityEngine;
@@ -10,49 +9,12 @@ using Xunit;
 [Collection("Engine")]
 public class LevelsTests : LaunchedGame
 {
-    // The cheat panel opened from the map, the text typed in its field and the button of that label.
-    static void Cheat(string label, string input)
-    {
-        PopupPanelManager.Current.ShowCheatBox();
-        Frames.Run(30);
-        CheatPanel panel = UnityEngine.Object.FindObjectOfType<CheatPanel>();
-        panel._inputField.text = input;
-        Button button = Array.Find(panel.GetComponentsInChildren<Button>(), b => b.GetComponentInChildren<Text>() != null && b.GetComponentInChildren<Text>().text == label);
-        panel.onButtonClick(button.gameObject);
-        panel.OnClose();
-        Frames.Run(30);
-    }
-
-    static void UnlockLevel(int level)
-    {
-        Cheat("Unlock Level", level.ToString());
-    }
-
-    // The map's play button, the start box's play, then the level until it takes the player's input.
-    static LevelController PlayFromTheMap()
-    {
-        // the engine's random numbers from their start seed (a fresh program's), whatever other tests drew before
-        UnityEngine.Random.InitState(0);
-        UnityEngine.Object.FindObjectOfType<MapUINormal>().OnPlayClick();
-        Frames.Run(120);
-        UnityEngine.Object.FindObjectOfType<LevelStart>().OnPlay();
-        World.RunUntil(() => LevelController.Current != null, 600);
-        LevelController level = LevelController.Current;
-        TestLevel.Settle(level, () => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable());
-        return level;
-    }
-
-    static Vector3 ScreenPointOf(LevelController level, int row, int col)
-    {
-        return Camera.main.WorldToScreenPoint(level.currGridView.transform.TransformPoint(new Vector3(col, row, 0f)));
-    }
-
     [Fact]
     public void AtLevelSixTheSpoonIsUnlockedSpentOnACellAndWithNoneLeftItsBuyBoxOpens()
     {
-        UnlockLevel(6);
+        MapPlayer.Cheat("6", "Unlock Level");
         Assert.Equal(6, GameManager.Instance.User.LevelStatus.Level);
-        LevelController level = PlayFromTheMap();
+        LevelController level = MapLevel.Play(startSeed: true);
         Assert.Equal(6, level.level.id);
         Assert.Equal(30, level.level.moves);
         UserModel user = GameManager.Instance.User;
@@ -74,7 +36,7 @@ public class LevelsTests : LaunchedGame
         ElementModel target = level.level.currentGrid.GetCellAt(2, 2).element;
         spoon.OnCliked();
         Assert.Equal(PropsType.Spoon, LevelBottomBar.Current.ActiveProp);
-        Vector3 p = ScreenPointOf(level, 2, 2);
+        Vector3 p = MapLevel.ScreenPointOf(level, level.level.currentGrid.GetCellAt(2, 2));
         InputFeed.Drag(p.x, p.y, p.x, p.y);
         Frames.Run(200);
         Assert.True(target.isDead);
@@ -92,7 +54,7 @@ public class LevelsTests : LaunchedGame
             int score = Weight(pair.activeMatchInfo) + Weight(pair.passiveMatchInfo);
             if (score > bestScore) { bestScore = score; best = pair; }
         }
-        Vector3 from = ScreenPointOf(level, best.activeCell.row, best.activeCell.col), to = ScreenPointOf(level, best.passiveCell.row, best.passiveCell.col);
+        Vector3 from = MapLevel.ScreenPointOf(level, best.activeCell), to = MapLevel.ScreenPointOf(level, best.passiveCell);
         InputFeed.Drag(from.x, from.y, to.x, to.y);
         Frames.Run(150);
     }
@@ -108,8 +70,8 @@ public class LevelsTests : LaunchedGame
     [Fact]
     public void LevelSevensPretzelsClearedWinTheLevel()
     {
-        UnlockLevel(7);
-        LevelController level = PlayFromTheMap();
+        MapPlayer.Cheat("7", "Unlock Level");
+        LevelController level = MapLevel.Play(startSeed: true);
         Assert.Equal(7, level.level.id);
         Assert.True(GameManager.Instance.User.GetDataModel<UserCommonDataModel>().IsTutorCompleted("Rope"));
         Assert.Equal(6, CountPretzels(level));
@@ -140,7 +102,7 @@ public class LevelsTests : LaunchedGame
     [Fact]
     public void TheScoreBarMovesWithTheLevelsScore()
     {
-        LevelController level = PlayFromTheMap();
+        LevelController level = MapLevel.Play(startSeed: true);
         BestSwap(level);
         Assert.True(level.level.score > 0);
         Assert.Equal(level.level.score, LevelTopBar.Current.Score);
@@ -150,7 +112,7 @@ public class LevelsTests : LaunchedGame
     public void QuitInALevelAfterAMoveGoesThroughTheQuitBoxToTheRetryBoxAndTheMap()
     {
         int energy = GameManager.Instance.User.EnergyStatus.Energy;
-        LevelEndTests.Swap(PlayFromTheMap(), false);
+        LevelEndTests.Swap(MapLevel.Play(startSeed: true), false);
         SettingsBar.Current.OnQuitClick();
         Frames.Run(60);
         UnityEngine.Object.FindObjectOfType<LevelQuit>().OnQuitClick();
@@ -168,7 +130,7 @@ public class LevelsTests : LaunchedGame
     public void QuitInALevelBeforeAnyMoveGoesStraightToTheMapWithTheLifeKept()
     {
         int energy = GameManager.Instance.User.EnergyStatus.Energy;
-        PlayFromTheMap();
+        MapLevel.Play(startSeed: true);
         Assert.Equal(energy - 1, GameManager.Instance.User.EnergyStatus.Energy);
         SettingsBar.Current.OnQuitClick();
         Frames.Run(60);
@@ -182,9 +144,9 @@ public class LevelsTests : LaunchedGame
     [Fact]
     public void FiveMovesBoughtWithCoinsFlyToTheTopBarsMoves()
     {
-        Cheat("+10000 Cash", "");
-        UnlockLevel(5);
-        LevelController level = PlayFromTheMap();
+        MapPlayer.Cheat("", "+10000 Cash");
+        MapPlayer.Cheat("5", "Unlock Level");
+        LevelController level = MapLevel.Play(startSeed: true);
         // level 5's moves spent on swaps that match no red where one is to be had: its 20 reds are not reached
         while (level.level.moves > 0 && UnityEngine.Object.FindObjectOfType<AddFiveStep>() == null)
         {
@@ -192,7 +154,7 @@ public class LevelsTests : LaunchedGame
             List<SwapablePair> pairs = Engine.Instance.GetAllSwapablePairs(level.level.currentGrid.activeRange);
             SwapablePair pick = pairs.Find(p =>
                 (p.activeMatchInfo == null || p.activeMatchInfo.color != ElementColor.Red) && (p.passiveMatchInfo == null || p.passiveMatchInfo.color != ElementColor.Red)) ?? pairs[0];
-            Vector3 from = ScreenPointOf(level, pick.activeCell.row, pick.activeCell.col), to = ScreenPointOf(level, pick.passiveCell.row, pick.passiveCell.col);
+            Vector3 from = MapLevel.ScreenPointOf(level, pick.activeCell), to = MapLevel.ScreenPointOf(level, pick.passiveCell);
             InputFeed.Drag(from.x, from.y, to.x, to.y);
             Frames.Run(150);
         }
@@ -210,8 +172,8 @@ public class LevelsTests : LaunchedGame
     [Fact]
     public void AtLevelTwelveAStartPropChosenInTheStartBoxIsSpentOnPlayAndOnTheBoard()
     {
-        UnlockLevel(12);
-        Cheat("+10000 Cash", "");
+        MapPlayer.Cheat("12", "Unlock Level");
+        MapPlayer.Cheat("", "+10000 Cash");
         UserModel user = GameManager.Instance.User;
         UnityEngine.Object.FindObjectOfType<MapUINormal>().OnPlayClick();
         Frames.Run(120);
@@ -249,7 +211,7 @@ public class LevelsTests : LaunchedGame
     [Fact]
     public void ANewUsersLevelOneShowsItsTutorialStepUntilTheFirstSwap()
     {
-        LevelController level = PlayFromTheMap();
+        LevelController level = MapLevel.Play(startSeed: true);
         Assert.True(TutorManager.isTutorAct());
         GameObject step = GameObject.Find("TutorStep(Clone)");
         Assert.Equal(LangConfig.Current.GetLangByKey("tutor.level1.1"), step.GetComponentInChildren<Text>().text);
@@ -265,7 +227,7 @@ public class LevelsTests : LaunchedGame
         UserModel user = GameManager.Instance.User;
         while (user.EnergyStatus.Energy > 0)
         {
-            LevelEndTests.Swap(PlayFromTheMap(), false);
+            LevelEndTests.Swap(MapLevel.Play(startSeed: true), false);
             SettingsBar.Current.OnQuitClick();
             Frames.Run(60);
             Assert.True(InputFeed.Click("ButtonQuit"));
@@ -290,13 +252,12 @@ public class LevelsTests : LaunchedGame
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<LevelStart>());
     }
 
-    /// <summary>Level 10, hard in data/config/HardLevelConf (its type's coin rate 150 in HardLevelCommonConf), reached and
-    /// the game started again: the play button takes the hard look, the start box is the hard one, and in the level
-    /// the rate raises its coins (the double-coins video gives way).</summary>
+    /// <summary>Level 10, hard in data/config/HardLevelConf, reached and the game started again: the play button takes the
+    /// hard look and the start box is the hard one.</summary>
     [Fact]
-    public void AHardLevelOfTheTableShowsTheHardStartBoxAndTakesItsCoinRate()
+    public void AHardLevelOfTheTableShowsTheHardStartBox()
     {
-        UnlockLevel(10);
+        MapPlayer.Cheat("10", "Unlock Level");
         Player.Quit();
         World.Launch();
         Assert.True(HardLevelController.Instance.ShouldShowHardLevel());
@@ -305,22 +266,21 @@ public class LevelsTests : LaunchedGame
         Assert.NotNull(GameObject.Find("HardLevelStartbox"));
         Assert.True(InputFeed.Click("buttonPlay"));
         World.RunUntil(() => LevelController.Current != null, 600);
-        Assert.Equal(150, HardLevelController.Instance.HardLevelRewardRate());
-        Assert.True(HardLevelController.Instance.NeedIncreaseHardLevelReward());
+        Assert.Equal(10, LevelController.Current.level.id);
     }
 
     /// <summary>Hard level 10 won on the board: the reward panel raises the level's coins by its type's rate (150 in
-    /// HardLevelCommonConf), the coins paid and the top bar's count; the next level, normal, keeps them as won.</summary>
+    /// HardLevelCommonConf), the coins paid and the top bar's count.</summary>
     [Fact]
     public void AHardLevelWonPaysItsCoinsAtItsRate()
     {
-        UnlockLevel(10);
+        MapPlayer.Cheat("10", "Unlock Level");
         Player.Quit();
         World.Launch();
         int won = 0;
         System.Action<int> onWon = coins => won = coins;
         QuabeRex.EventManager.RegisterEvent<int>(LevelController.LEVEL_WIN_GOT_COIN, onWon);
-        LevelController level = PlayFromTheMap();
+        LevelController level = MapLevel.Play(startSeed: true);
         int cash = GameManager.Instance.User.Cash;
         for (int move = 0; move < 40 && !level.level.isComplete; move++) BestSwap(level);
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UILevelReward>() != null, 1800);

@@ -58,11 +58,7 @@ public class MailTests : LaunchedGame
 
         World.Launch();
         Assert.Null(Object.FindObjectOfType<MailLetterPaper>());
-        PopupPanelManager.Current.ShowCheatBox();
-        Frames.Run(30);
-        Assert.True(InputFeed.Click("添加版本更新邮件"));
-        Assert.True(InputFeed.Click("closeButton"));
-        Frames.Run(120);
+        MapPlayer.Cheat("", "添加版本更新邮件", 120);
         // the schedule's openings come one a start (each kept as seen): this start's is the time-limited decor's letter
         Assert.True(InputFeed.Click("TimeLimitedStartLetter/getKeyBtn"));
         Frames.Run(120);

@@ -19,24 +19,20 @@ internal static class MapPlayer
     internal static void DoFirstTask()
     {
         OpenTaskList().OnButtonClick();
-        for (int i = 0, quiet = 0; i < 900 && quiet < 30; i++)
-        {
-            Frames.Run(1);
-            quiet = HopEnvController.Current.Status == HopEnvStatus.Normal && MapManager.Current.User.taskLastAndNewState.LastCompleteTask != null
-                && !CutsceneManager.Current.Has(CutsceneStartType.Block) ? quiet + 1 : 0;
-        }
+        int quiet = 0;
+        World.RunUntil(() => (quiet = HopEnvController.Current.Status == HopEnvStatus.Normal && MapManager.Current.User.taskLastAndNewState.LastCompleteTask != null
+            && !CutsceneManager.Current.Has(CutsceneStartType.Block) ? quiet + 1 : 0) > 30, 900);
     }
 
-    /// <summary>Level 1 from the map's play button, won by swaps of reds (LevelEndTests' steps; the board, drawn from the
-    /// random numbers that the map's walkers also draw, may want more than one), and back to the map.</summary>
-    /// <summary>The cheat panel: input typed, its button clicked, the panel closed, frames run.</summary>
+    /// <summary>The cheat panel: input typed, its button clicked, the panel closed (unless the button closed it, e.g. Set
+    /// Moves), frames run.</summary>
     internal static void Cheat(string input, string button, int frames = 60)
     {
         PopupPanelManager.Current.ShowCheatBox();
         Frames.Run(30);
         Assert.True(InputFeed.Type("_inputField", input));
         Assert.True(InputFeed.Click(button));
-        Assert.True(InputFeed.Click("CheatPanel/closeButton"));
+        if (Object.FindObjectOfType<CheatPanel>() != null) Assert.True(InputFeed.Click("CheatPanel/closeButton"));
         Frames.Run(frames);
     }
 }

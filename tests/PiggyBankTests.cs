@@ -24,7 +24,7 @@ public class PiggyBankTests : LaunchedGame
         Assert.True(InputFeed.Click("PiggyBank_Buypoup/closeBtn"));
         Frames.Run(60);
 
-        LevelController level = LevelEndTests.PlayLevelOne();
+        LevelController level = MapLevel.Play(startSeed: true);
         LevelEndTests.Swap(level, true);
         bool boxShown = false;
         World.RunUntil(() =>

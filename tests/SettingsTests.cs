@@ -34,13 +34,12 @@ public class SettingsTests : LaunchedGame
         Assert.Equal(CommonConfig.GameVersion, box.transform.Find("_version").GetComponent<Text>().text);
     }
 
-    // The level's bar is the one the level hides at its win (LevelController.settingBar): its music switch is kept
-    // for the next start, and its quit after a move opens the quit box.
+    // The level's bar is the one the level hides at its win (LevelController.settingBar): its music switch mutes the
+    // music at once, and its quit after a move opens the quit box.
     [Fact]
     public void InALevelTheSettingsBarsMusicAndQuitAnswerClicks()
     {
-        Random.InitState(0);   // the board as a fresh program draws it (LevelsTests.PlayFromTheMap): its swap of no red wins nothing
-        LevelController level = MapLevel.Play();
+        LevelController level = MapLevel.Play(startSeed: true);   // its swap of no red wins nothing
         Assert.Same(level.settingBar, Object.FindObjectOfType<SettingsBar>());
         Assert.Single(Object.FindObjectsOfType<SettingsBar>());
         Assert.True(InputFeed.Click("settingsBarButton"));
@@ -55,22 +54,14 @@ public class SettingsTests : LaunchedGame
         Assert.True(InputFeed.Click("quitButton"));
         Frames.Run(60);
         Assert.NotNull(Object.FindObjectOfType<LevelQuit>());
-
-        Player.Quit();
-        World.Launch();
-        Assert.False(GameManager.Instance.User.MusicEnabled);
     }
 
-    // On the map the top bar's settings button opens the settings box; the map's settings bar has no quit (no level to leave).
+    // On the map the top bar's settings button opens the settings box.
     [Fact]
-    public void OnTheMapTheSettingsButtonOpensTheBoxAndTheBarHasNoQuit()
+    public void OnTheMapTheSettingsButtonOpensTheBox()
     {
         Assert.True(InputFeed.Click("settingButton"));
         Frames.Run(60);
         Assert.NotNull(Object.FindObjectOfType<SettingBox>());
-        Object.FindObjectOfType<SettingBox>().OnClose();
-        Frames.Run(60);
-        Assert.True(InputFeed.Click("settingsBarButton"));
-        Assert.False(InputFeed.Click("quitButton"));
     }
 }

@@ -8,20 +8,23 @@ using Xunit;
 public class SkinPreviewTests : LaunchedGame
 {
     [Fact]
-    public void ThePreviewShowsTheSkinAndItsBackButtonEndsIt()
+    public void ThePreviewShowsTheSkinAndItsBackButtonEndsItLeavingTheDoorUnbuilt()
     {
         bool ended = false;
+        MapEnviromentObject door = MapManager.Current.GetMapEnviromentObject("O_DoorwayDoor");
         Assert.True(HopEnvController.Current.StartPreviewSkins(false, new System.Collections.Generic.List<string> { "O_DoorwayDoor" }, () => ended = true, "Christmas_1", "A gift for the door"));
         Frames.Run(120);
         SkinPreviewUI box = Object.FindObjectOfType<SkinPreviewUI>();
         Assert.NotNull(box);
         Assert.Equal("A gift for the door", box.tipsText.text);
-        Assert.Equal(1, MapManager.Current.GetMapEnviromentObject("O_DoorwayDoor").CurrentSkinIndex);
+        Assert.Equal(1, door.CurrentSkinIndex);
 
         Assert.True(InputFeed.Click("backButton"));
         Frames.Run(120);
         Assert.True(ended);
         Assert.Null(Object.FindObjectOfType<SkinPreviewUI>());
+        Assert.Equal(-1, door.CurrentSkinIndex);
+        Assert.Null(door.CurrSkin);
     }
 
     [Fact]
@@ -30,19 +33,6 @@ public class SkinPreviewTests : LaunchedGame
         Assert.False(HopEnvController.Current.StartPreviewSkins(false, new System.Collections.Generic.List<string> { "O_Nowhere" }, null, "Christmas_1"));
         Frames.Run(120);
         Assert.Null(Object.FindObjectOfType<SkinPreviewUI>());
-    }
-
-    [Fact]
-    public void ThePreviewOfADoorNotBuiltLeavesItUnbuilt()
-    {
-        MapEnviromentObject door = MapManager.Current.GetMapEnviromentObject("O_DoorwayDoor");
-        Assert.Equal(-1, door.CurrentSkinIndex);
-        Assert.True(HopEnvController.Current.StartPreviewSkins(false, new System.Collections.Generic.List<string> { "O_DoorwayDoor" }, null, "Christmas_1"));
-        Frames.Run(120);
-        Assert.True(InputFeed.Click("backButton"));
-        Frames.Run(120);
-        Assert.Equal(-1, door.CurrentSkinIndex);
-        Assert.Null(door.CurrSkin);
     }
 
     [Fact]

@@ -46,7 +46,7 @@ public class TimeLimitedDecorTests : LaunchedGame
         var house = GameManager.Instance.User.GetDataModel<TimeLimitedDecorHouseUserDataModel>();
         Assert.Equal(0, house.inspiration);
 
-        LevelController level = LevelEndTests.PlayFrom("playBtn");
+        LevelController level = MapLevel.Play("playBtn", startSeed: true);
         int carrying = 0;
         foreach (var row in level.level.currentGrid.cells) foreach (CellModel cell in row) if (cell != null && cell.element != null && cell.element.hasInspiration) carrying++;
         Assert.Equal(TimeLimitedDecorActivityCommonConf.Instance.initialInspirationElemCount, carrying);
@@ -143,11 +143,7 @@ public class TimeLimitedDecorProgressTests : LaunchedGame
     public void AnObjectBoughtShowsTheHousesProgressAndIsKeptInTheSave()
     {
         TimeLimitedDecorTests.EnterTheHouse();
-        PopupPanelManager.Current.ShowCheatBox();
-        Frames.Run(30);
-        Assert.True(InputFeed.Click("Add Inspiration 200"));
-        Assert.True(InputFeed.Click("closeButton"));
-        Frames.Run(60);
+        MapPlayer.Cheat("", "Add Inspiration 200");
         Assert.True(InputFeed.Click("tld_1_1"));
         Frames.Run(300);
         Assert.True(InputFeed.Click("confirmButton"));

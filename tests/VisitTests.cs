@@ -25,12 +25,7 @@ public class VisitTests : LaunchedGame
         Player.Pause(false);
         Frames.Run(120);
 
-        PopupPanelManager.Current.ShowCheatBox();
-        Frames.Run(30);
-        Assert.True(InputFeed.Type("_inputField", SystemInfo.deviceUniqueIdentifier));
-        Assert.True(InputFeed.Click("Visit UID"));
-        Assert.True(InputFeed.Click("closeButton"));
-        Frames.Run(300);
+        MapPlayer.Cheat(SystemInfo.deviceUniqueIdentifier, "Visit UID", 300);
 
         Assert.Contains("\"vid\":\"" + SystemInfo.deviceUniqueIdentifier + "\"", _server.Log.ToString());
         Assert.Equal(HopEnvStatus.Visit, HopEnvController.Current.Status);

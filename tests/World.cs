@@ -113,15 +113,22 @@ internal static class TestLevel
 /// it) brings the player back to the map.</summary>
 internal static class MapLevel
 {
-    internal static LevelController Play(string playButton = null)
+    /// <summary>The map's play button (or that button of the map, e.g. an event's), the start box's play through the
+    /// loading screen, then the level, its tips tapped through, until it takes a swap. startSeed: the engine's random
+    /// numbers from their start seed (a fresh program's board), whatever the test drew before.</summary>
+    internal static LevelController Play(string playButton = null, bool startSeed = false)
     {
+        if (startSeed) UnityEngine.Random.InitState(0);
         if (playButton == null) UnityEngine.Object.FindObjectOfType<MapUINormal>().OnPlayClick();
         else Xunit.Assert.True(InputFeed.Click(playButton));
         Frames.Run(120);
         UnityEngine.Object.FindObjectOfType<LevelStartBase>().OnPlay();
+        Xunit.Assert.True(LoadingTips.Instance.isLoading);
         World.RunUntil(() => LevelController.Current != null, 600);
+        Xunit.Assert.Equal("LevelScene", Scenes.ActiveName);
         LevelController level = LevelController.Current;
-        World.RunUntil(() => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable(), 900);
+        TestLevel.Settle(level, () => level.PlayStep == LevelPlayStep.Playing && level.IsOperatable());
+        Xunit.Assert.False(LoadingTips.Instance.isLoading);
         return level;
     }
 
@@ -131,14 +138,7 @@ internal static class MapLevel
     internal static void LoseLevelOneThroughTheWarning<T>(bool topmost = false, bool oneMoveLeft = false) where T : UnityEngine.Component
     {
         LevelController level = Play();
-        if (oneMoveLeft)
-        {
-            PopupPanelManager.Current.ShowCheatBox();
-            Frames.Run(30);
-            InputFeed.Type("_inputField", "1");
-            Xunit.Assert.True(InputFeed.Click("Set Moves"));   // the panel closes itself
-            Frames.Run(60);
-        }
+        if (oneMoveLeft) MapPlayer.Cheat("1", "Set Moves");
         for (int move = 0; move < (oneMoveLeft ? 1 : 3); move++) LevelEndTests.Swap(level, false, topmost);
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<AddFiveStep>() != null, 300);
         UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();

@@ -81,8 +81,7 @@ public class WorldMapTests : LaunchedGame
             Frames.Run(600);
             MapNPCManager manager = Object.FindObjectOfType<MapNPCManager>();
             MapNPCController walker = null;
-            for (int i = 0; i < 900 && walker == null; i++, Frames.Run(1))
-                walker = System.Array.Find(manager.GetComponentsInChildren<MapNPCController>(), c => c.CurrentState == MapNPCController.ActionState.GoStraigth);
+            World.RunUntil(() => (walker = System.Array.Find(manager.GetComponentsInChildren<MapNPCController>(), c => c.CurrentState == MapNPCController.ActionState.GoStraigth)) != null, 900);
             Assert.NotNull(walker);
             Transform npc = manager.transform.Find(walker.NPCName);
             Vector3 at = npc.position;

@@ -76,7 +76,7 @@ public class AnimalBallTests : LaunchedGame
     public void ItsPetCountsTheSwapsDownThenThrowsTheLevelsBall()
     {
         var controller = OnTheMap();
-        LevelController level = MapLevel.Play();
+        LevelController level = MapLevel.Play(startSeed: true);
         Assert.Equal(1, controller.GetBallCount(true));
         // the config's two swaps: the first counts down, the second throws the level's one ball at a cell
         Assert.Contains("AnimalBallCountDown", BallLevel.SwapSeeing(level));
@@ -94,7 +94,6 @@ public class AnimalBallTests : LaunchedGame
     public void ALevelQuitLosesItsBallSoTheNextThrowsNone()
     {
         var controller = OnTheMap();
-        UnityEngine.Random.InitState(0);
         BallLevel.QuitLosesTheBall(() => controller.GetBallCount(true), "AnimalBallCountDown", "ManThrowAnimalBall");
     }
 

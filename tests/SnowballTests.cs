@@ -7,8 +7,7 @@ using Xunit;
 [Collection("Engine")]
 public class SnowballTests : LaunchedGame
 {
-    // no robots: their names would draw from the random sequence that level 1's board (and its non-red swaps) comes from
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("SnowballEvent", 1011, -60, 10080, null)), "robots.json", "{\"robots\": []}");
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("SnowballEvent", 1011, -60, 10080, null)));
 
     public override void Dispose()
     {
@@ -60,7 +59,7 @@ public class SnowballTests : LaunchedGame
     public void ItsSnowmanCountsTheSwapsDownThenThrowsTheLevelsBall()
     {
         var controller = OnTheMap();
-        LevelController level = MapLevel.Play();
+        LevelController level = MapLevel.Play(startSeed: true);
         Assert.Equal(1, controller.GetSnowCount(true));
         // the config's two swaps: the first counts down, the second throws the level's one ball at a cell
         Assert.Contains("SnowBallCountDown", BallLevel.SwapSeeing(level));
@@ -147,7 +146,7 @@ internal static class BallLevel
     /// again from the retry box: the ball lost, its two swaps neither count down nor throw.</summary>
     internal static void QuitLosesTheBall(System.Func<int> balls, string countDown, string thrower)
     {
-        LevelController level = MapLevel.Play();
+        LevelController level = MapLevel.Play(startSeed: true);
         Assert.Contains(countDown, SwapSeeing(level));
         SettingsBar.Current.OnQuitClick();
         Frames.Run(60);

@@ -123,7 +123,7 @@ namespace Host
             Child(ui, "TutorialManager", "TutorialManager");
             SettingsBarObject(ui, false);
             Child(ui, "FullScreenMaskForCutscene", "FullScreenMaskForCutscene");
-            Child(ui, "MapUIPlayBtn", "MapUIPlayBtn");
+            Pin(Child(ui, "MapUIPlayBtn", "MapUIPlayBtn"), 0.5f, 0f, 0f, 110f);
             // MapUIInfo, the tabbed info panel (it turns itself off in the Normal status); the normal map
             // panel beside it, shown in the Normal status (MapUIBase.hopEnvStatus)
             // (its tabs and panels: data/Resources/Scenes/MapUIInfo.prefab)
@@ -138,7 +138,9 @@ namespace Host
             Component show = Find(info.transform.Find("MapUITask/mapUIGift/showAction").gameObject, "UIElementEffectCurveTemplateAction");
             object curveInfo = show.GetType().GetField("info").GetValue(show);
             curveInfo.GetType().GetField("duration").SetValue(curveInfo, 0.5f);
-            GameObject normal = Child(ui, "MapUINormal", "MapUINormal");
+            // (over the whole canvas, its buttons along the bottom: the home and world map buttons at the left, play in
+            // the middle with the level's number, the mail button and the editor at the right)
+            GameObject normal = Fill(Child(ui, "MapUINormal", "MapUINormal"));
             Component normalComponent = Find(normal, "MapUINormal");
             if (normalComponent != null)
             {
@@ -146,16 +148,16 @@ namespace Host
                 status.SetValue(normalComponent, Enum.Parse(status.FieldType, "Normal"));
             }
             // The normal panel's level number, kept by a LevelPropertyView (the layout's only writer of it).
-            GameObject levelNum = Child(normal, "levelNum", "Text", "LevelPropertyView");
+            GameObject levelNum = Pin(Child(normal, "levelNum", "Text", "LevelPropertyView"), 0.5f, 0f, 0f, 110f);
             Set(Find(levelNum, "LevelPropertyView"), "_propertyText", Find(levelNum, "Text"));
             Set(normalComponent, "levelNum", Find(levelNum, "Text"));
             // the play button, which UpdateView shows while no bonus level is on
-            GameObject play = Child(normal, "ButtonPlay", typeof(Image).FullName, typeof(Button).FullName);
+            GameObject play = Pin(Child(normal, "ButtonPlay", typeof(Image).FullName, typeof(Button).FullName), 0.5f, 0f, 0f, 110f);
             Set(normalComponent, "ButtonPlay", play);
             Wire(play.GetComponent<Button>(), "onClick", normalComponent, "OnPlayClick");
             // the home button (the task list) and the decorating button (the edit mode)
             // (with its ButtonHome, whose caution mark shows while new tasks wait and whose click hides it and the notice)
-            GameObject home = Child(normal, "ButtonHome", typeof(Image).FullName, typeof(Button).FullName, "ButtonHome");
+            GameObject home = Pin(Child(normal, "ButtonHome", typeof(Image).FullName, typeof(Button).FullName, "ButtonHome"), 0f, 0f, 80f, 110f);
             Set(Find(home, "ButtonHome"), "caution", Find(Child(home, "caution", "SkeletonGraphic"), "SkeletonGraphic"));
             Wire(home.GetComponent<Button>(), "onClick", normalComponent, "OnHomeClick");
             Wire(home.GetComponent<Button>(), "onClick", Find(home, "ButtonHome"), "OnClick");
@@ -173,17 +175,17 @@ namespace Host
             Set(item, "container", newTask);
             Set(newTask, "_itemPrefab", item);
             Set(newTask, "maxCount", 3);
-            Wire(Child(normal, "ButtonEditor", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnEditorClick");
+            Wire(Pin(Child(normal, "ButtonEditor", typeof(Image).FullName, typeof(Button).FullName), 1f, 0f, -80f, 110f).GetComponent<Button>(), "onClick", normalComponent, "OnEditorClick");
             // the top bar's settings button (UserInfo.settingButton, shown with the bar), which opens the settings box
             GameObject userInfo = ui.transform.Find("UserInfo").gameObject;
-            GameObject setting = Child(userInfo, "settingButton", typeof(Image).FullName, typeof(Button).FullName);
+            GameObject setting = Pin(Child(userInfo, "settingButton", typeof(Image).FullName, typeof(Button).FullName), 1f, 1f, -60f, -60f);
             Set(Find(userInfo, "UserInfo"), "settingButton", setting);
             Wire(setting.GetComponent<Button>(), "onClick", normalComponent, "OnSettingClick");
             // the world map button (the house, the island, downtown)
-            Wire(Child(normal, "ButtonWorldMap", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", normalComponent, "OnWorldMapClick");
+            Wire(Pin(Child(normal, "ButtonWorldMap", typeof(Image).FullName, typeof(Button).FullName), 0f, 0f, 200f, 110f).GetComponent<Button>(), "onClick", normalComponent, "OnWorldMapClick");
             // The mail button (on the normal panel, which it hides when clicked): its Awake reads its content (first child) and the content's new-mail
             // marker (second child).
-            GameObject mail = Child(normal, "MapUIMailButton");
+            GameObject mail = Pin(Child(normal, "MapUIMailButton"), 1f, 0f, -200f, 110f);
             GameObject mailContent = Child(mail, "Content", typeof(Image).FullName, typeof(Button).FullName);
             Child(mailContent, "Icon");
             Child(mailContent, "Tips");
@@ -249,9 +251,10 @@ namespace Host
         // overlay whose touch closes it.
         private static Component SettingsBarObject(GameObject ui, bool withQuit)
         {
-            GameObject barObject = Child(ui, "SettingsBar", "SettingsBar");
+            // (over the whole canvas, its button at the top left under the lives)
+            GameObject barObject = Fill(Child(ui, "SettingsBar", "SettingsBar"));
             Component bar = Find(barObject, "SettingsBar");
-            Wire(Child(barObject, "settingsBarButton", typeof(Image).FullName, typeof(Button).FullName).GetComponent<Button>(), "onClick", bar, "OnSettingClick");
+            Wire(Pin(Child(barObject, "settingsBarButton", typeof(Image).FullName, typeof(Button).FullName), 0f, 1f, 60f, -170f).GetComponent<Button>(), "onClick", bar, "OnSettingClick");
             GameObject overlay = Child(barObject, "_overlay", typeof(Image).FullName, typeof(Button).FullName);
             Set(bar, "_overlay", overlay);
             Wire(overlay.GetComponent<Button>(), "onClick", bar, "OnTouchOverlay");
@@ -656,8 +659,10 @@ namespace Host
         // reads it), with the star count's view; its other views are the placeholders of its fields.
         private static void UserInfoObject(GameObject ui)
         {
-            GameObject userInfo = Child(ui, "UserInfo", "UserInfo");
-            GameObject gold = Child(userInfo, "goldPropertyView", "GoldPropertyView");
+            // (over the whole canvas, its views along the top: the lives at the left, the stars in the middle, the coins
+            // at the right beside the settings button)
+            GameObject userInfo = Fill(Child(ui, "UserInfo", "UserInfo"));
+            GameObject gold = Pin(Child(userInfo, "goldPropertyView", "GoldPropertyView"), 1f, 1f, -220f, -60f);
             GameObject icon = Child(gold, "icon", "SkeletonGraphic");
             Component goldView = Find(gold, "GoldPropertyView");
             Set(Find(userInfo, "UserInfo"), "goldPropertyView", goldView);
@@ -666,11 +671,11 @@ namespace Host
             GameObject plus = Child(gold, "goldPlusView", typeof(Image).FullName, typeof(Button).FullName);
             Set(goldView, "goldPlusView", plus);
             Wire(plus.GetComponent<Button>(), "onClick", goldView, "OnGoldPlusClick");
-            GameObject star = Child(userInfo, "starPropertyView", "StarPropertyView");
+            GameObject star = Pin(Child(userInfo, "starPropertyView", "StarPropertyView"), 0.5f, 1f, 0f, -60f);
             Set(Find(userInfo, "UserInfo"), "starPropertyView", Find(star, "StarPropertyView"));
             // the lives: the heart (its icon under the heart group that the unlimited icon takes the
             // place of) with the count and the refill time, the plus that opens the energy box
-            GameObject energy = Child(userInfo, "energyPropertyView", "EnergyPropertyView");
+            GameObject energy = Pin(Child(userInfo, "energyPropertyView", "EnergyPropertyView"), 0f, 1f, 120f, -60f);
             Component energyView = Find(energy, "EnergyPropertyView");
             GameObject heart = Child(energy, "heart");
             Set(energyView, "icon", Child(heart, "icon", "Image").transform);
@@ -695,6 +700,26 @@ namespace Host
         {
             GameObject go = Root(name, types);
             go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        // Laid out as a scene file would: anchored at the point (x and y from 0 to 1) of its parent's rect, its centre
+        // (x, y) from there in canvas units (the map's canvas is 800 wide, 1422 high: 1.35 pixels a unit on the screen).
+        private static GameObject Pin(GameObject go, float anchorX, float anchorY, float x, float y)
+        {
+            RectTransform rect = (RectTransform)go.transform;
+            rect.anchorMin = rect.anchorMax = new Vector2(anchorX, anchorY);
+            rect.anchoredPosition = new Vector2(x, y);
+            return go;
+        }
+
+        // Stretched over its parent's rect, as a panel that lays its children along the screen's edges.
+        private static GameObject Fill(GameObject go)
+        {
+            RectTransform rect = (RectTransform)go.transform;
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.one;
+            rect.sizeDelta = Vector2.zero;
             return go;
         }
 

@@ -31,11 +31,12 @@ public class MapTests : LaunchedGame
     [Fact]
     public void ATapOnTheMapAwayFromEveryButtonOpensNothing()
     {
-        // the home button's hidden mark (zero scale) over the screen's corner, the notice's hidden items at its centre
+        // the home button's hidden mark (zero scale) over the screen's corner, the notice's hidden items at its centre, where no button of the map stands
         InputFeed.Drag(100, 300, 100, 300);
         InputFeed.Drag(540, 960, 540, 960);
         Frames.Run(60);
         Assert.Equal(HopEnvStatus.Normal, HopEnvController.Current.Status);
         Assert.False(MapUIInfo.Current.gameObject.activeSelf);
+        foreach (Transform box in UIManager.Instance.GetHolderByType(UIHolderType.Box)) Assert.False(box.gameObject.activeSelf, box.name + " opened");
     }
 }

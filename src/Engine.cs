@@ -348,6 +348,11 @@ public class Engine : Singleton<Engine>
         {
             direction = from != null ? from.direction : to.direction;
         }
+        if (from != null)
+        {
+            // the cell the element falls out of takes elements again (MatchCmd and the square bombs close the cell they put a new piece in)
+            from.AllowToReceive();
+        }
         to.WaitToReceive();
         _commander.AddCommand(new MoveElementCmd(elem, direction, to, generatorCell));
     }

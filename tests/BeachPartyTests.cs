@@ -139,7 +139,8 @@ public class BeachPartyShovelReduceTests : LaunchedGame
         BeachActivityUserModel model = BeachPartyTests.OpenItsMainBox();
         LevelController level = MapLevel.Play("Beachparty_MainPanel/playBtn", startSeed: true);
         Assert.Equal(120101, GameManager.Instance.CurrLevelStatus.Level);
-        for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false, true);
+        MapPlayer.Cheat("1", "Set Moves");
+        LevelEndTests.Swap(level, false, true);
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<AddFiveStep>() != null, 300);
         UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
         Frames.Run(60);
@@ -199,7 +200,8 @@ public class BeachPartyMapTests : LaunchedGame
         // the cheat panel's shovels set to one, then a level lost spends it
         MapPlayer.Cheat("1", "BranchLevelEvent Set Energy");
         LevelController level = MapLevel.Play("Beachparty_MainPanel/playBtn", startSeed: true);
-        for (int move = 0; move < 3; move++) LevelEndTests.Swap(level, false, true);
+        MapPlayer.Cheat("1", "Set Moves");
+        LevelEndTests.Swap(level, false, true);
         World.RunUntil(() => UnityEngine.Object.FindObjectOfType<AddFiveStep>() != null, 300);
         UnityEngine.Object.FindObjectOfType<AddFiveStep>().OnClose();
         Frames.Run(60);

@@ -46,6 +46,18 @@ public class BoardTests : LaunchedGame
         Assert.True(Engine.Instance.isStable);
     }
 
+    [Fact]
+    public void ABombMadeAboveTheCellsItsMatchClearsFallsAndItsCellTakesPiecesAgain()
+    {
+        // swapping (2,2) and (2,3) makes four yellows in column 2: the striped bomb made on (2,2) falls to (0,2)
+        int[][] colors = { new[] { 1, 1, 4, 1, 3 }, new[] { 5, 3, 4, 5, 2 }, new[] { 2, 1, 5, 4, 1 }, new[] { 3, 2, 4, 1, 5 }, Colors[4] };
+        LevelController level = TestLevel.Play(TestLevel.Json(colors, "[0,0,1,1,1,1]"));
+        World.RunUntil(() => Engine.Instance.isStable && Engine.Instance.isRoundEnded, 300);
+        GridModel grid = level.level.currentGrid;
+
+        SwapAndSettle(level, grid.GetCellAt(2, 2), grid.GetCellAt(2, 3));
+    }
+
     // A colour bomb, a horizontal striped bomb, a square bomb, a cross bomb (the level takes the bombs' colours off)
     const string Colour = "{\"type\":2,\"subType\":4}", Striped = "{\"type\":2,\"subType\":1}",
         Square = "{\"type\":2,\"subType\":3}", Cross = "{\"type\":2,\"subType\":6}";
@@ -68,16 +80,23 @@ public class BoardTests : LaunchedGame
             for (int c = 0; c < 5; c++) before[r][c] = grid.GetCellAt(r, c).element;
         }
 
-        level.swapActiveCell = grid.GetCellAt(2, 1);
-        level.swapPassiveCell = grid.GetCellAt(2, 2);
+        SwapAndSettle(level, grid.GetCellAt(2, 1), grid.GetCellAt(2, 2));
+        return before;
+    }
+
+    /// <summary>The two cells swapped: the board settles with every cell a piece with its view.</summary>
+    static void SwapAndSettle(LevelController level, CellModel active, CellModel passive)
+    {
+        level.swapActiveCell = active;
+        level.swapPassiveCell = passive;
         level.DoSwap();
         Frames.Run(600);
 
         Assert.True(Engine.Instance.isStable && Engine.Instance.isRoundEnded);
+        GridModel grid = level.level.currentGrid;
         for (int r = 0; r < 5; r++)
             for (int c = 0; c < 5; c++)
                 Assert.NotNull(level.currGridView.GetElement(grid.GetCellAt(r, c).element));
-        return before;
     }
 
     /// <summary>The piece was taken: dead, or on no cell of the board.</summary>

@@ -123,9 +123,10 @@ public class HalloweenEventTests : LaunchedGame
         Assert.NotNull(Object.FindObjectOfType<LevelStartHalloween>());
     }
 
-    // the level's moves spent on swaps that match none of its red target, until its +5 box shows
+    // the level's moves (set to one, the cheat panel's Set Moves) spent on swaps that match none of its red target, until its +5 box shows
     private static void RunOutOfMoves(LevelController level)
     {
+        MapPlayer.Cheat("1", "Set Moves");
         while (level.level.moves > 0 && Object.FindObjectOfType<AddFiveStep>() == null) LevelEndTests.Swap(level, false, true);
         World.RunUntil(() => Object.FindObjectOfType<AddFiveStep>() != null, 300);
         Assert.NotNull(Object.FindObjectOfType<AddFiveStep>());

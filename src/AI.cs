@@ -60,7 +60,7 @@ public class AI : QuabeRex.Singleton<AI>
             {
                 // Music notes are capped by the notes still needed, e.g. maxIn 5 with 3 left
                 // allows up to 3 on the board.
-                maxNumber = Mathf.Min(musicTargetCount, maxNumber);
+                maxNumber = maxNumber > 0 ? Mathf.Min(musicTargetCount, maxNumber) : musicTargetCount;
             }
             else
             {

@@ -211,10 +211,10 @@ public class ActivityConfig
         origin.Add("furniture", Furnitures);
         // Lists are stored as comma-joined strings. For example, tasks {"a","b"} become "a,b", and
         // DeserializeFromJson splits them back.
-        origin.Add("previewTask", string.Join(",", PreStartTasks));
-        origin.Add("task", string.Join(",", Tasks));
-        origin.Add("unlockCharacters", string.Join(",", UnlockCharacters));
-        origin.Add("unlockFunFacts", string.Join(",", UnlockFunFacts));
+        origin.Add("previewTask", string.Join(",", PreStartTasks ?? new string[0]));
+        origin.Add("task", string.Join(",", Tasks ?? new string[0]));
+        origin.Add("unlockCharacters", string.Join(",", UnlockCharacters ?? new string[0]));
+        origin.Add("unlockFunFacts", string.Join(",", UnlockFunFacts ?? new string[0]));
         origin.Add("inTestCountry", IsGrayScaleTest);
         
         // Empty house lists, IAP keys and titles are left out rather than written as empty values.

@@ -27,10 +27,12 @@ public abstract class ActivityPopupPanel : PopupPanel {
     protected abstract ActivityType GetActivityType();
 
     void Update() {
-        // When the model is null and the panel is already hiding, execution falls through to the
-        // label check below.
-        if (userModel == null && !this.IsHiding()) {
-            ClosePanel();
+        // When the model is null the panel closes unless it is already hiding, and the frame
+        // stops before the label check below.
+        if (userModel == null) {
+            if (!this.IsHiding()) {
+                ClosePanel();
+            }
             return;
         }
 

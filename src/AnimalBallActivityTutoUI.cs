@@ -32,7 +32,8 @@ public class AnimalBallActivityTutoUI : PopupPanel
 	{
 		if(!IsHiding() && PopupPanelManager.Current != null)
 		{
-			Tracker.Instance.TrackAnimalBallPanel("1", _source, _controller.GetConfig().Id.ToString());
+			if(_controller != null)
+				Tracker.Instance.TrackAnimalBallPanel("1", _source, _controller.GetConfig().Id.ToString());
 			PopupPanelManager.Current.HideAnimalBallActivityTutoUI(this);
 		}
 	}

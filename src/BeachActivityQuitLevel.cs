@@ -52,7 +52,8 @@ public class BeachActivityQuitLevel : LevelActivityQuitConfirm
             base.KeepPlaying();
             TrackPanel("1");
             // _curShovel is only assigned when the player can get awards in this level.
-            _curShovel.AnimationState.SetAnimation(0, "strike_1", false);
+            if (_curShovel != null)
+                _curShovel.AnimationState.SetAnimation(0, "strike_1", false);
             _tiffiny.AnimationState.SetAnimation(0, "strike_1", false);
         }
     }
@@ -66,7 +67,8 @@ public class BeachActivityQuitLevel : LevelActivityQuitConfirm
             base.OnClose();
             TrackPanel("2");
             SoundManager.Instance.PlayCandelabraSound(SoundManager.CandelabraSoundType.LitFirstOrSecondCandle);
-            _curShovel.AnimationState.SetAnimation(0, "strike_2", false);
+            if (_curShovel != null)
+                _curShovel.AnimationState.SetAnimation(0, "strike_2", false);
         }
     }
 

@@ -92,9 +92,9 @@ public class BirdLoginUserModel : IDataModel
     {
         if (jsonData != null)
         {
-            // Loaded data is applied only when _data already exists; otherwise everything resets
+            // Loaded data is applied whenever it is present; otherwise everything resets
             // to defaults.
-            if (_data != null)
+            if (jsonData != null)
             {
                 _data = jsonData;
                 purchaseGift = jsonData.GetBool("purchaseGift", false);

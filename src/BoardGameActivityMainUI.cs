@@ -344,8 +344,8 @@ public class BoardGameActivityMainUI : PopupPanel
     /// <summary>
     /// Walks the grid in index order. Runs of consecutive GroupAward cells are collected and turned
     /// into one holder, which is built when the next non-GroupAward cell appears. The side of the
-    /// first cell in a run is used for the whole run. A run that reaches the last index is never
-    /// flushed, because the flush happens only on a later cell.
+    /// first cell in a run is used for the whole run. A run that reaches the last index is
+    /// flushed after the loop.
     /// </summary>
     public void InitCells()
     {
@@ -390,6 +390,11 @@ public class BoardGameActivityMainUI : PopupPanel
                     CreateCell(cellConfig, sideType);
                 }
             }
+        }
+
+        if (shareCellConfigs.Count > 0)
+        {
+            CreateCellGroupAwardHolder(shareCellSideType, shareCellConfigs);
         }
     }
 

@@ -65,7 +65,7 @@ public class ButtonHome : MonoBehaviour
                     caution.AnimationState.SetAnimation(0, CAUSION_ANIM_IN, false);
                     // Length of the "in" clip, counted down in the In state so "still" starts once
                     // "in" has played through.
-                    _inAnimationTime = caution.AnimationState.GetCurrent(0).AnimationTime;
+                    _inAnimationTime = caution.AnimationState.GetCurrent(0).Animation.Duration;
                 }
                 break;
             case State.In:

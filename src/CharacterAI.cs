@@ -26,14 +26,16 @@ public class CharacterAI : MonoBehaviour
 
     /// <summary>
     /// Picks a random cutscene point within ScanRadius and queues a walk there followed by its
-    /// cutscene; with no points in range, or a point with no cutscenes, Random.Range gives 0 and
-    /// the index throws.
+    /// cutscene; with no points in range, or a point with no cutscenes, nothing is queued this
+    /// frame.
     /// </summary>
     private void Think()
     {
         var points = GetNearbyPoints();
+        if (points.Count == 0) return;
         var point = points[UnityEngine.Random.Range(0, points.Count)];
         var cp = point.GetComponent<CutscenePoint>();
+        if (cp.Cutscenes.Count == 0) return;
         var index = UnityEngine.Random.Range(0, cp.Cutscenes.Count);
         var cutscene = cp.Cutscenes[index];
         

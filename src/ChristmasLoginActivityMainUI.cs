@@ -50,7 +50,10 @@ public class ChristmasLoginActivityMainUI : PopupPanel
     {
         if (!IsHiding() && PopupPanelManager.Current != null)
         {
-            Tracker.Instance.TrackChristmasLogin("4", _source, _userModel.mayGetCount.ToString(), _userModel.alreadyGetCount.ToString(), string.Empty);
+            if (_userModel != null)
+            {
+                Tracker.Instance.TrackChristmasLogin("4", _source, _userModel.mayGetCount.ToString(), _userModel.alreadyGetCount.ToString(), string.Empty);
+            }
             PopupPanelManager.Current.HideChristmasLoginActivityMainUI(this);
         }
     }
@@ -338,6 +341,7 @@ public class ChristmasLoginActivityMainUI : PopupPanel
             if (day <= _userModel.alreadyGetCount)
             {
                 item.arrivedObj.SetActive(true);
+                item.markSpine.gameObject.SetActive(true);
                 // The handler is removed first so that repeated showings do not subscribe it more
                 // than once.
                 item.markSpine.AnimationState.Complete -= ShowMarkComplete;

@@ -46,7 +46,7 @@ public class ChristmasLoginActivityUserModel : ActivityUserModel
             // Entries are appended, so the list must be empty beforehand or the saved states would
             // add to what is already there.
             var cutsceneStateListJsonData = data.Get("cutSceneStateList");
-            for (int i = 0; i < cutsceneStateListJsonData.list.Count; ++i)
+            for (int i = 0; cutsceneStateListJsonData != null && i < cutsceneStateListJsonData.list.Count; ++i)
             {
                 cutsceneFinishStateList.Add(cutsceneStateListJsonData.list[i].b);
             }

@@ -15,7 +15,7 @@ namespace CinemaDirector
     {
         /// <summary>
         /// Each swapped material instance mapped to the shader it had before, so End can put it
-        /// back. Rebuilt on every Trigger.
+        /// back. Created on the first Trigger and kept, so a repeated Trigger keeps the originals.
         /// </summary>
         private Dictionary<Material, Shader> primitiveShader;
 
@@ -54,7 +54,10 @@ namespace CinemaDirector
             if (actor != null)
             {
                 actor.SetActive(true);
-                primitiveShader = new Dictionary<Material, Shader>();
+                if (primitiveShader == null)
+                {
+                    primitiveShader = new Dictionary<Material, Shader>();
+                }
                 //Change the material shader to transparent if it is HOP/Diffuse
                 var renderers = actor.GetComponentsInChildren<Renderer>();
                 foreach (var renderer in renderers)
@@ -63,7 +66,7 @@ namespace CinemaDirector
                     // touches only this object and later reads return the same dictionary key.
                     if (renderer != null && renderer.material.shader.name == "HOP/Diffuse")
                     {
-                        primitiveShader.Add(renderer.material, renderer.material.shader);
+                        primitiveShader[renderer.material] = renderer.material.shader;
                         renderer.material.shader = AssetBundleManager.Instance.LoadAsset<Shader>("Assets/Art/AbResources/Shader/Hop_Transparent.shader");
                     }
                 }

@@ -92,6 +92,10 @@ namespace CinemaDirector
         public override void ReverseTrigger(GameObject Actor)
         {
             End(Actor);
+            if (Actor != null)
+            {
+                Actor.SetActive(true);
+            }
         }
 
         public override void ReverseEnd(GameObject Actor)

@@ -20,15 +20,15 @@ namespace CinemaDirector
                 Transform actor = actors[i];
                 if (actor == null)
                 {
-                    // A null actor, or one without a material, ends the scan, and later actors get
-                    // no revert info.
-                    break;
+                    // A null actor, or one without a material, is skipped and gets no revert info;
+                    // the scan goes on with later actors.
+                    continue;
                 }
 
                 Material renderer = GetMaterial(actor.gameObject);
                 if (renderer == null)
                 {
-                    break;
+                    continue;
                 }
 
                 var spineAnim = actor.GetComponent<SkeletonAnimation>();

@@ -74,6 +74,10 @@ namespace CinemaDirector
             {
                 text.color = Color.Lerp(zero, one, (Duration - time) / FadeTime);
             }
+            else
+            {
+                text.color = one;
+            }
         }
 
         public override void End()

@@ -61,6 +61,7 @@ public class CollectAwardsView : PopupPanel
         }
         // Must be set before base.OnShowEffectStart, which presumably applies the overlay.
         _uiBoxOverlayInfo.alphaValue = _data.showBlackShade ? _defaultAlphaValue : 0f;
+        _isPlayingFadeAwayAnim = false;
         base.OnShowEffectStart();
         // The queue has to be built first: ShowEffect reads _hasFlyProp, which ReadyRewardItems
         // sets.
@@ -384,17 +385,22 @@ public class CollectAwardsView : PopupPanel
             // to them.
             _data.ClearDelayInfo();
             bool hasDiamond = false;
+            int flyingDiamonds = 0;
             foreach (var item in _items)
             {
                 FlyProp prop = item.GetComponentInChildren<FlyProp>();
                 if (prop.item.type == SysteItemType.Diamond)
                 {
                     hasDiamond = true;
+                    flyingDiamonds++;
                     // With a diamond the next batch waits until the diamond's fly finishes; with
-                    // several diamonds the callback runs once per diamond.
+                    // several diamonds the callback runs once, after the last diamond lands.
                     prop.Fly(()=>{
                         item.HideAnim();
-                        HideAwardItemsFinishCallback(false);
+                        if (--flyingDiamonds == 0)
+                        {
+                            HideAwardItemsFinishCallback(false);
+                        }
                     });
                     continue;
                 }

@@ -11,7 +11,7 @@ public class CommingSoon : PopupPanel
         base.OnShowEffectStart();
     }
 
-    public virtual bool CanEscape()
+    public override bool CanEscape()
     {
         if (base.CanEscape())
         {

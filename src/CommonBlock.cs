@@ -23,6 +23,7 @@ public class CommonBlock : MonoBehaviour, IEscape
         if (_blockObj != null)
         {
             Destroy(_blockObj);
+            _blockObj = null;
         }
     }
 

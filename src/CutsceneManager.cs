@@ -134,8 +134,11 @@ public class CutsceneManager : MonoBehaviour {
 
     public CinemaDirector.Cutscene Get(string cutsceneName, bool isPath = false) {
         foreach (var kv in _cutscenes) {
+            if (kv.Key == null) {
+                continue;
+            }
             var currCutsceneName = isPath ? kv.Key.path : kv.Key.name;
-            // Entries are checked for null first, but the name is read before that check.
+            // Entries are checked for null first, before the name is read.
             if (kv.Key != null && string.Equals(currCutsceneName, cutsceneName, System.StringComparison.OrdinalIgnoreCase)) {
                 return kv.Key;
             }
@@ -164,8 +167,8 @@ public class CutsceneManager : MonoBehaviour {
 
     #region 事件处理
     /// <summary>
-    /// Loads every cross-fade animation state on each actor before playback. The whole scan stops
-    /// at the first actor that has no Animator.
+    /// Loads every cross-fade animation state on each actor before playback. Actors that have no
+    /// Animator are skipped.
     /// </summary>
     void OnCutsceneLOaded(CinemaDirector.Cutscene cutscene) {
         var charGroups = cutscene.GetComponentsInChildren<CinemaDirector.CharacterTrackGroup>();
@@ -174,7 +177,7 @@ public class CutsceneManager : MonoBehaviour {
             if (actor != null) {
                 var animator = actor.GetComponent<Animator>();
                 if (animator == null) {
-                    return;
+                    continue;
                 }
                 var anims = charGroups[i].GetComponentsInChildren<CinemaDirector.CrossFadeAnimatorEvent>();
                 for (int k = 0; k < anims.Length; k++) {

@@ -12,8 +12,7 @@ public class DayOfTheDeadGiftPreOpenBox : PopupPanel
         base.OnShowEffectStart();
 
         IGameIapItem[] iapItems = _popupPanelAnimInfo.data as IGameIapItem[];
-        // With missing or empty data the item stays unset, and the hide tracking uses the unset
-        // item.
+        // With missing or empty data the item stays unset, and the hide tracking is skipped.
         if (iapItems != null && iapItems.Length > 0)
         {
             _iapItem = iapItems[0];
@@ -29,7 +28,8 @@ public class DayOfTheDeadGiftPreOpenBox : PopupPanel
         base.OnHideEffectStart();
 
         // Tracks the close with "1", matching "0" sent on show.
-        Tracker.Instance.Track("giftBoxPre", "1", _iapItem.iapKey, _iapItem.iapId);
+        if (_iapItem != null)
+            Tracker.Instance.Track("giftBoxPre", "1", _iapItem.iapKey, _iapItem.iapId);
     } 
 
     public void Close()

@@ -172,8 +172,8 @@ public class DiamondPayItem
             if (item.type == type)
             {
                 // A null sub-type counts every reward of the type; otherwise the match is by
-                // reference equality on the boxed object.
-                if (item.subType == subType || subType == null)
+                // value equality on the boxed object.
+                if (object.Equals(item.subType, subType) || subType == null)
                 {
                     awardNum += item.num;
                 }

@@ -49,6 +49,7 @@ public class DiamondShopItemCombinationSale : DiamondShopItem
         // item's icon differs. The name is set to item.icon below so this comparison works.
         if (_iconObj != null && _iconObj.name != item.icon) {
             GameObject.DestroyObject(_iconObj);
+            _iconObj = null;
         }
         if (_iconObj == null) {
             _iconObj = AssetUtility.InstantiatePrefab(path);

@@ -328,8 +328,8 @@ public class DiffController
             return;
         if (!LevelStatueSatisfied())
             return;
-        // Every round starts with unpaired drops off. As written, the branch below turns them back
-        // on in every round where unpaired dropping is enabled, whatever the counter shows.
+        // Every round starts with unpaired drops off. The branch below turns them back on only in
+        // the round where the counter runs out.
         _unpairedDropEnableThisRound = false;//新回合开始时，应该是不能进行未配对的，直到突破难度变化计数器进行设置
 
         // A cheat-selected item is checked first. If there is none, a configured item is taken
@@ -374,7 +374,7 @@ public class DiffController
 
         if (_enableWinStopDropUnpair)
         {
-            _unpairedDropEnableThisRound = true;
+            _unpairedDropEnableThisRound = false;
             // The counter drops by one each round once unpaired drops are switched on. When it
             // reaches zero or below it is refilled with a random count. For example, a min of 3
             // and a max of 5 give 3, 4 or 5, because the upper bound passed to Random.Range is

@@ -207,9 +207,9 @@ public class DuckMomAnimal : MapSortingOrderItem
     /// <param name="state"></param>
     void SetState(DuckState state)
     {
-        // Re-entering the same state does not restart the clip or the timer, so tapping during
-        // feedback does not extend it.
-        if (state == _currentState)
+        // Re-entering the same state, other than Run, does not restart the clip or the timer, so
+        // tapping during feedback does not extend it.
+        if (state == _currentState && state != DuckState.Run)
         {
             return;
         }

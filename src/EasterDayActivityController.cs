@@ -516,7 +516,7 @@ public class EasterDayActivityController : IActivityController
 
                 return true;
             }
-            else if (_userModel.timeLeft <= 0 && !_isPlayingCutScene && !_userModel.isCloseCutsceneFinished)
+            else if (_userModel.timeLeft <= 0 && (_userModel.isClosed || _userModel.lastRefreshTime >= _config.OpenTime) && !_isPlayingCutScene && !_userModel.isCloseCutsceneFinished)
             {
                 _isPlayingCutScene = true;
 

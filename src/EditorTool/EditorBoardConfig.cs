@@ -54,6 +54,8 @@ namespace EditorTool
 			}
 
 			removeChildObject(boardLayer);
+			grids.Clear();
+			gridModels.Clear();
 		}
 		
 		/// <summary>
@@ -313,6 +315,14 @@ namespace EditorTool
 			{
 
 				remove.SetParent(null);
+				if (Application.isPlaying)
+				{
+					Object.Destroy(remove.gameObject);
+				}
+				else
+				{
+					Object.DestroyImmediate(remove.gameObject);
+				}
 			}
 		}
 		
@@ -525,9 +535,7 @@ namespace EditorTool
 					int colNum = (int)System.Math.Round(col);
 					
 					child.localPosition = new Vector3(colNum, rowNum, 0);
-					// Converts the position to grid-relative, using the grid origin.
-					rowNum -= model.startRow;
-					colNum -= model.startCol;
+					// The position is already grid-relative, since the layer sits at the grid origin.
 					
 					if(	rowNum >= 0 && colNum >= 0 && 
 					   rowNum < model.rowSpan && colNum < model.colSpan && 

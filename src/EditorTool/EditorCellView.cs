@@ -149,9 +149,11 @@ namespace EditorTool
             //jam
             if (cellModel.hasJam)
             {
-                // Unlike the other layers, this one is not guarded by a child count and not
-                // cleared first, so each refresh may add another instance.
-                addObject(jam, "Assets/Editor/Prefabs/Level/Additions/Jam.prefab");
+                // Only adds a jam when none exists, so repeated refreshes never stack instances.
+                if (jam.childCount < 1)
+                {
+                    addObject(jam, "Assets/Editor/Prefabs/Level/Additions/Jam.prefab");
+                }
             }
             else
             {
@@ -565,14 +567,22 @@ namespace EditorTool
         }
 
         /// <summary>
-        /// Only detaches the child; the object is not destroyed. It leaves the layer at once, which
+        /// Detaches the child and then destroys it. It leaves the layer at once, which
         /// is what lets the childCount checks that follow see an empty layer.
         /// </summary>
         private void removeObject(Transform remove)
         {
             if (remove)
             {
-                remove.SetParent(null);//只断开关联父子关系，该对象依然行使着改行为
+                remove.SetParent(null);//断开父子关系后销毁该对象
+                if (Application.isPlaying)
+                {
+                    Destroy(remove.gameObject);
+                }
+                else
+                {
+                    DestroyImmediate(remove.gameObject);
+                }
             }
         }
 

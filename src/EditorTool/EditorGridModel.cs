@@ -91,9 +91,9 @@ namespace EditorTool
                 }
                 for (int i = 0; i < removeKey2s.Count; ++i)
                 {
-                    // The stored value is the EditorBorderConfig component, so Destroy removes
-                    // that component, not its GameObject.
-                    GameObject.Destroy(b.Value[removeKey2s[i]]);
+                    // The stored value is the EditorBorderConfig component, so its GameObject is
+                    // destroyed through it.
+                    GameObject.Destroy(b.Value[removeKey2s[i]].gameObject);
                     b.Value.Remove(removeKey2s[i]);
                 }
             }
@@ -101,7 +101,7 @@ namespace EditorTool
             {
                 foreach (var v in borders[removeKeys[i]])
                 {
-                    GameObject.Destroy(v.Value);
+                    GameObject.Destroy(v.Value.gameObject);
                 }
                 borders.Remove(removeKeys[i]);
             }
@@ -400,6 +400,8 @@ namespace EditorTool
             hasAddition = false;
             hasObstacle = false;
             hasCollection = false;
+            hasConveyor = false;
+            hasRoadNode = false;
             hasNozzle = false;
             hasJam = false;
             isExit = false;
@@ -777,6 +779,8 @@ namespace EditorTool
             // A disabled cell that has camera data is still written, with enable=false next to it.
             if (!enable)
             {
+                if (cameraMoveToId > 0)
+                    result.Add("cameraMoveToId", cameraMoveToId);
                 if (result.count > 0)
                 {
                     result.Add("enable", enable);
@@ -788,6 +792,8 @@ namespace EditorTool
             if (isShaft)
             {
                 result.Add("isShaft", true);
+                if (cameraMoveToId > 0)
+                    result.Add("cameraMoveToId", cameraMoveToId);
                 return result;
             }
 

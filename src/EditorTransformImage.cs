@@ -156,8 +156,8 @@ public class EditorTransformImage : MonoBehaviour {
         Debug.Log("红黄间距 = " + duibianshu);
         Debug.Log("蓝绿间距 = " + chuiFenShu);
 
-        // Rotation of the shape: the angle between source edge 0→3 and target edge 3→0.
-        WholeAngle.text = "转角 = " +(Vector3.Angle(tempV3[3] - tempV3[0], point_4[0] - point_4[3]));
+        // Rotation of the shape: the angle between source edge 0→3 and target edge 0→3.
+        WholeAngle.text = "转角 = " +(Vector3.Angle(tempV3[3] - tempV3[0], point_4[3] - point_4[0]));
 
         for (int i = 0; i < 4; i++)
         {

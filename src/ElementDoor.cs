@@ -192,9 +192,10 @@ public class ElementDoor : Element
         }
 
         node = _curFlyTimes.Last;
-        // A time below every entry is pushed earlier by the same rule, then pushed another gap
-        // earlier if it lands exactly on the last entry.
-        fTime -= ((node.Value - fTime) / ELIMINATE_GAP_TIME + 1) * ELIMINATE_GAP_TIME;
+        // A time below every entry is kept if it is at least a gap before the last entry, else it
+        // is moved to one gap before it, then pushed another gap earlier if it lands exactly on
+        // the last entry.
+        fTime = Mathf.Min(fTime, node.Value - ELIMINATE_GAP_TIME);
         if (fTime == _curFlyTimes.Last.Value)
         {
             fTime -= ELIMINATE_GAP_TIME;

@@ -299,7 +299,7 @@ public class ElementLawnmower : Element {
             {
                 _progressGrowPassTime = PROGRESS_GROWING_TIME;
 
-                if (currentCount == targetCount)
+                if (currentCount == targetCount && _progressTimePointTarget >= GROGRESS_ANIM_TIME)
                 {
                     ReadToRun = true;
                     ShowShakeAnim();

@@ -740,7 +740,7 @@ public class ElementTrainCarriage : Element, IComparable<ElementTrainCarriage>
                 else
                 {
                     curLength = length - 0.5f * acceleration * (totalTime - passTime) * (totalTime - passTime);
-                    if (carriage.isTail) LevelController.Current.currGridView.toyTrain.SetMovingSoundVolume(1 - ((totalTime - passTime) * 2) / totalTime);
+                    if (carriage.isTail) LevelController.Current.currGridView.toyTrain.SetMovingSoundVolume(((totalTime - passTime) * 2) / totalTime);
 
                 }
             }

@@ -178,17 +178,17 @@ public class Elim8DirectionCmd:BaseCommand
 			if (_elimStep>0)
 			{
 				int tempRow = _row + _elimStep;
-				_minusUpDone = _minusUpDone || tempRow<_gridModel.activeRange.minRow;
+				_minusUpDone = _minusUpDone || tempRow>_gridModel.activeRange.maxRow;
 				if (!_minusUpDone)
 				{
-					_minusUpDone = !ElimCellAt(tempRow,tempCol,-1,1,UpdateJamSourceCell(ref _minusUJamSourceCell,tempRow-1,_col+1));
+					_minusUpDone = !ElimCellAt(tempRow,tempCol,-1,1,UpdateJamSourceCell(ref _minusUJamSourceCell,tempRow-1,tempCol+1));
 				}
 
 				tempRow = _row - _elimStep;
 				_minusDownDone = _minusDownDone || tempRow<_gridModel.activeRange.minRow;
 				if (!_minusDownDone)
 				{
-					_plusRowDone = !ElimCellAt(tempRow,tempCol,-1,-1,UpdateJamSourceCell(ref _minusDJamSourceCell,tempRow+1,_col+1));
+					_minusDownDone = !ElimCellAt(tempRow,tempCol,-1,-1,UpdateJamSourceCell(ref _minusDJamSourceCell,tempRow+1,tempCol+1));
 				}
 			}
 			//以便行列拼接底板
@@ -208,17 +208,17 @@ public class Elim8DirectionCmd:BaseCommand
 				}
 
 				int tempRow = _row + _elimStep;
-				_plusUpDone = _plusUpDone || tempRow<_gridModel.activeRange.minRow;
+				_plusUpDone = _plusUpDone || tempRow>_gridModel.activeRange.maxRow;
 				if (!_plusUpDone)
 				{
-					_plusUpDone = !ElimCellAt(tempRow,tempCol,1,1,UpdateJamSourceCell(ref _plusUJamSourceCell,tempRow-1,_col-1));
+					_plusUpDone = !ElimCellAt(tempRow,tempCol,1,1,UpdateJamSourceCell(ref _plusUJamSourceCell,tempRow-1,tempCol-1));
 				}
 
 				tempRow = _row - _elimStep;
-				_plusDownDone = _plusDownDone || tempRow>_gridModel.activeRange.maxRow;
+				_plusDownDone = _plusDownDone || tempRow<_gridModel.activeRange.minRow;
 				if (!_plusDownDone)
 				{
-					_plusDownDone = !ElimCellAt(tempRow,tempCol,1,-1,UpdateJamSourceCell(ref _plusDJamSourceCell,tempRow+1,_col-1));
+					_plusDownDone = !ElimCellAt(tempRow,tempCol,1,-1,UpdateJamSourceCell(ref _plusDJamSourceCell,tempRow+1,tempCol-1));
 				}
 			}
 			//以便行列拼接底板
@@ -263,8 +263,7 @@ public class Elim8DirectionCmd:BaseCommand
 		Engine.Instance.StartSideEliminate();
 		Engine.Instance.StartSideShake();
 		// Only the four straight arms decide completion; a diagonal still running when they end
-		// stops with them. For a Horizontal bomb the row flags are never set in this method, so
-		// completion rests on their other writes.
+		// stops with them. For a Horizontal bomb the row flags are never set in this method.
 		if (_minusRowDone && _plusRowDone && _minusColDone && _plusColDone)
 		{
 			_elimDone = true;

@@ -701,7 +701,10 @@ public class ElimColorCmd : BaseCommand
         for (int i = 0, iMax = _targetElems.Count; i < iMax; i++)
         {
             ElementModel model = _targetElems[i];
-            model.elimLocker = null;
+            if (model.elimLocker == _effectElem)
+            {
+                model.elimLocker = null;
+            }
         }
         // Plain targets are all eliminated in one step. When the partner is complex, the new
         // special pieces go off one every 0.2 s, from the end of the list.

@@ -98,12 +98,12 @@ public class ElimColorColorCmd : BaseCommand
         while (_elimRange < curRange)
         {
             ElimCurrRange();
-            if (_elimRange >= _maxRange)
+            if (_elimRange > _maxRange)
             {
                 break;
             }
         }
-        if (_elimRange < _maxRange)
+        if (_elimRange <= _maxRange)
         {
             return;
         }

@@ -132,6 +132,6 @@ public class ElimLawnmowerCmd : ElimElementCmd
                 return new GridPosition(row - 1, col);
         }
             MTDebug.LogError("割草机方向不支持：" + _lawnmower.element.direction);
-            return new GridPosition(row, col--);
+            return new GridPosition(row, col - 1);
     }
 }

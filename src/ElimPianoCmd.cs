@@ -144,6 +144,10 @@ public sealed class ElimPianoCmd : BaseCommand
 		_waitTime = noteWaitTime;
 		_elimDelayTime = FLY_TOTAL_TIME - noteWaitTime;
 		_state = ElimPianoState.BoomStart;
+		if (_waitTime <= 0)
+		{
+			OnBoomFinish ();
+		}
 	}
 
 	public void OnStartElim()

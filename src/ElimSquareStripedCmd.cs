@@ -139,6 +139,7 @@ public class ElimSquareStripedCmd:BaseCommand{
 		if( !_startVElim ) {
 			if( _timeCount >= 0.6f ) {
 				_startVElim = true;
+				ResetVJamSources();
 				_timeCount = 0;
 				_elimStep = 0;
 				_minus1Done = _minus2Done = _minus3Done = false;
@@ -252,19 +253,11 @@ public class ElimSquareStripedCmd:BaseCommand{
 	}
 	
 	/// <summary>
-	/// Also resets the jam sources for the column sweep, so it must run before that sweep's first
-	/// step uses them.
+	/// Also resets the jam sources; the column sweep resets them again at its start, after the row
+	/// sweep has moved them.
 	/// </summary>
 	private void FormVBomb() {
-		// With no jam at the source cell, each lane takes its source from the neighbouring cell of
-		// the middle row; with jam, every lane spreads from the given cell.
-		if (_jamSourceCell == null || !_jamSourceCell.hasJam) {
-			_minus1JamSourceCell = _plus1JamSourceCell = Engine.Instance.grid.GetCellAt (_row, _col - 1);
-			_minus2JamSourceCell = _plus2JamSourceCell = Engine.Instance.grid.GetCellAt (_row, _col);
-			_minus3JamSourceCell = _plus3JamSourceCell = Engine.Instance.grid.GetCellAt (_row, _col + 1);
-		} else {
-			_minus1JamSourceCell = _minus2JamSourceCell = _minus3JamSourceCell = _plus1JamSourceCell = _plus2JamSourceCell = _plus3JamSourceCell = _jamSourceCell;
-		}
+		ResetVJamSources();
 
 		ElementModel model = ElementModel.CreateBomb( BombType.Vertical, ElementColor.None );
 		model.SetPosition( _row, _col );
@@ -287,6 +280,18 @@ public class ElimSquareStripedCmd:BaseCommand{
 					UnityEngine.Object.Destroy(vBomb.gameObject);
 				})
 		);
+	}
+
+	private void ResetVJamSources() {
+		// With no jam at the source cell, each lane takes its source from the neighbouring cell of
+		// the middle row; with jam, every lane spreads from the given cell.
+		if (_jamSourceCell == null || !_jamSourceCell.hasJam) {
+			_minus1JamSourceCell = _plus1JamSourceCell = Engine.Instance.grid.GetCellAt (_row, _col - 1);
+			_minus2JamSourceCell = _plus2JamSourceCell = Engine.Instance.grid.GetCellAt (_row, _col);
+			_minus3JamSourceCell = _plus3JamSourceCell = Engine.Instance.grid.GetCellAt (_row, _col + 1);
+		} else {
+			_minus1JamSourceCell = _minus2JamSourceCell = _minus3JamSourceCell = _plus1JamSourceCell = _plus2JamSourceCell = _plus3JamSourceCell = _jamSourceCell;
+		}
 	}
 	
 	private void VBombExplode() {

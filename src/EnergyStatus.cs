@@ -229,7 +229,10 @@ public class EnergyStatus
 		}
 		else
 		{
-			_hasShowUnLimitEnergyTips = false;
+			if (UnLimitEnergyRemainTime == 0 && _cachedUnlimitedEnergyTime == 0)
+			{
+				_hasShowUnLimitEnergyTips = false;
+			}
 			if (HasShowUnLimitEnergyTips)
             {
                 if (UnLimitEnergyRemainTime == 0)

@@ -91,7 +91,7 @@ public class ExitMusicNoteFinder : TargetFinder
             {
                 // The cell is cached only after one successor reaches an exit; a dead end is
                 // cached as false below.
-                _cellsBetweenMusicNotesAndExits.Add(cell, true);
+                _cellsBetweenMusicNotesAndExits[cell] = true;
                 if (help && ElimFireWorkCmd.VerifyFireWorkTargetFilter(nextCells[i]))
                 {
                     _firstCellUnderMusicNote = nextCells[i];
@@ -100,7 +100,7 @@ public class ExitMusicNoteFinder : TargetFinder
             }
         }
 
-        _cellsBetweenMusicNotesAndExits.Add(cell, false);
+        _cellsBetweenMusicNotesAndExits[cell] = false;
         return false;
     }
 }

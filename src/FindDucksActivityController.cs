@@ -186,7 +186,7 @@ public class FindDucksActivityController : ActivityController
                 // Registers a pending energy view entry with no time limit; it is removed by
                 // ClearDelayInfos, and the count decides whether the energy popup shows.
                 _delayInfoEnergys.Add(UserInfo.Current.energyPropertyView.AddDelayInfo(float.MaxValue, new EnergyStruct(0, ENEGY_TIME), true, false));
-                Singleton<GameManager>.Instance.User.GetAward(ENEGY_AWARD_ITEM, TrackGotSource.FindDucksActivity);
+                Singleton<GameManager>.Instance.User.GetAward(new SystemAwardItem(SysteItemType.UnlimitEnergy, 0, ENEGY_TIME), TrackGotSource.FindDucksActivity);
                 Tracker.Instance.TrackGetDuckRewards(GetConfig().Id.ToString());
                 _userModel.awardReceivedCount++;
             }

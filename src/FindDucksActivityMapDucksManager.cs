@@ -63,8 +63,8 @@ public class FindDucksActivityMapDucksManager : ActivityMapBaseController
         instance = this;
         CurrentEggPoints = new Dictionary<FindDucksMapItem, bool>();
 
-        // Loops over this object's child count, not EggPoints.Length.
-        int count = this.transform.childCount;
+        // Loops over EggPoints.Length.
+        int count = EggPoints.Length;
         for (int i = 0; i < count; i++)
         {
             EggPoints[i].SetVisiable(false);

@@ -210,6 +210,10 @@ public class FireBalloon : ActivityMapBaseController {
 		{
 			randomContexIndex = MTRandom.GetRandomInt(0, sBubbleContex.Length - 1);
 		}
+		if (randomContexIndex < 0)
+		{
+			randomContexIndex = 0;
+		}
 		_lastBundleIndex = randomContexIndex;
 
 		this.bubble.Speak(0f,sBubbleContex[_lastBundleIndex], false, false);

@@ -45,10 +45,10 @@ public class FlyMobActionCmd : BaseCommand
         string pathName = "FlyMob_path_m";
         string gameObjectName = "FlyMob_GameObject_m";
 
-        // Above 180 the distance from 90 is measured, below it the distance from 270. Within 10
+        // Below 180 the distance from 90 is measured, otherwise the distance from 270. Within 10
         // degrees the straight path is chosen, under 80 degrees the diagonal one, and otherwise
         // the middle path.
-        if (angle > 180f)
+        if (angle < 180f)
         {
             angle = Mathf.Abs(angle - 90f);
             if (angle < 10f)

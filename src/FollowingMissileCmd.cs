@@ -61,7 +61,11 @@ public class FollowingMissileCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         if(_elementView == null)
+        {
             Debug.LogErrorFormat("target{0} was destroyed at {1}",_elementView,Time.frameCount);
+            Done();
+            return;
+        }
         base.Update(deltaTime);
 
         // Distance comes from the mean of the old and new speed. Example: speed 2, acceleration 5,

@@ -445,7 +445,7 @@ public class FoodTruckActivityController : ActivityController
             // as the closed data.
             if (controller != null && controller.GetConfig().Id == config.GetInt("activityID", 0))
             {
-                controller.GetUserModel().hasSentMail = true;
+                controller.GetUserModel().hasSentMail = userData.GetBool("hasSentMail", false);
             }
         }
     }

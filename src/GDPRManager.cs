@@ -184,5 +184,5 @@ public class GDPRManager : MonoBehaviour
     }
 
     public const string EVENT_USERTYPE_CHANGE = "GDPRManager_EVENT_USERTYPE_CHANGE";
-    public const string EVENT_CONSENT_STATUE_CHANGE = "GDPRManager_EVENT_USERTYPE_CHANGE";
+    public const string EVENT_CONSENT_STATUE_CHANGE = "GDPRManager_EVENT_CONSENT_STATUE_CHANGE";
 }

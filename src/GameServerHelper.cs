@@ -1408,7 +1408,7 @@ public class GameServerHelper : MonoBehaviour
                 int configVersionDiff = currentConfig - serverConfig;
                 int currentDataVersion = _offlineUser.DataVersion;
                 int serverDataVersionDiff = currentDataVersion - res.GetInt("dataVersion", 0);
-                if ((configVersionDiff != 0 && configVersionDiff < 100) || serverDataVersionDiff < 0)
+                if (currentConfig / 100 < serverConfig / 100 || serverDataVersionDiff < 0)
                 {
                     UpdateOfflineUsersSendStatus(1); // 版本太低不能推user server
                 }

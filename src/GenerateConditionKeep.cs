@@ -95,8 +95,12 @@ public class GenerateConditionKeep : IGenerateCondition
 
 		var level = LevelController.Current.level;		
 		// Expected remaining need scales with moves left; e.g. numReq 20, moves 15, originalMoves
-		// 30, expectedMoves 5 gives 20*10/25 = 8. Equal originalMoves and expectedMoves divides by
-		// zero.
+		// 30, expectedMoves 5 gives 20*10/25 = 8. Equal originalMoves and expectedMoves leaves no
+		// pacing window, so spawning proceeds.
+		if (level.originalMoves == _expectedMoves)
+		{
+			return true;
+		}
 		int expectedElems = (_targetBond.numReq) * (level.moves - _expectedMoves) / (level.originalMoves - _expectedMoves);
 		return (remainNum > expectedElems) ;
 	}

@@ -26,6 +26,7 @@ public class GenerateConditionRedCarpetRolls : IGenerateCondition
         _minRedCarpetOnBoard = minRedCarpetOnBoard;
         _continuesRedCarpetRollsStop = continuesRedCarpetRollsStop;
         _epType = _epHelper.GetSharedPrototype(ElementType.RedCarpetRolls, ElementColor.None, 0, 1);
+        _firstCalculateInRound = true;
 
         // Subscribed here and removed in OnDestroy; without that call the handler stays on the
         // engine event.

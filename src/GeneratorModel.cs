@@ -14,6 +14,8 @@ public class GeneratorModel {
 
 	private bool loopRoundCreatedOnRound;
 
+	private int _loopCreatedStep = -1;
+
 	public static int[] DefaultColorWeight;
 
 	private int _lastColorIndex = -1;
@@ -98,12 +100,13 @@ public class GeneratorModel {
 			// multiple of loopRound, e.g. start 2, loop 3 allows steps 2, 5, 8.
 			int curRound = Engine.Instance.round.step;
 			if (curRound >= loopStart && (curRound - loopStart) % loopRound == 0) {
-				if (!loopRoundCreatedOnRound) {
+				if (!loopRoundCreatedOnRound || _loopCreatedStep != curRound) {
 					loopCd = false;
 				}
 				// Set after the first spawn in a due round, so later calls in the same round
 				// return null.
 				loopRoundCreatedOnRound = true;
+				_loopCreatedStep = curRound;
 			} else {
 				loopRoundCreatedOnRound = false;
 			}

@@ -191,6 +191,8 @@ using System.Collections.Generic;
 
 		void OnDestroy ()
 		{
+            gridCamera.MovingEvent -= OnGridMoving;
+            gridCamera.MoveCompleteEvent -= OnGridMoveDone;
             GridBorderNode.ClearPool();
 		}
 

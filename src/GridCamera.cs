@@ -576,7 +576,7 @@ public class GridCamera : MonoBehaviour
 
         this.scale = scale;
 
-        var levelBeginEffectPointConfig = grid.cameraTargets[grid.cameraInfo.cameraSequenceLevelBegin[0]];
+        var levelBeginEffectPointConfig = grid.cameraTargets[Mathf.Abs(grid.cameraInfo.cameraSequenceLevelBegin[0])];
         var viewportPos = levelBeginEffectPointConfig.pos;
         var offsetX = viewportPos.x / LevelController.Current.boardScale - grid.cameraColCount * 0.5f + 0.5f;
         var offsetY = viewportPos.y / LevelController.Current.boardScale - grid.cameraRowCount * 0.5f + 0.5f;

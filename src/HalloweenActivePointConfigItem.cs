@@ -49,6 +49,10 @@ public class HalloweenActivePointConfigItem : System.IComparable
 		{
 			return 1;
 		}
-		return -1;
+		if(this.progress < item.progress)
+		{
+			return -1;
+		}
+		return 0;
 	}
 }

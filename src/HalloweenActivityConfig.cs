@@ -153,6 +153,7 @@ public class HalloweenActivityConfig
 	private void ReadLevelsConf(string tableName)
 	{
 		_levels.Clear();
+		levelCount = 0;
 		Dictionary<string, MTJSONObject> configDict = QuabeRex.Singleton<GameConfig>.Instance.GetConfig(tableName).dict;
 		if(configDict != null)
 		{

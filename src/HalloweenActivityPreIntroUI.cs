@@ -25,6 +25,8 @@ public class HalloweenActivityPreIntroUI : PopupPanel {
     protected override void OnDestroy()
     {
         base.OnDestroy();
+        EventManager.UnregisterEvent<ActivityType>("ActivityManager.EVT_ACTIVITY_START", this.OnActivityStarted);
+        EventManager.UnregisterEvent<ActivityType>("ActivityManager.EVT_ACTIVITY_CLOSE", this.OnActivityClosed);
         instance = null;
     }
 
@@ -67,8 +69,8 @@ public class HalloweenActivityPreIntroUI : PopupPanel {
 
         Tracker.Instance.TrackBeforeHalloween("1", _status);
 
-        // These listeners are removed in ClosePanel, which runs when either event fires. OnDestroy
-        // does not remove them.
+        // These listeners are removed in ClosePanel, which runs when either event fires, and in
+        // OnDestroy.
         EventManager.RegisterEvent<ActivityType>("ActivityManager.EVT_ACTIVITY_START", this.OnActivityStarted);
         EventManager.RegisterEvent<ActivityType>("ActivityManager.EVT_ACTIVITY_CLOSE", this.OnActivityClosed);
     }

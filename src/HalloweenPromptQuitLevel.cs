@@ -50,7 +50,8 @@ public class HalloweenPromptQuitLevel : LevelActivityQuitConfirm
             Tracker.Instance.TrackHalloweenLostPanel("1", 9);
             // _curShovel is only assigned when the award branch ran in OnShowEffectStart;
             // otherwise it may be null or from an earlier showing.
-            _curShovel.AnimationState.SetAnimation(0, "strike_1", false);
+            if (remainEnergy >= 0)
+                _curShovel.AnimationState.SetAnimation(0, "strike_1", false);
             _tiffiny.AnimationState.SetAnimation(0, "strike_1", false);
         }
     }

@@ -176,13 +176,14 @@ public class HighLightButton : Button
 
     /// <summary>
     /// Replaces the base tint transition. Press lights the button, and falling back to Highlighted
-    /// (releasing while hovered) unlights it. Normal and Disabled leave it as it is.
+    /// (releasing while hovered) or to Normal unlights it. Disabled leaves it as it is.
     /// </summary>
     protected override void DoStateTransition(SelectionState state, bool instant)
     {
         switch (state)
         {
             case SelectionState.Normal:
+                UnLight();
                 break;
             case SelectionState.Highlighted:
                 // Pressing starts the fade-in only from Normal or a running fade-out, and leaving

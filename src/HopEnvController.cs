@@ -545,6 +545,7 @@ public class HopEnvController : MonoBehaviour
         if (mapMGO == null)
         {
             MTDebug.LogError(string.Format("[HopEnvController] LoadMap: {0}.Default.prefab加载失败！", currentMapName));
+            yield break;
         }
         mapMGO.name = "HopEnv";
 
@@ -1188,6 +1189,11 @@ public class HopEnvController : MonoBehaviour
             var enumerator = skinInfos.GetEnumerator();
             enumerator.MoveNext();
             AreaItem area = AreaConfig.Current.GetItem(enumerator.Current.Value.location);
+            if (area == null)
+            {
+                MTDebug.LogError("StartPreviewSkins : area = null, skinId : " + sID);
+                return false;
+            }
             // 这个地方要检查地图类型
             if (area == null || area.MapType != GameManager.Instance.User.CurrentMap.ToString())
             {

@@ -326,6 +326,8 @@ public class HopVideoAds : MonoBehaviour
     private void RewardedAdFailedToDisplayEvent(string adUnitId, int errorCode)
     {
         LoadRewardedAd();
+
+        StartCoroutine(HIDDENREWARDED());
     }
 
     private void OnRewardedAdDisplayedEvent(string adUnitId)

@@ -45,18 +45,31 @@ public class HttpFileUploader
             }
 
             //异步上传
-            float startTimestamp = TimeUtil.GetUTCTimestamp()*1.0f/1000.0f; 
+            double startTimestamp = TimeUtil.GetUTCTimestamp()/1000.0; 
             // This callback runs on a thread-pool thread, so onFinished must not touch Unity
             // objects.
             _request.BeginGetResponse(result =>
             {
-                // EndGetResponse throws on HTTP errors, and here that exception is outside the
-                // surrounding try.
-                HttpWebResponse response = _request.EndGetResponse(result) as HttpWebResponse;
-                float endTimestamp = TimeUtil.GetUTCTimestamp()*1.0f/1000.0f; 
-                float durationTime = endTimestamp-startTimestamp;
-                int statusCode = (int)response.StatusCode;
-                response.Close();
+                // EndGetResponse throws on HTTP errors, so that exception is caught here rather
+                // than by the surrounding try.
+                HttpWebResponse response = null;
+                try
+                {
+                    response = _request.EndGetResponse(result) as HttpWebResponse;
+                }
+                catch (Exception ex)
+                {
+                    WebException webEx = ex as WebException;
+                    response = webEx != null ? webEx.Response as HttpWebResponse : null;
+                    MTDebug.LogErrorFormat("[LocalDataUploadManager] message:{0}, stackTrace:{1}, serverUrl:{2}", ex.Message, ex.StackTrace, serverUrl);
+                }
+                double endTimestamp = TimeUtil.GetUTCTimestamp()/1000.0; 
+                float durationTime = (float)(endTimestamp-startTimestamp);
+                int statusCode = response != null ? (int)response.StatusCode : 0;
+                if (response != null)
+                {
+                    response.Close();
+                }
                 if(onFinished != null)
                 {
                     onFinished(statusCode, durationTime);
@@ -66,6 +79,10 @@ public class HttpFileUploader
         catch (Exception ex)
         {
             MTDebug.LogErrorFormat("[LocalDataUploadManager] message:{0}, stackTrace:{1}, serverUrl:{2}", ex.Message, ex.StackTrace, serverUrl);
+            if (onFinished != null)
+            {
+                onFinished(0, 0f);
+            }
         }
         finally
         {

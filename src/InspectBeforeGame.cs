@@ -30,7 +30,7 @@ public class InspectBeforeGame : Singleton<InspectBeforeGame>
         List<CellModel> shuffleList = new List<CellModel>();
         for (int row = grid.activeRange.minRow; row <= grid.activeRange.maxRow; row++)
         {
-            for (int col = grid.activeRange.minCol; col < grid.activeRange.maxCol; col++)
+            for (int col = grid.activeRange.minCol; col <= grid.activeRange.maxCol; col++)
             {
                 CellModel cell = grid.GetCellAt(row, col);
                 // Only cells that are swapable and hold a swappable Jelly take part. All other

@@ -76,6 +76,9 @@ public class ItemGeneratorManagerConfig
         if (multiDrop != null)
             ret.Add("multiDrop", multiDrop.GetJsonData());
 
+        ret.Add("minRedCarpetOnBoard", MinRedCarpetOnBoard);
+        ret.Add("continuesRedCarpetRollsStop", ContinuesRedCarpetRollsStop);
+
         return ret;
     }
 
@@ -197,6 +200,7 @@ public class ItemGeneratorConfig
         var ret = MTJSONObject.CreateDict();
 
         ret.Add("generatorID", generatorID);
+        ret.Add("geneRedCarpetRolls", GeneRedCarpetRolls);
 
         // Null configs and empty lists are left out, matching how the constructor handles missing
         // keys.

@@ -223,6 +223,7 @@ public abstract class ItemView : MonoBehaviour
 		if (anim != null) {
 			// Detaches the handler that the anim getter attached.
 			_anim.state.Complete -= OnAnimCompleteDelegate;
+			_anim = null;
 		}
 	}
 

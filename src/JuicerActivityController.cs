@@ -446,19 +446,19 @@ public class JuicerActivityController : ActivityController
             }
             else if (_collectAnimStatus == CollectAnimStatus.WaitingForPlaying && GetIsCanShowMapEntry())
             {
-                _collectAnimStatus = CollectAnimStatus.Playing;
+                _collectAnimStatus = CollectAnimStatus.None;
                 int collectedElementCount = 0;//收集了不同颜色元素合计值
                 foreach (var kv in lastCollectedElements)
                 {
                     collectedElementCount += kv.Value;
                 }
-                // With no entry controller, the completion callback is never called and the status
-                // stays Playing.
+                // With no entry controller, no animation plays and the status stays None.
                 if (collectedElementCount > 0)
                 {
                     JuicerActivityEntry entryController = (JuicerActivityEntry)GetEntry();
                     if (entryController != null)
                     {
+                        _collectAnimStatus = CollectAnimStatus.Playing;
                         entryController.PlayCollectAnim(collectedElementCount, OnCollectAnimComplete);
                     }
                     return true;

@@ -21,6 +21,7 @@ public class JuicerActivityEntry : ActivityEntry
 
     int _totalCollectCount;
     Action _onCollectAnimComplete;
+    int _collectAnimSequence;
 
     public static JuicerActivityEntry Instance { get; private set; }
 
@@ -105,6 +106,11 @@ public class JuicerActivityEntry : ActivityEntry
     /// </summary>
     public void PlayCollectAnim(int totalCollectCount, Action onComplete = null)
     {
+        if (isPlayingAnim)
+        {
+            OnCollectComplete();
+        }
+        _collectAnimSequence++;
         _totalCollectCount = totalCollectCount;
         _onCollectAnimComplete = onComplete;
         isPlayingAnim = true;
@@ -131,7 +137,14 @@ public class JuicerActivityEntry : ActivityEntry
         {
             _collectObject.SetActive(true);
             // The count pop stays visible for 2 seconds before the shake starts.
-            Hop.iTweenUtils.CreateTimeout(_collectObject, 2f, OnCollectAnimFinish);
+            int sequence = _collectAnimSequence;
+            Hop.iTweenUtils.CreateTimeout(_collectObject, 2f, () =>
+            {
+                if (sequence == _collectAnimSequence)
+                {
+                    OnCollectAnimFinish();
+                }
+            });
         }
     }
     

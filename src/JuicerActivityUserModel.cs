@@ -403,6 +403,13 @@ public class JuicerActivityUserModel : ActivityUserModel {
 			completedOrdersCount = data.GetInt("completedOrdersCount", 0);
 			juicesCount = data.GetInt("juicesCount", 0);
 			var rewardJson = data.Get("rewardsTakenFlag");
+			if (rewardJson == null) {
+				rewardsTakenFlag = new bool[0];
+				elementsData.Clear();
+				npcDataProcessing.Clear();
+				npcDataCompleted.Clear();
+				return;
+			}
 			var rewardjslist = rewardJson.list;
 			rewardsTakenFlag = new bool[rewardjslist.Count];
 			for (int i = 0; i < rewardjslist.Count; i++) {

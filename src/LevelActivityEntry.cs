@@ -47,7 +47,7 @@ public class LevelActivityEntriesManager : MonoBehaviour
         // narrower in aspect than 16:9 are moved.
         float posMaxY = -42;//adapt ios 4.7 with all entries
         float deviceAspect =
-            (float)IphoneXAdapterManager.SCREEN_WIDTH / IphoneXAdapterManager.SCREEN_HEIGHT;
+            (float)IphoneXAdapterManager.SCREEN_HEIGHT / IphoneXAdapterManager.SCREEN_WIDTH;
         float maxPortraitAspect = 16f / 9f;
         float minPortraitAspect = 4f / 3f;
         if (deviceAspect < maxPortraitAspect)

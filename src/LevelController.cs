@@ -2342,7 +2342,7 @@ public class LevelController : MonoBehaviour
             return;
         }
 		
-		if(LevelBottomBar.Current.UsingProps(cell, row, col))
+		if(LevelBottomBar.Current != null && LevelBottomBar.Current.UsingProps(cell, row, col))
         {
             return;
         }

@@ -115,11 +115,11 @@ namespace LevelEditor
             _colorGroupId = colorGroupId;
             _randomBomb = randomBomb;
 
-            // The step count of an AddStep lives in the subtype, so any subtype passed in is
-            // replaced by the smallest count, 1.
-            if (_type == ElementType.AddStep)
+            // The step count of an AddStep lives in the subtype, so a subtype below the smallest
+            // count, 1, is replaced by it.
+            if (_type == ElementType.AddStep && _subType < _minAddStep)
             {
-                _subType = 1;
+                _subType = _minAddStep;
             }
 
             if (_isStarted)

@@ -104,6 +104,7 @@ namespace LevelEditor
 			if(elemWeightsEnabled)
 			{
 				data.Set("generatorWeights", _elemWeights.Clone(), true);
+				data.Remove("weightedItems");
 			} else
 			{
 				// Both weight keys are removed so a stale legacy list cannot turn weights back on

@@ -110,13 +110,13 @@ namespace LevelEditor
 
         /// <summary>
         /// The new id is one more than the last model's id, not the count, so ids are never reused
-        /// after a removal at the end. This relies on _models never being empty, which holds
-        /// because item 0 cannot be removed.
+        /// after a removal at the end. When _models is empty, as for a level loaded without
+        /// generators, the new id is the count, which is 0.
         /// </summary>
         public void OnButtonAddGeneratorClick()
         {
             int index = _models.Count;
-            int id = _models[index - 1].id + 1;
+            int id = (index > 0) ? _models[index - 1].id + 1 : index;
             _models.Add(new LEGeneratorModel(id));
             AddGeneratorItem(index);
 

@@ -182,6 +182,10 @@ namespace LevelEditor
 				UpdatePossibleContainerTargetCount();
 				_data.Set("possibleContainerTargetCount", _possibleContainerTargetCount, true);
 			}
+			else
+			{
+				_data.Remove("possibleContainerTargetCount");
+			}
 
 			bool checkIfArrowDownAll = true;
 

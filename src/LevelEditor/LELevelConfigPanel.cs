@@ -697,9 +697,9 @@ namespace LevelEditor
 				}
 				else
 				{
-					// Each comma-separated part goes through Convert.ToInt32. A non-numeric or
-					// empty part, such as in "3,,8", throws instead of falling back to 0.
-					_levelModel.SetMultiDropInitCount(System.Array.ConvertAll(inputStartMove.text.Split(','), System.Convert.ToInt32));
+					// Each comma-separated part goes through ParseInputTextToInt. A non-numeric or
+					// empty part, such as in "3,,8", falls back to 0.
+					_levelModel.SetMultiDropInitCount(System.Array.ConvertAll(inputStartMove.text.Split(','), s => ParseInputTextToInt(s)));
 				}
 				_levelModel.SetMultiDropMinInterval(ParseInputTextToInt(inputMinMove.text));
 				_levelModel.SetMultiDropMaxInterval(ParseInputTextToInt(inputMaxMove.text));

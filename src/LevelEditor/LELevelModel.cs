@@ -722,7 +722,7 @@ namespace LevelEditor
 				// Generator ids come from the old "generators" list or from itemGenerators,
 				// depending on UseNewMethod. A cell generator id must exist in whichever list is
 				// active.
-				bool oldGen = !seedData["itemGeneratorManager"]["UseNewMethod"].b;
+				bool oldGen = !seedData["itemGeneratorManager"].GetBool("UseNewMethod", false);
 				if (oldGen)
 				{
 					MTJSONObject generatorsData = seedData["generators"];

@@ -128,8 +128,9 @@ namespace LevelEditor
 
         public void OnButtonOKClick()
         {
-            // An empty level field leaves the popup open.
-            if(string.IsNullOrEmpty(inputLevel.text))
+            // An empty or non-numeric level field leaves the popup open.
+            int parsedLevel;
+            if(string.IsNullOrEmpty(inputLevel.text) || !int.TryParse(inputLevel.text, out parsedLevel))
             {
                 return;
             }

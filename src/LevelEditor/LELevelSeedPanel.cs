@@ -222,8 +222,8 @@ namespace LevelEditor
 
         /// <summary>
         /// The field shows an inclusive upper level, while the stored value is exclusive (shown +
-        /// 1). The new value is clamped between the previous bound and one below the next bound. An
-        /// empty or non-positive entry restores the old text.
+        /// 1). The new value is clamped between one above the previous bound and one below the next
+        /// bound. An empty or non-positive entry restores the old text.
         /// </summary>
         public void OnInputDiffToEndEdit(RectTransform item)
         {
@@ -238,9 +238,9 @@ namespace LevelEditor
             if (level > 0)
             {
                 level++;
-                if (lastLevel > 0 && level < lastLevel)
+                if (lastLevel > 0 && level <= lastLevel)
                 {
-                    level = lastLevel;
+                    level = lastLevel + 1;
                 }
                 if (nextLevel > 0 && level >= nextLevel)
                 {
@@ -575,10 +575,8 @@ namespace LevelEditor
                     this.SelectSeedItem(this.seedItems.GetChild(0) as RectTransform);
                 }
 
-                if (this.ClearDiffSeed(seed))
-                {
-                    this.UpdateDiffItems(true);
-                }
+                this.ClearDiffSeed(seed);
+                this.UpdateDiffItems(true);
             }
         }
 

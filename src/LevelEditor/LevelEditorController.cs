@@ -853,11 +853,10 @@ namespace LevelEditor
 					string snapshotFileId = levelInfo["thumbnailFileId"].s;
 					yield return _cs.PullLevel(snapshotFileId, delegate(bool pullSnapshotSucc, byte[] data, string pullSnapshotError)
 					{
-						// succ is overwritten by the snapshot pull, so it alone decides the result
-						// if the level data pull failed; the write below is still skipped because
-						// levelData stays null in that case.
-						succ = pullSnapshotSucc;
-						if (succ)
+						// succ stays false if the level data pull failed, so both pulls must
+						// succeed; the write below is also skipped because levelData stays null.
+						succ = succ && pullSnapshotSucc;
+						if (pullSnapshotSucc)
 						{
 							snapshotData = data;
 						}
@@ -955,7 +954,9 @@ namespace LevelEditor
 				localLevels = new HashSet<int>(_db.GetAllLevelIds());
 			}
 			MTJSONObject[] levelsInfo = null;
+			bool getLevelsSucc = false;
 			yield return _cs.GetLevels(_model.version, 0, delegate(bool succ, MTJSONObject[] levels, string error) {
+				getLevelsSucc = succ;
 				levelsInfo = levels;
 			});
 			if (levelsInfo != null && levelsInfo.Length > 0)
@@ -1025,7 +1026,7 @@ namespace LevelEditor
 					i++;
 				}
 			}
-			if (sync)
+			if (sync && getLevelsSucc)
 			{
 				foreach (int level in localLevels)
 				{

@@ -49,6 +49,10 @@ namespace LevelEditor
 
             this.dropdown.ClearOptions();
             this.dropdown.AddOptions(options);
+            if (onValueChanged != null)
+            {
+                this.dropdown.onValueChanged = new Dropdown.DropdownEvent();
+            }
             this.dropdown.value = index;
             if (onValueChanged != null)
             {

@@ -63,7 +63,7 @@ namespace LevelEditor {
 				content.sizeDelta = new Vector2(tmpWidth2[tmpNum - 1], maxHeight * num);
 				content.localPosition = new Vector3(posX, 0, 0);
 			} else {
-				var posY = adjustPosition ? -tmpHeight2[tmpNum - 1] / 2 / 2 : content.localPosition.y;
+				var posY = adjustPosition ? -tmpHeight2[tmpNum - 1] / 2 : content.localPosition.y;
 				content.anchorMin = new Vector2(0.5f, 1);
 				content.anchorMax = new Vector2(0.5f, 1);
 				content.anchoredPosition = Vector3.zero;
@@ -92,7 +92,7 @@ namespace LevelEditor {
 							// Row 0 is placed at the top. With equal row height h, row i sits at
 							// (tmpNum - 1 - 2i) * h / 2. With num 3, x is -maxWidth, 0 and
 							// maxWidth.
-							item.localPosition = new Vector3(maxWidth * ((j * 2 - num + 1) / 2f), ((tmpNum - 1 - i == 0 ? 0 : tmpHeight2[tmpNum - 2 - i]) + tmpHeight2[tmpNum - 1 - i] - tmpHeight2[tmpNum - 1]) / 2, 0);
+							item.localPosition = new Vector3(maxWidth * ((j * 2 - num + 1) / 2f), (tmpHeight2[tmpNum - 1] - (i == 0 ? 0 : tmpHeight2[i - 1]) - tmpHeight2[i]) / 2, 0);
 						}
 					}
 				}

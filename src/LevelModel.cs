@@ -32,7 +32,7 @@ public class LevelModel
     private bool _movesLessThanMaxClockCount = false;
 
     private GridModel _currGrid;
-    private List<GeneratorModel> generators;
+    private List<GeneratorModel> generators = new List<GeneratorModel>();
     private GeneratorModel giftGenerator;
     public LevelGenerateWeightModel levelGeneratorModels;
 
@@ -612,6 +612,7 @@ public class LevelModel
         if (giftGenerator == null)
         {
             MTDebug.LogError("The gift generator is NULL. Lv: " + id);
+            return null;
         }
         return giftGenerator.GenerateElement();
     }

@@ -32,7 +32,7 @@ public class LevelSetConfig
 
     /// <summary>
     /// Reset runs first so that calling Init again does not append lists twice. _jammingBombOrder
-    /// and _skipRandomReward are not cleared by Reset and do grow on each reload.
+    /// and _skipRandomReward are also cleared by Reset before each reload.
     /// </summary>
     public void Init()
     {
@@ -82,6 +82,8 @@ public class LevelSetConfig
     private void Reset()
     {
         _bombRewardList.Clear();
+        _jammingBombOrder.Clear();
+        _skipRandomReward.Clear();
         
         OpenTutor = true;                   // 打开新手教程
         MaxOpenedLevel = 60;                // 最后一个开放关卡

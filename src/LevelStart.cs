@@ -405,8 +405,9 @@ public class LevelStart : LevelStartBase
     protected override void Awake()
     {
         base.Awake();
-        // Awake assumes _adsButton is assigned; other uses check it for null.
-        _adsButton.levelStart = this;
+        // _adsButton is optional, as in its other uses.
+        if (_adsButton != null)
+            _adsButton.levelStart = this;
     }
 
     protected override void OnDestroy()

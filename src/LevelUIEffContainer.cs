@@ -24,7 +24,7 @@ public class LevelUIEffContainer : MonoBehaviour {
         // z is flattened to 0 so the effect sits on the canvas plane.
         pos = new Vector3(pos.x, pos.y, 0);
         inst.transform.position = pos;
-        inst.transform.localScale = new Vector3 (1f, 1f, 1f);
+        inst.transform.localScale = new Vector3 (localScale, localScale, localScale);
 		
         if (autoDestroyTime > 0) {
             AssetUtility.PoolDestroy (inst, autoDestroyTime);

@@ -322,9 +322,13 @@ public class LoadingTips : MonoBehaviour
         // and unloaded afterwards.
         gameObject.SetActive(false);
         UIManager.Instance.HideUILoadingOverlay();
+        LoadingAnimBase finishedAnim = _anim;
         InvokeAnimFinish();
-        Destroy(_anim.gameObject);
-        _anim = null;
+        Destroy(finishedAnim.gameObject);
+        if (_anim == finishedAnim)
+        {
+            _anim = null;
+        }
         Resources.UnloadUnusedAssets();
     }
 

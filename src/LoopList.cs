@@ -544,9 +544,8 @@ public class LoopList : MonoBehaviour {
 
         visibleIndexMin = _totalCount - 1;
         visibleIndexMax = 0;
-        // The loop stops before the last index; the margin added in UpdateVisibleItems still
-        // spawns it once an item of the group before it is visible.
-        for (int itemIndex = 0; itemIndex < _totalCount - 1; itemIndex++)
+        // Every item, the last one included, is tested against the visible range.
+        for (int itemIndex = 0; itemIndex < _totalCount; itemIndex++)
         {
             //item坐标是item中心坐标，计算的时候还需要加上item的宽高的一半
             Vector3 itemPos = _itemPosDict[itemIndex];

@@ -269,9 +269,12 @@ public class MailBoxUI : PopupPanel
         var emu = mailItemDic.GetEnumerator();
         while (emu.MoveNext())
         {
-            // Pooled rows are not in mailItemDic, yet the pool is cleared here, so only rows in
-            // view are destroyed.
+            // Pooled rows are not in mailItemDic, so they are destroyed separately below.
             DestroyImmediate(emu.Current.Value.gameObject);
+        }
+        while (mailItemPool.Count > 0)
+        {
+            DestroyImmediate(mailItemPool.Dequeue().gameObject);
         }
         mailItemPool.Clear();
         mailItemDic.Clear();

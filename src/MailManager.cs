@@ -1203,6 +1203,7 @@ public class MailManager
             CheckAcceptAll();
         }
         _lastOpenMailBoxTime = 0;
+        lastServerMailTime = 0;
         if (_hasReadMailIds != null)
         {
             _hasReadMailIds.Clear();

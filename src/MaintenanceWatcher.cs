@@ -21,6 +21,7 @@ public class MaintenanceWatcher : Singleton<MaintenanceWatcher> {
     private const string DATA_KEY_HAS_NEW_VERSION = "MaintenanceWatcher.HasNewVersion";
     private bool _inited;
     private bool _updatingState;
+    private GameObject _maskObj;
     /// <summary>
     /// On launch, shows a saved notice if this build is listed in the stored versions or is not
     /// newer than the last entry. For example, with "1.2.0,1.3.5", build 1.3.0 shows the box and
@@ -98,6 +99,10 @@ public class MaintenanceWatcher : Singleton<MaintenanceWatcher> {
             if (MaintenanceBox.Current != null) {
                 MaintenanceBox.Current.Hide();
             }
+            if (_maskObj != null) {
+                GameObject.Destroy(_maskObj);
+                _maskObj = null;
+            }
         }
     }
     private void ShowBox(bool init, string msg, bool hasNewVersion) {
@@ -108,14 +113,18 @@ public class MaintenanceWatcher : Singleton<MaintenanceWatcher> {
             GameObject.Instantiate(prefab);
         }
         MaintenanceBox.Current.Show(init, msg, hasNewVersion);
-        // Each call adds another mask object.
+        // Adds the mask object if it is not already present.
         CreateMaskObj();
     }
 
     private void CreateMaskObj()
     {
-        // The mask is not parented or tracked, so Hide does not remove it.
+        // The mask is tracked so it is created once and removed when the box is hidden.
+        if (_maskObj != null) {
+            return;
+        }
         GameObject maskObj = new GameObject();
+        _maskObj = maskObj;
         maskObj.AddComponent<BoxCollider2D>();
         //非常大的背景板，直接遮挡地图
         maskObj.transform.position = new Vector3(0f, 0f, -100f);

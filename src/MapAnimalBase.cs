@@ -138,11 +138,10 @@ public class MapAnimalBase : MonoBehaviour {
 				//需要播放的动画下标
 				List<int> canRandomList = new List<int>();
 				// Skipping the last index avoids playing the same idle twice in a row; with a
-				// single idle name the list is empty after the first play and the error branch
-				// runs.
+				// single idle name that name is repeated.
 				for (int i = 0; i < _idleAnimNames.Length; i++)
 				{
-					if (i != _lastIdleAnimIndex)
+					if (i != _lastIdleAnimIndex || _idleAnimNames.Length == 1)
 					{
 						canRandomList.Add(i);
 					}
@@ -258,8 +257,20 @@ public class MapAnimalBase : MonoBehaviour {
 						   || UIBoxOverlay.HasBox()));
 		
 		// Deactivating the object stops Update entirely; the event handlers still run and
-		// reactivate it.
-		gameObject.SetActive(!_isPause);
+		// reactivate it when the pause was what hid it.
+		if (_isPause)
+		{
+			if (gameObject.activeSelf)
+			{
+				_hiddenByPause = true;
+				gameObject.SetActive(false);
+			}
+		}
+		else if (_hiddenByPause)
+		{
+			_hiddenByPause = false;
+			gameObject.SetActive(true);
+		}
 	}
 	private void OnLoadingFinished(bool changeScene)
 	{
@@ -410,4 +421,5 @@ public class MapAnimalBase : MonoBehaviour {
 
 	protected bool _checkFinished;
 	protected bool _isPause;
+	private bool _hiddenByPause;
 }

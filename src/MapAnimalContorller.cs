@@ -36,6 +36,10 @@ public class MapAnimalContorller : MonoBehaviour
 		// then starts them.
 		if (!string.IsNullOrEmpty(_activeTask) && !MapManager.Current.User.IsActive(_activeTask))
 		{
+			if (_animal != null)
+			{
+				_animal.gameObject.SetActive(false);
+			}
 			return;
 		}
 		

@@ -163,12 +163,14 @@ public class MapCarManager : MapAutoDownloadObjManagerBase
     {
         // 获取一个新的Obj
         string name0 = AddOneCar();
-        // When only one car is free, the first name is still added to _activeCars and is not
-        // removed on this early return.
+        // When only one car is free, the first name is added to _activeCars and is removed
+        // again on this early return.
         string name2 = AddOneCar();
 
         if (string.IsNullOrEmpty(name0) || string.IsNullOrEmpty(name2))
         {
+            _activeCars.Remove(name0);
+            _activeCars.Remove(name2);
             return;
         }
 
@@ -188,9 +190,11 @@ public class MapCarManager : MapAutoDownloadObjManagerBase
 
         if (validPathIndexs.Count == 0)
         {
-            // The two names already added to _activeCars remain there, so Update keeps retrying
-            // every frame but never resends until they are cleared.
+            // The two names already added to _activeCars are removed, so Update retries on a
+            // later frame.
             MTDebug.LogError("validPathIndexs's count is zero!");
+            _activeCars.Remove(name0);
+            _activeCars.Remove(name2);
             return;
         }
 

@@ -102,15 +102,17 @@ public class MapCharactorAnimatorOverridesController : MonoBehaviour
                 if (tempList[i].Value == null)
                 {
                     //为每一个需要过渡的动画读取替换动画片段
-                    if (AnimatorDownloadConfig.Instance.IsDownLoadAnim(animator.name, animName))
+                    string cloneFlag = "(Clone)";
+                    string animatorName = animator.name.EndsWith(cloneFlag) ? animator.name.Substring(0, animator.name.Length - cloneFlag.Length) : animator.name;
+                    if (AnimatorDownloadConfig.Instance.IsDownLoadAnim(animatorName, animName))
                     {
-                        // The path uses animator.name as it stands, so a "(Clone)" suffix is kept
-                        // here, unlike the config lookup above.
-                        newClip = QuabeRex.Singleton<AssetBundleManager>.Instance.LoadAsset<AnimationClip>(string.Format(DownLoadAnimPath, animator.name, animName));
+                        // The path uses the prefab name, with any "(Clone)" suffix stripped as in
+                        // the config lookup above.
+                        newClip = QuabeRex.Singleton<AssetBundleManager>.Instance.LoadAsset<AnimationClip>(string.Format(DownLoadAnimPath, animatorName, animName));
                     }
                     else
                     {
-                        newClip = QuabeRex.Singleton<AssetBundleManager>.Instance.LoadAsset<AnimationClip>(string.Format(PrePath, animator.name, animName));
+                        newClip = QuabeRex.Singleton<AssetBundleManager>.Instance.LoadAsset<AnimationClip>(string.Format(PrePath, animatorName, animName));
                     }
                     break;
                 }

@@ -111,6 +111,7 @@ public class MapCharactorObject : MapObject
     public override void SetSkin(int index)
     {
         base.SetSkin(index);
+        _currSkinIndex = index;
         if (string.IsNullOrEmpty(SkinnedMeshName))
             return;
         if (_currentSkinIndex == index)

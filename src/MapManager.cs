@@ -1105,7 +1105,7 @@ public class MapManager : MonoBehaviour
 		RaycastHit hit;
 		// The ray starts at y = 50 and reaches 100 units down, covering y from 50 to -50. On a
 		// miss the source is returned unchanged.
-		if(Physics.Raycast(new Vector3(source.x, 50, source.z), Vector3.down , out hit, 100, LayerMask.NameToLayer("EnvCollider")))
+		if(Physics.Raycast(new Vector3(source.x, 50, source.z), Vector3.down , out hit, 100, LayerMask.GetMask("EnvCollider")))
 		{
 			return hit.point;
 		}

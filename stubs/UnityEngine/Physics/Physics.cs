@@ -75,6 +75,18 @@ namespace UnityEngine
                 if (s_BuiltinLayers[i] != null && s_BuiltinLayers[i] == layerName) return i;
             return -1;
         }
+
+        // One bit a named layer; an undefined name adds none.
+        public static int GetMask(params string[] layerNames)
+        {
+            int mask = 0;
+            foreach (string name in layerNames)
+            {
+                int layer = NameToLayer(name);
+                if (layer != -1) mask |= 1 << layer;
+            }
+            return mask;
+        }
     }
 
     public static class Physics

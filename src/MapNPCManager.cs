@@ -170,9 +170,11 @@ public class MapNPCManager : MapAutoDownloadObjManagerBase {
                     usingIdlePoint = activePoints[random];
                 }
 
-                // AddOneNPC can return an empty name when every pooled NPC is busy; the pool
-                // lookup then has no entry for it.
+                // AddOneNPC can return an empty name when every pooled NPC is busy; the point is
+                // then left empty.
                 var npcName = AddOneNPC();
+                if (string.IsNullOrEmpty(npcName))
+                    continue;
                 switch (usingIdlePoint.PointType)
                 {
                     case MapNPCIdlePoint.IdlePointType.IdleSit:
@@ -182,6 +184,11 @@ public class MapNPCManager : MapAutoDownloadObjManagerBase {
                         break;
                     case MapNPCIdlePoint.IdlePointType.IdleChat:
                         string npcName2 = AddOneNPC();
+                        if (string.IsNullOrEmpty(npcName2))
+                        {
+                            _activeNPCs.Remove(npcName);
+                            break;
+                        }
                         _NPCStillPaths[i].StartStill(usingIdlePoint, this, _NPCPool[npcName], _NPCPool[npcName2]);
                         // A chat fills two NPCs, so stillCount can end one above the target.
                         stillCount += 2;
@@ -240,6 +247,8 @@ public class MapNPCManager : MapAutoDownloadObjManagerBase {
                 }
                 else
                     npcName = AddOneNPC();
+                if (string.IsNullOrEmpty(npcName))
+                    continue;
 
 
                 switch (usingIdlePoint.PointType)
@@ -252,6 +261,11 @@ public class MapNPCManager : MapAutoDownloadObjManagerBase {
                         break;
                     case MapNPCIdlePoint.IdlePointType.IdleChat:
                         string npcName2 = AddOneNPC();
+                        if (string.IsNullOrEmpty(npcName2))
+                        {
+                            _activeNPCs.Remove(npcName);
+                            continue;
+                        }
                         _specialStillPaths[i].StartStill(usingIdlePoint, this, _NPCPool[npcName], _NPCPool[npcName2]);
                         break;
                     case MapNPCIdlePoint.IdlePointType.IdleSpecial:
@@ -292,6 +306,8 @@ public class MapNPCManager : MapAutoDownloadObjManagerBase {
             return npcName;
         }
         GameObject npcObj = CreateNewNPC();
+        if (npcObj == null)
+            return string.Empty;
 
         //这句话一定要在这里，不可以更改的顺序
         _activeNPCs.Add(npcObj.name);

@@ -26,6 +26,7 @@ public class MapUIBase : MonoBehaviour
     public virtual void Show()
     {
         MTActionManager.StopAction(_hideAction);
+        _hideAction = null;
     }
 
     public virtual void Hide(HopEnvStatus status, string cutscene, CutsceneStartType type)

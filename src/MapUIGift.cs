@@ -360,7 +360,7 @@ public class MapUIGift : PropertyView<int>
     {
         _starInfo = Singleton<GameManager>.Instance.User.StarInfo;
         _item = GiftListConfig.Current.GetItem(_starInfo.GiftIndex);
-        if(_state == State.Normal || _state == State.DelightSliderAndBg)
+        if(_item != null && (_state == State.Normal || _state == State.DelightSliderAndBg))
         {
             var needStarCount = _item.star;
             var curStarCount = GetCurStarCount();

@@ -11,7 +11,6 @@ public class MapUIMaps : MapUIBase
     public void OnClickMapBtn(string mapName)
     {
         _targetMapName = mapName;
-        HopEnvController.Current.ChangeMap(mapName);
         LoadingTips.Instance.Show(true, ChangeMap, LoadingAnimBase.LoadingAnimType.LoadingAnim);
     }
 

@@ -16,9 +16,11 @@ public class MapUIPlayBtn : MonoBehaviour
     [SerializeField] private Color _normalColor;
     [SerializeField] private Color _hardColor;
     [SerializeField] private bool _isBonusBtn;
+    private Sprite _normalSprite;
 
     void Awake()
     {
+        _normalSprite = _bgImage.sprite;
         UpdateHardLevelDisplay();
         EventManager.RegisterEvent<bool>(HopEnvController.AfterEnterMapAnimEvent, OnEnterMap);
     }
@@ -42,13 +44,19 @@ public class MapUIPlayBtn : MonoBehaviour
     {
         // The current level is refreshed first so ShouldShowHardLevel decides on the latest level.
         HardLevelController.Instance.UpdateCurLevel();
-        // Nothing here switches back to the normal look; the normal colour is never applied.
+        // Outside a hard level the normal colour and the original background are applied.
         if (HardLevelController.Instance.ShouldShowHardLevel() && !_isBonusBtn)
         {
             _playShadow.effectColor = _hardColor;
             _playOutLine.effectColor = _hardColor;
             
             _bgImage.sprite =Singleton<AssetBundleManager>.Instance.LoadAsset<Sprite>(HardLevelPlayBgPath, null);
+        }
+        else
+        {
+            _playShadow.effectColor = _normalColor;
+            _playOutLine.effectColor = _normalColor;
+            _bgImage.sprite = _normalSprite;
         }
     }
 }

@@ -425,7 +425,7 @@ public class MapUITask : MapUIBase
 
         if (_adsButton.gameObject.activeSelf)
         {
-            UpdateItemX(_itemVideoAds.GetComponent<RectTransform>(), GetItemIndex(lastActiveItem.Value) + 1);
+            UpdateItemX(_itemVideoAds.GetComponent<RectTransform>(), lastActiveItem == null ? 0 : GetItemIndex(lastActiveItem.Value) + 1);
             _adsButton.RestoreCachedWorldPosition();
         }
 

@@ -67,7 +67,9 @@ public class MapUiTaskFlyStar : MonoBehaviour {
 		}
 
 		// over runs at arrival. The icon hides 0.3s later, and its color is restored for reuse.
-		over ();
+		if (over != null) {
+			over ();
+		}
 		yield return new WaitForSeconds(0.3f);
 		flyIcon.GetComponent<SpriteRenderer> ().color = new Color (1, 1, 1, 1);
 		_content.SetActive (false);

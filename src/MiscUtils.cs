@@ -74,6 +74,7 @@ public static class MiscUtils
         Vector3 skinScale = Vector3.one;
         for (int i = 0; i < items.Count; i++)
         {
+            skinScale = Vector3.one;
             //皮肤缩放
             if (items[i].type == SysteItemType.Skin)
             {

@@ -149,7 +149,8 @@ public class MonkeyBoxSaleGiftView : PopupPanel
             // Awards are fetched only on the first valid tap, so each opening requests them once.
             _awards = _panelParams.onBoxClicked();
             _boxStage = BoxStage.ShowAward;
-            // Subscribed on each open; it is never removed in the code shown here.
+            // Subscribed on each open; any earlier subscription is dropped first.
+            _boxSpine.AnimationState.Event -= OnGiftAnimEvent;
             _boxSpine.AnimationState.Event += OnGiftAnimEvent;
             var duration = SpineUtil.PlayAnim(_boxSpine, "strike_2");
             _introLang.RunAction(new MTFadeOut(_FADE_TIME));
@@ -180,8 +181,8 @@ public class MonkeyBoxSaleGiftView : PopupPanel
         if (_boxStage == BoxStage.CollectPropView)
         {
             _flyItemCount--;
-            // Does not fire if no props flew; ShowPropCollectView has no other path to the skin
-            // step.
+            // Does not fire if no props flew; ShowPropCollectView then starts the skin step
+            // itself.
             if (_flyItemCount <= 0)
             {
                 ShowFurnitureCollectView(_awards);
@@ -295,5 +296,9 @@ public class MonkeyBoxSaleGiftView : PopupPanel
             _panelParams.clearDelayInfo();
         }
         _boxStage = BoxStage.CollectPropView;
+        if (_flyItemCount <= 0)
+        {
+            ShowFurnitureCollectView(awards);
+        }
     }
 }

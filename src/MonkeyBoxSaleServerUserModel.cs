@@ -91,8 +91,8 @@ public class MonkeyBoxSaleServerUserModel : IDataModel
     {
         if (jsonData != null)
         {
-            // Loaded data is applied only if a dict already exists; otherwise state is reset.
-            if (_data != null)
+            // Loaded data is applied whether or not a dict already exists.
+            if (jsonData != null)
             {
                 _data = jsonData;
                 purchaseTimes = _data.GetInt("purchaseTimes", 0);

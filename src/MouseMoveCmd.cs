@@ -101,8 +101,8 @@ public class MouseMoveCmd : BaseCommand
     public override void Update(float deltaTime)
     {
         base.Update(deltaTime);
-        // Skipped when the view or mouse was removed mid-move; the distances then stop growing and
-        // the step checks below stop firing.
+        // When the view or mouse was removed before the box step, both cells are released and the
+        // command finishes.
         if (_mouseView.gameObject.activeSelf && _mouse.isValid) // _mouseView and mouse could be destroyed when collect by push prop-lightning.
         {
             Vector3 offset = _moveDirection * deltaTime * SPEED;
@@ -111,6 +111,13 @@ public class MouseMoveCmd : BaseCommand
             // moves, e.g. offset -0.02 times direction -1 gives +0.02.
             xDistance += offset.x * _moveDirection.x;
             yDistance += offset.y * _moveDirection.y;
+        }
+        else if (_step < 2)
+        {
+            _fromCell.MouseState = MouseState.Empty;
+            _toCell.MouseState = MouseState.Empty;
+            Done();
+            return;
         }
 
         if (_step == 0)

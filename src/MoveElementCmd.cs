@@ -191,6 +191,7 @@ public class MoveElementCmd : BaseCommand
 			// _nextPos along the direction; a value of 0 or more means the waypoint was reached.
 			if (passed >= 0) //arrive next pos
 			{
+				currSpeed = passed;
 				if (_isCrossing)
 				{
 					CellModel whichCell = _gridModel.GetCellAt(_elemModel.row, _elemModel.col);//for teleport！or shapt element move
@@ -225,6 +226,7 @@ public class MoveElementCmd : BaseCommand
 			}
 			else //not arrive next pos
 			{
+				currSpeed = 0;
 				if ( !ChangePosition(newPos) )
 				{
 					break; //dead

@@ -39,7 +39,7 @@ public class MushroomSplitCmd : BaseCommand
 			GridPosition curPos = new GridPosition(_originCell.row + dirList[j, 1], _originCell.col + dirList[j, 0]);
 			CellModel nextCell = grid.GetCellAt(curPos);
 			
-			if(j == 3 || (nextCell != null && nextCell.HasElement() && nextCell.element.isJelly && nextCell.element.isMovable))
+			if(j == 3 || (splitCells.Count == 0 && nextCell != null && nextCell.HasElement() && nextCell.element.isJelly && nextCell.element.isMovable))
 			{
 				splitCells.Add(nextCell);
 			}

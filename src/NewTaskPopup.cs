@@ -146,6 +146,13 @@ public class NewTaskPopup : MonoBehaviour {
 	void BeginShow(){
 		// Guards against rescheduling items every frame while a batch is already running.
 		if (showing) {
+			for (int i = 0; i < itemsAll.Count; i++) {
+				if (itemsAll [i].TestState (NewTaskPopupItem.State.Show) || itemsAll [i].TestState (NewTaskPopupItem.State.Waiting)) {
+					return;
+				}
+			}
+			// The batch has finished and hidden on its own; reset so later tasks can show.
+			HideAll ();
 			return;
 		}
 		showing = true;

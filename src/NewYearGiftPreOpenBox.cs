@@ -39,15 +39,17 @@ public class NewYearGiftPreOpenBox : PopupPanel {
         var iapItem = _popupPanelAnimInfo.data as IGameIapItem[];
         if (iapItem != null && iapItem.Length > 0) {
             _iapItem = iapItem[0];
-            // Tracking happens only when an item was passed in. OnHideEffectStart uses _iapItem
-            // without a check and throws if it was never set.
+            // Tracking happens only when an item was passed in. OnHideEffectStart tracks only
+            // if _iapItem was set.
             Tracker.Instance.Track("giftBoxPre", "0", _iapItem.iapKey, _iapItem.iapId);
         }
     }
 
     protected override void OnHideEffectStart() {
         base.OnHideEffectStart();
-        Tracker.Instance.Track("giftBoxPre", "1", _iapItem.iapKey, _iapItem.iapId);
+        if (_iapItem != null) {
+            Tracker.Instance.Track("giftBoxPre", "1", _iapItem.iapKey, _iapItem.iapId);
+        }
     }
 
     private void Update() {

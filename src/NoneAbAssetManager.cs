@@ -140,6 +140,7 @@ public class NoneAbAssetManager : Singleton<NoneAbAssetManager>
         yield return www;
         if (stoped)
         {
+            _downloadingAssets.Remove(name);
             yield break;
         }
         AssetInfo assetInfo = new AssetInfo();

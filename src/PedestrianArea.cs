@@ -71,14 +71,15 @@ public class PedestrianArea : MonoBehaviour
                 {
                     QuabeRex.Singleton<AssetBundleManager>.Instance.DownloadMissingAssets(true, _pedestrianNames[j].ToLower() + "_model.ab");
                 }
+                QuabeRex.EventManager.RegisterEvent<AssetInfo>("AssetBundleManager.DownloadMissingAssetComplete", OnAssetDownloadComplete);
                 return;
             }
         }
 
         Init();
 
-        // Registered only after a successful init; an early return above skips registration, so
-        // later downloads never trigger Init.
+        // Registered here after a successful init; the download path above registers before
+        // returning, so later downloads trigger Init.
         QuabeRex.EventManager.RegisterEvent<AssetInfo>("AssetBundleManager.DownloadMissingAssetComplete", OnAssetDownloadComplete);
     }
 
@@ -269,6 +270,7 @@ public class PedestrianArea : MonoBehaviour
             if (string.IsNullOrEmpty(startPos) || string.IsNullOrEmpty(endPos))
             {
                 MTDebug.LogError("随机点错误！" + "startPos : " + startPos + ", endPos : " + endPos);
+                return;
             }
             string name = names[rand];
             _pedstrianPool[name].Move(_idlePos[startPos], _idlePos[endPos]);
@@ -277,13 +279,18 @@ public class PedestrianArea : MonoBehaviour
             return;
         }
 
-        // Assumes CreateNewPedstrian returns an object; a null here throws on Move.
+        // CreateNewPedstrian may return null; nothing is added then.
         PedestrianObjectBase objBase = CreateNewPedstrian();
+        if (objBase == null)
+        {
+            return;
+        }
         string _startPos = GetRandomPos(string.Empty);
         string _endPos = GetRandomPos(_startPos);
         if (string.IsNullOrEmpty(_startPos) || string.IsNullOrEmpty(_endPos))
         {
             MTDebug.LogError("随机点错误！" + "startPos : " + _startPos + ", endPos : " + _endPos);
+            return;
         }
         objBase.Move(_idlePos[_startPos], _idlePos[_endPos]);
         _activePedstrians.Add(objBase.name);

@@ -124,7 +124,7 @@ public sealed class PianoCmdManager
         {
             _exceptColors.Add(majorColor);
         }
-        else
+        else if (checkExcept)
         {
             // The recursion happens only once. It returns None when no target cells exist at all.
             majorColor = GetMajorColor(false);

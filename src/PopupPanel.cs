@@ -18,6 +18,7 @@ public class PopupPanel : MonoBehaviour, IEscape
 
     private bool _showing;
     private bool _hiding;
+    private bool _reshowing;
 
     protected UIBoxOverlayInfo _uiBoxOverlayInfo;
 
@@ -167,9 +168,9 @@ public class PopupPanel : MonoBehaviour, IEscape
         if (OnHideDone != null)
             OnHideDone();
 
-        // A panel with no cached copy is destroyed; a cached one is kept and only its anim info is
-        // cleared for reuse.
-        if (Singleton<UIManager>.Instance.GetCacheGameObject(_popupPanelAnimInfo.popupPanelType) == null)
+        // A panel with no cached copy is destroyed unless a show is replacing the hide; otherwise
+        // it is kept and only its anim info is cleared for reuse.
+        if (!_reshowing && Singleton<UIManager>.Instance.GetCacheGameObject(_popupPanelAnimInfo.popupPanelType) == null)
         {
             Destroy(this.gameObject);
         }
@@ -265,7 +266,9 @@ public class PopupPanel : MonoBehaviour, IEscape
 
         // SetAnimInfo calls StopAnim first, so a show started during a running hide completes that
         // hide before this one begins.
+        _reshowing = true;
         SetAnimInfo(info);
+        _reshowing = false;
 
         // Moves the panel above its siblings so it draws on top.
         transform.SetAsLastSibling();

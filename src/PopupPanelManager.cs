@@ -122,8 +122,8 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
     public void Reset()
     {
         // Dropping the in-flight marker lets the next ShowBox start a load at once. A load that is
-        // still pending then finds _currLoadInfo null in LoadFinished and does not remove
-        // anything.
+        // still pending then finds its request is no longer current and is dropped without
+        // removing anything.
         _currLoadInfo = null;
         _popupPanelLoadInfoes.Clear();
         UpdateView();
@@ -185,8 +185,9 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
                 // goes through the coroutine.
                 if (QuabeRex.Singleton<GameManager>.Instance.isLaunched && QuabeRex.Singleton<AssetBundleManager>.Instance.IsAssetInBundle(_currLoadInfo.url))
                 {
+					PopupPanelAnimInfo loadInfo = _currLoadInfo;
 					QuabeRex.Singleton<AssetBundleManager>.Instance.LoadAssetAsync<GameObject>(_currLoadInfo.url, (obj) => {
-						LoadFinished(obj as GameObject);
+						if (loadInfo == _currLoadInfo) LoadFinished(obj as GameObject);
 					});
                 }
                 else
@@ -203,6 +204,7 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
 	IEnumerator AsyncLoadBox() 
 	{
         GameObject prefab = null;
+        PopupPanelAnimInfo loadInfo = _currLoadInfo;
         // Urls that start with "Assets" (case-insensitive) are project paths inside asset bundles
         // and are loaded through AssetBundleManager in the same frame. Other urls are paths
         // relative to a Resources folder, for example "Popup/EnergyBox", and are loaded
@@ -219,12 +221,12 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
             yield return request;
             prefab = request.asset as GameObject;
         }
-		LoadFinished(prefab);
+		if (loadInfo == _currLoadInfo) LoadFinished(prefab);
 	}
 
 	private void LoadFinished(GameObject prefab) {
-		// The head is removed only when a load is actually current. If Reset ran while an asset
-		// was loading, the late callback skips this block and just resumes the queue.
+		// The head is removed only when a load is actually current. Late callbacks from a load
+		// that Reset dropped never reach here.
 		if (_currLoadInfo != null)
 		{
 
@@ -1505,7 +1507,7 @@ public class PopupPanelManager : MonoBehaviour,UICacheInfo,IEscape {
             _lastStartReason = reason;
         }
 
-        bool isRetry = reason == ShowStartBoxReason.fromCurrentFailedLevel;
+        bool isRetry = _lastStartReason == ShowStartBoxReason.fromCurrentFailedLevel;
 
         LevelConfig data = null;
         // The editor test level takes priority over the game config.

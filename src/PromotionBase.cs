@@ -377,6 +377,7 @@ public abstract class PromotionBase<T> : IPromotion where T : IPromotion, new()
             if (_inited && _isPreopen)
             {
                 Reset();
+                _fireStateChangeEventWhileAssetsReady = !AssetsReady;
                 OnPromotionPreopen();
             }
 
@@ -406,6 +407,7 @@ public abstract class PromotionBase<T> : IPromotion where T : IPromotion, new()
                 if (_isOpen)
                 {
                     Reset();
+                    _fireStateChangeEventWhileAssetsReady = !AssetsReady;
                     PromotionLocalUserModelBase localModel = userModel as PromotionLocalUserModelBase;
                     if (localModel != null)
                     {

@@ -55,9 +55,9 @@ namespace QuabeRex.Utils
                 end = arr.Length - 1;
             for (int i = begin; i <= end; i++)
             {
-                // The integer Random.Range excludes end, so the swap partner lies in begin to
-                // end-1.
-                int rand = UnityEngine.Random.Range(begin, end);
+                // The integer Random.Range excludes its upper bound, so the swap partner lies in i to
+                // end.
+                int rand = UnityEngine.Random.Range(i, end + 1);
                 T temp = arr[i];
                 arr[i] = arr[rand];
                 arr[rand] = temp;
@@ -76,9 +76,9 @@ namespace QuabeRex.Utils
                 end = list.Count - 1;
             for (int i = begin; i <= end; i++)
             {
-                // The integer Random.Range excludes end, so the swap partner lies in begin to
-                // end-1.
-                int rand = UnityEngine.Random.Range(begin, end);
+                // The integer Random.Range excludes its upper bound, so the swap partner lies in i to
+                // end.
+                int rand = UnityEngine.Random.Range(i, end + 1);
                 T temp = list[i];
                 list[i] = list[rand];
                 list[rand] = temp;

@@ -502,6 +502,10 @@ namespace QuabeRex.Utils
                 bottom++;
             }
 
+            right = Mathf.Max(right, 0);
+            top = Mathf.Max(top, 0);
+            top1 = Mathf.Max(top1, 0);
+            bottom1 = Mathf.Max(bottom1, 0);
             int newSrcW = srcW - right - top;
             int newSrcH = srcH - top1 - bottom1;
             // Copies the block left after removing right and top columns and top1 and bottom1

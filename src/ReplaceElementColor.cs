@@ -150,6 +150,9 @@ public class ReplaceElementColor : MonoBehaviour {
                     if (seedsDice["levelGenerator"].dict.ContainsKey("colorWeight"))
                     {
                         List<MTJSONObject> lg_colorW = seedsDice["levelGenerator"].dict["colorWeight"].list;
+                        List<int> lgOriWeights = new List<int>();
+                        for (int n = 0; n < lg_colorW.Count; n++)
+                            lgOriWeights.Add(lg_colorW[n].i);
                         for (int j = 0; j < lg_colorW.Count; j++)
                         {
                             // colorWeight is indexed by colour minus one, so slot 0 holds the
@@ -158,11 +161,12 @@ public class ReplaceElementColor : MonoBehaviour {
                             int newcolor = getReplaceColor(oldcolor);
                             if (newcolor > -1)
                             {
-                                int oldWeight = lg_colorW[j].i;
+                                int oldWeight = lgOriWeights[j];
                                 // Swaps the two weights rather than moving one, so each colour
-                                // keeps a weight. Once the loop reaches the target slot, the pair
-                                // is swapped again if a rule maps that colour too.
-                                lg_colorW[j] = new MTJSONObject(lg_colorW[newcolor - 1].i);
+                                // keeps a weight. Weights are read from the original values, and a
+                                // slot that some rule targets only takes its rule's weight.
+                                if (!isReplaceTarget(oldcolor))
+                                    lg_colorW[j] = new MTJSONObject(lgOriWeights[newcolor - 1]);
                                 lg_colorW[newcolor - 1] = new MTJSONObject(oldWeight);
                             }
                         }
@@ -181,14 +185,18 @@ public class ReplaceElementColor : MonoBehaviour {
                             if (element[k].dict.ContainsKey("colorWeight"))
                             {
                                 List<MTJSONObject> lg2_colorW = element[k].dict["colorWeight"].list;
+                                List<int> lg2OriWeights = new List<int>();
+                                for (int n = 0; n < lg2_colorW.Count; n++)
+                                    lg2OriWeights.Add(lg2_colorW[n].i);
                                 for (int m = 0; m < lg2_colorW.Count; m++)
                                 {
                                     int oldcolor = m + 1;
                                     int newcolor = getReplaceColor(oldcolor);
                                     if (newcolor > -1)
                                     {
-                                        int oldWeight = lg2_colorW[m].i;
-                                        lg2_colorW[m] = new MTJSONObject(lg2_colorW[newcolor - 1].i);
+                                        int oldWeight = lg2OriWeights[m];
+                                        if (!isReplaceTarget(oldcolor))
+                                            lg2_colorW[m] = new MTJSONObject(lg2OriWeights[newcolor - 1]);
                                         lg2_colorW[newcolor - 1] = new MTJSONObject(oldWeight);
                                     }
                                 }
@@ -214,6 +222,16 @@ public class ReplaceElementColor : MonoBehaviour {
                 element.Add("markedReplaceColor", new MTJSONObject(1));
             }
         }
+    }
+
+    private bool isReplaceTarget(int color)
+    {
+        for (int i = 0; i < replaceInfos.Count; i++)
+        {
+            if (getReplaceColor((int)replaceInfos[i].originalColor) == color)
+                return true;
+        }
+        return false;
     }
 
     private void resetElementFlag(Dictionary<string, MTJSONObject> element)

@@ -275,6 +275,8 @@ public class ReplayScene : MonoBehaviour
 
                         // Look ahead to the next round. It sets how long to wait and whether the
                         // status shows a countdown to the next operation or the clearing time.
+                        state = null;
+                        opera = null;
                         if(_curStateId < GamePlayTracker.Instance.ReplayDataGridState.Count)
                         {
                             state = GamePlayTracker.Instance.ReplayDataGridState[_curStateId];
@@ -721,7 +723,9 @@ public class ReplayScene : MonoBehaviour
                     }
 
                     // Every element type must set preFabStr in the switch. An unlisted type
-                    // reaches here with null.
+                    // reaches here with null and is not drawn.
+                    if(preFabStr != null)
+                    {
                     GameObject elementObj = AssetUtility.InstantiatePrefab(preFabStr); 
                     elementObj.name = "Spine" + eaType.ToString();
                     elementObj.SetAlpha(1);
@@ -749,6 +753,7 @@ public class ReplayScene : MonoBehaviour
                     
                     
                     TransformUtil.AddChild(elementHolder, elementObj.transform);
+                    }
                 }
 
                 
@@ -1192,10 +1197,17 @@ public class ReplayScene : MonoBehaviour
 
             _curRoundId = _curRoundId - 1;
 
-            _curStateId = roundDataIdx + 1;
-            // After the decrement, _roundDataList[_curRoundId] is the upcoming round. Its subId is
-            // used as the next operation index.
-            _curOperationId = _roundDataList[_curRoundId].subId;
+            _curStateId = _roundDataList[roundDataIdx].subId + 1;
+            // After the decrement, _roundDataList[_curRoundId] is the upcoming round. The
+            // operations in the rounds before it give the next operation index.
+            _curOperationId = 0;
+            for(int k = 0; k < _curRoundId; k++)
+            {
+                if(_roundDataList[k].roundType == RoundType.Operation)
+                {
+                    _curOperationId ++;
+                }
+            }
 
             ClearAnimationTempData();
         }

@@ -33,7 +33,7 @@ public class ResourceCheckManager : Singleton<ResourceCheckManager>
         Reset();
         _beginLevel = beginLevel;
 
-        StartCoroutine(DelayRunRobot());
+        StartCoroutine("DelayRunRobot");
     }
 
     void Reset()

@@ -91,6 +91,12 @@ public class ResourceManagerSingleton : Singleton<ResourceManagerSingleton>
                 {
                     ResourceItem item = _loadingItems[i];
 
+                    // Removing shifts later entries down; stepping i back keeps the next entry
+                    // from being skipped.
+                    _loadingItems.RemoveAt(i);
+                    _loaders.RemoveAt(i);
+                    i--;
+
                     // A failed item is dropped without caching, yet still raises ItemLoadComplete,
                     // so listeners must check IsResourceLoaded.
                     if (!string.IsNullOrEmpty(www.error))//下载出现错误
@@ -111,9 +117,9 @@ public class ResourceManagerSingleton : Singleton<ResourceManagerSingleton>
                                 {
                                     text = www.text;
                                 }
-                                // Dictionary.Add throws on a duplicate name, so loading the same
-                                // name twice without removing the first copy fails here.
-                                _texts.Add(item.name, text);
+                                // Loading the same name twice without removing the first copy
+                                // replaces the cached copy with the newer one.
+                                _texts[item.name] = text;
                                 break;
                             case ResourceType.Json:
                                 MTJSONObject json = null;
@@ -125,7 +131,7 @@ public class ResourceManagerSingleton : Singleton<ResourceManagerSingleton>
                                 {
                                     json = MTJSON.Deserialize(www.text, true);
                                 }
-                                _jsons.Add(item.name, json);
+                                _jsons[item.name] = json;
                                 break;
                             case ResourceType.Bin:
                                 byte[] bytes = null;
@@ -137,19 +143,13 @@ public class ResourceManagerSingleton : Singleton<ResourceManagerSingleton>
                                 {
                                     bytes = www.bytes;
                                 }
-                                _bins.Add(item.name, bytes);
+                                _bins[item.name] = bytes;
                                 break;
                             case ResourceType.Texture:
                                 _textures.Add(item.name, www.texture);
                                 break;
                         }
                     }
-
-                    // Removing shifts later entries down; stepping i back keeps the next entry
-                    // from being skipped.
-                    _loadingItems.RemoveAt(i);
-                    _loaders.RemoveAt(i);
-                    i--;
 
                     if (ItemLoadComplete != null)//触发 每项资源加载完成 的事件
                     {

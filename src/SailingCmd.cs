@@ -375,6 +375,7 @@ public class SailingCmd : BaseCommand {
 
 			switch (nextRoadCellModel.roadNodeModel.roadNodeType) {
 				case RoadNodeModel.RoadNodeType.Normal:
+				case RoadNodeModel.RoadNodeType.CheckPointHead:
 					shipView.Walk(shipCellModel.roadNodeModel.exitSide);
 					shipMoveOver = false;
 					nextRoadMoveOver = false;
@@ -413,6 +414,7 @@ public class SailingCmd : BaseCommand {
 			
 			switch (nextRoadCellModel.roadNodeModel.roadNodeType) {
 				case RoadNodeModel.RoadNodeType.Normal:
+				case RoadNodeModel.RoadNodeType.CheckPointHead:
 					Engine.Instance.SwapCell(shipCellModel, nextRoadCellModel, true, true);
 					break;
 				case RoadNodeModel.RoadNodeType.Destination:
@@ -488,6 +490,7 @@ public class SailingCmd : BaseCommand {
 				},true));
 				break;
             case RoadNodeModel.RoadNodeType.Normal:
+            case RoadNodeModel.RoadNodeType.CheckPointHead:
                 LevelController.Current.currGridView.ResetItemZOrder(shipView);
                 ResetCellState(shipCellModel);
 

@@ -185,7 +185,7 @@ public class SaveMoneyActivityBox : PopupPanel, SolreTraManagerPurchaseListener
 	private void Update()
 	{
 		// Only rewrites the label when the time left changes, not every frame.
-		if (this._lastTimeLeft != this.activityUserModel.timeLeft)
+		if (this.controller != null && this._lastTimeLeft != this.activityUserModel.timeLeft)
 		{
 			this._time.text = UserInfo.FormatUnlimitedTime((int)this.activityUserModel.timeLeft);
 			this._lastTimeLeft = this.activityUserModel.timeLeft;

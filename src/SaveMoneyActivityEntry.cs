@@ -125,7 +125,10 @@ public class SaveMoneyActivityEntry : PromotionEntry
             return;
 		}
 
-        Tracker.Instance.TrackPiggyClick2(((SaveMoneyActivityController)PromotionSaveMoney.Instance.controller).GetPigState().ToString(),((SaveMoneyActivityUserModel)PromotionSaveMoney.Instance.userModel).timeLeft.ToString() ,PromotionSaveMoney.Instance.controller.GetConfig().Id.ToString());
+        if (PromotionSaveMoney.Instance.controller != null)
+        {
+            Tracker.Instance.TrackPiggyClick2(((SaveMoneyActivityController)PromotionSaveMoney.Instance.controller).GetPigState().ToString(),((SaveMoneyActivityUserModel)PromotionSaveMoney.Instance.userModel).timeLeft.ToString() ,PromotionSaveMoney.Instance.controller.GetConfig().Id.ToString());
+        }
         
         if (PromotionSaveMoney.Instance.controller != null && PopupPanelManager.Current != null && PromotionSaveMoney.Instance.controller.GetPeriod()==ActivityPeriod.Started)
         {

@@ -60,7 +60,10 @@ public class SaveMoneyConfig
     	}
 
     	Dictionary<string, MTJSONObject>.Enumerator enumer = configs.GetEnumerator();
-    	enumer.MoveNext();
+    	if (!enumer.MoveNext())
+    	{
+    		return;
+    	}
     	Dictionary<string, MTJSONObject> dicData = enumer.Current.Value.dict;
 
         if (dicData.Count > 0)

@@ -48,7 +48,7 @@ public class ScientificRevenueManager : MonoBehaviour
         var old = PlayerPrefs.GetInt("sr_isSrUser", 0);
         // Compares against the stored value, not the cache, so the change event fires once per
         // persisted change and not on every call.
-        if (old != _isSrUser)
+        if (old != (_srUser ? 1 : -1))
         {
             PlayerPrefs.SetInt("sr_isSrUser", _srUser ? 1 : -1);
             var state = _srUser.ToString();

@@ -220,11 +220,15 @@ public class SkinGroupItem
             i = validIndex;
 
             selectIndex.Add(index[i]);
+            List<int> addedMutex = new List<int>();
             if (mutex.ContainsKey(index[i]))
             {
                 foreach (int m in mutex[index[i]])
                 {
-                    selectMutex.Add(m);
+                    if (selectMutex.Add(m))
+                    {
+                        addedMutex.Add(m);
+                    }
                 }
             }
             FormIndexGroup(selectIndex, selectMutex, i + 1, index, mutex);
@@ -233,7 +237,7 @@ public class SkinGroupItem
             selectIndex.Remove(index[i]);
             if (mutex.ContainsKey(index[i]))
             {
-                foreach (int m in mutex[index[i]])
+                foreach (int m in addedMutex)
                 {
                     selectMutex.Remove(m);
                 }

@@ -26,7 +26,10 @@ public class SnowBallActivityTutoUI : PopupPanel
         {
             // The "1" argument marks a close; the play button sends "2" before it calls
             // ClosePanel, so a play is tracked twice: once as "2", then as "1".
-            Tracker.Instance.TrackSnowBallPanel("1", _source, _controller.GetConfig().Id.ToString());
+            if (_controller != null)
+            {
+                Tracker.Instance.TrackSnowBallPanel("1", _source, _controller.GetConfig().Id.ToString());
+            }
             PopupPanelManager.Current.HideSnowBallActivityTutoUI(this);
         }
     }
@@ -37,7 +40,7 @@ public class SnowBallActivityTutoUI : PopupPanel
         Instance = this;
 
         // The controller can be null here. _userModel then stays null, and Update and the show
-        // callbacks close the panel. ClosePanel and the play button still dereference _controller.
+        // callbacks close the panel. The play button still dereferences _controller.
         _controller = ActivityManager.Instance.GetController<SnowBallActivityController>(ActivityType.SnowballEvent);
         if (_controller != null)
         {

@@ -1,7 +1,7 @@
 using QuabeRex.Utils;
 
 /// <summary>
-/// Save data for the sale's start cutscene flag; loading always resets it.
+/// Save data for the sale's start cutscene flag; loading restores it.
 /// </summary>
 public class SpringSaleActivityUserModel : PromotionActivityUserModelBase
 {
@@ -21,7 +21,11 @@ public class SpringSaleActivityUserModel : PromotionActivityUserModelBase
 
 	public override void DeserializeFromJson(MTJSONObject data)
 	{
-		Reset();
+		base.DeserializeFromJson(data);
+		if (data != null)
+		{
+			playedSaleStartCutscene = data.GetBool("playedSaleStartCutscene", false);
+		}
 	}
 
 	public override void Reset()

@@ -87,6 +87,7 @@ public class SpringTreeController : MonoBehaviour, IOrderAction
 
 	private void Awake()
 	{
+		RegisterEvents();
 	}
 
 	private void RegisterEvents()

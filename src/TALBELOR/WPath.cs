@@ -232,7 +232,7 @@ namespace TALBELOR
             // Needs a path that already has at least two points. The new first segment gets the
             // time to cover it at the next segment's speed: 0.1 at 0.2 per second gives 0.5 s.
             float time = GetPointPercents()[1] / GetSpeedAtPoints()[2].y;
-            mTimes[0] = time;
+            mTimes[1] = time;
             CalcData();
         }
     }

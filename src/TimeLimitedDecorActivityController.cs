@@ -268,7 +268,7 @@ public class TimeLimitedDecorActivityController : ActivityController
         // OnLevelWined already credited. Example: 30 credited at win, log now 45, so 15 more is
         // added and the credited total becomes 45. Zero or negative adds nothing.
         int nCoinNumber = LevelController.Current.levelLog.inspiration - _lastLevelWinAddedInspiration;   ///额外获得的灵感
-        if (nCoinNumber > 0)
+        if (nCoinNumber > 0 && IsCanGetAwardsInLevel(levelStatus))
         {
             // Keeping the credited total in step means a second call with the same log total adds
             // nothing.

@@ -63,7 +63,7 @@ public class TimeLimitedDecorActivityFeedbackConf
   }
 
   /// <summary>
-  /// Index = one before the first threshold at or above the progress value. With thresholds 0.2,
+  /// Index = one before the first threshold above the progress value. With thresholds 0.2,
   /// 0.5, 1.0: progress 0.3 gives index 0, and 0.6 gives index 1. Text is returned only when the
   /// current index differs from the previous one.
   /// </summary>
@@ -72,26 +72,23 @@ public class TimeLimitedDecorActivityFeedbackConf
     if (_contentList == null || _progressList == null) {
       return string.Empty;
     }
-    int lastIndex = -1;
-    int curIndex = -1;
+    int lastIndex = _progressList.Count - 1;
+    int curIndex = _progressList.Count - 1;
     for (int i = 0; i < _progressList.Count; i++) {
-      // A lastProgress above every threshold leaves lastIndex at -1.
-      if (_progressList[i] >= lastProgress) {
+      // A lastProgress at or above every threshold leaves lastIndex at the last entry.
+      if (_progressList[i] > lastProgress) {
         lastIndex = i - 1;
         break;
       }
     }
     for (int i = 0; i < _progressList.Count; i++) {
-      if (_progressList[i] >= currentProgress) {
+      if (_progressList[i] > currentProgress) {
         curIndex = i - 1;
         break;
       }
     }
-    // Progress above every threshold maps to the last entry. Progress at or below the first
-    // threshold also ends up here, because i - 1 is -1 in that case.
-    if (curIndex < 0) {
-      curIndex = _progressList.Count - 1;
-    }
+    // Progress at or above every threshold maps to the last entry. Progress below the first
+    // threshold gives -1, because i - 1 is -1 in that case, and no text is returned.
     if (lastIndex == curIndex || curIndex < 0 || curIndex >= _contentList.Count) {
       return string.Empty;
     }

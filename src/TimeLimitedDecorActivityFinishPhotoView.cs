@@ -105,6 +105,7 @@ public class TimeLimitedDecorActivityFinishPhotoView : MonoBehaviour
                 if (_particle != null)
                 {
                     ObjectPool.PoolDestroy(_particle, 0.0f);
+                    _particle = null;
                 }
             }
         }

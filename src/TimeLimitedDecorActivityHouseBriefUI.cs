@@ -133,7 +133,7 @@ public sealed class TimeLimitedDecorActivityHouseBriefUI : PopupPanel
     // 清除界面
     void ClearView()
     {
-        // Cleared here and not in OnDestroy, so a hidden popup no longer reacts to the event
+        // Cleared here as well as in OnDestroy, so a hidden popup no longer reacts to the event
         // closing.
         UnregisterEvents();
 
@@ -159,6 +159,7 @@ public sealed class TimeLimitedDecorActivityHouseBriefUI : PopupPanel
 
     protected override void OnDestroy()
     {
+        UnregisterEvents();
         UnloadMoodTextureAsset();
         base.OnDestroy();
     }

@@ -182,7 +182,7 @@ public class TimeLimitedDecorActivityHouseItemUI : LoopListItemBase
         if (houseInfo.isOpen || _houseInfo.UnlockedAllObjs())
         {
             // 资源校验
-            var mapType = (MapType)Enum.Parse(typeof(MapType), houseInfo.config.houseId);
+            var mapType = (MapType)Enum.Parse(typeof(MapType), houseInfo.config.houseId, true);
             List<string> assetNameList = new List<string>(AreaConfig.GetAllNeedRoomAbs(mapType));
             assetNameList.Add("timelimiteddecoractivitycommon.ab");
             var abList = assetNameList.ToArray();

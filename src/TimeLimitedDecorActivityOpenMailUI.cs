@@ -156,7 +156,11 @@ public sealed class TimeLimitedDecorActivityOpenMailUI : PopupPanel
         // mail without giving the key.
         if (controller != null && controller.GetPeriod() == ActivityPeriod.Started)
         {
-            Tracker.Instance.TrackMedonOpenMailUI(controller.GetConfig().Id,controller.GetDefaultHouseInfo().config.houseId);
+            TimeLimitedDecorHouseInfo defaultHouseInfo = controller.GetDefaultHouseInfo();
+            if (defaultHouseInfo != null)
+            {
+                Tracker.Instance.TrackMedonOpenMailUI(controller.GetConfig().Id,defaultHouseInfo.config.houseId);
+            }
             RefreshView();
 
             RegisterEvents();

@@ -320,8 +320,8 @@ public class TimeLimitedDecorHouseUserDataModel : IDataModel
         if (_user.CurrUser)
         {
             TimeLimitedDecorActivityController controller =  ActivityManager.Instance.GetController<TimeLimitedDecorActivityController>(ActivityType.TimeLimitedDecor, false);
-            // This assumes GetDefaultHouseInfo returns non-null whenever the controller exists.
-            string houseId = controller != null ? controller.GetDefaultHouseInfo().config.houseId: string.Empty;
+            // The house id is empty when there is no controller or no default house.
+            string houseId = controller?.GetDefaultHouseInfo()?.config.houseId ?? string.Empty;
             int activityId = controller != null ? controller.GetConfig().Id : -1;
             // Cheat grants still change the balance but are not sent to tracking.
             if (source != AddInspirationSource.Cheat)

@@ -21,6 +21,7 @@ public class TurplateAward : MonoBehaviour
     private Text _awardPanelNumText;
 
     private bool _isShowing = false;
+    private GameObject _iconObj;
 
     void Awake()
     {
@@ -47,7 +48,12 @@ public class TurplateAward : MonoBehaviour
         _isShowing = true;
         _awardPanelNumText.text = rewardItem.item.numToString();
         // A null icon is skipped, but the count text and the effect still show.
+        if (_iconObj != null)
+        {
+            Destroy(_iconObj);
+        }
         GameObject iconObj = AddFiveAdsIcon.CreateIcon(rewardItem.item);
+        _iconObj = iconObj;
         SpineUtil.PlayAnim(_awardPanelEffBg, "in", false);
         SpineUtil.AddAnim(_awardPanelEffBg, "still_1", true);
         if(iconObj != null)

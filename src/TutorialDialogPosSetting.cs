@@ -39,8 +39,8 @@ public class TutorialDialogPosSetting:MonoBehaviour
 
         // Screen coordinates are shifted so the screen centre is the origin, which assumes the
         // parent canvas is centred on the screen.
-        Vector3 dialogDefaultPos = new Vector3(_isRefixX ? targetScreenPos.x - Screen.width * 0.5f + disx : dialogRect.rect.x,
-            _isRefixY ? targetScreenPos.y - Screen.height * 0.5f + disy : dialogRect.rect.y,
+        Vector3 dialogDefaultPos = new Vector3(_isRefixX ? targetScreenPos.x - Screen.width * 0.5f + disx : dialogRect.localPosition.x + world_ui.localPosition.x,
+            _isRefixY ? targetScreenPos.y - Screen.height * 0.5f + disy : dialogRect.localPosition.y + world_ui.localPosition.y,
             dialogRect.localPosition.z);
 
         // Subtracting the parent's local offset keeps the dialog at the same screen spot whatever

@@ -16,7 +16,7 @@ public class UGUITools {
 		Vector3 pos = Vector3.zero;
 		// A factor of 0.5 centers on the target; other values put self beside the target's edge on
 		// that side, then the extra offset is added.
-		pos.x += (0.5f - hor) * self.rect.width - Math.Sign (0.5f - hor) * target.rect.width * 0.5f;
+		pos.x -= (0.5f - hor) * self.rect.width + Math.Sign (0.5f - hor) * target.rect.width * 0.5f;
 		pos.y -= (0.5f - ver) * self.rect.height + Math.Sign (0.5f - ver) * target.rect.height * 0.5f;
 		pos.x += voffset.x;
 		pos.y += voffset.y;

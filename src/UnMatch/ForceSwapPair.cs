@@ -53,9 +53,9 @@ public class ForceSwapPair{
 	public bool TryMakeThreeMatchForRange(GridRange range){
 		List<Node> nodeInRange = new List<Node>();
 		//生成图之后 去掉不参与消除的 剩下的按次序存放
-		for (int row = 0; row <= (range.maxRow - range.minRow); ++row)
+		for (int row = range.minRow; row <= range.maxRow; ++row)
 		{
-			for (int col = 0; col <= (range.maxCol - range.minCol); ++col)
+			for (int col = range.minCol; col <= range.maxCol; ++col)
 			{
 				if(nodes[row, col] != null && nodes[row, col].swapAble)
 					nodeInRange.Add(nodes[row, col]);

@@ -78,8 +78,8 @@ namespace UnMatch
                 int rColorLength = rColorElements.Count;
                 if (rColorLength <= 0)
                 {
-                    // This group is skipped. The write-back loop below then indexes the dictionary
-                    // with its id, which fails if the id was never assigned.
+                    // This group is skipped. The write-back loop below then leaves its nodes
+                    // unassigned for the BFS dyer.
                     MTDebug.LogError("R系元素，可以随机颜色为0");
                     continue;
                 }
@@ -99,11 +99,12 @@ namespace UnMatch
                 for (int j = 0; j < graph.nodes.GetLength(1); j++) //col
                 {
                     var node = graph.nodes[i, j];
+                    int allocatedColor;
                     if (node != null)
                     {
-                        if (node.colorGroupId >= 0)
+                        if (node.colorGroupId >= 0 && colorAllocationDict.TryGetValue(node.colorGroupId, out allocatedColor))
                         {
-                            node.color = (ElementColor)colorAllocationDict[node.colorGroupId];
+                            node.color = (ElementColor)allocatedColor;
                             // A priority of -1 locks the node so that the BFS dyer leaves its
                             // colour alone.
                             node.Priority = -1;
@@ -247,8 +248,8 @@ namespace UnMatch
                     }
                     for (int k = 0; k < 4; k++)
                     {
-                        // Border lookups use graph indices rather than grid coordinates.
-                        var border = grid.GetBorder(rowIdx, colIdx, direcs[k]);
+                        // Border lookups use grid coordinates.
+                        var border = grid.GetBorder(i, j, direcs[k]);
                         graph.nodes[rowIdx, colIdx].hasBorder[k] = border != null;
                     }
                     // Each edge is added once, toward the neighbour that has already been built,

@@ -47,6 +47,28 @@ public class BoardTests : LaunchedGame
     }
 
     [Fact]
+    public void APieceAboveAMatchFallsIntoTheCellBelowOverSeveralFrames()
+    {
+        LevelController level = TestLevel.Play(TestLevel.Json(Colors, "[0,0,1,1,1,1]"));
+        World.RunUntil(() => Engine.Instance.isStable && Engine.Instance.isRoundEnded, 300);
+        GridModel grid = level.level.currentGrid;
+        ElementModel aboveMatch = grid.GetCellAt(1, 0).element;
+
+        level.swapActiveCell = grid.GetCellAt(0, 2);
+        level.swapPassiveCell = grid.GetCellAt(0, 3);
+        level.DoSwap();
+        World.RunUntil(() => aboveMatch.isMoving, 150);
+        Frames.Run(1);
+
+        // a frame into its fall it is on its way down, not at once in the cell below
+        float y = level.currGridView.GetElement(aboveMatch).transform.localPosition.y;
+        Assert.True(y > 0f && y < 1f, "y " + y);
+        Frames.Run(150);
+        Assert.Same(aboveMatch, grid.GetCellAt(0, 0).element);
+        Assert.Equal(0f, level.currGridView.GetElement(aboveMatch).transform.localPosition.y);
+    }
+
+    [Fact]
     public void ABombMadeAboveTheCellsItsMatchClearsFallsAndItsCellTakesPiecesAgain()
     {
         // swapping (2,2) and (2,3) makes four yellows in column 2: the striped bomb made on (2,2) falls to (0,2)

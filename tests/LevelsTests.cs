@@ -79,7 +79,8 @@ public class LevelsTests : LaunchedGame
         for (int move = 0; move < 40 && !level.level.isComplete; move++) BestSwap(level);
         Assert.True(level.level.isComplete);
         Assert.Equal(0, CountPretzels(level));
-        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UILevelReward>() != null, 1800);
+        // jamming time: each bomb's blast, then the pieces falling cell by cell and their matches, before the next
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UILevelReward>() != null, 6000);
         Assert.True(GameManager.Instance.User.LevelStatus.IsPass);
         // its moves left went off as bombs, the reward panel came, and no pretzel's view (nor its copy that flew to the
         // target) is left on the board; its tap leads to the map

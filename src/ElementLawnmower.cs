@@ -368,9 +368,9 @@ public class ElementLawnmower : Element {
 			_curFlyTimes.AddLast(fTime);
 			return;
 		}
-		// A flight shorter than every one in progress is pulled earlier from the shortest by the
-		// same rule, so it lands ahead of it.
-		fTime = fTime - ((cur.Value - fTime) / ELIMINATE_GAP_TIME + 1f) * ELIMINATE_GAP_TIME;
+		// A flight shorter than every one in progress is kept if it lands at least a gap ahead of
+		// the shortest, else it is moved to one gap ahead of it.
+		fTime = Mathf.Min(fTime, cur.Value - ELIMINATE_GAP_TIME);
 		if (fTime == _curFlyTimes.Last.Value) {
 			fTime = fTime - ELIMINATE_GAP_TIME;
 		}

@@ -97,7 +97,7 @@ public class CameraTrackPath
             }
         }
 
-        curCameraTarget = cameraSequenceLevelBegin[0];
+        curCameraTarget = Mathf.Abs(cameraSequenceLevelBegin[0]);
     }
 
     /// <summary>

@@ -163,6 +163,12 @@ public class GridMask : MonoBehaviour {
 		}
 	}
 
+	void OnDestroy() {
+		gridCamera.MoveStartEvent -= OnGridMoveStart;
+		gridCamera.MovingEvent -= OnGridMoving;
+		gridCamera.MoveCompleteEvent -= OnGridMoveComplete;
+	}
+
 	private void OnGridMoveStart(Vector3 position) {
 	}
 

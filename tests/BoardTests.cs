@@ -69,6 +69,17 @@ public class BoardTests : LaunchedGame
     }
 
     [Fact]
+    public void ALevelWhoseCameraSequenceStartsOnAStopPointOpensOnThatPoint()
+    {
+        // "-1": camera point 1 marked as a stop point by its sign, as the editor's sequences may be
+        string json = TestLevel.Json(Colors, "[0,0,1,1,1,1]").Replace("\"cameraRowCount\"", "\"cameraMoveSequenceLevelBegin\":\"-1\",\"cameraRowCount\"");
+        LevelController level = TestLevel.Play(json);
+
+        Assert.True(level.IsOperatable(true));
+        Assert.Equal(1, level.level.currentGrid.cameraInfo.curCameraTarget);
+    }
+
+    [Fact]
     public void ABombMadeAboveTheCellsItsMatchClearsFallsAndItsCellTakesPiecesAgain()
     {
         // swapping (2,2) and (2,3) makes four yellows in column 2: the striped bomb made on (2,2) falls to (0,2)

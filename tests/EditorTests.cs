@@ -221,6 +221,18 @@ public class EditorConfigPanelTests : LaunchedGame
         Assert.Equal((int)ObstacleType.Pretzel, target["subType"].i);
         Assert.Equal(12, target["num"].i);
     }
+
+    [Fact]
+    public void MultipleDropStartMovesEndingInACommaAreSaved()
+    {
+        EditorRun.OpenAsRememberedDesigner();
+        Assert.True(InputFeed.Click("tabConfig"));
+        Assert.True(InputFeed.Click("multipleDropView/Title/Toggle"));
+        Assert.True(InputFeed.Type("InputStartMove", "3,8,"));
+        Assert.True(InputFeed.Click("LELevelConfigPanel/buttonSave"));
+        Assert.Null(GameObject.Find("LELevelConfigPanel/buttonSave"));
+        Assert.Equal(new[] { 3, 8, 0 }, LevelEditorController.levelModel.GetMultiDropInitCounts());
+    }
 }
 
 /// <summary>Every draw item of the editor: a level drawn with five kinds, saved, and test-played to its end.</summary>

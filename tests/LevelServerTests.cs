@@ -27,6 +27,21 @@ public class LevelServerTests : LaunchedGame
         Frames.Run(60);
     }
 
+    // A pretzel drawn on level 1 and pushed by the designer; the level as pushed.
+    private static string PushALevel()
+    {
+        EditorRun.Open();
+        Login("designer", "secret");
+        EditorRun.WaitForLevel();
+        Assert.True(InputFeed.Click("tabEditor"));
+        EditorRun.Draw("DrawItemPretzel", 540, 960, 620, 960);
+        Assert.True(InputFeed.Click("tabLevel"));
+        Assert.True(InputFeed.Click("panelLevel/buttonPush"));
+        Frames.Run(10);
+        Assert.Equal("Push level(1) successfully!", EditorRun.Shown("messageText"));
+        return MTJSON.Serialize(LevelEditorController.db.ReadLevelData(1));
+    }
+
     [Fact]
     public void ANewDesignerLogsInAndAWrongPasswordIsRefused()
     {
@@ -46,16 +61,7 @@ public class LevelServerTests : LaunchedGame
     [Fact]
     public void ALevelPushedIsPulledBackIntoAnotherSaveFolder()
     {
-        EditorRun.Open();
-        Login("designer", "secret");
-        EditorRun.WaitForLevel();
-        Assert.True(InputFeed.Click("tabEditor"));
-        EditorRun.Draw("DrawItemPretzel", 540, 960, 620, 960);
-        Assert.True(InputFeed.Click("tabLevel"));
-        Assert.True(InputFeed.Click("panelLevel/buttonPush"));
-        Frames.Run(10);
-        Assert.Equal("Push level(1) successfully!", EditorRun.Shown("messageText"));
-        string pushed = MTJSON.Serialize(LevelEditorController.db.ReadLevelData(1));
+        string pushed = PushALevel();
 
         // the game installed again on another device: a new save folder, another designer
         string otherSave = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
@@ -77,6 +83,29 @@ public class LevelServerTests : LaunchedGame
         {
             World.Fresh();
             Directory.Delete(otherSave, true);
+        }
+    }
+
+    [Fact]
+    public void APushedLevelStaysWhenAVersionSwitchFindsNoServer()
+    {
+        string pushed = PushALevel();
+
+        // a version switch left unfinished (the editor quit in its pull), the next start with the level server down
+        LevelEditorController.model.isSwitchingVersion = true;
+        string server = Environment.GetEnvironmentVariable("GAME_HTTP_BASE");
+        Environment.SetEnvironmentVariable("GAME_HTTP_BASE", null);
+        try
+        {
+            World.Launch();
+            EditorRun.Open();
+            World.RunUntil(() => !LevelEditorController.model.isSwitchingVersion, 600);
+            Assert.False(LevelEditorController.model.isSwitchingVersion);
+            Assert.Equal(pushed, MTJSON.Serialize(LevelEditorController.db.ReadLevelData(1)));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_HTTP_BASE", server);
         }
     }
 }

@@ -76,4 +76,20 @@ public class MapTaskListTests : LaunchedGame
         Frames.Run(120);
         Assert.True(Objects.OutOfView(home.caution.transform));
     }
+
+    [Fact]
+    public void TheHomeButtonsCautionPlaysItsInClipThroughBeforeItsStillLoop()
+    {
+        ButtonHome home = Object.FindObjectOfType<ButtonHome>();
+        MapPlayer.OpenTaskList().OnButtonClick();
+        World.RunUntil(() => HopEnvController.Current.Status == HopEnvStatus.Normal && !Objects.OutOfView(home.caution.transform), 900);
+        Assert.False(Objects.OutOfView(home.caution.transform));
+        Assert.Equal(ButtonHome.CAUSION_ANIM_IN, home.caution.AnimationState.GetCurrent(0).Animation.Name);
+
+        // the "in" clip (a second) plays through, then the "still" loop
+        Frames.Run(10);
+        Assert.Equal(ButtonHome.CAUSION_ANIM_IN, home.caution.AnimationState.GetCurrent(0).Animation.Name);
+        World.RunUntil(() => home.caution.AnimationState.GetCurrent(0).Animation.Name == ButtonHome.CAUSION_ANIM_STILL, 60);
+        Assert.Equal(ButtonHome.CAUSION_ANIM_STILL, home.caution.AnimationState.GetCurrent(0).Animation.Name);
+    }
 }

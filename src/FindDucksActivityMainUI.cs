@@ -106,7 +106,7 @@ public class FindDucksActivityMainUI : PopupPanel
         mother.AnimationState.SetAnimation(0, "in", false);
         mother.AnimationState.Complete += OnMotherInAnimComplete;
 
-        unlimitEnergyTimeLabel.text = FindDucksActivityController.ENEGY_AWARD_ITEM.numToString();
+        unlimitEnergyTimeLabel.text = SystemAwardItem.GetNumString(SysteItemType.UnlimitEnergy, FindDucksActivityController.ENEGY_TIME);
 
         // From 120 ducks found in one day, the full bubble replaces the intro bubble as the
         // default bubble.

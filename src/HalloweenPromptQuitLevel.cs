@@ -63,7 +63,8 @@ public class HalloweenPromptQuitLevel : LevelActivityQuitConfirm
             _quitDelayTime = 0.9f;
             base.OnClose();
             Tracker.Instance.TrackHalloweenLostPanel("2", remainEnergy);
-            _curShovel.AnimationState.SetAnimation(0, "strike_2", false);
+            if (remainEnergy >= 0)
+                _curShovel.AnimationState.SetAnimation(0, "strike_2", false);
         }
     }
 }

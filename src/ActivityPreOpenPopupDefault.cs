@@ -53,6 +53,12 @@ public class ActivityPreOpenPopupDefault : PopupPanel {
         }
     }
 
+    protected override void OnDestroy() {
+        base.OnDestroy();
+        QuabeRex.EventManager.UnregisterEvent<ActivityType>("ActivityManager.EVT_ACTIVITY_START", this.OnActivityStarted);
+        QuabeRex.EventManager.UnregisterEvent<ActivityType>("ActivityManager.EVT_ACTIVITY_CLOSE", this.OnActivityClosed);
+    }
+
     /// <summary>
     /// The panel closes at once if the event has no controller or config, or is no longer in its
     /// pre-start period.
@@ -158,7 +164,7 @@ public class ActivityPreOpenPopupDefault : PopupPanel {
         }
 
         // If the event starts or closes while the popup is open, the popup is out of date and
-        // closes. These listeners are removed in ClosePanel.
+        // closes. These listeners are removed in ClosePanel and in OnDestroy.
         QuabeRex.EventManager.RegisterEvent<ActivityType>("ActivityManager.EVT_ACTIVITY_START", this.OnActivityStarted);
         QuabeRex.EventManager.RegisterEvent<ActivityType>("ActivityManager.EVT_ACTIVITY_CLOSE", this.OnActivityClosed);
     }

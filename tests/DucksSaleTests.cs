@@ -76,4 +76,34 @@ public class DucksSaleTests : LaunchedGame
         Assert.Equal(1, QuabeRex.Singleton<ActivityManager>.Instance.GetUserModel<FindDucksActivityUserModel>(ActivityType.DailyEvent_Ducks).ducksCount);
         Assert.Equal("1/5", Object.FindObjectOfType<FindDucksActivityEntry>().transform.Find("Content/count").GetComponent<Text>().text);
     }
+
+    [Fact]
+    public void FiveMoreDucksAfterTwoAwardsShownTogetherBringOneAwardsTime()
+    {
+        SalesTests.Shown<FindDucksActivityMainUI>().ClosePanel();
+        Frames.Run(60);
+        // ten ducks: two awards, shown together by the lives' popup once the map is back
+        MapPlayer.Cheat("10", "Add Found Ducks");
+        MapLevel.Win();
+        FindDucksActivityMapEnergyUI popup = null;
+        World.RunUntil(() =>
+        {
+            popup = Object.FindObjectOfType<FindDucksActivityMapEnergyUI>();
+            if (popup != null) return true;
+            if (Object.FindObjectOfType<CoinSaleGiftBoxPop>() != null) InputFeed.Click("CoinScaleGiftBox/closeBtn");
+            if (Object.FindObjectOfType<NewNeighbourActivityMainUI>() != null) InputFeed.Click("NewNeighbour_BuyPopup/closeBtn");
+            if (Object.FindObjectOfType<FindDucksGiftBox>() != null) Object.FindObjectOfType<FindDucksGiftBox>().Close();
+            return false;
+        }, 3000);
+        Assert.Equal("120h", popup.heartTime.text);
+
+        // five more ducks: one award, its own time (less the half second of the cheat panel)
+        EnergyStatus lives = GameManager.Instance.User.EnergyStatus;
+        int before = lives.UnLimitEnergyRemainTime;
+        MapPlayer.Cheat("5", "Add Found Ducks", 0);
+        Assert.InRange(lives.UnLimitEnergyRemainTime - before, FindDucksActivityController.ENEGY_TIME * 60 - 2, FindDucksActivityController.ENEGY_TIME * 60);
+        // and the ducks' screen tells of one award's time
+        PopupPanelManager.Current.ShowFindDucksActivityMainUI();
+        Assert.Equal("60h", SalesTests.Shown<FindDucksActivityMainUI>().unlimitEnergyTimeLabel.text);
+    }
 }

@@ -87,7 +87,7 @@ public class TimeLimitedDecorActivityController : ActivityController
             houseId = GetConfig().UnlockHouseIds[0];
             // Enum.Parse throws when the house id is not a MapType name. The map's room bundles
             // are added to the download list so that AreaConfig can load them.
-            MapType mapType = (MapType)Enum.Parse(typeof(MapType), houseId);
+            MapType mapType = (MapType)Enum.Parse(typeof(MapType), houseId, true);
             list.AddRange(AreaConfig.GetAllNeedRoomAbs(mapType));   //AreaConfig的初始化需要能访问到AB包
         }
         return list.ToArray();

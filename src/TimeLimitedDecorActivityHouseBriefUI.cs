@@ -185,7 +185,11 @@ public sealed class TimeLimitedDecorActivityHouseBriefUI : PopupPanel
         // popup again.
         if (controller != null && controller.GetPeriod() == ActivityPeriod.Started)
         {
-            Tracker.Instance.TrackMedonHouseBriefUI((int)TrackType.Show, controller.GetConfig().Id, controller.GetDefaultHouseInfo().config.houseId);
+            TimeLimitedDecorHouseInfo defaultHouseInfo = controller.GetDefaultHouseInfo();
+            if (defaultHouseInfo != null)
+            {
+                Tracker.Instance.TrackMedonHouseBriefUI((int)TrackType.Show, controller.GetConfig().Id, defaultHouseInfo.config.houseId);
+            }
             RefreshView();
 
             RegisterEvents();

@@ -163,6 +163,16 @@ public class TimeLimitedDecorProgressTests : LaunchedGame
         Assert.True(GameManager.Instance.User.GetDataModel<TimeLimitedDecorHouseUserDataModel>().GetHouseInfo("house1").IsObjUnlocked("tld_1_1"));
         Assert.True(GameManager.Instance.User.GetSkinStatus("tld_1_1", false).IsOwnSkin(0));
     }
+
+    [Fact]
+    public void TheHouseDoneTextComesOnlyWhenTheProgressReachesItsRow()
+    {
+        // TLDActivityFeedBack's one row (1.0): a house half done, or done already before the unlock, has no text
+        var feedback = TimeLimitedDecorActivityFeedbackConf.Current;
+        Assert.Equal(string.Empty, feedback.GetFeedbackContent(0f, 0.5f));
+        Assert.Equal(string.Empty, feedback.GetFeedbackContent(1f, 1f));
+        Assert.Equal(LangConfig.Current.GetLangByKey("TLD_FeedBack_1"), feedback.GetFeedbackContent(0.5f, 1f));
+    }
 }
 
 /// <summary>A time-limited decor of one minute whose time runs out while the player is in its house: its end box, whose

@@ -162,7 +162,7 @@ namespace UnMatch
             if (isTempCameraMode)
             {
                 var lastIndex = grid.cameraSequenceLevelBegin[grid.cameraSequenceLevelBegin.Length - 1];
-                ranges.Add(grid.cameraTargets[lastIndex].cellRangeBelongToThisPoint);
+                ranges.Add(grid.cameraTargets[UnityEngine.Mathf.Abs(lastIndex)].cellRangeBelongToThisPoint);
             }
             else
             {

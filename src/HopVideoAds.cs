@@ -64,7 +64,7 @@ public class HopVideoAds : MonoBehaviour
 
         // Both registrations and unregistrations are paired, so the counts stay equal.
         EventManager.RegisterEvent("GDPRManager_EVENT_USERTYPE_CHANGE", UpdateApproved);
-        EventManager.RegisterEvent("GDPRManager_EVENT_USERTYPE_CHANGE", UpdateApproved);
+        EventManager.RegisterEvent("GDPRManager_EVENT_CONSENT_STATUE_CHANGE", UpdateApproved);
 
         Initialize();
     }
@@ -72,7 +72,7 @@ public class HopVideoAds : MonoBehaviour
     void OnDestroy()
     {
         EventManager.UnregisterEvent("GDPRManager_EVENT_USERTYPE_CHANGE", UpdateApproved);
-        EventManager.UnregisterEvent("GDPRManager_EVENT_USERTYPE_CHANGE", UpdateApproved);
+        EventManager.UnregisterEvent("GDPRManager_EVENT_CONSENT_STATUE_CHANGE", UpdateApproved);
     }
 
     public void SetUID(string id)

@@ -35,4 +35,28 @@ public class ConsentTests
             Environment.SetEnvironmentVariable("GAME_CONSENT_APPLIES", null);
         }
     }
+
+    [Fact]
+    public void WhereConsentAppliesTheAgreementLetsTheRewardedAdsLoadInTheSameRun()
+    {
+        Environment.SetEnvironmentVariable("GAME_CONSENT_APPLIES", "1");
+        try
+        {
+            // the stand-in's getFunctionStatus turns the rewarded ads on
+            using (new SaveFolder())
+            using (new ServerStandIn(ServerStandIn.NoActivities))
+            {
+                World.Launch();
+                Assert.False(HopVideoAds.instance.IsCachedRewarded());
+
+                UnityEngine.Object.FindObjectOfType<GDPRConsentUI>().OnButtonAgreeClcik();
+                Frames.Run(600);
+                Assert.True(HopVideoAds.instance.IsCachedRewarded());
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_CONSENT_APPLIES", null);
+        }
+    }
 }

@@ -35,4 +35,25 @@ public class MaintenanceTests
             Assert.Null(MaintenanceBox.Current);
         }
     }
+
+    // The stop ended while the game runs: at the resume the box goes, and with it the mask that kept the map from taps.
+    [Fact]
+    public void StopNoticeThatEndsWhileTheGameRunsLeavesNoMaskOverTheMap()
+    {
+        using (new SaveFolder())
+        using (ServerStandIn server = new ServerStandIn(ServerStandIn.NoActivities))
+        {
+            File.WriteAllText(Path.Combine(server.DataDir, "emergencyStop.json"), "{\"emergencyStopInfo\": [{\"text\": \"Back at noon.\", \"stopVersions\": \"1.46.3\"}]}");
+            World.Launch();
+            Assert.NotNull(MaintenanceBox.Current);
+            Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<UnityEngine.BoxCollider2D>());
+
+            File.WriteAllText(Path.Combine(server.DataDir, "emergencyStop.json"), "{\"emergencyStopInfo\": []}");
+            Player.Pause(true);
+            Player.Pause(false);
+            World.RunUntil(() => MaintenanceBox.Current == null, 300);
+            Frames.Run(2);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<UnityEngine.BoxCollider2D>());
+        }
+    }
 }

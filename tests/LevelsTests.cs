@@ -126,6 +126,30 @@ public class LevelsTests : LaunchedGame
         Assert.Equal(energy - 1, GameManager.Instance.User.EnergyStatus.Energy);
     }
 
+    // A start prop bought in the retry box brings back the retry box, not a first start's box.
+    [Fact]
+    public void AStartPropBoughtInTheRetryBoxBringsTheRetryBoxBack()
+    {
+        MapPlayer.Cheat("12", "Unlock Level");
+        MapPlayer.Cheat("", "+10000 Cash");
+        LevelEndTests.Swap(MapLevel.Play(startSeed: true), false);
+        SettingsBar.Current.OnQuitClick();
+        Frames.Run(60);
+        UnityEngine.Object.FindObjectOfType<LevelQuit>().OnQuitClick();
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelStart>() != null, 300);
+        Frames.Run(60);
+        Assert.True(LevelStartBase.IsRetry);
+
+        UnityEngine.Object.FindObjectOfType<LevelStart>().props[2].OnClick();
+        Frames.Run(60);
+        UnityEngine.Object.FindObjectOfType<PropBuyBox>().OnBuyItem();
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelStart>() != null, 300);
+        Frames.Run(60);
+        LevelStart start = UnityEngine.Object.FindObjectOfType<LevelStart>();
+        Assert.True(start.buttonRetry.gameObject.activeSelf);
+        Assert.False(start.buttonPlay.gameObject.activeSelf);
+    }
+
     // Before any move the quit asks nothing: the level is left for the map and its life given back.
     [Fact]
     public void QuitInALevelBeforeAnyMoveGoesStraightToTheMapWithTheLifeKept()

@@ -87,7 +87,7 @@ public class TimeLimitedDecorActivityController : ActivityController
             houseId = GetConfig().UnlockHouseIds[0];
             // Enum.Parse throws when the house id is not a MapType name. The map's room bundles
             // are added to the download list so that AreaConfig can load them.
-            MapType mapType = (MapType)Enum.Parse(typeof(MapType), houseId);
+            MapType mapType = (MapType)Enum.Parse(typeof(MapType), houseId, true);
             list.AddRange(AreaConfig.GetAllNeedRoomAbs(mapType));   //AreaConfig的初始化需要能访问到AB包
         }
         return list.ToArray();
@@ -268,7 +268,7 @@ public class TimeLimitedDecorActivityController : ActivityController
         // OnLevelWined already credited. Example: 30 credited at win, log now 45, so 15 more is
         // added and the credited total becomes 45. Zero or negative adds nothing.
         int nCoinNumber = LevelController.Current.levelLog.inspiration - _lastLevelWinAddedInspiration;   ///额外获得的灵感
-        if (nCoinNumber > 0)
+        if (nCoinNumber > 0 && IsCanGetAwardsInLevel(levelStatus))
         {
             // Keeping the credited total in step means a second call with the same log total adds
             // nothing.

@@ -133,7 +133,7 @@ public sealed class TimeLimitedDecorActivityHouseBriefUI : PopupPanel
     // 清除界面
     void ClearView()
     {
-        // Cleared here and not in OnDestroy, so a hidden popup no longer reacts to the event
+        // Cleared here as well as in OnDestroy, so a hidden popup no longer reacts to the event
         // closing.
         UnregisterEvents();
 
@@ -159,6 +159,7 @@ public sealed class TimeLimitedDecorActivityHouseBriefUI : PopupPanel
 
     protected override void OnDestroy()
     {
+        UnregisterEvents();
         UnloadMoodTextureAsset();
         base.OnDestroy();
     }
@@ -184,7 +185,11 @@ public sealed class TimeLimitedDecorActivityHouseBriefUI : PopupPanel
         // popup again.
         if (controller != null && controller.GetPeriod() == ActivityPeriod.Started)
         {
-            Tracker.Instance.TrackMedonHouseBriefUI((int)TrackType.Show, controller.GetConfig().Id, controller.GetDefaultHouseInfo().config.houseId);
+            TimeLimitedDecorHouseInfo defaultHouseInfo = controller.GetDefaultHouseInfo();
+            if (defaultHouseInfo != null)
+            {
+                Tracker.Instance.TrackMedonHouseBriefUI((int)TrackType.Show, controller.GetConfig().Id, defaultHouseInfo.config.houseId);
+            }
             RefreshView();
 
             RegisterEvents();

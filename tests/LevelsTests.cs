@@ -79,7 +79,8 @@ public class LevelsTests : LaunchedGame
         for (int move = 0; move < 40 && !level.level.isComplete; move++) BestSwap(level);
         Assert.True(level.level.isComplete);
         Assert.Equal(0, CountPretzels(level));
-        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UILevelReward>() != null, 1800);
+        // jamming time: each bomb's blast, then the pieces falling cell by cell and their matches, before the next
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<UILevelReward>() != null, 6000);
         Assert.True(GameManager.Instance.User.LevelStatus.IsPass);
         // its moves left went off as bombs, the reward panel came, and no pretzel's view (nor its copy that flew to the
         // target) is left on the board; its tap leads to the map
@@ -123,6 +124,30 @@ public class LevelsTests : LaunchedGame
         Assert.Equal("MapScene", Scenes.ActiveName);
         Assert.False(GameManager.Instance.User.LevelStatus.IsPass);
         Assert.Equal(energy - 1, GameManager.Instance.User.EnergyStatus.Energy);
+    }
+
+    // A start prop bought in the retry box brings back the retry box, not a first start's box.
+    [Fact]
+    public void AStartPropBoughtInTheRetryBoxBringsTheRetryBoxBack()
+    {
+        MapPlayer.Cheat("12", "Unlock Level");
+        MapPlayer.Cheat("", "+10000 Cash");
+        LevelEndTests.Swap(MapLevel.Play(startSeed: true), false);
+        SettingsBar.Current.OnQuitClick();
+        Frames.Run(60);
+        UnityEngine.Object.FindObjectOfType<LevelQuit>().OnQuitClick();
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelStart>() != null, 300);
+        Frames.Run(60);
+        Assert.True(LevelStartBase.IsRetry);
+
+        UnityEngine.Object.FindObjectOfType<LevelStart>().props[2].OnClick();
+        Frames.Run(60);
+        UnityEngine.Object.FindObjectOfType<PropBuyBox>().OnBuyItem();
+        World.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelStart>() != null, 300);
+        Frames.Run(60);
+        LevelStart start = UnityEngine.Object.FindObjectOfType<LevelStart>();
+        Assert.True(start.buttonRetry.gameObject.activeSelf);
+        Assert.False(start.buttonPlay.gameObject.activeSelf);
     }
 
     // Before any move the quit asks nothing: the level is left for the map and its life given back.

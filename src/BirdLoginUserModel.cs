@@ -94,25 +94,19 @@ public class BirdLoginUserModel : IDataModel
         {
             // Loaded data is applied whenever it is present; otherwise everything resets
             // to defaults.
-            if (jsonData != null)
-            {
-                _data = jsonData;
-                purchaseGift = jsonData.GetBool("purchaseGift", false);
-                firstRecordTime = jsonData.GetLong("firstRecordTime", 0);
-                lastRefreshTime = jsonData.GetLong("lastRefreshTime", 0);
-                duration = jsonData.GetLong("duration", 0);
-                timeLeft = jsonData.GetDouble("timeLeft", 0);
-                openDay = jsonData.GetInt("openDay", 0);
-                openDayRefreshTime = jsonData.GetLong("openDayRefreshTime", 0);
-                firstGet = jsonData.GetBool("firstGet", false);
-                secondGet = jsonData.GetBool("secondGet", false);
-                thirdGet = jsonData.GetBool("thirdGet", false);
-                fourthGet = jsonData.GetBool("fourthGet", false);
-                fifthGet = jsonData.GetBool("fifthGet", false);
-            }else
-            {
-                Reset();
-            }
+            _data = jsonData;
+            purchaseGift = jsonData.GetBool("purchaseGift", false);
+            firstRecordTime = jsonData.GetLong("firstRecordTime", 0);
+            lastRefreshTime = jsonData.GetLong("lastRefreshTime", 0);
+            duration = jsonData.GetLong("duration", 0);
+            timeLeft = jsonData.GetDouble("timeLeft", 0);
+            openDay = jsonData.GetInt("openDay", 0);
+            openDayRefreshTime = jsonData.GetLong("openDayRefreshTime", 0);
+            firstGet = jsonData.GetBool("firstGet", false);
+            secondGet = jsonData.GetBool("secondGet", false);
+            thirdGet = jsonData.GetBool("thirdGet", false);
+            fourthGet = jsonData.GetBool("fourthGet", false);
+            fifthGet = jsonData.GetBool("fifthGet", false);
             
         }else
         {

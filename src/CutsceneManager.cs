@@ -134,12 +134,12 @@ public class CutsceneManager : MonoBehaviour {
 
     public CinemaDirector.Cutscene Get(string cutsceneName, bool isPath = false) {
         foreach (var kv in _cutscenes) {
+            // Entries are checked for null first, before the name is read.
             if (kv.Key == null) {
                 continue;
             }
             var currCutsceneName = isPath ? kv.Key.path : kv.Key.name;
-            // Entries are checked for null first, before the name is read.
-            if (kv.Key != null && string.Equals(currCutsceneName, cutsceneName, System.StringComparison.OrdinalIgnoreCase)) {
+            if (string.Equals(currCutsceneName, cutsceneName, System.StringComparison.OrdinalIgnoreCase)) {
                 return kv.Key;
             }
         }

@@ -1405,7 +1405,6 @@ public class GameServerHelper : MonoBehaviour
             {
                 int currentConfig = _offlineUser.ConfigVersion;
                 int serverConfig = res.GetInt("configVersion", 0);
-                int configVersionDiff = currentConfig - serverConfig;
                 int currentDataVersion = _offlineUser.DataVersion;
                 int serverDataVersionDiff = currentDataVersion - res.GetInt("dataVersion", 0);
                 if (currentConfig / 100 < serverConfig / 100 || serverDataVersionDiff < 0)

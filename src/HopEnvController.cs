@@ -1195,7 +1195,7 @@ public class HopEnvController : MonoBehaviour
                 return false;
             }
             // 这个地方要检查地图类型
-            if (area == null || area.MapType != GameManager.Instance.User.CurrentMap.ToString())
+            if (area.MapType != GameManager.Instance.User.CurrentMap.ToString())
             {
                 AlertInfo alertInfo = new AlertInfo();
                 alertInfo.content = string.Format(LangConfig.Current.GetLangByKey("Snowball_Preview_Confirmation"), LangConfig.Current.GetLangByKey("Name." + area.MapType));

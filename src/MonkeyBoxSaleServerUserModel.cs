@@ -92,23 +92,16 @@ public class MonkeyBoxSaleServerUserModel : IDataModel
         if (jsonData != null)
         {
             // Loaded data is applied whether or not a dict already exists.
-            if (jsonData != null)
+            _data = jsonData;
+            purchaseTimes = _data.GetInt("purchaseTimes", 0);
+            boxNotOpenCount = _data.GetInt("boxNotOpenCount", 0);
+            activityID = _data.GetInt("activityID", 0);
+            _awardsAlreadyGet.Clear();
+            var awardArray = _data.Get("awardsAlreadyGet");
+            for (int i = 0; i < awardArray.count; ++i)
             {
-                _data = jsonData;
-                purchaseTimes = _data.GetInt("purchaseTimes", 0);
-                boxNotOpenCount = _data.GetInt("boxNotOpenCount", 0);
-                activityID = _data.GetInt("activityID", 0);
-                _awardsAlreadyGet.Clear();
-                var awardArray = _data.Get("awardsAlreadyGet");
-                for (int i = 0; i < awardArray.count; ++i)
-                {
-                    var index = awardArray.Get(i).i;
-                    _awardsAlreadyGet.Add(index);
-                }
-            }
-            else
-            {
-                Reset();
+                var index = awardArray.Get(i).i;
+                _awardsAlreadyGet.Add(index);
             }
         }
         else

@@ -194,13 +194,13 @@ public class UnlimitedStartPropModel : IDataModel {
         }
 
         /// <summary>
-        /// Seconds of free use left. Corrects against the clock first, so it is 0 after expiry,
-        /// because Reset sets nextOverTime to 0 and lastRefreshTime to now.
+        /// Seconds of free use left. Corrects against the clock first and never goes below 0, so it
+        /// is 0 after expiry, when Reset sets nextOverTime to 0 and lastRefreshTime to now.
         /// </summary>
         public double remainTime {
             get {
                 TryCorrectTime();
-                return nextOverTime - lastRefreshTime;
+                return System.Math.Max(0d, nextOverTime - lastRefreshTime);
             }
         }
 
@@ -217,7 +217,7 @@ public class UnlimitedStartPropModel : IDataModel {
             // A negative amount that goes past now is reset here to no remaining time.
             TryCorrectTime();
             Tracker.Instance.TrackGotProp(UserModel.GetSystemId(SysteItemType.UnlimitedStartProp, type), 
-                seconds, trackSource, (int)(nextOverTime - lastRefreshTime));
+                seconds, trackSource, (int)System.Math.Max(0d, nextOverTime - lastRefreshTime));
         }
 
         /// <summary>

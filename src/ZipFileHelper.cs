@@ -129,14 +129,17 @@ public static class ZipFileHelper
             outputPath = dirPath + ".zip";
         }
 
-        // ZipFiles catches its own errors, so with delSource the directory is deleted even if
-        // zipping failed.
+        // ZipFiles catches its own errors and deletes sources only on success, so the directory
+        // is deleted only when no files remain in it.
         ZipFiles(Directory.GetFiles(dirPath, "*", SearchOption.AllDirectories), outputPath, compressionLevel, delSource);
         if (delSource)
         {
             try
             {
-                Directory.Delete(dirPath, true);
+                if (Directory.GetFiles(dirPath, "*", SearchOption.AllDirectories).Length == 0)
+                {
+                    Directory.Delete(dirPath, true);
+                }
             }
             catch (Exception e)
             {

@@ -61,13 +61,13 @@ namespace TALBELOR
             mSpeeds.Clear();
             mPointFov.Clear();
             mSpeedsAtPoint.Clear();
-            int tmp = transform.childCount;
+            int childCount = transform.childCount;
             // With no children, every list stays empty and mPointPercent stays null.
-            if (tmp == 0 ) return;
+            if (childCount == 0 ) return;
             Transform t;
             WPathPoint pp;
             float time;
-            for (int i = 0; i < tmp; i++)
+            for (int i = 0; i < childCount; i++)
             {
                 t = transform.GetChild(i);
                 pp = t.GetComponent<WPathPoint>();
@@ -110,10 +110,10 @@ namespace TALBELOR
         private void RefreshPathPercent()
         {
             mPointPercent = null;
-            int tmp = mChildrenPos.Count;
-            if (tmp >= 2)
+            int pointCount = mChildrenPos.Count;
+            if (pointCount >= 2)
             {
-                mPointPercent = new float[tmp];
+                mPointPercent = new float[pointCount];
                 iTween.PathLength(mChildrenPos.ToArray(), mPointPercent);
             }
         }

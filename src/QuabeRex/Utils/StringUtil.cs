@@ -95,9 +95,9 @@ namespace QuabeRex.Utils
 				hour = (int)(Math.Floor ((double)(time / 3600)));
 				time = (int)(Math.Floor ((double)(time % 3600)));
 			}
-			if (time >= 60) {
-				min = (int)(Math.Floor ((double)(time / 60)));
-				time = (int)(Math.Floor ((double)(time % 60)));
+			if (time >= TimeUtil.SECONDS_PER_MIN) {
+				min = (int)(Math.Floor ((double)(time / TimeUtil.SECONDS_PER_MIN)));
+				time = (int)(Math.Floor ((double)(time % TimeUtil.SECONDS_PER_MIN)));
 			}
 			sec = time;
 

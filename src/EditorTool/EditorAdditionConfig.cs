@@ -37,8 +37,7 @@ namespace EditorTool
 		
 		public string GetResource()
 		{
-			string res = type.ToString();
-			return res;
+			return type.ToString();
 		}
 		
 		public MTJSONObject GetJsonData()

@@ -60,8 +60,7 @@ namespace EditorTool
         /// </summary>
         public string GetResource()
         {
-            var res = type.ToString();
-            return res;
+            return type.ToString();
         }
 
         public QuabeRex.Utils.MTJSONObject GetJsonData()

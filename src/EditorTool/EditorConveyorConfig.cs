@@ -39,8 +39,7 @@ namespace EditorTool
         /// </summary>
         public string GetResource()
         {
-            var res = "ConveyorInEditor";
-            return res;
+            return "ConveyorInEditor";
         }
 
 

@@ -71,8 +71,7 @@ namespace LevelEditor
 
         public LECellView CreateFullPropertyCellView()
         {
-            var clone = GameObject.Instantiate(fullPropertyCellViewPrefab);
-            return clone;
+            return GameObject.Instantiate(fullPropertyCellViewPrefab);
         }
 
         public T CreateCellProperty<T>() where T : LECellProperty

@@ -156,8 +156,7 @@ namespace LevelEditor {
                 // callers always get a sprite.
                 texture = AssetManager.GetSmallTexture(Color.white);
             }
-            var sp = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-            return sp;
+            return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         }
 
         /// <summary>

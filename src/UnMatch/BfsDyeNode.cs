@@ -112,8 +112,7 @@ namespace UnMatch
 			if (node.Priority == 0) {
 				MTDebug.LogError ("UnMatchHandler::GetRandomColor: NoColorToDie:" + node.key);
 			}
-			var color = RandomByWeight (_elementColorArray, node.DyeWeights);
-			return color;
+			return RandomByWeight (_elementColorArray, node.DyeWeights);
 		}
 
 		/// <summary>

@@ -272,8 +272,7 @@ namespace UnityEngine.UI
                 }
             }
 
-            var offset = closetChildValid ? -closetChildPos : -closetChildPos2;
-            return offset;
+            return closetChildValid ? -closetChildPos : -closetChildPos2;
         }
     }
 }

@@ -5,8 +5,7 @@ namespace LevelEditor
 {
     /// <summary>
     /// The level editor's pictures, by name, from Resources/LevelEditor/; each is loaded once and
-    /// kept. A missing picture is the "Image_Error" one, or null when the caller asks for no
-    /// stand-in.
+    /// kept. A missing picture is the "Image_Error" one, or null when errorIfMissing is false.
     /// </summary>
     public class LEAssets
     {

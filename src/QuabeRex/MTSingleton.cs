@@ -3,7 +3,7 @@ using UnityEngine;
 namespace QuabeRex
 {
     /// <summary>
-    /// The older name of Singleton: the one component of its type, found or made on first ask.
+    /// Singleton under its MT name: the one component of its type, found or made on first ask.
     /// </summary>
     public class MTSingleton<T> : Singleton<T> where T : MonoBehaviour
     {

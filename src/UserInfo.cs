@@ -127,9 +127,9 @@ public class UserInfo : MonoBehaviour
     /// <summary>A time left for display: "2d 05h" from a day on, else as StringUtil.FormatTime ("01:02:05", "01:05").</summary>
     public static string FormatUnlimitedTime(int seconds)
     {
-        if (seconds >= 86400)
+        if (seconds >= TimeUtil.SECONDS_PER_DAY)
         {
-            return string.Format("{0}d {1:00}h", seconds / 86400, seconds % 86400 / 3600);
+            return string.Format("{0}d {1:00}h", seconds / TimeUtil.SECONDS_PER_DAY, seconds % TimeUtil.SECONDS_PER_DAY / 3600);
         }
         return StringUtil.FormatTime(seconds);
     }

@@ -489,7 +489,7 @@ public class UserModel
                 EnergyStatus.AddEnergy(item.num, source);
                 break;
             case SysteItemType.UnlimitEnergy:
-                EnergyStatus.AddUnLimitTime(item.num * 60, source);
+                EnergyStatus.AddUnLimitTime(item.num * TimeUtil.SECONDS_PER_MIN, source);
                 EnergyStatus.UpdateUnlimitedEnergyTime(source);
                 break;
             case SysteItemType.Star:
@@ -511,7 +511,7 @@ public class UserModel
             case SysteItemType.UnlimitedStartProp:
                 if (item.subType is StartPropType)
                 {
-                    GetDataModel<UnlimitedStartPropModel>().AddTime((StartPropType)item.subType, item.num * 60, source);
+                    GetDataModel<UnlimitedStartPropModel>().AddTime((StartPropType)item.subType, item.num * TimeUtil.SECONDS_PER_MIN, source);
                 }
                 break;
             case SysteItemType.Skin:

@@ -470,8 +470,7 @@ public class TimeLimitedDecorActivityUserModel : ActivityUserModel
     {
         // Once the activity is closed and its close cutscene has been triggered, the base model is
         // serialized as cleared, so its saved state does not carry over.
-        MTJSONObject data = base.SerializeToJson(clear || (isClosed && isCloseCutsceneTriggered));
-        return data;
+        return base.SerializeToJson(clear || (isClosed && isCloseCutsceneTriggered));
     }
 
     public override void DeserializeFromJson(MTJSONObject data)

@@ -14,14 +14,14 @@ public class UserModelConditionTimeLimitedRoomFinshedTaskCount : UserModelCondit
 
         // Reads the global game user rather than the user passed in, so the argument only feeds
         // the base check.
-        var user1 = QuabeRex.Singleton<GameManager>.Instance.User;
+        var gameUser = QuabeRex.Singleton<GameManager>.Instance.User;
 
-        var dataModel = user1.GetDataModel<TimeLimitedDecorHouseUserDataModel>();
+        var dataModel = gameUser.GetDataModel<TimeLimitedDecorHouseUserDataModel>();
         if (dataModel == null) return false;
 
         // Looks up the house keyed by the current map's string form; no data or no house always
         // fails.
-        var houseInfo = dataModel.GetHouseInfo(user1.CurrentMap.ToString());
+        var houseInfo = dataModel.GetHouseInfo(gameUser.CurrentMap.ToString());
         if (houseInfo == null) return false;
 
         var val = houseInfo.unlockedObjIds.Count;

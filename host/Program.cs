@@ -42,7 +42,7 @@ namespace Host
             }
             SceneSetup.RegisterAll();
             Scenes.Load(StartScene);
-            using (TextReader input = script != null ? (TextReader)File.OpenText(script) : Console.In)
+            using (TextReader input = script != null ? File.OpenText(script) : Console.In)
             {
                 string line;
                 while ((line = input.ReadLine()) != null && !Player.QuitRequested)

@@ -139,7 +139,7 @@ public class AnimalBallEndTests : LaunchedGame
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<CollectAwardsView>());
         Assert.True(model.hasGotOverAwards);
         int award = 0;
-        foreach (SystemAwardItem item in AnimalBallActivityConfig.Instance.GetLastAwardByRank(model.curRank)) award += (int)item.num;
+        foreach (SystemAwardItem item in AnimalBallActivityConfig.Instance.GetLastAwardByRank(model.curRank)) award += item.num;
         Assert.True(award > 0);
         Assert.Equal(cash + award, GameManager.Instance.User.Cash);
         Assert.True(InputFeed.Click("CollectAwardsView/mainContent"));

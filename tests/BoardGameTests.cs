@@ -49,7 +49,7 @@ public class BoardGameTests : LaunchedGame
         Assert.Equal(10, NextAward(out paid));
         int coins = NextAward(out paid);
         Assert.True(model.CurrIndex == 3 || model.CurrIndex == 5);
-        Assert.Equal((int)BoardGameActivityConfig.Current.GetGridConfig(model.CurrIndex).Award.num, coins);
+        Assert.Equal(BoardGameActivityConfig.Current.GetGridConfig(model.CurrIndex).Award.num, coins);
         Assert.Equal(coins, paid);
         // the board closes by itself once it has nothing left to roll
         World.RunUntil(() => BoardGameActivityMainUI.Current == null, 600);

@@ -195,7 +195,7 @@ public class SnowballEndTests : LaunchedGame
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<OpenGiftView>());
         Assert.True(model.hasGotOverAwards);
         int award = 0;
-        foreach (SystemAwardItem item in SnowBallActivityConfig.Instance.GetLastAwardByRank(model.curRank)) award += (int)item.num;
+        foreach (SystemAwardItem item in SnowBallActivityConfig.Instance.GetLastAwardByRank(model.curRank)) award += item.num;
         Assert.True(award > 0);
         Assert.Equal(cash + award, GameManager.Instance.User.Cash);
         UnityEngine.Object.FindObjectOfType<OpenGiftView>().OnClick();

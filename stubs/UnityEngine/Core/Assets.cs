@@ -240,7 +240,7 @@ namespace UnityEngine
             Type element = ft.IsArray ? ft.GetElementType() : Serialized.IsList(ft) ? ft.GetGenericArguments()[0] : null;
             if (element == null) return Value(root, ft, values);
             string[] words = values.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            IList list = ft.IsArray ? (IList)Array.CreateInstance(element, words.Length) : (IList)Activator.CreateInstance(ft);
+            IList list = ft.IsArray ? Array.CreateInstance(element, words.Length) : (IList)Activator.CreateInstance(ft);
             for (int i = 0; i < words.Length; i++)
             {
                 object v = Value(root, element, words[i]);
@@ -268,7 +268,7 @@ namespace UnityEngine
             if (list != null) foreach (object o in list) items.Add(o);
             while (items.Count <= index) items.Add(Serialized.New(element));
             sub.SetValue(items[index], FieldValue(root, sub.FieldType, values));
-            IList made = f.FieldType.IsArray ? (IList)Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(f.FieldType);
+            IList made = f.FieldType.IsArray ? Array.CreateInstance(element, items.Count) : (IList)Activator.CreateInstance(f.FieldType);
             for (int i = 0; i < items.Count; i++) { if (f.FieldType.IsArray) made[i] = items[i]; else made.Add(items[i]); }
             f.SetValue(c, made);
         }

@@ -10,7 +10,7 @@ using Xunit;
 [Collection("Engine")]
 public class ActivitiesTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("DailyEvent_FoodTruck_B", 101, -60, 1440, null), ("DailyEvent_Balloon_A", 102, 86400, 1440, null)));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("DailyEvent_FoodTruck_B", 101, -60, 1440, null), ("DailyEvent_Balloon_A", 102, TimeUtil.SECONDS_PER_DAY, 1440, null)));
 
     public override void Dispose()
     {

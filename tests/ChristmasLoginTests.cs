@@ -120,7 +120,7 @@ public class ChristmasLoginEndTests : LaunchedGame
 [Collection("Engine")]
 public class ChristmasLoginDaysTests : LaunchedGame
 {
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("ChristmasLogin", 1010, -5 * 86400, 20160, null)));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("ChristmasLogin", 1010, -5 * QuabeRex.Utils.TimeUtil.SECONDS_PER_DAY, 20160, null)));
 
     public override void Dispose()
     {

@@ -203,7 +203,7 @@ public class ValentineSaleTests : LaunchedGame
 public class ValentineSalePreviewTests : LaunchedGame
 {
     private static readonly long Now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("ValentineSale", 1027, 86400, 1440, "\"previewStartAt\": " + (Now - 60) + ", \"level\": 1")));
+    private readonly ServerStandIn _server = new ServerStandIn(ServerStandIn.Schedule(("ValentineSale", 1027, QuabeRex.Utils.TimeUtil.SECONDS_PER_DAY, 1440, "\"previewStartAt\": " + (Now - 60) + ", \"level\": 1")));
 
     public override void Dispose()
     {

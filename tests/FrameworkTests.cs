@@ -5,7 +5,7 @@ using QuabeRex;
 using QuabeRex.Utils;
 using Xunit;
 
-/// <summary>The framework core (events, model bindings, JSON) as the first commit's classes use it.</summary>
+/// <summary>The framework core (events, model bindings, JSON) as the game's classes use it.</summary>
 [Collection("Engine")]
 public class FrameworkTests
 {

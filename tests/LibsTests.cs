@@ -5,7 +5,7 @@ using TALBELOR;
 using UnityEngine;
 using Xunit;
 
-// The map's animations, cutscenes and paths (Spine, Cinema Director), through the first commit's code.
+// The map's animations, cutscenes and paths (Spine, Cinema Director), through the game's code.
 [Collection("Engine")]
 public class LibsTests
 {

@@ -10,7 +10,7 @@ using UnMatch;
 using Xunit;
 
 // The engine's math, curve, texture, physics, navigation and network stand-ins, through the
-// first commit's code.
+// game's code.
 [Collection("Engine")]
 public class MathTests
 {

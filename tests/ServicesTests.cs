@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>The game's services (pools, tutorials, purchases) as the first commit's code uses them.</summary>
+/// <summary>The game's services (pools, tutorials, purchases) as the game's code uses them.</summary>
 [Collection("Engine")]
 public class ServicesTests
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The host's click, drag and type reaching the first commit's UI code through the UI stand-in.</summary>
+/// <summary>The host's click, drag and type reaching the game's UI code through the UI stand-in.</summary>
 [Collection("Engine")]
 public class UiTests
 {

@@ -1,6 +1,6 @@
 // The scene builders: the root objects of each scene, with the components that the game's code finds
 // there (statics set in Awake, FindObjectOfType, Camera.main, the canvases) and that nothing else makes.
-// The game's own types are added by name, so a scene holds what builds now and more as parts land;
+// The game's own types are added by name, so a scene holds those that are in the build;
 // a type that is not in the build is said once a scene load.
 using System;
 using System.Collections.Generic;

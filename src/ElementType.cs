@@ -1,7 +1,7 @@
 /// <summary>
 /// Kind of a board element. Level data stores it as an int, so the values are the data format;
-/// the ones the first commit's own code names by number are kept (Jelly 1, the cake 3, MarkedJelly
-/// 38, Gift 101, FlyMob 105).
+/// the game's code also names some by number (Jelly 1, the cake 3, MarkedJelly 38, Gift 101,
+/// FlyMob 105).
 /// </summary>
 public enum ElementType
 {

@@ -43,19 +43,19 @@ public class ElimElementCmd : BaseCommand
         switch (_element.type)
         {
             case ElementType.FlyMob:
-                delay = 0.35f;
+                delay = GameConfig.FLYMOB_RECV_DELAY;
                 break;
             case ElementType.MiceBox:
-                delay = 0.5f;
+                delay = GameConfig.MICEBOX_RECV_DELAY;
                 break;
             case ElementType.AntiqueBox:
-                delay = .35f;
+                delay = GameConfig.ANTIQUEBOX_RECV_DELAY;
                 break;
             case ElementType.FireWork:
-                delay = 1.25f;
+                delay = GameConfig.FIREWORK_RECV_DELAY;
                 break;
             default:
-                delay = 0.334f;
+                delay = GameConfig.ELIMINATE_TIME;
                 break;
         }
         Engine.Instance.SetCellRecvDelayTime(_element.range, delay);

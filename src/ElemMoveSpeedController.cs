@@ -39,8 +39,8 @@ public class ElemMoveSpeedController
 	/// </summary>
 	public void UpdateSpeed(float scale)
 	{
-		_startVelocity = 3.3f * scale;
-		_maxVelocity = 18f * scale;
-		_acceleration = 28f * scale;
+		_startVelocity = GameConfig.MOVE_SPEED * scale;
+		_maxVelocity = GameConfig.MOVE_SPEED_MAX * scale;
+		_acceleration = GameConfig.MOVE_ACCELERATION * scale;
 	}
 }

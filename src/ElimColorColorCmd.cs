@@ -84,7 +84,7 @@ public class ElimColorColorCmd : BaseCommand
 
         if (!_isElimStart)
         {
-            if (_timeCount >= (_info != null ? 0.6f : 2.7f))
+            if (_timeCount >= (_info != null ? GameConfig.COLOR_COLOR_EXPLODE_DELAY_MAGIC_MIRROR : GameConfig.COLOR_COLOR_EXPLODE_DELAY))
             {
                 StartEliminate();
             }
@@ -94,7 +94,7 @@ public class ElimColorColorCmd : BaseCommand
             }
         }
 
-        int curRange = (int)(_timeCount * 12f) + 1;
+        int curRange = (int)(_timeCount * GameConfig.COLOR_COLOR_EXPLODE_SPEED) + 1;
         while (_elimRange < curRange)
         {
             ElimCurrRange();
@@ -107,7 +107,7 @@ public class ElimColorColorCmd : BaseCommand
         {
             return;
         }
-        if (_timeCount >= 1.2f)
+        if (_timeCount >= GameConfig.COLOR_COLOR_EXPLODE_TIME)
         {
             Done();
         }
@@ -231,7 +231,7 @@ public class ElimColorColorCmd : BaseCommand
         }
         // Refill waits until 1.2 s after elimination began, so the whole board refills together
         // however early a ring was cleared.
-        Engine.Instance.SetCellRecvDelayTime(cell, 1.2f - _timeCount);
+        Engine.Instance.SetCellRecvDelayTime(cell, GameConfig.COLOR_COLOR_EXPLODE_TIME - _timeCount);
 		EffectController.Current.ShowElimScore(cell.row, cell.col, score, color, 1);
     }
 }

@@ -120,7 +120,7 @@ public class ElimSquareStripedCmd:BaseCommand{
 		if (!_elimHDone) {
 			// About 19 steps per second, and step 0 runs on the first frame. At 0.1s, (int)(1.9)+1
 			// = 2, so steps 0 and 1 have run; a long frame can run several steps in one Update.
-			var newElimStep = (int)(_timeCount * 19) + 1;
+			var newElimStep = (int)(_timeCount * GameConfig.STRIPED_EXPLODE_SPEED) + 1;
 			while( _elimStep < newElimStep ) {
 				ElimCurrHStep();
 
@@ -150,7 +150,7 @@ public class ElimSquareStripedCmd:BaseCommand{
 		}
 		
 		if (!_elimVDone) {
-			var newElimStep = (int)(_timeCount * 19) + 1;
+			var newElimStep = (int)(_timeCount * GameConfig.STRIPED_EXPLODE_SPEED) + 1;
 			while( _elimStep < newElimStep ) {
 				ElimCurrVStep();
 
@@ -166,7 +166,7 @@ public class ElimSquareStripedCmd:BaseCommand{
 
 		// After the last sweep step the command holds 0.4s before finishing, so the last effects
 		// can play.
-		if( _timeCount >= 0.4f ) {
+		if( _timeCount >= GameConfig.STRIPED_EXPLODE_TIME ) {
 			Done();
 		}
 	}

@@ -145,7 +145,7 @@ public class ElimStripedCmd : BaseCommand {
 		if (!_elimDone) {
 			// Step 0 runs on the first frame, then about 19 steps per second; for example, at
 			// 0.25s, (int)(4.75)+1 = 5, so steps 0 to 4 have run.
-			var newElimStep = (int)(_timeCount * 19) + 1;
+			var newElimStep = (int)(_timeCount * GameConfig.STRIPED_EXPLODE_SPEED) + 1;
 			while( _elimStep < newElimStep ) {
 				ElimCurrStep();
 				
@@ -159,7 +159,7 @@ public class ElimStripedCmd : BaseCommand {
 			return;
 		}
 
-		if( _timeCount >= 0.4f ) {
+		if( _timeCount >= GameConfig.STRIPED_EXPLODE_TIME ) {
 			Done();
 		}
 	}

@@ -298,7 +298,7 @@ public class ElimColorCmd : BaseCommand
                 Explode();
                 _timeToExplodeForColorProp = -1;
             }
-            if (_timeCount >= 1.55f)
+            if (_timeCount >= GameConfig.COLOR_PROP_DELAY_TIME)
             {
                 OnColorPropAnimDone();
                 _timeCount = 0;
@@ -313,7 +313,7 @@ public class ElimColorCmd : BaseCommand
                 // A long frame fires several lasers; after the last one the target list is filled
                 // again with matching pieces that appeared since, and the loop stops only when
                 // nothing new was added.
-                while (_timeCount > 0.05f)
+                while (_timeCount > GameConfig.COLOR_START_TRAIL_INTERVAL)
                 {
                     TrailTargets();
                     if (_targetIndex == _targetElems.Count)
@@ -325,7 +325,7 @@ public class ElimColorCmd : BaseCommand
                             break;
                         }
                     }
-                    _timeCount -= 0.05f;
+                    _timeCount -= GameConfig.COLOR_START_TRAIL_INTERVAL;
                 }
             }
             else if(_flyCount <= 0)
@@ -338,7 +338,7 @@ public class ElimColorCmd : BaseCommand
 
         if (!_isDelayDone)
         {
-            if (_timeCount >= 0.6f)
+            if (_timeCount >= GameConfig.COLOR_DELAY_TIME)
             {
                 _isDelayDone = true;
                 _timeCount = 0;

@@ -277,26 +277,26 @@ public class ElementSoftGuideManager
 						{
 							// Example: row key 3 with column key 4 gives cells (2,2) and (1,2) on
 							// either side of the wall.
-							int num = (key + 1) / 2;
-							int num2 = key2 / 2;
-							int num3 = (key - 1) / 2;
-							int num4 = key2 / 2;
+							int rowA = (key + 1) / 2;
+							int colA = key2 / 2;
+							int rowB = (key - 1) / 2;
+							int colB = key2 / 2;
                             // Both cells must exist and be uncovered; otherwise the wall is not
                             // pointed out.
-                            if (!IsCoverWithCurtainOrPlank(num,num2,gridModel) && !IsCoverWithCurtainOrPlank(num3, num4, gridModel) && gridModel.GetCellAt(num, num2) !=null && gridModel.GetCellAt(num3, num4)!=null)
+                            if (!IsCoverWithCurtainOrPlank(rowA,colA,gridModel) && !IsCoverWithCurtainOrPlank(rowB, colB, gridModel) && gridModel.GetCellAt(rowA, colA) !=null && gridModel.GetCellAt(rowB, colB)!=null)
     						{
-                                elementDic[ElementSoftGuideUtil.WallObstacleType].Add(new GridPosition(num, num2));
-    							elementDic[ElementSoftGuideUtil.WallObstacleType].Add(new GridPosition(num3, num4));
+                                elementDic[ElementSoftGuideUtil.WallObstacleType].Add(new GridPosition(rowA, colA));
+    							elementDic[ElementSoftGuideUtil.WallObstacleType].Add(new GridPosition(rowB, colB));
     						}
 						}
                         else
 						{
-                            int num5 = key / 2;
+                            int rowA = key / 2;
 							// Example: row key 4 with column key 5 gives cells (2,3) and (2,2).
-							int num6 = (key2 + 1) / 2;
-							int num7 = key / 2;
-							int num8 = (key2 - 1) / 2;
-                            if (!IsCoverWithCurtainOrPlank(num5, num6, gridModel) && !IsCoverWithCurtainOrPlank(num7, num8, gridModel) && gridModel.GetCellAt(num5, num6) != null && gridModel.GetCellAt(num7, num8) != null)
+							int colA = (key2 + 1) / 2;
+							int rowB = key / 2;
+							int colB = (key2 - 1) / 2;
+                            if (!IsCoverWithCurtainOrPlank(rowA, colA, gridModel) && !IsCoverWithCurtainOrPlank(rowB, colB, gridModel) && gridModel.GetCellAt(rowA, colA) != null && gridModel.GetCellAt(rowB, colB) != null)
     						{
                                 elementDic[ElementSoftGuideUtil.WallObstacleType].Add(new GridPosition(key/2, (key2 + 1) / 2));
                                 elementDic[ElementSoftGuideUtil.WallObstacleType].Add(new GridPosition(key/2, (key2 - 1) / 2));

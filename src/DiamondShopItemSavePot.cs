@@ -145,18 +145,18 @@ public class DiamondShopItemSavePot : DiamondShopItem
 			return;
 		}
 		// One frame's time is taken off before rounding up, and the result is held at 0 or above.
-		float num = (float)this.controller.GetUserModel().timeLeft;
-		num -= Time.deltaTime;
-		int num2 = Mathf.CeilToInt(num);
-		if (num2 < 0)
+		float timeLeft = (float)this.controller.GetUserModel().timeLeft;
+		timeLeft -= Time.deltaTime;
+		int secondsLeft = Mathf.CeilToInt(timeLeft);
+		if (secondsLeft < 0)
 		{
-			num2 = 0;
+			secondsLeft = 0;
 		}
 		// The label is only rewritten when the whole seconds change.
-		if (num2 != this.lastFrameLeftTime)
+		if (secondsLeft != this.lastFrameLeftTime)
 		{
-			this.TimeText.text = UserInfo.FormatUnlimitedTime(num2);
-			this.lastFrameLeftTime = num2;
+			this.TimeText.text = UserInfo.FormatUnlimitedTime(secondsLeft);
+			this.lastFrameLeftTime = secondsLeft;
 		}
 	}
 

@@ -35,7 +35,7 @@ public class ElimCrossCrossCmd:Elim8DirectionCmd
 		if (!_isCombineDone)
 		{
 			this._timeCount += deltaTime;
-			if (_timeCount >= 0.7f)
+			if (_timeCount >= GameConfig.COMPLEX_COMBIN_TIME)
 			{
 				_isCombineDone = true;
 				// The timer is reset so the 19 steps per second pacing counts from the explosion,
@@ -59,7 +59,7 @@ public class ElimCrossCrossCmd:Elim8DirectionCmd
 	{
 		// The second piece shrinks to nothing over 0.7 seconds, the same length as the wait in
 		// Update.
-		_view2.RunActions(new MTScaleTo(0.7f, 0.0f));
+		_view2.RunActions(new MTScaleTo(GameConfig.COMPLEX_COMBIN_TIME, 0.0f));
 		Vector3 targetPos = new Vector3(_element.col,_element.row,0.0f);
 		EffectController.Current.ShowCommonCombination(targetPos);
 	}

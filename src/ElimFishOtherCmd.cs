@@ -49,7 +49,7 @@ public class ElimFishOtherCmd : ElimFishCmd
         if (!_isCombineDone)
         {
             _timeCount += deltaTime;
-            if (_timeCount >= 0.7f)
+            if (_timeCount >= GameConfig.COMPLEX_COMBIN_TIME)
             {
                 OnCombineDone();
             }
@@ -63,7 +63,7 @@ public class ElimFishOtherCmd : ElimFishCmd
     private void Combine()
     {
         _isCombineDone = false;
-        _otherElemView.RunActions(new MTScaleTo(0.7f, 0));
+        _otherElemView.RunActions(new MTScaleTo(GameConfig.COMPLEX_COMBIN_TIME, 0));
         var pos = new Vector3(_element.col, _element.row, 0);
         EffectController.Current.ShowCommonCombination(pos);
     }

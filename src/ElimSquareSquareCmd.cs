@@ -32,7 +32,7 @@ public class ElimSquareSquareCmd : ElimSquareCmd
             _timeCount += deltaTime;
             // Holds the base logic until the 0.7 s combine animation ends, then resets the timer
             // so the base delays start from zero.
-            if (_timeCount >= 0.7f)
+            if (_timeCount >= GameConfig.COMPLEX_COMBIN_TIME)
             {
                 _isCombineDone = true;
                 _timeCount = 0;
@@ -55,7 +55,7 @@ public class ElimSquareSquareCmd : ElimSquareCmd
 
     private void Combine()
     {       
-        QuabeRex.Actions.MTActionExtension.RunActions(_view2, new QuabeRex.Actions.MTScaleTo(0.7f, 0));
+        QuabeRex.Actions.MTActionExtension.RunActions(_view2, new QuabeRex.Actions.MTScaleTo(GameConfig.COMPLEX_COMBIN_TIME, 0));
         Vector3 pos = new Vector3(_element.col, _element.row, 0);
         EffectController.Current.ShowCommonCombination(pos);
     }

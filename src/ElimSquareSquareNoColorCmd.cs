@@ -36,7 +36,7 @@ public class ElimSquareSquareNoColorCmd : ElimSquareNoColorCmd
         if (!_isCombineDone)
         {
             _timeCount += deltaTime;
-            if (_timeCount >= 0.7f)
+            if (_timeCount >= GameConfig.COMPLEX_COMBIN_TIME)
             {
                 _isCombineDone = true;
                 _timeCount = 0;
@@ -59,7 +59,7 @@ public class ElimSquareSquareNoColorCmd : ElimSquareNoColorCmd
 
     private void Combine()
     {       
-        QuabeRex.Actions.MTActionExtension.RunActions(_view2, new QuabeRex.Actions.MTScaleTo(0.7f, 0));
+        QuabeRex.Actions.MTActionExtension.RunActions(_view2, new QuabeRex.Actions.MTScaleTo(GameConfig.COMPLEX_COMBIN_TIME, 0));
         Vector3 pos = new Vector3(_element.col, _element.row, 0);
         EffectController.Current.ShowCommonCombination(pos);
         SoundManager.Instance.LargePlusLargeCombo();

@@ -35,7 +35,7 @@ public class ElimStripedStripedCmd : ElimStripedCmd {
 	public override void Update(float deltaTime) {
 		if( !_isCombineDone ) {
 			_timeCount += deltaTime;
-			if( _timeCount >= 0.7f ) {
+			if( _timeCount >= GameConfig.COMPLEX_COMBIN_TIME ) {
 				_isCombineDone = true;
 				_timeCount = 0;
 				base.Start();
@@ -57,7 +57,7 @@ public class ElimStripedStripedCmd : ElimStripedCmd {
 	}
 	
 	private void Combine() {
-		_view2.RunActions( new MTScaleTo( 0.7f, 0 ) );
+		_view2.RunActions( new MTScaleTo( GameConfig.COMPLEX_COMBIN_TIME, 0 ) );
 
 		var pos = new Vector3(_element.col, _element.row, 0);
 		EffectController.Current.ShowCommonCombination( pos );

@@ -266,7 +266,7 @@ public class NotificationManager : Singleton<NotificationManager>
                 break;
 
             case LOGIN_DAILY:
-                delayList.Add(escapeNightTime(86400));
+                delayList.Add(escapeNightTime(TimeUtil.SECONDS_PER_DAY));
                 break;
             case TASK_BUILD_COMPLETE:
                 if (GameManager.Instance != null)
@@ -295,7 +295,7 @@ public class NotificationManager : Singleton<NotificationManager>
                 }
                 else
                 {
-                    delayList.Add(86400 - (now.Hour - TASK_BUILD_COMPLETE) * 3600 - (now.Minute - 1) * 60 - now.Second);
+                    delayList.Add(TimeUtil.SECONDS_PER_DAY - (now.Hour - TASK_BUILD_COMPLETE) * 3600 - (now.Minute - 1) * TimeUtil.SECONDS_PER_MIN - now.Second);
                 }
 
                 break;
@@ -351,12 +351,12 @@ public class NotificationManager : Singleton<NotificationManager>
         DateTime future = now.Add(new TimeSpan(0, 0, delaySec));
         if (future.Hour < 6)
         {
-            return delaySec + (22 - future.Hour) * 3600 - future.Minute * 60 - future.Second;
+            return delaySec + (22 - future.Hour) * 3600 - future.Minute * TimeUtil.SECONDS_PER_MIN - future.Second;
         }
 
         if (future.Hour > 22)
         {
-            return delaySec - (future.Hour - 22) * 3600 - future.Minute * 60 - future.Second;
+            return delaySec - (future.Hour - 22) * 3600 - future.Minute * TimeUtil.SECONDS_PER_MIN - future.Second;
         }
 
         return delaySec;

@@ -67,8 +67,7 @@ public class NotiControllerIOS
     /// </summary>
     public bool IsNotificationEnabled()
     {
-        bool result = false;
-        return result;
+        return false;
     }
 
     public void CancelScheduledNotifications(string id)

@@ -138,7 +138,6 @@ public class ObstacleModel : ItemModel
 
 	public static ObstacleModel CreatePretzel()
 	{
-		ObstacleModel model = new ObstacleModel(ObstacleType.Pretzel, 1, 1, 1, ElementColor.None, 0);
-		return model;
+		return new ObstacleModel(ObstacleType.Pretzel, 1, 1, 1, ElementColor.None, 0);
 	}
 }

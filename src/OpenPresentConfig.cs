@@ -248,8 +248,7 @@ public class OpenPresentConfig
         if (container == null)
             return null;
 
-        OpenPresentInfo ret = GetInfoByLevel(container, startLevel);
-        return ret;
+        return GetInfoByLevel(container, startLevel);
     }
 
     private List<OpenPresentLevelAward> GetLevelAwards(int awardCount, int startLevel)

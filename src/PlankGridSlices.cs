@@ -95,8 +95,7 @@ public class PlankGridSlices : MonoBehaviour
         {
             if(_middleBottomSprite.gameObject.activeSelf)
             {
-                GameObject go0 = GameObject.Instantiate(_middleBottomSprite) as GameObject;
-                return go0 ;
+                return GameObject.Instantiate(_middleBottomSprite) as GameObject;
             }
             _middleBottomSprite.gameObject.SetActive(true);
             return _middleBottomSprite;
@@ -106,8 +105,7 @@ public class PlankGridSlices : MonoBehaviour
         {
             if(_middleTopSprite.gameObject.activeSelf)
             {
-                GameObject go1 = GameObject.Instantiate(_middleTopSprite) as GameObject;
-                return go1;
+                return GameObject.Instantiate(_middleTopSprite) as GameObject;
             }
             _middleTopSprite.gameObject.SetActive(true);
             return _middleTopSprite;
@@ -117,8 +115,7 @@ public class PlankGridSlices : MonoBehaviour
         {
             if(_LeftMiddleSprite.gameObject.activeSelf)
             {
-                GameObject go2 = GameObject.Instantiate(_LeftMiddleSprite) as GameObject;
-                return go2;
+                return GameObject.Instantiate(_LeftMiddleSprite) as GameObject;
             }
             _LeftMiddleSprite.gameObject.SetActive(true);
             return _LeftMiddleSprite;
@@ -128,8 +125,7 @@ public class PlankGridSlices : MonoBehaviour
         {
             if(_rightMiddleSprite.gameObject.activeSelf)
             {
-                GameObject go3 = GameObject.Instantiate(_rightMiddleSprite) as GameObject;
-                return go3;
+                return GameObject.Instantiate(_rightMiddleSprite) as GameObject;
             }
             _rightMiddleSprite.gameObject.SetActive(true);
             return _rightMiddleSprite;
@@ -142,8 +138,7 @@ public class PlankGridSlices : MonoBehaviour
         }
         if(_centerSprite.gameObject.activeSelf)
         {
-            GameObject go4 = GameObject.Instantiate(_centerSprite) as GameObject;
-            return go4;
+            return GameObject.Instantiate(_centerSprite) as GameObject;
         }
         _centerSprite.gameObject.SetActive(true);
         return _centerSprite;

@@ -210,8 +210,7 @@ public class PromotionMonkeySaleBox : PromotionBase<PromotionMonkeySaleBox>, IOr
                 }
                 else
                 {
-                    SystemAwardItem item = new SystemAwardItem(itemType, weightList[i].subType, weightList[i].count);
-                    return item;
+                    return new SystemAwardItem(itemType, weightList[i].subType, weightList[i].count);
                 }
             }
         }

@@ -538,8 +538,7 @@ public class ScientificRevenueManager : MonoBehaviour
         }
         // The plugin slot data is written onto the shared config object before it is wrapped.
         item.SetSrData(paymentSlot);
-        var payItem = new DiamondPayItem(adKey, item);
-        return payItem;
+        return new DiamondPayItem(adKey, item);
     }
 
     public static List<DiamondPayItem> GetPayMentList(string adKey)

@@ -19,8 +19,7 @@ public class SystemRewardHorizontalBubble : MonoBehaviour
         int count = awards == null ? 0 : awards.Count;
         while (_views.Count < count)
         {
-            SystemAwardItemView view = Instantiate(_itemTemplate, _itemsRoot);
-            _views.Add(view);
+            _views.Add(Instantiate(_itemTemplate, _itemsRoot));
         }
         for (int i = 0; i < _views.Count; i++)
         {

@@ -5,7 +5,7 @@ using UnityEngine;
 /// The juicer's first-time guide on its main box: steps[i] is the step NewGuideStep (i + 1), an object carrying its
 /// JuicerActivityTutorialTrack. A step goes to the next by the prefab's wiring (each step's button, and the make-juice
 /// button for the steps that wait for it, set the steps' GameObjects active). This class keeps what no wiring can say:
-/// nothing of the first commit listens to the box's UI_VIEW_SHOW_FINISHED (its show, and JuicerActivityMainUI's
+/// no other code listens to the box's UI_VIEW_SHOW_FINISHED (its show, and JuicerActivityMainUI's
 /// HandleOnJuiceMaken during the guide), which brings the first step while the tutorial has not been shown and
 /// EmptyJuicer once the guide's juice is made, and the steps hidden as the box closes (they start hidden in the prefab).
 /// </summary>

@@ -142,7 +142,7 @@ public enum LevelQuitSource
     /// 离开关卡。点击背景不弹出任何退出界面，直接退出，不移动光魔法，不弹出弹窗角标
     /// </summary>
     QuitWithMoveNotShowNormalQuitConfirm = 3,
-    // Sources that some events' quit checks name; nothing in this version quits with them.
+    // Sources that some events' quit checks name; nothing quits with them.
     Normal,
     UI,
     SystemBack,

@@ -16,7 +16,7 @@ public static class MTPlayerPrefs
         get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.db"); }
     }
 
-    /// <summary>The file is kept plain here, so it has no cryptor.</summary>
+    /// <summary>The file is kept plain, so it has no cryptor.</summary>
     public static IFileCryptor GetCryptor()
     {
         return null;

@@ -888,7 +888,7 @@ public class LevelController : MonoBehaviour
                 if (c != null)
                 {
                     ElementModel elem = c.element;
-                    if (elem != null && (ElementType)elem.type == ElementType.Clock)
+                    if (elem != null && elem.type == ElementType.Clock)
                     {
                         _level.maxClockCountDownNumber = Mathf.Max(_level.maxClockCountDownNumber, elem.subType);
                     }
@@ -1136,7 +1136,7 @@ public class LevelController : MonoBehaviour
         }
         #endregion
 
-        if ((CollectionType)curColModel.type == CollectionType.Mice) {
+        if (curColModel.type == CollectionType.Mice) {
             currGridView.TryRemoveMouseCollection(curColModel);
         }
     }
@@ -1180,7 +1180,7 @@ public class LevelController : MonoBehaviour
             }
             int playCount = GameManager.Instance.CurrLevelStatus.PlayCount;
             // The seed is based on the attempt that is about to start, which is PlayCount + 1.
-            seed = s_diffCtrler.GetLevelSeed((int)level, playCount + 1, _conf.DiffConf);
+            seed = s_diffCtrler.GetLevelSeed(level, playCount + 1, _conf.DiffConf);
         }
 
         _level = new LevelModel(_conf, seed);

@@ -126,7 +126,7 @@ public class LevelOvenUI : MonoBehaviour
         yield return new WaitForSeconds(DELAY_TIME_ADDPROGRESS);
         // This maps the count onto the animation length; for example, 3 of 6 pieces gives 3.333333
         // * 3 / 6 ≈ 1.67 seconds into "plus".
-        _progressTimePointTarget = (float)this.currentCount*GROGRESS_ANIM_TIME / (float)this.targetCount;
+        _progressTimePointTarget = this.currentCount*GROGRESS_ANIM_TIME / this.targetCount;
         // Resetting the pass time below PROGRESS_GROWING_TIME restarts the interpolation in
         // LateUpdate, starting from the current bar position.
         _progressGrowPassTime = 0;

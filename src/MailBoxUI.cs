@@ -413,7 +413,7 @@ public class MailBoxUI : PopupPanel
         }
         else
         {
-            var go = GameObject.Instantiate(MailItemBase) as GameObject;
+            var go = GameObject.Instantiate(MailItemBase);
             go.SetActive(true);
             go.transform.SetParent(T_Grid, false);
             RectTransform rt = go.GetComponent<RectTransform>();

@@ -98,7 +98,7 @@ public class MapAnimalContorller : MonoBehaviour
 		for (int i = 0; i < _animalNum; i++)
 		{
 			//实例化对象
-			GameObject go = Instantiate(_animal.gameObject) as GameObject;
+			GameObject go = Instantiate(_animal.gameObject);
 			if (go !=  null)
 			{
 				go.SetActive(true);

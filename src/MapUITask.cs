@@ -540,7 +540,7 @@ public class MapUITask : MapUIBase
     {
         // The clone sits under the same holder as the prefab, and its transform is reset so the
         // pooled card starts with no offset.
-        GameObject newItemGO = Instantiate(_itemPrefab.gameObject) as GameObject;
+        GameObject newItemGO = Instantiate(_itemPrefab.gameObject);
         newItemGO.transform.SetParent(_itemPrefab.transform.parent);
         newItemGO.transform.localScale = Vector3.one;
         newItemGO.transform.localPosition = Vector3.zero;

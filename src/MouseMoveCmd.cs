@@ -69,7 +69,7 @@ public class MouseMoveCmd : BaseCommand
     {
         // Row and col differ by one cell on one axis, so the vector has length 1 and, at SPEED 1,
         // covers the cell in 1 s.
-        _moveDirection = new Vector3((float) (_toCell.col - _fromCell.col), (float) (_toCell.row - _fromCell.row), 0);
+        _moveDirection = new Vector3(_toCell.col - _fromCell.col, _toCell.row - _fromCell.row, 0);
         if (_moveDirection.x > 0)
         {
             _moveDirSuffix = "r";

@@ -55,8 +55,7 @@ public abstract class LevelActivityController {
         if (obj == null) {
             return null;
         }
-        ActivityLvRewardUI ret = obj.GetComponent<ActivityLvRewardUI>();
-        return ret;
+        return obj.GetComponent<ActivityLvRewardUI>();
     }
 
     public virtual string GetLevelRewardChrarctorPath() {

@@ -309,8 +309,7 @@ public class LevelActivityEntryBase : MonoBehaviour
             return -1;
         }
 
-        int postTime = (int)_modelBase.timeLeftForDisplay;
-        return postTime;
+        return (int)_modelBase.timeLeftForDisplay;
     }
 
     protected virtual void Update()

@@ -762,8 +762,7 @@ public class LevelController : MonoBehaviour
         CellModel cell = currGridView.model.GetCellAt(row, col);
         if (cell != null) {
             ElementModel elemModel = cell.element;
-            Element elementView = currGridView.GetElement(elemModel);
-            return elementView;
+            return currGridView.GetElement(elemModel);
         }
         return null;
     }
@@ -773,23 +772,20 @@ public class LevelController : MonoBehaviour
         CellModel cell = currGridView.model.GetCellAt(row, col);
         // There is no null check here, unlike GetElementView, so the cell must exist.
         ObstacleModel obstacleModel = cell.obstacle;
-        Obstacle obstacleView = currGridView.GetObstacle(obstacleModel);
-        return obstacleView;
+        return currGridView.GetObstacle(obstacleModel);
     }
     
     public Addition GetAdditionView(int row, int col)
     {
         CellModel cell = currGridView.model.GetCellAt(row, col);
         AdditionModel additionModel = cell.addition;
-        Addition additionView = currGridView.GetAddition(additionModel);
-        return additionView;
+        return currGridView.GetAddition(additionModel);
     }
 
     public JamView GetJamView(int row, int col)
     {
         CellModel cell = currGridView.model.GetCellAt(row, col);
-        JamView jamView = currGridView.GetJamView(cell);
-        return jamView;
+        return currGridView.GetJamView(cell);
     }
 
     /// <summary>
@@ -1154,8 +1150,7 @@ public class LevelController : MonoBehaviour
         MTScaleTo screenScaleTo1 = new MTScaleTo(duration, scale);
         MTMoveBy screenMove1 = new MTMoveBy(duration, new Vector3(0, yOffset));
 
-        MTSpawn screenSpawn1 = new MTSpawn(screenTo1, screenScaleTo1, screenMove1);
-        return screenSpawn1;
+        return new MTSpawn(screenTo1, screenScaleTo1, screenMove1);
     }
 
     private void InitLevelData()
@@ -1338,8 +1333,7 @@ public class LevelController : MonoBehaviour
 
     CellModel[] GetCellsEventCakeReplace()
     {
-        CellModel[] cells = Engine.Instance.GetActiveCells(level.currentGrid, VerifyEventCakeReplace, true);
-        return cells;
+        return Engine.Instance.GetActiveCells(level.currentGrid, VerifyEventCakeReplace, true);
     }
 
     bool VerifyEventCakeReplace(CellModel cell)

@@ -125,9 +125,7 @@ public class LevelTopBar : MonoBehaviour
 
     public GameObject GetMovesPanel()
     {
-        GameObject go = movesPanel.gameObject;
-
-        return go;
+        return movesPanel.gameObject;
     }
     public void ShowMovesMask(Transform parent)
     {

@@ -461,8 +461,7 @@ public class LoopList : MonoBehaviour {
 
     private float GetTotalContentSize()
     {
-        var totalRangeSize = GetRangeItemSize(0, _totalCount - 1);
-        return totalRangeSize;
+        return GetRangeItemSize(0, _totalCount - 1);
     }
 
     private float GetRangeItemSize(int startIndex, int endIndex)

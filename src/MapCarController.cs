@@ -486,8 +486,7 @@ public class MapCarController : MonoBehaviour
         // Quadratic Bezier by de Casteljau: at t=0.5 the result is 0.25·p0 + 0.5·p1 + 0.25·p2.
         Vector3 q0 = (1 - t) * p0 + t * p1;
         Vector3 q1 = (1 - t) * p1 + t * p2;
-        Vector3 r0 = (1 - t) * q0 + t * q1;
-        return r0;
+        return (1 - t) * q0 + t * q1;
     }
 
     /// <summary>

@@ -85,9 +85,7 @@ public class MapConfig
     /// </summary>
     public static MapType Str2MapType(string mapName)
     {
-        System.Type objTyep = typeof(MapType);
-        MapType enu = (MapType)System.Enum.Parse(objTyep, mapName);
-        return enu;
+        return (MapType)System.Enum.Parse(typeof(MapType), mapName);
     }
 
 }

@@ -166,8 +166,7 @@ public class MatchUnitFormInfo
 
     public string DebugInfo()
     {
-        string log = string.Format("[MatchUnitFormInfo][baseRow = {0}, baseCol = {1}, mainDir = {2}, subDir = {3}, refuseDir = {4}]", baseRow, baseCol, mainDir, subDir, refuseDir);
-        return log;
+        return string.Format("[MatchUnitFormInfo][baseRow = {0}, baseCol = {1}, mainDir = {2}, subDir = {3}, refuseDir = {4}]", baseRow, baseCol, mainDir, subDir, refuseDir);
     }
 
     /// <summary>

@@ -136,9 +136,9 @@ public class JuicerActivityMainUIJuiceElement : MonoBehaviour
 		{
 			// Cleared before the call so a callback that sets a new listener is not wiped out and
 			// this one never runs twice.
-			System.Action tmp = onMakingJuiceAnimCompleted;
+			System.Action callback = onMakingJuiceAnimCompleted;
 			onMakingJuiceAnimCompleted = null;
-			tmp();
+			callback();
 		}
 	}
 	private void OnDestroy()

@@ -16,7 +16,7 @@ public class MapFootPrint : MapObject
     private Dictionary<Transform, float> _footHDistances = new Dictionary<Transform, float>();
     private Dictionary<Transform, bool> _lastFootAtGround = new Dictionary<Transform, bool>();
     private Dictionary<GameObject, float> _footPrints = new Dictionary<GameObject, float>();
-    private HashSet<GameObject> _temp = new HashSet<GameObject>();
+    private HashSet<GameObject> _expiredPrints = new HashSet<GameObject>();
 
     public override void SetSkin(int index)
     {
@@ -32,15 +32,15 @@ public class MapFootPrint : MapObject
 
         // Expired prints are collected first because the dictionary cannot be modified while it is
         // enumerated.
-        _temp.Clear();
+        _expiredPrints.Clear();
         foreach (KeyValuePair<GameObject, float> pair in _footPrints)
         {
             if (currTime - pair.Value >= footPrintStandTimeLength)
             {
-                _temp.Add(pair.Key);
+                _expiredPrints.Add(pair.Key);
             }
         }
-        foreach (GameObject obj in _temp)
+        foreach (GameObject obj in _expiredPrints)
         {
             _footPrints.Remove(obj);
             Destroy(obj);

@@ -762,8 +762,7 @@ public class LevelController : MonoBehaviour
         CellModel cell = currGridView.model.GetCellAt(row, col);
         if (cell != null) {
             ElementModel elemModel = cell.element;
-            Element elementView = currGridView.GetElement(elemModel);
-            return elementView;
+            return currGridView.GetElement(elemModel);
         }
         return null;
     }
@@ -773,23 +772,20 @@ public class LevelController : MonoBehaviour
         CellModel cell = currGridView.model.GetCellAt(row, col);
         // There is no null check here, unlike GetElementView, so the cell must exist.
         ObstacleModel obstacleModel = cell.obstacle;
-        Obstacle obstacleView = currGridView.GetObstacle(obstacleModel);
-        return obstacleView;
+        return currGridView.GetObstacle(obstacleModel);
     }
     
     public Addition GetAdditionView(int row, int col)
     {
         CellModel cell = currGridView.model.GetCellAt(row, col);
         AdditionModel additionModel = cell.addition;
-        Addition additionView = currGridView.GetAddition(additionModel);
-        return additionView;
+        return currGridView.GetAddition(additionModel);
     }
 
     public JamView GetJamView(int row, int col)
     {
         CellModel cell = currGridView.model.GetCellAt(row, col);
-        JamView jamView = currGridView.GetJamView(cell);
-        return jamView;
+        return currGridView.GetJamView(cell);
     }
 
     /// <summary>
@@ -888,7 +884,7 @@ public class LevelController : MonoBehaviour
                 if (c != null)
                 {
                     ElementModel elem = c.element;
-                    if (elem != null && (ElementType)elem.type == ElementType.Clock)
+                    if (elem != null && elem.type == ElementType.Clock)
                     {
                         _level.maxClockCountDownNumber = Mathf.Max(_level.maxClockCountDownNumber, elem.subType);
                     }
@@ -1136,7 +1132,7 @@ public class LevelController : MonoBehaviour
         }
         #endregion
 
-        if ((CollectionType)curColModel.type == CollectionType.Mice) {
+        if (curColModel.type == CollectionType.Mice) {
             currGridView.TryRemoveMouseCollection(curColModel);
         }
     }
@@ -1154,8 +1150,7 @@ public class LevelController : MonoBehaviour
         MTScaleTo screenScaleTo1 = new MTScaleTo(duration, scale);
         MTMoveBy screenMove1 = new MTMoveBy(duration, new Vector3(0, yOffset));
 
-        MTSpawn screenSpawn1 = new MTSpawn(screenTo1, screenScaleTo1, screenMove1);
-        return screenSpawn1;
+        return new MTSpawn(screenTo1, screenScaleTo1, screenMove1);
     }
 
     private void InitLevelData()
@@ -1180,7 +1175,7 @@ public class LevelController : MonoBehaviour
             }
             int playCount = GameManager.Instance.CurrLevelStatus.PlayCount;
             // The seed is based on the attempt that is about to start, which is PlayCount + 1.
-            seed = s_diffCtrler.GetLevelSeed((int)level, playCount + 1, _conf.DiffConf);
+            seed = s_diffCtrler.GetLevelSeed(level, playCount + 1, _conf.DiffConf);
         }
 
         _level = new LevelModel(_conf, seed);
@@ -1338,8 +1333,7 @@ public class LevelController : MonoBehaviour
 
     CellModel[] GetCellsEventCakeReplace()
     {
-        CellModel[] cells = Engine.Instance.GetActiveCells(level.currentGrid, VerifyEventCakeReplace, true);
-        return cells;
+        return Engine.Instance.GetActiveCells(level.currentGrid, VerifyEventCakeReplace, true);
     }
 
     bool VerifyEventCakeReplace(CellModel cell)

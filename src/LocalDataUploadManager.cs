@@ -79,7 +79,7 @@ public static class LocalDataUploadManager
             if (MTPlayerPrefs.GetInt("LocalDataUpload.needUpload", 0) == 1)
             {
                 Tracker.Instance.TrackPackLocalData(0, false, 0);
-                ZipFileHelper.ZipFiles(uploadFilePaths, zipFilePath, 0, false);
+                ZipFileHelper.ZipFiles(uploadFilePaths, zipFilePath, ZipFileHelper.CompressionLevel.Level0, false);
                 FileInfo finfo = new FileInfo(zipFilePath);
                 Tracker.Instance.TrackPackLocalData(1, finfo.Exists, finfo.Exists ? finfo.Length : 0);
             }

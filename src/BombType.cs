@@ -1,7 +1,7 @@
 /// <summary>
 /// Sub type of a Bomb (or Fish) element: 1 and 2 are the striped bombs, which an unset bomb becomes. The
-/// numbers are the first commit's: 6 the cross bomb (ElementModel.isCrossBomb, MatchCmd's magic mirror), 5
-/// its dye bomb (ElementModel.isDyeBomb), which no BombType names.
+/// game's code also tests 6 for the cross bomb (ElementModel.isCrossBomb, MatchCmd's magic mirror) and 5
+/// for its dye bomb (ElementModel.isDyeBomb), which no BombType names.
 /// </summary>
 public enum BombType
 {

@@ -166,7 +166,7 @@ public class AddFiveTurnplateBox : PopupPanel
         {
             var parents = awardsParents[i];
 
-            var icon = AddFiveAdsIcon.CreateIcon(awardList[i].item) as GameObject;
+            var icon = AddFiveAdsIcon.CreateIcon(awardList[i].item);
             if (icon != null)
             {
                 icon.transform.SetParent(parents);

@@ -45,7 +45,7 @@ public class BirdLoginEntry : MapButtonEntry
                 DestroyEntry();
                 return;
             }
-            _leftTime = (float)(leftTime);
+            _leftTime = leftTime;
         }
         else
         {

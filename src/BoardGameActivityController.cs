@@ -190,7 +190,7 @@ public class BoardGameActivityController : ActivityController
                     {
                         // The instance is renamed so the main scene finds it by the configured
                         // item name.
-                        GameObject itemObj = Object.Instantiate(obj) as GameObject;
+                        GameObject itemObj = Object.Instantiate(obj);
                         itemObj.name = itemsName;
                     }
                 }

@@ -270,8 +270,8 @@ public class GridCameraPointConfig
     /// </summary>
     public void InitRange(GridModel grid)
     {
-        var rowSpan = (int)grid.cameraRowCount;
-        var colSpan = (int)grid.cameraColCount;
+        var rowSpan = grid.cameraRowCount;
+        var colSpan = grid.cameraColCount;
         var halfRowSpan = rowSpan * 0.5f;
         var halfColSpan = colSpan * 0.5f;
         cellRangeBelongToThisPoint =

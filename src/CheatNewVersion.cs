@@ -102,7 +102,7 @@ public class CheatNewVersion : MonoBehaviour,IPointerDownHandler,IDragHandler
         Vector2 localPos;
         // A null camera is passed here, which fits a Screen Space Overlay canvas.
         if (RectTransformUtility.ScreenPointToLocalPointInRectangle(
-            (RectTransform)_canvasRect,
+            _canvasRect,
             eventData.position,
             null,
             out localPos))

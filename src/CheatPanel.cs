@@ -1755,7 +1755,7 @@ public class CheatPanel : PopupPanel
                 {
                     gameBoardRoolNum = 1;
                 }
-                BoardGameActivityController gameBoardController = QuabeRex.Singleton<ActivityManager>.Instance.GetController<BoardGameActivityController>(ActivityType.BoardGame, false) as BoardGameActivityController;
+                BoardGameActivityController gameBoardController = QuabeRex.Singleton<ActivityManager>.Instance.GetController<BoardGameActivityController>(ActivityType.BoardGame, false);
                 if (gameBoardController != null)
                 {
                     BoardGameActivityUserModel gameBoardModel = gameBoardController.GetUserModel() as BoardGameActivityUserModel;

@@ -278,7 +278,7 @@ public class ChristmasLoginActivityController : ActivityController
                 GameObject prefab = AssetBundleManager.Instance.LoadAsset<GameObject>(ChristmasLoginActivityController.CHRISTMAS_MAP_PREFAB);
                 if (prefab != null)
                 {
-                    GameObject map = ((GameObject)UnityEngine.Object.Instantiate(prefab));
+                    GameObject map = UnityEngine.Object.Instantiate(prefab);
                     map.name = "ChristmasMap";
                     // The decoration is kept across scene loads and found again through
                     // ChristmasActivityMapController.Current, so it is only instantiated while

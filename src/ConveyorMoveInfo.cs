@@ -207,12 +207,12 @@ public class ConveyorMoveInfo
 		float finishDis = -1;
 		if (_dirCol != 0)
 		{
-			curPos.x += (int)_dirCol * inc;
+			curPos.x += _dirCol * inc;
 			finishDis = (curPos.x - _targetPos.x) * _dirCol;
 		}
 		if (_dirRow != 0)
 		{
-			curPos.y += (int)_dirRow * inc;
+			curPos.y += _dirRow * inc;
 			finishDis = (curPos.y - _targetPos.y) * _dirRow;
 		}
 		TransformUtil.SetPositionXY(viewTransform, curPos.x, curPos.y);

@@ -30,7 +30,7 @@ public class CreateHoneyJarCmd : BaseCommand
         TransformUtil.AddChild(parentTrans, _view.transform, true);
         _view.transform.position = _worldStartPos;
 		_view.transform.localPosition = new Vector3(_view.transform.localPosition.x, _view.transform.localPosition.y, 0);
-        Vector2 disV = new Vector2((float)_target.col - _view.transform.localPosition.x, (float)_target.row - _view.transform.localPosition.y);
+        Vector2 disV = new Vector2(_target.col - _view.transform.localPosition.x, _target.row - _view.transform.localPosition.y);
 		// Squared distance of 25 to 250 cells, about 5 to 16 cells away, sets the flight time
 		// between 0.7 s and 1.2 s.
 		float disF = Mathf.InverseLerp(25f, 250f, disV.sqrMagnitude);

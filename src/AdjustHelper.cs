@@ -27,8 +27,7 @@ public class AdjustHelper:Adjust
         _adjustHelper = this;
         startManually = false;
         appToken = "YOUR_ADJUST_APP_TOKEN";
-        var ss = new AdjustAppSecretInfo(0, 0, 0, 0, 0);
-        adjustAppSecretInfo = ss;
+        adjustAppSecretInfo = new AdjustAppSecretInfo(0, 0, 0, 0, 0);
 
         // Cheat builds log verbosely to the sandbox environment; all other builds log errors only,
         // to production.

@@ -121,8 +121,7 @@ public abstract class AdsButton : MonoBehaviour
 
     public virtual bool CheckVisible()
     {
-        bool visible = CheckVisibleInner();
-        return visible;
+        return CheckVisibleInner();
     }
 
     /// <summary>

@@ -2401,8 +2401,7 @@ public class CheatPanel : PopupPanel
 
         // Every " b" in the input is removed for the lookup, not just a trailing one. The original
         // string is still checked for a trailing " b" further down.
-        string t2 = _taskId.Replace(" b", string.Empty);
-        string taskId = t2;
+        string taskId = _taskId.Replace(" b", string.Empty);
         var item = TaskConfig.Current.GetItem(taskId);
         if (item == null)
         {

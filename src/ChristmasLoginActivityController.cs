@@ -84,7 +84,6 @@ public class ChristmasLoginActivityController : ActivityController
     public string GetWillPlayCutScenePath(int dayValue)
     {
         string willPlayCutsceneName;
-        string result;
         if (GameManager.Instance.User.CurrentMap == MapType.House)
         {
             willPlayCutsceneName = GetXmasLoginConfigItemByDay(dayValue).houseCutscene;
@@ -108,8 +107,7 @@ public class ChristmasLoginActivityController : ActivityController
             // null as nothing to play.
             return null;
         }
-        result = "Assets/Art/AbResources/Activity/ChristmasLogin/Cutscenes/" + willPlayCutsceneName + ".prefab";
-        return result;
+        return "Assets/Art/AbResources/Activity/ChristmasLogin/Cutscenes/" + willPlayCutsceneName + ".prefab";
     }
 
     // 不存在共用的UI或者地图item

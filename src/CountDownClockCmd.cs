@@ -44,8 +44,7 @@ public class CountDownClockCmd : BaseCommand
     {
         for (int i = 0; i < _cells.Length; i++)
         {
-            int backupVal = _cells[i].element.subType + _value;
-            int amount = backupVal; 
+            int amount = _cells[i].element.subType + _value;
             // In a cheat robot simulation a clock that would hit zero keeps its old value, so the
             // run never fails.
             if (amount <= 0 && GameManager.Instance != null && GameManager.Instance.IsCheat && LevelRobot.IsSimulating()) // Auto robot test Game will never fail

@@ -742,7 +742,7 @@ public abstract class ActivityController
                                             // Duration of 0 still takes this branch and starts
                                             // with no time left. Only a negative Duration falls
                                             // back to CloseTime.
-                                            this.GetUserModel().timeLeft = this._config.Duration * 60L;
+                                            this.GetUserModel().timeLeft = this._config.Duration * (long)TimeUtil.SECONDS_PER_MIN;
                                         }
                                         else
                                         {
@@ -785,7 +785,7 @@ public abstract class ActivityController
                                         // A config change can only shorten an activity that is
                                         // running. Example: Duration 30 gives 1800 s; started 600
                                         // s ago, at most 1200 s are left.
-                                        this.GetUserModel().timeLeft = Math.Min(this.GetUserModel().timeLeft, this._config.Duration * 60 - (this.GetUserModel().lastRefreshTime - this.GetUserModel().startTime));
+                                        this.GetUserModel().timeLeft = Math.Min(this.GetUserModel().timeLeft, this._config.Duration * TimeUtil.SECONDS_PER_MIN - (this.GetUserModel().lastRefreshTime - this.GetUserModel().startTime));
                                     }
                                     else
                                     {

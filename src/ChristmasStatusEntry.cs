@@ -31,14 +31,14 @@ public class ChristmasStatusEntry : MapButtonEntry {
 
 
         // Example: 90061 seconds gives 1 day, 1 hour, 1 minute, 1 second, shown as "1d 1h 1m".
-        int day = timeLeft / (24 * 60 * 60);   //剩余天数
-        timeLeft = timeLeft % (24 * 60 * 60);  //除去天数时间之外剩余总秒数
+        int day = timeLeft / QuabeRex.Utils.TimeUtil.SECONDS_PER_DAY;   //剩余天数
+        timeLeft = timeLeft % QuabeRex.Utils.TimeUtil.SECONDS_PER_DAY;  //除去天数时间之外剩余总秒数
 
         int h = timeLeft / (60 * 60);   //除去天数之外，剩余的小时数
         timeLeft = timeLeft % (60 * 60);  //除去天数，小时数之外剩余总秒数
 
-        int m = timeLeft / 60;     //分钟
-        int s = timeLeft % 60;  //剩余秒数
+        int m = timeLeft / QuabeRex.Utils.TimeUtil.SECONDS_PER_MIN;     //分钟
+        int s = timeLeft % QuabeRex.Utils.TimeUtil.SECONDS_PER_MIN;  //剩余秒数
 
         
         // Seconds are shown only under a day, zero-padded, e.g. 3725 becomes "01:02:05".

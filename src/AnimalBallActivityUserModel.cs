@@ -169,13 +169,13 @@ public class AnimalBallActivityUserModel : ActivityUserModel
 
         // NPC scores and refresh state are saved so simulated rivals keep their progress between
         // sessions instead of being regenerated.
-        var okwData = MTJSONObject.CreateList();
-        var okwList = okwData.list;
+        var npcData = MTJSONObject.CreateList();
+        var npcList = npcData.list;
         foreach (var npc in npcs)
         {
-            okwList.Add(npc.SerializeToJson());
+            npcList.Add(npc.SerializeToJson());
         }
-        json.Add("npcData", okwData);
+        json.Add("npcData", npcData);
         return json;
     }
 
@@ -215,14 +215,14 @@ public class AnimalBallActivityUserModel : ActivityUserModel
             
             // Loaded NPCs are appended to whatever is already in npcs; this method does not clear
             // the list first.
-            var okwData = data.Get("npcData");
-            if (okwData != null)
+            var npcData = data.Get("npcData");
+            if (npcData != null)
             {
-                var okwList = okwData.list;
-                for (var i = 0 ; i < okwList.Count ; i++)
+                var npcList = npcData.list;
+                for (var i = 0 ; i < npcList.Count ; i++)
                 {
                     NPCModel model = new NPCModel();
-                    model.DeserializeFromJson(okwList[i]);
+                    model.DeserializeFromJson(npcList[i]);
                     npcs.Add(model);
                 }
             }

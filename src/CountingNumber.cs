@@ -31,7 +31,7 @@ public class CountingNumber : MonoBehaviour
 
     void Awake()
     {
-        InitSth();
+        ResetCounting();
 
         m_textObj = gameObject.GetComponent<Text>();
     }
@@ -77,7 +77,7 @@ public class CountingNumber : MonoBehaviour
             {
                 m_textObj.text = m_targetCount.ToString();
                 if (_endAction != null) _endAction();
-                InitSth();
+                ResetCounting();
             }
         }
     }
@@ -121,7 +121,7 @@ public class CountingNumber : MonoBehaviour
 
 
 
-    private void InitSth()
+    private void ResetCounting()
     {
         m_isCanUpdate = false;
         m_totalDuration = 0;

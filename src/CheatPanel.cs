@@ -1185,14 +1185,14 @@ public class CheatPanel : PopupPanel
                 pullUserFailed = !pullUserFailed;
                 break;
             case CHECK_TUTOR_IMAGE:
-                string str10;
-                if (TutorManager.Instance.CheckTutorImage(out str10))
+                string tutorImageMessage;
+                if (TutorManager.Instance.CheckTutorImage(out tutorImageMessage))
                 {
-                    PromptInfo.Current.ShowPrompt(str10, 1.5f);
+                    PromptInfo.Current.ShowPrompt(tutorImageMessage, 1.5f);
                 }
                 else
                 {
-                    PromptInfo.Current.ShowPrompt(str10, -1f);
+                    PromptInfo.Current.ShowPrompt(tutorImageMessage, -1f);
                 }
                 break;
             case RESET_USER_DATA_LOCAL:

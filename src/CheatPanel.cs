@@ -1152,7 +1152,7 @@ public class CheatPanel : PopupPanel
                 OnClose();
                 break;
             case SHOW_MULTIDROP_INFO:
-                string t3;
+                string multiDropInfo;
                 LevelModel level = LevelController.Current.level;
                 ItemGeneratorManager itemMgr = level.ItemGeneratorManager;
                 if (itemMgr != null)
@@ -1160,19 +1160,19 @@ public class CheatPanel : PopupPanel
                     var mode = itemMgr.multiDropMode;
                     if (mode != null)
                     {
-                        t3 = mode.GetDebugInfo();
+                        multiDropInfo = mode.GetDebugInfo();
                     }
                     else
                     {
-                        t3 = "MultiDropMode not Found !!!";
+                        multiDropInfo = "MultiDropMode not Found !!!";
                     }
                 }
                 else
                 {
-                    t3 = "Cannot find new Generator !!!";
+                    multiDropInfo = "Cannot find new Generator !!!";
                 }
 
-                commonText.text = t3;
+                commonText.text = multiDropInfo;
 
                 break;
             case NOT_SAVE_USER_DATA:

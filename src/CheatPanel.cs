@@ -1907,10 +1907,10 @@ public class CheatPanel : PopupPanel
                 {
                     // Writes a decrypted copy to PlayerPrefs_Decrypt.db under persistentDataPath.
                     // That is the same folder the SIMPLE_HTTP_SERVER button serves.
-                    var str1 = FileUtil.SafeReadAllText(MTPlayerPrefs.path, MTPlayerPrefs.GetCryptor());
-                    var path1 = Path.Combine(Application.persistentDataPath, "PlayerPrefs_Decrypt.db");
+                    var decryptedPrefs = FileUtil.SafeReadAllText(MTPlayerPrefs.path, MTPlayerPrefs.GetCryptor());
+                    var decryptedPrefsPath = Path.Combine(Application.persistentDataPath, "PlayerPrefs_Decrypt.db");
 
-                    FileUtil.SafeWriteAllText(path1, str1);
+                    FileUtil.SafeWriteAllText(decryptedPrefsPath, decryptedPrefs);
                 }
                 break;
             case OPEN_LOG:

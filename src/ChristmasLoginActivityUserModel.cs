@@ -65,7 +65,7 @@ public class ChristmasLoginActivityUserModel : ActivityUserModel
         isCanUpdateProgress = false;
         cutsceneFinishStateList.Clear();
         // One flag per cutscene, 14 in all, all unfinished.
-        for (int i = 0; i < 14; ++i)
+        for (int i = 0; i < ChristmasLoginActivityController.MAX_GET_COUNT; ++i)
         {
             cutsceneFinishStateList.Add(false);
         }

@@ -1152,7 +1152,7 @@ public class CheatPanel : PopupPanel
                 OnClose();
                 break;
             case SHOW_MULTIDROP_INFO:
-                string t3;
+                string multiDropInfo;
                 LevelModel level = LevelController.Current.level;
                 ItemGeneratorManager itemMgr = level.ItemGeneratorManager;
                 if (itemMgr != null)
@@ -1160,19 +1160,19 @@ public class CheatPanel : PopupPanel
                     var mode = itemMgr.multiDropMode;
                     if (mode != null)
                     {
-                        t3 = mode.GetDebugInfo();
+                        multiDropInfo = mode.GetDebugInfo();
                     }
                     else
                     {
-                        t3 = "MultiDropMode not Found !!!";
+                        multiDropInfo = "MultiDropMode not Found !!!";
                     }
                 }
                 else
                 {
-                    t3 = "Cannot find new Generator !!!";
+                    multiDropInfo = "Cannot find new Generator !!!";
                 }
 
-                commonText.text = t3;
+                commonText.text = multiDropInfo;
 
                 break;
             case NOT_SAVE_USER_DATA:
@@ -1185,14 +1185,14 @@ public class CheatPanel : PopupPanel
                 pullUserFailed = !pullUserFailed;
                 break;
             case CHECK_TUTOR_IMAGE:
-                string str10;
-                if (TutorManager.Instance.CheckTutorImage(out str10))
+                string tutorImageMessage;
+                if (TutorManager.Instance.CheckTutorImage(out tutorImageMessage))
                 {
-                    PromptInfo.Current.ShowPrompt(str10, 1.5f);
+                    PromptInfo.Current.ShowPrompt(tutorImageMessage, 1.5f);
                 }
                 else
                 {
-                    PromptInfo.Current.ShowPrompt(str10, -1f);
+                    PromptInfo.Current.ShowPrompt(tutorImageMessage, -1f);
                 }
                 break;
             case RESET_USER_DATA_LOCAL:
@@ -1755,7 +1755,7 @@ public class CheatPanel : PopupPanel
                 {
                     gameBoardRoolNum = 1;
                 }
-                BoardGameActivityController gameBoardController = QuabeRex.Singleton<ActivityManager>.Instance.GetController<BoardGameActivityController>(ActivityType.BoardGame, false) as BoardGameActivityController;
+                BoardGameActivityController gameBoardController = QuabeRex.Singleton<ActivityManager>.Instance.GetController<BoardGameActivityController>(ActivityType.BoardGame, false);
                 if (gameBoardController != null)
                 {
                     BoardGameActivityUserModel gameBoardModel = gameBoardController.GetUserModel() as BoardGameActivityUserModel;
@@ -1907,10 +1907,10 @@ public class CheatPanel : PopupPanel
                 {
                     // Writes a decrypted copy to PlayerPrefs_Decrypt.db under persistentDataPath.
                     // That is the same folder the SIMPLE_HTTP_SERVER button serves.
-                    var str1 = FileUtil.SafeReadAllText(MTPlayerPrefs.path, MTPlayerPrefs.GetCryptor());
-                    var path1 = Path.Combine(Application.persistentDataPath, "PlayerPrefs_Decrypt.db");
+                    var decryptedPrefs = FileUtil.SafeReadAllText(MTPlayerPrefs.path, MTPlayerPrefs.GetCryptor());
+                    var decryptedPrefsPath = Path.Combine(Application.persistentDataPath, "PlayerPrefs_Decrypt.db");
 
-                    FileUtil.SafeWriteAllText(path1, str1);
+                    FileUtil.SafeWriteAllText(decryptedPrefsPath, decryptedPrefs);
                 }
                 break;
             case OPEN_LOG:
@@ -2401,8 +2401,7 @@ public class CheatPanel : PopupPanel
 
         // Every " b" in the input is removed for the lookup, not just a trailing one. The original
         // string is still checked for a trailing " b" further down.
-        string t2 = _taskId.Replace(" b", string.Empty);
-        string taskId = t2;
+        string taskId = _taskId.Replace(" b", string.Empty);
         var item = TaskConfig.Current.GetItem(taskId);
         if (item == null)
         {

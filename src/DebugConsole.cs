@@ -52,7 +52,7 @@ public class DebugConsole : MonoBehaviour {
     status += "\n";
 
     float totalMemory = System.GC.GetTotalMemory(false);
-    float reserveMemory = (float)Profiler.usedHeapSize;
+    float reserveMemory = Profiler.usedHeapSize;
 
     // This is managed GC memory as a percentage of the profiler's used heap size, for example 64
     // MB of 128 MB reads as 50%.

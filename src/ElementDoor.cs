@@ -414,7 +414,7 @@ public class ElementDoor : Element
 
             case State.ShowForCollect:
                 ShowAnim("eliminate");
-                ((SkeletonAnimation)anim).AnimationState.SetAnimation(0, "show", false);
+                anim.AnimationState.SetAnimation(0, "show", false);
                 break;
 
             case State.FlyingToTarget:

@@ -680,7 +680,7 @@ public partial class GameManager : QuabeRex.Singleton<GameManager>
 		// Free space must exceed 10,000,000 bytes plus everything still missing. For example, with
 		// 40,000,000 bytes missing, at least 50,000,001 bytes must be free or downloads are
 		// stopped.
-		return freeDiskSpace < (long)10000000 + currAssetDownloadBytes;
+		return freeDiskSpace < 10000000 + currAssetDownloadBytes;
 	}
 
 	void UpdateDownloadResourceStatus () {
@@ -1393,8 +1393,8 @@ public partial class GameManager : QuabeRex.Singleton<GameManager>
 			int currH = Screen.currentResolution.height;
 			int viewWidth = 1728;
 			int viewHeight = 972;
-			float designScreen = (float)viewWidth / (float)viewHeight;
-			float screenRatio = (float)currW / (float)currH;
+			float designScreen = (float)viewWidth / viewHeight;
+			float screenRatio = (float)currW / currH;
 			// The 1728x972 view is widened or heightened to the screen ratio. A 2340x1080 display
 			// gives about 2106x972 at scale 0.9, which is applied. A display of 1728 width or less
 			// is left alone.
@@ -1403,7 +1403,7 @@ public partial class GameManager : QuabeRex.Singleton<GameManager>
 			} else if(designScreen > screenRatio) {
 				viewHeight = Mathf.FloorToInt(viewWidth / screenRatio);
 			}
-			float scale = (float)viewWidth / (float)currW;
+			float scale = (float)viewWidth / currW;
 			if (scale < 1) {
 				Screen.SetResolution(viewWidth, viewHeight, true);
 				_currIsDefultResultion = false;

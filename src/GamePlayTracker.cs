@@ -295,13 +295,13 @@ public class GamePlayTracker : MonoBehaviour
                         else if (position.element.type == ElementType.FireWork)
                             _type = ((ulong)ElementType.FireWork);
 
-                        pos |= ((ulong)_type << 8);
+                        pos |= _type << 8;
 
                         ulong _color = (ulong)position.element.color;
                         // A color of 0 adds nothing, so a decoded color of 0 means either no color
                         // or color 0.
                         if (_color > 0)
-                            pos |= ((ulong)_color << 16);
+                            pos |= _color << 16;
 
                         ulong _subType = (ulong)position.element.subType;
 
@@ -316,7 +316,7 @@ public class GamePlayTracker : MonoBehaviour
                             pos |= ((ulong)position.element.hp << 20);
                         else if (_subType > 0)
                         {
-                            pos |= ((ulong)_subType << 20);
+                            pos |= _subType << 20;
                         }
                     }  
 

@@ -1572,7 +1572,7 @@ public class Grid : MonoBehaviour
             // The ToyUnicorn variant is chosen by its aspect ratio within 0.01. For example, spans
             // of 2 and 4 give a ratio of 2, which picks "1x2" with scale 0.5 * 2 = 1. The "3x4"
             // variant keeps scale 1.
-            float r_c = (float)maxRowCol / (float)minRowCol;
+            float r_c = (float)maxRowCol / minRowCol;
             float delta = 0.01f;
             float rc_1 = 1f;
             float rc_2 = 2f;

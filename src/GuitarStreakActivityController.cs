@@ -141,7 +141,7 @@ public class GuitarStreakActivityController : ActivityController
                 GameObject prefab = AssetBundleManager.Instance.LoadAsset<GameObject>(mapItemPath, null);
                 if (null != prefab)
                 {
-                    GameObject mapItem = (GameObject)GameObject.Instantiate(prefab);
+                    GameObject mapItem = GameObject.Instantiate(prefab);
                     mapItem.name = mapItemName;
                 }
                 else

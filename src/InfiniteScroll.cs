@@ -16,7 +16,7 @@ public class InfiniteScroll : MonoBehaviour
 
     private Transform Content
     {
-        get { return content != null ? (Transform)content : transform; }
+        get { return content != null ? content : transform; }
     }
 
     /// <summary>

@@ -52,8 +52,8 @@ namespace EditorTool
             var dict = QuabeRex.Utils.MTJSONObject.CreateDict();
             dict.Add("outDirection", (int)outDirection);
             dict.Add("inDirection", (int)inDirection);
-            dict.Add("teleInId", (int)teleInId);
-            dict.Add("teleOutId", (int)teleOutId);
+            dict.Add("teleInId", teleInId);
+            dict.Add("teleOutId", teleOutId);
 
             return dict;
         }

@@ -43,7 +43,7 @@ namespace EditorTool
         {
             var dict = QuabeRex.Utils.MTJSONObject.CreateDict();
             dict.Add("type", (int)type);
-            dict.Add("maxIn", (int)maxIn);
+            dict.Add("maxIn", maxIn);
             return dict;
         }
     }

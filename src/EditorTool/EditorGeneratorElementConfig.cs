@@ -112,7 +112,7 @@ namespace EditorTool
             //key 组装
             var dict = QuabeRex.Utils.MTJSONObject.CreateDict();
             dict.Add("type", (int)type);
-            dict.Add("weight", (int)weight);
+            dict.Add("weight", weight);
 
             if (
                 type == GeneratorElementType.Bomb_Horizontal

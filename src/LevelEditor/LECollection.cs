@@ -308,7 +308,7 @@ public class LECollection : LECellProperty {
 			// example, 4x3 or 3x4 both give 4/3 ≈ 1.333, which matches the 3x4 envelope.
 			int ROW_SPAN = Math.Max(_rowSpan, _colSpan);
 			int COL_SPAN = Math.Min(_rowSpan, _colSpan);
-			float unicornRatio = ((float)ROW_SPAN) / ((float)COL_SPAN);
+			float unicornRatio = ((float)ROW_SPAN) / COL_SPAN;
 			const float UNICORN_RATIO_1x1 = 1f;
 			const float UNICORN_RATIO_1x2 = 2f;
 			const float UNICORN_RATIO_2x3 = 1.5f;

@@ -181,7 +181,7 @@ namespace LevelEditor
 			// the fallbacks CopyDataToElemWeight uses when reading them back.
 			elemType.Set("type", (int)elemWeight.type, true);
 			if(elemWeight.subType > 0)
-			{ elemType.Set("subType", (int)elemWeight.subType, true); }
+			{ elemType.Set("subType", elemWeight.subType, true); }
 			else
 			{ elemType.Remove("subType"); }
 
@@ -191,7 +191,7 @@ namespace LevelEditor
 			{ elemType.Remove("color"); }
 			
 			if(elemWeight.hp > 1)
-			{ elemType.Set("hp", (int)elemWeight.hp, true); }
+			{ elemType.Set("hp", elemWeight.hp, true); }
 			else
 			{ elemType.Remove("hp"); }
 

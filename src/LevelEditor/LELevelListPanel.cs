@@ -628,7 +628,7 @@ namespace LevelEditor
                 {
                     // Cloning copies the previous item, so at least one tag item (child 1) must
                     // already exist.
-                    item = Instantiate(item) as RectTransform;
+                    item = Instantiate(item);
                     item.SetParent(tagItems, false);
                 }
 

@@ -1333,16 +1333,16 @@ namespace LevelEditor
 			// 20 wide with referScale 0.01 gets width 20 - 124 * 0.01 = 18.76.
 			_gridCameraRect = new Rect
 			{
-				x = -cameraWidth * 0.5f + (float)GRID_RECT_LEFT * referScale,
-				y = -cameraHeight * 0.5f + (float)GRID_RECT_BOTTOM * referScale,
-				width = cameraWidth - (float)(GRID_RECT_RIGHT + GRID_RECT_LEFT) * referScale,
-				height = cameraHeight - (float)(GRID_RECT_TOP + GRID_RECT_BOTTOM) * referScale,
+				x = -cameraWidth * 0.5f + GRID_RECT_LEFT * referScale,
+				y = -cameraHeight * 0.5f + GRID_RECT_BOTTOM * referScale,
+				width = cameraWidth - (GRID_RECT_RIGHT + GRID_RECT_LEFT) * referScale,
+				height = cameraHeight - (GRID_RECT_TOP + GRID_RECT_BOTTOM) * referScale,
 			};
 			// The same rect in screen pixels, measured from the bottom-left corner.
 			_gridScreenRect = new Rect
 			{
-				x = Screen.width * ((float)GRID_RECT_LEFT * referScale/cameraWidth),
-				y = Screen.height * ((float)GRID_RECT_BOTTOM * referScale/cameraHeight),
+				x = Screen.width * (GRID_RECT_LEFT * referScale/cameraWidth),
+				y = Screen.height * (GRID_RECT_BOTTOM * referScale/cameraHeight),
 				width = Screen.width * (_gridCameraRect.width/cameraWidth),
 				height = Screen.height * (_gridCameraRect.height/cameraHeight),
 			};

@@ -91,7 +91,7 @@ public class NewTaskPopup : MonoBehaviour {
 		// The prefab itself is item 1, so maxCount items exist in total; a maxCount of 0 or 1
 		// leaves just the prefab.
 		for (int i = 1; i < maxCount; i++) {
-			NewTaskPopupItem obj = Object.Instantiate(_itemPrefab) as NewTaskPopupItem;
+			NewTaskPopupItem obj = Object.Instantiate(_itemPrefab);
 			obj.transform.SetParent(this.transform);
 			obj.transform.localScale = _itemPrefab.transform.localScale;
 			obj.transform.localPosition = _itemPrefab.transform.localPosition;

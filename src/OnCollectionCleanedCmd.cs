@@ -21,7 +21,7 @@ public class OnCollectionCleanedCmd : BaseCommand
         {
             for (int j = 0; j < model.colSpan; j++)
             {
-                CellModel occCell = _grid.GetCellAt((int)(range.minRow + i), (int)(range.minCol + j));
+                CellModel occCell = _grid.GetCellAt(range.minRow + i, range.minCol + j);
                 const float DURATION = 0.334f;
                 if (occCell != null)
                 {

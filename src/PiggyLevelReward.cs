@@ -137,7 +137,7 @@ public class PiggyLevelReward : LevelAcitivityRewardBoxBeforeStarAward
 			{
 				// Counts down linearly over 0.8 s, e.g. 100 coins at 0.4 s shows 50; the int cast
 				// rounds down.
-				this._coinText.text = ((int)((num - this._stateTime) / num * (float)this._goldCount)).ToString();
+				this._coinText.text = ((int)((num - this._stateTime) / num * this._goldCount)).ToString();
 			}
 			break;
 		}

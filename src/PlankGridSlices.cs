@@ -95,7 +95,7 @@ public class PlankGridSlices : MonoBehaviour
         {
             if(_middleBottomSprite.gameObject.activeSelf)
             {
-                return GameObject.Instantiate(_middleBottomSprite) as GameObject;
+                return GameObject.Instantiate(_middleBottomSprite);
             }
             _middleBottomSprite.gameObject.SetActive(true);
             return _middleBottomSprite;
@@ -105,7 +105,7 @@ public class PlankGridSlices : MonoBehaviour
         {
             if(_middleTopSprite.gameObject.activeSelf)
             {
-                return GameObject.Instantiate(_middleTopSprite) as GameObject;
+                return GameObject.Instantiate(_middleTopSprite);
             }
             _middleTopSprite.gameObject.SetActive(true);
             return _middleTopSprite;
@@ -115,7 +115,7 @@ public class PlankGridSlices : MonoBehaviour
         {
             if(_LeftMiddleSprite.gameObject.activeSelf)
             {
-                return GameObject.Instantiate(_LeftMiddleSprite) as GameObject;
+                return GameObject.Instantiate(_LeftMiddleSprite);
             }
             _LeftMiddleSprite.gameObject.SetActive(true);
             return _LeftMiddleSprite;
@@ -125,7 +125,7 @@ public class PlankGridSlices : MonoBehaviour
         {
             if(_rightMiddleSprite.gameObject.activeSelf)
             {
-                return GameObject.Instantiate(_rightMiddleSprite) as GameObject;
+                return GameObject.Instantiate(_rightMiddleSprite);
             }
             _rightMiddleSprite.gameObject.SetActive(true);
             return _rightMiddleSprite;
@@ -138,7 +138,7 @@ public class PlankGridSlices : MonoBehaviour
         }
         if(_centerSprite.gameObject.activeSelf)
         {
-            return GameObject.Instantiate(_centerSprite) as GameObject;
+            return GameObject.Instantiate(_centerSprite);
         }
         _centerSprite.gameObject.SetActive(true);
         return _centerSprite;

@@ -27,7 +27,7 @@ public class PlankNailViews : MonoBehaviour
 		for (int i = 0; i < colSpan - 1; ++i) {
 			SkeletonAnimation newAnim = this._anim;
 			if (i > 0) {
-				newAnim = (SkeletonAnimation)Object.Instantiate(this._anim);
+				newAnim = Object.Instantiate(this._anim);
 			}
 			if (newAnim == null) {
 				MTDebug.LogError("The nail SkeletonAnimation created failed!");

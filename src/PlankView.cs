@@ -150,7 +150,7 @@ public class PlankView : ItemView
 		this._rollerEffectItem.transform.localScale = Vector3.one;
 		// The first item stays in place; one clone is added per extra column.
 		for (int i = 1; i < this._plankModel.colSpan; ++i) {
-			var effectObj = GameObject.Instantiate (this._rollerEffectItem) as GameObject;
+			var effectObj = GameObject.Instantiate (this._rollerEffectItem);
 			effectObj.transform.parent = this._rollerEffectObj.transform;
 			effectObj.transform.localPosition = new Vector3 ((i + 0.5f) * sx, 0, 0);
 			effectObj.transform.localScale = Vector3.one;
@@ -220,7 +220,7 @@ public class PlankView : ItemView
 			this.ReadyToRun = true;
 
 			if (this._collectPlank == null) {
-				this._collectPlank = GameObject.Instantiate(this.gameObject) as GameObject;
+				this._collectPlank = GameObject.Instantiate(this.gameObject);
 				if (this._collectPlank != null) {
 					this._collectPlank.SetActive(false);
 

@@ -95,7 +95,7 @@ public class ResourcesDownloadBox : PopupPanel
         if (bytesTotal > 0)
         {
             int missingAssetsBytesDownloaded = AssetBundleManager.Instance.GetMissingAssetsBytesDownloaded();
-            this.UpdateView((float)missingAssetsBytesDownloaded / (float)bytesTotal, bytesTotal);
+            this.UpdateView((float)missingAssetsBytesDownloaded / bytesTotal, bytesTotal);
             return;
         }
         this.OnClose();
@@ -122,7 +122,7 @@ public class ResourcesDownloadBox : PopupPanel
             // state.
             return;
         }
-        float downloadSizeF = (float)bytesTotal / 1024f / 1024f;
+        float downloadSizeF = bytesTotal / 1024f / 1024f;
         // Content is counted in groups of about 3 MB, rounded up, e.g. 7.5 MB gives 3 groups. The
         // GROUP_SIZE constant is not used here.
         float count = Mathf.CeilToInt(downloadSizeF / 3);

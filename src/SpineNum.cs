@@ -40,7 +40,7 @@ public class SpineNum : MonoBehaviour {
 		_anims = new SkeletonAnimation[_lengthMax];
 		_anims[0] = _anim;
 		for(int i = 1; i < _lengthMax; ++i) { 
-			GameObject go = (GameObject)Instantiate(_anim.gameObject);
+			GameObject go = Instantiate(_anim.gameObject);
 			Transform tr = go.transform;
 			tr.SetParent(transform);
 			tr.localPosition = _offset * i;

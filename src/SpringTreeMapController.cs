@@ -423,7 +423,7 @@ public class SpringTreeMapController : ActivityMapBaseController {
             string name = string.Format(ActivityCommonConfig.Instance.GetActivityMapItemName(ActivityType.Feature_Spring_Sale), GameManager.Instance.User.CurrentMap.ToString());
             GameObject prefab = AssetBundleManager.Instance.LoadAsset<GameObject>(path);
             if (prefab != null) {
-                GameObject activityMapItemObject = GameObject.Instantiate(prefab) as GameObject;
+                GameObject activityMapItemObject = GameObject.Instantiate(prefab);
                 activityMapItemObject.name = name;
 
                 if (MapManager.Current != null) {

@@ -38,7 +38,7 @@ internal class UpdateInfo
         {
             // With _size of 0 this yields NaN or Infinity rather than throwing, since it is float
             // division; e.g. 512 of 2048 gives 0.25.
-            return (float)dlSize / (float)_size;
+            return (float)dlSize / _size;
         }
     }
 

@@ -591,7 +591,7 @@ public class VideoAdsConfModel
     void TrySetJsonValue(MTJSONObject res, string key, ref float value)
     {
         float temp = res.GetFloat(key, (float)int.MinValue);
-        if (temp != (float)int.MinValue)
+        if (temp != int.MinValue)
         {
             value = temp;
         }

@@ -271,8 +271,8 @@ namespace QuabeRex.Utils
             Color32[] sColor = srcTex.GetPixels32(0);
             Color32[] dColor = new Color32[destW * destH];
 
-            float wScale = (float)destW / (float)srcW;
-            float hScale = (float)destH / (float)srcH;
+            float wScale = (float)destW / srcW;
+            float hScale = (float)destH / srcH;
             float sWScale = 1f / wScale;
             float sHScale = 1f / hScale;
             // The 0.9999 factor keeps each destination pixel's source span just short of the next

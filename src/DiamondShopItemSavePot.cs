@@ -43,10 +43,10 @@ public class DiamondShopItemSavePot : DiamondShopItem
 	{
 		get
 		{
-			bool flag = this.controller.GetPeriod() == ActivityPeriod.Started;
-			if (this._activityIsOpen != flag)
+			bool isStarted = this.controller.GetPeriod() == ActivityPeriod.Started;
+			if (this._activityIsOpen != isStarted)
 			{
-				if (flag)
+				if (isStarted)
 				{
 					this.buyButton.SetActive(true);
 					this.buyButtonGray.SetActive(false);
@@ -56,7 +56,7 @@ public class DiamondShopItemSavePot : DiamondShopItem
 					this.buyButton.gameObject.SetActive(false);
 					this.buyButtonGray.SetActive(true);
 				}
-				this._activityIsOpen = flag;
+				this._activityIsOpen = isStarted;
 			}
 			return this._activityIsOpen;
 		}

@@ -67,8 +67,8 @@ public class DiamondShopItemSavePot : DiamondShopItem
 		this.controller = saveMoneyActivityController;
 		string spineName = string.Empty;
 		string context = string.Empty;
-		GameObject gameObject = base.transform.Find("FullLabel").gameObject;
-		gameObject.SetActive(false);
+		GameObject fullLabel = base.transform.Find("FullLabel").gameObject;
+		fullLabel.SetActive(false);
 		// Only state5 shows the full label; every other state leaves it hidden.
 		switch (saveMoneyActivityController.GetSaveMoneyPigState())
 		{
@@ -86,7 +86,7 @@ public class DiamondShopItemSavePot : DiamondShopItem
 			break;
 		case SaveMoneyPigState.state5:
 			spineName = this.SpineName5;
-			gameObject.SetActive(true);
+			fullLabel.SetActive(true);
 			break;
 		}
 		switch (saveMoneyActivityController.GetSaveMoneyState())
@@ -102,8 +102,8 @@ public class DiamondShopItemSavePot : DiamondShopItem
 		// The pig prefab is created once and reused on later calls.
 		if (this.SpeakBubbleSpine == null)
 		{
-			GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.controller.GetPigSpinePrefab());
-			this.SpeakBubbleSpine = gameObject2.GetComponent<Spine.Unity.SkeletonGraphic>();
+			GameObject pigSpineObject = UnityEngine.Object.Instantiate<GameObject>(this.controller.GetPigSpinePrefab());
+			this.SpeakBubbleSpine = pigSpineObject.GetComponent<Spine.Unity.SkeletonGraphic>();
 			this.SpeakBubbleSpine.transform.SetParent(base.transform.Find("PigSpineParent"));
 			this.SpeakBubbleSpine.transform.localScale = Vector3.one;
 			this.SpeakBubbleSpine.transform.localPosition = Vector3.zero;
@@ -111,23 +111,23 @@ public class DiamondShopItemSavePot : DiamondShopItem
 		}
 		this.SpeakBubbleSpine.AnimationState.SetAnimation(0, spineName, false);
 		this.SpeakBubbleText.text = LangConfig.Current.GetLangByKey(context, new object[0]);
-		Text component = base.transform.Find("Num/NumText").GetComponent<Text>();
+		Text moneyText = base.transform.Find("Num/NumText").GetComponent<Text>();
 		// The money is formatted to at most 6 characters by StringUtil.FormatNum.
-		component.text = StringUtil.FormatNum(saveMoneyActivityController.GetMoney(), 6);
+		moneyText.text = StringUtil.FormatNum(saveMoneyActivityController.GetMoney(), 6);
 		if (this.activityIsOpen)
 		{
 			// Below the minimum the blue price button shows instead of the normal content.
-			bool flag = saveMoneyActivityController.GetSaveMoneyState() == SaveMoneyState.NotReachMininum;
-			this.buyButton.transform.Find("Enable/Content").gameObject.SetActive(!flag);
-			this.buyButton.transform.Find("Enable/ContentBlue").gameObject.SetActive(flag);
-			if (flag)
+			bool belowMinimum = saveMoneyActivityController.GetSaveMoneyState() == SaveMoneyState.NotReachMininum;
+			this.buyButton.transform.Find("Enable/Content").gameObject.SetActive(!belowMinimum);
+			this.buyButton.transform.Find("Enable/ContentBlue").gameObject.SetActive(belowMinimum);
+			if (belowMinimum)
 			{
-				Text component2 = this.buyButton.transform.Find("Enable/ContentBlue/Text").GetComponent<Text>();
-				component2.text = SolreTraManager.Instance.PriceStringOfItem(this._iapID);
+				Text bluePriceText = this.buyButton.transform.Find("Enable/ContentBlue/Text").GetComponent<Text>();
+				bluePriceText.text = SolreTraManager.Instance.PriceStringOfItem(this._iapID);
 			}
 		}
-		Text component3 = this.buyButtonGray.transform.Find("Enable/Content/Text").GetComponent<Text>();
-		component3.text = SolreTraManager.Instance.PriceStringOfItem(this._iapID);
+		Text grayPriceText = this.buyButtonGray.transform.Find("Enable/Content/Text").GetComponent<Text>();
+		grayPriceText.text = SolreTraManager.Instance.PriceStringOfItem(this._iapID);
 		this.icon.gameObject.SetActive(false);
 		this.Text_name.langKeyTail = SaveMoneyActivityController.IAP_KEY;
 	}

@@ -181,12 +181,12 @@ public class SaveMoneyActivityLvRewardUI : MonoBehaviour
 
 	private void UpdateProgress()
 	{
-		float num = 1f * (float)this.LastGoldCount / (float)this.MaxCount;
+		float goldRatio = 1f * (float)this.LastGoldCount / (float)this.MaxCount;
 		// Below full the bar fills only from 0.045 to 0.78, e.g. half a pot gives 0.4125; full
 		// jumps to 1.
-		this._progress.fillAmount = ((!this.IsFull) ? Mathf.Lerp(0.045f, 0.78f, num) : 1f);
+		this._progress.fillAmount = ((!this.IsFull) ? Mathf.Lerp(0.045f, 0.78f, goldRatio) : 1f);
 		this._progressLable.text = this.LastGoldCount.ToString();
-		this._progressLable.transform.parent.localPosition = Vector3.Lerp(this._lableStart, this._lableEnd, num);
+		this._progressLable.transform.parent.localPosition = Vector3.Lerp(this._lableStart, this._lableEnd, goldRatio);
 	}
 
 	private void InitAnimation()

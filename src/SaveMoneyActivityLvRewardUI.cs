@@ -167,10 +167,10 @@ public class SaveMoneyActivityLvRewardUI : MonoBehaviour
 		curveTemplate.info.distanceX = end.x - trans.localPosition.x;
 		curveTemplate.info.distanceY = end.y - trans.localPosition.y;
 		curveTemplate.endCallBack = callback;
-		GameObject gameObject = AssetUtility.InstantiatePrefab(particleName, true, true, true);
-		EffectController.TrailRendererBugFix(gameObject);
-		gameObject.transform.SetParent(trans, false);
-		gameObject.transform.localPosition = Vector3.zero;
+		GameObject particle = AssetUtility.InstantiatePrefab(particleName, true, true, true);
+		EffectController.TrailRendererBugFix(particle);
+		particle.transform.SetParent(trans, false);
+		particle.transform.localPosition = Vector3.zero;
 		trans.gameObject.SetActive(true);
 		curveTemplate.info.path = 0;
 		// Random path rate in [0, 2) so coins launched together do not fly in step.

@@ -125,8 +125,8 @@ public class PiggyLevelReward : LevelAcitivityRewardBoxBeforeStarAward
 			break;
 		case PiggyLevelReward.GoldChangeState.Changing:
 		{
-			float num = 0.8f;
-			if (this._stateTime > num)
+			float countDownDuration = 0.8f;
+			if (this._stateTime > countDownDuration)
 			{
 				// At the end the text is hidden instead of being set to 0.
 				this._coinText.gameObject.SetActive(false);
@@ -137,7 +137,7 @@ public class PiggyLevelReward : LevelAcitivityRewardBoxBeforeStarAward
 			{
 				// Counts down linearly over 0.8 s, e.g. 100 coins at 0.4 s shows 50; the int cast
 				// rounds down.
-				this._coinText.text = ((int)((num - this._stateTime) / num * this._goldCount)).ToString();
+				this._coinText.text = ((int)((countDownDuration - this._stateTime) / countDownDuration * this._goldCount)).ToString();
 			}
 			break;
 		}

@@ -369,14 +369,14 @@ public class GameConfig : Singleton<GameConfig>
 			return 0;
 		}
 
-		Dictionary<int, string[]> array = new Dictionary<int, string[]>();
+		Dictionary<int, string[]> groupRanges = new Dictionary<int, string[]>();
 
         for (int i = 0; i < ABTEST_PROPORTION_CONF.Length; i++) {
 			string[] item = ABTEST_PROPORTION_CONF[i].Split('.');
-			array.Add(i,item);
+			groupRanges.Add(i,item);
 		}
 
-		foreach (KeyValuePair<int, string[]> kvp in array) {
+		foreach (KeyValuePair<int, string[]> kvp in groupRanges) {
 			for (int j = 0; j < kvp.Value.Length; j++) {
 				if (((j + 1) % 2) == 1 && (idValue >= int.Parse(kvp.Value[j]) && idValue <= int.Parse(kvp.Value[j+1]))) {
 					groupId = kvp.Key;

@@ -398,22 +398,22 @@ public class GameConfig : Singleton<GameConfig>
 				int max = -1;
 				string path = null;
 				if (ReadLocalGroupId() == -1) {
-					string[] array = null;
+					string[] confFiles = null;
 					if (Directory.Exists(_newConfRootPath)) {
-						array = Directory.GetFiles(_newConfRootPath, "*.dat");
+						confFiles = Directory.GetFiles(_newConfRootPath, "*.dat");
 					}
-					if ((array != null) && (array.Length > 0)) {
-						int num = -1;
-						for (int i = 0, length = array.Length; i < length; i++) {
-							string fileName = Path.GetFileNameWithoutExtension(array[i]);
-							if (int.TryParse(fileName, out num) && (num > max)) { // 版本号大于上一个，就删除上一个，记录当前最大值和对应的路径
+					if ((confFiles != null) && (confFiles.Length > 0)) {
+						int fileVersion = -1;
+						for (int i = 0, length = confFiles.Length; i < length; i++) {
+							string fileName = Path.GetFileNameWithoutExtension(confFiles[i]);
+							if (int.TryParse(fileName, out fileVersion) && (fileVersion > max)) { // 版本号大于上一个，就删除上一个，记录当前最大值和对应的路径
 								if(path != null) {
 									File.Delete(path);
 								}
-								max = num;
-								path = array[i];
+								max = fileVersion;
+								path = confFiles[i];
 							} else {
-								File.Delete(array[i]); // 版本存在问题
+								File.Delete(confFiles[i]); // 版本存在问题
 							}
 						}
 					}

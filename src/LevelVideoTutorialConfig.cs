@@ -72,23 +72,23 @@ public class LevelVideoTutorialConfig
 			// otherwise ignored.
 			Dictionary<string, MTJSONObject>.Enumerator enumerator = dict.GetEnumerator();
 			enumerator.MoveNext();
-			Dictionary<string, MTJSONObject> dict2 = enumerator.Current.Value.dict;
+			Dictionary<string, MTJSONObject> rows = enumerator.Current.Value.dict;
 			// The id is the row's position in table iteration order across all levels, starting at
 			// 0.
-			int num = 0;
-			if (dict2.Count > 0)
+			int id = 0;
+			if (rows.Count > 0)
 			{
-				enumerator = dict2.GetEnumerator();
+				enumerator = rows.GetEnumerator();
 				while (enumerator.MoveNext())
 				{
 					MTJSONObject value = enumerator.Current.Value;
-					int i = value["LevelId"].i;
-					if (!_items.ContainsKey(i))
+					int levelId = value["LevelId"].i;
+					if (!_items.ContainsKey(levelId))
 					{
-						_items[i] = new List<Item>();
+						_items[levelId] = new List<Item>();
 					}
-					_items[i].Add(new Item(num, value));
-					num++;
+					_items[levelId].Add(new Item(id, value));
+					id++;
 				}
 				return;
 			}

@@ -54,7 +54,7 @@ public class AddMovesConfig
             MTDebug.LogError("GetAddMovesData: step is nevegate!");
         }
         AddMovesData res = null;
-        int tmp = -1;
+        int pickedId = -1;
         // Picks the row whose Id equals times, else the highest Id below it, so the last tier
         // repeats for later activations. With Ids 1, 2, 3 and times 5, the Id 3 row is returned.
         // If every Id is above times, the result is null.
@@ -62,12 +62,12 @@ public class AddMovesConfig
             int id = data.Id;
             //当等于次数匹配成功，直接返回
             if (id == times) {
-                tmp = id;
+                pickedId = id;
                 res = data;
                 break;
-            } else if (id < times && id > tmp) {
+            } else if (id < times && id > pickedId) {
                 //当表格中最后一次的次数，小于激活次数
-                tmp = id;
+                pickedId = id;
                 res = data;
             }
         }

@@ -107,15 +107,15 @@ public class CameraTrackPath
     public void InitPoints(GridModel grid)
     {
         points.Clear();
-        var temp = new List<int>();
+        var predefinedIds = new List<int>();
         foreach (var p in grid.cameraTargets)
         {
-            temp.Add(p.Value.predefinedId);
+            predefinedIds.Add(p.Value.predefinedId);
         }
-        temp.Sort();
-        for (var i = 0; i < temp.Count; i++)
+        predefinedIds.Sort();
+        for (var i = 0; i < predefinedIds.Count; i++)
         {
-            var item = grid.cameraTargets[temp[i]];
+            var item = grid.cameraTargets[predefinedIds[i]];
             item.index = i;
 
             item.InitRange(grid);

@@ -2264,20 +2264,20 @@ namespace LevelEditor
 				var rowSpan = collectionData["rowSpan"].i;
 				var colSpan1 = collectionData["colSpan"].i;
 
-				string flag = null;
+				string collKey = null;
 				// The key puts the larger span first, so a 1x2 and a 2x1 of the same type both
 				// become "Type_2_1". This must match the keys in randColls.
 				if (rowSpan >= colSpan1)
 				{
-					flag = type + "_" + rowSpan + "_" + colSpan1;
+					collKey = type + "_" + rowSpan + "_" + colSpan1;
 				}
 				else
 				{
-					flag = type + "_" + colSpan1 + "_" + rowSpan;
+					collKey = type + "_" + colSpan1 + "_" + rowSpan;
 				}
 
-				int feature = 0;
-				if (!collTemp.TryGetValue(flag, out feature))
+				int leftCount = 0;
+				if (!collTemp.TryGetValue(collKey, out leftCount))
 				{
 					// preset采用的是随机collections里面没有的内容
 					return false;
@@ -2286,7 +2286,7 @@ namespace LevelEditor
 				{
 					// Each preset uses up one of the allowed count for its key. Below, every count
 					// must end at exactly 0, so too few or too many presets both fail.
-					collTemp[flag] = (feature - 1);
+					collTemp[collKey] = (leftCount - 1);
 					tupleRects.Add(new Rect(c, r, colSpan1, rowSpan));
 				}
 			}

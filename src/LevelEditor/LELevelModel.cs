@@ -1828,10 +1828,10 @@ namespace LevelEditor
 			// The first 7 slots are reserved for the COLOR_TABLE_BASE colours in table order,
 			// holding -1 when that colour has no entry. All other entries follow in list order.
 			// For example, weights for Blue then a non-jelly give [-1, 0, -1, -1, -1, -1, -1, 1].
-			var temp = new List<int>();
+			var orderedIndexes = new List<int>();
 			for (int i = 0, length = COLOR_TABLE_BASE.Length; i < length; ++i)
 			{
-				temp.Add(-1);
+				orderedIndexes.Add(-1);
 			}
 
 			List<MTJSONObject> weightedItemsData = _seedData["itemGeneratorManager"]["weightedItems"].list;
@@ -1846,13 +1846,13 @@ namespace LevelEditor
 					{
 						// A repeated base colour overwrites the slot, so only its last index is
 						// kept.
-						temp[j] = i;
+						orderedIndexes[j] = i;
 						continue;
 					}
 				}
-				temp.Add(i);
+				orderedIndexes.Add(i);
 			}
-			return temp.ToArray();
+			return orderedIndexes.ToArray();
 		}
 
 		// 获取指定的权重

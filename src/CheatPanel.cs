@@ -210,8 +210,8 @@ public class CheatPanel : PopupPanel
 
     private void BranchLevelEventSetEnergy(string energy)
     {
-        int temp = 0;
-        if (!int.TryParse(energy, out temp))
+        int energyLeft = 0;
+        if (!int.TryParse(energy, out energyLeft))
         {
             MTDebug.LogErrorFormat("[CheatPanel] 输入的体力无法转换为int型，当前输入为 -> {0}", energy);
             return;
@@ -220,7 +220,7 @@ public class CheatPanel : PopupPanel
         {
             // Energy is accepted only from 1 to 3. Non-numeric or out-of-range input is logged and
             // changes nothing.
-            if (temp < 1 || temp > 3)
+            if (energyLeft < 1 || energyLeft > 3)
             {
                 MTDebug.LogErrorFormat("[CheatPanel] 请输入 1～3 的体力值,当前输入体力 -> {0}", energy);
                 return;
@@ -234,7 +234,7 @@ public class CheatPanel : PopupPanel
             return;
         }
 
-        model.energyLeft = temp;
+        model.energyLeft = energyLeft;
 
     }
 

@@ -1506,15 +1506,15 @@ public class CheatPanel : PopupPanel
                 if (act1 != null && act1.GetPeriod() == ActivityPeriod.Started)
                 {
                     var model1 = act1.GetUserModel() as BalloonActivityUserModel;
-                    int temp1 = 0;
-                    int.TryParse(_inputField.text, out temp1);
-                    model1.bombCache = temp1;
+                    int bombCache = 0;
+                    int.TryParse(_inputField.text, out bombCache);
+                    model1.bombCache = bombCache;
                     // Re-runs the map-scene entry logic so the new bomb cache is applied without a
                     // scene reload.
                     act1.OnFinishedEnterMapScene(GameManager.Instance.User.CurrentMap, false);
                     // A negative cache also resets the shown rank and index and rebuilds the rank
                     // list.
-                    if (temp1 < 0)
+                    if (bombCache < 0)
                     {
                         model1.lastShownRank = 0;
                         model1.lastShowIndex = 0;
@@ -1527,16 +1527,16 @@ public class CheatPanel : PopupPanel
                 var act2 = QuabeRex.Singleton<ActivityManager>.Instance.GetController<LuckyStreakActivityController>(ActivityType.DailyEvent_LuckyStreak, false);
                 if (act2 != null && act2.GetPeriod() == ActivityPeriod.Started)
                 {
-                    int temp2 = 0;
-                    int.TryParse(_inputField.text, out temp2);
-                    if (temp2 >= 0)
+                    int streakCount = 0;
+                    int.TryParse(_inputField.text, out streakCount);
+                    if (streakCount >= 0)
                     {
                         var model2 = act2.GetUserModel() as LuckyStreakActivityUserModel;
                         // Keeps the old count in lastStreakCount before it is overwritten.
                         // Negative or non-numeric-turned-0 inputs are handled by the check above:
                         // 0 is accepted, negatives are ignored.
                         model2.lastStreakCount = model2.streakCount;
-                        model2.streakCount = temp2;
+                        model2.streakCount = streakCount;
                         act2.OnFinishedEnterMapScene(GameManager.Instance.User.CurrentMap, false);
                         OnClose();
                     }
@@ -1750,8 +1750,8 @@ public class CheatPanel : PopupPanel
                 break;
 
             case BOARDGAME_ADD_ROOL:
-                int value2 = 0;
-                if (!int.TryParse(_inputField.text, out value2))
+                int passAwardCount = 0;
+                if (!int.TryParse(_inputField.text, out passAwardCount))
                 {
                     gameBoardRoolNum = 1;
                 }
@@ -1759,7 +1759,7 @@ public class CheatPanel : PopupPanel
                 if (gameBoardController != null)
                 {
                     BoardGameActivityUserModel gameBoardModel = gameBoardController.GetUserModel() as BoardGameActivityUserModel;
-                    for (int i = 0; i < value2; i++)
+                    for (int i = 0; i < passAwardCount; i++)
                     {
                         gameBoardController.GotPassLevelAward();
                     }
@@ -1796,11 +1796,11 @@ public class CheatPanel : PopupPanel
                 break;
 
             case SNOWBALL_SET_OPERATE_COUNT:
-                int temp;
-                if (int.TryParse(_inputField.text, out temp))
+                int operateCount;
+                if (int.TryParse(_inputField.text, out operateCount))
                 {
                     // Negative input is stored as 0.
-                    SnowBallActivityConfig.Instance.staticItem.operateCount = Math.Max(temp, 0);
+                    SnowBallActivityConfig.Instance.staticItem.operateCount = Math.Max(operateCount, 0);
                 }
                 break;
             case TIME_LIMITED_DECOR_ACTIVITY_ADD_INSPIRATION_200:
@@ -1938,13 +1938,13 @@ public class CheatPanel : PopupPanel
                 break;
             case DAILY_WIN_ADD_PAPER:
                 {
-                    int num;
+                    int paperCount;
 
-                    if (!string.IsNullOrEmpty(_inputField.text) && int.TryParse(_inputField.text, out num))
+                    if (!string.IsNullOrEmpty(_inputField.text) && int.TryParse(_inputField.text, out paperCount))
                     {
                         var jw_controller = QuabeRex.Singleton<ActivityManager>.Instance.GetController<DailyWinActivityController>(ActivityType.DailyWinEvent, false);
                         if (jw_controller != null)
-                            jw_controller.SetPaperCountCheat(num);
+                            jw_controller.SetPaperCountCheat(paperCount);
                     }
                 }
                 break;

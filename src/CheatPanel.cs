@@ -963,10 +963,10 @@ public class CheatPanel : PopupPanel
                 string goName = _inputField.text;
                 if (goName != string.Empty)
                 {
-                    GameObject go2 = GameObject.Find(goName);
-                    if (go2 != null)
+                    GameObject foundObject = GameObject.Find(goName);
+                    if (foundObject != null)
                     {
-                        go2.SetActive(true);
+                        foundObject.SetActive(true);
                     }
                 }
                 break;
@@ -974,10 +974,10 @@ public class CheatPanel : PopupPanel
                 string goName2 = _inputField.text;
                 if (goName2 != string.Empty)
                 {
-                    GameObject go2 = GameObject.Find(goName2);
-                    if (go2 != null)
+                    GameObject foundObject = GameObject.Find(goName2);
+                    if (foundObject != null)
                     {
-                        go2.SetActive(false);
+                        foundObject.SetActive(false);
                     }
                 }
                 break;

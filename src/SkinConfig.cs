@@ -260,18 +260,18 @@ public class SkinGroupItem
 
     public override string ToString()
     {
-        string s1 = string.Empty;
+        string skinIdsText = string.Empty;
         for (int i = 0; i < skinIds.Count; i++)
         {
-            s1 = s1 + "," + skinIds[i];
+            skinIdsText = skinIdsText + "," + skinIds[i];
         }
-        string s2 = string.Empty;
+        string indexGroupsText = string.Empty;
         for (int i = 0; i < _allIndexGroups.Count; i++)
         {
-            s2 = s2 + "," + _allIndexGroups[i];
+            indexGroupsText = indexGroupsText + "," + _allIndexGroups[i];
         }
         return string.Format("[SkinGroupItem] ToString id = {0}, skinIds = {1}, _allIndexGroups = {2}",
-                id, s1, s2);
+                id, skinIdsText, indexGroupsText);
     }
 }
 

@@ -30,14 +30,14 @@ public class HalloweenMapObejct : MonoBehaviour
             MTDebug.LogError("The MapEnviromentObject script is not exist!");
         }
 
-        var tmp = this.transform.Find("Skins");
-        if(tmp == null)
+        var skins = this.transform.Find("Skins");
+        if(skins == null)
         {
             MTDebug.LogError("child skins is null!");
         }
         else
         {
-            _skinsObj = tmp.gameObject;
+            _skinsObj = skins.gameObject;
         }
     }
 

@@ -167,7 +167,7 @@ public class AI : QuabeRex.Singleton<AI>
             }
         }
 
-        bool flag = false;
+        bool anyColorNeeded = false;
 
         for (int i = 0; i < musicTargetCount.Length; i++)
         {
@@ -175,18 +175,18 @@ public class AI : QuabeRex.Singleton<AI>
             {
                 // Each colour still needed gets the same weight, 1000; the others get 0.
                 colors[i] = 1000;
-                flag = true;
+                anyColorNeeded = true;
             }
             else
             {
                 colors[i] = 0;
             }
         }
-        if (flag == false)
+        if (anyColorNeeded == false)
         {
             MTDebug.LogError("music color is null.");
         }
-        return flag;
+        return anyColorNeeded;
     }
 
     /// <summary>

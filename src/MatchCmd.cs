@@ -44,12 +44,12 @@ public class MatchCmd : BaseCommand
         _timeCount = 0;
         
         int matchCnt = _info.matchCells.Count;
-        bool flag = false;
-        flag = _gridView.CheckLinkWithPower(_info.matchCells);
+        bool linkPower = false;
+        linkPower = _gridView.CheckLinkWithPower(_info.matchCells);
         // 当消除的数量为3的时候，依然走老流程
         if (matchCnt == 3 || _info.complex == null)
         {
-            NormalMatch(flag);
+            NormalMatch(linkPower);
         }
         else if(_info.color == ElementColor.MagicMirror)
         {
@@ -57,7 +57,7 @@ public class MatchCmd : BaseCommand
         }
         else
         {
-            ComplexMatch(flag);
+            ComplexMatch(linkPower);
         }
 
         ShowScore();

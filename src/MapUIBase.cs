@@ -61,14 +61,14 @@ public class MapUIBase : MonoBehaviour
 
     public virtual void OnHopEnvStatusChanged(HopEnvStatus status)
     {
-        bool flag = (status == hopEnvStatus);
-        if (IsActive() == flag)
+        bool isOwnStatus = (status == hopEnvStatus);
+        if (IsActive() == isOwnStatus)
         {
             return;
         }
 
-        gameObject.SetActive(flag);
-        if (flag)
+        gameObject.SetActive(isOwnStatus);
+        if (isOwnStatus)
         {
             Show();
         }

@@ -121,10 +121,10 @@ public class MapButtonEntryContainer : MonoBehaviour
 
     public void UpdateShowState()
     {
-        bool flag = canShow;
-        if (flag != isShowing)
+        bool canShowNow = canShow;
+        if (canShowNow != isShowing)
         {
-            isShowing = flag;
+            isShowing = canShowNow;
             if (isShowing)
             {
                 ShowAll();

@@ -283,38 +283,38 @@ public class GridMaskForUseProp : MonoBehaviour
                 if (gameObj != null && gameObj.activeSelf)
                 {
                     // 右上角
-                    bool flag = (!GetTileActive(i, j - 1)) && (!GetTileActive(i - 1, j)) && (!GetOutCellActive(i - 1, j)) && (!GetOutCellActive(i, j - 1));
-                    if (flag) ShowCornor(_cornerObjClearMask, Direction.LeftDown, i, j);
+                    bool showCorner = (!GetTileActive(i, j - 1)) && (!GetTileActive(i - 1, j)) && (!GetOutCellActive(i - 1, j)) && (!GetOutCellActive(i, j - 1));
+                    if (showCorner) ShowCornor(_cornerObjClearMask, Direction.LeftDown, i, j);
 
 					// 右下角
-					flag = (!GetTileActive(i, j - 1)) && (!GetTileActive(i + 1, j)) && (!GetOutCellActive(i + 1, j)) && (!GetOutCellActive(i, j - 1));
-                    if (flag) ShowCornor(_cornerObjClearMask, Direction.LeftUp, i, j);
+					showCorner = (!GetTileActive(i, j - 1)) && (!GetTileActive(i + 1, j)) && (!GetOutCellActive(i + 1, j)) && (!GetOutCellActive(i, j - 1));
+                    if (showCorner) ShowCornor(_cornerObjClearMask, Direction.LeftUp, i, j);
 
 					// 左下角
-					flag = (!GetTileActive(i, j + 1)) && (!GetTileActive(i + 1, j)) && (!GetOutCellActive(i + 1, j)) && (!GetOutCellActive(i, j + 1));
-					if (flag) ShowCornor(_cornerObjClearMask, Direction.RightUp, i, j);
+					showCorner = (!GetTileActive(i, j + 1)) && (!GetTileActive(i + 1, j)) && (!GetOutCellActive(i + 1, j)) && (!GetOutCellActive(i, j + 1));
+					if (showCorner) ShowCornor(_cornerObjClearMask, Direction.RightUp, i, j);
 
                     // 左上角
-                    flag = (!GetTileActive(i, j + 1)) && (!GetTileActive(i - 1, j)) && (!GetOutCellActive(i - 1, j)) && (!GetOutCellActive(i, j + 1));
-                    if (flag) ShowCornor(_cornerObjClearMask, Direction.RightDown, i, j);
+                    showCorner = (!GetTileActive(i, j + 1)) && (!GetTileActive(i - 1, j)) && (!GetOutCellActive(i - 1, j)) && (!GetOutCellActive(i, j + 1));
+                    if (showCorner) ShowCornor(_cornerObjClearMask, Direction.RightDown, i, j);
                 }
                 else // 如果是不可见格子
                 {
                     // 右上角
-                    bool flag = GetTileActive(i - 1, j - 1) && GetTileActive(i, j - 1) && GetTileActive(i - 1, j);
-					if (flag) ShowCornor(_cornerObjWriteMask, Direction.LeftDown, i, j);
+                    bool showCorner = GetTileActive(i - 1, j - 1) && GetTileActive(i, j - 1) && GetTileActive(i - 1, j);
+					if (showCorner) ShowCornor(_cornerObjWriteMask, Direction.LeftDown, i, j);
 
 					// 右下角
-					flag = GetTileActive(i + 1, j - 1) && GetTileActive(i, j - 1) && GetTileActive(i + 1, j);
-					if (flag) ShowCornor(_cornerObjWriteMask, Direction.LeftUp, i, j);
+					showCorner = GetTileActive(i + 1, j - 1) && GetTileActive(i, j - 1) && GetTileActive(i + 1, j);
+					if (showCorner) ShowCornor(_cornerObjWriteMask, Direction.LeftUp, i, j);
 
 					// 左下角
-					flag = GetTileActive(i + 1, j + 1) && GetTileActive(i, j + 1) && GetTileActive(i + 1, j);
-					if (flag) ShowCornor(_cornerObjWriteMask, Direction.RightUp, i, j);
+					showCorner = GetTileActive(i + 1, j + 1) && GetTileActive(i, j + 1) && GetTileActive(i + 1, j);
+					if (showCorner) ShowCornor(_cornerObjWriteMask, Direction.RightUp, i, j);
 
 					// 左上角
-					flag = GetTileActive(i - 1, j + 1) && GetTileActive(i, j + 1) && GetTileActive(i - 1, j);
-					if (flag) ShowCornor(_cornerObjWriteMask, Direction.RightDown, i, j);
+					showCorner = GetTileActive(i - 1, j + 1) && GetTileActive(i, j + 1) && GetTileActive(i - 1, j);
+					if (showCorner) ShowCornor(_cornerObjWriteMask, Direction.RightDown, i, j);
 				}
             }
         }

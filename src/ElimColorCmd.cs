@@ -428,16 +428,16 @@ public class ElimColorCmd : BaseCommand
 		_effects.Add(EffectController.Current.ShowEffectAndDestroy(comboEffect, pos, 0, timeGap, 1, _effectView.transform));
 		_effects.Add(EffectController.Current.ShowEffectAndDestroy(comboEffect2, pos, 0, timeGap, 1, _effectView.transform));
 
-        var go3 = EffectController.Current.ShowEffectAndDestroy(materialPath, pos, 0, timeGap, 1, _effectView.transform);
+        var comboSpine = EffectController.Current.ShowEffectAndDestroy(materialPath, pos, 0, timeGap, 1, _effectView.transform);
         // Pushed just behind this bomb's laser band so the combo spine draws beneath its lasers.
-        go3.transform.localPosition = new Vector3(0, 0, _startTrailZ - 0.1f);
+        comboSpine.transform.localPosition = new Vector3(0, 0, _startTrailZ - 0.1f);
 
-        if (go3 != null)
+        if (comboSpine != null)
         {
-            _effects.Add(go3);
+            _effects.Add(comboSpine);
             if (IsOtherElemComplex)
             {
-                var anim = go3.GetComponent<Spine.Unity.SkeletonAnimation>();
+                var anim = comboSpine.GetComponent<Spine.Unity.SkeletonAnimation>();
                 var skinName = string.Empty;
                 switch ((BombType)_otherElem.subType)
                 {
@@ -456,7 +456,7 @@ public class ElimColorCmd : BaseCommand
                 }
                 anim.Skeleton.SetSkin(skinName);
             }
-            go3.ShowSpineAnim(IsOtherElemComplex ? "xuanzhuan" : "zhuanq", false, 0);
+            comboSpine.ShowSpineAnim(IsOtherElemComplex ? "xuanzhuan" : "zhuanq", false, 0);
         }
     }
 

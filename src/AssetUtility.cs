@@ -484,10 +484,10 @@ public static class AssetUtility
         {
             icon.sprite = CreateSystemItem(item.type, item.subType);
         }
-        Text num = go.GetComponentInChildren<Text>();
-        if (num != null)
+        Text numText = go.GetComponentInChildren<Text>();
+        if (numText != null)
         {
-            num.text = item.numToString();
+            numText.text = item.numToString();
         }
         return go;
     }

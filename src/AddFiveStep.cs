@@ -251,9 +251,9 @@ public class AddFiveStep : PopupPanel {
                     ts.transform.Find("Content/num").gameObject.SetActive(false);
                 }
                 else {
-                    var num = ts.transform.Find("Content/num").GetComponent<Text>();
-                    num.text = item.numToString();
-                    num.resizeTextForBestFit = true;
+                    var numText = ts.transform.Find("Content/num").GetComponent<Text>();
+                    numText.text = item.numToString();
+                    numText.resizeTextForBestFit = true;
                 }
             }
             

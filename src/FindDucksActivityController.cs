@@ -136,8 +136,8 @@ public class FindDucksActivityController : ActivityController
                 GameObject asset = Singleton<AssetBundleManager>.Instance.LoadAsset<GameObject>(path);
                 if (asset != null)
                 {
-                    GameObject gameObject = GameObject.Instantiate<GameObject>(asset);
-                    gameObject.name = name;
+                    GameObject mapDucks = GameObject.Instantiate<GameObject>(asset);
+                    mapDucks.name = name;
                 }
             }
 			if (FindDucksActivityMapDucksManager.instance != null)

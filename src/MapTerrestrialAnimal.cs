@@ -279,8 +279,8 @@ public class MapTerrestrialAnimal : MapSortingOrderItem
 
 	void PointRandomAction()
 	{
-		var val = UnityEngine.Random.Range(0, 100);
-		if (val < _idleRate)
+		var roll = UnityEngine.Random.Range(0, 100);
+		if (roll < _idleRate)
 		{
 			_idleRate -= 10;
 			if (UnityEngine.Random.Range(0, 100) < 50)

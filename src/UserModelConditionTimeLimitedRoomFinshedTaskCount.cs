@@ -24,9 +24,9 @@ public class UserModelConditionTimeLimitedRoomFinshedTaskCount : UserModelCondit
         var houseInfo = dataModel.GetHouseInfo(gameUser.CurrentMap.ToString());
         if (houseInfo == null) return false;
 
-        var val = houseInfo.unlockedObjIds.Count;
+        var unlockedCount = houseInfo.unlockedObjIds.Count;
         // completed chooses between at least count and fewer than count unlocked objects.
-        if (completed) return val >= count;
-        return val < count;
+        if (completed) return unlockedCount >= count;
+        return unlockedCount < count;
     }
 }

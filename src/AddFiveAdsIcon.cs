@@ -17,7 +17,7 @@ public class AddFiveAdsIcon : MonoBehaviour
 	/// </summary>
 	public static GameObject CreateIcon(SystemAwardItem item)
 	{
-		GameObject gameObject = null;
+		GameObject iconObject = null;
 		switch (item.type)
 		{
 		case SysteItemType.StartProp:
@@ -27,25 +27,25 @@ public class AddFiveAdsIcon : MonoBehaviour
 		case SysteItemType.AddStep:
 			// The prefab file name is the enum member name, so every listed type needs a prefab
 			// with that exact name.
-			gameObject = AssetUtility.InstantiatePrefab(string.Format("Assets/Art/AbResources/AutoDownloadNotBlock/AddFiveAds/{0}.prefab", item.type), true, true, true);
+			iconObject = AssetUtility.InstantiatePrefab(string.Format("Assets/Art/AbResources/AutoDownloadNotBlock/AddFiveAds/{0}.prefab", item.type), true, true, true);
 			break;
 		case SysteItemType.Prop:
 			// All prop subtypes share one prefab; the subtype only decides the sprite set in Init.
-			gameObject = AssetUtility.InstantiatePrefab(string.Format("Assets/Art/AbResources/AutoDownloadNotBlock/AddFiveAds/Prop.prefab", item.type), true, true, true);
+			iconObject = AssetUtility.InstantiatePrefab(string.Format("Assets/Art/AbResources/AutoDownloadNotBlock/AddFiveAds/Prop.prefab", item.type), true, true, true);
 			break;
 		default:
 			// Unlisted types fall back to a generic prefab and still get their sprite from Init.
-			gameObject = AssetUtility.InstantiatePrefab("Assets/Art/AbResources/AutoDownloadNotBlock/AddFiveAds/Default.prefab", true, true, true);
+			iconObject = AssetUtility.InstantiatePrefab("Assets/Art/AbResources/AutoDownloadNotBlock/AddFiveAds/Default.prefab", true, true, true);
 			break;
 		}
-		if (gameObject != null)
+		if (iconObject != null)
 		{
-			AddFiveAdsIcon component = gameObject.GetComponent<AddFiveAdsIcon>();
-			if (component != null)
+			AddFiveAdsIcon icon = iconObject.GetComponent<AddFiveAdsIcon>();
+			if (icon != null)
 			{
-				component.Init(item);
+				icon.Init(item);
 			}
 		}
-		return gameObject;
+		return iconObject;
 	}
 }

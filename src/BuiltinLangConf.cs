@@ -440,10 +440,10 @@ public static class BuiltinLangConf
 		}
 		// The default is null, so an unset preference and an empty one both fall through to the
 		// device-language check.
-		string text = PlayerPrefsUtils<LangConfig>.Get("curLangCode", (string)null);
-		if (!string.IsNullOrEmpty(text))
+		string savedLangCode = PlayerPrefsUtils<LangConfig>.Get("curLangCode", (string)null);
+		if (!string.IsNullOrEmpty(savedLangCode))
 		{
-			return text;
+			return savedLangCode;
 		}
 		// Only languages listed in langDict are matched. Any other device language goes on to the
 		// remaining checks and usually ends at "en".

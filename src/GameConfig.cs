@@ -991,18 +991,18 @@ public class GameConfig : Singleton<GameConfig>
 		using (FileStream fs = File.OpenRead(confFile)) {
 			int len, offset;
 			byte[] buff = new byte[256];
-			string obj = String.Empty;
+			string confName = String.Empty;
 			byte[] buff4 = new byte[4];
 			while ((len = fs.ReadByte()) > 0) {
 				fs.Read(buff, 0, len);
-				obj = FileUtil.utf8NoBOM.GetString(buff, 0, len);
+				confName = FileUtil.utf8NoBOM.GetString(buff, 0, len);
 				fs.Read(buff4, 0, buff4.Length);
 				if (!BitConverter.IsLittleEndian) {
 					Array.Reverse(buff4);
 				}
 				
 				offset = BitConverter.ToInt32(buff4, 0);
-				confRefDic.Add(obj, (int)fs.Position - 4);
+				confRefDic.Add(confName, (int)fs.Position - 4);
 				fs.Seek(offset, SeekOrigin.Current);
 			}
 		}

@@ -369,14 +369,14 @@ public class GameConfig : Singleton<GameConfig>
 			return 0;
 		}
 
-		Dictionary<int, string[]> array = new Dictionary<int, string[]>();
+		Dictionary<int, string[]> groupRanges = new Dictionary<int, string[]>();
 
         for (int i = 0; i < ABTEST_PROPORTION_CONF.Length; i++) {
 			string[] item = ABTEST_PROPORTION_CONF[i].Split('.');
-			array.Add(i,item);
+			groupRanges.Add(i,item);
 		}
 
-		foreach (KeyValuePair<int, string[]> kvp in array) {
+		foreach (KeyValuePair<int, string[]> kvp in groupRanges) {
 			for (int j = 0; j < kvp.Value.Length; j++) {
 				if (((j + 1) % 2) == 1 && (idValue >= int.Parse(kvp.Value[j]) && idValue <= int.Parse(kvp.Value[j+1]))) {
 					groupId = kvp.Key;
@@ -398,22 +398,22 @@ public class GameConfig : Singleton<GameConfig>
 				int max = -1;
 				string path = null;
 				if (ReadLocalGroupId() == -1) {
-					string[] array = null;
+					string[] confFiles = null;
 					if (Directory.Exists(_newConfRootPath)) {
-						array = Directory.GetFiles(_newConfRootPath, "*.dat");
+						confFiles = Directory.GetFiles(_newConfRootPath, "*.dat");
 					}
-					if ((array != null) && (array.Length > 0)) {
-						int num = -1;
-						for (int i = 0, length = array.Length; i < length; i++) {
-							string fileName = Path.GetFileNameWithoutExtension(array[i]);
-							if (int.TryParse(fileName, out num) && (num > max)) { // 版本号大于上一个，就删除上一个，记录当前最大值和对应的路径
+					if ((confFiles != null) && (confFiles.Length > 0)) {
+						int fileVersion = -1;
+						for (int i = 0, length = confFiles.Length; i < length; i++) {
+							string fileName = Path.GetFileNameWithoutExtension(confFiles[i]);
+							if (int.TryParse(fileName, out fileVersion) && (fileVersion > max)) { // 版本号大于上一个，就删除上一个，记录当前最大值和对应的路径
 								if(path != null) {
 									File.Delete(path);
 								}
-								max = num;
-								path = array[i];
+								max = fileVersion;
+								path = confFiles[i];
 							} else {
-								File.Delete(array[i]); // 版本存在问题
+								File.Delete(confFiles[i]); // 版本存在问题
 							}
 						}
 					}
@@ -991,18 +991,18 @@ public class GameConfig : Singleton<GameConfig>
 		using (FileStream fs = File.OpenRead(confFile)) {
 			int len, offset;
 			byte[] buff = new byte[256];
-			string obj = String.Empty;
+			string confName = String.Empty;
 			byte[] buff4 = new byte[4];
 			while ((len = fs.ReadByte()) > 0) {
 				fs.Read(buff, 0, len);
-				obj = FileUtil.utf8NoBOM.GetString(buff, 0, len);
+				confName = FileUtil.utf8NoBOM.GetString(buff, 0, len);
 				fs.Read(buff4, 0, buff4.Length);
 				if (!BitConverter.IsLittleEndian) {
 					Array.Reverse(buff4);
 				}
 				
 				offset = BitConverter.ToInt32(buff4, 0);
-				confRefDic.Add(obj, (int)fs.Position - 4);
+				confRefDic.Add(confName, (int)fs.Position - 4);
 				fs.Seek(offset, SeekOrigin.Current);
 			}
 		}

@@ -167,10 +167,10 @@ public class SaveMoneyActivityLvRewardUI : MonoBehaviour
 		curveTemplate.info.distanceX = end.x - trans.localPosition.x;
 		curveTemplate.info.distanceY = end.y - trans.localPosition.y;
 		curveTemplate.endCallBack = callback;
-		GameObject gameObject = AssetUtility.InstantiatePrefab(particleName, true, true, true);
-		EffectController.TrailRendererBugFix(gameObject);
-		gameObject.transform.SetParent(trans, false);
-		gameObject.transform.localPosition = Vector3.zero;
+		GameObject particle = AssetUtility.InstantiatePrefab(particleName, true, true, true);
+		EffectController.TrailRendererBugFix(particle);
+		particle.transform.SetParent(trans, false);
+		particle.transform.localPosition = Vector3.zero;
 		trans.gameObject.SetActive(true);
 		curveTemplate.info.path = 0;
 		// Random path rate in [0, 2) so coins launched together do not fly in step.
@@ -181,12 +181,12 @@ public class SaveMoneyActivityLvRewardUI : MonoBehaviour
 
 	private void UpdateProgress()
 	{
-		float num = 1f * (float)this.LastGoldCount / (float)this.MaxCount;
+		float goldRatio = 1f * (float)this.LastGoldCount / (float)this.MaxCount;
 		// Below full the bar fills only from 0.045 to 0.78, e.g. half a pot gives 0.4125; full
 		// jumps to 1.
-		this._progress.fillAmount = ((!this.IsFull) ? Mathf.Lerp(0.045f, 0.78f, num) : 1f);
+		this._progress.fillAmount = ((!this.IsFull) ? Mathf.Lerp(0.045f, 0.78f, goldRatio) : 1f);
 		this._progressLable.text = this.LastGoldCount.ToString();
-		this._progressLable.transform.parent.localPosition = Vector3.Lerp(this._lableStart, this._lableEnd, num);
+		this._progressLable.transform.parent.localPosition = Vector3.Lerp(this._lableStart, this._lableEnd, goldRatio);
 	}
 
 	private void InitAnimation()

@@ -1828,10 +1828,10 @@ namespace LevelEditor
 			// The first 7 slots are reserved for the COLOR_TABLE_BASE colours in table order,
 			// holding -1 when that colour has no entry. All other entries follow in list order.
 			// For example, weights for Blue then a non-jelly give [-1, 0, -1, -1, -1, -1, -1, 1].
-			var temp = new List<int>();
+			var orderedIndexes = new List<int>();
 			for (int i = 0, length = COLOR_TABLE_BASE.Length; i < length; ++i)
 			{
-				temp.Add(-1);
+				orderedIndexes.Add(-1);
 			}
 
 			List<MTJSONObject> weightedItemsData = _seedData["itemGeneratorManager"]["weightedItems"].list;
@@ -1846,13 +1846,13 @@ namespace LevelEditor
 					{
 						// A repeated base colour overwrites the slot, so only its last index is
 						// kept.
-						temp[j] = i;
+						orderedIndexes[j] = i;
 						continue;
 					}
 				}
-				temp.Add(i);
+				orderedIndexes.Add(i);
 			}
-			return temp.ToArray();
+			return orderedIndexes.ToArray();
 		}
 
 		// 获取指定的权重
@@ -2264,20 +2264,20 @@ namespace LevelEditor
 				var rowSpan = collectionData["rowSpan"].i;
 				var colSpan1 = collectionData["colSpan"].i;
 
-				string flag = null;
+				string collKey = null;
 				// The key puts the larger span first, so a 1x2 and a 2x1 of the same type both
 				// become "Type_2_1". This must match the keys in randColls.
 				if (rowSpan >= colSpan1)
 				{
-					flag = type + "_" + rowSpan + "_" + colSpan1;
+					collKey = type + "_" + rowSpan + "_" + colSpan1;
 				}
 				else
 				{
-					flag = type + "_" + colSpan1 + "_" + rowSpan;
+					collKey = type + "_" + colSpan1 + "_" + rowSpan;
 				}
 
-				int feature = 0;
-				if (!collTemp.TryGetValue(flag, out feature))
+				int leftCount = 0;
+				if (!collTemp.TryGetValue(collKey, out leftCount))
 				{
 					// preset采用的是随机collections里面没有的内容
 					return false;
@@ -2286,7 +2286,7 @@ namespace LevelEditor
 				{
 					// Each preset uses up one of the allowed count for its key. Below, every count
 					// must end at exactly 0, so too few or too many presets both fail.
-					collTemp[flag] = (feature - 1);
+					collTemp[collKey] = (leftCount - 1);
 					tupleRects.Add(new Rect(c, r, colSpan1, rowSpan));
 				}
 			}

@@ -2404,7 +2404,7 @@ public class LevelController : MonoBehaviour
         }
         // 0.167 s is the time of the swap move animation, and the false argument marks the forward
         // leg.
-        gameObject.RunActions(new MTDelayTime(0.167f), new MTCallFuncO(OnSwapDone, false));
+        gameObject.RunActions(new MTDelayTime(GameConfig.SWAP_TIME), new MTCallFuncO(OnSwapDone, false));
         Vector3 tempPos = new Vector3((elementViewActive.col + elementViewPassive.col)/2f, (elementViewActive.row + elementViewPassive.row) / 2f);
         float rotation = elementViewActive.col == elementViewPassive.col ? 90 : 0;
         EffectController.Current.ShowEffectAndDestroy("Effects/Particle/brick_change/brick_move", tempPos, 0, 0.5f, 1f, null, null, rotation);
@@ -2539,7 +2539,7 @@ public class LevelController : MonoBehaviour
                 }
 
                 // Plays the swap back. This same callback runs again with reverse set to true.
-                gameObject.RunActions(new MTDelayTime(0.167f), new MTCallFuncO(OnSwapDone, true));
+                gameObject.RunActions(new MTDelayTime(GameConfig.SWAP_TIME), new MTCallFuncO(OnSwapDone, true));
 
                 Vector3 tempPos = new Vector3((elementViewActive.col + elementViewPassive.col) / 2.0f, (elementViewActive.row + elementViewPassive.row) / 2.0f);
                 float rotation = elementViewActive.col == elementViewPassive.col ? 90 : 0;

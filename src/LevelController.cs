@@ -1258,8 +1258,8 @@ public class LevelController : MonoBehaviour
             return false;
         }
         
-        float interval = 0.1f;
-        float duration = 0.5f;
+        float interval = FORM_INTERVAL;
+        float duration = FORM_ANIM_TIME;
         // Takes from the end of the buffer, newest first, and stops when either the buffer or the
         // free cells run out. Elements that do not fit stay in the buffer for a later call.
         for (int i = 0, j = _elementBuffer.Count - 1; j > -1 && i < cells.Length; i++, j--)
@@ -1568,7 +1568,7 @@ public class LevelController : MonoBehaviour
                         // Bomb subtypes used here: 4 for color, 1 or 2 for a line chosen at
                         // random, and 6 for square.
                         elem2 = new ElementModel(ElementType.Bomb, 4);
-                        Engine.Instance.ReplaceElementWithEffect(cells[replaceCount].element, elem2, 0.5f, FORM_INTERVAL * replaceCount);
+                        Engine.Instance.ReplaceElementWithEffect(cells[replaceCount].element, elem2, FORM_ANIM_TIME, FORM_INTERVAL * replaceCount);
                         replaceCount++;
                         _lsActivityAward.RemoveAt(i);
                         levelLog.AddAutoStartPropUsed(type2, 1);
@@ -1577,7 +1577,7 @@ public class LevelController : MonoBehaviour
                         break;
                 case AutoStartPropType.Line:
                         elem2 = new ElementModel(ElementType.Bomb, UnityEngine.Random.Range(0, 2) == 0 ? 1 : 2);
-                        Engine.Instance.ReplaceElementWithEffect(cells[replaceCount].element, elem2, 0.5f, FORM_INTERVAL * replaceCount);
+                        Engine.Instance.ReplaceElementWithEffect(cells[replaceCount].element, elem2, FORM_ANIM_TIME, FORM_INTERVAL * replaceCount);
                         replaceCount++;
                         _lsActivityAward.RemoveAt(i);
                         levelLog.AddAutoStartPropUsed(type2, 1);
@@ -1585,7 +1585,7 @@ public class LevelController : MonoBehaviour
                         break;
                 case AutoStartPropType.Square:
                         elem2 = new ElementModel(ElementType.Bomb, 6);
-                        Engine.Instance.ReplaceElementWithEffect(cells[replaceCount].element, elem2, 0.5f, FORM_INTERVAL * replaceCount);
+                        Engine.Instance.ReplaceElementWithEffect(cells[replaceCount].element, elem2, FORM_ANIM_TIME, FORM_INTERVAL * replaceCount);
                         replaceCount++;
                         _lsActivityAward.RemoveAt(i);
                         levelLog.AddAutoStartPropUsed(type2, 1);
@@ -1593,7 +1593,7 @@ public class LevelController : MonoBehaviour
                         break;
                 case AutoStartPropType.Line_H:
                         elem2 = new ElementModel(ElementType.Bomb, 1);
-                        Engine.Instance.ReplaceElementWithEffect(cells[replaceCount].element, elem2, 0.5f, FORM_INTERVAL * replaceCount);
+                        Engine.Instance.ReplaceElementWithEffect(cells[replaceCount].element, elem2, FORM_ANIM_TIME, FORM_INTERVAL * replaceCount);
                         replaceCount++;
                         _lsActivityAward.RemoveAt(i);
                         levelLog.AddAutoStartPropUsed(type2, 1);
@@ -1601,7 +1601,7 @@ public class LevelController : MonoBehaviour
                         break;
                 case AutoStartPropType.Line_V:
                         elem2 = new ElementModel(ElementType.Bomb, 2);
-                        Engine.Instance.ReplaceElementWithEffect(cells[replaceCount].element, elem2, 0.5f, FORM_INTERVAL * replaceCount);
+                        Engine.Instance.ReplaceElementWithEffect(cells[replaceCount].element, elem2, FORM_ANIM_TIME, FORM_INTERVAL * replaceCount);
                         replaceCount++;
                         _lsActivityAward.RemoveAt(i);
                         levelLog.AddAutoStartPropUsed(type2, 1);
@@ -1650,7 +1650,7 @@ public class LevelController : MonoBehaviour
                 }
                 for (int i = 0; i < elems.Count; i++)
                 {
-                    Engine.Instance.ReplaceElementWithEffect(cells[replaceCount].element, elems[i], 0.5f, FORM_INTERVAL * replaceCount);
+                    Engine.Instance.ReplaceElementWithEffect(cells[replaceCount].element, elems[i], FORM_ANIM_TIME, FORM_INTERVAL * replaceCount);
                     replaceCount++;
                 }
 
@@ -1700,7 +1700,7 @@ public class LevelController : MonoBehaviour
                 {
                     for (int i = 0; i < rewardElements.Count; i++)
                     {
-                        Engine.Instance.ReplaceElementWithEffect(cells[replaceCount].element, rewardElements[i], 0.5f, FORM_INTERVAL * replaceCount);
+                        Engine.Instance.ReplaceElementWithEffect(cells[replaceCount].element, rewardElements[i], FORM_ANIM_TIME, FORM_INTERVAL * replaceCount);
                         replaceCount++;
                     }
                     levelLog.AddAutoStartPropUsed(type2, 1);

@@ -21,7 +21,7 @@ public class UseBroomCmd : BaseCommand
         _gridView = LevelController.Current.currGridView;
         _targetRow = row;
         _targetCol = col;
-        _delay = 1.7f;
+        _delay = GameConfig.PROP_BROOM_TIME;
         _step = 0;
     }
 

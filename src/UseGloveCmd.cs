@@ -28,7 +28,7 @@ public class UseGloveCmd : BaseCommand
     public override void Start()
     {
         base.Start();
-        _delay = 0.85f;
+        _delay = GameConfig.PROP_GLOVE_TIME;
 
         PlayGloveAnim();
     }

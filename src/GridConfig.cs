@@ -89,7 +89,7 @@ public class GridConfig
         {
             // Defaults of 9 rows and 12 columns. GetJsonData omits these exact values, so they
             // reload as the same defaults.
-            cameraRowCount = 9;
+            cameraRowCount = GameConfig.DEFAULT_MAX_VISIBLE_ROWS;
         }
 
         if (json.ContainsKey("cameraColCount"))
@@ -98,7 +98,7 @@ public class GridConfig
         }
         else
         {
-            cameraColCount = 12;
+            cameraColCount = GameConfig.DEFAULT_MAX_VISIBLE_COLS;
         }
 
         if (json.ContainsKey("possibleContainerTargetCount"))
@@ -355,12 +355,12 @@ public class GridConfig
         }
 
         // 9 and 12 are the load defaults and are left out.
-        if (cameraRowCount > 0 && cameraRowCount != 9)
+        if (cameraRowCount > 0 && cameraRowCount != GameConfig.DEFAULT_MAX_VISIBLE_ROWS)
         {
             jo.Add("cameraRowCount", cameraRowCount);
         }
 
-        if (cameraColCount > 0 && cameraColCount != 12)
+        if (cameraColCount > 0 && cameraColCount != GameConfig.DEFAULT_MAX_VISIBLE_COLS)
         {
             jo.Add("cameraColCount", cameraColCount);
         }

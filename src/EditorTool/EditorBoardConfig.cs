@@ -404,12 +404,12 @@ namespace EditorTool
 
 					// Values equal to 9 rows or 12 columns are left out, as are zero values; other
 					// optional fields are written only when set.
-					if (model.cameraRowCount > 0 && model.cameraRowCount != 9)
+					if (model.cameraRowCount > 0 && model.cameraRowCount != GameConfig.DEFAULT_MAX_VISIBLE_ROWS)
 					{
 						grid.Add("cameraRowCount", model.cameraRowCount);
 					}
 
-					if (model.cameraColCount > 0 && model.cameraColCount != 12)
+					if (model.cameraColCount > 0 && model.cameraColCount != GameConfig.DEFAULT_MAX_VISIBLE_COLS)
 					{
 						grid.Add("cameraColCount", model.cameraColCount);
 					}

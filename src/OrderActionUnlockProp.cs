@@ -21,11 +21,11 @@ public class OrderActionUnlockProp : IOrderAction
         switch (type)
         {
             case StartPropType.Stripe:
-                return GameManager.Instance.User.IsCompletedTutorialId(6);
+                return GameManager.Instance.User.IsCompletedTutorialId(GameConfig.TUTOR_ID_START_PROP_STRIP);
             case StartPropType.Square:
-                return GameManager.Instance.User.IsCompletedTutorialId(7);
+                return GameManager.Instance.User.IsCompletedTutorialId(GameConfig.TUTOR_ID_START_PROP_SQUARE);
             case StartPropType.ColorBomb:
-                return GameManager.Instance.User.IsCompletedTutorialId(8);
+                return GameManager.Instance.User.IsCompletedTutorialId(GameConfig.TUTOR_ID_START_PROP_COLOR);
             default:
                 return false;
         }

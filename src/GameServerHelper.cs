@@ -171,7 +171,7 @@ public class GameServerHelper : MonoBehaviour
             return;
         }
 
-        _waitServerVisitDataTimeLeft = 7f;
+        _waitServerVisitDataTimeLeft = GameConfig.VISIT_WAIT_SERVER_TIME_LENGTH;
 
         MTJSONObject jsonObj = CreateCurrUserBaseMessage();
 

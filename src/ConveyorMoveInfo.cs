@@ -202,7 +202,7 @@ public class ConveyorMoveInfo
 	private float MoveViews(Transform viewTransform, float deltaTime)
 	{
 		// Six cells per second, so one cell takes a sixth of a second.
-		float inc = 6f * deltaTime; // the movement between these two points 
+		float inc = GameConfig.CONVEYOR_MOVE_SPEED * deltaTime; // the movement between these two points 
 		Vector2 curPos = viewTransform.localPosition;
 		float finishDis = -1;
 		if (_dirCol != 0)
@@ -221,7 +221,7 @@ public class ConveyorMoveInfo
 
 	private void MoveFakeItemView(Transform viewTransform, float deltaTime)
 	{
-		float inc = 6f * deltaTime; // the movement between these two points 
+		float inc = GameConfig.CONVEYOR_MOVE_SPEED * deltaTime; // the movement between these two points 
 		Vector2 curPos = viewTransform.localPosition;
 		curPos += _conveyorDirection * inc;
 		TransformUtil.SetPositionXY(viewTransform, curPos.x, curPos.y);

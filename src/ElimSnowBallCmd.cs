@@ -72,7 +72,7 @@ public class ElimSnowBallCmd : BaseCommand
 
         var engine = Engine.Instance;
 
-        float receiveDelayTime = 0.5f;
+        float receiveDelayTime = GameConfig.SNOW_BALL_EXPLODE_RECV_DELAY;
 
         if(_cell!=null)
         {

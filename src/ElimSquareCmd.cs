@@ -202,7 +202,7 @@ public class ElimSquareCmd : BaseCommand
             var cell = areaCells[i];
             // The cells in the blast area are only given a 0.5 s receive delay here; this method
             // does not call EliminateCell on them. The score shown stays 0.
-            Engine.Instance.SetCellRecvDelayTime(cell, 0.5f);
+            Engine.Instance.SetCellRecvDelayTime(cell, GameConfig.SQUARE_EXPLODE_RECV_DELAY);
         }
 
         EffectController.Current.ShowElimScore(_element.row, _element.col, score, _element.color, 6);
@@ -233,7 +233,7 @@ public class ElimSquareCmd : BaseCommand
                 curCell.element = null;
 
 
-                Engine.Instance.SetCellRecvDelayTime(curCell, 0.5f);
+                Engine.Instance.SetCellRecvDelayTime(curCell, GameConfig.SQUARE_EXPLODE_RECV_DELAY);
             }
             else
             {

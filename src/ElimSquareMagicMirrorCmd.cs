@@ -37,7 +37,7 @@ public class ElimSquareMagicMirrorCmd : BaseCommand
         for (int i = 0, imax = result.Count; i < imax;++i)
         {
             CellModel cell = result[i];
-            Engine.Instance.SetCellRecvDelayTime(cell, 0.5f);
+            Engine.Instance.SetCellRecvDelayTime(cell, GameConfig.SQUARE_EXPLODE_RECV_DELAY);
         }
 
         EffectController.Current.ShowElimScore(_matchInfo.complexFixedCell.row, _matchInfo.complexFixedCell.col, score, ElementColor.MagicMirror, 6);

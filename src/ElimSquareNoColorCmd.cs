@@ -178,7 +178,7 @@ public class ElimSquareNoColorCmd : BaseCommand
 
         bool isLinkSq = _gridView.CheckLinkWithPower(areaCells);
 
-        float eipRecGapTime = 0.5f;
+        float eipRecGapTime = GameConfig.SQUARE_EXPLODE_RECV_DELAY;
         // A power-3 blast gives cells an extra 0.15 s before they refill, 0.65 s in total.
         if (_power == EXTRA_LARGE_POWER)
             eipRecGapTime += 0.15f;

@@ -64,7 +64,7 @@ public class ElimSquareOnceCmd : BaseCommand
         {
             var c = cellList[i];
             score += engine.EliminateCell(c, ElimSource.Bomb, false, _jamSourceCell);
-            Engine.Instance.SetCellRecvDelayTime(c, 0.5f);
+            Engine.Instance.SetCellRecvDelayTime(c, GameConfig.SQUARE_EXPLODE_RECV_DELAY);
         }
 
         EffectController.Current.ShowElimScore(_cell.row, _cell.col, score, color);

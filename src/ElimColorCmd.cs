@@ -721,7 +721,7 @@ public class ElimColorCmd : BaseCommand
                 }
                 Engine.Instance.TryAddSideShake(cell.pos);
                 int score = Engine.Instance.EliminateCell(cell, ElimSource.Bomb | ElimSource.ColorBomb, false, _jamSourceCell);
-                Engine.Instance.SetCellRecvDelayTime(cell, 0.334f);
+                Engine.Instance.SetCellRecvDelayTime(cell, GameConfig.ELIMINATE_TIME);
                 EffectController.Current.ShowElimScore(cell.row, cell.col, score, _targetColor, 1);
 
                 // A piece registered in the constructor is placed in the emptied cell, and the
@@ -766,7 +766,7 @@ public class ElimColorCmd : BaseCommand
             }
             CellModel cell = _gridModel.GetCellAt(target.row, target.col);
             int score = Engine.Instance.EliminateCell(cell, ElimSource.Bomb | ElimSource.ColorBomb, false, _jamSourceCell);
-            Engine.Instance.SetCellRecvDelayTime(cell, 0.334f);
+            Engine.Instance.SetCellRecvDelayTime(cell, GameConfig.ELIMINATE_TIME);
             Engine.Instance.StartSideEliminate();
             EffectController.Current.ShowElimScore(cell.row, cell.col, score, _targetColor, 1);
             break;
@@ -795,7 +795,7 @@ public class ElimColorCmd : BaseCommand
         {
             Engine.Instance.StartSideEliminate();
             CellModel otherCell = _gridModel.GetCellAt(_otherElem.row, _otherElem.col);
-            Engine.Instance.SetCellRecvDelayTime(otherCell, 0.334f);
+            Engine.Instance.SetCellRecvDelayTime(otherCell, GameConfig.ELIMINATE_TIME);
 
             if(this._otherView is ElementKey)
             {
@@ -816,7 +816,7 @@ public class ElimColorCmd : BaseCommand
                 _gridView.DestroyItem(_otherView);
             }
         }
-        Engine.Instance.SetCellRecvDelayTime(selfCell, 0.334f);
+        Engine.Instance.SetCellRecvDelayTime(selfCell, GameConfig.ELIMINATE_TIME);
         _gridView.DestroyItem(_colorView);
     }
 }

@@ -38,7 +38,7 @@ public class ElimFishCmd : BaseCommand
         {
             _elementView.OnHPChange();
         }
-        Engine.Instance.SetCellRecvDelayTime(_element.range, 0.334f);
+        Engine.Instance.SetCellRecvDelayTime(_element.range, GameConfig.ELIMINATE_TIME);
         GenerateFishes();
     }
 
@@ -108,12 +108,12 @@ public class ElimFishCmd : BaseCommand
                 for (int i = 0; i < area.Count; i++)
                 {
                     Engine.Instance.EliminateCell(area[i], ElimSource.Bomb);
-                    Engine.Instance.SetCellRecvDelayTime(area[i], 0.334f);
+                    Engine.Instance.SetCellRecvDelayTime(area[i], GameConfig.ELIMINATE_TIME);
                 }
                 break;
             default:
                 Engine.Instance.EliminateCell(cell, ElimSource.Bomb);
-                Engine.Instance.SetCellRecvDelayTime(cell, 0.334f);
+                Engine.Instance.SetCellRecvDelayTime(cell, GameConfig.ELIMINATE_TIME);
                 break;
         }
     }

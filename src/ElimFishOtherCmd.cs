@@ -74,8 +74,8 @@ public class ElimFishOtherCmd : ElimFishCmd
         _timeCount = 0;
         _elementView.OnHPChange();
         // Both cells get the same receive delay so they refill together after the merge.
-        Engine.Instance.SetCellRecvDelayTime(_element.range, 0.334f);
-        Engine.Instance.SetCellRecvDelayTime(_otherElem.range, 0.334f);
+        Engine.Instance.SetCellRecvDelayTime(_element.range, GameConfig.ELIMINATE_TIME);
+        Engine.Instance.SetCellRecvDelayTime(_otherElem.range, GameConfig.ELIMINATE_TIME);
         _gridView.DestroyItem(_otherElemView, true);
 
         GenerateFishes();

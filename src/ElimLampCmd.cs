@@ -31,7 +31,7 @@ public class ElimLampCmd : BaseCommand {
 
 		if(_element.isDead)
 		{
-			Engine.Instance.SetCellRecvDelayTime(_element.range, 0.334f);
+			Engine.Instance.SetCellRecvDelayTime(_element.range, GameConfig.ELIMINATE_TIME);
 			Done();
 		}
 		else

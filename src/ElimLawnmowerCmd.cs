@@ -51,7 +51,7 @@ public class ElimLawnmowerCmd : ElimElementCmd
     {
         _passTime = 0;
         // Delays refills into cells in the element's range by 0.334s while the mower passes.
-        Engine.Instance.SetCellRecvDelayTime(_element.range, 0.334f);
+        Engine.Instance.SetCellRecvDelayTime(_element.range, GameConfig.ELIMINATE_TIME);
     }
 
     public override void Update(float deltaTime)

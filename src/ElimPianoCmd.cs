@@ -169,7 +169,7 @@ public sealed class ElimPianoCmd : BaseCommand
 
             Engine.Instance.TryAddSideShake(cell.pos, null, 0.1f, 0.2f);
             // 锁住格子0.334s，避免自相连锁
-            Engine.Instance.SetCellRecvDelayTime(cell, 0.334f);
+            Engine.Instance.SetCellRecvDelayTime(cell, GameConfig.ELIMINATE_TIME);
             int score = Engine.Instance.EliminateCell(
 					cell, 
 					ElimSource.Piano,

@@ -792,7 +792,7 @@ public class Engine : Singleton<Engine>
             if (sideHit)
             {
                 EliminateCell(cell, ElimSource.Side);
-                SetCellRecvDelayTime(cell, 0.334f);
+                SetCellRecvDelayTime(cell, GameConfig.ELIMINATE_TIME);
             }
         }
         _elimedThisStep.Clear();
@@ -1610,7 +1610,7 @@ public class Engine : Singleton<Engine>
         {
             case PropsType.Spoon:
                 EliminateCell(cell, ElimSource.Bomb);
-                SetCellRecvDelayTime(cell, 0.334f);
+                SetCellRecvDelayTime(cell, GameConfig.ELIMINATE_TIME);
                 break;
             case PropsType.Broom:
                 _commander.AddCommand(new UseBroomCmd(row, col));

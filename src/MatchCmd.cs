@@ -115,7 +115,7 @@ public class MatchCmd : BaseCommand
     private void NormalMatch(bool linkPower, bool mirrorMatch = false)
     {
         // 结束cmd的挂起， 和 等待动画。如果是由魔法镜面产生的消除，延后结束时间。
-        float cmdExistTime = 0.334f;
+        float cmdExistTime = GameConfig.ELIMINATE_TIME;
     
         // Mirror-made clears last until the mirror delay has passed plus 0.1 s, instead of 0.334
         // s.
@@ -307,7 +307,7 @@ public class MatchCmd : BaseCommand
             FormComplex(_complexParts);
         }
         _info.complexFixedCell.WaitToReceive();
-        _timeToCreateComplexView = 0.1f;
+        _timeToCreateComplexView = GameConfig.COMPLEX_GATHER_TIME;
     }
 
     private void ElimateBorders()
@@ -336,9 +336,9 @@ public class MatchCmd : BaseCommand
             float posZ = data.localPosition.z;
 
             view.ShowGroup();
-            MTScaleTo scaleTo = new MTScaleTo(0.1f, scale * 0.7f);
-            MTMoveTo moveTo = new MTMoveTo(0.1f, new Vector3(targetPos.col, targetPos.row, posZ), false);
-            MTSpineFadeOut spineDis = new MTSpineFadeOut(0.1f);
+            MTScaleTo scaleTo = new MTScaleTo(GameConfig.COMPLEX_GATHER_TIME, scale * 0.7f);
+            MTMoveTo moveTo = new MTMoveTo(GameConfig.COMPLEX_GATHER_TIME, new Vector3(targetPos.col, targetPos.row, posZ), false);
+            MTSpineFadeOut spineDis = new MTSpineFadeOut(GameConfig.COMPLEX_GATHER_TIME);
             // The part already on the fixed cell only shrinks; the others shrink while moving to
             // it, and all fade in 0.1 s.
             if (element.row == targetPos.row && element.col == targetPos.col)

@@ -350,14 +350,14 @@ public class ElimColorCmd : BaseCommand
         if (_isElimOneByOne)
         {
             _elimTimeCount += deltaTime;
-            while (_elimTimeCount > 0.2f)
+            while (_elimTimeCount > GameConfig.COLOR_TRIGGER_INTERVAL)
             {
                 EliminateNext();
                 if (_targetElems.Count == 0)
                 {
                     break;
                 }
-                _elimTimeCount -= 0.2f;
+                _elimTimeCount -= GameConfig.COLOR_TRIGGER_INTERVAL;
             }
         }
 

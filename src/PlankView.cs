@@ -408,7 +408,7 @@ public class PlankView : ItemView
 			this._effect.gameObject.SetActive(true);
 			// The border rises 0.2 then drops 0.3 while fading and tilting 15 degrees over 0.5 s.
 			var downMove = new MTSequence(new MTMoveTo(0.2f, new Vector3(0, 0.2f, 0), false), new MTMoveTo(_borderDisappearBeforeTime, new Vector3(0, -0.3f, 0), false));
-			var borderDisappear = new MTSpawn(new MTFadeOut(0.5f), new MTRotateTo(0.5f, new Vector3(0, 0, 15)), downMove);
+			var borderDisappear = new MTSpawn(new MTFadeOut(_borderDisappearTime), new MTRotateTo(_borderDisappearTime, new Vector3(0, 0, 15)), downMove);
 			// The same action object is run on both border and effect.
 			this._gridBorder.RunActions(borderDisappear);
 			this._effect.RunActions(borderDisappear);

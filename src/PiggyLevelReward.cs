@@ -50,7 +50,7 @@ public class PiggyLevelReward : LevelAcitivityRewardBoxBeforeStarAward
 	{
 		// The base delay adds 0.55 s for the coin strike, so a stage 0 or 1 win waits 0.55 + 1.2 =
 		// 1.75 s.
-		this._waitDelay = 0.55f + this._waitingDelayDefault;
+		this._waitDelay = BASIC_WAIT_DELAY + this._waitingDelayDefault;
 	}
 
 	protected override void OnShowEffectStart()

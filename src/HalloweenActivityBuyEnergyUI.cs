@@ -99,7 +99,7 @@ public class HalloweenActivityBuyEnergyUI : PopupPanel
 				//	否则消耗钻石购买
 				userModel.ReduceCash (price, UseCashSourceType.HalloweenActivityEnergyBuy);
 				// The refill is always 3. It is set before FlyEnergy starts, so three props fly.
-				_userModel.energyLeft = 3;
+				_userModel.energyLeft = HalloweenActivityController.MAX_ENERGY_COUNT;
 
 				//	播放飞体力动画
 				StartCoroutine (FlyEnergy ());
@@ -107,7 +107,7 @@ public class HalloweenActivityBuyEnergyUI : PopupPanel
 				PopupPanelManager.Current.HideHalloweenActivityBuyEnergyUI (this);
 
 				// The period is logged one-based.
-				Tracker.Instance.TrackHalloweenGotEnergy (3.ToString (), "1", (_userModel.period + 1).ToString ());
+				Tracker.Instance.TrackHalloweenGotEnergy (HalloweenActivityController.MAX_ENERGY_COUNT.ToString (), "1", (_userModel.period + 1).ToString ());
 			}
 
 			// The attempt is tracked as "1" whether or not there was enough cash.

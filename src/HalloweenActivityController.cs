@@ -534,7 +534,7 @@ public class HalloweenActivityController : ActivityController
             {
                 // The challenge is tracked only at the start of a stage: the first play of this
                 // level, or a start with a full set of attempts.
-                if (_userModel.GetLevelPlayCount(levelStatus.Level) == 1 || _energyLeftBeforeLevel == 3)
+                if (_userModel.GetLevelPlayCount(levelStatus.Level) == 1 || _energyLeftBeforeLevel == MAX_ENERGY_COUNT)
                 {
                     Tracker.Instance.TrackHalloweenChallenge(GetNextLevelId(), (_userModel.period + 1).ToString());
                 }

@@ -108,7 +108,7 @@ public class HalloweenActivityUserModel : ActivityUserModel {
         lastWinCount = 0;
         totalWinCount = 0;
         // A new or reset player starts with 3 energy.
-        energyLeft = 3;
+        energyLeft = HalloweenActivityController.MAX_ENERGY_COUNT;
         energyRecoverStartTime = 0;
         lastLevelShowVideoTutorial = -1;
 

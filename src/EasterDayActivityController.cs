@@ -240,7 +240,7 @@ public class EasterDayActivityController : IActivityController
         // eggsCount 0 after lastEggsCount 5 means this egg was the fifth one and the count was
         // cleared. A delay of -4 makes the counter show 5 until the fly ends, because 0 minus -4
         // plus... the pending 1 shown as 0 - (-4) = 4 before the egg lands.
-        if (_userModel.eggsCount == 0 && _userModel.lastEggsCount == 5)
+        if (_userModel.eggsCount == 0 && _userModel.lastEggsCount == MAX_EGG)
         {
             delayInfo = EasterDayActivityEntryEggCounter.Instance.AddDelayInfo(float.MaxValue, -4, true);
         }

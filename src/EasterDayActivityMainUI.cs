@@ -58,7 +58,7 @@ public class EasterDayActivityMainUI : PopupPanel {
         base.OnShowEffectStart();
         EventManager.RegisterEvent<ActivityType>("ActivityManager.EVT_ACTIVITY_CLOSE", OnActivityClosed);
         picture.AnimationState.SetAnimation(0, "still", false);
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < EasterDayActivityController.MAX_EGG; i++)
         {
             // Slots are 1-based against eggsCount. Owned slots show their skin, and the rest stay
             // as empty shells.

@@ -18,7 +18,7 @@ public class EasterDayActivityUserModel : ActivityUserModel
     /// <summary>
     /// 彩蛋皮肤
     /// </summary>
-    public string[] eggsSkin=new string[5];
+    public string[] eggsSkin=new string[EasterDayActivityController.MAX_EGG];
     /// <summary>
     /// 地图上放的时间
     /// </summary>
@@ -55,7 +55,7 @@ public class EasterDayActivityUserModel : ActivityUserModel
         eggsCount = 0;
         lastPutEggsTime = 0;
         lastEggsCount = 0;
-        this.eggsSkin = new string[5];
+        this.eggsSkin = new string[EasterDayActivityController.MAX_EGG];
     }
 
     public override MTJSONObject SerializeToJson()
@@ -85,9 +85,9 @@ public class EasterDayActivityUserModel : ActivityUserModel
             // Split may give fewer than 5 parts, such as one empty part for an empty string, so
             // the array is padded back to 5 for AddEgg.
             eggsSkin = data.GetString("eggsSkin", string.Empty).Split('|');
-            if (eggsSkin.Length < 5)
+            if (eggsSkin.Length < EasterDayActivityController.MAX_EGG)
             {
-                Array.Resize(ref eggsSkin, 5);
+                Array.Resize(ref eggsSkin, EasterDayActivityController.MAX_EGG);
             }
         }
         else

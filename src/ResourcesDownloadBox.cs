@@ -123,9 +123,8 @@ public class ResourcesDownloadBox : PopupPanel
             return;
         }
         float downloadSizeF = bytesTotal / 1024f / 1024f;
-        // Content is counted in groups of about 3 MB, rounded up, e.g. 7.5 MB gives 3 groups. The
-        // GROUP_SIZE constant is not used here.
-        float count = Mathf.CeilToInt(downloadSizeF / 3);
+        // Content is counted in groups of about 3 MB, rounded up, e.g. 7.5 MB gives 3 groups.
+        float count = Mathf.CeilToInt(downloadSizeF / GROUP_SIZE);
 
         // Both buttons are hidden first, so at most one is turned back on below, and neither once
         // progress reaches 1.

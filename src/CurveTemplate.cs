@@ -497,6 +497,8 @@ public class CurveTemplate : MonoBehaviour
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.animX));
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.animY));
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.animZ));
+        _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.path));
+        _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.dir));
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.animScaleX));
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.animScaleY));
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.animRotationZ));

@@ -449,12 +449,15 @@ public class CurveTemplate : MonoBehaviour
         _lastTime = time;
 
         float progress = TimeCount(false) / Duration;
-
-        // On a loop pass 1, callbacks above lastProgress up to 1 and those up to the wrapped
-        // progress both fire, so a wrap misses none.
-        if (info.loop && progress >= 1)
+        if (info.loop)
         {
             progress = progress - Mathf.FloorToInt(progress);
+        }
+
+        // When a loop wraps (progress falls below lastProgress), callbacks above lastProgress up
+        // to 1 and those up to the wrapped progress both fire, so a wrap misses none.
+        if (info.loop && progress < lastProgress)
+        {
             foreach (FloatCallBack info in progressCallBacks)
             {
                 if (info.callBack == null)

@@ -40,7 +40,7 @@ public class CurveTemplateInfo
     public bool autoDestroy = true;
 
     /// <summary>
-    /// Restores field defaults; pathRate is reset here but SetInfo does not copy it.
+    /// Restores field defaults.
     /// </summary>
     public void Reset()
     {
@@ -65,6 +65,7 @@ public class CurveTemplateInfo
         this.scale = info.scale;
         this.moveTo = info.moveTo;
         this.path = info.path;
+        this.pathRate = info.pathRate;
         this.delay = info.delay;
         this.duration = info.duration;
         this.distanceX = info.distanceX;

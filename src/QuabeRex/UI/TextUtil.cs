@@ -53,9 +53,11 @@ namespace QuabeRex.UI
         /// <param name="isGray">是否置灰</param>
         public static void SetTextGray(Text textObj, bool isGray)
         {
-            // Only materials exposing _AdjustPercentage are touched: 1 when gray, 0 otherwise.
+            // Only materials exposing _AdjustPercentage are touched: 1 when gray, 0 otherwise, on
+            // the text's own copy of the material, so other texts sharing it keep their look.
             if (textObj != null && textObj.material.HasProperty("_AdjustPercentage"))
             {
+                textObj.material = new Material(textObj.material);
                 if (isGray)
                 {
                     textObj.material.SetFloat("_AdjustPercentage", 1);

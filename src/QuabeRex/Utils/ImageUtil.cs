@@ -527,9 +527,11 @@ namespace QuabeRex.Utils
         public static void SetImageGray(Image imageObj, bool isGray)
         {
             // An image whose material lacks _AdjustPercentage is left unchanged without any log.
-            // Here 1 is set for grey and 0 for normal.
+            // Here 1 is set for grey and 0 for normal, on the image's own copy of the material, so
+            // other images sharing it keep their look.
             if (imageObj != null && imageObj.material.HasProperty("_AdjustPercentage"))
             {
+                imageObj.material = new Material(imageObj.material);
                 if (isGray)
                 {
                     imageObj.material.SetFloat("_AdjustPercentage", 1f);

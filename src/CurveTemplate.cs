@@ -40,7 +40,7 @@ public class CurveTemplateInfo
     public bool autoDestroy = true;
 
     /// <summary>
-    /// Restores field defaults; pathRate is reset here but SetInfo does not copy it.
+    /// Restores field defaults.
     /// </summary>
     public void Reset()
     {
@@ -65,6 +65,7 @@ public class CurveTemplateInfo
         this.scale = info.scale;
         this.moveTo = info.moveTo;
         this.path = info.path;
+        this.pathRate = info.pathRate;
         this.delay = info.delay;
         this.duration = info.duration;
         this.distanceX = info.distanceX;
@@ -449,12 +450,15 @@ public class CurveTemplate : MonoBehaviour
         _lastTime = time;
 
         float progress = TimeCount(false) / Duration;
-
-        // On a loop pass 1, callbacks above lastProgress up to 1 and those up to the wrapped
-        // progress both fire, so a wrap misses none.
-        if (info.loop && progress >= 1)
+        if (info.loop)
         {
             progress = progress - Mathf.FloorToInt(progress);
+        }
+
+        // When a loop wraps (progress falls below lastProgress), callbacks above lastProgress up
+        // to 1 and those up to the wrapped progress both fire, so a wrap misses none.
+        if (info.loop && progress < lastProgress)
+        {
             foreach (FloatCallBack info in progressCallBacks)
             {
                 if (info.callBack == null)
@@ -497,6 +501,8 @@ public class CurveTemplate : MonoBehaviour
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.animX));
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.animY));
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.animZ));
+        _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.path));
+        _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.dir));
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.animScaleX));
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.animScaleY));
         _curveMaxDuration = Mathf.Max(_curveMaxDuration, GetDuration(this.animRotationZ));

@@ -55,9 +55,9 @@ public class CollectRandomConfig {
                         // elements makes Add throw.
                         collNumConf.Add(enumerator.Current.Key, enumerator.Current.Value.i);
                         CollectRandomConfigUnit conf = new CollectRandomConfigUnit();
+                        conf.ParseConf(enumerator.Current.Key, enumerator.Current.Value.i);
                         if (conf.type != CollectionType.Bear)
                         {
-                            conf.ParseConf(enumerator.Current.Key, enumerator.Current.Value.i);
                             confList.Add(conf);
                         }
                         // 只取字典中的第一组数据

@@ -42,6 +42,7 @@ public class ElimFireWorkCmd : ElimElementCmd
         : base(element, targetIndex)
     {
         _gridModel = LevelController.Current.level.currentGrid;
+        _cell = _gridModel.GetCellAt(element.row, element.col);
         _flyingMissiles = 0;
         _launchDelay = -1f;
         _showAnimDelay = -1f;

@@ -82,8 +82,8 @@ public class Elim8DirectionCmd:BaseCommand
 
 		_elimStep = 0;
 		_elimDone = false;
-		_minusColDone = _plusColDone = false;
-		_minusRowDone = _plusRowDone = false;
+		_minusColDone = _plusColDone = _bombType == BombType.Vertical;
+		_minusRowDone = _plusRowDone = _bombType == BombType.Horizontal;
 
 		_minusUpDone = _plusUpDone = false;
 		_minusDownDone = _plusDownDone = false;
@@ -263,7 +263,7 @@ public class Elim8DirectionCmd:BaseCommand
 		Engine.Instance.StartSideEliminate();
 		Engine.Instance.StartSideShake();
 		// Only the four straight arms decide completion; a diagonal still running when they end
-		// stops with them. For a Horizontal bomb the row flags are never set in this method.
+		// stops with them. Start marks the arms that the bomb type does not walk as done.
 		if (_minusRowDone && _plusRowDone && _minusColDone && _plusColDone)
 		{
 			_elimDone = true;

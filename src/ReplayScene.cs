@@ -875,8 +875,8 @@ public class ReplayScene : MonoBehaviour
             float angle = 0;
             float scale = 1;
 
-            // Type 1 is the unicorn toy. Types 3 and 4 are skipped entirely, and any other type
-            // goes on with preFabStr left null.
+            // Type 1 is the unicorn toy and type 2 the duck toy. Types 3 and 4 are skipped
+            // entirely, and any other type goes on with preFabStr left null.
             if(item.type == 1)
             {
                 preFabStr = "Level/Collections/ToyUnicorn";
@@ -924,6 +924,10 @@ public class ReplayScene : MonoBehaviour
                 {
                     preFabStr = preFabStr + "3x4";
                 }
+            }
+            else if(item.type == 2)
+            {
+                preFabStr = "Level/Collections/ToyDuck";
             }
             else if(item.type == 3)
             {

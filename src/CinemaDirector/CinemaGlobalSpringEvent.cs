@@ -114,8 +114,8 @@ namespace CinemaDirector
             if (_willPause)
             {
                 Cutscene.Resume();
-                _isRunning = false;
             }
+            _isRunning = false;
             // OnEnd runs on every End, whether or not the event paused.
             OnEnd();
         }

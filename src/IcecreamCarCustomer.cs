@@ -92,6 +92,9 @@ public class IcecreamCarCustomer : MonoBehaviour
         if (state == newState) {
             return;
         }
+        // Set before the switch, so a state that a case moves on to in turn (Wait stepping
+        // straight to ChangeWaitPoint) is the one kept.
+        state = newState;
         switch (newState)
         {
             case (ECustomerState.Freeze):
@@ -175,9 +178,6 @@ public class IcecreamCarCustomer : MonoBehaviour
                     break;
                 }
         }
-
-        // Set after the switch, so while the case runs, state still holds the old value.
-        state = newState;
     }
 
     void CheckNextWaitPoint()

@@ -52,7 +52,7 @@ public class DailyBonusBoxGoldRewardVisualCtrl : IDisposable
 
   public void Dispose()
   {
-    _goldSpriteRecsPath = null;
+    // The icon path is static and shared by every gold icon load, so an instance leaves it as it is.
   }
 
 }

@@ -664,11 +664,9 @@ public enum RewardBoxSourceType{
     ValentineSale,        //情人节限免大促银枪壳
     AnimalBallActivity,   //可爱动物打怪活动	
     /// <summary>
-    /// EasterSale is pinned to 15, which is the value it would take anyway after AnimalBallActivity
-    /// (14); inserting a member above it without adjusting this breaks the implicit sequence, and
-    /// every later member follows on from 15.
+    /// EasterSale follows AnimalBallActivity (15), so each source has a value of its own.
     /// </summary>
-    EasterSale = 15,      //复活节PopUpgeGift
+    EasterSale,      //复活节PopUpgeGift
     JuicerEvent,      //草莓榨汁机活动奖励
     MonkeyBoxSale,        //猴子的表情礼包
     DailyWinActivity, //每日竞赛活动

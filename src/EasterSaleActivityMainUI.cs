@@ -613,7 +613,7 @@ public class EasterSaleActivityMainUI : PopupPanel, SolreTraManagerPurchaseListe
                                                  PromotionEaster.Instance.GetCurrentGiftLeftTime().ToString());
          }
          PromotionEaster.Instance.userModel.SetCompleted();
-         CollectAwardsViewData data = new CollectAwardsViewData(list, RewardBoxSourceType.AnimalBallActivity, null, string.Empty, true,string.Empty
+         CollectAwardsViewData data = new CollectAwardsViewData(list, RewardBoxSourceType.EasterSale, null, string.Empty, true,string.Empty
          ,string.Empty,string.Empty,true);
          PopupPanelManager.Current.ShowCollectAwardsView(data);
       }

@@ -150,8 +150,7 @@ public class IAPConfig
                     IAPItem item = new IAPItem();
                     item.iapKey = enumerator.Current.Key;
                     item.iapID = iapId;
-                    // Read as an integer, so fractional prices lose their decimals.
-                    item.defaultPrice = itemDic["value"].i;
+                    item.defaultPrice = itemDic["value"].f;
                     item.icon = itemDic["icon"].s;
                     item.desKey = itemDic["desKey"].s;
                     item.type = (int)itemDic["type"].i;

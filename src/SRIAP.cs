@@ -29,7 +29,7 @@ public class SRIAP : IAPItem
 
         iapKey = iapJson.GetString("IapKey", string.Empty);
         iapID = iapJson.GetString(key, string.Empty);
-        defaultPrice = iapJson.GetInt("value", 0);
+        defaultPrice = iapJson.GetFloat("value", 0f);
         icon = iapJson.GetString("icon", string.Empty);
         // The description key reuses the store ID.
         desKey = iapID;

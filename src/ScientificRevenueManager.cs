@@ -131,8 +131,8 @@ public class ScientificRevenueManager : MonoBehaviour
         string lang = GetSrLangCode(LangConfig.Current.CurLangCode);
 
         UserModel user = GameManager.Instance.User;
-        // True only while CurrMaxLevel is below 1.
-        bool tutorialCompleted = user.CurrMaxLevel < 1;
+        // True once the first level is passed (CurrMaxLevel 1 or more).
+        bool tutorialCompleted = user.CurrMaxLevel >= 1;
         // The purchase count is divided by 100, e.g. 499 becomes 4.99.
         float cash = user.GetPurchaseRMCount(0, int.MaxValue) / 100f;
 

@@ -15,7 +15,7 @@ public static class ZipFileHelper
         public const int Level0 = 0;
     }
 
-    public static void ZipFiles(string[] zipFilePaths, string outputFilePath, int compressionLevel, bool delSource)
+    public static void ZipFiles(string[] zipFilePaths, string outputFilePath, int compressionLevel, bool delSource, string rootDir = null)
     {
         try
         {
@@ -80,9 +80,9 @@ public static class ZipFileHelper
                 {
                     string filePath = validZipFilePaths[i];
 
-                    // Entries use file names only, so two inputs with the same name in different
-                    // folders both go into the zip under one name.
-                    ZipEntry entry = new ZipEntry(Path.GetFileName(filePath));
+                    // Entries use file names only, or their paths under rootDir when it is given, so
+                    // files of the same name in different folders of a zipped folder stay apart.
+                    ZipEntry entry = new ZipEntry(rootDir == null ? Path.GetFileName(filePath) : ZipEntry.CleanName(Path.GetRelativePath(rootDir, filePath)));
                     entry.DateTime = DateTime.Now;
                     zos.PutNextEntry(entry);
                     using (var fs = File.OpenRead(filePath))
@@ -131,7 +131,7 @@ public static class ZipFileHelper
 
         // ZipFiles catches its own errors and deletes sources only on success, so the directory
         // is deleted only when no files remain in it.
-        ZipFiles(Directory.GetFiles(dirPath, "*", SearchOption.AllDirectories), outputPath, compressionLevel, delSource);
+        ZipFiles(Directory.GetFiles(dirPath, "*", SearchOption.AllDirectories), outputPath, compressionLevel, delSource, dirPath);
         if (delSource)
         {
             try

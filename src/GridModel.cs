@@ -367,10 +367,10 @@ public class GridModel {
         List<CollectRandomConfigUnit> confList = randColl.confList;
         for (int i = 0, cnt = confList.Count; i < cnt; ++i) {
             CollectionType type = confList[i].type;
-            int rowSpan = Mathf.Max(confList[i].rowSpan, confList[i].colSpan);
-            int colSpan = Mathf.Min(confList[i].rowSpan, confList[i].colSpan);
+            int rowSpan = confList[i].rowSpan;
+            int colSpan = confList[i].colSpan;
             int amount = confList[i].numInConf;
-            string key = type + "_" + rowSpan + "_" + colSpan;
+            string key = CollectionConfig.GetKeyByTypeAndSpan(type, rowSpan, colSpan);
             // Sizes are normalised as for the existing collections below. Duplicate keys in the
             // random config, a 1×2 and a 2×1 entry of one type among them, throw here, since Add
             // rejects an existing key.
